@@ -1,0 +1,49 @@
+using System;
+using Android.Util;
+
+namespace Syvilin
+{
+	public static class SecurityHelper
+	{
+		/// <summary>
+		/// Asks the web service for the hash of a value, blocking until the reply arrives or the
+		/// wait times out.
+		/// </summary>
+		public static string createHash( String _value )
+		{
+			// If offline, on service error or on timeout, the input is returned unchanged instead
+			// of a hash.
+			String value = _value;
+            if (DataSvcHelper.IsConnected())
+            {
+                DataSvcClient svc = DataSvcHelper.CreateClient();
+                bool completed = false;
+                EventHandler<createHashCompletedEventArgs> completedHandler = delegate (object sender, createHashCompletedEventArgs e) {
+                    completed = true;
+                    DataSvcHelper.CloseClient(svc);
+                    if (e.Error == null)
+                    {
+                        value = e.Result;
+                    }
+                    else
+                    {
+                        Globals.logException("createHash", e.Error);
+                    }
+                };
+                svc.createHashCompleted += completedHandler;
+                svc.createHashAsync(_value);
+                DataSvcHelper.WaitForCompletion(svc, ref completed);
+                // Detaching the handler keeps a late reply from firing into a finished call.
+                svc.createHashCompleted -= completedHandler;
+            }
+			return value;
+		}
+
+		public static bool isMatchingHash( String _value, String _hash )
+		{
+			// Needs the service too; when offline the value is compared with the hash as it
+			// stands.
+			return createHash(_value) == _hash;
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+
+
+namespace Solver
+{
+	/// <summary>
+	/// One parenthesised group such as "(OH)2", or a run of atoms outside any parentheses.
+	/// </summary>
+	internal class MoleculeGroup
+	{
+		
+		public string _str;
+		
+		public MoleculeGroup(string str)
+		{
+			_str = str;
+		}
+		
+		public string number
+		{
+			get
+			{
+				// Text without ")" after index 0 counts once.
+				if (_str.IndexOf(")") > 0)
+				{
+					// Only the last character is read, so a count of 10 or more comes back as its
+					// last digit.
+					string checkForNo = _str.Substring(_str.Length - 1);
+					if (checkForNo == ")")
+					{
+						return "1";
+					}
+					else
+					{
+						return checkForNo;
+					}
+				}
+				else
+				{
+					return "1";
+				}
+			}
+		}
+		
+		public Molecule moleculeInside
+		{
+			get
+			{
+				System.Text.RegularExpressions.Regex moleculeInGroup = new System.Text.RegularExpressions.Regex(@"\)[0-9]");
+				// Removes ")" together with one following digit, then removes "(", which leaves
+				// only the inner formula.
+				return new Molecule(moleculeInGroup.Replace(_str, "").Replace("(", ""));
+			}
+		}
+	}
+}

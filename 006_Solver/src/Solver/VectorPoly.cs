@@ -1,0 +1,238 @@
+using System;
+using Solver.Points;
+using Solver.Input;
+
+namespace Solver
+{
+    /// <summary>
+    /// Simplifies a sum or product of vectors: per-vector simplify, then dot products, then
+    /// component-wise addition, then a final tidy pass.
+    /// </summary>
+    class VectorPoly
+    {
+        VectorPolyStr cVectorTxt;
+        readonly ProblemInfo probInfo;
+
+        public VectorPoly(string ins, ProblemInfo pInfo)
+        {
+            cVectorTxt = new VectorPolyStr(ins);
+            probInfo = pInfo;
+
+        }
+
+        public StepHolder simplify()
+        {
+            StepHolder sh = new StepHolder();
+           
+            sh.merge(simplifyEachExpr());
+            // Dot products run before addition so a product like u*v becomes a scalar before
+            // adding any vectors.
+            sh.merge(dotProduct());
+            sh.merge(combineVectors());
+            sh.merge(simplifyEachExpr());
+
+            return sh;
+        }
+
+        /// <summary>
+        /// Only parenthesised terms are simplified; other terms are not added to previousSteps.
+        /// </summary>
+        public StepHolder simplifyEachExpr()
+        {
+            StepHolder sh = new StepHolder();
+            string previousSteps = "";
+            StepHolder sh1 = null;
+            foreach (VectorExprStr ex in cVectorTxt.getExprAll())
+            {
+                sh.endPoly = cVectorTxt.getRemainingExpr(ex);
+                sh.startPoly = previousSteps;
+                if (ex.hasParen)
+                {
+                    sh1 =  new VectorExprOper(ex.str).simplify();
+                    if (sh1.last !="")
+                    {
+                        sh.merge(sh1);
+                        previousSteps += sh1.last;
+                    }
+                    else
+                    {
+                        previousSteps += ex.str;
+                    }
+                }
+            }
+            if (sh.last != "")
+            {
+                cVectorTxt = new VectorPolyStr(sh.last);
+            }
+
+            return sh;
+        }
+
+        public StepHolder combineVectors()
+        {
+            StepHolder sh = new StepHolder();
+            // Repeats single combinations until merge reports nothing new, so a chain like a+b+c
+            // folds pairwise.
+            do
+            {
+                if (sh.last != "")
+                {
+                    cVectorTxt = new VectorPolyStr(sh.last);
+                }
+
+            } while (sh.merge(combineVectorsOnce()) == true);
+            return sh;
+        }
+
+        /// <summary>
+        /// Combines the first adjacent pair of vectors of equal size, or the first adjacent polar
+        /// pair, and returns after one change.
+        /// </summary>
+        public StepHolder combineVectorsOnce()
+        {
+            StepHolder sh = new StepHolder();
+            string previousStuff = "";
+            string newPoly = "";
+            // The empty starting vector never matches on size because the non-empty previous
+            // expression is required.
+            VectorExprStr prevEx=new VectorExprStr("");
+            string fRepl = "";
+            previousStuff = "(";
+            foreach (VectorExprStr ex in cVectorTxt.getExprAll())
+            {
+                if (ex.isPolar() & prevEx.isPolar())
+                {
+                    sh.merge(polarAddition(ex, prevEx));
+                    return sh;
+                }
+                if (ex.size == prevEx.size & prevEx.str != "")
+                {
+                    for (int i = 0; i <= ex.size - 1; i++)
+                    {
+                        // A negative front term subtracts the bracketed component, so a multi-term
+                        // component is negated as a whole.
+                        if (ex.frontTerm.isNegative)
+                        {
+                            newPoly = newPoly + prevEx.get_component(i).str + "-["+ex.get_component(i).str+"]";
+                        }
+                        else
+                        {
+                            newPoly = newPoly + prevEx.get_component(i).str + ex.get_component(i).addplus();
+                        }
+                        newPoly = newPoly + ",";
+                    }
+                    fRepl = newPoly.TrimEnd(',');
+                    sh.startPoly = previousStuff;
+                    sh.endPoly = ")" + cVectorTxt.getRemainingExpr(ex);
+                    sh.add(fRepl, "Combine each component of the vectors.");
+                    cVectorTxt = new VectorPolyStr(sh.last);
+                    return sh;
+                }
+                else
+                {
+                    previousStuff = previousStuff + prevEx.str;
+                    prevEx = new VectorExprStr(ex.str);
+                }
+            }
+            if (sh.last != "")
+            {
+                cVectorTxt = new VectorPolyStr(sh.last);
+            }
+            return sh;
+        }
+
+        /// <summary>
+        /// Polar vectors are added by converting both to rectangular, adding and simplifying, then
+        /// converting the sum back to polar.
+        /// </summary>
+        public StepHolder polarAddition(VectorExprStr v1, VectorExprStr v2)
+        {
+            StepHolder sh = new StepHolder();
+            sh.merge(convertToRect(v1));
+            VectorExprStr rv1 = new VectorExprStr(sh.last);
+            sh.merge(convertToRect(v2));
+            VectorExprStr rv2 = new VectorExprStr(sh.last);
+            string fRepl = null;
+            fRepl = rv1.str+rv2.addplus();
+            sh.add(fRepl, "Add the two vectors that have now been converting to rectangular coordinates.");
+            sh.merge(new VectorPoly(fRepl,probInfo).simplify());
+            sh.merge(new PointOper(sh.last,probInfo).ConvertToPolar(true));
+            return sh;
+        }
+
+        public StepHolder convertToRect(VectorExprStr vect)
+        {
+            StepHolder sh = new StepHolder();
+            string repl = null;
+            // Component 0 is read as the magnitude and component 1 as the angle.
+            string ma = vect.get_component(0).str;
+            string an = vect.get_component(1).str;
+            repl = "r=" + ma + ", θ=" + an;
+            sh.add(repl, "A polar representation of a vector is in terms of magnitude(#r#) and angle (#θ#).");
+            repl = "x=rcosθ, y=rsinθ";
+            sh.add(repl, "Convert from polar to rectangular form using the following formulas.");
+            repl = ma + "@cos(" + an + ")&";
+            sh.startPoly = "x=";
+            sh.add(repl,"Replace the actual values to find #x#.");
+            StepHolder newX = new PolyOper(repl,probInfo).simplify(false);
+            newX.CreateMoreSteps("Find the value of #x#");
+            sh.merge(newX);
+            repl = ma + "@sin(" + an + ")&";
+            sh.startPoly = "y=";
+            sh.add(repl, "Replace the actual values to find #y#.");
+            StepHolder newY = new PolyOper(repl, probInfo).simplify(false);
+            newY.CreateMoreSteps("Find the value of #y#");
+            sh.merge(newY);
+            sh.startPoly = "";
+            repl = "(" + newX.last + "," + newY.last + ")";
+            sh.add(repl, "The rectangular form of #"+vect.str+"# is #"+repl+"#.");
+            return sh;
+        }
+
+
+        /// <summary>
+        /// Turns the first product of two equal-size vectors into the sum of component products,
+        /// e.g. (1,2)*(3,4) becomes 1*3+2*4, then simplifies it.
+        /// </summary>
+        public StepHolder dotProduct()
+        {
+            StepHolder sh = new StepHolder();
+            string previousStuff = "";
+            string newPoly = "";
+            VectorExprStr prevEx = new VectorExprStr("");
+            if (cVectorTxt.numberOfTerms > 1)
+            {
+                foreach (VectorExprStr ex in cVectorTxt.getExprAll())
+                {
+                    // The size test also compares against the empty first placeholder, so a
+                    // product with an empty previous vector could match.
+                    if (ex.oper == "*" & ex.size == prevEx.size)
+                    {
+                        for (int i = 0; i <= ex.size - 1; i++)
+                        {
+                            newPoly = newPoly + prevEx.get_component(i).addplus() + "*" + ex.get_component(i).replaceFrontPlus();
+
+                        }
+                        sh.startPoly = previousStuff;
+                        sh.endPoly = cVectorTxt.getRemainingExpr(ex);
+                        sh.add(newPoly, "The dot product of two vectors is the sum of the products of each of the component vectors.");
+                        sh.merge(new PolyOper(newPoly, probInfo).simplify(false));
+                        cVectorTxt = new VectorPolyStr(sh.last);
+                        return sh;
+                    }
+                    else
+                    {
+                        previousStuff = previousStuff + prevEx.str;
+                        prevEx = new VectorExprStr(ex.str);
+                    }
+                }
+                if (sh.last != "")
+                {
+                    cVectorTxt = new VectorPolyStr(sh.last);
+                }
+            }
+            return sh;
+        }
+
+    }
+}

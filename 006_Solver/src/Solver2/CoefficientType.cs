@@ -1,0 +1,14 @@
+namespace Solver2
+{
+    /// <summary>
+    /// Kinds of numeric coefficient.
+    /// </summary>
+    public enum CoefficientType
+    {
+        Integer,
+        Rational,
+        Radical,
+        Real,
+        Imaginary
+    }
+}

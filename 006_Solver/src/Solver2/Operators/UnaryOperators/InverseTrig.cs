@@ -1,0 +1,8 @@
+using Solver2.Factors;
+
+namespace Solver2.Operators.UnaryOperators
+{
+    abstract partial class InverseTrig : Function
+    {
+    }
+}
