@@ -27,9 +27,7 @@ namespace ZalleTo
         {
             EditorData = new getTopicsData();
             Type = CommandType.NotSet;
-            // This constructor leaves Topics null, so Parse on an object built this way would
-            // throw in SetTopics.
-            Topics = null;
+            Topics = new Dictionary<string, int>();
             Go = false;
         }
         /// <summary>

@@ -1,8 +1,6 @@
 using System;
 
-using SQLite.Net;
-using SQLite.Net.Attributes;
-using SQLite.Net.Interop;
+using SQLite;
 using Xamarin.Forms;
 
 namespace ZalleTo
@@ -97,24 +95,13 @@ namespace ZalleTo
 
     public static class DataLocalHelper
     {
-        public static ISQLitePlatform GetPlatform()
-        {
-            return DependencyService.Get<IDataLocalHelper>().GetPlatform();
-        }
-
         public static SQLiteConnection GetConnection()
         {
             // Lazily opens one shared connection that every caller reuses.
             if (Globals.localconn == null)
             {
-                var platform = GetPlatform();
-                // The threading mode can only be configured while SQLite is not initialized, so it
-                // is shut down first, set to Serialized, then initialized again.
-                platform.SQLiteApi.Shutdown();
-                platform.SQLiteApi.Config(ConfigOption.Serialized);
-                platform.SQLiteApi.Initialize();
-
-                var asyncCon = new SQLiteConnectionWithLock(platform, new SQLiteConnectionString(Settings.GetDBPath(), true));
+                // FullMutex opens the connection in the serialized threading mode.
+                var asyncCon = new SQLiteConnectionWithLock(new SQLiteConnectionString(Settings.GetDBPath(), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, true));
                 // Stored before the tables are created and Config.Init runs. Config.Init calls
                 // back into GetConnection, and a null field here would start a second
                 // initialization.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
-using SQLite.Net;
+using SQLite;
 
 using Xamarin.Forms;
 using Solver;

@@ -73,7 +73,7 @@ namespace ZalleTo
                     HttpClient client = DataSvcHelper.createClient();
                     var data = new GoogleReceiptData { productId = productid, purchaseToken = purchasetoken };
                     var json = JsonConvert.SerializeObject(data);
-                    HttpResponseMessage response = await client.PostAsync("https://api-test.example/APIService.svc/rest/validateGoogleReceipt/", new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
+                    HttpResponseMessage response = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "validateGoogleReceipt/", new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
                     string sJSON = await response.Content.ReadAsStringAsync();
                     var responsedata = JsonConvert.DeserializeObject<receiptResponseData>(sJSON);
                     // Statuses other than Success and Failure fall through to false without being
@@ -157,13 +157,12 @@ namespace ZalleTo
                 try
                 {
                     HttpClient client = DataSvcHelper.createClient();
-                    // Sets a sixty second limit on this request only, on the client just created.
-                    client.Timeout = new TimeSpan(0, 0, 60);
                     var data = new IOSReceiptData { receipt = subscriptionid };
                     var json = JsonConvert.SerializeObject(data);
+                    // Sixty seconds on this request only: the client is shared.
                     // Blocks on the post through Result instead of awaiting it, unlike the other
                     // two validators.
-                    HttpResponseMessage response = client.PostAsync("https://api-test.example/APIService.svc/rest/validateIOSReceipt/", new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+                    HttpResponseMessage response = client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "validateIOSReceipt/", new StringContent(json, System.Text.Encoding.UTF8, "application/json"), new System.Threading.CancellationTokenSource(new TimeSpan(0, 0, 60)).Token).Result;
                     string sJSON = await response.Content.ReadAsStringAsync();
                     var responsedata = JsonConvert.DeserializeObject<receiptResponseData>(sJSON);
                     if (responsedata.status == ResponseStatuses.Success)

@@ -62,7 +62,7 @@ namespace ZalleTo
                     settings.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
                     // The response is not checked, so a failing status code still counts as
                     // success.
-                    HttpResponseMessage response = await httpClient.PostAsync("http://testapi3.solverservice.example/APIService.svc/rest/saveOrder", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
+                    HttpResponseMessage response = await httpClient.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "saveOrder", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
                 }
                 catch (Exception exc)
                 {

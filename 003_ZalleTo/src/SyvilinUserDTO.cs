@@ -156,12 +156,13 @@ namespace ZalleTo
                 {
                     HttpClient client = DataSvcHelper.createClient();
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                    client.DefaultRequestHeaders.Add("Authorization", this.Token);
+                    client.DefaultRequestHeaders.Remove("Authorization");
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", this.Token);
 
                     var settings = new JsonSerializerSettings();
                     settings.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
 
-                    HttpResponseMessage responseTask = await client.PostAsync("http://api.service.example/APIService.svc/rest/saveUser", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
+                    HttpResponseMessage responseTask = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "saveUser", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
 
                     var response = responseTask;
                     if (response.IsSuccessStatusCode)
@@ -222,7 +223,7 @@ namespace ZalleTo
         {
             try
             {
-                SQLite.Net.SQLiteConnection syvilinDB = DataLocalHelper.GetConnection();
+                SQLite.SQLiteConnection syvilinDB = DataLocalHelper.GetConnection();
                 List<SyvilinUserLocal> users = syvilinDB.Query<SyvilinUserLocal>("SELECT * FROM SyvilinUserLocal LIMIT 1");
 
                 if (users.Count == 1)
@@ -238,7 +239,7 @@ namespace ZalleTo
         {
             try
             {
-                SQLite.Net.SQLiteConnection syvilinDB = DataLocalHelper.GetConnection();
+                SQLite.SQLiteConnection syvilinDB = DataLocalHelper.GetConnection();
                 syvilinDB.DeleteAll<SyvilinUserLocal>();
                 syvilinDB.Insert(populate());
             }
@@ -256,7 +257,7 @@ namespace ZalleTo
                 {
                     HttpClient client = DataSvcHelper.createClient();
 
-                    var result = client.DeleteAsync("http://api.service.example/APIService.svc/rest/deleteUser/" + System.Net.WebUtility.UrlEncode(MWuserID.ToString()));
+                    var result = client.DeleteAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "deleteUser/" + System.Net.WebUtility.UrlEncode(MWuserID.ToString()));
                     var response = await result;
                     if (response.IsSuccessStatusCode)
                     {
@@ -291,7 +292,7 @@ namespace ZalleTo
                 try
                 {
                     HttpClient client = DataSvcHelper.createClient();
-                    String body = await client.GetStringAsync("http://api.service.example/APIService.svc/rest/getUserByID/" + System.Net.WebUtility.UrlEncode(id.ToString()));
+                    String body = await client.GetStringAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "getUserByID/" + System.Net.WebUtility.UrlEncode(id.ToString()));
                     userResponseData data = JsonConvert.DeserializeObject<userResponseData>(body);
                     if (data.status == ResponseStatuses.Success)
                     {
@@ -322,7 +323,7 @@ namespace ZalleTo
                 try
                 {
                     HttpClient client = DataSvcHelper.createClient();
-                    String body = await client.GetStringAsync("http://api.service.example/APIService.svc/rest/getUserByEmail/" + System.Net.WebUtility.UrlEncode(email));
+                    String body = await client.GetStringAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "getUserByEmail/" + System.Net.WebUtility.UrlEncode(email));
                     userResponseData data = JsonConvert.DeserializeObject<userResponseData>(body);
                     if (data.status == ResponseStatuses.Success)
                     {
@@ -353,7 +354,7 @@ namespace ZalleTo
                 try
                 {
                     HttpClient client = DataSvcHelper.createClient();
-                    String body = await client.GetStringAsync("http://api.service.example/APIService.svc/rest/getUserByEmailPassword/" + System.Net.WebUtility.UrlEncode(email) + "/" + System.Net.WebUtility.UrlEncode(password));
+                    String body = await client.GetStringAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "getUserByEmailPassword/" + System.Net.WebUtility.UrlEncode(email) + "/" + System.Net.WebUtility.UrlEncode(password));
                     userResponseData data = JsonConvert.DeserializeObject<userResponseData>(body);
                     if (data.status == ResponseStatuses.Success)
                     {
@@ -538,7 +539,7 @@ namespace ZalleTo
 
                 HttpClient client = DataSvcHelper.createClient();
                 var stringContent = new StringContent(JsonConvert.SerializeObject(refreshSubscriptionData), Encoding.UTF8, "application/json");
-                HttpResponseMessage responseTask = await client.PostAsync("http://api.service.example/APIService.svc/rest/refreshSubscription/", stringContent);
+                HttpResponseMessage responseTask = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "refreshSubscription/", stringContent);
 
                 var response = responseTask;
                 var content = await response.Content.ReadAsStringAsync();

@@ -184,13 +184,10 @@ namespace ZalleTo
 			try
 			{
 				HttpClient client = DataSvcHelper.createClient();
-				// A short 2 second timeout for the probe. The 20 second value restored after it
-				// applies only to this local client.
-				client.Timeout = new TimeSpan(0, 0, 2);
+				// A short 2 second timeout for the probe, on this request only: the client is shared.
 				// The body is a JSON-quoted integer, so the quotes are stripped before conversion.
 				// A non-numeric body throws and falls to the catch.
-				int CurrentYear = Convert.ToInt32((client.GetAsync("https://testapi.example/APIService.svc/rest/alive/").Result.Content.ReadAsStringAsync().Result).ToString().Replace(@"""",""));
-				client.Timeout = new TimeSpan(0, 0, 20);
+				int CurrentYear = Convert.ToInt32((client.GetAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "alive/", new System.Threading.CancellationTokenSource(new TimeSpan(0, 0, 2)).Token).Result.Content.ReadAsStringAsync().Result).ToString().Replace(@"""",""));
 				int thisCurrentYear = DateTime.Now.Year;
 				// The reply counts only if it is within one year of the device clock, for example
 				// any of 3 consecutive years around the local year.
@@ -245,7 +242,7 @@ namespace ZalleTo
 
 					HttpClient client = DataSvcHelper.createClient();
 					string JsonData = JsonConvert.SerializeObject(data);
-					string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/anonymousUser/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+					string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "anonymousUser/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 					responsedata = JsonConvert.DeserializeObject<anonymousUserResponseData>(response);
 
 					if(responsedata.status == ResponseStatuses.Success)
@@ -277,7 +274,7 @@ namespace ZalleTo
 				{
 					HttpClient client = DataSvcHelper.createClient();
 					string JsonData = JsonConvert.SerializeObject(data);
-					string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/signUp/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+					string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "signUp/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 					responsedata = JsonConvert.DeserializeObject<userResponseData>(response);
 					if (responsedata.status == ResponseStatuses.Success)
 					{
@@ -325,9 +322,8 @@ namespace ZalleTo
 
 					// make the service request	
 					HttpClient client = DataSvcHelper.createClient();
-					client.Timeout = new TimeSpan(0, 0, 20);
 					string JsonData = JsonConvert.SerializeObject(data);
-					string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/signIn/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+					string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "signIn/", new StringContent(JsonData, Encoding.UTF8, "application/json"), new System.Threading.CancellationTokenSource(new TimeSpan(0, 0, 20)).Token)).Content.ReadAsStringAsync();
 					responsedata = JsonConvert.DeserializeObject<userResponseData>(response);
 					if (responsedata.status == ResponseStatuses.Success)
 					{
@@ -373,7 +369,7 @@ namespace ZalleTo
 
 					HttpClient client = DataSvcHelper.createClient();
 					string JsonData = JsonConvert.SerializeObject(data);
-					string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/signInFB/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+					string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "signInFB/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 					responsedata = JsonConvert.DeserializeObject<userResponseData>(response);
 
 					if (responsedata.status == ResponseStatuses.Success)
@@ -438,7 +434,7 @@ namespace ZalleTo
 				{
 					HttpClient client = DataSvcHelper.createClient();
 					string JsonData = JsonConvert.SerializeObject(data);
-					string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/forgotPassword/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+					string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "forgotPassword/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 					responsedata = JsonConvert.DeserializeObject<ResponseData>(response);
 				}
 				catch (Exception ex)
@@ -631,7 +627,7 @@ namespace ZalleTo
 				// The raw token is used as the header scheme with no parameter, so it is sent as
 				// the whole Authorization value.
 				client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(user.Token);
-				string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/updateEmailSettings/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+				string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "updateEmailSettings/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 				returnData = JsonConvert.DeserializeObject<userResponseData>(response);
 				// Here the local user is replaced without checking status. A failure reply with no
 				// user throws, and the catch path returns a fresh failure object.
@@ -698,7 +694,7 @@ namespace ZalleTo
                 // a sync that throws stays flagged for a later attempt.
                 solution.SyncLock = true;
                 solution.Save();
-                HttpResponseMessage responseMessage = await client.PostAsync("https://testapi.example/APIService.svc/rest/syncSolution", new StringContent(JsonData, Encoding.UTF8, "application/json"));
+                HttpResponseMessage responseMessage = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "syncSolution", new StringContent(JsonData, Encoding.UTF8, "application/json"));
 				HttpResponseMessage response = responseMessage;
 				if(response.IsSuccessStatusCode)
 				{
@@ -746,7 +742,7 @@ namespace ZalleTo
 				HttpClient client = DataSvcHelper.createClient();
 				string JsonData = JsonConvert.SerializeObject(data);
 				client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(user.Token);
-				string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/updatePasswordSettings/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+				string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "updatePasswordSettings/", new StringContent(JsonData, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 				responsedata = JsonConvert.DeserializeObject<userResponseData>(response);
 				if (responsedata.status == ResponseStatuses.Success)
 				{
@@ -777,11 +773,12 @@ namespace ZalleTo
 				HttpClient client = DataSvcHelper.createClient();
 				// Adding the header this way skips the typed header parsing, so the token is sent
 				// as it is.
-				client.DefaultRequestHeaders.Add("Authorization", user.Token);
+				client.DefaultRequestHeaders.Remove("Authorization");
+				client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", user.Token);
 
 				// The names travel as URL path segments, so they are URL-encoded first. An empty
 				// name leaves an empty segment.
-				string responseString = await client.GetStringAsync("https://testapi.example/APIService.svc/rest/updateGeneralSettings/" + WebUtility.UrlEncode(firstname) + "/" + WebUtility.UrlEncode(lastname));
+				string responseString = await client.GetStringAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "updateGeneralSettings/" + WebUtility.UrlEncode(firstname) + "/" + WebUtility.UrlEncode(lastname));
 				userResponseData responsedata = JsonConvert.DeserializeObject<userResponseData>(responseString);
 				if(responsedata.status == ResponseStatuses.Success)
 				{
@@ -821,11 +818,12 @@ namespace ZalleTo
 				HttpClient client = DataSvcHelper.createClient();
 				// Signed-out users send no Authorization header, and the service decides what that
 				// means.
+				client.DefaultRequestHeaders.Remove("Authorization");
 				if(!DataHelper.IsNull(user.MWuserID))
 				{
-					client.DefaultRequestHeaders.Add("Authorization", user.Token);
+					client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", user.Token);
 				}
-				string responseString = await client.GetStringAsync("https://testapi.example/APIService.svc/rest/cancelSubscription/");
+				string responseString = await client.GetStringAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "cancelSubscription/");
 				userResponseData responsedata = JsonConvert.DeserializeObject<userResponseData>(responseString);
 				if(responsedata.status == ResponseStatuses.Success)
 				{
@@ -864,7 +862,7 @@ namespace ZalleTo
 
 				// For Google Play subscriptions the subscription id is sent as the purchase token.
 				string data = JsonConvert.SerializeObject(new CancelGoogleRequestData { subscriptionType = user.MWSubscriptionType.ToString(), purchaseToken = user.MWSubscriptionID });
-				string response = await (await client.PostAsync("https://testapi.example/APIService.svc/rest/cancelGoogleSubscription/", new StringContent(data, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+				string response = await (await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "cancelGoogleSubscription/", new StringContent(data, Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 
 				var responseData = JsonConvert.DeserializeObject<ResponseData>(response);
 				if (responseData.status == ResponseStatuses.Success)

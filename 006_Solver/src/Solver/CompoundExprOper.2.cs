@@ -1,8 +1,6 @@
-using Solver.Base;
 using Solver.Calculus;
 using Solver.Core;
 using Solver.Equations;
-using Solver.Exponents;
 using Solver.Trigonometry;
 using System;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Solver.Core;
 using Solver.General;
-using Solver.General.Completed;
+using static Solver.General.Completed;
 using Solver.Input;
 
 namespace Solver

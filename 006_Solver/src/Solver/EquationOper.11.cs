@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Solver.Core.Graphing;
 using Solver.Equations;
 using Solver.Core;
 using Solver.Points;
-using Solver.Graphs;
-using Maple2MathMLExt;
-using Solver.Core.Polynomials;
-using Solver.Core.Points;
-using Solver.Partners;
 using Solver.Solver2.Explanations;
 using Solver2.Parser;
 

@@ -2,15 +2,11 @@ using System;
 using System.Linq;
 using Solver.Equations;
 using Solver.Core;
-using Solver.Solver;
 using Solver.Points;
-using MpExprCore;
 using Solver.Solver2.Operators.BinaryOperators;
-using MpExprCore.Nodes;
 using Solver2.Parser;
 using Solver2.Factors;
 using Solver.Solver2.Explanations;
-using Solver2.Exceptions;
 namespace Solver
 {
     partial class EquationOper : Equations.EquationOperCore

@@ -11,7 +11,7 @@ using Solver.Points;
 
 namespace Solver
 {
-    internal class EquationOper : EquationOperCore
+    internal partial class EquationOper : EquationOperCore
     {
 
         public StepHolder dydxIsZero()

@@ -1,6 +1,5 @@
 using Solver.Core;
 using Solver.Equations;
-using Solver.Factors;
 using Solver.General;
 using Solver.Points;
 using Solver.Solver2.Explanations;

@@ -1,5 +1,4 @@
 using Solver.Core;
-using Solver.Displays;
 using Solver.Equations;
 using Solver.Points;
 using Solver.Solver2;

@@ -1,7 +1,6 @@
 using Solver.Core;
 using Solver.Equations;
 using Solver.Input;
-using Solver.Expressions;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;

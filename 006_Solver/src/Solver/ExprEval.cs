@@ -1,5 +1,5 @@
 using Solver.General;
-using Solver.General.Variables;
+using static Solver.General.Variables;
 using System;
 using System.Text.RegularExpressions;
 

@@ -1,12 +1,12 @@
 using Solver.General;
-using Solver.General.Variables;
+using static Solver.General.Variables;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Collections;
 using Solver.Calculus;
 using Solver.Input;
-using Solver.General.Completed;
+using static Solver.General.Completed;
 
 namespace Solver
 {

@@ -3,11 +3,9 @@ using System.Text.RegularExpressions;
 using Solver.Core;
 using Solver.Input;
 using Solver.Equations;
-using Solver.Exceptions;
 using Solver.Calculus;
 using System.Collections.Generic;
 using System.Collections;
-using Solver.Solving;
 using System.Linq;
 
 namespace Solver

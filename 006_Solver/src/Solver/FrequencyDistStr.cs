@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
-using Irony.Compiler;
 using Solver.Equations;
 using System.Collections.ObjectModel;
 

@@ -1,16 +1,11 @@
 using System;
 using System.Collections;
 
-using Solver.Polynomials;
-using Solver.Expressions;
 using Solver.Equations;
 using Solver.Core;
-using Solver.Problem;
 
 
-using Solver.Plot;
 using Solver.Input;
-using Solver.Graphing;
 using Solver.Trigonometry;
 
 using Solver.General;
@@ -106,7 +101,7 @@ namespace Solver
             string graphStringClsNew = null;
             if (!noSolveFormat)
             {
-                graphStringClsNew = Problem.Problem.addInitialPlusSigns(graphStringCls, null);
+                graphStringClsNew = Problem.addInitialPlusSigns(graphStringCls, null);
             }
             else
             {
@@ -612,7 +607,7 @@ namespace Solver
                 newGraphStringCopy = System.Text.RegularExpressions.Regex.Replace(newGraphStringCopy, @"sin\<E\>\(*-1\)*\<e\>", "arcsin");
                 newGraphStringCopy = System.Text.RegularExpressions.Regex.Replace(newGraphStringCopy, @"cos\<E\>\(*-1\)*\<e\>", "arccos");
                 newGraphStringCopy = System.Text.RegularExpressions.Regex.Replace(newGraphStringCopy, @"tan\<E\>\(*-1\)*\<e\>", "arctan");
-                string newGraphString1 = removeRoots(Problem.Problem.addInitialPlusSigns(newGraphStringCopy, null));
+                string newGraphString1 = removeRoots(Problem.addInitialPlusSigns(newGraphStringCopy, null));
                 EquationStr ff = new EquationStr(newGraphString1);
 				if (newGraphString1 != _graphString)
 				{
@@ -658,7 +653,7 @@ namespace Solver
 				}
 
 				string GString1 = value.Replace("+f(+x)", "y");
-				string addPlus = removeRoots(Problem.Problem.addInitialPlusSigns(GString1, null));
+				string addPlus = removeRoots(Problem.addInitialPlusSigns(GString1, null));
 				EquationStr equa = new EquationStr(addPlus);
 				if (addPlus != _graphString & equa.Equal != "")
 				{
@@ -1093,7 +1088,7 @@ namespace Solver
             string newRight = null;
             int round6 = 0;
             // Implicit products are given an explicit star before parsing.
-            inTxt = Problem.Problem.addStar(inTxt);
+            inTxt = Problem.addStar(inTxt);
 			try
 			{
                 round6 = Variables.GRoundVar;

@@ -3,7 +3,6 @@ using Solver.Equations.Systems;
 using Solver.General;
 using Solver.Input;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.Steps.BasicSteps;
 using Solver2.Parser;
 using System;
 

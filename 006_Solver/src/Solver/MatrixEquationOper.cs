@@ -6,7 +6,6 @@ using System.Linq;
 using Solver.Core;
 using Solver.Equations;
 using Solver.Input;
-using Solver.Logic;
 
 #endregion
 

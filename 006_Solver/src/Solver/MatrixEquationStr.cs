@@ -3,7 +3,6 @@
 using System;
 using Solver.Equations;
 using Solver.Input;
-using Solver.Logic;
 
 #endregion
 

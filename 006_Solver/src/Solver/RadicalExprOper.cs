@@ -4,7 +4,6 @@ using Solver.Calculus;
 using Solver.Core;
 using Solver.Equations;
 using Solver.Input;
-using StepClass;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Solver

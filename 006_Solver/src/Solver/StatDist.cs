@@ -5,12 +5,9 @@ using System.Collections;
 using Solver.Equations;
 using Solver.Input;
 using Solver2.Parser;
-using Solver2.LiteralRewrite;
-using Solver2.Rewrites;
 using Solver2;
 using Solver2.Operators;
 using Solver2.Factors;
-using Solver2.LiteralNodes;
 
 namespace Solver
 {

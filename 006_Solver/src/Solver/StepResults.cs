@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Solver.General.Variables;
+using static Solver.General.Variables;
 
 namespace Solver
 {

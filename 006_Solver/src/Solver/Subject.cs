@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
 using Solver.General;
-using Solver.mathsteps.core.topic.algebra;
 
 namespace Solver
 {

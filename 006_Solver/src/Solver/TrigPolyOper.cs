@@ -4,14 +4,9 @@ using System.Linq;
 using Solver.Trigonometry;
 using Solver.Core;
 using Solver.Input;
-using Solver.Validator;
 using Solver.Equations;
-using Solver.Core.Extension;
 using System.Collections;
-using Solver.Polynomial;
-using Solver.Math;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.Translator;
 
 namespace Solver
 {

@@ -1,6 +1,7 @@
 using System;
 using Solver.Points;
 using Solver.Input;
+using Solver.Core;
 
 namespace Solver
 {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
-using Solver.UserInterface;
 using Solver.Equations.Systems;
 using Solver.Input;
 

@@ -7,7 +7,6 @@ using Solver.Solver2;
 using Solver2._0;
 using Solver2.Factors;
 using Solver2.Operators.BinaryOperators;
-using Solver2.Operators.BinaryOperators.Relations;
 using Solver2.Operators.UnaryOperators;
 using Solver2.Parser;
 using static System.Int32;

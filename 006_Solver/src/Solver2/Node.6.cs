@@ -21,16 +21,5 @@ namespace Solver2
             Error = -1,
             Defined = 0
         }
-
-
-        /// <summary>
-        /// Both delegates are contravariant in T, so one written for Node can be used where one for
-        /// a subtype is expected.
-        /// </summary>
-        internal delegate Node TypeToNode<in T>(T obj)
-            where T : Node;
-
-        internal delegate bool TypeToBool<in T>(T obj)
-            where T : Node;
     }
 }

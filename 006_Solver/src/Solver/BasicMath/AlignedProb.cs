@@ -1,5 +1,4 @@
 using Solver.Core;
-using Solver.Basic;
 
 namespace Solver.BasicMath
 {

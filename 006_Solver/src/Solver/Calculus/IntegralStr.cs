@@ -1,11 +1,9 @@
 namespace Solver.Calculus
 {
-    using Solver.Algebra;
     using Solver.Core;
 
     using global::Solver2.Operators.BinaryOperators;
 
-    using global::Solver2.SecantForm;
 
     /// <summary>
     /// Holds an integral in the solver's tagged string form, split into front term, limits,
@@ -122,7 +120,7 @@ namespace Solver.Calculus
             if (reg.IsMatch(this.Integrand.str))
             {
                 this.Integrand = new CompoundPolyStr(reg.Replace(this.Integrand.str, "(1)"));
-                Solver.Core.StepReplacer sr = new Solver.Core.StepReplacer();
+                StepReplacer sr = new StepReplacer();
                 StepHolder s = new Solver.Core.PolyOper(sr.replaceOutExpr(this.Integrand), Solver.General.Variables.GProbInfo).simplify();
                 // Placeholders that StepReplacer substituted are put back into the simplified
                 // steps.

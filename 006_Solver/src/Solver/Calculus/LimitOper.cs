@@ -2,7 +2,6 @@ namespace Solver.Calculus
 {
     using System;
 
-    using Solver.Algebra;
     using Solver.Core;
     using Solver.Trigonometry;
 

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Solver.Core;
 using Solver2.Parser;
-using Solver.Basic;
 using Solver.BasicMath;
 using Solver.Equations;
 using Solver.Input;

@@ -4,9 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Solver.BasicMath;
 using Solver.Calculus;
-using Solver.Exceptions;
 using Solver.Input;
-using Solver.Logarithms;
 using Solver.Trigonometry;
 
 namespace Solver.Core

@@ -12,7 +12,7 @@ using Solver2.Operators.BinaryOperators;
 using Solver.BasicMath;
 using Solver.Calculus;
 using Solver.Equations;
-using Solver.General.Completed;
+using static Solver.General.Completed;
 using Solver.Input;
 using Solver.Solver2.LiteralNodes;
 

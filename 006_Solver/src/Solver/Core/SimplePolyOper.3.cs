@@ -6,7 +6,7 @@ using Solver.Solver2.Explanations;
 using Solver.Calculus;
 using Solver.General;
 using Solver.Equations;
-using Solver.General.Completed;
+using static Solver.General.Completed;
 using Solver.Input;
 
 namespace Solver.Core {

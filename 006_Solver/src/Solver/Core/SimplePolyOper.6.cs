@@ -5,7 +5,6 @@ using Solver.Equations;
 using Solver.Solver2.Explanations;
 using Solver.Input;
 using Solver.Equations.Systems;
-using Solver.Matrices;
 using Solver.Solver2.Operators.UnaryOperators;
 namespace Solver.Core
 {

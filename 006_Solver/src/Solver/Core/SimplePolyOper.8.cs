@@ -145,7 +145,7 @@ namespace Solver.Core
                 }
 
                 gStr = "A=(" + gStr.TrimEnd(',') + ")";
-                Solver.Core.NumberSetOper nPart = new NumberSetOper(gStr, this.probInfo);
+                NumberSetOper nPart = new NumberSetOper(gStr, this.probInfo);
                 string powStr = nPart.power_set().last;
                 // These replacements strip the set markup from the power-set text and turn element
                 // boundaries into "?" so the subsets can be split again once the placeholders are
@@ -200,7 +200,7 @@ namespace Solver.Core
                 }
                 powStr = powStr.TrimEnd(',');
 
-                var powStrSorted = new Core.NumberSetOper(powStr, this.probInfo).sortListByNumberOfVar();
+                var powStrSorted = new NumberSetOper(powStr, this.probInfo).sortListByNumberOfVar();
                 sHolder.add(powStrSorted, "Find the list of all common factors for #" + cPolyTxt.str + "# by finding the GCF (greatest common factor) for #" + cPolyTxt.str + "# and breaking it down to the list of common factors #" + cStr + "#. Then find all the possible combinations of these common factors, which are also common factors.");
             }
             else

@@ -1,7 +1,5 @@
 using Solver.Equations;
-using Solver.General.Completed;
-using Solver.General.Static;
-using Solver.General.Util;
+using static Solver.General.Completed;
 using Solver.Input;
 using System;
 using System.Collections;

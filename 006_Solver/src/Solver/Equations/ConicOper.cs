@@ -2,9 +2,7 @@ namespace Solver.Equations
 {
     using System;
     using System.Linq;
-    using Solver.CE;
     using Solver.Core;
-    using Solver.Equations.Checkers;
     using Solver.Points;
     using Solver.Solver2.Explanations;
     using Solver.Solver2.LiteralNodes;

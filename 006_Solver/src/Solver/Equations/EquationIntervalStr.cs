@@ -6,7 +6,6 @@ using Solver.Functions.FunctionAndEquation;
 using Solver.General;
 using Solver.Input;
 using Solver.Points;
-using Solver.Lines;
 
 #endregion
 

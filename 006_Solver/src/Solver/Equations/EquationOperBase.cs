@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Solver.Core;
 using Solver.General;
-using Solver.Core.Replacers;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.LiteralNodes;
 using Solver.Solver2.Operators.BinaryOperators;

@@ -2,10 +2,7 @@
 
 using System;
 using Solver.Functions;
-using Solver.Functions.Graphing;
-using Solver.Lines;
 using Solver.Points;
-using Solver.Math2;
 
 
 #endregion

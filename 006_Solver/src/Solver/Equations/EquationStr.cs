@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Solver.Input;
-using Solver.General.Variables;
+using static Solver.General.Variables;
 using Solver.Core;
 using Solver.Equations;
-using Solver.Newtons_Method;
 
 namespace Solver.Equations
 {
@@ -84,7 +83,7 @@ namespace Solver.Equations
 
             }
             Solver.Equations.Systems.EquationSystemOper sys2 = new Equations.Systems.EquationSystemOper(one+","+two, new ProblemInfo());
-            Solver.Input.StepHolder holder = sys2.SolveAddition(false);
+            StepHolder holder = sys2.SolveAddition(false);
             if (holder.alwaysTrue || this.HasInfinitSolutions(holder.last, sys))
             {
                 return true;

@@ -1,7 +1,5 @@
 using Solver.Core;
 using Solver.Input;
-using Solver.Lines;
-using Solver.Math2;
 
 namespace Solver.Equations
 {

@@ -7,9 +7,7 @@ namespace Solver.Functions {
     using Solver.Functions.FunctionAndEquation;
     using Solver.General;
     using Solver.Input;
-    using Solver.Others;
     using Solver.Points;
-    using Solver.storage;
 
     #endregion
 

@@ -4,18 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Solver.Chemistry;
 using Solver.Equations;
-using Solver.Expressions;
-using Solver.Factors;
 using Solver.General;
 using Solver.Input;
-using Solver.Matrix;
-using Solver.Polynomials;
+using static Solver.Matrix;
 using Solver.Points;
-using Solver.Points.ListPoints;
-using Solver.Shapes;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.Products;
-using Solver.Terms;
 
 namespace Solver.Input
 {

@@ -13,7 +13,6 @@ namespace Solver.Input
     using Geometry;
     using General;
     using Equations;
-    using Problems;
     using Solver2;
     using Solver2.Explanations;
 

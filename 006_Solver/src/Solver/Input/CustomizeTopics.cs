@@ -8,7 +8,6 @@ using Solver.Core;
 using Solver.Equations;
 using Solver.General;
 using Solver.Points;
-using Solver.Translation;
 
 namespace Solver.Input
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Solver.General;
 using System.Collections.ObjectModel;
-using Solver.CustomizeTopics;
 
 
 namespace Solver.Input

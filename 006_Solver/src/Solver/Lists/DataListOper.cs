@@ -1,14 +1,11 @@
-using Solver.Expressions;
 using Solver.Core;
 using Solver.Equations;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Solver.Points;
-using Solver.Matrices;
 using System.Linq;
 using System.Collections.ObjectModel;
-using Solver.Powerpoints;
 using Solver.Solver2.Operators.BinaryOperators;
 using Solver.Solver2.LiteralNodes;
 using Solver.Solver2.Operators.UnaryOperators;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
-using Solver.Others;
 
 namespace Solver.Points
 {

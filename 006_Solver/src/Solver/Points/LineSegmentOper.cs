@@ -3,7 +3,6 @@ using Solver.Equations;
 using Solver.Input;
 using System;
 
-using Solver.Separate_Solvers.Polynomial;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.Operators.BinaryOperators;
 using Solver.Solver2.LiteralNodes;

@@ -4,21 +4,13 @@ using System.Linq;
 using Solver.Solver2.LiteralNodes;
 using Solver.Solver2.Explanations;
 using Solver2.Parser;
-using Solver2.Output;
 using Solver2;
 using Solver2.Factors;
-using Solver2.LineParts;
-using Solver.Solver2.Navigation;
-using Solver.Solver2.Input;
-using Solver.Solver2.Algebra;
-using Solver.Solver2.Core;
 using Solver.Input;
 using Solver.Equations;
 using Solver.Equations.Systems;
 using Solver.Lists;
-using Solver.Core.e.cst;
 using Solver.Core;
-using Solver.Core.CST;
 
 namespace Solver.Points
 {

@@ -1,10 +1,7 @@
 using Solver2;
 using Solver2.Factors;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.ExplanationAlgorithms;
 using Solver.Solver2.LiteralNodes;
-using Solver.Solver2.ParseTree;
-using Solver.Enumerations;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

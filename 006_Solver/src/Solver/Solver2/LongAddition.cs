@@ -1,10 +1,6 @@
 using Solver2;
 using Solver2.Factors;
-using Solver.Enumerations;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.ExplanationAlgorithms;
-using Solver.Solver2.ParseTree;
-using Solver.Solver2.Steps;
 using System;
 using System.Linq;
 

@@ -2,24 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solver.Solver2;
-using Solver.Solver2._0;
-using Solver.Solver2._0.Operators.UnaryOperators;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.Factors;
 using Solver.Solver2.Operators.BinaryOperators;
-using Solver.Solver2.Operators.NaryOperators;
 using Solver.Solver2.Operators.UnaryOperators;
-using Solver.Solver2.PathFinding;
-using Solver.Solver2.Rules;
-using Solver.Solver2.Rules.Arithmetic;
-using Solver.Solver2.Rules.Arithmetic.ExponentiationAxioms;
-using Solver.Solver2.Rules.Arithmetic.FactorReductionAndExpansion;
-using Solver.Solver2.Rules.Arithmetic.FractionAxioms;
-using Solver.Solver2.Rules.Arithmetic.LogAxioms;
-using Solver.Solver2.Rules.Arithmetic.TrigAxioms;
-using Solver.Solver2.Traits;
+using Solver2._0;
+using Solver2._0.Operators.UnaryOperators;
+using Solver2.Factors;
+using Solver2.Operators.BinaryOperators;
+using Solver2.Operators.UnaryOperators;
 
-namespace Solver.Solver2
+namespace Solver2
 {
     public abstract partial class Node : ILatexable, IMathMLable, ISeoable, ISolverable
     {

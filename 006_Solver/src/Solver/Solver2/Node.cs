@@ -9,10 +9,14 @@ using Solver.Solver2.Factors;
 using Solver.Solver2.Operators;
 using Solver.Solver2.Operators.BinaryOperators;
 using Solver.Solver2.Operators.UnaryOperators;
+using Solver2.Factors;
+using Solver2.Operators;
+using Solver2.Operators.BinaryOperators;
+using Solver2.Operators.UnaryOperators;
 
 #endregion
 
-namespace Solver.Solver2
+namespace Solver2
 {
     //Contains all the necessary fields and methods needed to work with nodes
     //We use a layered approach with nodes composed of one or more other nodes

@@ -7,9 +7,7 @@ namespace Solver.Trigonometry
     using Solver.Calculus;
     using Solver.Core;
     using Solver.Equations;
-    using Solver.Exceptions;
     using Solver.Input;
-    using Solver.Polynomials;
     using Solver.Trigonometry;
 
     using global::Solver2;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Solver2.Matches;
 using Solver2.Operators.BinaryOperators;
-using Solver2.Operators.Functions;
 using Solver2.Operators.UnaryOperators;
 
 namespace Solver2.MatchDictionary

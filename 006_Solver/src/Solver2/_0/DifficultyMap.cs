@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solver.Solver2.Explanations;
-using Node = Solver.Solver2.BaseClasses.Node;
 using System.IO;
 using System.Reflection;
 

@@ -4,29 +4,20 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Solver.Calculus;
-using Solver.Calc_Categories;
 using Solver.Core;
 using Solver.Functions;
 using Solver.General;
 using Solver.Input;
-using Solver.LinearAlg;
 using Solver.Points;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
-using Solver.Solver2.GridProbSolvers;
 using Solver2.Factors;
 using Node = Solver2.Node;
 using Solver2.Parser;
-using Universal;
 using Solver.Solver2.Operators.BinaryOperators;
-using Solver.Solver2.Operators.TernaryOperators;
 using Solver.Solver2.LiteralNodes;
-using Solver.Solver2.Operators.DivOrMult;
-using Solver.Solver2.Operators.MixedOps;
 using Solver.Solver2.Operators.UnaryOperators;
-using Solver.Solver2.StepOpers;
 using Solver2.Operators;
-using Solver2.Utility;
 
 namespace Solver.Equations.Systems
 {

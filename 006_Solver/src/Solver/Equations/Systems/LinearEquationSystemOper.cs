@@ -7,10 +7,8 @@ using System.Linq;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
 
-using Solver.Polynomial;
 using Solver.General;
 using Solver.Input;
-using Solver2.Util;
 
 namespace Solver.Equations.Systems
 {

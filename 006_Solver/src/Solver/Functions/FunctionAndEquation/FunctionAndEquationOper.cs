@@ -7,7 +7,6 @@ namespace Solver.Functions.FunctionAndEquation {
     using Solver.Equations;
     using Solver.General;
     using Solver.Input;
-    using Solver.Polynomial;
 
     #endregion
 

@@ -2,21 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solver.Solver2.Explanations;
-using Solver.Right_Triangles;
 using Solver.BasicMath;
-using Solver.Third_Degree;
-using Solver.Quadratics;
-using Solver.Solver2.Expressions;
 using Solver.Core;
 using Solver.Equations;
 using Solver.Input;
-using Solver.FiniteMath;
 using Solver.Solver2.Operators.BinaryOperators;
-using Solver.Solver2.Operators.PrefixOperators;
-using Solver.WordProblems;
+using static Solver.WordProblems;
 using Solver.Solver2;
-using Solver.Solver2.Graphable;
-using Solver.Solver2.CommandsValidation;
 using Solver2.Parser;
 
 namespace Solver.Geometry.Shapes

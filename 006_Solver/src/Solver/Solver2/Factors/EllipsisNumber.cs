@@ -4,7 +4,6 @@ using System.Text;
 using Solver.Solver2.Explanations;
 using Solver2;
 using Solver2.Factors;
-using Solver2.LiteralNodes.FactConstructors;
 
 namespace Solver.Solver2.Factors
 {

@@ -1,6 +1,5 @@
 using Solver.Solver2.Explanations;
 using Solver2;
-using Solver2.ExtensionMethods;
 using System.Globalization;
 
 namespace Solver.Solver2.LiteralNodes

@@ -6,7 +6,6 @@ using Solver2.Operators.BinaryOperators;
 using System.Diagnostics.Contracts;
 using System.Globalization;
 using Solver2.Operators.UnaryOperators;
-using Solver.Utilities;
 
 namespace Solver.Solver2.LiteralNodes
 {

@@ -5,12 +5,8 @@ using Solver2;
 using Solver.Solver2.Explanations;
 using Solver2.Operators.UnaryOperators;
 using Solver2.Operators.BinaryOperators;
-using Solver.Utilities;
 using System.Globalization;
 
-using Solver2.DecoratorTrees.TreeConverters;
-using Solver2.DecoratorTrees.TreeConverters.UnaryOperatorConverters;
-using Solver2.DecoratorTrees.TreeConverters.BinaryOperatorConverters;
 
 namespace Solver.Solver2.LiteralNodes
 {

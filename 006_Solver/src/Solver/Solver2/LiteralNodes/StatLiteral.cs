@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Text;
 using Solver.Solver2.Explanations;
 using Solver2;
-using Solver2.LiteralNodes.FactConstructors;
 
 namespace Solver.Solver2.LiteralNodes
 {

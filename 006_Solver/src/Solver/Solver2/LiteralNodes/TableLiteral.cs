@@ -5,7 +5,6 @@ using System.Text;
 using System.Globalization;
 using Solver.Solver2.Explanations;
 using Solver2;
-using Solver2.LiteralNodes.FactConstructors;
 
 namespace Solver.Solver2.LiteralNodes
 {

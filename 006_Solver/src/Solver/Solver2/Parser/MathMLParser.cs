@@ -18,6 +18,8 @@ using Solver.Solver2.Explanations;
 
 namespace Solver.Solver2.Parser
 {
+    using AbsoluteValue = Solver.Solver2.Operators.UnaryOperators.AbsoluteValue;
+
     public class MathMLParser
     {
         private static readonly OperatorLiteral PlusSign = OperatorLiteral.Plus;

@@ -6,7 +6,6 @@ using Solver.Solver2.Explanations;
 using Solver.Solver2.Factors;
 using Solver2.Factors;
 using Solver2.Operators.UnaryOperators;
-using String = Solver.Solver2.Factors.String;
 
 namespace Solver2.Operators.BinaryOperators
 {

@@ -14,7 +14,7 @@ namespace Solver2.Operators.UnaryOperators
     /// Base for arcsin through arccot. Subclasses provide the exact values and the triangle sides
     /// used to rewrite trig(inverse(v)).
     /// </summary>
-    internal abstract class InverseTrig : Function
+    internal abstract partial class InverseTrig : Function
     {
         /// <summary>
         /// When true, solver format shows the function as sin^-1 and so on instead of the arc...

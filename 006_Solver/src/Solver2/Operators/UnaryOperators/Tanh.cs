@@ -1,7 +1,6 @@
 using Solver2.Factors;
 using Solver.Solver2.Explanations;
 using Solver2._0;
-using Solver2.Interfaces;
 using Solver2.Operators.BinaryOperators;
 
 

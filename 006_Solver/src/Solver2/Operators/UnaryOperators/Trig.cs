@@ -1,8 +1,6 @@
 using Solver.Solver2.Explanations;
-using Solver.StaticTools;
 using Solver2.Factors;
 using Solver2.Operators.BinaryOperators;
-using Solver2.Operators.UnaryOperators.InverseTrigFunctions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

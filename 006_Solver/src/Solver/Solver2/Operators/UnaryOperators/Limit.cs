@@ -12,7 +12,6 @@ using Solver2.Factors;
 using Solver2.Operators.BinaryOperators;
 using Solver2.Operators.UnaryOperators;
 using Solver2.Parser;
-using Solver2.Parser.SolverTree;
 using Solver2._0;
 using Solver2._0.Operators.UnaryOperators;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Solver.Solver2.Explanations;
 using Solver2.Factors;
 using Solver2.Operators.BinaryOperators;
-using Solver2.Operators.TernaryOperators;
 using Solver2.Operators.UnaryOperators;
 
 namespace Solver2._0.Operators.UnaryOperators

@@ -5,16 +5,13 @@ using System.Linq;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.LiteralNodes;
-using Solver.Solver2.MatchDictionary;
 using Solver.Solver2.Operators.BinaryOperators;
-using Solver.Solver2.Renderers;
 using Solver2.Factors;
 using Solver2.MatchDictionary;
 using Solver2.Operators;
 using Solver2.Operators.BinaryOperators;
 using Solver2.Operators.UnaryOperators;
 using Solver2.Parser;
-using Solver2.Renderers;
 
 namespace Solver2._0.Operators.UnaryOperators
 {
@@ -852,7 +849,7 @@ namespace Solver2._0.Operators.UnaryOperators
             ret = (Addition)ret.SkipIntermediateSteps(this,
                 new Explanation("Integrate by parts using the formula {0}, where {1} and {2}.",
                     new Equality(new Integration(new Variable("u"), new Variable("v")), 
-                    new Addition(Parser.SolverParser.MakeNode("uv"), new Integration(new Variable("v"), new Variable("u")).Negate())),
+                    new Addition(Solver2.Parser.SolverParser.MakeNode("uv"), new Integration(new Variable("v"), new Variable("u")).Negate())),
                     new Equality(new Variable("u"), u), new Equality(new Variable("dv"), dv)), DifficultyMap.Integration);
             ret.IntegrationMethod = "parts";
             return ret;

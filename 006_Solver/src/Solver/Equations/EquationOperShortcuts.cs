@@ -1,0 +1,6 @@
+namespace Solver.Equations
+{
+    internal abstract class EquationOperShortcuts : EquationOperBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solver
+{
+    public class GraphImage
+    {
+    }
+}
