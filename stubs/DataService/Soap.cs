@@ -49,7 +49,7 @@ namespace DataService
                 case "getUserByEmailPassword": return accounts.SignIn(a.String(0), a.String(1)).Item1;
                 case "getUserByFBID": return accounts.ByFBID(a.Long(0));
                 case "saveUser": return accounts.Save(a.Record<SyvilinUser>(0), false);
-                case "deleteUser": accounts.DeleteUser(a.Int(0)); return true;
+                case "deleteUser": store.DeleteUser(a.Int(0)); return true;
                 case "refreshSubscription": return accounts.ByID(a.Int(0));
                 case "cancelSubscription": accounts.CancelSubscription(a.Int(0)); return Void;
                 case "register": accounts.Register(a.Int(0)); return Void;
