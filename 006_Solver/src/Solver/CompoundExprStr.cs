@@ -640,6 +640,46 @@ namespace Solver
             return false;
         }
 
+        /// <summary>
+        /// The top-level division sign, "/" or "÷" (explicit division); "" when there is none.
+        /// </summary>
+        public string divSymbol
+        {
+            get
+            {
+                string num = getNumerator;
+                return num.Length < str.Length ? str[num.Length].ToString() : "";
+            }
+        }
+
+        /// <summary>
+        /// The bracket the expression uses around its inner part: "(" unless only square brackets
+        /// appear (same rule as FactorStr.getOpenParenType).
+        /// </summary>
+        public string getOpenParen
+        {
+            get
+            {
+                if (str.IndexOf("(") < 0 && str.IndexOf("[") >= 0)
+                {
+                    return "[";
+                }
+                return "(";
+            }
+        }
+
+        public string getCloseParen
+        {
+            get
+            {
+                if (str.IndexOf(")") < 0 && str.IndexOf("]") >= 0)
+                {
+                    return "]";
+                }
+                return ")";
+            }
+        }
+
         public bool IsMixedNumber()
         {
             return this.str.StartsWith("MIXED") | this.str.StartsWith("+MIXED") | this.str.StartsWith("-MIXED") | this.str.StartsWith("*MIXED");

@@ -156,7 +156,7 @@ namespace Solver2
 		{
 			return "error";
 		}
-		public string ToSolverFormat()
+		public virtual string ToSolverFormat()
 		{
 			if(Attribute==null) {
 				return ToSolverFormatUndecorated();

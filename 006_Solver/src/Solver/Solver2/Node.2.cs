@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Solver;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.Factors;

@@ -4,13 +4,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Solver.Solver2;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.Factors;
 using Solver.Solver2.Operators;
 using Solver.Solver2.Operators.BinaryOperators;
 using Solver.Solver2.Operators.UnaryOperators;
+using Solver2._0;
+using Solver2._0.Operators.UnaryOperators;
 using Solver2.Factors;
-using Solver2.Operators;
 using Solver2.Operators.BinaryOperators;
 using Solver2.Operators.UnaryOperators;
 

@@ -27,9 +27,14 @@ namespace Solver2.Parser
             IdentifierTerminalFactory it = new IdentifierTerminalFactory();
             // The letter e is left out here because it is the constant e; i is listed as a
             // constant too.
-            IdentTerminal variableT = it.GetIdentifierTerminal("variableT", "a", "b", "c", "d", "f", "g", "h", "j", "k",
+            // Capitals are variables too (pattern variables such as F, N and P, and point names),
+            // and "§0", "§1", ... stand for nodes that SolverParser and InputParser build outside
+            // this grammar.
+            IdentTerminal variableT = it.GetIdentifierTerminal("variableT", new[] {"a", "b", "c", "d", "f", "g", "h", "j", "k",
                 "l",
-                "m", "n", "o", "p", "q", "r", "s", "t", "u", "v", "w", "x", "y", "z", "?");
+                "m", "n", "o", "p", "q", "r", "s", "t", "u", "v", "w", "x", "y", "z", "?", "θ", "α", "β", "λ", "μ", "σ"}
+                .Concat(Enumerable.Range('A', 26).Select(c => ((char)c).ToString()))
+                .Concat(Enumerable.Range(0, Placeholders).Select(n => Placeholder + n)).ToArray());
             IdentTerminal functionNameT = it.GetIdentifierTerminal("functionNameT",
                 "ln", "log", "sin", "cos", "tan", "sec", "csc", "cot", "sqr",
                 "sqrt", "abs", "arcsin", "arccos", "arctan", "arcsec", "arccsc", "arccot");
@@ -80,6 +85,12 @@ namespace Solver2.Parser
         }
 
 
+        /// <summary>
+        /// The prefix and count of the placeholder variable names.
+        /// </summary>
+        internal const string Placeholder = "§";
+        internal const int Placeholders = 64;
+
         public static Node MakeNode(string str)
         {
             // Irony leaves Root null when the text cannot be parsed; the first parser message then
@@ -91,6 +102,27 @@ namespace Solver2.Parser
             }
             bool b;
             return MakeAddition(pt.Root, out b);
+        }
+
+        /// <summary>
+        /// Parses str, then puts each placeholder's node in place of its variable "§n".
+        /// </summary>
+        internal static Node MakeNode(string str, List<Node> placeholders)
+        {
+            if (placeholders.Count > Placeholders)
+            {
+                throw new ParseException("Too many nested parts in " + str);
+            }
+
+            Node node = MakeNode(str);
+            foreach (var v in node.Enumerate<Variable>().Where(x => x.Name.StartsWith(Placeholder)).ToList())
+            {
+                var replacement = placeholders[int.Parse(v.Name.Substring(Placeholder.Length))];
+                node = ReferenceEquals(node, v) ? replacement : node.Apply<Variable>(v, x => replacement);
+            }
+
+            // A freshly parsed node has no step history.
+            return node.SkipIntermediateSteps(null);
         }
 
         /// <summary>
@@ -119,9 +151,8 @@ namespace Solver2.Parser
             {
                 Node right = MakeMultiplication(ptn.ChildNodes[1], out isRightHasParen, true);
                 // A two-child addition means "a -b" with no plus sign, so the right side is built
-                // as a negated multiplication and the Addition is marked as a subtraction. The two
-                // paren flags are passed in the opposite order from the three-child case.
-                return new Addition(left, right, true, isRightHasParen, isLeftHasParen);
+                // as a negated multiplication and the Addition is marked as a subtraction.
+                return new Addition(left, right, true, isLeftHasParen, isRightHasParen);
             }
             // Unreachable for trees produced by this grammar, since addition nodes only have one,
             // two or three children.

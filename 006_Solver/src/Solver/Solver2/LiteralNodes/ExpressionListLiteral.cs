@@ -358,9 +358,9 @@ namespace Solver.Solver2.LiteralNodes
 
         public override int GetHashCode()
         {
-            int childhash = Solver2.Node.MakeHash(this.ChildNodes.ToArray());
-            int relationhash = Solver2.Node.MakeHash(this.Relations.ToArray());
-            return Solver2.Node.MakeHash(childhash, relationhash);
+            int childhash = Node.MakeHash(this.ChildNodes.ToArray());
+            int relationhash = Node.MakeHash(this.Relations.ToArray());
+            return Node.MakeHash(childhash, relationhash);
         }
 
         public List<string> GetRelations()

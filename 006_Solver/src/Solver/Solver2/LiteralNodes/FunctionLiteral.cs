@@ -124,9 +124,9 @@ namespace Solver.Solver2.LiteralNodes
 
         public override int GetHashCode()
         {
-            return Solver2.Node.MakeHash(
-                Solver2.Node.MakeHash(FunctionIdent),
-                Solver2.Node.MakeHash(Arg)); ;
+            return Node.MakeHash(
+                Node.MakeHash(FunctionIdent),
+                Node.MakeHash(Arg)); ;
         }
     }
 }

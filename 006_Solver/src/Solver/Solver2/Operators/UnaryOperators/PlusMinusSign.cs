@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Solver.Solver2.Explanations;
 using Solver2;
 using Solver2.Factors;
 using Solver2.Operators;

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Solver
+{
+    public class StepHolder : List<ProbStep>
+    {
+    }
+}

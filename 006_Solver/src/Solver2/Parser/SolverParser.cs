@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Irony.Parsing;
+using Solver2.Factors;
+using Solver2.Operators.BinaryOperators;
+
+namespace Solver2.Parser
+{
+    /// <summary>
+    /// Reads the solver's string format (the text of ExprStr, PolyStr and friends) into a Node.
+    /// The format writes each term with its sign, x^2 as "x^2^", a fraction as "+(num)/denom", a
+    /// root as "~;n;(radicand)~", a function as "@sin(x)&" (a log base between \u0002 and \u0003),
+    /// π as "`" and ∞ as "INFINITY". The text is rewritten into the markers of
+    /// <see cref="ManualParser"/> and parsed with its grammar.
+    /// </summary>
+    internal static class SolverParser
+    {
+        /// <summary>
+        /// The grammar shared with <see cref="ManualParser"/>.
+        /// </summary>
+        public static LanguageData LangDat = ManualParser.LangDat;
+
+        public static Node MakeNode(string str)
+        {
+            str = str.Trim();
+            int eq = FindTopLevel(str, '=');
+            if (eq >= 0)
+            {
+                return new Solver.Solver2.Operators.BinaryOperators.Equality(MakeNode(str.Substring(0, eq)), MakeNode(str.Substring(eq + 1)));
+            }
+
+            var placeholders = new List<Node>();
+            return ManualParser.MakeNode(Expr(str, placeholders), placeholders);
+        }
+
+        public static bool TryMakeNode(string str, out Node node)
+        {
+            try
+            {
+                node = MakeNode(str);
+                return node != null;
+            }
+            catch (Exception)
+            {
+                node = null;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// True when the solver-format text has a + or - between terms outside any group, e.g.
+        /// "+x+1" but not "+x", "-(x+1)" or "+x^-2^".
+        /// </summary>
+        public static bool SovlerMoreThanOneTerm(string str)
+        {
+            return SplitTerms(str.Trim()).Count > 1;
+        }
+
+        /// <summary>
+        /// Index after the group that opens at s[i], or i + 1 when s[i] opens no group.
+        /// </summary>
+        private static int SkipGroup(string s, int i)
+        {
+            char close;
+            switch (s[i])
+            {
+                case '(': close = ')'; break;
+                case '{': close = '}'; break;
+                case '[': close = ']'; break;
+                case '「': close = '」'; break;
+                case '\u0002': close = '\u0003'; break;
+                case '@': close = '&'; break;
+                case '~': close = '~'; break;
+                case '^': close = '^'; break;
+                case '|': close = '|'; break;
+                default:
+                    if (string.CompareOrdinal(s, i, "MIXED", 0, 5) == 0)
+                    {
+                        int end = s.IndexOf("ENDMIXED", i, StringComparison.Ordinal);
+                        if (end < 0) throw new ParseException("Unclosed mixed number in " + s);
+                        return end + 8;
+                    }
+                    return i + 1;
+            }
+
+            int j = i + 1;
+            while (j < s.Length && s[j] != close)
+            {
+                j = SkipGroup(s, j);
+            }
+
+            if (j >= s.Length)
+            {
+                throw new ParseException("Unclosed " + s[i] + " in " + s);
+            }
+
+            return j + 1;
+        }
+
+        private static int FindTopLevel(string s, char c)
+        {
+            for (int i = 0; i < s.Length; i = SkipGroup(s, i))
+            {
+                if (s[i] == c) return i;
+            }
+
+            return -1;
+        }
+
+        /// <summary>
+        /// Splits at the signs that start a new term; a sign right after *, / or another sign belongs
+        /// to the factor that follows it.
+        /// </summary>
+        private static List<string> SplitTerms(string s)
+        {
+            var terms = new List<string>();
+            int start = 0;
+            for (int i = 0; i < s.Length; i = SkipGroup(s, i))
+            {
+                if ((s[i] == '+' || s[i] == '-') && i > start && "*/+-".IndexOf(s[i - 1]) < 0)
+                {
+                    terms.Add(s.Substring(start, i - start));
+                    start = i;
+                }
+            }
+
+            if (start < s.Length) terms.Add(s.Substring(start));
+            return terms;
+        }
+
+        private static string Expr(string s, List<Node> placeholders)
+        {
+            var sb = new StringBuilder();
+            foreach (var term in SplitTerms(s.Trim()))
+            {
+                var body = term;
+                bool negative = false;
+                if (body.StartsWith("+") || body.StartsWith("-"))
+                {
+                    negative = body[0] == '-';
+                    body = body.Substring(1);
+                }
+
+                var translated = Term(body, placeholders);
+                if (negative) sb.Append("-");
+                else if (sb.Length > 0) sb.Append("+");
+                sb.Append(translated);
+            }
+
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// A term "a/b" is the fraction of everything before the slash over everything after it.
+        /// </summary>
+        private static string Term(string t, List<Node> placeholders)
+        {
+            int slash = FindTopLevel(t, '/');
+            if (slash < 0) return Factors(t, placeholders);
+            return "<F>" + Group(t.Substring(0, slash), placeholders) + "/" + Group(t.Substring(slash + 1), placeholders) + "<f>";
+        }
+
+        /// <summary>
+        /// A fraction side wrapped whole in parentheses loses them: they only group the side.
+        /// </summary>
+        private static string Group(string s, List<Node> placeholders)
+        {
+            s = s.Trim();
+            if (s.StartsWith("+")) s = s.Substring(1);
+            if (s.StartsWith("(") && SkipGroup(s, 0) == s.Length)
+                return Expr(s.Substring(1, s.Length - 2), placeholders);
+            return Expr(s, placeholders);
+        }
+
+        private static string Factors(string t, List<Node> placeholders)
+        {
+            var sb = new StringBuilder();
+            int i = 0;
+            while (i < t.Length)
+            {
+                char c = t[i];
+                int end = SkipGroup(t, i);
+                string inner = end - i >= 2 ? t.Substring(i + 1, end - i - 2) : "";
+                switch (c)
+                {
+                    case '(':
+                        sb.Append("(" + Expr(inner, placeholders) + ")");
+                        break;
+                    case '{':
+                        sb.Append("{" + Expr(inner, placeholders) + "}");
+                        break;
+                    case '^':
+                        sb.Append("<E>" + Expr(inner, placeholders) + "<e>");
+                        break;
+                    case '|':
+                        sb.Append("abs(" + Expr(inner, placeholders) + ")");
+                        break;
+                    case '~':
+                        sb.Append(Radical(inner, placeholders));
+                        break;
+                    case '@':
+                        sb.Append(Function(inner, placeholders));
+                        break;
+                    case '`':
+                        sb.Append("pi");
+                        break;
+                    default:
+                        if (c == 'M' && end > i + 1)
+                        {
+                            // MIXEDw,n/dENDMIXED
+                            var parts = t.Substring(i + 5, end - i - 13).Split(',', '/');
+                            sb.Append(Add(placeholders, new MixedNumber(uint.Parse(parts[0]), uint.Parse(parts[1]), uint.Parse(parts[2]))));
+                        }
+                        else if (string.CompareOrdinal(t, i, "INFINITY", 0, 8) == 0)
+                        {
+                            sb.Append(Add(placeholders, new Solver.Solver2.Factors.Infinity(true)));
+                            end = i + 8;
+                        }
+                        else if (char.IsLetter(c) && i + 1 < t.Length && t[i + 1] == '「')
+                        {
+                            // A subscripted variable: x「1」.
+                            int subEnd = SkipGroup(t, i + 1);
+                            var subscript = MakeNode(t.Substring(i + 2, subEnd - i - 3));
+                            sb.Append(Add(placeholders, new Variable(c.ToString(), subscript)));
+                            end = subEnd;
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+
+                        break;
+                }
+
+                i = end;
+            }
+
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// ";n;(radicand)" from "~;n;(radicand)~"; the index 2 is not shown.
+        /// </summary>
+        private static string Radical(string inner, List<Node> placeholders)
+        {
+            int second = inner.IndexOf(';', 1);
+            if (!inner.StartsWith(";") || second < 0)
+            {
+                throw new ParseException("Bad radical ~" + inner + "~");
+            }
+
+            var index = inner.Substring(1, second - 1).Trim().TrimStart('+');
+            var radicand = Group(inner.Substring(second + 1), placeholders);
+            if (index == "2")
+            {
+                return "<R>{" + radicand + "}<r>";
+            }
+
+            return "<R><I>{" + Expr(index, placeholders) + "}<i>{" + radicand + "}<r>";
+        }
+
+        /// <summary>
+        /// "sin(x)", "sin^2^(x)" or "log\u0002b\u0003(x)" from between "@" and "&".
+        /// </summary>
+        private static string Function(string inner, List<Node> placeholders)
+        {
+            int i = 0;
+            while (i < inner.Length && char.IsLetter(inner[i])) i++;
+            var name = inner.Substring(0, i);
+            string logBase = null, power = null;
+            while (i < inner.Length && inner[i] != '(')
+            {
+                int end = SkipGroup(inner, i);
+                if (inner[i] == '\u0002') logBase = inner.Substring(i + 1, end - i - 2);
+                else if (inner[i] == '^') power = inner.Substring(i + 1, end - i - 2);
+                i = end;
+            }
+
+            if (i >= inner.Length)
+            {
+                throw new ParseException("Function without argument @" + inner + "&");
+            }
+
+            var arg = inner.Substring(i + 1, SkipGroup(inner, i) - i - 2);
+            var result = name + (logBase == null ? "" : "「" + Expr(logBase, placeholders) + "」") + "(" + Expr(arg, placeholders) + ")";
+            return power == null ? result : result + "<E>" + Expr(power, placeholders) + "<e>";
+        }
+
+        private static string Add(List<Node> placeholders, Node node)
+        {
+            placeholders.Add(node);
+            return " " + ManualParser.Placeholder + (placeholders.Count - 1) + " ";
+        }
+    }
+}
