@@ -199,7 +199,9 @@ namespace OCRUploads
             UnaryOperation unary = n as UnaryOperation;
             if (unary != null)
             {
-                Function func = unary as Function;
+                // AbsoluteValue derives from Function, so it is kept out of the Function branch
+                // and written with its own left| and right| markers below.
+                Function func = unary is AbsoluteValue ? null : unary as Function;
 
                 if (func != null)
                 {

@@ -59,8 +59,8 @@ namespace Solver.Equations
                 }
                 if (left.hasVarInExp(Var))
                 {
-                    // b^f(x)=c: a logarithm brings the variable down from the exponent.
-                    if (CEqTxt.Equal == "=")
+                    // b^f(x)=c, the variable in exponents only: a logarithm brings it down.
+                    if (CEqTxt.Equal == "=" && !left.fullVarList().Contains(Var))
                     {
                         r.merge(TakeLogBothSides(exponentBase(left)));
                     }

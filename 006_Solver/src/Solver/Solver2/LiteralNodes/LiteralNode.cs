@@ -24,6 +24,19 @@ namespace Solver.Solver2.LiteralNodes
             return false;
         }
 
+        /// <summary>
+        /// A literal is shown as written: no pattern matches it and it has no numeric value.
+        /// </summary>
+        internal override IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+        {
+            yield break;
+        }
+
+        internal override global::Solver2.Factors.RationalNumber MakeRationalNumber(SimplifyOptions so = null)
+        {
+            return global::Solver2.Factors.RationalNumber.MakeError(new Explanation("Cannot make {0} into a single RationalNumber.", this));
+        }
+
         public abstract override string ToString();
         public abstract override string ToAsciiMath();
     }

@@ -165,6 +165,46 @@ namespace Solver2.Operators.BinaryOperators
             return newMul;
         }
 
+        internal override Node GetRightIdentity()
+        {
+            return RationalNumber.One;
+        }
+
+        internal override Node ApplyLeftOrRightIdentity()
+        {
+            // Only a divisor of 1 drops out; there is no left identity.
+            return _ApplyRightIdentity();
+        }
+
+        internal override Node DistributeLeftOrRight()
+        {
+            // (a+b)÷c = a÷c + b÷c; a sum in the divisor does not distribute.
+            if (LeftChild is Addition)
+            {
+                return _DistributeRight();
+            }
+
+            return MakeError(new Explanation("Division only distributes a sum in the dividend."));
+        }
+
+        internal override Node Expand()
+        {
+            var ans = DistributeLeftOrRight();
+            return ans.Error ? this : ans;
+        }
+
+        internal override BinaryOperation GetRetractionFixLeft()
+        {
+            // a÷(a÷b) gives back b.
+            return new Division(LeftChild, this);
+        }
+
+        internal override BinaryOperation GetRetractionFixRight()
+        {
+            // (a÷b)·b gives back a.
+            return new Multiplication(this, RightChild);
+        }
+
         internal override Node Negate()
         {
             // Only the dividend is negated, since -(a÷b) equals (-a)÷b.

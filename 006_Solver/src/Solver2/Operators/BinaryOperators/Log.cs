@@ -797,6 +797,20 @@ namespace Solver2.Operators.BinaryOperators
         }
 
         /// <summary>
+        /// log[b](p*q) expands to log[b](p) + log[b](q); anything else stays as it is.
+        /// </summary>
+        internal override Node Expand()
+        {
+            var ans = DistributeBaseLeft();
+            return ans.Error ? this : ans;
+        }
+
+        internal override Node ApplyLeftOrRightIdentity()
+        {
+            return Node.MakeError(new Explanation("Log has no identity."));
+        }
+
+        /// <summary>
         /// A failure is remembered per options object, so a retry with the same options returns an
         /// error at once instead of redoing the work. Returning this unchanged also counts as a
         /// failure.

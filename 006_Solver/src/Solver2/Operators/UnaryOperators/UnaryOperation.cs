@@ -129,6 +129,35 @@ namespace Solver2.Operators.UnaryOperators
         {
             return RationalNumber.MakeError("Functions can not become rational numbers yet");
         }
+
+        /// <summary>
+        /// Matches a source of the same operator: first its other parts (variable, limits), then
+        /// the argument, whose steps are put back into the source.
+        /// </summary>
+        protected IEnumerable<MatchObject> MatchArgAndParts(Node source, MatchObject mo, params Func<UnaryOperation, Node>[] parts)
+        {
+            var other = source as UnaryOperation;
+            if (other == null || other.GetType() != GetType())
+            {
+                return Enumerable.Empty<MatchObject>();
+            }
+
+            IEnumerable<MatchObject> matches = new[] { mo == null ? new MatchObject() : mo.MakeChild() };
+            foreach (var part in parts)
+            {
+                Node mine = part(this), theirs = part(other);
+                matches = mine == null || theirs == null
+                    ? matches.Where(x => mine == null && theirs == null)
+                    : matches.SelectMany(x => mine.Match(theirs, x));
+            }
+
+            return matches.SelectMany(x => Arg.Match(other.Arg, x)).Select(x =>
+            {
+                x.Steps = other.ReplaceArg(x.Steps);
+                x.MatchNode = x.Steps;
+                return x;
+            });
+        }
         #endregion
         #region _enumerators
 

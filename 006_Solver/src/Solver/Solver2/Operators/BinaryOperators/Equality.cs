@@ -88,5 +88,66 @@ namespace Solver.Solver2.Operators.BinaryOperators
         {
             return false;
         }
+
+        // An equation is a statement, not a value: it has no number, identity or distribution of
+        // its own, and its sides are worked on separately.
+        internal override Node DistributeLeftOrRight()
+        {
+            return MakeError(new Explanation("An equation does not distribute."));
+        }
+
+        internal override Node Expand()
+        {
+            return MakeError(new Explanation("An equation does not expand."));
+        }
+
+        internal override Node ApplyLeftOrRightIdentity()
+        {
+            return MakeError(new Explanation("An equation has no identity."));
+        }
+
+        internal override RationalNumber EvaluateRationals()
+        {
+            return RationalNumber.MakeError(new Explanation("Cannot evaluate an equation to a number."));
+        }
+
+        internal override RationalNumber MakeRationalNumber(SimplifyOptions so = null)
+        {
+            return RationalNumber.MakeError(new Explanation("Cannot make an equation into a single RationalNumber."));
+        }
+
+        internal override BinaryOperation GetRetractionFixLeft()
+        {
+            return MakeError(new Explanation("RetractionFixLeft not applicable to an equation."));
+        }
+
+        internal override BinaryOperation GetRetractionFixRight()
+        {
+            return MakeError(new Explanation("RetractionFixRight not applicable to an equation."));
+        }
+
+        /// <summary>
+        /// An equation pattern matches an equation side by side.
+        /// </summary>
+        internal override System.Collections.Generic.IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+        {
+            var equality = source as Equality;
+            if (equality == null)
+            {
+                yield break;
+            }
+
+            mo = mo == null ? new MatchObject() : mo.MakeChild();
+            foreach (var moLeft in LeftChild.Match(equality.LeftChild, mo))
+            {
+                moLeft.Steps = equality.ReplaceLeft(moLeft.Steps);
+                foreach (var moRight in RightChild.Match(equality.RightChild, moLeft))
+                {
+                    moRight.Steps = ((Equality)moLeft.Steps).ReplaceRight(moRight.Steps);
+                    moRight.MatchNode = moRight.Steps;
+                    yield return moRight;
+                }
+            }
+        }
     }
 }

@@ -195,6 +195,11 @@ namespace Solver.Solver2.Operators.UnaryOperators
             return sb.ToString();
         }
 
+        internal override IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+        {
+            return MatchArgAndParts(source, mo, x => ((Limit)x).FromLimit, x => ((Limit)x).ToLimit);
+        }
+
         internal override Node Clone()
         {
             var retVal = new Limit(Arg, FromLimit, ToLimit, Side);

@@ -17,7 +17,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
         {
         }
 
-        internal override UnaryOperation ReplaceArg(Node newArg)
+        internal override UnaryOperation CopyAndReplaceArg(Node newArg)
         {
             return new PlusMinusSign(newArg, this, newArg.Explanation);
         }
@@ -27,10 +27,19 @@ namespace Solver.Solver2.Operators.UnaryOperators
             return new List<MatchObject>();
         }
 
-        internal override string ToMathML(int depth = 0, Node changed = null)
+        internal override string ToMathMLUndecorated(System.Globalization.CultureInfo ci, int depth)
         {
             // The argument's MathML sits inside the same mo element as the ± sign.
-            return "<mrow><mo>&#x00B1;" + Arg.ToMathML(0) + "</mo></mrow>";
+            return "<mrow><mo>&#x00B1;" + Arg.ToMathML(ci, 0) + "</mo></mrow>";
+        }
+
+        public override string ToSeoText(SeoTextOptions options)
+        {
+            if (NeedsParens())
+            {
+                return "plus or minus (" + Arg.ToSeoText(options) + ")";
+            }
+            return "plus or minus " + Arg.ToSeoText(options);
         }
 
         internal override Node Clone()
@@ -56,16 +65,17 @@ namespace Solver.Solver2.Operators.UnaryOperators
             return @"\pm" + Arg.ToLatex();
         }
 
-        public override string ToSolverFormat()
+        public override string ToSolverFormatUndecorated()
         {
+            // Node.ToSolverFormat adds the attribute prefix and suffix around this.
             if (NeedsParens())
             {
-                return GetSolverFormatPrefix() + @"\(" + Arg.ToSolverFormat() + ")" + GetSolverFormatSuffix();
+                return @"\(" + Arg.ToSolverFormat() + ")";
             }
             else
             {
                 // The argument's leading plus is removed so only the backslash marker prefixes it.
-                return GetSolverFormatPrefix() + @"\" + RemoveLeadingPlus(Arg.ToSolverFormat()) + GetSolverFormatSuffix();
+                return @"\" + RemoveLeadingPlus(Arg.ToSolverFormat());
             }
         }
 

@@ -52,6 +52,11 @@ namespace Solver2._0.Operators.UnaryOperators
             return (null != diff2 && diff2.Arg.Equals(Arg) && diff2.WithRespectTo.Equals(WithRespectTo) && diff2.FunctionOfWithRespectTo.Equals(FunctionOfWithRespectTo));
         }
 
+        internal override IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+        {
+            return MatchArgAndParts(source, mo, x => ((Differentiation)x).WithRespectTo);
+        }
+
         internal override Node Clone()
         {
             return new Differentiation(Arg, WithRespectTo, FunctionOfWithRespectTo, LeibnizNotation, this, Explanation);

@@ -43,6 +43,11 @@ namespace Solver2._0.Operators.UnaryOperators
       this.UpperLimit = upperLimit;
     }
 
+    internal override System.Collections.Generic.IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+    {
+      return MatchArgAndParts(source, mo, x => ((DoubleEvaluation)x).WithRespectTo, x => ((DoubleEvaluation)x).LowerLimit, x => ((DoubleEvaluation)x).UpperLimit);
+    }
+
     internal override Node Clone()
     {
       // Unlike CopyAndReplaceArg, the clone keeps this node as step parent and carries over its

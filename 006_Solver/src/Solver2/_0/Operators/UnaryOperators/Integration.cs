@@ -62,6 +62,11 @@ namespace Solver2._0.Operators.UnaryOperators
             return false;
         }
 
+        internal override IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
+        {
+            return MatchArgAndParts(source, mo, x => ((Integration)x).WithRespectTo, x => ((Integration)x).LowerLimit, x => ((Integration)x).UpperLimit);
+        }
+
         internal override Node Clone()
         {
             return new Integration(Arg, WithRespectTo, IsDefinite, LowerLimit, UpperLimit, this, Explanation);
