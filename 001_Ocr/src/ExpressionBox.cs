@@ -148,7 +148,7 @@ namespace Ocr
                             // The merge of all components, first through last, is always added so
                             // at least one path spans the whole box.
                             bool localAdd = i == 0 && mergeCount == newNodes.Length - 1;
-                            if (localAdd || this.ShouldAddToGraph(pi, toBeMergedBoxes.ToArray())) {
+                            if (localAdd || ShouldAddToGraph(pi, toBeMergedBoxes.ToArray())) {
                                 Box localBox = this.CreateMergedBox(toBeMergedBoxes, pi, 1);
                                 // Optional merges whose best probability is below 0.5 are dropped.
                                 if (!localAdd && localBox.ProbabilityDictionary.Max(kvp => kvp.Value) < 0.5) {

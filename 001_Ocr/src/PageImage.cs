@@ -130,7 +130,7 @@ namespace Ocr {
                 Log.ChangeDataArr (CopyRotatedData (), Width, Height);
             }
 
-            RecEngine = re ?? new RecognitionEngine (null);
+            RecEngine = re ?? new RecognitionEngine ((string)null);
         }
 
         public OcrDebugLog GetLog () {
