@@ -1,3 +1,5 @@
+namespace RefDataSvc;
+
 public partial class DataSvcClient : System.ServiceModel.ClientBase<IDataSvc>, IDataSvc {
     
     /// <summary>

@@ -1,10 +1,8 @@
 #pragma warning disable 1591
 
-namespace DataSvcClient {
+namespace RefDataSvc {
     using System;
-    using System.Web.Services;
     using System.Diagnostics;
-    using System.Web.Services.Protocols;
     using System.Xml.Serialization;
     using System.ComponentModel;
     

@@ -2,8 +2,6 @@ namespace RefDataSvc {
     
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     public partial class DataSvcClient : System.ServiceModel.ClientBase<IDataSvc>, IDataSvc {
         
 

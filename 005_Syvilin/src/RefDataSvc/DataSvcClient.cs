@@ -3,6 +3,7 @@
 namespace RefDataSvc {
     public partial class DataSvcClient : System.ServiceModel.ClientBase<RefDataSvc.IDataSvc>, RefDataSvc.IDataSvc {
         
+#if DUPLICATE_EVENTS // the same events stand in DataSvcClient/DataSvcClient.cs
         /// <summary>
         /// Each operation reports through its own event. Handlers run on the context captured when
         /// the call was started.
@@ -28,6 +29,7 @@ namespace RefDataSvc {
         public event System.EventHandler<System.ComponentModel.AsyncCompletedEventArgs> OpenCompleted;
         
         public event System.EventHandler<System.ComponentModel.AsyncCompletedEventArgs> CloseCompleted;
+#endif
         
         /// <summary>
         /// EditorBrowsable Advanced hides this from IntelliSense, steering callers to the

@@ -35,7 +35,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<saveFolderCompletedEventArgs> handler = delegate (object sender, saveFolderCompletedEventArgs e) {
-					completed = true;
 					// The client is closed inside the handler, before the result is read, so it is
 					// closed whether the call succeeded or failed.
 					DataSvcHelper.CloseClient (svc);
@@ -49,6 +48,7 @@ namespace Syvilin
 						// and ID keeps its earlier value.
 						Globals.logException ("saveFolder", e.Error);
 					}
+					completed = true;
 				};
 				svc.saveFolderCompleted += handler;
 				svc.saveFolderAsync (populate ());
@@ -113,13 +113,13 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<getFolderCompletedEventArgs> handler = delegate (object sender, getFolderCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						objFolder = populate (e.Result);
 					} else {
 						Globals.logException ("getFolder", e.Error);
 					}
+					completed = true;
 				};
 				svc.getFolderCompleted += handler;
 				svc.getFolderAsync (plngID);
@@ -139,7 +139,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler = delegate (object sender, getAllFoldersByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						// Each service object is copied into this subclass so the caller gets the
@@ -150,6 +149,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getAllFoldersByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getAllFoldersByUserIDCompleted += handler;
 				svc.getAllFoldersByUserIDAsync (plngMWuserID, penuType);
@@ -168,7 +168,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient();
 				bool completed = false;
 				EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler = delegate (object sender, getAllFoldersByStudentIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient(svc);
 					if (e.Error == null) {
 						foreach (RefDataSvc.SyvilinFolder f in e.Result) {
@@ -177,9 +176,10 @@ namespace Syvilin
 					} else {
 						Globals.logException("getAllFoldersByStudentID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getAllFoldersByStudentIDCompleted += handler;
-				svc.getAllFoldersByUserIDAsync(plngStudentID, penuType);
+				svc.getAllFoldersByStudentIDAsync(plngStudentID, penuType);
 				DataSvcHelper.WaitForCompletion(svc, ref completed);
 				svc.getAllFoldersByStudentIDCompleted -= handler;
 			}
@@ -196,7 +196,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<getFoldersByUserIDCompletedEventArgs> handler = delegate (object sender, getFoldersByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						foreach (RefDataSvc.SyvilinFolder f in e.Result) {
@@ -205,6 +204,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getFoldersByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getFoldersByUserIDCompleted += handler;
 				svc.getFoldersByUserIDAsync (plngMWuserID, penuType);
@@ -224,7 +224,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<getFoldersByFolderIDCompletedEventArgs> handler = delegate (object sender, getFoldersByFolderIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						foreach (RefDataSvc.SyvilinFolder f in e.Result) {
@@ -233,6 +232,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getFoldersByFolderID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getFoldersByFolderIDCompleted += handler;
 				svc.getFoldersByFolderIDAsync (plngFolderID, penuType);
@@ -252,7 +252,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				bool completed = false;
 				EventHandler<getClassesByStudentIDCompletedEventArgs> handler = delegate (object sender, getClassesByStudentIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						foreach (RefDataSvc.SyvilinFolder f in e.Result) {
@@ -261,6 +260,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getClassesByStudentID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getClassesByStudentIDCompleted += handler;
 				svc.getClassesByStudentIDAsync (plngStudentID);
@@ -388,7 +388,6 @@ namespace Syvilin
 		        var completed = false;
 		        EventHandler<saveProblemCompletedEventArgs> handler = delegate(object sender, saveProblemCompletedEventArgs e)
 		        {
-		            completed = true;
 		            DataSvcHelper.CloseClient (svc);
 		            if (e.Error == null)
 		            {
@@ -400,6 +399,7 @@ namespace Syvilin
 		            {
 		                Globals.logException ("saveProblem", e.Error);
 		            }
+		            completed = true;
 		        };
 		        svc.saveProblemCompleted += handler;
 
@@ -422,7 +422,7 @@ namespace Syvilin
 					DataSvcHelper.CloseClient (svc);
 				};
 				svc.deleteProblemCompleted += handler;
-				svc.deleteProblemAsync (this.MWuserID);
+				svc.deleteProblemAsync (this.ID);
 				DataSvcHelper.WaitForCompletion (svc, ref completed);
 				svc.deleteProblemCompleted -= handler;
 			}
@@ -439,13 +439,13 @@ namespace Syvilin
 				var svc = DataSvcHelper.CreateClient ();
 				var completed = false;
 				EventHandler<getProblemCompletedEventArgs> handler = delegate(object sender, getProblemCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						objProblem = populate (e.Result);
 					} else {
 						Globals.logException ("getProblem", e.Error);
 					}
+					completed = true;
 				};
 				svc.getProblemCompleted += handler;
 				svc.getProblemAsync (plngID);
@@ -467,7 +467,6 @@ namespace Syvilin
 				var completed = false;
 				EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler =
 					delegate(object sender, getMobileProblemsByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						foreach (var p in e.Result) {
@@ -476,6 +475,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileProblemsByUserIDCompleted += handler;
 				svc.getMobileProblemsByUserIDAsync (plngMWuserID, plngStartRow, plngEndRow);
@@ -497,7 +497,6 @@ namespace Syvilin
 				var completed = false;
 				EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler =
 					delegate(object sender, getMobileProblemsByFolderIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						foreach (var p in e.Result) {
@@ -506,6 +505,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsByFolderID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileProblemsByFolderIDCompleted += handler;
 				svc.getMobileProblemsByFolderIDAsync (plngFolderID, plngStartRow, plngEndRow);
@@ -526,13 +526,13 @@ namespace Syvilin
 				var completed = false;
 				EventHandler<getMobileProblemsCountByUserIDCompletedEventArgs> handler =
 					delegate(object sender, getMobileProblemsCountByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						count = e.Result;
 					} else {
 						Globals.logException ("getProblemsCountByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileProblemsCountByUserIDCompleted += handler;
 				svc.getMobileProblemsCountByUserIDAsync (plngMWuserID);
@@ -553,13 +553,13 @@ namespace Syvilin
 				var completed = false;
 				EventHandler<getMobileProblemsCountByFolderIDCompletedEventArgs> handler =
 					delegate(object sender, getMobileProblemsCountByFolderIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						count = e.Result;
 					} else {
 						Globals.logException ("getProblemsCountByFolderID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileProblemsCountByFolderIDCompleted += handler;
 				svc.getMobileProblemsCountByFolderIDAsync (plngFolderID);
@@ -745,7 +745,6 @@ namespace Syvilin
 				Boolean completed = false;
 				EventHandler<saveSolutionCompletedEventArgs> handler = delegate(object sender, saveSolutionCompletedEventArgs e)
 				{
-					completed = true;
 					DataSvcHelper.CloseClient(svc);
 					if (e.Error == null)
 					{
@@ -756,6 +755,7 @@ namespace Syvilin
 					{
 						Globals.logException("saveSolution", e.Error);
 					}
+					completed = true;
 				};
 				svc.saveSolutionCompleted += handler;
 				svc.saveSolutionAsync(populate());
@@ -774,13 +774,13 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				Boolean completed = false;
 				EventHandler<getSolutionCompletedEventArgs> handler = delegate(object sender, getSolutionCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						objSolution = populate (e.Result);
 					} else {
 						Globals.logException ("getSolution", e.Error);
 					}
+					completed = true;
 				};
 				svc.getSolutionCompleted += handler;
 				svc.getSolutionAsync (plngID);
@@ -801,7 +801,6 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				Boolean completed = false;
 				EventHandler<getMobileSolutionsByUserIDCompletedEventArgs> handler = delegate(object sender, getMobileSolutionsByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 					foreach (RefDataSvc.SyvilinSolution s in e.Result) {
@@ -810,6 +809,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getSolutionsByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileSolutionsByUserIDCompleted += handler;
 				svc.getMobileSolutionsByUserIDAsync (plngMWuserID, plngStartRow, plngEndRow);
@@ -828,13 +828,13 @@ namespace Syvilin
 				DataSvcClient svc = DataSvcHelper.CreateClient ();
 				Boolean completed = false;
 				EventHandler<getMobileSolutionsCountByUserIDCompletedEventArgs> handler = delegate(object sender, getMobileSolutionsCountByUserIDCompletedEventArgs e) {
-					completed = true;
 					DataSvcHelper.CloseClient (svc);
 					if (e.Error == null) {
 						intCount = e.Result;
 					} else {
 						Globals.logException ("getSolutionsCountByUserID", e.Error);
 					}
+					completed = true;
 				};
 				svc.getMobileSolutionsCountByUserIDCompleted += handler;
 				svc.getMobileSolutionsCountByUserIDAsync (plngMWuserID);

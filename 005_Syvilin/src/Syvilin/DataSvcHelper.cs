@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.Net;
 using Android.Util;
+using RefDataSvc;
 
 namespace Syvilin {
     /// <summary>
@@ -65,11 +66,10 @@ namespace Syvilin {
 		}
 
         /// <summary>
-        /// Polls every 100 ms until the completed handler sets the flag; after about 59 s it aborts
-        /// the client and returns with the flag still false, leaving the caller's default result in
-        /// place.
+        /// Polls every 100 ms until the completed handler sets the flag and returns true; after about
+        /// 59 s it aborts the client and returns false, leaving the caller's default result in place.
         /// </summary>
-        public static void WaitForCompletion( DataSvcClient svc, ref bool completed ) {
+        public static bool WaitForCompletion( DataSvcClient svc, ref bool completed ) {
             var slept = 0;
             while ( !completed ) {
                 // Blocks the calling thread, so calling this on the UI thread freezes the app for
@@ -84,9 +84,10 @@ namespace Syvilin {
                     } catch ( Exception ex ) {
                         Globals.logException( "WaitForCompletion", ex );
                     }
-                    return;
+                    return false;
                 }
             }
+            return true;
         }
     }
 }

@@ -14,6 +14,7 @@ using Java.Net;
 using Android.Test;
 using Android.Runtime;
 using System.IO;
+using RefDataSvc;
 
 namespace Syvilin
 {

@@ -1,5 +1,6 @@
 using System;
 using Android.Util;
+using RefDataSvc;
 
 namespace Syvilin
 {
@@ -19,7 +20,6 @@ namespace Syvilin
                 DataSvcClient svc = DataSvcHelper.CreateClient();
                 bool completed = false;
                 EventHandler<createHashCompletedEventArgs> completedHandler = delegate (object sender, createHashCompletedEventArgs e) {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -29,6 +29,7 @@ namespace Syvilin
                     {
                         Globals.logException("createHash", e.Error);
                     }
+                    completed = true;
                 };
                 svc.createHashCompleted += completedHandler;
                 svc.createHashAsync(_value);

@@ -1,5 +1,4 @@
 using System;
-using System.Json;
 using System.Runtime.Serialization.Json;
 using System.Collections.Generic;
 using System.Threading;
@@ -81,7 +80,7 @@ namespace Syvilin {
 
             Globals.subject = "Algebra";
 
-            Globals.formatting = new Formatting.clsFormatting();
+            Globals.formatting = new clsFormatting();
             Globals.formatting.isNewSyvilin = true;
             Globals.formatting.isAndroid = true;
 

@@ -64,7 +64,6 @@ namespace Syvilin
                 //2)  Add the provided event handler to be executed when the service operation
                 EventHandler<saveUserCompletedEventArgs> handler = delegate(object sender, saveUserCompletedEventArgs e)
                 {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -78,6 +77,7 @@ namespace Syvilin
                     {
                         Globals.logException("saveUser", e.Error);
                     }
+                    completed = true;
                 };
                 svc.saveUserCompleted += handler;
 
@@ -276,7 +276,6 @@ namespace Syvilin
                 //2)  Add the provided event handler to be executed when the service operation
                 EventHandler<getUserByIDCompletedEventArgs> handler = delegate(object sender, getUserByIDCompletedEventArgs e)
                 {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -286,6 +285,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByID", e.Error);
                     }
+                    completed = true;
                 };
                 svc.getUserByIDCompleted += handler;
 
@@ -319,7 +319,6 @@ namespace Syvilin
                 //2)  Add the provided event handler to be executed when the service operation
                 EventHandler<getUserByEmailCompletedEventArgs> handler = delegate(object sender, getUserByEmailCompletedEventArgs e)
                 {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -329,6 +328,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByEmail", e.Error);
                     }
+                    completed = true;
                 };
                 svc.getUserByEmailCompleted += handler;
 
@@ -362,7 +362,6 @@ namespace Syvilin
                 //2)  Add the provided event handler to be executed when the service operation
                 EventHandler<getUserByEmailPasswordCompletedEventArgs> handler = delegate(object sender, getUserByEmailPasswordCompletedEventArgs e)
                 {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -372,6 +371,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByEmailPassword", e.Error);
                     }
+                    completed = true;
                 };
                 svc.getUserByEmailPasswordCompleted += handler;
 
@@ -404,7 +404,6 @@ namespace Syvilin
                 //2)  Add the provided event handler to be executed when the service operation
                 EventHandler<getUserByFBIDCompletedEventArgs> handler = delegate(object sender, getUserByFBIDCompletedEventArgs e)
                 {
-                    completed = true;
                     DataSvcHelper.CloseClient(svc);
                     if (e.Error == null)
                     {
@@ -414,6 +413,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByFBID", e.Error);
                     }
+                    completed = true;
                 };
                 svc.getUserByFBIDCompleted += handler;
 
@@ -729,7 +729,6 @@ namespace Syvilin
                     //2)  Add the provided event handler to be executed when the service operation
                     EventHandler<refreshSubscriptionCompletedEventArgs> handler = delegate(object sender, refreshSubscriptionCompletedEventArgs e)
                     {
-                        completed = true;
                         DataSvcHelper.CloseClient(svc);
                         if (e.Error == null)
                         {
@@ -744,6 +743,7 @@ namespace Syvilin
                         {
                             Globals.logException("refreshSubscription", e.Error);
                         }
+                        completed = true;
                     };
                     svc.refreshSubscriptionCompleted += handler;
 

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace Syvilin_2_phone {
+namespace RefDataSvc {
 
     public partial class DataSvcClient : System.ServiceModel.ClientBase<IDataSvc>, IDataSvc {
         
@@ -28,7 +28,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByUserID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByUserID(global::System.IAsyncResult result) {
             return base.Channel.EndgetProblemsByUserID(result);
         }
         
@@ -40,7 +40,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetProblemsByUserID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByUserID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByUserID(result);
             return new object[] {
                     retVal};
         }
@@ -78,7 +78,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetMobileProblemsByUserID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetMobileProblemsByUserID(global::System.IAsyncResult result) {
             return base.Channel.EndgetMobileProblemsByUserID(result);
         }
         
@@ -90,7 +90,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetMobileProblemsByUserID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetMobileProblemsByUserID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetMobileProblemsByUserID(result);
             return new object[] {
                     retVal};
         }
@@ -128,7 +128,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByFolderID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByFolderID(global::System.IAsyncResult result) {
             return base.Channel.EndgetProblemsByFolderID(result);
         }
         
@@ -140,7 +140,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetProblemsByFolderID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByFolderID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByFolderID(result);
             return new object[] {
                     retVal};
         }
@@ -178,7 +178,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetMobileProblemsByFolderID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetMobileProblemsByFolderID(global::System.IAsyncResult result) {
             return base.Channel.EndgetMobileProblemsByFolderID(result);
         }
         
@@ -190,7 +190,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetMobileProblemsByFolderID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetMobileProblemsByFolderID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetMobileProblemsByFolderID(result);
             return new object[] {
                     retVal};
         }
@@ -228,7 +228,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByWorksheetID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByWorksheetID(global::System.IAsyncResult result) {
             return base.Channel.EndgetProblemsByWorksheetID(result);
         }
         
@@ -238,7 +238,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetProblemsByWorksheetID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByWorksheetID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByWorksheetID(result);
             return new object[] {
                     retVal};
         }
@@ -274,7 +274,7 @@ namespace Syvilin_2_phone {
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByGraphID(global::System.IAsyncResult result) {
+        global::RefDataSvc.SyvilinProblem[] IDataSvc.EndgetProblemsByGraphID(global::System.IAsyncResult result) {
             return base.Channel.EndgetProblemsByGraphID(result);
         }
         
@@ -284,7 +284,7 @@ namespace Syvilin_2_phone {
         }
         
         private object[] OnEndgetProblemsByGraphID(global::System.IAsyncResult result) {
-            global::Syvilin_2_phone.RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByGraphID(result);
+            global::RefDataSvc.SyvilinProblem[] retVal = ((IDataSvc)(this)).EndgetProblemsByGraphID(result);
             return new object[] {
                     retVal};
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Solver.Solver2.Explanations;
 
 namespace Prover
 {
@@ -7,7 +8,7 @@ namespace Prover
     /// A proof statement that records every statement its reason depends on, directly or
     /// transitively.
     /// </summary>
-    public class Statment : IComparable<Statment>
+    public class Statement : IComparable<Statement>
     {
         #region Fields
 
@@ -15,19 +16,23 @@ namespace Prover
         /// Int32.MaxValue marks a statement not yet given a step number.
         /// </summary>
         public int step = Int32.MaxValue;
-        public Reason r;
-        public SortedSet<Statment> allStatments = new SortedSet<Statment>();
+        public Reason Reason;
+        public SortedSet<Statement> allStatments = new SortedSet<Statement>();
+        /// <summary>
+        /// The step numbers of the statements the reason uses, comma-joined, set by makeProof.
+        /// </summary>
+        public string ProblemNumbersUsed = "";
 
         #endregion
 
         #region Constructors
 
-        public Statment(Reason r)
+        public Statement(Reason r)
         {
-            this.r = r;
+            this.Reason = r;
             if (r.statments != null)
             {
-                foreach (Statment statment in r.statments)
+                foreach (Statement statment in r.statments)
                 {
                     // Each premise's own dependencies are merged, so allStatments holds the full
                     // chain.
@@ -45,13 +50,13 @@ namespace Prover
         /// Ordering and SortedSet membership go by the text, so two statements with equal text
         /// count as one.
         /// </summary>
-        public int CompareTo(Statment obj)
+        public int CompareTo(Statement obj)
         {
             if (null == obj)
             {
                 return 1;
             }
-            Statment otherPoint = obj as Statment;
+            Statement otherPoint = obj as Statement;
             if (otherPoint != null)
                 return compareString().CompareTo(otherPoint.compareString());
             else
@@ -65,7 +70,15 @@ namespace Prover
 
         public override string ToString()
         {
-            return r.ToString();
+            return Reason.ToString();
+        }
+
+        /// <summary>
+        /// The statement as a proof line shows it.
+        /// </summary>
+        public virtual ExplanationLine StmExplanation
+        {
+            get { return new Explanation(ToString()); }
         }
 
         #endregion

@@ -37,6 +37,16 @@ namespace Solver
         }
 
         /// <summary>
+        /// A step from its lines in order: the explanation first, then the math (or word) lines,
+        /// e.g. new ProbStep(explanation, new Explanation("{0}", result)).
+        /// </summary>
+        public ProbStep(ExplanationLine explanation, params ExplanationLine[] lines)
+        {
+            Add(explanation);
+            AddRange(lines);
+        }
+
+        /// <summary>
         /// With splitLines, text is cut on "&lt;N&gt;" into one ExplanationLine per piece; without
         /// it the whole string becomes a single line.
         /// </summary>

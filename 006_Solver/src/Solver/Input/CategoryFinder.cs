@@ -4782,7 +4782,7 @@ namespace Solver.Input
         /// </summary>
         private static List<string> FindCategChem(string userProb, ProductName productName)
         {
-            var molecule = new Solver.Chemistry.Molecule(userProb.Replace("「+", "").Replace("「", "").Replace("」", ""));
+            var molecule = new Solver.Molecule(userProb.Replace("「+", "").Replace("「", "").Replace("」", ""));
 
             _category.Clear();
             if (userProb.Contains("<C>") || userProb == string.Empty)

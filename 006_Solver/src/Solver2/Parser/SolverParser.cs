@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Irony.Parsing;
 using Solver2.Factors;
@@ -11,7 +12,7 @@ namespace Solver2.Parser
     /// Reads the solver's string format (the text of ExprStr, PolyStr and friends) into a Node.
     /// The format writes each term with its sign, x^2 as "x^2^", a fraction as "+(num)/denom", a
     /// root as "~;n;(radicand)~", a function as "@sin(x)&" (a log base between \u0002 and \u0003),
-    /// π as "`" and ∞ as "INFINITY". The text is rewritten into the markers of
+    /// π as "`", ∞ as "INFINITY", ± as a backslash and ÷ as "÷". The text is rewritten into the markers of
     /// <see cref="ManualParser"/> and parsed with its grammar.
     /// </summary>
     internal static class SolverParser
@@ -28,6 +29,35 @@ namespace Solver2.Parser
             if (eq >= 0)
             {
                 return new Solver.Solver2.Operators.BinaryOperators.Equality(MakeNode(str.Substring(0, eq)), MakeNode(str.Substring(eq + 1)));
+            }
+
+            // The plus-or-minus sign is a backslash: "x\3" is x±3 and "\3" is ±3.
+            int pm = FindTopLevel(str, '\\');
+            if (pm >= 0)
+            {
+                return pm == 0
+                    ? new PlusMinus(RationalNumber.Zero, MakeNode(str.Substring(1)))
+                    : new PlusMinus(MakeNode(str.Substring(0, pm)), MakeNode(str.Substring(pm + 1)), false);
+            }
+
+            // A list such as a point "(x,y)" is kept as a list literal in its parentheses.
+            bool inParens = str.StartsWith("(") && SkipGroup(str, 0) == str.Length;
+            var list = inParens ? str.Substring(1, str.Length - 2) : str;
+            if (FindTopLevel(list, ',') >= 0)
+            {
+                var items = new List<Node>();
+                int start = 0;
+                for (int i = 0; i <= list.Length; i = i < list.Length ? SkipGroup(list, i) : i + 1)
+                {
+                    if (i == list.Length || list[i] == ',')
+                    {
+                        items.Add(MakeNode(list.Substring(start, i - start)));
+                        start = i + 1;
+                    }
+                }
+
+                Node literal = new Solver.Solver2.LiteralNodes.ExpressionListLiteral(items, Enumerable.Repeat(",", items.Count - 1));
+                return inParens ? new Solver.Solver2.LiteralNodes.ParenthesesLiteral(literal) : literal;
             }
 
             var placeholders = new List<Node>();
@@ -75,11 +105,15 @@ namespace Solver2.Parser
                 case '^': close = '^'; break;
                 case '|': close = '|'; break;
                 default:
-                    if (string.CompareOrdinal(s, i, "MIXED", 0, 5) == 0)
+                    // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>.
+                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" } })
                     {
-                        int end = s.IndexOf("ENDMIXED", i, StringComparison.Ordinal);
-                        if (end < 0) throw new ParseException("Unclosed mixed number in " + s);
-                        return end + 8;
+                        if (string.CompareOrdinal(s, i, tags[0], 0, tags[0].Length) == 0)
+                        {
+                            int end = s.IndexOf(tags[1], i, StringComparison.Ordinal);
+                            if (end < 0) throw new ParseException("Unclosed " + tags[0] + " in " + s);
+                            return end + tags[1].Length;
+                        }
                     }
                     return i + 1;
             }
@@ -118,7 +152,7 @@ namespace Solver2.Parser
             int start = 0;
             for (int i = 0; i < s.Length; i = SkipGroup(s, i))
             {
-                if ((s[i] == '+' || s[i] == '-') && i > start && "*/+-".IndexOf(s[i - 1]) < 0)
+                if ((s[i] == '+' || s[i] == '-') && i > start && "*/÷+-".IndexOf(s[i - 1]) < 0)
                 {
                     terms.Add(s.Substring(start, i - start));
                     start = i;
@@ -156,6 +190,13 @@ namespace Solver2.Parser
         /// </summary>
         private static string Term(string t, List<Node> placeholders)
         {
+            // a÷b is a division, not a fraction.
+            int divide = FindTopLevel(t, '÷');
+            if (divide >= 0)
+            {
+                return Add(placeholders, new Division(MakeNode(t.Substring(0, divide)), MakeNode(t.Substring(divide + 1))));
+            }
+
             int slash = FindTopLevel(t, '/');
             if (slash < 0) return Factors(t, placeholders);
             return "<F>" + Group(t.Substring(0, slash), placeholders) + "/" + Group(t.Substring(slash + 1), placeholders) + "<f>";
@@ -206,11 +247,16 @@ namespace Solver2.Parser
                         sb.Append("pi");
                         break;
                     default:
-                        if (c == 'M' && end > i + 1)
+                        if (c == 'M' && end > i + 1 && t[i + 1] == 'I')
                         {
                             // MIXEDw,n/dENDMIXED
                             var parts = t.Substring(i + 5, end - i - 13).Split(',', '/');
                             sb.Append(Add(placeholders, new MixedNumber(uint.Parse(parts[0]), uint.Parse(parts[1]), uint.Parse(parts[2]))));
+                        }
+                        else if (c == '<' && t[i + 1] == 'Z' && t.IndexOf(',', i, end - i) < 0)
+                        {
+                            // A symbol such as <Z>TRI<z> (Δ) stays a name in its tags.
+                            sb.Append(Add(placeholders, new Variable(t.Substring(i, end - i))));
                         }
                         else if (string.CompareOrdinal(t, i, "INFINITY", 0, 8) == 0)
                         {

@@ -1,4 +1,4 @@
-namespace Zalvabex.SyvilinMobile.DataService {
+namespace RefDataSvc {
 
     public partial class DataSvcClient : System.ServiceModel.ClientBase<IDataSvc>, IDataSvc {
 
@@ -62,6 +62,7 @@ namespace Zalvabex.SyvilinMobile.DataService {
         {
         }
 
+#if ENDPOINT_CONFIGURATION // .NET's WCF client reads no configuration file: no ClientBase(string, ...) constructors
         /// <summary>
         /// Selects a named endpoint from configuration, which lets one app hold several service
         /// addresses or bindings side by side.
@@ -88,6 +89,7 @@ namespace Zalvabex.SyvilinMobile.DataService {
                 base(endpointConfigurationName, remoteAddress)
         {
         }
+#endif
         
         /// <summary>
         /// Builds the client purely in code with no configuration file; to use the CookieContainer
@@ -98,6 +100,7 @@ namespace Zalvabex.SyvilinMobile.DataService {
         {
         }
 
+#if EVENTS_COPY // events on fields declared nowhere; DataSvcClient/DataSvcClient.cs holds the events
         /// <summary>
         /// Raised when an asynchronous getUserByID call finishes. All the completion events below
         /// share one pattern: a custom add and remove that update the backing delegate field
@@ -649,5 +652,6 @@ namespace Zalvabex.SyvilinMobile.DataService {
                 } while ((handler != handler2));
             }
         }
+#endif
     }
 }

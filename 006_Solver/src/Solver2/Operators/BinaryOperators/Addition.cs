@@ -408,6 +408,16 @@ namespace Solver2.Operators.BinaryOperators
                 return new Fraction(numerator, leftFraction.Denominator, false, false, this, new Explanation("Combine the numerators over the common denominator.")) { Difficulty = DifficultyMap.CombineFractions };
             }
 
+            // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4.
+            if ((leftFraction != null || rightFraction != null) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>())
+            {
+                var combined = CombineFractions();
+                if (!combined.Error)
+                {
+                    return combined;
+                }
+            }
+
             if (LeftChild.Any<Variable>() || RightChild.Any<Variable>())
             {
                 var left = LeftChild as Multiplication ?? LeftChild.InsertMultiplicationLeftIdentity();
@@ -566,6 +576,13 @@ namespace Solver2.Operators.BinaryOperators
             var b = Root(RightChild.Negate(), 2);
             if (a == null || b == null)
             {
+                // -b^2+a^2
+                a = Root(RightChild, 2);
+                b = Root(LeftChild.Negate(), 2);
+            }
+
+            if (a == null || b == null)
+            {
                 return Node.MakeError(new Explanation("{0} is not a difference of squares.", this));
             }
 
@@ -580,6 +597,13 @@ namespace Solver2.Operators.BinaryOperators
         {
             var a = Root(LeftChild, 3);
             var b = Root(RightChild.Negate(), 3);
+            if (a == null || b == null)
+            {
+                // -b^3+a^3
+                a = Root(RightChild, 3);
+                b = Root(LeftChild.Negate(), 3);
+            }
+
             if (a == null || b == null)
             {
                 return Node.MakeError(new Explanation("{0} is not a difference of cubes.", this));

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class Acid
+    {
+        public Acid(string a, string b, float c, float d) { }
+    }
+}

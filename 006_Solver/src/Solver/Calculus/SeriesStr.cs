@@ -1,0 +1,7 @@
+namespace Solver.Calculus
+{
+    internal class SeriesStr
+    {
+        public SeriesStr(string ins) { }
+    }
+}

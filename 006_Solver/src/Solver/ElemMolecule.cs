@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class ElemMolecule
+    {
+        public ElemMolecule(string ins) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class Element
+    {
+        public Element(string ins) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class FactorialExprOper
+    {
+        public FactorialExprOper(string ins, Solver.Input.ProblemInfo p) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver.General
+{
+    internal class FprintForSolver
+    {
+        public FprintForSolver() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver.Input
+{
+    internal class InputToken
+    {
+        public InputToken() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class MatrixOper
+    {
+        public MatrixOper(string ins, Solver.Input.ProblemInfo p) { }
+    }
+}

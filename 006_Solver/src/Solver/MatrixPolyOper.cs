@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class MatrixPolyOper
+    {
+        public MatrixPolyOper(string ins, Solver.Input.ProblemInfo p) { }
+    }
+}

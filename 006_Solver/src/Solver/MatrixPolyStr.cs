@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class MatrixPolyStr
+    {
+        public MatrixPolyStr(string ins) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class MoleculeOper
+    {
+        public MoleculeOper(string ins, Solver.Input.ProblemInfo p) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class MoleculeWeightStr
+    {
+        public MoleculeWeightStr(string ins) { }
+    }
+}

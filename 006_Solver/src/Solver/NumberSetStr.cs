@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class NumberSetStr
+    {
+        public NumberSetStr(string ins) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver
+{
+    internal class NumberSetSystemStr
+    {
+        public NumberSetSystemStr(string ins) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solver.Points
+{
+    internal class Four3dPointsStr
+    {
+        public Four3dPointsStr(string ins) { }
+    }
+}

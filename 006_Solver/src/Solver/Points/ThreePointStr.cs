@@ -1,0 +1,7 @@
+namespace Solver.Points
+{
+    internal class ThreePointStr
+    {
+        public ThreePointStr(string ins) { }
+    }
+}
