@@ -45,17 +45,7 @@ namespace Solver2.Parser
             var list = inParens ? str.Substring(1, str.Length - 2) : str;
             if (FindTopLevel(list, ',') >= 0)
             {
-                var items = new List<Node>();
-                int start = 0;
-                for (int i = 0; i <= list.Length; i = i < list.Length ? SkipGroup(list, i) : i + 1)
-                {
-                    if (i == list.Length || list[i] == ',')
-                    {
-                        items.Add(MakeNode(list.Substring(start, i - start)));
-                        start = i + 1;
-                    }
-                }
-
+                var items = SplitList(list).Select(MakeNode).ToList();
                 Node literal = new Solver.Solver2.LiteralNodes.ExpressionListLiteral(items, Enumerable.Repeat(",", items.Count - 1));
                 return inParens ? new Solver.Solver2.LiteralNodes.ParenthesesLiteral(literal) : literal;
             }
@@ -130,6 +120,25 @@ namespace Solver2.Parser
             }
 
             return j + 1;
+        }
+
+        /// <summary>
+        /// The parts between the commas that are outside any group.
+        /// </summary>
+        private static List<string> SplitList(string s)
+        {
+            var parts = new List<string>();
+            int start = 0;
+            for (int i = 0; i <= s.Length; i = i < s.Length ? SkipGroup(s, i) : i + 1)
+            {
+                if (i == s.Length || s[i] == ',')
+                {
+                    parts.Add(s.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+
+            return parts;
         }
 
         private static int FindTopLevel(string s, char c)
@@ -252,6 +261,16 @@ namespace Solver2.Parser
                             // MIXEDw,n/dENDMIXED
                             var parts = t.Substring(i + 5, end - i - 13).Split(',', '/');
                             sb.Append(Add(placeholders, new MixedNumber(uint.Parse(parts[0]), uint.Parse(parts[1]), uint.Parse(parts[2]))));
+                        }
+                        else if (c == '<' && t[i + 1] == 'A')
+                        {
+                            // <A>integral,[lower,upper,]integrand,variable<a>
+                            var parts = SplitList(t.Substring(i + 3, end - i - 6)).Select(x => x.Trim()).ToList();
+                            var integrand = MakeNode(parts[parts.Count - 2]);
+                            var variable = (Variable)MakeNode(parts[parts.Count - 1]);
+                            sb.Append(Add(placeholders, parts.Count == 5
+                                ? new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable, true, MakeNode(parts[1]), MakeNode(parts[2]))
+                                : new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable)));
                         }
                         else if (c == '<' && t[i + 1] == 'Z' && t.IndexOf(',', i, end - i) < 0)
                         {

@@ -11,10 +11,10 @@ namespace Solver.Solver2.LiteralNodes
     /// </summary>
     class CongruencyLiteral : LiteralNode
     {
-        internal Shape Left;
-        internal Shape Right;
+        internal Prover.Shape Left;
+        internal Prover.Shape Right;
 
-        public CongruencyLiteral(Shape left, Shape right, Node stepParent = null, Explanation explanation = null)
+        public CongruencyLiteral(Prover.Shape left, Prover.Shape right, Node stepParent = null, Explanation explanation = null)
             : base(stepParent, explanation)
         {
             Left = left;

@@ -1,15 +1,15 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Solver.Solver2.Explanations;
+using Solver2._0;
+using Solver2.Factors;
+using Solver2.MatchDictionary;
+
 namespace Solver2.Operators.BinaryOperators
 {
-    using Solver.Solver2.Explanations;
-    using Solver2._0;
-    using Solver2.Factors;
-    using Solver2.MatchDictionary;
-    using System;
-    using System.Collections.Concurrent;
-    using System.Collections.Generic;
-    using System.Globalization;
-    using System.Linq;
-
     /// <summary>
     /// Provides a representation of addition. Subtraction is an addition whose right child shows a
     /// leading negative, with the plus sign implied: a-b is a+(-b).
@@ -541,6 +541,27 @@ namespace Solver2.Operators.BinaryOperators
             }
 
             return FactorOut(gcd);
+        }
+
+        /// <summary>
+        /// Factors a node out of every term: ab+ac = a(b+c).
+        /// </summary>
+        internal override Multiplication FactorOut(Node factor)
+        {
+            var rests = new List<Node>();
+            foreach (var term in EnumerateOver<Addition>())
+            {
+                var factored = term.FactorOut(factor);
+                if (factored.Error)
+                {
+                    return base.FactorOut(factor);
+                }
+
+                rests.Add(factored.RightChild);
+            }
+
+            var result = new Multiplication(factor.Clone(), MakeFromList(rests));
+            return (Multiplication)result.SkipIntermediateSteps(this, new Explanation("Factor {0} out of {1}.", factor, this), DifficultyMap.FactorOut);
         }
 
         /// <summary>

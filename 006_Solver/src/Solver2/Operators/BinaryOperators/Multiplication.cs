@@ -954,7 +954,7 @@ namespace Solver2.Operators.BinaryOperators
         /// </summary>
         /// <param name="impliedOperator">Set whether there is an <see cref="MultiplicationType"/> implied or multiplication must be visible.</param>
         /// <returns>An updated representation of this node.</returns>
-        internal Multiplication SetImpliedOperator(bool impliedOperator)
+        internal Multiplication SetImpliedOperator(bool impliedOperator = true)
         {
             if ((OperatorType == MultiplicationType.Implied) == impliedOperator)
             {

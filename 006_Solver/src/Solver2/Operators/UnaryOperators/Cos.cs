@@ -15,7 +15,7 @@ namespace Solver2.Operators.UnaryOperators
         /// <summary>
         /// Cosine is even, so cos(-x) = cos(x), and its inverse is Arccos. useRadians may be null.
         /// </summary>
-        internal Cos(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null)
+        internal Cos(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null)
             : base("cos", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arccos);

@@ -55,7 +55,7 @@ namespace Solver2.Operators.UnaryOperators
         /// IsOdd is set because cot(-x) = -cot(x); Inverse names the type that undoes this
         /// function.
         /// </summary>
-        internal Cot(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null) : base("cot", arg, useRadians, stepParent, explanation)
+        internal Cot(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null) : base("cot", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arccot);
             IsOdd = true;

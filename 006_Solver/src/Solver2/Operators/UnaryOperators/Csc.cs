@@ -51,7 +51,7 @@ namespace Solver2.Operators.UnaryOperators
         private static readonly Node CscOfDifferenceGoal = Node.Make("{sec(x)sec(y)csc(x)csc(y)}/{sec(x)csc(y)-csc(x)sec(y)}");
         private static readonly Node CscOfDifferenceStart = Node.Make("csc(x-y)");
 
-        internal Csc(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null)
+        internal Csc(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null)
             : base("csc", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arccsc);

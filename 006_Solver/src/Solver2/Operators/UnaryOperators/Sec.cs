@@ -56,7 +56,7 @@ namespace Solver2.Operators.UnaryOperators
         private static readonly Node SecOfDifferenceStart = Node.Make("sec(x-y)");
 
 
-        internal Sec(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null)
+        internal Sec(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null)
             : base("sec", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arcsec);

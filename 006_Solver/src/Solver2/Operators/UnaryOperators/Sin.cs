@@ -16,7 +16,7 @@ namespace Solver2.Operators.UnaryOperators
     {
         #region Constructor
 
-        internal Sin(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null)
+        internal Sin(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null)
             : base("sin", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arcsin);

@@ -15,7 +15,7 @@ namespace Solver2.Operators.UnaryOperators
     {
         #region Constructor
 
-        internal Tan(Node arg, bool? useRadians, Node stepParent = null, Explanation explanation = null)
+        internal Tan(Node arg, bool? useRadians = null, Node stepParent = null, Explanation explanation = null)
             : base("tan", arg, useRadians, stepParent, explanation)
         {
             Inverse = typeof(Arctan);

@@ -162,7 +162,7 @@ namespace Solver2.Operators.UnaryOperators
         /// </summary>
         /// <param name="type">"sin" "cos" "tan" "sec" "csc" or "cot"</param>
         /// <returns></returns>
-        internal static Trig MakeTrig(string type, Node arg, bool? useRadians)
+        internal static Trig MakeTrig(string type, Node arg, bool? useRadians = null)
         {
             switch (type)
             {
