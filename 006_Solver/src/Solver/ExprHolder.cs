@@ -789,7 +789,7 @@ namespace Solver
                 {
                     if (insideParen.IsCompound && insideParen.hasVariable())
                     {
-                        PolyStr p = new CompoundPolyStr(insideParen.str);
+                        var p = new CompoundPolyStr(insideParen.str);
                         result = p.isPolynomial;
                     }
                     else

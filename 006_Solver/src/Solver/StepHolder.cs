@@ -78,11 +78,11 @@ namespace Solver
         /// <summary>
         /// Appends a step framed by startPoly and endPoly. The parameters, in this order, are the
         /// ones the ProbStep fields take: preStepText (ProbStep.prestepText), altStep (an
-        /// alternative rendering, as addAltStepToLast), dontFormat, isText, dontFormatExplanation,
+        /// alternative rendering, as addAltStepToLast), isText, dontFormat, dontFormatExplanation,
         /// completeTheSquareStep, tutorial (accepted for the callers that pass it; no ProbStep field
         /// keeps it), depth (detail level: shown when depth &lt;= the chosen detail) and graph.
         /// </summary>
-        public void add(string step, string expl, string preStepText = "", string altStep = "", bool dontFormat = false, bool isText = false, bool dontFormatExplanation = false, bool completeTheSquareStep = false, string tutorial = "", int depth = 1, GraphImage graph = null)
+        public void add(string step, string expl, string preStepText = "", string altStep = "", bool isText = false, bool dontFormat = false, bool dontFormatExplanation = false, bool completeTheSquareStep = false, string tutorial = "", int depth = 1, GraphImage graph = null)
         {
             ProbStep p = new ProbStep(startPoly + step + endPoly, expl);
             p.prestepText = preStepText;
@@ -301,7 +301,7 @@ namespace Solver
         }
 
         /// <summary>
-        /// A copy with copied steps and the same framing, flags and side data.
+        /// A copy with copied steps (sub-steps too) and the same framing, flags and side data.
         /// </summary>
         public StepHolder clone()
         {
@@ -317,7 +317,11 @@ namespace Solver
             }
             foreach (ProbStep p in this)
             {
-                copy.Add(p.Clone());
+                ProbStep c = p.Clone();
+                c.depth = p.depth;
+                c.dontUseStartEndPoly = p.dontUseStartEndPoly;
+                c.MoreSteps = p.MoreSteps == null ? null : p.MoreSteps.clone();
+                copy.Add(c);
             }
             return copy;
         }
@@ -452,9 +456,10 @@ namespace Solver
             get { return Count == 0 ? "" : this[Count - 1].getExpl(); }
         }
 
+        // The last step's math, or original when there is none (no steps, or an empty last step).
         public string lastOrOriginal(string original)
         {
-            return Count == 0 ? original : last;
+            return last == "" ? original : last;
         }
 
         public string get_last(string original)
