@@ -464,7 +464,7 @@ namespace Solver
             return multHold;
         }
 
-        public StepHolder MultiplyOutExpr(bool numOnly, bool denOnly)
+        public StepHolder MultiplyOutExpr(bool numOnly = false, bool denOnly = false)
         {
             StepHolder multHold = new StepHolder();
             if ((cExprTxt.IsFraction))

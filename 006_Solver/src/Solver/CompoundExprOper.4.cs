@@ -696,7 +696,7 @@ namespace Solver
                     false, false, "", 1);
                 // The flags passed here turn on only the second option for this divide step.
                 CompoundExprOper ce = new CompoundExprOper(expl_postStep, probInfo, false, true, false, false, false,
-                    false, false, false, false, false, false, false, false, "");
+                    false, false, false, false, false, false, "");
                 sh = ce.divideOutExpr();
                 sh.CreateMoreSteps("Simplify the expression.");
                 rSteps.merge(sh);

@@ -21,7 +21,7 @@ namespace Solver
         private readonly bool _multiplyIt;
         private readonly string _nextOper;
 
-        public CompoundExprOper(string inStr, ProblemInfo pInfo, bool noMultiply, bool divideIt, bool forceToSingle, bool noReduce, bool dontFactor, bool noReorder, bool noExpand, bool noDoubleTriple, bool noMinimize, bool noCheckMultiplyOut, bool multiplyIt, string nextOper)
+        public CompoundExprOper(string inStr, ProblemInfo pInfo, bool noMultiply = false, bool divideIt = false, bool forceToSingle = false, bool noReduce = false, bool dontFactor = false, bool noReorder = false, bool noExpand = false, bool noDoubleTriple = false, bool noMinimize = false, bool noCheckMultiplyOut = false, bool multiplyIt = false, string nextOper = "")
         {
             cExprTxt = new CompoundExprStr(inStr);
             _noMultiply = noMultiply;

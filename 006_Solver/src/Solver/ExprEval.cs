@@ -8,6 +8,15 @@ namespace Solver
    public class ExprEval
    {
       /// <summary>
+      /// Operator precedence levels in descending order; EvaluateExpression splits on the top-level
+      /// operator with the lowest level.
+      /// </summary>
+      public enum Precedence : int
+      {
+         None = 11, Unary = 10, Power = 9, Times = 8, Div = 7, IntDiv = 6, Modulus = 5, Plus = 4
+      }
+
+      /// <summary>
       /// Pairs bars by order of appearance: odd bars open "abs(", even bars close it. Example:
       /// "|x|+|y|" becomes "abs(x)+abs(y)". Nested bars are not told apart from adjacent ones.
       /// </summary>
@@ -115,7 +124,7 @@ namespace Solver
          string lExpr = null;
          string rExpr = null;
          int opIndex = 0;
-         int precedence = 0;
+         Precedence precedence = 0;
          string parsedExpression = expression;
          len = parsedExpression.Length;
          if ((len == 0))

@@ -6,6 +6,10 @@ namespace Solver
 {
 	internal partial class FunctionStr : Equations.EquationStr
 	{
+		public FunctionStr(string initStr) : base(initStr)
+		{
+		}
+
 		/// <summary>
 		/// Function name from the left side when it has parentheses: with exactly two factors the
 		/// name is the inside of the first one, otherwise it is the front term. With no parentheses

@@ -41,7 +41,7 @@ namespace Solver2
         internal bool Error
         {
             get { return Status == StatusEnum.Error; }
-            set { Status = value ? StatusEnum.Error : StatusEnum.NoError; }
+            set { Status = value ? StatusEnum.Error : StatusEnum.Defined; }
         }
 
         internal Node StepParent
@@ -83,7 +83,7 @@ namespace Solver2
         /// Links this result directly to stepParent, hiding any intermediate steps between them,
         /// and optionally sets its explanation.
         /// </summary>
-        internal Node SkipIntermediateSteps(Node stepParent, Explanation explanation = null, DifficultyMap difficulty = null)
+        internal Node SkipIntermediateSteps(Node stepParent = null, Explanation explanation = null, DifficultyMap difficulty = null)
         {
             var node = this;
             // A node passed as its own step parent keeps its current chain, which prevents a
@@ -100,10 +100,8 @@ namespace Solver2
             if (explanation != null)
                 node.Explanation = explanation;
 
-            // The difficulty is written to this node, not to node, so when a clone was made the
-            // clone keeps its default difficulty.
             if (difficulty != null)
-                Difficulty = difficulty;
+                node.Difficulty = difficulty;
 
             return node;
         }
@@ -384,6 +382,16 @@ namespace Solver2
             return new Solver2.Factors.RationalNumber(d, 0, false);
         }
 
+        public static Node operator *(Node left, Node right)
+        {
+            return new Operators.BinaryOperators.Multiplication(left, right);
+        }
+
+        public static Node operator +(Node left, Node right)
+        {
+            return new Operators.BinaryOperators.Addition(left, right);
+        }
+
         internal Operators.BinaryOperators.Multiplication InsertMultiplicationLeftIdentity()
         {
             return new Operators.BinaryOperators.Multiplication(Operators.BinaryOperators.Multiplication.LeftIdentity,
@@ -528,14 +536,16 @@ namespace Solver2
         /// onlyType stops descent at the first node not of type T, so only a connected region from
         /// the root is visited.
         /// </summary>
-        internal IEnumerable<T> Enumerate<T>(bool postOrder = true, bool onlyType = false) where T : Node
+        internal IEnumerable<T> Enumerate<T>(bool postOrder = true, bool onlyType = false, bool includeLimitParts = true) where T : Node
         {
             if (onlyType && !(this is T))
                 yield break;
             if (!postOrder && this is T)
                 yield return (T)this;
-            foreach (var child in Children().SelectMany(x => x.Enumerate<T>(postOrder, onlyType)))
-                yield return child;
+            // Without includeLimitParts a nested limit is visited but not the parts inside it.
+            if (includeLimitParts || !(this is Solver.Solver2.Operators.UnaryOperators.Limit))
+                foreach (var child in Children().SelectMany(x => x.Enumerate<T>(postOrder, onlyType, includeLimitParts)))
+                    yield return child;
             if (postOrder && this is T)
                 yield return (T)this;
         }
@@ -557,6 +567,11 @@ namespace Solver2
         internal bool Any<T>(TypeToBool<T> func = null) where T : Node
         {
             return func == null ? Enumerate<T>().Any() : Enumerate<T>().Any(x => func(x));
+        }
+
+        internal bool Any(TypeToBool<Node> func)
+        {
+            return Any<Node>(func);
         }
 
         internal bool All<T>(TypeToBool<T> func) where T : Node

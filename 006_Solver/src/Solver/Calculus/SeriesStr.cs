@@ -41,7 +41,7 @@ namespace Solver.Calculus
         /// <summary>The term of the sum for var = value, with its sign, ready to append to an expansion.</summary>
         public string evaluate(string value)
         {
-            return "+(" + poly.Substitute(Var, "(" + value + ")", false) + ")";
+            return "+(" + poly.Substitute(Var, value, false) + ")";
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Solver.Core
         /// </summary>
         /// <param name="i"></param>
         /// <returns></returns>
-        public string getVar(int i)
+        public string getVar(int i = 0)
         {
             // This local variable hides the cached field of the same name, but varList() still
             // fills and returns that field.
@@ -119,7 +119,7 @@ namespace Solver.Core
         /// </summary>
         /// <param name="i"></param>
         /// <returns></returns>
-        public string getVarNoConstants(int i)
+        public string getVarNoConstants(int i = 0)
         {
             if (i <= VarListNoConstantsA().Count - 1)
             {
@@ -2274,7 +2274,7 @@ namespace Solver.Core
         /// <param name="colorMark"></param>
         /// <returns></returns>
         /// <remarks></remarks>
-        public string Substitute(string var, string value, bool colorMark)
+        public string Substitute(string var, string value, bool colorMark = false)
         {
             string _retVal = "";
             string _tempStr = "";

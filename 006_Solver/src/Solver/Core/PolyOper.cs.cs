@@ -101,7 +101,7 @@ namespace Solver.Core {
             CheckStackTrace(300);
         }
 
-        public PolyOper(string initStr, ProblemInfo pInfo, bool dontMultiply, bool forceToSingle, bool noRational, bool orig, bool divideIt, bool noArrange, bool dontFactor, bool noExpand, bool noDoubleTriple, bool noMinimize, bool forceArrange, bool noSinCos, bool multiplyOut) {
+        public PolyOper(string initStr, ProblemInfo pInfo, bool dontMultiply, bool forceToSingle, bool noRational = false, bool orig = false, bool divideIt = false, bool noArrange = false, bool dontFactor = false, bool noExpand = false, bool noDoubleTriple = false, bool noMinimize = false, bool forceArrange = false, bool noSinCos = false, bool multiplyOut = false) {
             FactorCloseParenType = ")";
             FactorOpenParenType = "(";
             _cPolyTxt = new CompoundPolyStr(cleanStr(initStr));

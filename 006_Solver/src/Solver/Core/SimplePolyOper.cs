@@ -66,9 +66,9 @@ namespace Solver.Core
             probInfo = pInfo;
         }
 
-        public SimplePolyOper(string initStr, ProblemInfo pInfo, bool forceToSingle, bool orig, bool divideIt,
-            bool noImag, bool noReduce, bool forceArrange, bool dontFactor, bool noRational, bool makeDecimal,
-            bool noSimpOnFactor, bool noExpand, bool inFraction)
+        public SimplePolyOper(string initStr, ProblemInfo pInfo, bool forceToSingle, bool orig = false, bool divideIt = false,
+            bool noImag = false, bool noReduce = false, bool forceArrange = false, bool dontFactor = false, bool noRational = false, bool makeDecimal = false,
+            bool noSimpOnFactor = false, bool noExpand = false, bool inFraction = false)
         {
             cPolyTxt = new PolyStr(initStr);
             noTerms = false;

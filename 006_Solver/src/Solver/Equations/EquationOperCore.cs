@@ -224,7 +224,7 @@ namespace Solver.Equations
         /// The main entry point. It records the original equation so that domain checks and
         /// solution validation can run against it after CEqTxt has been rewritten.
         /// </summary>
-        public StepHolder Solve(bool dontMultiply, bool divideIt, bool noValidate, bool start, bool simplifyBeforeChecks, bool convDecimal)
+        public StepHolder Solve(bool dontMultiply, bool divideIt, bool noValidate, bool start, bool simplifyBeforeChecks, bool convDecimal = false)
         {
 
 

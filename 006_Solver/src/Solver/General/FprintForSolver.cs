@@ -123,12 +123,18 @@ namespace Solver.General
             return s[i] == '<' && i + 2 < s.Length && s[i + 2] == '>' && char.IsLetter(s[i + 1]);
         }
 
-        /// <summary>A top-level sign, relation or separator ends a term; a sign right after an operator does not.</summary>
+        /// <summary>A top-level sign, relation or separator ends a term; a sign right after an operator or an opening tag does not.</summary>
         private static bool isTermBreak(string s, int i)
         {
             char c = s[i];
             if (c == '+' || c == '-')
-                return i > 0 && "*/^(=<>$,:".IndexOf(s[i - 1]) < 0 && !(s[i - 1] == '>' && i > 2 && s[i - 3] == '<');
+            {
+                // After a closing tag such as "<e>" a sign starts a new term; after an opening tag
+                // or an operator it is the sign of what follows.
+                if (i > 2 && isTag(s, i - 3))
+                    return char.IsLower(s[i - 2]);
+                return i > 0 && "*/^(=<>$,:".IndexOf(s[i - 1]) < 0;
+            }
             return "=<>$,:;".IndexOf(c) >= 0;
         }
 
