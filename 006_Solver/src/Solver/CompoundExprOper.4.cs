@@ -1042,7 +1042,7 @@ namespace Solver
         /// </summary>
         private StepHolder multiplyPolyValue()
         {
-			ExprStr numerator = cExprTxt.numerator;
+			var numerator = cExprTxt.numerator;
 
             StepHolder rSteps = new StepHolder();
             StepHolder sh = new StepHolder();

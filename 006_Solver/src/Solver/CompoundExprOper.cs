@@ -21,7 +21,7 @@ namespace Solver
         private readonly bool _multiplyIt;
         private readonly string _nextOper;
 
-        public CompoundExprOper(string inStr, ProblemInfo pInfo, bool noMultiply = false, bool divideIt = false, bool forceToSingle = false, bool noReduce = false, bool dontFactor = false, bool noReorder = false, bool noExpand = false, bool noDoubleTriple = false, bool noMinimize = false, bool noCheckMultiplyOut = false, bool multiplyIt = false, string nextOper = "")
+        public CompoundExprOper(string inStr, ProblemInfo pInfo, bool noMultiply = false, bool divideIt = false, bool forceToSingle = false, bool noReduce = false, bool dontFactor = false, bool noReorder = false, bool noExpand = false, bool noDoubleTriple = false, bool noMinimize = false, bool noCheckMultiplyOut = false, bool multiplyOut = false, string nextOper = "")
         {
             cExprTxt = new CompoundExprStr(inStr);
             _noMultiply = noMultiply;
@@ -33,7 +33,7 @@ namespace Solver
             _noDoubleTriple = noDoubleTriple;
             probInfo = pInfo;
             _noMinimize = noMinimize;
-            _multiplyIt = multiplyIt;
+            _multiplyIt = multiplyOut;
             _nextOper = nextOper;
         }
 

@@ -29,7 +29,7 @@ namespace Solver
             //To work with the partial pressures and percentages we want,
             //we will make a new equation string array
             EquationSystemStr problemStr = new EquationSystemStr(_str.Replace(" of ", " "));
-            List<EquationStr> eqStrList = problemStr.getAllEq(); 
+            IList<EquationStr> eqStrList = problemStr.getAllEq(); 
 
             //find percentages and save them in the percentages hashtable
             foreach (EquationStr str2 in eqStrList)

@@ -93,7 +93,7 @@ namespace Solver
         public StepHolder FindDomainAndRange()
         {
             var h = new StepHolder();
-            h.merge(Domain());
+            h.merge(Domain(false));
             // "<N>" marks a line break in a result. It is flattened to a comma so the domain fits
             // on one explanation line, and "<n>" markers are dropped.
             var Dom = h.last.Replace("<N>", ", ").Replace("<n>", "");

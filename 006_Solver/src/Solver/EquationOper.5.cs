@@ -122,7 +122,7 @@ namespace Solver
                                 var startPoints = new Collection<PointStr>();
 
                                 var b = new EquationSystemStr(tender.last);
-                                EquationStr[] equationStrs = b.getAllEq();
+                                var equationStrs = b.getAllEq();
                                 foreach(EquationStr equationStr in equationStrs)
                                 {
                                     var rhs = equationStr.RightSide.str;

@@ -14,7 +14,7 @@ namespace Solver
             // Only solve for y first when the equation isn't already complete in y and more than
             // one distinct variable appears; with exactly one variable, that side is used as the
             // function directly.
-            if (!CEqTxt.equationComplete(Var) && CEqTxt.variableNoConstantsCount != 1)
+            if (!CEqTxt.get_equationComplete(Var) && CEqTxt.variableNoConstantsCount != 1)
                 answer.merge(Solve());
             string inEq;
             // An empty last step means Solve produced nothing, so the function comes from the

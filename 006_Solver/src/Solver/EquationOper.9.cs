@@ -170,7 +170,7 @@ namespace Solver {
                         int j = 0;
                         // Terms joined by "*" are divided as one product. i is advanced past them
                         // so that they are not divided again.
-                        while (CEqTxt.RightSide.get_nextOper(CExpr.id + j) == "*") {
+                        while (CEqTxt.RightSide.get_nextOper(CEqTxt.RightSide.getExprAll(CExpr.id + j)) == "*") {
                             j += 1;
                             i = i + 1;
                             tempExpr = tempExpr + CEqTxt.RightSide.getExprAll(CExpr.id + j);

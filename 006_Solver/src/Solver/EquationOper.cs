@@ -26,9 +26,9 @@ namespace Solver
 
         readonly ArrayList horizAsymp = new ArrayList();
 
-        public EquationOper(string eqToSolve, ProblemInfo pInfo, string varToSolveFor, bool isolateOnly, bool noTrigPeriod, bool multiplicity, bool noMinimizeTrig, bool onlyOneTrig, bool noRational) : base(eqToSolve, pInfo, varToSolveFor, isolateOnly, noTrigPeriod, multiplicity, noMinimizeTrig, onlyOneTrig, noRational) { }
+        public EquationOper(string eqToSolve, ProblemInfo pInfo, string varToSolveFor, bool isolateOnly, bool noTrigPeriod, bool multiplicity = false, bool noMinimizeTrig = false, bool onlyOneTrig = false, bool noRational = false) : base(eqToSolve, pInfo, varToSolveFor, isolateOnly, noTrigPeriod, multiplicity, noMinimizeTrig, onlyOneTrig, noRational) { }
 
-        public EquationOper(string eqToSolve, ProblemInfo pInfo, string varToSolveFor)
+        public EquationOper(string eqToSolve, ProblemInfo pInfo, string varToSolveFor = "")
             : base(eqToSolve, pInfo, varToSolveFor) { }
 
         public EquationOper(string eqToSolve, ProblemInfo pInfo, string varToSolveFor, string origEq)

@@ -281,6 +281,7 @@ namespace Solver
             }
 
         }
+        public EquationStr this[int i] => get_equation(i);
         public void set_equation(int i, EquationStr Value)
         {
             // The id must match the slot, or the remaining/preceding helpers will place the

@@ -343,10 +343,10 @@ namespace Solver
                if (cExprTxt.hasTrig && (cExprTxtc.numerator.hasTrigFactor() || cExprTxtc.denominator.hasTrigFactor()))
                {
                   return new Solver.Trigonometry.TrigExprOper(cExprTxt.str, probInfo,
-                                                              noDistribute: false,
-                                                              forceCompound: false,
+                                                              lastTerm: false,
+                                                              noSinCos: false,
                                                               noDoubleTriple: _noDoubleTriple,
-                                                              addToPrevious: false);
+                                                              noMinimize: false);
                }
                if (lVar.Contains("|"))
                {

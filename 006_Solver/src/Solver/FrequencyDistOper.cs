@@ -98,7 +98,7 @@ namespace Solver
                 txt3NotSimplified += txt5 + ",";
 
                 //use simplifier to simplify the midpoint
-                ExprStr result0 = new Core.PolyOper(txt5, probInfo).simplify(false);
+                ExprStr result0 = new Core.PolyOper(txt5, probInfo).simplify(false).toExprStr();
                 txt3 += result0.toDecimal() + ",";
             }
 

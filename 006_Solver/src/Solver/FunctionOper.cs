@@ -3368,7 +3368,7 @@ namespace Solver
             retStr.merge(newOut1);
 
             StepHolder newOut2 = new StepHolder();
-            newOut2.merge(new LinearEquationOper(newEq1Out, probInfo, "y", newEq1Out).FindSlopeYIntercept("" , true , true ));
+            newOut2.merge(new LinearEquationOper(newEq1Out, probInfo, "y", newEq1Out).FindSlopeYIntercept("" , true , true , false, ""));
             newOut2.CreateMoreSteps("The slope for #" + newEq1Out +"# is #" + newOut2.last + "#.");
             string holdSlope = newOut2.last;
             retStr.merge(newOut2);
@@ -3446,8 +3446,8 @@ namespace Solver
         else if(funcDegValue == 1 && eqDegValue <= 1)
         {
             string slopeA = new EquationStr(new LinearEquationOper("y=" + new EquationStr(funcTxt).RightSide.str, probInfo, "y", funcTxt).
-                FindSlopeYIntercept("",true,true).last).RightSide.replaceFrontPlus();
-            string slopeB = new EquationStr(new LinearEquationOper(eqTxt, probInfo, "y", eqTxt).FindSlopeYIntercept("" , true , true).last).RightSide.replaceFrontPlus();
+                FindSlopeYIntercept("",true,true,false,"").last).RightSide.replaceFrontPlus();
+            string slopeB = new EquationStr(new LinearEquationOper(eqTxt, probInfo, "y", eqTxt).FindSlopeYIntercept("" , true , true, false, "").last).RightSide.replaceFrontPlus();
 
             // Two lines are parallel only when their slope texts match exactly.
             if(slopeA == slopeB)

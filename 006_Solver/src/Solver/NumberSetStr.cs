@@ -37,14 +37,24 @@ namespace Solver
             return str;
         }
 
-        /// <summary>The set with its elements in increasing order; elements that are not plain numbers keep their order, last.</summary>
+        /// <summary>
+        /// The set with its elements in increasing order, infinity and minus infinity at the ends;
+        /// elements holding variables keep their order, last.
+        /// </summary>
         public string strSorted
         {
             get
             {
-                IEnumerable<ExprStr> sorted = list.OrderBy(e => e.hasVariable() ? 1 : 0).ThenBy(e => e.hasVariable() ? 0 : e.toDecimal());
+                IEnumerable<ExprStr> sorted = list.OrderBy(e => e.hasVariable() ? 1 : 0).ThenBy(sortValue);
                 return "<Z>SET," + string.Join(",", sorted.Select(e => e.replaceFrontPlus())) + "<z>";
             }
+        }
+
+        private static double sortValue(ExprStr e)
+        {
+            if (e.hasInfinity)
+                return e.str.TrimStart('+').StartsWith("-") ? double.NegativeInfinity : double.PositiveInfinity;
+            return e.hasVariable() ? 0 : e.toDecimal();
         }
 
         /// <summary>

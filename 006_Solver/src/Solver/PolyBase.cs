@@ -266,7 +266,7 @@ namespace Solver {
         /// the degree in var alone. The search uses maxDeg 9, threshold 1e-5 and 6 consecutive
         /// confirmations.
         /// </summary>
-        public int FindDegreeLagrange(string var, int killDeg) {
+        public int FindDegreeLagrange(string var, int killDeg = 10) {
             if (hasVarInRadical() || HasVarInTrig() || hasLogOrLn || hasVarInExp() || this.str.Contains("MIXED")
                || this.str.Contains("!"))
                 return -1;

@@ -55,11 +55,13 @@ namespace Solver
         }
 
         /// <summary>
-        /// The editor's MathML as an Explanation; its ToSolverFormat() is the solver's input.
+        /// The editor's MathML (math elements inside a div, between text) as an Explanation; its
+        /// ToSolverFormat() is the solver's input. A bare math element is read as the div's only
+        /// child.
         /// </summary>
         public static Explanation MathMLtoExplanation(string mathML)
         {
-            return MathMLParser.Parse(mathML);
+            return MathMLParser.Parse(mathML.TrimStart().StartsWith("<math") ? "<div>" + mathML + "</div>" : mathML);
         }
 
         /// <summary>
@@ -113,13 +115,13 @@ namespace Solver
             {
                 throw new ArgumentException("empty problem");
             }
+            string var = FindVariable(prob);
+            // The Opers compare the catalogue's text, so the app's (maybe translated) topic text
+            // is not put in its place; only the variable is filled in, as in the topic list.
             var subject = new Subject(_topicId);
-            if (_topicText != "")
-            {
-                subject.userScreen = _topicText;
-            }
+            subject.userScreen = subject.userScreen.Replace("@VAR", var);
             var pInfo = new ProblemInfo { subject = subject, pName = ProductName.ResetProdID(":" + _subject) };
-            return SolveMethod(subject.solveMethod, prob, pInfo, FindVariable(prob));
+            return SolveMethod(subject.solveMethod, prob, pInfo, var);
         }
 
         /// <summary>
@@ -249,6 +251,10 @@ namespace Solver
                 case "implicit": return new EquationOper(prob, pInfo, var, prob).ImplicitDiff(Regex.Replace(_topicText, "^Find ", ""));
                 case "dydx_equal_zero": return new EquationOper(prob, pInfo, var, prob).dydxIsZero();
                 case "find_complex_solutions": return new EquationOper(prob, pInfo, var, prob).SolveAllComplex();
+                case "equation_zero": return new EquationOper(prob, pInfo, var, prob).Zeros();
+                case "proof_bounds":
+                    var bounded = new EquationIntervalStr(prob);
+                    return new EquationOper(bounded.Equation.str, pInfo, var, bounded.Equation.str).ProveUpperAndLowerBound(new ExprStr(bounded.Interval.leftBound), new ExprStr(bounded.Interval.rightBound));
                 case "find_the_eq_given_the_roots": return new EquationOper(prob, pInfo, var, prob).FindTheEqGivenTheRoots();
                 case "coeff_of_determination": return new EquationOper(prob, pInfo, var, prob).coefficientOfDetermination();
                 case "eq_find_the_tangent_line_at_the_given_point_using_the_limit_definition": return new EquationOper(prob, pInfo, var, prob).FindTanUsingLimitDef();
@@ -382,6 +388,17 @@ namespace Solver
                 case "find_tangent_line_parallel_to_a_line": return new FunctionOper(prob, pInfo).findParallelTanLine();
                 case "list_solutions_linear":
                 case "func_list_solutions_linear": return new FunctionOper(prob, pInfo).listSolutionsLinear();
+                case "func_avg_value":
+                case "eq_avg_value": return OverInterval(prob, pInfo, (f, low, high, interval) => f.average(low, high));
+                case "func_derivative_avg_value":
+                case "eq_derivative_avg_value": return OverInterval(prob, pInfo, (f, low, high, interval) => f.derivativeAverageValue(low, high));
+                case "func_mean_value_theorem":
+                case "eq_mean_value_theorem": return OverInterval(prob, pInfo, (f, low, high, interval) => f.meanValueTheorem(low, high));
+                case "func_absExtremaOnInterval": return OverInterval(prob, pInfo, (f, low, high, interval) => f.absoluteExtremaOnInterval(low, high));
+                case "func_check_if_continuous_over_an_interval":
+                case "eq_check_if_continuous_over_an_interval": return OverInterval(prob, pInfo, (f, low, high, interval) => f.CheckContinuousOverAnInterval(interval.str, interval.leftBound, interval.rightBound));
+                case "func_check_if_differentiable_over_an_interval":
+                case "eq_check_if_differentiable_over_an_interval": return OverInterval(prob, pInfo, (f, low, high, interval) => f.checkDifferentiableOverAnInterval(interval.str, interval.leftBound, interval.rightBound));
                 case "eval_function": return new FunctionAndEquationOper(prob, pInfo).Evaluate();
                 case "dq_evaluate": return new FunctionAndEquationOper(prob, pInfo).DifferenceQuotientEval();
                 case "derivative_at_val":
@@ -456,6 +473,7 @@ namespace Solver
                 case "find_circle_eq_given_the_end_points_of_the_diameter": return new LineSegmentOper(prob, pInfo).FindCircleEqGivenDiameterEndPoints();
                 case "position_vector": return new LineSegmentOper(prob, pInfo).position_vector();
                 case "find_angle_between_the_vectors": return new LineSegmentOper(prob, pInfo).FindAngleBetweenTheVectors();
+                case "point_quad": return new PointOper(prob, pInfo).FindQuadrant();
                 case "point_to_rect": return new PointOper(prob, pInfo).ConvertToRect();
                 case "point_to_polar": return new PointOper(prob, pInfo).ConvertToPolar();
                 case "point_yint": return new PointOper(prob, pInfo).PointYintEquation();
@@ -612,6 +630,8 @@ namespace Solver
                 case "normal_zscore": return new NormalDist(prob, pInfo).zScore();
                 case "prob_z_nonstd": return new NormalDist(prob, pInfo).zscoreNonstd();
                 case "prob_norm_dist": return new NormalDist(prob, pInfo).findArea();
+                case "find_zscore": return new NormalDist(prob, pInfo).findZscore(float.Parse(prob, CultureInfo.InvariantCulture));
+                case "prob_zscore": return new NormalDist(prob, pInfo).probZscore(prob);
                 case "margin_of_error": return new NormalDist(prob, pInfo).marginOfError();
                 case "max_error_estimate": return new NormalDist(prob, pInfo).maximumError();
                 case "confidence_level": return new NormalDist(prob, pInfo).confidenceLevel();
@@ -694,22 +714,38 @@ namespace Solver
                 case "word_prob_template": return new WordProblems(prob, pInfo).solve();
             }
             Match conversion = Regex.Match(method, "^([a-z]+)_to_([a-z]+)$");
-            if (conversion.Success)
+            StepHolder converted = conversion.Success ? ConvertUnits(prob, conversion.Groups[1].Value, conversion.Groups[2].Value) : null;
+            if (converted != null)
             {
-                return ConvertUnits(prob, conversion.Groups[1].Value, conversion.Groups[2].Value);
+                return converted;
             }
             throw new NotSupportedException("This topic can't be solved yet.");
         }
 
         /// <summary>
+        /// Topics on a function over an interval ("f(x)=x^2^,[0,2]"): the function's Oper and the
+        /// interval's bounds.
+        /// </summary>
+        private static StepHolder OverInterval(string prob, ProblemInfo pInfo, Func<FunctionOper, ExprStr, ExprStr, IntervalStr, StepHolder> operation)
+        {
+            var parts = new EquationIntervalStr(prob);
+            return operation(new FunctionOper(parts.Equation.str, pInfo), new ExprStr(parts.Interval.leftBound), new ExprStr(parts.Interval.rightBound), parts.Interval);
+        }
+
+        /// <summary>
         /// Unit topics such as "ft_to_in": the number of the problem in the first unit, converted
-        /// along the engine's conversion table to the second.
+        /// along the engine's conversion table to the second; null when the table has no such
+        /// units.
         /// </summary>
         private static StepHolder ConvertUnits(string prob, string from, string to)
         {
             var types = global::Solver.Solver2.Factors.UnitConversion.Conversions.Select(c => c.From).ToList();
-            var fromType = types.First(t => t.ToString() == from || t.ToString() == from + "s");
-            var toType = types.First(t => t.ToString() == to || t.ToString() == to + "s");
+            var fromType = types.FirstOrDefault(t => t.ToString() == from || t.ToString() == from + "s");
+            var toType = types.FirstOrDefault(t => t.ToString() == to || t.ToString() == to + "s");
+            if (fromType == null || toType == null)
+            {
+                return null;
+            }
             var number = global::Solver2.Parser.SolverParser.MakeNode(Regex.Match(prob, @"[-+]?[0-9]*\.?[0-9]+").Value);
             var numUnit = new global::Solver2.Operators.BinaryOperators.Multiplication(number, new global::Solver.Solver2.Factors.Unit(fromType));
             return global::Solver.Solver2.Factors.Unit.GetConversionSteps(numUnit, new global::Solver.Solver2.Factors.Unit(toType));

@@ -806,7 +806,7 @@ namespace Solver
                     }
                 }
             }
-            List<string> variables = term.varList();
+            var variables = term.varList();
             for (int j = 0; j < variables.Count; j++)
             {
                 string variable = variables[j];
@@ -3276,7 +3276,7 @@ namespace Solver
                 {
                     // uint.Parse will throw if the denominator text is not a plain unsigned
                     // integer.
-                    MixedNumber mixedNumber = new MixedNumber(whole, remainder, uint.Parse(this.cExprTxt.denominator.str), null, null);
+                    global::Solver2.Factors.MixedNumber mixedNumber = new global::Solver2.Factors.MixedNumber(whole, remainder, uint.Parse(this.cExprTxt.denominator.str), null, null);
                     if (isNegative)
                     {
                         node = mixedNumber.Negate();

@@ -269,7 +269,7 @@ namespace Solver
         // subtracted from the positive part, so -A+B is written as tan(B)-tan(A).
         if (firstExpr.isNegative ^ molder.isNegative)
         {
-          process = new Solver.Solver2.Explanations.Explanation("Use the difference formula for tangent to simplify the expression. The formula states that {0}.", new Solver.Solver2.Operators.BinaryOperators.Equality(new Tan(new Addition(A, B.Negate(), true), unknown: false), new Fraction(new Addition(new Tan(A, unknown: false), new Tan(B, unknown: false).Negate(), true, false), new Addition(RationalNumber.One, new Multiplication(new Tan(A, unknown: false), new Tan(B, unknown: false), true, true), true))));
+          process = new Solver.Solver2.Explanations.Explanation("Use the difference formula for tangent to simplify the expression. The formula states that {0}.", new Solver.Solver2.Operators.BinaryOperators.Equality(new Tan(new Addition(A, B.Negate(), true), useRadians: false), new Fraction(new Addition(new Tan(A, useRadians: false), new Tan(B, useRadians: false).Negate(), true, false), new Addition(RationalNumber.One, new Multiplication(new Tan(A, useRadians: false), new Tan(B, useRadians: false), true, true), true))));
 
           if (molder.isNegative)
           {
@@ -292,7 +292,7 @@ namespace Solver
         {
           a = "@tan(" + firstExpr.str + ")&";
           b = "@tan(" + molder.str + ")&";
-          process = new Solver.Solver2.Explanations.Explanation("Use the sum formula for tangent to simplify the expression. The formula states that {0}.", new Solver.Solver2.Operators.BinaryOperators.Equality(new Tan(new Addition(A, B, true), unknown: false), new Fraction(new Addition(new Tan(A, unknown: false), new Tan(B, unknown: false), true), new Addition(RationalNumber.One, new Multiplication(new Tan(A, unknown: false), new Tan(B, unknown: false), true, true).Negate(), true))));
+          process = new Solver.Solver2.Explanations.Explanation("Use the sum formula for tangent to simplify the expression. The formula states that {0}.", new Solver.Solver2.Operators.BinaryOperators.Equality(new Tan(new Addition(A, B, true), useRadians: false), new Fraction(new Addition(new Tan(A, useRadians: false), new Tan(B, useRadians: false), true), new Addition(RationalNumber.One, new Multiplication(new Tan(A, useRadians: false), new Tan(B, useRadians: false), true, true).Negate(), true))));
 
           newPoly = "(@tan(" + firstExpr.str + ")&+@tan(" + molder.abs() + ")&)/(1-@tan(" + firstExpr.str + ")&@tan(" + molder.abs() + ")&)";
           retSteps.Add(new ProbStep { process, new Solver.Solver2.Explanations.Explanation("{0}", newPoly) });

@@ -26,7 +26,7 @@ namespace Solver
             probInfo = pInfo;
         }
 		
-		public TrigPolyOper(string inStr, ProblemInfo pInfo, bool orig, bool noSinCos, bool noDoubleTriple, bool divideIt, bool noMinimize, bool convertToSincCosOnly)
+		public TrigPolyOper(string inStr, ProblemInfo pInfo, bool orig, bool noSinCos = false, bool noDoubleTriple = false, bool divideIt = false, bool noMinimize = false, bool convertToSincCosOnly = false)
         {
             cTrigTxt = new TrigPolyStr(inStr);
             probInfo = pInfo;

@@ -36,7 +36,7 @@ namespace Solver2
                     // so the ordering compares finished forms.
                     addition = (Addition)addition.Apply(node, x => x.GetCanonicalForm());
                 }
-                return addition.SortBy(CanonicalFormTerms.Comparer());
+                return addition.SortBy<Addition>(CanonicalFormTerms.Comparer());
             }
 
             Multiplication multiplication = this as Multiplication;
@@ -46,7 +46,7 @@ namespace Solver2
                 {
                     multiplication = (Multiplication)multiplication.Apply(node, x => x.GetCanonicalForm());
                 }
-                return multiplication.SortBy(FactorsInTermCanonical.Comparer());
+                return multiplication.SortBy<Multiplication>(FactorsInTermCanonical.Comparer());
             }
 
             RationalNumber rationalNumber = this as RationalNumber;

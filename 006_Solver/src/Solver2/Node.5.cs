@@ -91,7 +91,7 @@ namespace Solver2 {
                     return originalReference;
                 case 7:
                     //Factor
-                    a = a.ApplyCompletely<Addition>(x => x.Factor());
+                    a = a.ApplyCompletely<Addition>(x => x.FindFactoredForm());
                     return a.MakeMoreDetail(originalReference, new Explanation("Factor."), DifficultyMap.Factor);
                 case 8:
                     //Simplify complex fraction

@@ -35,7 +35,7 @@ namespace Solver.Calculus
         public StepHolder Identify()
         {
             var st = new StepHolder();
-            var sr = new StepReplacer(false, polarMode: true);
+            var sr = new StepReplacer(false, useLowerCase: true);
             string replaced;
             // "r^+2^" is replaced by the single variable n, so the solver isolates r squared. The
             // result is then written back as r squared.

@@ -23,8 +23,8 @@ namespace Solver.Calculus
             lower = bound.Length > 1 ? bound[1] : "";
             upper = parts[2];
             string body = parts[3];
-            if (body.EndsWith("<a>"))
-                body = body.Substring(0, body.Length - 3);
+            if (body.IndexOf("<a>") >= 0)
+                body = body.Substring(0, body.IndexOf("<a>"));
             poly = new CompoundPolyStr(body);
         }
 

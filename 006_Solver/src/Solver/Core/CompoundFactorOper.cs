@@ -18,7 +18,7 @@ namespace Solver.Core
         bool _forceDiffOfSquares;
 
 
-        public CompoundFactorOper(string initStr, ProblemInfo pInfo, bool inFraction)
+        public CompoundFactorOper(string initStr, ProblemInfo pInfo, bool inFraction = false)
         {
             _cFactTxt = new CompoundFactorStr(initStr);
             _inFraction = inFraction;
@@ -1670,7 +1670,7 @@ namespace Solver.Core
             //we have to do this instead of just replacing the exponent because it might contain factors like ln( )sinx)^n.  so we replace them as expressions
             //if we get the error 'you can't have a power on a power' then it's not being replaced properly in the step replacer
 
-            tempExprStr = specReplacer.replaceOutFactor(new CompoundFactorStr(fact.str)) + "^" + power.str + "^";
+            tempExprStr = specReplacer.replaceOutFactor(new CompoundFactorStr(fact.str), false) + "^" + power.str + "^";
             tempStep = new PolyOper("(" + tempExprStr + ")", _probInfo).simplify(false);
 
             foreach (string s in specReplacer.used)

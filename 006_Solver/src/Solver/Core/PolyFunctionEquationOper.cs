@@ -383,7 +383,7 @@ namespace Solver.Core
             }
             else if (isFunction)
             {
-                sh.merge(new FunctionOper(probIn, probInfo).FindCriticalPoints());
+                sh.merge(new FunctionOper(probIn, probInfo).FindCriticalPoints(false, false));
             }
             else if (isEquation)
             {

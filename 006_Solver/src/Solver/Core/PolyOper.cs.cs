@@ -616,7 +616,7 @@ namespace Solver.Core {
             return tempHolder;
         }
 
-        public StepHolder findDegree(string var) {
+        public StepHolder findDegree(string var = "") {
             return findDegree("", false);
         }
         public StepHolder findDegree(string var, bool maxNumberOfRoots) {
@@ -731,12 +731,12 @@ namespace Solver.Core {
             return tempHolder;
         }
 
-        public StepHolder FindDerivativeUsingLimitDefinition(string var) {
+        public StepHolder FindDerivativeUsingLimitDefinition(string var = "") {
             PolyStr ps = new PolyStr(_cPolyTxt.str);
             // For input of the form f(x)=..., only the right side is kept.
             if (_cPolyTxt.str.Contains("=")) {
-                string[] temp = _cPolyTxt.str.Split('=');
-                _cPolyTxt = new CompoundPolyStr(temp[1]);
+                string[] sides = _cPolyTxt.str.Split('=');
+                _cPolyTxt = new CompoundPolyStr(sides[1]);
             }
             if (var == "") {
                 var = new FunctionStr(_cPolyTxt.str).RightSide.getVarNoConstants(0);

@@ -841,7 +841,7 @@ namespace Solver.Core
         {
             string gcf = "";
             string v = "";
-            System.Collections.ArrayList vList = expr2.varList();
+            var vList = expr2.varList();
             System.Collections.ArrayList vList2 = new System.Collections.ArrayList();
             // A numeric GCF is only taken for plain, non-decimal values without their own
             // exponent. Otherwise the result is the empty monomial.

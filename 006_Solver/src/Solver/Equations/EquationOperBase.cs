@@ -542,7 +542,7 @@ namespace Solver.Equations
             return Simplify(divideOut, expand);
         }
 
-        public StepHolder Simplify(bool divideOut, bool expand)
+        public StepHolder Simplify(bool divideOut = false, bool expand = false)
         {
             StepHolder st = new StepHolder();
             StepHolder stRight = new StepHolder();

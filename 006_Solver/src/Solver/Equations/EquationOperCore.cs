@@ -21,7 +21,7 @@ namespace Solver.Equations
         /// <summary>
         /// Sets the solving flags without setting OrigEquation, unlike the other constructors.
         /// </summary>
-        public EquationOperCore(string eqToSolve, ProblemInfo pInfo, string varToSolveFor, bool isolateOnly, bool noTrigPeriod, bool multiplicity, bool noMinimizeTrig, bool onlyOneTrig, bool noRational)
+        public EquationOperCore(string eqToSolve, ProblemInfo pInfo, string varToSolveFor, bool isolateOnly, bool noTrigPeriod = false, bool multiplicity = false, bool noMinimizeTrig = false, bool onlyOneTrig = false, bool noRational = false)
         {
 
 
@@ -43,7 +43,7 @@ namespace Solver.Equations
 
 
 
-        public EquationOperCore(string eqToSolve, ProblemInfo pInfo, string varToSolveFor)
+        public EquationOperCore(string eqToSolve, ProblemInfo pInfo, string varToSolveFor = "")
         {
 
 

@@ -48,7 +48,7 @@ namespace Solver.Equations
             if (Regex.IsMatch(lastStep, @"\([a-zA-Z0-9\+\-\*\/\÷\±]+\,[a-zA-Z0-9\+\-\*\/\÷\±]+\)"))
             {
                 Points.PointStr point = new Points.PointStr(lastStep); //last step is always a point
-                List<EquationStr> eqs = sys.getAllEq();
+                var eqs = sys.getAllEq();
                 foreach (EquationStr eq in eqs)
                 {
                     if (point.X.hasVariable() && eq.order == new EquationStr("x=" + point.X.str).order)
@@ -492,7 +492,7 @@ namespace Solver.Equations
         /// For function forms and "&lt;O&gt;"-marked left sides, only the right side is measured.
         /// Otherwise, L-(R) is measured.
         /// </summary>
-        public int FindDegreeLagrange(string var, int killDegree)
+        public int FindDegreeLagrange(string var, int killDegree = 10)
         {
             PolyStr poly = (this.LeftSide.str.Contains("<O>") || FunctionDeclaration.IsMatch(this.str) || FunctionDeclaration2.IsMatch(this.str) || FunctionEvaluate.IsMatch(this.str) || FunctionEvaluate2.IsMatch(this.str) || FunctionStart.IsMatch(this.str)) ? new PolyStr(this.RightSide.str) : new PolyStr(this.LeftSide.str + "-(" + RightSide.str + ")");
             return poly.FindDegreeLagrange(var, killDegree);

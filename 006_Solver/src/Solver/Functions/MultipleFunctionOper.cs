@@ -130,7 +130,7 @@ namespace Solver.Functions
         public StepHolder Inverse()
         {
             var steps = new StepHolder();
-            foreach (var funcName in _cMultiFuncTxt.inverses)
+            foreach (string funcName in _cMultiFuncTxt.inverses)
             {
                 var eq1 = new FunctionStr(_cMultiFuncTxt.getFunction(funcName));
                 var funcOper = new FunctionOper(eq1.str, _probInfo);
@@ -440,7 +440,7 @@ namespace Solver.Functions
 
             completeFunc = operation;
             //completed function, after replacing all functions to their inside value
-            foreach (var funcNames in _cMultiFuncTxt.funcNames)
+            foreach (string funcNames in _cMultiFuncTxt.funcNames)
                 completeFunc = completeFunc.Replace(funcNames.TrimStart('+'), "(" + cFuncDict[funcNames] + ")");
 
             //adding the completed function as another step
@@ -491,7 +491,7 @@ namespace Solver.Functions
 
             else
             {
-                foreach (var funcName in _cMultiFuncTxt.funcNames)
+                foreach (string funcName in _cMultiFuncTxt.funcNames)
                 {
                     if (_cMultiFuncTxt.get_operationValue(funcName).str != "")
                     {
@@ -588,7 +588,7 @@ namespace Solver.Functions
             var startFunc = "";
             var endFunc = "";
             //decide which function will keep going in, working from the end to the start
-            foreach (var funcName in _cMultiFuncTxt.fogMode())
+            foreach (string funcName in _cMultiFuncTxt.fogMode())
             {
                 //goes through each function
                 foreach (var cEq in _cMultiFuncTxt.functions.getAllEq())

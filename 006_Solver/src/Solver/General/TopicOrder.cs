@@ -35,4 +35,10 @@ namespace Solver.General
                     },
     };
     }
+
+    /// <summary>The topic names the ordering patterns map to.</summary>
+    public static class Topic
+    {
+        public const string And = nameof(And), WhoIs = nameof(WhoIs);
+    }
 }

@@ -458,15 +458,13 @@ namespace Solver2
                 root = root.ApplyCompletelyPutInMoreDetailFixNeg<Solver.Solver2.Operators.UnaryOperators.Limit>(
                     x => x.ApplyReplacementAxioms(),
                     new Explanation("Evaluate the limits by plugging in {0} for all occurrences of {1}.",
-                        varNumberPair.Item2, varNumberPair.Item1),
-                    false);
+                        varNumberPair.Item2, varNumberPair.Item1));
             }
             else
             {
                 root = root.ApplyCompletelyPutInMoreDetailFixNeg<Solver.Solver2.Operators.UnaryOperators.Limit>(
                     x => x.ApplyReplacementAxioms(),
-                    new Explanation("Evaluate the limits by plugging in the value for the variable."),
-                    false);
+                    new Explanation("Evaluate the limits by plugging in the value for the variable."));
             }
 
             #endregion
@@ -475,8 +473,7 @@ namespace Solver2
             root = root.ApplyCompletelyPutInMoreDetailWhen<Solver.Solver2.Operators.UnaryOperators.Limit>(
                 x => x.LimitConstantRuleStep(),
                 x => x.ToLimit is Infinity,
-                new Explanation("Evaluate the limits of constants."),
-                false);
+                new Explanation("Evaluate the limits of constants."));
 
             if (!ReferenceEquals(root, this))
             {

@@ -82,7 +82,7 @@ namespace Solver2
 
         internal virtual Node Negate()
         {
-            return new Multiplication(Make(-1), this);
+            return new Multiplication((Node)(-1), this);
         }
         
 
@@ -342,7 +342,7 @@ namespace Solver2
 
         internal Multiplication FactorOutNegative()
         {
-            return (Multiplication)FactorOut(Make(-1)).SetImpliedNegativeOne().SkipIntermediateSteps(this, new Explanation("Factor out negative."), DifficultyMap.FactorOut);
+            return (Multiplication)FactorOut((Node)(-1)).SetImpliedNegativeOne().SkipIntermediateSteps(this, new Explanation("Factor out negative."), DifficultyMap.FactorOut);
         }
 
 
@@ -474,7 +474,7 @@ namespace Solver2
             if (withRespectTo == null)
                 withRespectTo = new Variable("x");
             var story = new Integration(this, withRespectTo, false,
-                    expl: new Explanation("-----Begin integration-----")).Integrate();
+                    explanation: new Explanation("-----Begin integration-----")).Integrate();
             return story;
         }
 
@@ -657,8 +657,8 @@ namespace Solver2
                 withRespectTo = (Variable)Make("x");
             return
                 DoDifferentiation(
-                    new Differentiation(this, withRespectTo, functionOfWithRespectTo, intermediateSteps: true,
-                        expl: expl ?? new Explanation("-----Begin differentiation-----")), replaceFowrtWith);
+                    new Differentiation(this, withRespectTo, functionOfWithRespectTo,
+                        explanation: expl ?? new Explanation("-----Begin differentiation-----")), replaceFowrtWith);
         }
 
         internal static Node DoDifferentiation(Differentiation differentiation, Variable replaceFowrtWith = null)
@@ -738,7 +738,7 @@ namespace Solver2
             newFn = newFn.GetSortedForm(true);
             // The remaining cleanup steps are collapsed into a single "Simplify." step relative to
             // story.
-            newFn = newFn.MakeMoreDetail(story, new Explanation("Simplify."), print: true);
+            newFn = newFn.MakeMoreDetail(story, new Explanation("Simplify."));
             return newFn;
         }
         #endregion

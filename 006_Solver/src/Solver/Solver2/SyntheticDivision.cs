@@ -108,15 +108,14 @@ namespace Solver.Solver2
                 }
                 else if (power.Equals(RationalNumber.One))
                 {
-                    addends.Add(new Multiplication(coff, Wrt, implicitParentheses: true, implicitMultSign: true));
+                    addends.Add(new Multiplication(coff, Wrt, impliedOperator: true));
                     continue;
                 }
                 else
                 {
                     addends.Add(new Multiplication(coff,
                                                    new Exponentiation(Wrt, power),
-                                                   implicitParentheses: true,
-                                                   implicitMultSign: true));
+                                                   impliedOperator: true));
                 }
             }
             var remainder = GetRemainder();

@@ -612,7 +612,7 @@ namespace Solver2.Factors
 
         internal RationalNumber NegateRational()
         {
-            return new Multiplication(-1, this, impliedLeftParentheses: true).EvaluateRationals();
+            return new Multiplication(-1, this, leftChildParen: true).EvaluateRationals();
         }
 
         internal Addition RewriteAsSum(RationalNumber rightAddend)
@@ -885,7 +885,7 @@ namespace Solver2.Factors
                 // integer skips this and goes to prime factorisation.
                 if (Value % 1 != 0)
                 {
-                    var other = new Multiplication(-1, this.Negate(), impliedLeftParentheses: true);
+                    var other = new Multiplication(-1, this.Negate(), leftChildParen: true);
                     var m = other.Apply(other.LeftChild, x => x.WriteWithRationalExponent(n, so)) as Multiplication;
                     if (m != null && !m.Error)
                     {

@@ -3988,19 +3988,19 @@ namespace Solver.Equations.Systems
                 upper = CSystemTxt.get_equation(a).RightSide.str;
                 lower = CSystemTxt.get_equation(b).RightSide.str;
 
-                string addSize2 = temper.get_integralSymbol(upper) + "-" + temper.get_integralSymbol(lower);
+                string addSize2 = temper.get_integralSymbol(upper, false) + "-" + temper.get_integralSymbol(lower, false);
                 max.startPoly = "Area=";
                 max.add(addSize2, "The area of the region between the curves is defined as the integral of the upper curve minus the integral of the lower curve over each region.  The regions are determined by the intersection points of the curves.  This can be done algebraically or graphically.");
 
                 addSize2 = upper + "-(" + lower + ")";
                 max.startPoly = "";
-                max.add(temper.get_integralSymbol(addSize2), "Combine the integrals into a single integral.");
+                max.add(temper.get_integralSymbol(addSize2, false), "Combine the integrals into a single integral.");
                 // NoRational keeps the integrand as a sum of terms, so it can be integrated term
                 // by term.
                 StepHolder part = new PolyOper(addSize2, ProbInfo){NoRational = true}.simplify(false);
                 for (int i = 0; i <= part.stepCount - 1; i++)
                 {
-                    part.set_stepTextUnformat(i, temper.get_integralSymbol(part.get_stepTextUnformat(i)));
+                    part.set_stepTextUnformat(i, temper.get_integralSymbol(part.get_stepTextUnformat(i), false));
                 }
 
                 max.merge(part);
@@ -4010,7 +4010,7 @@ namespace Solver.Equations.Systems
                     addSize2 = new IntegralStr(part.last).Integrand.str;
                 }
 
-                tmp = new IntegralOper(temper.get_integralSymbol(addSize2), ProbInfo, false).Evaluate();
+                tmp = new IntegralOper(temper.get_integralSymbol(addSize2, false), ProbInfo, false).Evaluate();
                 max.merge(tmp);
                 int temp = b;
                 b = a;

@@ -682,7 +682,7 @@ namespace Solver.Solver2.Explanations
                 {
                     // Duplicates are dropped by string value, and the first occurrence order is
                     // kept.
-                    foreach (var val in node.Enumerate<WordLiteral>(includeThis: true))
+                    foreach (var val in node.Enumerate<WordLiteral>())
                     {
                         if (!values.Contains(val.ToString()))
                         {
@@ -695,7 +695,7 @@ namespace Solver.Solver2.Explanations
                     var mathS = obj as SolverMathString;
                     if (mathS != null)
                     {
-                        foreach (var val in (mathS.ToNode()).Enumerate<WordLiteral>(includeThis: true))
+                        foreach (var val in (mathS.ToNode()).Enumerate<WordLiteral>())
                         {
                             if (!values.Contains(val.ToString()))
                             {

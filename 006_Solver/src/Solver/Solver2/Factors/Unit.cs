@@ -56,7 +56,7 @@ namespace Solver.Solver2.Factors
             // Accepts either a two-item list (number, unit) or a Multiplication whose right child
             // is the unit. In both cases the unit is expected to be the right-hand factor.
             var numUnitMultiply = numUnit as ExpressionListLiteral != null
-                ? new Multiplication(numUnit.GetChildren()[0], numUnit.GetChildren()[1]) : numUnit as Multiplication;
+                ? new Multiplication(((ExpressionListLiteral)numUnit).GetChildren()[0], ((ExpressionListLiteral)numUnit).GetChildren()[1]) : numUnit as Multiplication;
             var start = numUnitMultiply.RightChild as Unit;
             var toReturn = new StepHolder();
             // The dimension check comes first, so units of a different kind report that reason.

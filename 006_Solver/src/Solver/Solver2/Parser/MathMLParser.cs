@@ -19,6 +19,7 @@ using Solver.Solver2.Explanations;
 namespace Solver.Solver2.Parser
 {
     using AbsoluteValue = Solver.Solver2.Operators.UnaryOperators.AbsoluteValue;
+    using MixedNumber = global::Solver2.Factors.MixedNumber;
 
     public class MathMLParser
     {

@@ -439,12 +439,12 @@ namespace Solver2.Operators.BinaryOperators
             BinaryOperation percursorResult = ((BinaryOperation)LeftChild).ReplaceRight(ReplaceBoth(((BinaryOperation)LeftChild).RightChild, RightChild));
 
             int parensBefore
-                = this.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.LeftChildParen)
-                + this.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.RightChildParen);
+                = this.Enumerate<BinaryOperation>().Count(x => x.LeftChildParen)
+                + this.Enumerate<BinaryOperation>().Count(x => x.RightChildParen);
 
             int parensAfter
-                = percursorResult.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.LeftChildParen)
-                + percursorResult.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.RightChildParen);
+                = percursorResult.Enumerate<BinaryOperation>().Count(x => x.LeftChildParen)
+                + percursorResult.Enumerate<BinaryOperation>().Count(x => x.RightChildParen);
 
             Explanation explanation = null;
             DifficultyMap difficulty = DifficultyMap.Unknown;
@@ -483,12 +483,12 @@ namespace Solver2.Operators.BinaryOperators
             BinaryOperation percursorResult = ((BinaryOperation)RightChild).ReplaceLeft(ReplaceBoth(LeftChild, ((BinaryOperation)RightChild).LeftChild));
 
             int parensBefore
-                = this.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.LeftChildParen)
-                + this.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.RightChildParen);
+                = this.Enumerate<BinaryOperation>().Count(x => x.LeftChildParen)
+                + this.Enumerate<BinaryOperation>().Count(x => x.RightChildParen);
 
             int parensAfter
-                = percursorResult.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.LeftChildParen)
-                + percursorResult.Enumerate<BinaryOperation>(skipParens: true).Count(x => x.RightChildParen);
+                = percursorResult.Enumerate<BinaryOperation>().Count(x => x.LeftChildParen)
+                + percursorResult.Enumerate<BinaryOperation>().Count(x => x.RightChildParen);
 
             Explanation explanation = null;
             DifficultyMap difficulty = DifficultyMap.Unknown;

@@ -393,7 +393,7 @@ namespace Solver2.Operators.BinaryOperators
             if (!tmp.Error)
             {
                 tmp = (Exponentiation)tmp.Apply(tmp.Exponent,
-                         x => x.ApplyRepeatedly(y => y.SimplifyStep()));
+                         x => x.ApplyRepeatedly<Node>(y => y.SimplifyStep()));
                 tmp = (Exponentiation)tmp.MakeMoreDetail(this,
                                                         new Explanation("Multiply the exponents in {0}.", this),
                                                          DifficultyMap.ExponentiationAxiom);
@@ -556,7 +556,7 @@ namespace Solver2.Operators.BinaryOperators
 
                 // general node
                 Exponentiation newExponent = RewriteExponentAsSum(factor.GetExponet());
-                Multiplication expandedExponent = ((Exponentiation)newExponent.Apply(newExponent.Exponent,
+                Multiplication expandedExponent = (Multiplication)((Exponentiation)newExponent.Apply(newExponent.Exponent,
                         x => ((Addition)x).CommuteAddition())).
                     DistributeBaseLeft().
                     ApplyCompletely<Exponentiation>(
@@ -579,7 +579,7 @@ namespace Solver2.Operators.BinaryOperators
             if (this.Base.Equals(factor))
             {
                 Exponentiation newExponent = RewriteExponentAsSum(RationalNumber.One);
-                Multiplication expandedExponent = ((Exponentiation)newExponent.Apply(newExponent.Exponent,
+                Multiplication expandedExponent = (Multiplication)((Exponentiation)newExponent.Apply(newExponent.Exponent,
                                                                                      x => ((Addition) x).CommuteAddition())).
                     DistributeBaseLeft().
                     ApplyCompletely<Exponentiation>(
@@ -1164,7 +1164,7 @@ namespace Solver2.Operators.BinaryOperators
 
         internal override Node BasicSimplifyStep(SimplifyOptions so = null)
         {
-            var ret = AssociateRightFromExponentiationAndSimplifyExponent();
+            Node ret = AssociateRightFromExponentiationAndSimplifyExponent();
             if (!ret.Error) return ret;
             ret = ApplyRightIdentity();
             if (!ret.Error) return ret;

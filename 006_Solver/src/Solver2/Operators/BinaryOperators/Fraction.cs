@@ -160,7 +160,7 @@ namespace Solver2.Operators.BinaryOperators {
 			if (RightChild is Constant && leftAsRN != null && leftAsRN.DecimalDigits > 0) {
 				double rightFrac = ((Constant)RightChild).MakeDoubleApproximation ();
 				if (!Double.IsNaN (rightFrac)) {
-					return ((Fraction)ReplaceRight(new RationalNumber ((decimal)rightFrac), false, to1Step: false).
+					return ((Fraction)ReplaceRight(new RationalNumber ((decimal)rightFrac), false).
 						SkipIntermediateSteps(this, new Explanation("Replace with decimal approximation.")))
 						.EvaluateRationals();
 				}
@@ -247,7 +247,7 @@ namespace Solver2.Operators.BinaryOperators {
 			Fraction newRight = new Fraction (leftChildMult.RightChild, rightChildMult.RightChild);
 			return new Multiplication (newLeft, newRight,
 				impliedMultiplication,
-				assocRight: true, stepParent: this, 
+				stepParent: this, 
 				explanation: new Solver.Solver2.Explanations.Explanation("Separate fractions."));
 		}
 
@@ -329,7 +329,7 @@ namespace Solver2.Operators.BinaryOperators {
 		internal override Multiplication FactorOut (Node factor) {
 			Multiplication numFactored = Numerator.FactorOut(factor);
 			if (!numFactored.Error) {
-				Multiplication retval = (Multiplication)Apply(Denominator, x => x.InsertMultiplicationLeftIdentity()).Apply(Numerator, x => numFactored).SeparateFractions ();
+				Multiplication retval = ((Fraction)Apply(Denominator, x => x.InsertMultiplicationLeftIdentity()).Apply(Numerator, x => numFactored)).SeparateFractions ();
 				retval = (Multiplication)retval.Apply ((Fraction)retval.LeftChild, x => x.ApplyRightIdentity ());
 				retval.SkipIntermediateSteps (this, new Solver.Solver2.Explanations.Explanation("Factor {0} out of {1}.", retval.LeftChild, this), DifficultyMap.FactorOut);
 				return retval;
@@ -414,8 +414,8 @@ namespace Solver2.Operators.BinaryOperators {
 					}
 					Exponentiation numerator = Numerator as Exponentiation;
 					if (numerator != null) {
-						Sin sin = numerator.Base as Sin;
-						if (sin != null && sin.Arg.Equals (cos2.Arg)) {
+						Sin sins = numerator.Base as Sin;
+						if (sins != null && sins.Arg.Equals (cos2.Arg)) {
 							retval = new Exponentiation (new Tan (cos2.Arg, cos2.UseRadians), expo2.Exponent);
 						}
 					}
@@ -515,13 +515,13 @@ namespace Solver2.Operators.BinaryOperators {
 			if (result.Error) {
 				return result;
 			}
-			retval = (Fraction)retval.ReplaceLeft ((Node)result, replaceParen: false);
+			retval = (Fraction)retval.ReplaceLeft ((Node)result);
 
 			result = retval.Denominator.MakeRationalNumber (so);
 			if (result.Error) {
 				return result;
 			}
-			retval = (Fraction)retval.ReplaceRight ((Node)result, replaceParen: false);
+			retval = (Fraction)retval.ReplaceRight ((Node)result);
 
 			if (result.IsZero()) {
 				return RationalNumber.MakeError (new Solver.Solver2.Explanations.Explanation("Division by zero"));
@@ -689,7 +689,7 @@ namespace Solver2.Operators.BinaryOperators {
 				if (Denominator.Any(x => x is Factorial)) {
 					// if has a factorial in the denominator
 					Node result = ApplyCompletely<Factorial>(x => x.SimplifyInsideFactorial());
-					result = result.MakeMoreDetail (this, new Solver.Solver2.Explanations.Explanation("Simplify the factorials."), _1Step: true);
+					result = result.MakeMoreDetail (this, new Solver.Solver2.Explanations.Explanation("Simplify the factorials."));
 					Fraction resultFraction = result as Fraction;
 					IEnumerable<Node> factorialsInNumerator = (result as Fraction).Numerator.EnumerateOver<Multiplication> ().Where (x => x is Factorial);
 					IEnumerable<Node> factorialsInDenominator = resultFraction.Denominator.EnumerateOver<Multiplication> ().Where (x => x is Factorial);
@@ -851,7 +851,7 @@ namespace Solver2.Operators.BinaryOperators {
 		}
 
 		internal Multiplication FactorNumeratorRight() {
-			return ((Multiplication)FactorNumeratorLeft().CommuteMultiplication()).SkipIntermediateSteps(this, new Explanation("Rewrite {0} as a product.", this));
+			return (Multiplication)FactorNumeratorLeft().CommuteMultiplication().SkipIntermediateSteps(this, new Explanation("Rewrite {0} as a product.", this));
 		}
 
 		internal Multiplication FactorDenominatorLeft() {
@@ -1381,7 +1381,7 @@ namespace Solver2.Operators.BinaryOperators {
 			// Equals is checked as well as Error because ApplyCompletely returns an unchanged tree
 			// when there is no radical with a negative radicand.
 			if (!retval.Error && !retval.Equals (this)) {
-				return retval.MakeMoreDetail (this, new Explanation ("Pull out imaginary unit i."), _1Step: true);
+				return retval.MakeMoreDetail (this, new Explanation ("Pull out imaginary unit i."));
 			}
 
 			retval = CancelImaginaries();
@@ -1780,7 +1780,7 @@ namespace Solver2.Operators.BinaryOperators {
 						}
 
 						return (Fraction)combined.MakeMoreDetail(
-							replace, new Explanation("Simplify."), _1Step: true);
+							replace, new Explanation("Simplify."));
 					}
 			}
 			return MakeError (new Solver.Solver2.Explanations.Explanation("Numerator of {0} is neither a radical nor a sum with one addend a radical", this));
@@ -1844,7 +1844,7 @@ namespace Solver2.Operators.BinaryOperators {
 								return MakeError("Denominator still contains a radical.");
 							}
 							return (Fraction)combined.MakeMoreDetail(
-									replace, new Solver.Solver2.Explanations.Explanation("Simplify."), _1Step: true);
+									replace, new Solver.Solver2.Explanations.Explanation("Simplify."));
 						}
 				}
 			}
@@ -2668,7 +2668,7 @@ namespace Solver2.Operators.BinaryOperators {
 			Fraction factoredExpr = (Fraction)Apply(Numerator, x => numExpanded);
 			factoredExpr = (Fraction)factoredExpr.Apply(factoredExpr.Denominator, x => denomFactored);
 			factoredExpr = (Fraction)factoredExpr.MakeMoreDetail(
-				this, new Explanation("Factor the numerator and denominator of {0}.", this), _1Step: true);
+				this, new Explanation("Factor the numerator and denominator of {0}.", this));
 
 			List<Node> denomFactors = factoredExpr.Denominator.EnumerateOver<Multiplication>().ToList();
 			List<Node> result = new List<Node>();
@@ -3042,7 +3042,7 @@ namespace Solver2.Operators.BinaryOperators {
 					if (rep != null && !rep.Evaluate(so).Error) {
 						replaceButCantFailSinceIsAFieldAndWeFailToSave = rep.Evaluate (so);
 					}
-					return replaceButCantFailSinceIsAFieldAndWeFailToSave.MakeMoreDetail (tempChangeRep, new Solver.Solver2.Explanations.Explanation("Simplify."), _1Step: true);
+					return replaceButCantFailSinceIsAFieldAndWeFailToSave.MakeMoreDetail (tempChangeRep, new Solver.Solver2.Explanations.Explanation("Simplify."));
 				}
 			}
 			// This branch handles a power of a trig function in the denominator, with a power or 1
@@ -3432,7 +3432,7 @@ namespace Solver2.Operators.BinaryOperators {
 			Fraction replace = InsertLeftMultiplicationIdentityAsFraction (multiplier).CombineFractions ();
 			replace = (Fraction)replace.MakeMoreDetail (
 				this, new Solver.Solver2.Explanations.Explanation("Multiply the numerator and denominator of the complex fraction by {0}.", multiplier),
-				DifficultyMap.MultiplyComplexFractionByLCD, _1Step: true);
+				DifficultyMap.MultiplyComplexFractionByLCD);
 
 			Addition newNumerator = ((Multiplication)replace.Numerator).MultiplyThroughLeft ();
 			Addition newDenominator = ((Multiplication)replace.Denominator).MultiplyThroughLeft ();

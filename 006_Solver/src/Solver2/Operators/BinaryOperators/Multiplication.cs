@@ -2778,7 +2778,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // These should come first to being rearranging the trig stuff before things get lumped in.
             // Cot(x)Tan(x) => 1, Sec(x)Cos(x) => 1, Csc(x)sin(x) => 1
-            var itMatch = this.TryFunctions(x => x.TransformSecCosToOne(), x => x.TransformCscSinToOne(), x => x.TransformCotTanToOne(), x => x.TransformTanCosToSin(), x => x.TransformCotSinToCos(), x => x.TransformTanCscToOneOverCos(), x => x.TransformCotSecToOneOverSin());
+            var itMatch = this.TryFunctions<Multiplication>(x => x.TransformSecCosToOne(), x => x.TransformCscSinToOne(), x => x.TransformCotTanToOne(), x => x.TransformTanCosToSin(), x => x.TransformCotSinToCos(), x => x.TransformTanCscToOneOverCos(), x => x.TransformCotSecToOneOverSin());
             if (!ReferenceEquals(itMatch, this))
             {
                 return itMatch;

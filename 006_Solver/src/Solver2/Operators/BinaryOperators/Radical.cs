@@ -625,7 +625,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // Radicand simplification comes before the radical rules, so those rules see a
             // combined radicand.
-            result = Apply(Radicand, x => x.FactorOrExpand(so, growingPolynomials: false));
+            result = Apply(Radicand, x => x.FactorOrExpand(so, false));
             if (!result.Error && result != this)
             {
                 return result;

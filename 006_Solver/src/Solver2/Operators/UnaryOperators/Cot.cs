@@ -111,7 +111,7 @@ namespace Solver2.Operators.UnaryOperators
             if (Arg is Addition)
             {
                 return Transform(CotOfSumStart, CotOfSumGoal,
-                    new Explanation("Apply the sum of angles identity."), difficultyIncrease: DifficultyMap.Trig);
+                    new Explanation("Apply the sum of angles identity."), dm: DifficultyMap.Trig);
             }
             return this;
         }
@@ -124,7 +124,7 @@ namespace Solver2.Operators.UnaryOperators
             {
                 return Transform(CotOfDifferenceStart, CotOfDifferenceGoal,
                     new Explanation("Apply the difference of angles identity."),
-                    difficultyIncrease: DifficultyMap.Trig);
+                    dm: DifficultyMap.Trig);
             }
             return this;
         }

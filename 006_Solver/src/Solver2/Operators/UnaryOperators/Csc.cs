@@ -101,7 +101,7 @@ namespace Solver2.Operators.UnaryOperators
             if (Arg is Addition)
             {
                 return Transform(CscOfSumStart, CscOfSumGoal,
-                    new Explanation("Apply the sum of angles identity."), difficultyIncrease: DifficultyMap.Trig);
+                    new Explanation("Apply the sum of angles identity."), dm: DifficultyMap.Trig);
             }
             return this;
         }
@@ -114,7 +114,7 @@ namespace Solver2.Operators.UnaryOperators
             {
                 return Transform(CscOfDifferenceStart, CscOfDifferenceGoal,
                     new Explanation("Apply the difference of angles identity."),
-                    difficultyIncrease: DifficultyMap.Trig);
+                    dm: DifficultyMap.Trig);
             }
             return this;
         }

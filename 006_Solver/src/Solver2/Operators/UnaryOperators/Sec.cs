@@ -108,7 +108,7 @@ namespace Solver2.Operators.UnaryOperators
             if (Arg is Addition)
             {
                 return Transform(SecOfSumStart, SecOfSumGoal,
-                    new Explanation("Apply the sum of angles identity."), difficultyIncrease: DifficultyMap.Trig);
+                    new Explanation("Apply the sum of angles identity."), dm: DifficultyMap.Trig);
             }
             return this;
         }
@@ -121,7 +121,7 @@ namespace Solver2.Operators.UnaryOperators
             {
                 return Transform(SecOfDifferenceStart, SecOfDifferenceGoal,
                     new Explanation("Apply the difference of angles identity."),
-                    difficultyIncrease: DifficultyMap.Trig);
+                    dm: DifficultyMap.Trig);
             }
             return this;
         }

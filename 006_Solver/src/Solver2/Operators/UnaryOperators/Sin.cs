@@ -5,6 +5,7 @@ using Solver2.Operators.BinaryOperators;
 using Solver2.Factors;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
+using Solver2._0;
 
 namespace Solver2.Operators.UnaryOperators
 {
@@ -207,7 +208,7 @@ namespace Solver2.Operators.UnaryOperators
             // If the argument contains the variable wrt the range is -1 to 1.
             if (Arg.Any<Variable>(x => x.Equals(wrt)))
             {
-                return new Interval(-1, 1);
+                return new Interval(-1, 1, true, true);
             }
 
             return null;

@@ -4,6 +4,7 @@ using Solver2.Operators.BinaryOperators;
 using Solver2.Factors;
 using Solver.Solver2;
 using Solver.Solver2.Explanations;
+using Solver2._0;
 
 namespace Solver2.Operators.UnaryOperators
 {

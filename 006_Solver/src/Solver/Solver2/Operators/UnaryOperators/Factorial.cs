@@ -58,7 +58,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
         {
             var expanded = ExpandFactorial();
             // The simplified product is shown as extra detail right after the expansion step.
-            return expanded.Simplify().MakeMoreDetail(expanded, new Explanation("Simplify."), rightAfter:true);
+            return expanded.Simplify().MakeMoreDetail(expanded, new Explanation("Simplify."));
         }
 
         /// <summary>

@@ -1206,9 +1206,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
             
             var argLimN = Arg.ApplyCompletelyWhen<Variable>(x => replaceArg, x => x.Equals(FromLimit));
             RationalNumber argLim;
-            // Unsolved status means plugging in the point itself gives a usable value. Otherwise
+            // Defined status means plugging in the point itself gives a usable value. Otherwise
             // the argument is sampled just above the point and then just below it.
-            if (argLimN.Status == StatusEnum.Unsolved)
+            if (argLimN.Status == StatusEnum.Defined)
             {
                 argLim = ForceMakeRationalNumber(argLimN, so);
                 if (argLim.Error)
@@ -1356,7 +1356,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
             newArg = (Exponentiation) newArg.Apply(newArg.Exponent, x => ((Log) x).PullExponentOutOfLog());
             if(newArg.Error)
                 return MakeError(new Explanation("Cannot apply log trick to {0}.", Arg));
-            return ((Limit) Apply(Arg, x => newArg))
+            return (Limit)((Limit) Apply(Arg, x => newArg))
                 .MakeMoreDetail(this, new Explanation("Use the properties of logarithms to simplify the limit."),
                     DifficultyMap.MediumLimit, true);
         }
@@ -1441,10 +1441,10 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 // piece is evaluated only once.
                 _evaluatedLimitsCache[limitNode] = lim;
             }
-            // A limit counts as defined only if it is a finite value in Unsolved status with no
+            // A limit counts as defined only if it is a finite value in Defined status with no
             // Limit node left inside. An infinite result, an undefined result or a sub-limit that
             // could not be resolved all block the rule that asked.
-            if(lim is Infinity || lim.Status != StatusEnum.Unsolved || lim.Any<Limit>())
+            if(lim is Infinity || lim.Status != StatusEnum.Defined || lim.Any<Limit>())
                 return false;
             // The quotient rule passes canBeZero=false for the denominator, so a denominator limit
             // of 0 makes that rule refuse the split.
@@ -1462,14 +1462,14 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 var asAdd = frac.Numerator as Addition;
                 if (asAdd != null)
                 {
-                    var ans = lim.Apply(asAdd, x=>x.Factor());
+                    var ans = lim.Apply(asAdd, x=>x.FindFactoredForm());
                     if (!ans.Error)
                         lim = (Limit) ans;
                 }
                 asAdd = frac.Denominator as Addition;
                 if (asAdd != null)
                 {
-                    var ans = lim.Apply(asAdd, x => x.Factor());
+                    var ans = lim.Apply(asAdd, x => x.FindFactoredForm());
                     if (!ans.Error)
                         lim = (Limit)ans;
                 }
@@ -1498,7 +1498,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
         {
             Node ans = this;
             ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.DivisionRuleAxiom(), 
-                new Explanation("Replace continuous functions."), explainsSkips:false);
+                new Explanation("Replace continuous functions."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
@@ -1508,23 +1508,23 @@ namespace Solver.Solver2.Operators.UnaryOperators
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.ConstantMultiplicationRuleStep(), new Explanation("Remove constants from limits."), explainsSkips:false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.ConstantMultiplicationRuleStep(), new Explanation("Remove constants from limits."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.SumRuleAxiom(), new Explanation("Split limits using sum rule."), explainsSkips:false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.SumRuleAxiom(), new Explanation("Split limits using sum rule."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.ProductRuleAxiom(), new Explanation("Split the limits using product rule."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.ProductRuleAxiom(), new Explanation("Split the limits using product rule."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.PowerRuleAxiom(), new Explanation("Use the power rule for limits."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.PowerRuleAxiom(), new Explanation("Use the power rule for limits."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.DivisionRuleAxiom(), new Explanation("Use the quotient rule for limits."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.DivisionRuleAxiom(), new Explanation("Use the quotient rule for limits."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
@@ -1532,7 +1532,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.FunctionsAtInfinity(), new Explanation("The limit is infinite since the limit of the inner term is infinite."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.FunctionsAtInfinity(), new Explanation("The limit is infinite since the limit of the inner term is infinite."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
@@ -1570,9 +1570,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
             
             // These three normalizations run back to back without early returns. Together they
             // count as one rewrite.
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Fraction>(x => x.MultiplyNumeratorByReciprocalOfDenominator(), true)), new Explanation("Simplify complex fractions."), explainsSkips: false);
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Exponentiation>(x => x.NegativeExponentToPositiveExponent(), true)), new Explanation("Convert negative exponents to fractions."), explainsSkips: false);
-            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Exponentiation>(x => x.ToRadical(), true)), new Explanation("Convert fractional exponents to radicals."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Fraction>(x => x.MultiplyNumeratorByReciprocalOfDenominator(), true)), new Explanation("Simplify complex fractions."));
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Exponentiation>(x => x.NegativeExponentToPositiveExponent(), true)), new Explanation("Convert negative exponents to fractions."));
+            ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(lim => lim.Apply(lim.Arg, arg => arg.ApplyCompletely<Exponentiation>(x => x.ToRadical(), true)), new Explanation("Convert fractional exponents to radicals."));
 
 
             if (!ReferenceEquals(ans, this) && !ans.Error)
@@ -1594,26 +1594,26 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 if (!ReferenceEquals(ans, this) && !ans.Error)
                     return ans;
             }
-            ans = ans.ApplyCompletelyPutInMoreDetail<Multiplication>(x => x.TrigProductToTrigRatio(), new Explanation("Apply trigonometric identities."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Multiplication>(x => x.TrigProductToTrigRatio(), new Explanation("Apply trigonometric identities."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
-            ans = ans.ApplyCompletelyPutInMoreDetail<Fraction>(x => x.TrigRatioToTrig(), new Explanation("Apply trigonometric identities."), explainsSkips: false);
+            ans = ans.ApplyCompletelyPutInMoreDetail<Fraction>(x => x.TrigRatioToTrig(), new Explanation("Apply trigonometric identities."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
             ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.TryCombineFractions(),
-                new Explanation("Combine fractions using a common denominator."), explainsSkips: false);
+                new Explanation("Combine fractions using a common denominator."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
             ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.TryFactorAndCancel(),
-                new Explanation("Factor and cancel the common factors."), explainsSkips: false);
+                new Explanation("Factor and cancel the common factors."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
             ans = ans.ApplyCompletelyPutInMoreDetail<Limit>(x => x.RationalizeLimit(),
-                new Explanation("Rationalize the limit and cancel the common factors."), explainsSkips: false);
+                new Explanation("Rationalize the limit and cancel the common factors."));
             if (!ReferenceEquals(ans, this) && !ans.Error)
                 return ans;
 
@@ -1795,10 +1795,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 new Explanation("Take the limit of the numerator and the limit of the denominator."));
 
             undiffEq = (Fraction) undiffEq.Apply(undiffEq.Numerator, x => x.EvaluateAllLimitsAndSimplify())
-                .MakeMoreDetail(undiffEq, new Explanation("Evaluate the limit of the numerator."),
-                    explainsSkips: true);
+                .MakeMoreDetail(undiffEq, new Explanation("Evaluate the limit of the numerator."));
             undiffEq = (Fraction) undiffEq.Apply(undiffEq.Denominator, x => x.EvaluateAllLimitsAndSimplify()).MakeMoreDetail(undiffEq,
-                new Explanation("Evaluate the limit of the denominator."), explainsSkips: true);
+                new Explanation("Evaluate the limit of the denominator."));
             undiffEq = (Fraction) undiffEq.MakeMoreDetail(this,
                 new Explanation("Evaluate the limit of the numerator and the limit of the denominator."),
                 DifficultyMap.MediumLimit, true);
@@ -1822,7 +1821,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
             diffRight = (Limit) diffRight.Apply(num, x => Node.DoDifferentiation(x, null));
             diffRight = (Limit) diffRight.Apply(denom, x => Node.DoDifferentiation(x, null));
             diffRight = (Limit)
-                        diffRight.MakeMoreDetail(diffEq, new Explanation("Find the derivative of the numerator and denominator."), explainsSkips: true);
+                        diffRight.MakeMoreDetail(diffEq, new Explanation("Find the derivative of the numerator and denominator."));
 
             var ans = diffRight.Arg as Fraction;
             // Reject the step if a derivative was left unevaluated, any node errored, or the new
@@ -1862,7 +1861,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 var rationalize = frac.RationalizeDenominator();
                 temp = ReplaceArg(rationalize, false);
                 lim = temp.ApplyCompletelyPutInMoreDetail<Limit>(x => x.TryFactorAndCancel(),
-                    new Explanation("Factor and cancel the common factors."), explainsSkips: false);
+                    new Explanation("Factor and cancel the common factors."));
                 if (!ReferenceEquals(temp, lim))
                     return lim;
             }
@@ -1871,7 +1870,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 var rationalize = frac.RationalizeNumerator();
                 temp = ReplaceArg(rationalize, false);
                 lim = temp.ApplyCompletelyPutInMoreDetail<Limit>(x => x.TryFactorAndCancel(),
-                    new Explanation("Factor and cancel the common factors."), explainsSkips: false);
+                    new Explanation("Factor and cancel the common factors."));
                 if (!ReferenceEquals(temp, lim))
                     return lim;
             }

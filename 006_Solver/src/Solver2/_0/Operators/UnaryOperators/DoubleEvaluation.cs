@@ -63,8 +63,8 @@ namespace Solver2._0.Operators.UnaryOperators
     {
       // Every occurrence of WithRespectTo in Arg is replaced by the upper bound; the lower-bound
       // copy below is built the same way and then negated, giving F(b) + (-F(a)) = F(b) - F(a).
-      var sub = this.Arg.ApplyCompletelyWhen(x => this.UpperLimit, x => x.Equals(this.WithRespectTo));
-      var dif = this.Arg.ApplyCompletelyWhen(x => this.LowerLimit, x => x.Equals(this.WithRespectTo)).Negate();
+      var sub = this.Arg.ApplyCompletelyWhen<Variable>(x => this.UpperLimit, x => x.Equals(this.WithRespectTo));
+      var dif = this.Arg.ApplyCompletelyWhen<Variable>(x => this.LowerLimit, x => x.Equals(this.WithRespectTo)).Negate();
       // The left operand is parenthesized and the step is recorded as one explained step, with
       // this node as its source, rather than separate substitutions.
       return (Addition)new Addition(sub, dif).SetLeftChildParen(true).SkipIntermediateSteps(this, new Explanation("Evaluate {0} at {1} and at {2}.", this.Arg, this.UpperLimit, this.LowerLimit));

@@ -6,6 +6,7 @@ using Solver.Solver2;
 using Solver.Solver2.Explanations;
 using Solver.Solver2.LiteralNodes;
 using Solver.Solver2.Operators.BinaryOperators;
+using Solver.Solver2.Operators.UnaryOperators;
 using Solver2.Factors;
 using Solver2.MatchDictionary;
 using Solver2.Operators;
@@ -124,7 +125,7 @@ namespace Solver2._0.Operators.UnaryOperators
             // to the log rule. For example, x³ integrates to (1/4)x⁴.
             if (!MatchDictionary.MatchDictionary.Real.Contains(expA.Exponent) || !expA.Base.Equals(WithRespectTo)
                 || expA.Exponent.MakeDoubleApproximation() == -1)
-                return Factors.RationalNumber.MakeError(new Explanation(
+                return RationalNumber.MakeError(new Explanation(
                     "Cannot apply the power rule to {0}", Arg));
             // For x^n the new exponent is n + 1. When it is one, the power is shown as plain x.
             var newExp = new Addition(expA.Exponent, RationalNumber.One).Simplify();
@@ -1061,7 +1062,7 @@ namespace Solver2._0.Operators.UnaryOperators
         internal IEnumerable<Node> GetPotentialChangesOfVariable()
         {
             var intArgFactorsToChangeOfVar = new List<Node>();
-            foreach (Exponentiation exponent in this.Arg.Enumerate<Exponentiation>(allowRoot: true))
+            foreach (Exponentiation exponent in this.Arg.Enumerate<Exponentiation>())
             {
                 intArgFactorsToChangeOfVar.Add(exponent.Exponent);
                 intArgFactorsToChangeOfVar.Add(exponent.Base);
@@ -1071,7 +1072,7 @@ namespace Solver2._0.Operators.UnaryOperators
                     ((RationalNumber)exponent.Exponent).Value != 2 && exponent.Base is Variable)
                     intArgFactorsToChangeOfVar.Add(new Exponentiation(exponent.Base, 2));
             }
-            foreach (Fraction frac in this.Arg.Enumerate<Fraction>(allowRoot: true))
+            foreach (Fraction frac in this.Arg.Enumerate<Fraction>())
             {
                 intArgFactorsToChangeOfVar.Add(frac.Denominator);
             }
@@ -1092,7 +1093,7 @@ namespace Solver2._0.Operators.UnaryOperators
             }
             if (Arg is Multiplication)
             {
-                var mults = Arg.Enumerate<Multiplication>(allowRoot: true);
+                var mults = Arg.Enumerate<Multiplication>();
                 foreach (Multiplication mult in mults)
                 {
                     if (mult.LeftChild is Addition && mult.RightChild is Multiplication)

@@ -1,0 +1,95 @@
+using System.Collections.ObjectModel;
+using System.Globalization;
+using Solver;
+using Solver.Input;
+using Xunit;
+
+namespace Solver.Tests
+{
+    public class ProblemTests
+    {
+        private const string Quadratic = "<div><math><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>5</mn><mi>x</mi><mo>+</mo><mn>6</mn><mo>=</mo><mn>0</mn></math></div>";
+
+        private static StepHolder Solve(string math, int topicId, string topicText, out Problem problem)
+        {
+            SolverSetup.Initialize();
+            problem = new Problem("<div><math>" + math + "</math></div>", "Algebra", topicId, topicText, new CultureInfo("en"));
+            return problem.Solve();
+        }
+
+        [Fact]
+        public void TopicsForAQuadraticEquationIncludeSolveAndFactor()
+        {
+            SolverSetup.Initialize();
+            var words = new Collection<WordInfo>();
+
+            string[] topics = ChapterMenu.PopulateSubjects(Quadratic, "", "", "", new ProductName { isAlgebra = true }, ref words, "en");
+
+            Assert.Contains("Solve for x", topics);
+            Assert.Contains(topics, t => t.StartsWith("Factor"));
+        }
+
+        [Fact]
+        public void SolvingForTheSolveTopicEndsInBothRoots()
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem(Quadratic, "Algebra", 1, "Solve for x", new CultureInfo("en"));
+
+            StepHolder steps = problem.Solve();
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Matches(@"^x=(2,3|3,2)$", steps.last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void SimplifyDerivativeAndASystemEndInTheirAnswers()
+        {
+            Problem problem;
+            StepHolder sum = Solve("<mn>2</mn><mi>x</mi><mo>+</mo><mn>3</mn><mi>x</mi>", 2, "Simplify", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("5x", sum.last.Replace("+", ""));
+
+            StepHolder derivative = Solve("<msup><mi>x</mi><mn>3</mn></msup>", 14, "Find the Derivative - d/dx", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("3x^2^", derivative.last.Replace("+", ""));
+
+            StepHolder system = Solve("<mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>x</mi><mo>-</mo><mi>y</mi><mo>=</mo><mn>1</mn>", 168, "Solve by Addition/Elimination", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Matches(@"x=3.*y=2|\(3,2\)", system.last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void InputThatIsNotMathFailsWithAMessage()
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem("what is the answer?", "Algebra", 1, "Solve for x", new CultureInfo("en"));
+
+            StepHolder steps = problem.Solve();
+
+            Assert.False(problem.success);
+            Assert.NotEqual("", problem._errorMessage);
+            Assert.Empty(steps);
+        }
+
+        [Fact]
+        public void GeneratedExampleIsAProblemOfTheTopic()
+        {
+            var subject = new Subject("38");
+            var example = new Example(subject) { complexity = 4 };
+
+            string linearEquation = example.ToAsciiMath();
+
+            Assert.Contains("=", linearEquation);
+            Assert.Contains("x", linearEquation);
+            Assert.Equal("Find the Roots (Zeros)", new Subject("30").title);
+        }
+
+        [Fact]
+        public void SolverTextKeepsTermSignsAndExponentGroups()
+        {
+            Assert.Equal("+x^+2^-5x+6=+0", Problem.addInitialPlusSigns("x^2^-5x+6=0"));
+            Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
+            Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
+        }
+    }
+}

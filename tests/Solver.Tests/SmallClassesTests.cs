@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Solver;
+using Solver.General;
+using Solver.Input;
+using Xunit;
+
+namespace Solver.Tests
+{
+    public class SmallClassesTests
+    {
+        [Fact]
+        public void MatrixOperFindsDeterminantAndInverse()
+        {
+            StepHolder det = new MatrixOper("MATRIX1,2:3,4ENDMATRIX", new ProblemInfo()).determinant();
+            Assert.Equal(-2, new ExprStr(det.last).toDecimal());
+
+            StepHolder inverse = new MatrixOper("MATRIX2,1:1,1ENDMATRIX", new ProblemInfo()).inverse();
+            MatrixStr result = new MatrixStr(inverse.last);
+            Assert.Equal(new double[] { 1, -1, -1, 2 },
+                new[] { result.get_element(0, 0), result.get_element(0, 1), result.get_element(1, 0), result.get_element(1, 1) }.Select(e => e.toDecimal()));
+        }
+
+        [Fact]
+        public void SingularMatrixHasNoInverse()
+        {
+            Assert.Equal("No Inverse", new MatrixOper("MATRIX1,2:2,4ENDMATRIX", new ProblemInfo()).inverse().last);
+        }
+
+        [Fact]
+        public void MolarMassOfTheGivenMolecule()
+        {
+            MoleculeWeightStr given = new MoleculeWeightStr("10g H2O");
+            Assert.Equal(10f, given.massVal.value);
+
+            StepHolder steps = new MoleculeOper(given.molecule.strFormatted(), new ProblemInfo()).moleMass();
+            Mass molarMass = new Mass(steps.rightSide());
+            Assert.Equal("g", molarMass.unit);
+            Assert.Equal(18.015, molarMass.value, 3);
+        }
+
+        [Fact]
+        public void PeriodicTableLookup()
+        {
+            Element chromium = new Element("Cr");
+            Assert.Equal(24, chromium.atomicNumber);
+            Assert.Equal("1s^2^2s^2^2p^6^3s^2^3p^6^4s^1^3d^5^", chromium.electronConfig);
+            Assert.Equal(0, new Element("Xx").atomicMass);
+        }
+
+        [Fact]
+        public void WordProcessorSplitsWordsFromMath()
+        {
+            WordProcessorData.Rxs = new Collection<InputRegex> { new InputRegex { Regex = new Regex("([0-9]) ([a-z])\\b"), Replacement = "$1$2" } };
+            WordProcessorData.Dictionary = new Dictionary<char, List<string>>
+            {
+                { 'f', new List<string> { "find" } }, { 't', new List<string> { "the" } }, { 'a', new List<string> { "area" } }
+            };
+
+            List<InputToken> tokens = WordProcessor.Process("Find the area5 x");
+
+            Assert.Equal(new[] { "find", "the", "area", "5x" }, tokens.Select(t => t.Token));
+            Assert.Equal(new[] { true, true, true, false }, tokens.Select(t => t.IsWord));
+            Assert.True(tokens[3].IsProblem);
+            Assert.True(tokens[0].InDictionary);
+        }
+
+        [Fact]
+        public void FractionTagsWrapEachTermAndDropOuterBrackets()
+        {
+            FprintForSolver fprint = new FprintForSolver();
+            Assert.Equal("-<F>x/2<f>-(<F>1/3<f>+y)", fprint.InsertFTags2("-x/2-(1/3+y)"));
+            Assert.Equal("x<E>1/2<e>+<F>3/4<f>", fprint.InsertFTags2("x<E>1/2<e>+3/4"));
+            Assert.Equal("<F>x+1/x-1<f>=5", fprint.FTagRemoveOutsideParenBrack("<F>(x+1)/(x-1)<f>=5"));
+            Assert.Equal("2<R>x+1<r>", fprint.RTagRemoveOutsideParenBrack("2<R>(x+1)<r>"));
+        }
+    }
+}
