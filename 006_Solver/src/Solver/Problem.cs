@@ -434,6 +434,7 @@ namespace Solver
                 case "systems_add": return new EquationSystemOper(prob, pInfo).SolveAddition();
                 case "systems_sub": return new EquationSystemOper(prob, pInfo).SolveSubstitution(true);
                 case "systems_cramer": return new EquationSystemOper(prob, pInfo).SolveCramer();
+                case "systems_arb": return new EquationSystemOper(prob, pInfo).SolveArbitrary(new Collection<string>());
                 case "systems_variation": return new EquationSystemOper(prob, pInfo).Variation();
                 case "find_eq_of_variation_xyz": return new EquationSystemOper(prob, pInfo).VariationXyz();
                 case "systems_variation_quadratic": return new EquationSystemOper(prob, pInfo).VariationQuadratic();
