@@ -12,6 +12,7 @@ namespace Syvilin
     {
         Format24bppRgb,
         Format16bppRgb555,
+        Format32bppArgb,
     }
     public enum MWStringFormat
     {

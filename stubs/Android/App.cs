@@ -33,6 +33,11 @@ namespace Android.App
             ContentView = layoutResID;
         }
 
+        /// <summary>A view made in code (the web view); the stand-in draws no views.</summary>
+        public void SetContentView(Android.Views.View view)
+        {
+        }
+
         public void RunOnUiThread(Action action)
         {
             UiThread.Post(action);

@@ -8,7 +8,7 @@ using Android.Content;
 
 namespace Android.Webkit
 {
-    public class WebView
+    public class WebView : Android.Views.View
     {
         WebViewClient client = new WebViewClient();
 
@@ -20,6 +20,8 @@ namespace Android.Webkit
         {
             Current = this;
         }
+
+        public WebSettings Settings { get; } = new WebSettings();
 
         public void SetWebViewClient(WebViewClient client)
         {
@@ -49,6 +51,11 @@ namespace Android.Webkit
             Console.WriteLine("[LoadDataWithBaseURL] " + baseUrl + " (" + data.Length + " chars of " + mimeType + ")");
             client.OnPageFinished(this, baseUrl);
         }
+    }
+
+    public class WebSettings
+    {
+        public bool JavaScriptEnabled { get; set; }
     }
 
     public class WebViewClient

@@ -15,7 +15,15 @@ namespace Xamarin.Auth
             Username = username;
         }
 
+        public Account(string username, IDictionary<string, string> properties)
+        {
+            Username = username;
+            Properties = new Dictionary<string, string>(properties);
+        }
+
         public string Username { get; set; }
+
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
     }
 
     public class AccountStore

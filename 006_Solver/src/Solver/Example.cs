@@ -112,11 +112,11 @@ namespace Solver
             { "trig_log_derivative", new[] { "@sin(x)&", "x@ln(x)&" } },
             { "implicit", new[] { "x^2^+y^2^=25", "xy+y^2^=4" } },
             { "tangent_curve", new[] { "y=x^2^,x=1", "y=x^3^-x,x=2" } },
-            { "indef_integral", new[] { "<A>+integral,x^2^+3x,x<a>", "<A>+integral,4x^3^-2x,x<a>" } },
-            { "int_by_parts", new[] { "<A>+integral,x@ln(x)&,x<a>" } },
-            { "int_partial", new[] { "<A>+integral,(1)/(x^2^-1),x<a>" } },
-            { "sub_integral", new[] { "<A>+integral,2x(x^2^+1)^3^,x<a>" } },
-            { "trig_integrals", new[] { "<A>+integral,@sin(x)&@cos(x)&,x<a>" } },
+            { "indef_integral", new[] { "<A>integral,x^2^+3x,x<a>", "<A>integral,4x^3^-2x,x<a>" } },
+            { "int_by_parts", new[] { "<A>integral,x@ln(x)&,x<a>" } },
+            { "int_partial", new[] { "<A>integral,(1)/(x^2^-1),x<a>" } },
+            { "sub_integral", new[] { "<A>integral,2x(x^2^+1)^3^,x<a>" } },
+            { "trig_integrals", new[] { "<A>integral,@sin(x)&@cos(x)&,x<a>" } },
 
             // Trigonometry
             { "trig_simp", new[] { "@sin(x)&^2^+@cos(x)&^2^", "@tan(x)&@cos(x)&" } },
@@ -127,6 +127,7 @@ namespace Solver
             { "double_angle_formula", new[] { "@sin(2x)&", "@cos(2x)&" } },
             { "triple_angle_formula", new[] { "@sin(3x)&", "@cos(3x)&" } },
             { "trig_sum_formula", new[] { "@sin(75)&", "@cos(15)&" } },
+            { "product_to_sum_formula", new[] { "2@sin(x)&@cos(x)&", "@cos(3x)&@cos(x)&" } },
             { "find_trigs", new[] { "@sin(x)&=(3)/(5)", "@cos(x)&=(5)/(13)" } },
             { "deg_to_rad", new[] { "45", "150" } },
             { "rad_to_deg", new[] { "(`)/(4)", "(5`)/(6)" } },
@@ -142,7 +143,7 @@ namespace Solver
             { "add_fractions", new[] { "(1)/(2)+(1)/(3)", "(2)/(5)+(3)/(4)" } },
             { "sub_fractions", new[] { "(3)/(4)-(1)/(3)", "(5)/(6)-(1)/(4)" } },
             { "mult_fractions", new[] { "(2)/(3)*(3)/(4)", "(5)/(6)*(2)/(7)" } },
-            { "div_fractions", new[] { "(2)/(3)/(4)/(5)", "(7)/(8)/(1)/(4)" } },
+            { "div_fractions", new[] { "(2)/(3)÷(4)/(5)", "(7)/(8)÷(1)/(4)" } },
             { "simplify_fractions", new[] { "(12)/(18)", "(45)/(60)" } },
             { "fraction", new[] { "(3)/(4)", "(7)/(8)" } },
             { "percent", new[] { "25%", "12.5%" } },
@@ -158,7 +159,6 @@ namespace Solver
             { "long_subtraction", new[] { "523-287", "4002-1875" } },
             { "long_multiplication", new[] { "34*12", "256*43" } },
             { "long_division", new[] { "156/12", "4096/32" } },
-            { "number_set", new[] { "{1,2,3}", "{a,b,c,d}" } },
 
             // Points and lines
             { "point", new[] { "(3,4)", "(-2,5)" } },
@@ -167,6 +167,8 @@ namespace Solver
             { "line_segment", new[] { "(1,2),(4,6)", "(-3,5),(2,-1)" } },
             { "three_points", new[] { "(0,1),(1,2),(2,5)", "(-1,6),(1,2),(2,3)" } },
             { "line_point", new[] { "y=2x+1,(1,3)", "3x+y=4,(2,-1)" } },
+            { "vector_norm", new[] { "(3,4)", "(1,2,2)" } },
+            { "vector_norm_complex", new[] { "3+4i", "5-12i" } },
 
             // Statistics and probability
             { "stats_seq", new[] { "3,7,7,2,9", "12,15,11,18,15,20,14" } },
@@ -212,7 +214,8 @@ namespace Solver
         }
 
         /// <summary>
-        /// Fills GExample (solver text), AsciiGExample, MathMLGExample and GExampleLatex with the
+        /// Fills GExample (the input notation the apps' ExampleFormat reads), AsciiGExample,
+        /// MathMLGExample and GExampleLatex with the
         /// problems of each topic's kind of input, and GExampleTitle (and its Ascii/MathML copies)
         /// with the topic's title; the catalogue's topics take their title from it.
         /// </summary>
@@ -231,27 +234,32 @@ namespace Solver
                 Variables.MathMLGExampleTitle[topic.Key] = title;
                 topic.Value.practiceTest = title;
 
-                var solverFormat = new Collection<string>();
+                var input = new Collection<string>();
                 var ascii = new Collection<string>();
                 var mathML = new Collection<string>();
                 var latex = new Collection<string>();
                 foreach (string problem in problems)
                 {
                     string solverText = Problem.addInitialPlusSigns(problem);
-                    solverFormat.Add(solverText);
-                    global::Solver2.Node node;
-                    if (global::Solver2.Parser.SolverParser.TryMakeNode(solverText, out node))
+                    input.Add(changeToInputFormat(solverText));
+                    // Text the engine can't read (chemistry, word and table input) keeps only its
+                    // input notation; a failing example must not stop the set-up.
+                    try
                     {
-                        ascii.Add(node.ToAsciiMath());
-                        mathML.Add(node.ToMathML(ci));
-                        latex.Add(node.ToLatex());
+                        global::Solver2.Node node = global::Solver2.Parser.SolverParser.MakeNode(solverText);
+                        string asciiMath = node.ToAsciiMath();
+                        string nodeMathML = node.ToMathML(ci);
+                        string nodeLatex = node.ToLatex();
+                        ascii.Add(asciiMath);
+                        mathML.Add(nodeMathML);
+                        latex.Add(nodeLatex);
                     }
-                    else
+                    catch (Exception)
                     {
-                        ascii.Add(changeToInputFormat(solverText));
+                        ascii.Add(input[input.Count - 1]);
                     }
                 }
-                Variables.GExample[topic.Key] = solverFormat;
+                Variables.GExample[topic.Key] = input;
                 Variables.AsciiGExample[topic.Key] = ascii;
                 if (mathML.Count == problems.Length)
                 {

@@ -1,0 +1,60 @@
+using System.Collections.ObjectModel;
+using Solver;
+using Syvilin;
+using Xunit;
+
+namespace Syvilin.Tests
+{
+    /// <summary>clsFormatting (004) as Globals.formatting uses it, drawing through clsFprint (002).</summary>
+    public class FormattingTests
+    {
+        static readonly clsFormatting formatting = new clsFormatting { isNewSyvilin = true, isAndroid = true };
+
+        static string FixInput(string input)
+        {
+            string explanation = "";
+            Collection<WordInfo> words = new Collection<WordInfo>();
+            return formatting.FixInput(input, true, true, ref explanation, false, false, Globals.getProduct("Algebra"), ref words);
+        }
+
+        [Fact]
+        public void FixInputTagsFractionsExponentsAndRoots()
+        {
+            Assert.Equal("2x+3=7", FixInput("2x+3=7"));
+            Assert.Equal("<F>x+1/x<E>2<e><f>=<R>9<r>", FixInput("(x+1)/x^2=~9"));
+        }
+
+        [Fact]
+        public void FixInputMarksWhatIsMissing()
+        {
+            Assert.Equal("2x+<C>?<c>=7", FixInput("2x+=7"));
+            Assert.Equal("<F>x/<C>?<c><f>", FixInput("x/"));
+        }
+
+        [Fact]
+        public void PopulateSubjectsListsTheTopicsOfAnEquation()
+        {
+            Collection<WordInfo> words = new Collection<WordInfo>();
+            string[] topics = formatting.PopulateSubjects("2x+3=7", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words);
+            Assert.True(topics.Length >= 3);
+            Assert.NotEqual("", topics[0]);
+            Assert.True(int.Parse(topics[1]) > 0);
+        }
+
+        [Fact]
+        public void FindGlossaryTermsMarksAGlossaryWord()
+        {
+            string marked = formatting.FindGlossaryTerms("Find the absolute value of the number.", true, false);
+            Assert.Contains("<span class='GlossaryTerm' index='", marked);
+            Assert.Contains(">absolute value</span>", marked);
+        }
+
+        [Fact]
+        public void LatexOutputDrawsAFractionAsAnImage()
+        {
+            string html = "";
+            formatting.LatexOutput("<F>1/2<f>", ref html, false, true);
+            Assert.Contains("<img src='data:image/", html);
+        }
+    }
+}
