@@ -69,9 +69,13 @@ namespace Prover
             return found;
         }
 
-        private static bool samePoints(Polygon a, Polygon b)
+        /// <summary>
+        /// The same polygon in the same vertex order: matching it with itself shows nothing. (A
+        /// triangle matched with itself in another order can be congruent, e.g. an isosceles one.)
+        /// </summary>
+        private static bool sameOrder(Polygon a, Polygon b)
         {
-            return a.points.Count == b.points.Count && a.points.All(x => b.points.Contains(x));
+            return a.points.SequenceEqual(b.points);
         }
 
         /// <summary>
@@ -83,7 +87,7 @@ namespace Prover
             {
                 foreach (var t2 in p.getTriangles(b).ToList())
                 {
-                    if (!samePoints(t1, t2))
+                    if (!sameOrder(t1, t2))
                         triangleCongruence(p, test, t1, t2);
                 }
             }
@@ -310,7 +314,7 @@ namespace Prover
             {
                 foreach (var t2 in p.getTriangles().ToList())
                 {
-                    if (!samePoints(t1, t2))
+                    if (!sameOrder(t1, t2))
                         triangleCongruence(p, r, t1, t2);
                 }
             }

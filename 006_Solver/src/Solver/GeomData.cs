@@ -48,14 +48,14 @@ namespace Solver
             initArcs();
             initAngles();
             // Shape search runs on its own thread with a 2 second limit. The search can grow
-            // exponentially, so it is aborted after the limit; the Join after Abort waits for the
-            // thread to finish before shapeslist is used. Whatever shapes were added before the
-            // abort stay in shapeslist.
+            // exponentially, so it is told to stop after the limit (threads can't be aborted); the
+            // second Join waits for the thread to finish before shapeslist is used. Whatever shapes
+            // were added before the stop stay in shapeslist.
             Thread thread = new Thread(new ThreadStart(initAdditionalShapes));
             thread.Start();
             if (!thread.Join(2000))
             {
-                thread.Abort();
+                stopShapeSearch = true;
                 thread.Join();
             }
             givenitems = new Collection<Given>();
@@ -66,6 +66,8 @@ namespace Solver
         #endregion
 
         #region Init Methods
+
+        private volatile bool stopShapeSearch;
 
         private void initShapes()
         {
@@ -598,6 +600,8 @@ namespace Solver
         {
             foreach (Angle innerangle in findAngles(_angle))
             {
+                if (stopShapeSearch)
+                    return;
                 // Each branch takes its own copy of the path, so sibling branches do not see each
                 // other's points.
                 Dictionary<string, Point> newpoints = new Dictionary<string, Point>();

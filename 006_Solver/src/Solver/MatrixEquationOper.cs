@@ -438,5 +438,42 @@ namespace Solver
             return stepHolder;
 
         }
+
+        /// <summary>
+        /// Equal matrices have equal elements: each element of one side is set equal to the
+        /// element in the same place on the other side, and every such equation that holds an
+        /// unknown is solved. The last step lists the solutions, separated by commas. Nothing is
+        /// done unless each side is one matrix of the same size.
+        /// </summary>
+        public StepHolder solve()
+        {
+            StepHolder stepHolder = new StepHolder();
+            if (cMatrixEqStr.lefts.getExprAll().Count != 1 || cMatrixEqStr.rights.getExprAll().Count != 1)
+                return stepHolder;
+            MatrixStr left = cMatrixEqStr.lefts.getExprAll()[0].matrix;
+            MatrixStr right = cMatrixEqStr.rights.getExprAll()[0].matrix;
+            if (left.rowCount() != right.rowCount() || left.columnCount() != right.columnCount())
+                return stepHolder;
+            string equations = "";
+            for (int r = 0; r < left.rowCount(); r++)
+                for (int c = 0; c < left.columnCount(); c++)
+                {
+                    string eq = left.get_element(r, c).replaceFrontPlus() + "=" + right.get_element(r, c).replaceFrontPlus();
+                    if (new EquationStr(eq).hasVariable())
+                        equations += eq + ",";
+                }
+            if (equations == "")
+                return stepHolder;
+            stepHolder.add(equations.TrimEnd(','), "Two matrices are equal when the elements in the same places are equal, so set each element of #" + cMatrixEqStr.LeftSide.str + "# equal to the matching element of #" + cMatrixEqStr.RightSide.str + "#.");
+            string answers = "";
+            foreach (string eq in equations.TrimEnd(',').Split(','))
+            {
+                StepHolder solved = new EquationOper(eq, probInfo, new EquationStr(eq).getVarNoConstants(0)).Solve();
+                stepHolder.merge(solved, "Solve #" + eq + "#.");
+                answers += solved.lastOrOriginal(eq) + ",";
+            }
+            stepHolder.add(answers.TrimEnd(','), "The solutions of the element equations are the values of the unknowns.");
+            return stepHolder;
+        }
     }
 }

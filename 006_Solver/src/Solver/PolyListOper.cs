@@ -154,7 +154,7 @@ namespace Solver
             string exprToDivide = "(" + poly1.str + ")/(" + poly2.str + ")";
             holder.add(exprToDivide, "Divide the higher order polynomial by the other polynomial in order to find the remainder.", "", "", false, false, false, false, "");
             var expOper = new CompoundExprOper(exprToDivide, cProbInfo);
-            holder.merge(expOper.remainder());
+            holder.merge(expOper.polyDivRemainder());
 
             return holder;
         }

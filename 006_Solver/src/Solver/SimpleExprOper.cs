@@ -1476,7 +1476,7 @@ namespace Solver
                         {
                             global::Solver2.Node numeratorNode = (new Core.SimplePolyOper("", this.probInfo)).setupCrossout(this.cExprTxt.numerator, new MonomialStr(gcf.numerator.valu.str), divided.numerator, true, true, true);
                             global::Solver2.Node denominatorNode = (new Core.SimplePolyOper("", this.probInfo)).setupCrossout(this.cExprTxt.denominator, new MonomialStr(gcf.numerator.valu.str), divided.denominator, true, false, true);
-                            expanded = string.Concat(new string[] { "(", remaining.numerator.str, "*", gcf.numerator.valu.str, ")/(", remaining.denominator.str, "*", gcf.numerator.valu.str, ")" });
+                            expanded = string.Concat(new string[] { "(", remaining.numerator.str, "*", gcf.numerator.valu.str, ")/(", remaining.denominator.str, "*", gcf.numerator.valu.str, ")" }).Replace("*+", "*");
                             // If the remaining numerator or denominator is empty, the product form
                             // would be malformed. The explanation then leaves out the "since"
                             // equality.

@@ -765,6 +765,17 @@ namespace Solver.Core {
             return tempHolder;
         }
 
+        /// <summary>
+        /// Integrates the polynomial with respect to var through the Solver2 engine. With noBar, or
+        /// when intStr has no limits, the antiderivative is found (the caller puts the bounds in);
+        /// otherwise the definite integral with intStr's limits is evaluated.
+        /// </summary>
+        public StepHolder integrate(string var, IntegralStr intStr, bool noBar) {
+            bool definite = !noBar && intStr.RangeHigh.str != "";
+            string integral = definite ? intStr.get_integralSymbol(_cPolyTxt.str, false) : new IntegralStr(_cPolyTxt.str, var).Str;
+            return Node.SolverIntegrate(integral, definite);
+        }
+
         public StepHolder FindCriticalPoints() {
             StepHolder tempHolder = new StepHolder();
             StepHolder tempH = simplify();

@@ -1535,6 +1535,49 @@ namespace Solver.Equations
 
         }
 
+        /// <summary>
+        /// The greatest common root of two whole numbers: the largest base of which both are whole
+        /// powers, written "base,exp1,exp2". For 16 and 4 it is "4,2,1", for 2 and 8 "2,1,3". It is
+        /// "" when the numbers are not whole numbers above 1 or are not powers of one base.
+        /// </summary>
+        public string findGCR(string number1, string number2)
+        {
+            long n1, n2;
+            if (!long.TryParse(number1.TrimStart('+'), out n1) || !long.TryParse(number2.TrimStart('+'), out n2) || n1 < 2 || n2 < 2)
+                return "";
+            long exp1, exp2;
+            long root1 = smallestRoot(n1, out exp1);
+            long root2 = smallestRoot(n2, out exp2);
+            if (root1 != root2)
+                return "";
+            long common = exp1, rest = exp2;
+            while (rest != 0)
+            {
+                long next = common % rest;
+                common = rest;
+                rest = next;
+            }
+            long baseValue = 1;
+            for (long i = 0; i < common; i++)
+                baseValue *= root1;
+            return baseValue + "," + exp1 / common + "," + exp2 / common;
+        }
+
+        // The smallest whole base of which n is a whole power, with that power: 64 gives 2 and 6.
+        private static long smallestRoot(long n, out long exponent)
+        {
+            for (exponent = (long)Math.Floor(Math.Log(n, 2)); exponent > 1; exponent--)
+            {
+                long root = (long)Math.Round(Math.Pow(n, 1.0 / exponent));
+                long power = 1;
+                for (long i = 0; i < exponent; i++)
+                    power *= root;
+                if (power == n)
+                    return root;
+            }
+            exponent = 1;
+            return n;
+        }
 
 
 
