@@ -925,7 +925,7 @@ namespace ZalleTo
 				switch (category)
 				{
 					case "subject":
-						List<KeyValuePair<String, String>> chapters = menufactory.GetChapterListAlternate(false);
+						List<KeyValuePair<String, String>> chapters = new List<KeyValuePair<String, String>>(menufactory.GetChapterListAlternate(false));
 						foreach (KeyValuePair<string, string> chapItem in chapters)
 						{
 							// Each chapter row is sent as [value, text, key, "chapter"]. The key

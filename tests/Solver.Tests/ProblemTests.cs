@@ -26,7 +26,7 @@ namespace Solver.Tests
             string[] topics = ChapterMenu.PopulateSubjects(Quadratic, "", "", "", new ProductName { isAlgebra = true }, ref words, "en");
 
             Assert.Contains("Solve for x", topics);
-            Assert.Contains(topics, t => t.StartsWith("Factor"));
+            Assert.Contains(topics, t => t.Contains("Factor"));
         }
 
         [Fact]

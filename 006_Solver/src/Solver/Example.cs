@@ -241,7 +241,7 @@ namespace Solver
                 foreach (string problem in problems)
                 {
                     string solverText = Problem.addInitialPlusSigns(problem);
-                    input.Add(changeToInputFormat(solverText));
+                    input.Add(AlgStr.removeFrontPlusOrStarStatic(changeToInputFormat(solverText)));
                     // Text the engine can't read (chemistry, word and table input) keeps only its
                     // input notation; a failing example must not stop the set-up.
                     try

@@ -171,14 +171,14 @@ namespace Solver
                 case "simplify":
                 case "simple_evaluate":
                     if (isEquation) return new EquationOper(prob, pInfo, var, prob).Simplify(false);
-                    return new ExprOper(prob, pInfo).simplify();
+                    return ExpressionOper(prob, pInfo).Simplify();
                 case "evaluate":
                     if (isEquation) return new FunctionAndEquationOper(prob, pInfo).Evaluate();
-                    return new ExprOper(prob, pInfo).simplify();
-                case "fact_any": return new ExprOper(prob, pInfo).factor();
+                    return ExpressionOper(prob, pInfo).Simplify();
+                case "fact_any": return ExpressionOper(prob, pInfo).Factor();
                 case "derivative":
                     if (isEquation) return new PolyFunctionEquationOper(prob, pInfo).FindDerivative(var);
-                    return new ExprOper(prob, pInfo).derivative(var, new ImplicitInfo(), new ArrayList());
+                    return ExpressionOper(prob, pInfo).Derivative(var, new ImplicitInfo(), new ArrayList());
                 case "limit": return new LimitOper(prob, pInfo).EvaluateLimit();
                 case "limit_squeeze": return new LimitOper(prob, pInfo).EvaluateLimitSqueeze();
                 case "lhospital": return new LimitOper(prob, pInfo).EvaluateLimitLHospital();
@@ -721,6 +721,18 @@ namespace Solver
                 return converted;
             }
             throw new NotSupportedException("This topic can't be solved yet.");
+        }
+
+        /// <summary>
+        /// The Oper of an expression: PolyOper for a sum of terms, ExprOper for a single term.
+        /// </summary>
+        private static IOperations ExpressionOper(string prob, ProblemInfo pInfo)
+        {
+            if (new PolyStr(prob).numberOfTerms > 1)
+            {
+                return new PolyOper(prob, pInfo);
+            }
+            return new ExprOper(prob, pInfo);
         }
 
         /// <summary>

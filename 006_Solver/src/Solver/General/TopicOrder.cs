@@ -34,11 +34,11 @@ namespace Solver.General
                         {@"^(?:\w+)[ ]are", Topic.WhoIs }        //WHO are John and Mike. Parse as WHO.
                     },
     };
-    }
 
-    /// <summary>The topic names the ordering patterns map to.</summary>
-    public static class Topic
-    {
-        public const string And = nameof(And), WhoIs = nameof(WhoIs);
+        /// <summary>The topic names the ordering patterns map to.</summary>
+        private static class Topic
+        {
+            public const string And = nameof(And), WhoIs = nameof(WhoIs);
+        }
     }
 }

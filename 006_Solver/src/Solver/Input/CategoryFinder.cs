@@ -2825,7 +2825,7 @@ namespace Solver.Input
 
                         // Split(',')[1] is the first item after the "SET" marker, so the input
                         // needs at least one comma.
-                        var poly1 = new Solver.Polynomials.PolyStr(inPoly.Split(',')[1]);
+                        var poly1 = new PolyStr(inPoly.Split(',')[1]);
                         string tempInput = inPoly.Replace("SET,", "");
                         var functCount = Variables.FunctionDeclaration.Matches(tempInput).Count + Variables.FunctionDeclaration2.Matches(tempInput).Count +
                                            Variables.FunctionEvaluate.Matches(tempInput).Count + Variables.FunctionEvaluate.Matches(tempInput).Count;

@@ -21,6 +21,11 @@ namespace Solver.Solver2
         public readonly SortedDictionary<int, RowExplanation> Rows;
 
         /// <summary>
+        /// The rows of an elimination grid: the two equations, the second underlined, then their sum.
+        /// </summary>
+        internal enum Sections { FirstEq, SecondEq, FinalSol }
+
+        /// <summary>
         /// Creates a new gridExplanation from the given disjoint collection of classes.
         /// </summary>
         /// <param name="classes"></param>
