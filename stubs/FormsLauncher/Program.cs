@@ -75,10 +75,28 @@ namespace FormsLauncher
             return parser;
         }
 
-        /// <summary>The editor turns what was typed into MathML; here the Solver's own input parser does it.</summary>
+        /// <summary>
+        /// The editor's markup of what was typed (an empty editor is its bare div): numbers, letters and
+        /// operators in a row of MathML, with a^b as a superscript of the element before and after the caret.
+        /// </summary>
         static string EditorMathML(string line)
         {
-            return line.Trim() == "" ? "" : Solver2.Node.Make(line).ToMathML(CultureInfo.InvariantCulture);
+            if (line.Trim() == "")
+                return "<div id=\"elem1\"></div>";
+            var elements = new List<string>();
+            for (int i = 0, j; i < line.Length; i = j)
+            {
+                string name = char.IsDigit(line[i]) || line[i] == '.' ? "mn" : char.IsLetter(line[i]) ? "mi" : "mo";
+                for (j = i + 1; name == "mn" && j < line.Length && (char.IsDigit(line[j]) || line[j] == '.'); j++) { }
+                if (!char.IsWhiteSpace(line[i]))
+                    elements.Add("<" + name + ">" + System.Security.SecurityElement.Escape(line.Substring(i, j - i)) + "</" + name + ">");
+            }
+            for (int k = elements.IndexOf("<mo>^</mo>"); k > 0 && k + 1 < elements.Count; k = elements.IndexOf("<mo>^</mo>"))
+            {
+                elements[k - 1] = "<msup>" + elements[k - 1] + elements[k + 1] + "</msup>";
+                elements.RemoveRange(k, 2);
+            }
+            return "<div id=\"elem1\"><script type=\"math/mml\"><math>" + string.Concat(elements) + "</math></script></div>";
         }
     }
 
