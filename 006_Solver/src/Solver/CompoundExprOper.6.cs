@@ -171,7 +171,7 @@ namespace Solver
                     loose = loose.Remove(at, fact.str.Length);
             }
             loose = loose.Replace("*", "");
-            if (loose == "" || loose.IndexOfAny("()[]|@~".ToCharArray()) >= 0)
+            if (loose == "" || loose.IndexOfAny("()[]|@~<>".ToCharArray()) >= 0)
                 return "";
             string front = part.str.Substring(0, part.str.Length - factors.Length);
             return front + loose + part.getAllFactors();
@@ -218,8 +218,12 @@ namespace Solver
             {
                 if (!fact.isRadicalFactor() && !fact.isSpecialFactor() && !fact.power.isNotOne && fact.insideParen.getExpr(0).isNegative)
                 {
-                    string negated = new PolyOper("-1(" + fact.insideParen.str + ")", probInfo).simplify(false).lastOrOriginal(fact.insideParen.str);
-                    string result = "-" + cExprTxt.numerator.frontTerm.removeFrontOper() + preceding + "(" + negated + ")"
+                    // Each term changes sign; a term joined by a product or division keeps the
+                    // sign of the term it belongs to.
+                    string negated = "";
+                    foreach (ExprStr term in fact.insideParen.getExprAll())
+                        negated += term.oper == "-" ? "+" + term.removeFrontOper() : term.oper == "+" ? "-" + term.removeFrontOper() : term.str;
+                    string result = "-" + cExprTxt.numerator.FrontTermNoOneStr.removeFrontOper() + preceding + "(" + negated.TrimStart('+') + ")"
                         + cExprTxt.numerator.getRemainingFactors(fact) + "/" + cExprTxt.denominator.str;
                     rSteps.add(result, "Factor #-1# out of #" + fact.insideParen.str + "#.");
                     cExprTxt = new CompoundExprStr(result);
@@ -236,9 +240,36 @@ namespace Solver
         /// </summary>
         private StepHolder removeMultiParenOnce(CompoundFactorStr part, bool inNumerator)
         {
-            StepHolder rSteps = new PolyOper(part.str, probInfo).removeExtraParen();
-            rSteps.CreateMoreSteps("Remove the extra parentheses in the " + (inNumerator ? "numerator." : "denominator."));
+            StepHolder rSteps = new StepHolder();
+            string text = part.str;
+            // A pair of parentheses whose inside is exactly one other bracketed group, as in
+            // ((x+1)), is dropped; the inner pair keeps any power written after it.
+            for (int open = text.IndexOf("(("); open >= 0; open = text.IndexOf("((", open + 1))
+            {
+                int close = closingParen(text, open);
+                if (close > 0 && closingParen(text, open + 1) == close - 1)
+                {
+                    text = text.Remove(close, 1).Remove(open, 1);
+                    open = -1;
+                }
+            }
+            if (text != part.str)
+                rSteps.add(text, "Remove the extra parentheses in the " + (inNumerator ? "numerator." : "denominator."));
             return rSteps;
+        }
+
+        // The index of the parenthesis that closes the one at open, or -1.
+        private static int closingParen(string text, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < text.Length; i++)
+            {
+                if (text[i] == '(')
+                    depth++;
+                else if (text[i] == ')' && --depth == 0)
+                    return i;
+            }
+            return -1;
         }
 
         /// <summary>

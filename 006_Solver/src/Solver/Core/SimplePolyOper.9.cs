@@ -88,6 +88,8 @@ namespace Solver.Core
                     continue;
                 string numerator = multiplySimpleTerms(first.numerator, second.numerator).last;
                 string denominator = multiplySimpleTerms(first.denominator, second.denominator).last;
+                if (numerator == "" || denominator == "")
+                    continue;
                 StepHolder reduced = new SimpleExprOper(numerator + "/(" + new ExprStr(denominator).replaceFrontPlus() + ")", probInfo).reduce();
                 if (reduced.last == "")
                     continue;
@@ -100,7 +102,8 @@ namespace Solver.Core
 
         /// <summary>
         /// Multiplies two monomials (the numerators, or the denominators, of two terms) with the
-        /// Solver2 engine; the last step is the signed product. An empty side counts as 1.
+        /// Solver2 engine; the last step is the signed product, and there is no step when the
+        /// engine gives no single monomial. An empty side counts as 1.
         /// </summary>
         private StepHolder multiplySimpleTerms(MonomialStr term1, MonomialStr term2)
         {
@@ -111,7 +114,11 @@ namespace Solver.Core
                 left = "1";
             if (right == "" || right == "+")
                 right = "1";
-            string product = SolverParser.MakeNode("(" + left + ")*(" + right + ")").Simplify().ToSolverFormat();
+            string product = SolverParser.MakeNode(left + "*" + right.TrimStart('+')).Simplify().ToSolverFormat();
+            // A product the engine leaves unmultiplied is no step; recording it would make the
+            // callers' loops multiply the same text again.
+            if (product.Contains("*"))
+                return holder;
             holder.add(new ExprStr(product).addplus(), "Multiply #" + new ExprStr(left).replaceFrontPlus() + "# by #" + new ExprStr(right).replaceFrontPlus() + "#.");
             return holder;
         }
