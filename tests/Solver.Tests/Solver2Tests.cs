@@ -46,6 +46,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void SumsFactorProductsDistributeAndStandInLettersParse()
+        {
+            Assert.Equal("+2(+x+2)(+x-2)", Node.SolverFactor("+2x^2^-8", new SimplifyOptions(), false).last);
+            Assert.Equal("2x+6", SolverParser.MakeNode("+2(+x+3)").Simplify().ToString());
+            // The string solver puts control letters in place of trig parts before simplifying.
+            Assert.Equal("+2+3\b", SolverParser.MakeNode("+2+3\b").ToSolverFormat());
+        }
+
+        [Fact]
         public void AdditionDropsItsIdentity()
         {
             var x = new Variable("x");

@@ -24,7 +24,9 @@ namespace Solver2.Parser
 
         public static Node MakeNode(string str)
         {
-            str = str.Trim();
+            str = str.Trim(' ');
+            // A bare equals sign, as the grid of a system puts between the two sides, is the operator itself.
+            if (str == "=") return Solver.Solver2.LiteralNodes.OperatorLiteral.EqualsSign;
             int eq = FindTopLevel(str, '=');
             if (eq >= 0)
             {
@@ -95,8 +97,9 @@ namespace Solver2.Parser
                 case '^': close = '^'; break;
                 case '|': close = '|'; break;
                 default:
-                    // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>.
-                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" } })
+                    // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>,
+                    // crossed-out <X>...<x> and colored <C><I>color<i>...<c> parts.
+                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" } })
                     {
                         if (string.CompareOrdinal(s, i, tags[0], 0, tags[0].Length) == 0)
                         {
@@ -175,7 +178,7 @@ namespace Solver2.Parser
         private static string Expr(string s, List<Node> placeholders)
         {
             var sb = new StringBuilder();
-            foreach (var term in SplitTerms(s.Trim()))
+            foreach (var term in SplitTerms(s.Trim(' ')))
             {
                 var body = term;
                 bool negative = false;
@@ -216,7 +219,7 @@ namespace Solver2.Parser
         /// </summary>
         private static string Group(string s, List<Node> placeholders)
         {
-            s = s.Trim();
+            s = s.Trim(' ');
             if (s.StartsWith("+")) s = s.Substring(1);
             if (s.StartsWith("(") && SkipGroup(s, 0) == s.Length)
                 return Expr(s.Substring(1, s.Length - 2), placeholders);
@@ -290,6 +293,26 @@ namespace Solver2.Parser
                             sb.Append(Add(placeholders, new Variable(c.ToString(), subscript)));
                             end = subEnd;
                         }
+                        else if (c == '<' && (t[i + 1] == 'X' || t[i + 1] == 'C'))
+                        {
+                            // The part keeps its crossed-out or colored look as an attribute.
+                            var part = t.Substring(i + 3, end - i - 6);
+                            Solver.Solver2.Attributes.NodeAttribute attribute = new Solver.Solver2.Attributes.CrossedOut();
+                            if (t[i + 1] == 'C')
+                            {
+                                int color = part.IndexOf("<i>", StringComparison.Ordinal);
+                                attribute = new Solver.Solver2.Attributes.Colored(part.Substring(3, color - 3));
+                                part = part.Substring(color + 3);
+                            }
+
+                            var node = MakeNode(part);
+                            node.AddAttribute(attribute);
+                            sb.Append(Add(placeholders, node));
+                        }
+                        else if (StandIns.IndexOf(c) >= 0)
+                        {
+                            sb.Append(Add(placeholders, new Variable(c.ToString())));
+                        }
                         else
                         {
                             sb.Append(c);
@@ -351,6 +374,12 @@ namespace Solver2.Parser
             var result = name + (logBase == null ? "" : "「" + Expr(logBase, placeholders) + "」") + "(" + Expr(arg, placeholders) + ")";
             return power == null ? result : result + "<E>" + Expr(power, placeholders) + "<e>";
         }
+
+        /// <summary>
+        /// The letters Solver.StepReplacer puts in place of trig and other parts (control codes 8 to
+        /// 13 and the letters it prints them as) are variables. That is why only spaces are trimmed.
+        /// </summary>
+        private const string StandIns = "\b\t\n\v\f\rΓßδετ";
 
         private static string Add(List<Node> placeholders, Node node)
         {

@@ -75,7 +75,7 @@ namespace Solver.Solver2.Attributes
             var lowercaseCol = colorString.ToLower();
             // Gray may arrive as a name, a hex string or a signed integer, and all three map to
             // the name "gray" with its numeric value.
-            if (lowercaseCol == "grey" || lowercaseCol == "808080" || lowercaseCol == "-8355712")
+            if (lowercaseCol == "gray" || lowercaseCol == "grey" || lowercaseCol == "808080" || lowercaseCol == "-8355712")
             {
                 colorString = "gray";
                 ColorInt = -8355712;

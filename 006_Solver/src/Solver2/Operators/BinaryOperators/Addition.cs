@@ -589,6 +589,30 @@ namespace Solver2.Operators.BinaryOperators
         #region Factoring
 
         /// <summary>
+        /// Factors out the common monomial, else tries the special forms and a rational root; each
+        /// factor found is factored further. The sum itself is returned when nothing applies.
+        /// </summary>
+        public override Node FindFactoredForm(SimplifyOptions so = null, bool trySlowMethods = false)
+        {
+            // A sum of numbers is evaluated, not factored: 1+1 would match a^3+b^3 again and again.
+            if (!Any<Variable>())
+            {
+                return this;
+            }
+
+            foreach (var method in new Func<Node>[] { FactorTermGCD, FactorByDifferenceOfSquares, FactorByDifferenceOfCubes, FactorBySumOfCubes, FactorByPerfectSquare, FactorRationalRoot })
+            {
+                var result = method();
+                if (!result.Error)
+                {
+                    return result.FindFactoredForm(so, trySlowMethods);
+                }
+            }
+
+            return this;
+        }
+
+        /// <summary>
         /// a^2-b^2 = (a+b)(a-b).
         /// </summary>
         internal Node FactorByDifferenceOfSquares()

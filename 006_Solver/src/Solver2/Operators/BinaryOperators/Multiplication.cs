@@ -213,8 +213,10 @@ namespace Solver2.Operators.BinaryOperators
         internal Multiplication SetImpliedNegativeOne()
         {
             // Both flags are requested as true, but FixSyntax in the constructor may still clear
-            // ImpliedNegativeOne. Callers must not assume the result hides the -1.
-            return new Multiplication(LeftChild, RightChild, true, true, false, false, this, new Explanation("Implied negative one."));
+            // ImpliedNegativeOne. Callers must not assume the result hides the -1. When nothing
+            // changes this node itself is returned, so repeated application reaches a fixed point.
+            var newNode = new Multiplication(LeftChild, RightChild, true, true, false, false, this, new Explanation("Implied negative one."));
+            return Equals(newNode) && newNode.ImpliedNegativeOne == ImpliedNegativeOne && newNode.OperatorType == OperatorType ? this : newNode;
         }
 
         /// <summary>
@@ -2168,7 +2170,7 @@ namespace Solver2.Operators.BinaryOperators
             // Distribution repeats only on products whose left factor comes from the original left
             // factor. It stops before it reaches into the terms' own products. A zero multiplier
             // is recorded with the multiply-by-zero difficulty.
-            var ans = (Addition)((Multiplication)ApplyCompletelyWhen<Multiplication>(x => x.DistributeLeft(), x => x.LeftChild.IsDescendantOf(LeftChild))).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), LeftChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
+            var ans = (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeLeft(), x => x.LeftChild.IsDescendantOf(LeftChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), LeftChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
             return ans;
         }
 
@@ -2188,7 +2190,7 @@ namespace Solver2.Operators.BinaryOperators
                 return Addition.MakeError(new Explanation("Left operand is not addition. Cannot multiply through."));
             }
 
-            var ans = (Addition)((Multiplication)ApplyCompletelyWhen<Multiplication>(x => x.DistributeRight(), x => x.RightChild.IsDescendantOf(RightChild))).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), RightChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
+            var ans = (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeRight(), x => x.RightChild.IsDescendantOf(RightChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), RightChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
             return ans;
         }
 
