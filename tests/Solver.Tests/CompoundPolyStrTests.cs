@@ -27,6 +27,7 @@ namespace Solver.Tests
         {
             var poly = new CompoundPolyStr("+2x-3*x+4");
             Assert.Equal("+2x/(2)-3*x/(2)+4/(2)", poly.divideEachTerm(new CompoundExprStr("2")));
+            Assert.Equal("+(x/2)/(1/2)", new CompoundPolyStr("+x/2").divideEachTerm(new CompoundExprStr("1/2")));
         }
 
         [Fact]

@@ -4,6 +4,10 @@ using Solver;
 using Solver.Input;
 using Xunit;
 
+// The program runs SolverSetup.Initialize once; test classes run in parallel would fill the
+// shared static tables (Variables, Language, ChapterMenu) from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Solver.Tests
 {
     public class ProblemTests
@@ -39,6 +43,7 @@ namespace Solver.Tests
 
             Assert.True(problem.success, problem._errorMessage);
             Assert.Matches(@"^x=(2,3|3,2)$", steps.last.Replace("+", ""));
+            Assert.Equal("x=6", Solve("<mfrac><mi>x</mi><mn>2</mn></mfrac><mo>+</mo><mn>1</mn><mo>=</mo><mn>4</mn>", 1, "Solve for x", out problem).last.Replace("+", ""));
         }
 
         [Fact]
@@ -48,6 +53,7 @@ namespace Solver.Tests
             StepHolder sum = Solve("<mn>2</mn><mi>x</mi><mo>+</mo><mn>3</mn><mi>x</mi>", 2, "Simplify", out problem);
             Assert.True(problem.success, problem._errorMessage);
             Assert.Equal("5x", sum.last.Replace("+", ""));
+            Assert.Equal("3x12", Solve("<mn>3</mn><mo>(</mo><mi>x</mi><mo>+</mo><mn>4</mn><mo>)</mo>", 2, "Simplify", out problem).last.Replace("+", ""));
 
             StepHolder derivative = Solve("<msup><mi>x</mi><mn>3</mn></msup>", 14, "Find the Derivative - d/dx", out problem);
             Assert.True(problem.success, problem._errorMessage);

@@ -105,6 +105,22 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void TheProveTopicOfAProblemGivesTheProofOfItsDrawing()
+        {
+            SolverSetup.Initialize();
+            var gd = Kite();
+            gd.givenitems.Add(Fact("Segment AC", "is congruent to", "Segment AD"));
+            gd.givenitems.Add(Fact("Angle CAB", "is congruent to", "Angle DAB"));
+            gd.proveitems.Add(new Prove { shape = "Triangle ABC", _operator = "is congruent to", helper = "Triangle ABD" });
+            var problem = new Problem("<div>Prove</div>", "Geometry", 485, "Prove", CultureInfo.InvariantCulture) { GeomDataItem = gd };
+
+            StepHolder steps = problem.Solve();
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("SAS", Assert.IsType<ProofProbStep>(Assert.Single(steps)).Statements.Last().Reason.ToString());
+        }
+
+        [Fact]
         public void FindsTheThirdAngleOfATriangleFromTheAngleSum()
         {
             var gd = new GeomData();

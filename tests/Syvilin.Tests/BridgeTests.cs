@@ -94,6 +94,32 @@ namespace Syvilin.Tests
         }
 
         [Fact]
+        public void SolveReadsPowersAndFractions()
+        {
+            string power = app.Sent(() => app.Bridge.solve("{\"input\":\"x^3\",\"topicId\":\"14\",\"topicText\":\"Find the Derivative - d/dx\"}"));
+            Assert.Contains("\\\"last\\\":\\\"3x^2\\\"", power);
+            string fraction = app.Sent(() => app.Bridge.solve("{\"input\":\"1/2+1/3\",\"topicId\":\"2\",\"topicText\":\"Simplify\"}"));
+            Assert.Contains("\\\"last\\\":\\\"5/6\\\"", fraction);
+        }
+
+        [Fact]
+        public void ExamplesOpenIntoChaptersAndPutAProblemOnMain()
+        {
+            string chapters = app.Sent(() => app.Bridge.expandExampleNode("{\"value\":\"Algebra\",\"text\":\"Algebra\",\"english\":\"Algebra\",\"category\":\"subject\"}"));
+            Assert.Contains("\\\"Equations\\\",\\\"chapter\\\"", chapters);
+            string example = app.Sent(() => app.Bridge.generateExample("{\"subject\":\"Algebra\",\"topicId\":\"30\"}"));
+            Assert.Contains("loadProblem(\"[\\\"Algebra\\\",\\\"x^(2)-5x+6=0\\\",\\\"30\\\"]\")", example);
+        }
+
+        [Fact]
+        public void GlossaryDefinitionSetsItsMathInTheAppsMode()
+        {
+            string sent = app.Sent(() => app.Bridge.getGlossaryDefinition("168"));
+            Assert.Contains(">complex numbers</span>", sent);
+            Assert.Contains("$i^{2}=-1.$", sent);
+        }
+
+        [Fact]
         public void SignUpThenSignIn()
         {
             string email = Account();

@@ -50,11 +50,21 @@ namespace Syvilin.Tests
         }
 
         [Fact]
-        public void LatexOutputDrawsAFractionAsAnImage()
+        public void MathIsDrawnAsAnImageWhereTheModeAsksForIt()
         {
-            string html = "";
-            formatting.LatexOutput("<F>1/2<f>", ref html, false, true);
-            Assert.Contains("<img src='data:image/", html);
+            // Out of LaTeX mode (and not for the web site's image server) a fraction is drawn.
+            string drawn = "";
+            formatting.ImageOrText("<F>1/2<f>", ref drawn, false, false, false);
+            Assert.Contains("<img src='data:image/", drawn);
+
+            // In LaTeX mode a fraction stays LaTeX; only what LaTeX can't set, such as a long
+            // division, is drawn, as a PNG on Android.
+            string latex = "";
+            formatting.ImageOrText("<F>1/2<f>", ref latex, false, true, true);
+            Assert.Contains("\\dfrac{1}{2}", latex);
+            string division = "";
+            formatting.LatexOutput("<D>4,84,21<d>", ref division, false, true);
+            Assert.Contains("<img src='data:image/png;base64, ", division);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -304,14 +303,18 @@ namespace Syvilin
                 { "error", !problem.success },
                 { "steps", stepByStep },
                 { "html", Globals.formatting.FindGlossaryTerms(html, true, false) },
-                { "last", problem.success ? steps.last : "" }
+                { "last", problem.success ? Solver.Core.AlgStr.removeFrontPlusOrStarStatic(Solver.Example.changeToInputFormat(steps.last)) : "" }
             }));
         }
 
-        /// <summary>The typed problem as the flat MathML row the solver reads: numbers, names and operators.</summary>
+        /// <summary>
+        /// The typed problem as the MathML the solver reads: numbers, names and operators in a row,
+        /// each ( ) group a row of its own, "a^b" a power and "a/b" a fraction (powers bind first).
+        /// </summary>
         static string toMathML(string input)
         {
-            StringBuilder mathML = new StringBuilder("<math>");
+            Stack<List<string>> groups = new Stack<List<string>>();
+            List<string> row = new List<string>();
             int i = 0;
             while (i < input.Length)
             {
@@ -329,13 +332,60 @@ namespace Syvilin
                 {
                     element = "mi";
                 }
-                if (!char.IsWhiteSpace(input[i]))
+                string text = "<" + element + ">" + System.Security.SecurityElement.Escape(input.Substring(i, j - i)) + "</" + element + ">";
+                if (input[i] == '(')
                 {
-                    mathML.Append("<" + element + ">" + System.Security.SecurityElement.Escape(input.Substring(i, j - i)) + "</" + element + ">");
+                    groups.Push(row);
+                    row = new List<string> { text };
+                }
+                else if (input[i] == ')' && groups.Count > 0)
+                {
+                    row.Add(text);
+                    string group = "<mrow>" + string.Concat(fractions(row)) + "</mrow>";
+                    row = groups.Pop();
+                    addElement(row, group);
+                }
+                else if (!char.IsWhiteSpace(input[i]))
+                {
+                    addElement(row, text);
                 }
                 i = j;
             }
-            return mathML.Append("</math>").ToString();
+            while (groups.Count > 0)
+            {
+                List<string> open = row;
+                row = groups.Pop();
+                row.AddRange(open);
+            }
+            return "<math>" + string.Concat(fractions(row)) + "</math>";
+        }
+
+        /// <summary>Adds an element to the row; after a "^" it becomes the power of the element before.</summary>
+        static void addElement(List<string> row, string element)
+        {
+            int n = row.Count;
+            if (n >= 2 && row[n - 1] == "<mo>^</mo>" && !element.StartsWith("<mo>"))
+            {
+                row[n - 2] = "<msup>" + row[n - 2] + element + "</msup>";
+                row.RemoveAt(n - 1);
+                return;
+            }
+            row.Add(element);
+        }
+
+        /// <summary>Each "a / b" of the row, left to right, as the fraction of its neighbours.</summary>
+        static List<string> fractions(List<string> row)
+        {
+            for (int k = 1; k < row.Count - 1; k++)
+            {
+                if (row[k] == "<mo>/</mo>")
+                {
+                    row[k - 1] = "<mfrac>" + row[k - 1] + row[k + 1] + "</mfrac>";
+                    row.RemoveRange(k, 2);
+                    k--;
+                }
+            }
+            return row;
         }
 
         public void saveProblem(string data)
@@ -361,7 +411,7 @@ namespace Syvilin
         /// <summary>The glossary entry with this index (from FindGlossaryTerms), as HTML.</summary>
         public void getGlossaryDefinition(string data)
         {
-            callPage("showGlossary", Globals.formatting.GlossaryDefinition(Convert.ToInt32(data), true, false));
+            callPage("showGlossary", Globals.formatting.GlossaryDefinition(Convert.ToInt32(data), true, true));
         }
 
         /// <summary>
@@ -373,6 +423,7 @@ namespace Syvilin
             Dictionary<string, string> d = read(data);
             List<string[]> nodes = new List<string[]>();
             Solver.Input.ChapterMenu menu = new Solver.Input.ChapterMenu(Globals.getProduct(d["value"]), false);
+            menu.ci = CultureInfo.CurrentUICulture;
             if (d["category"] == "subject")
             {
                 foreach (KeyValuePair<string, string> chapter in menu.GetChapterListAlternate(false))
@@ -394,13 +445,13 @@ namespace Syvilin
         public void generateExample(string data)
         {
             Dictionary<string, string> d = read(data);
-            Solver.Subject topic = new Solver.Subject(Convert.ToInt32(d["topicId"]));
+            Solver.Subject topic = new Solver.Subject(d["topicId"]);
             Globals.subject = d["subject"];
             Globals.problem = new SyvilinProblem();
             Globals.problem.SubjectID = Globals.getSubject(d["subject"]);
             Globals.problem.TopicID = topic.id;
             Globals.problem.TopicText = topic.userScreen;
-            Globals.problem.InputText = Globals.ExampleFormat(topic.example);
+            Globals.problem.InputText = Globals.ExampleFormat(new Solver.Example(topic) { complexity = Globals.user.MWexampleDifficulty }.ToAsciiMath());
             showPage("main");
         }
 

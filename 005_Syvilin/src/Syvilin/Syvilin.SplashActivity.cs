@@ -80,6 +80,7 @@ namespace Syvilin {
 
             Globals.subject = "Algebra";
 
+            Solver.SolverSetup.Initialize();
             Globals.formatting = new clsFormatting();
             Globals.formatting.isNewSyvilin = true;
             Globals.formatting.isAndroid = true;

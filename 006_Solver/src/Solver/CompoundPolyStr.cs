@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Solver.Core;
 using Solver.General;
 using Solver.Input;
@@ -134,7 +135,9 @@ namespace Solver
         /// <summary>
         /// Writes each term over the divisor, for example 2x+4 by 2 gives 2x/(2)+4/(2). A term
         /// that starts with "*" is a further factor of the term before it, so it joins that term
-        /// and the product is divided once. eachExpr is false at every call site.
+        /// and the product is divided once. A term that is a fraction is put in parentheses
+        /// first, as "a/b/c" reads a/(b/c): x/2 by 1/2 gives (x/2)/(1/2). eachExpr is false at
+        /// every call site.
         /// </summary>
         public string divideEachTerm(CompoundExprStr by, bool eachExpr = false)
         {
@@ -148,12 +151,19 @@ namespace Solver
                     continue;
                 }
                 if (piece != "")
-                    result += piece + "/(" + by.str + ")";
+                    result += overDivisor(piece, by);
                 piece = xs.str;
             }
             if (piece != "")
-                result += piece + "/(" + by.str + ")";
+                result += overDivisor(piece, by);
             return result;
+        }
+
+        private static string overDivisor(string piece, CompoundExprStr by)
+        {
+            if (new CompoundExprStr(piece).IsFraction)
+                piece = Regex.Replace(piece, @"^([+-]?)(.*)$", "$1($2)");
+            return piece + "/(" + by.str + ")";
         }
 
         #endregion

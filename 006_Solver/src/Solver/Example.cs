@@ -213,13 +213,30 @@ namespace Solver
             _subject = subject;
         }
 
+        private static readonly object initLock = new object();
+        private static bool initDone;
+
         /// <summary>
         /// Fills GExample (the input notation the apps' ExampleFormat reads), AsciiGExample,
         /// MathMLGExample and GExampleLatex with the
         /// problems of each topic's kind of input, and GExampleTitle (and its Ascii/MathML copies)
-        /// with the topic's title; the catalogue's topics take their title from it.
+        /// with the topic's title; the catalogue's topics take their title from it. The tables
+        /// are filled once: the set-up runs on a worker thread while the first Subject may call
+        /// Init too.
         /// </summary>
         public static void Init()
+        {
+            lock (initLock)
+            {
+                if (!initDone)
+                {
+                    Fill();
+                }
+                initDone = true;
+            }
+        }
+
+        private static void Fill()
         {
             foreach (KeyValuePair<int, TopicDataInfo> topic in TopicData.Topics)
             {

@@ -44,6 +44,9 @@ namespace Solver
         public bool success;
         public string _errorMessage = "";
         public CultureInfo ci;
+        /// <summary>The drawing of a geometry problem (as ChapterMenu.GeomDataItem), which the
+        /// MathML can't carry; the "prove" topic proves its givens' goals.</summary>
+        public GeomData GeomDataItem;
 
         public Problem(string mathML, string subject, int topicId, string topicText, CultureInfo ci)
         {
@@ -78,6 +81,8 @@ namespace Solver
             {
                 try
                 {
+                    // The solvers' cache of finished work is per thread, and a new thread has none.
+                    General.Completed.GCompleted = new General.CompletedProblems();
                     steps = SolveForTopic();
                 }
                 catch (Exception ex)
@@ -139,10 +144,11 @@ namespace Solver
             return string.IsNullOrEmpty(first) ? "x" : first;
         }
 
-        /// <summary>The number in a topic text such as "Find the 5th Term".</summary>
+        /// <summary>The number in a topic text such as "Find the 5th Term" or "Find the Sum of
+        /// the First 5 Terms".</summary>
         private int NthFromTopic()
         {
-            Match nth = Regex.Match(_topicText, @"(\d+)(?:st|nd|rd|th)\b");
+            Match nth = Regex.Match(_topicText, @"(\d+)(?:st|nd|rd|th)?\b");
             return nth.Success ? int.Parse(nth.Groups[1].Value) : 2;
         }
 
@@ -160,8 +166,19 @@ namespace Solver
             bool isList = !isEquation && Regex.IsMatch(prob, @"^\{.*\}$|^[^(\[]*,");
             switch (method)
             {
-                // Geometry proof: the Prover model is being written (issue of the 'geometry' helper).
-                case "prove": throw new NotSupportedException("Geometry proofs are not available yet."); // PROVER DISPATCH: topic 485
+                // Geometry proof: the Prover works on the drawing (GeomDataItem), not on the text.
+                case "prove":
+                    var prover = new Prover.Prover(GeomDataItem, pInfo);
+                    var found = prover.prove();
+                    var steps = new StepHolder();
+                    if (found.Any())
+                    {
+                        var pps = new ProofProbStep();
+                        int line = 0;
+                        foreach (var s in found) prover.makeProof(pps, s, ref line);
+                        steps.Add(pps);
+                    }
+                    return steps;
 
                 // Expressions, equations and systems
                 case "solve":
