@@ -91,6 +91,9 @@ namespace Syvilin.Tests
             string sent = app.Sent(() => app.Bridge.solve("{\"input\":\"2x+3=7\",\"topicId\":\"" + topics[1] + "\",\"topicText\":\"" + topics[0] + "\"}"));
             Assert.Contains("showSolution(", sent);
             Assert.Contains("\\\"last\\\":\\\"x=2\\\"", sent);
+            // Without a subscription the page gets the answer, none of the steps.
+            Assert.Contains("\\\"steps\\\":false", sent);
+            Assert.DoesNotContain("MoreSteps", sent);
         }
 
         [Fact]

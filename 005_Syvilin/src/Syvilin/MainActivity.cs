@@ -278,9 +278,8 @@ namespace Syvilin
             string html = problem.success ? steps.ToHTML(CultureInfo.CurrentCulture, stepByStep) : problem._errorMessage;
             if (problem.success && !stepByStep)
             {
-                StepHolder answer = new StepHolder();
-                answer.add(steps[steps.Count - 1]);
-                html = answer.ToHTML(CultureInfo.CurrentCulture, false);
+                // The answer alone: the last step's math, without its explanation and its own steps.
+                html = string.Concat(steps[steps.Count - 1].Skip(1).Select(line => "<div class='Explanation'>" + line.ToHTML(CultureInfo.CurrentCulture, false) + "</div>"));
             }
 
             SyvilinSolution solution = new SyvilinSolution();
