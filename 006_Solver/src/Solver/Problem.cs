@@ -214,6 +214,8 @@ namespace Solver
                 case "combine": return new SimplePolyOper(prob, pInfo).combineExpr();
                 case "convert_to_radical": return new ExprOper(prob, pInfo).convertToRadical();
                 case "partial_fractions": return new CompoundExprOper(prob, pInfo).partialFractions();
+                case "poly_div": return new CompoundExprOper(prob, pInfo).polyDiv();
+                case "syn_div": return new CompoundExprOper(prob, pInfo).synDiv();
                 case "poly_div_remainder": return new CompoundExprOper(prob, pInfo).polyDivRemainder();
                 case "divide_expr": return new CompoundPolyOper(prob, pInfo).divideExpr(false);
                 case "find_lcd": return new CompoundPolyOper(prob, pInfo).findLCD();
@@ -266,6 +268,10 @@ namespace Solver
                 case "nature_of_roots": return new QuadraticEquationOper(prob, pInfo, var, prob).NatureOfRoots();
                 case "solve_by_factoring": return new EquationOper(prob, pInfo, var, prob).SolveByFactoring();
                 case "implicit": return new EquationOper(prob, pInfo, var, prob).ImplicitDiff(Regex.Replace(_topicText, "^Find ", ""));
+                case "newtons_method":
+                    // The equation and the first approximation "x1=…".
+                    var newton = new EquationSystemStr(prob);
+                    return new EquationOper(newton.get_equation(0).str, pInfo, var, newton.get_equation(0).str).NewtonsMethod(newton.get_equation(1).RightSide.str);
                 case "dydx_equal_zero": return new EquationOper(prob, pInfo, var, prob).dydxIsZero();
                 case "find_complex_solutions": return new EquationOper(prob, pInfo, var, prob).SolveAllComplex();
                 case "equation_zero": return new EquationOper(prob, pInfo, var, prob).Zeros();
@@ -316,6 +322,7 @@ namespace Solver
                 case "union": return new MultiInequalityOper(prob, var, pInfo).Union();
                 case "intersection": return new MultiInequalityOper(prob, var, pInfo).unionIntersect();
                 case "ineq_to_set_notation": return new MultiInequalityOper(prob, var, pInfo).ConvertFromIneqToSetNotation();
+                case "interval_to_set_notation": return new SolutionSet().ConvertFromIntervalToSetNotation(prob);
                 case "ineq_system": return new InequalitySystemOper(prob).Solve();
 
                 // Functions, equations and expressions through the class that sorts them
@@ -388,12 +395,18 @@ namespace Solver
                 case "domain_range":
                     if (isList) return new DataListOper(prob, pInfo).DomainRange(false);
                     return new PolyFunctionEquationOper(prob, pInfo).FindDomainAndRange();
+                case "given_two_points_find_circle_eq": return new LineSegmentOper(prob, pInfo).GivenTwoPointsFindCircleEq(Regex.Match(_topicText, "Center (.*)$").Groups[1].Value.Replace("π", "`"));
+                case "given_two_points_find_parabola_eq": return new LineSegmentOper(prob, pInfo).GivenTwoPointsFindParabolaEq(Regex.Match(_topicText, "Vertex (.*)$").Groups[1].Value.Replace("π", "`"));
                 case "slope_of_perpendicular_line":
                     if (prob.StartsWith("(")) return new LineSegmentOper(prob, pInfo).FindPerSlopeToLineThroughTwoPoints();
                     return new PolyFunctionEquationOper(prob, pInfo).FindPerpendicularSlope();
 
                 // Functions
                 case "difference_quotient": return new FunctionOper(prob, pInfo).DifferenceQuotient();
+                case "percent_rateofchange":
+                    // The function and the value "x=a" where the rate is wanted.
+                    var rate = new EquationSystemStr(prob).getAllEq();
+                    return new FunctionOper(rate.First(e => e.isFunction()).str, pInfo).PercentageRateOfChange(rate.First(e => !e.isFunction()).RightSide.str);
                 case "func_prime": return new FunctionOper(prob, pInfo).funcPrime();
                 case "is_point_on_graph": return new FunctionOper(prob, pInfo).isPointOnTheGraph();
                 case "determine_if_func_is_rational": return new FunctionOper(prob, pInfo).isFuncRational();
@@ -685,6 +698,9 @@ namespace Solver
                 // Matrices and vectors
                 case "solve_matrix": return new MatrixEquationOper(prob, pInfo).solveMatrix();
                 case "matrix_equation": return new MatrixEquationOper(prob, pInfo).simplifyMatrixEquation();
+                case "determinant": return new MatrixOper(prob, pInfo).determinant();
+                case "matrix_echelon": return new MatrixOper(prob, pInfo).reducedRowEchelon(false, false);
+                case "matrix_nullspace": return new MatrixOper(prob, pInfo).nullspace();
                 case "matrix_inverse":
                 case "matrix_oper_inverse": return new DoubleMatrixOper(prob).findInverse();
                 case "solve_matrixEq_plus_setOfMatrices_for_each_var_but_one": return new EquationMatrixSysOper(prob, pInfo).Solve();
@@ -701,6 +717,7 @@ namespace Solver
 
                 // Chemistry
                 case "balance": return new ChemEquationOper(prob, pInfo).balance();
+                case "mass_of_molecule": return new MoleculeOper(prob, pInfo).moleMass();
                 case "atomic_mass": return new ElementOper(prob, pInfo).AtomicMass();
                 case "atomic_number": return new ElementOper(prob, pInfo).AtomicNumber();
                 case "protons": return new ElementOper(prob, pInfo).NumberOfProtons();

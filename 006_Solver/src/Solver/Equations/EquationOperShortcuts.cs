@@ -260,12 +260,13 @@ namespace Solver.Equations
 
         /// <summary>
         /// A three-part inequality ("1&lt;2x+1&lt;7") is solved as a whole by
-        /// MultiInequalityOper; problemComplete is set only when that gives a solved form.
+        /// MultiInequalityOper; problemComplete is set only when that gives a solved form. Lines
+        /// of solutions ("x=3&lt;N&gt;x=2&lt;n&gt;") are no inequality, though their tags hold "&lt;".
         /// </summary>
         public StepHolder checkSubSolve()
         {
             StepHolder r = new StepHolder();
-            if (new MultiIneqStr(CEqTxt.str).Equal2 == "")
+            if (new MultiIneqStr(CEqTxt.str).Equal2 == "" || CEqTxt.str.Contains("<N>"))
             {
                 return r;
             }
