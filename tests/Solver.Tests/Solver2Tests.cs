@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Linq;
 using OCRUploads;
 using Solver2;
 using Solver2.Factors;
@@ -34,6 +36,46 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void SolverParserReadsDerivativesRelationsSetsMatricesAndPostfixSigns()
+        {
+            var derivative = Assert.IsType<global::Solver2._0.Operators.UnaryOperators.Differentiation>(SolverParser.MakeNode("d/dx [+x^+2^]"));
+            Assert.Equal("d/dx [+x^+2^]", derivative.ToSolverFormat());
+            Assert.IsType<global::Solver2._0.Operators.UnaryOperators.Differentiation>(SolverParser.MakeNode("+d/dx +x^+2^+2x"));
+            Assert.Equal("F'=f", SolverParser.MakeNode("F'=f").ToString());
+            Assert.Equal("x≥1", SolverParser.MakeNode("x>=1").ToString());
+            Assert.Equal("a≠0", SolverParser.MakeNode("a$0").ToString());
+            Assert.IsType<Solver.Solver2.LiteralNodes.ParenthesesLiteral>(SolverParser.MakeNode("[-`/2,+0)"));
+            Assert.IsType<Solver.Solver2.LiteralNodes.SetLiteral>(SolverParser.MakeNode("<Z>SET,y|y<=-1<Z>U<z>y>=+1<z>"));
+            Assert.IsType<Solver.Solver2.LiteralNodes.MatrixLiteral>(SolverParser.MakeNode("MATRIXD,a,b:c,dENDMATRIX"));
+            Assert.IsType<Solver.Solver2.Operators.UnaryOperators.Percent>(SolverParser.MakeNode("+12.5%"));
+            Assert.IsType<Solver.Solver2.Operators.UnaryOperators.Factorial>(SolverParser.MakeNode("+(n-k)!"));
+            Assert.IsType<Radical>(SolverParser.MakeNode("~5~"));
+        }
+
+        [Fact]
+        public void DerivativeStepsRenderAsHtml()
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem("<div><math><mfrac><msup><mrow><mo>(</mo><mi>x</mi><mo>+</mo><mn>1</mn><mo>)</mo></mrow><mn>2</mn></msup><mi>x</mi></mfrac></math></div>",
+                "Algebra", 14, "Find the Derivative - d/dx", new System.Globalization.CultureInfo("en"));
+
+            string html = problem.Solve().ToHTML(new System.Globalization.CultureInfo("en"), true);
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Contains("&prime;", html);
+        }
+
+        [Fact]
+        public void GlossaryDefinitionsRenderTheirWordsAsText()
+        {
+            var entries = Solver.Solver2.Explanations.Glossary.GetEntries().ToList();
+            Assert.All(entries, e => Solver.Solver2.Explanations.Glossary.GetDefinition(e.Id, null));
+
+            string algorithm = Solver.Solver2.Explanations.Glossary.GetDefinition(entries.First(e => e.Term == "algorithm").Id, null);
+            Assert.EndsWith("A step-by-step procedure for carrying out computation.", algorithm);
+        }
+
+        [Fact]
         public void SimplifyAddsLikeTermsAndNumbers()
         {
             var sum = SolverParser.MakeNode("+2x+3x").Simplify();
@@ -52,6 +94,35 @@ namespace Solver.Tests
             Assert.Equal("2x+6", SolverParser.MakeNode("+2(+x+3)").Simplify().ToString());
             // The string solver puts control letters in place of trig parts before simplifying.
             Assert.Equal("+2+3\b", SolverParser.MakeNode("+2+3\b").ToSolverFormat());
+        }
+
+        [Fact]
+        public void MathMLTheEngineWritesIsReadBack()
+        {
+            SolverSetup.Initialize();
+            // Products are written with the named entity &InvisibleTimes;, which XML does not declare.
+            string mathML = SolverParser.MakeNode("+2x+3=+7").ToMathML(CultureInfo.InvariantCulture);
+            Assert.Equal("+2x+3=+7", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
+        }
+
+        [Fact]
+        public void AFractionOverAFractionKeepsItsNumeratorParentheses()
+        {
+            var quotient = SolverParser.MakeNode("+(+3/2)/(+1/2)");
+            Assert.Equal(3, SolverParser.MakeNode(quotient.ToSolverFormat()).MakeDoubleApproximation());
+        }
+
+        [Fact]
+        public void SyntheticDivisionWritesTheQuotientSimplified()
+        {
+            SolverSetup.Initialize();
+            string Divide(string dividend, string divisor) =>
+                new Problem("<div><math><mfrac><mrow>" + dividend + "</mrow><mrow>" + divisor + "</mrow></mfrac></math></div>", "Algebra", 8,
+                    "Divide Using Synthetic Division", CultureInfo.InvariantCulture).Solve().last;
+
+            Assert.Equal("x+3", Divide("<msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>4</mn><mi>x</mi><mo>+</mo><mn>3</mn>", "<mi>x</mi><mo>+</mo><mn>1</mn>").TrimStart('+'));
+            // x^3-x^2-x+1 = (x-1)(x^2+0x-1): the zero term is left out.
+            Assert.Equal("x^+2^-1", Divide("<msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mi>x</mi><mo>+</mo><mn>1</mn>", "<mi>x</mi><mo>-</mo><mn>1</mn>").TrimStart('+'));
         }
 
         [Fact]

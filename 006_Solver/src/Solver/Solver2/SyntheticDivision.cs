@@ -101,6 +101,11 @@ namespace Solver.Solver2
                 // coefficients), column 0 gives x^2.
                 var power = new RationalNumber(Coffs.Count - 2 - i);
                 var coff = ((NodeCell)Grid.Get(2, i)).Node;
+                // A zero coefficient gives no term; the others are simplified, so 1x is written x.
+                if (coff.Equals(RationalNumber.Zero))
+                {
+                    continue;
+                }
                 if (power.Equals(RationalNumber.Zero))
                 {
                     addends.Add(coff);
@@ -108,14 +113,14 @@ namespace Solver.Solver2
                 }
                 else if (power.Equals(RationalNumber.One))
                 {
-                    addends.Add(new Multiplication(coff, Wrt, impliedOperator: true));
+                    addends.Add(new Multiplication(coff, Wrt, impliedOperator: true).Simplify());
                     continue;
                 }
                 else
                 {
                     addends.Add(new Multiplication(coff,
                                                    new Exponentiation(Wrt, power),
-                                                   impliedOperator: true));
+                                                   impliedOperator: true).Simplify());
                 }
             }
             var remainder = GetRemainder();

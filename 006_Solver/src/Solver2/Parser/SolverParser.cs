@@ -12,7 +12,9 @@ namespace Solver2.Parser
     /// Reads the solver's string format (the text of ExprStr, PolyStr and friends) into a Node.
     /// The format writes each term with its sign, x^2 as "x^2^", a fraction as "+(num)/denom", a
     /// root as "~;n;(radicand)~", a function as "@sin(x)&" (a log base between \u0002 and \u0003),
-    /// π as "`", ∞ as "INFINITY", ± as a backslash and ÷ as "÷". The text is rewritten into the markers of
+    /// π as "`", ∞ as "INFINITY", ± as a backslash and ÷ as "÷"; "d/dx [f]" and f' are derivatives,
+    /// 5! and 25% follow their factor, and sets, tables, matrices, intervals and relations (",", ":",
+    /// "&lt;=", "$" for ≠ ...) become literal nodes. The rest is rewritten into the markers of
     /// <see cref="ManualParser"/> and parsed with its grammar.
     /// </summary>
     internal static class SolverParser
@@ -24,13 +26,37 @@ namespace Solver2.Parser
 
         public static Node MakeNode(string str)
         {
-            str = str.Trim(' ');
-            // A bare equals sign, as the grid of a system puts between the two sides, is the operator itself.
+            // A new line starts at <N> and ends at <n>.
+            str = str.Replace("<n>", "").Trim(' ');
+            // A bare sign, as the grid of a system puts = between the two sides, is the operator itself.
             if (str == "=") return Solver.Solver2.LiteralNodes.OperatorLiteral.EqualsSign;
-            int eq = FindTopLevel(str, '=');
-            if (eq >= 0)
+            if (str == "+") return Solver.Solver2.LiteralNodes.OperatorLiteral.Plus;
+            if (str == "-") return Solver.Solver2.LiteralNodes.OperatorLiteral.Minus;
+            if (str == "!") return new Solver.Solver2.LiteralNodes.OperatorLiteral(Solver.Solver2.LiteralNodes.OperatorType.Factorial);
+            // An empty side, as in ">=1" or a step that ends in "=", is left blank.
+            if (str == "") return new Solver.Solver2.LiteralNodes.EmptyLiteral();
+
+            // A list, relation or ± in parentheses, such as a point "(x,y)", and anything in square
+            // brackets, such as an interval "[a,b)", keeps its brackets as a literal.
+            bool inParens = (str[0] == '(' || str[0] == '[') && SkipGroup(str, 0) == str.Length;
+            var inside = inParens ? str.Substring(1, str.Length - 2) : str;
+            if (inParens && (str[0] == '[' || str[str.Length - 1] == ']' || !IsPlain(inside)))
             {
-                return new Solver.Solver2.Operators.BinaryOperators.Equality(MakeNode(str.Substring(0, eq)), MakeNode(str.Substring(eq + 1)));
+                return new Solver.Solver2.LiteralNodes.ParenthesesLiteral(MakeNode(inside), null, str[0] == '[', str[str.Length - 1] == ']');
+            }
+
+            // Lists and unions bind loosest, then =, inequalities and the other relations; each splits
+            // at its last place so a chain "a<b<c" is one list.
+            foreach (var tier in Relations)
+            {
+                string relation;
+                int at = FindRelation(str, tier, out relation);
+                if (at < 0) continue;
+                var left = MakeNode(str.Substring(0, at));
+                var right = MakeNode(str.Substring(at + relation.Length));
+                return relation == "="
+                    ? new Solver.Solver2.Operators.BinaryOperators.Equality(left, right)
+                    : new Solver.Solver2.LiteralNodes.ExpressionListLiteral(left, relation, right);
             }
 
             // The plus-or-minus sign is a backslash: "x\3" is x±3 and "\3" is ±3.
@@ -42,14 +68,12 @@ namespace Solver2.Parser
                     : new PlusMinus(MakeNode(str.Substring(0, pm)), MakeNode(str.Substring(pm + 1)), false);
             }
 
-            // A list such as a point "(x,y)" is kept as a list literal in its parentheses.
-            bool inParens = str.StartsWith("(") && SkipGroup(str, 0) == str.Length;
-            var list = inParens ? str.Substring(1, str.Length - 2) : str;
-            if (FindTopLevel(list, ',') >= 0)
+            // "d/dx f" with no bracket, as a step begins "d/dx f=...", is the derivative of all that follows.
+            var derivative = Derivative.Match(str.TrimStart('+'));
+            var rest = str.TrimStart('+').Substring(derivative.Length);
+            if (derivative.Success && !rest.StartsWith("["))
             {
-                var items = SplitList(list).Select(MakeNode).ToList();
-                Node literal = new Solver.Solver2.LiteralNodes.ExpressionListLiteral(items, Enumerable.Repeat(",", items.Count - 1));
-                return inParens ? new Solver.Solver2.LiteralNodes.ParenthesesLiteral(literal) : literal;
+                return new Solver2._0.Operators.UnaryOperators.Differentiation(MakeNode(rest), new Variable(derivative.Groups[1].Value));
             }
 
             var placeholders = new List<Node>();
@@ -87,9 +111,10 @@ namespace Solver2.Parser
             char close;
             switch (s[i])
             {
-                case '(': close = ')'; break;
+                // An interval may open with one kind of bracket and close with the other: "[0,1)".
+                case '(':
+                case '[': close = ')'; break;
                 case '{': close = '}'; break;
-                case '[': close = ']'; break;
                 case '「': close = '」'; break;
                 case '\u0002': close = '\u0003'; break;
                 case '@': close = '&'; break;
@@ -98,12 +123,21 @@ namespace Solver2.Parser
                 case '|': close = '|'; break;
                 default:
                     // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>,
-                    // crossed-out <X>...<x> and colored <C><I>color<i>...<c> parts.
-                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" } })
+                    // crossed-out <X>...<x> and colored <C><I>color<i>...<c> parts, functions <O>f,x<o>,
+                    // overbars <U>over,x<u>, scientific notation <V>sci,a,n<v> and matrices MATRIX...ENDMATRIX.
+                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" }, new[] { "<O>", "<o>" }, new[] { "<U>", "<u>" }, new[] { "<V>", "<v>" }, new[] { "MATRIX", "ENDMATRIX" } })
                     {
                         if (string.CompareOrdinal(s, i, tags[0], 0, tags[0].Length) == 0)
                         {
-                            int end = s.IndexOf(tags[1], i, StringComparison.Ordinal);
+                            // Tags nest, as the union in <Z>SET,y|y<=-1<Z>U<z>y>=1<z>.
+                            int end, from = i + tags[0].Length;
+                            while ((end = s.IndexOf(tags[1], from, StringComparison.Ordinal)) >= 0)
+                            {
+                                int open = s.IndexOf(tags[0], from, StringComparison.Ordinal);
+                                if (open < 0 || open > end) break;
+                                from = SkipGroup(s, open);
+                            }
+
                             if (end < 0) throw new ParseException("Unclosed " + tags[0] + " in " + s);
                             return end + tags[1].Length;
                         }
@@ -112,7 +146,7 @@ namespace Solver2.Parser
             }
 
             int j = i + 1;
-            while (j < s.Length && s[j] != close)
+            while (j < s.Length && s[j] != close && !(close == ')' && s[j] == ']'))
             {
                 j = SkipGroup(s, j);
             }
@@ -155,6 +189,55 @@ namespace Solver2.Parser
         }
 
         /// <summary>
+        /// The relations between the items of a list, loosest first; ExpressionListLiteral shows each.
+        /// </summary>
+        private static readonly string[][] Relations =
+        {
+            new[] { "<N>", ",", ":", "<Z>U<z>", "<Z>X<z>" },
+            new[] { "<->", "<=", ">=", "=>", "->", "APPROX", "<Z>E<z>", "=", "<", ">", "$" },
+        };
+
+        /// <summary>
+        /// "d/dx " or "d/dx" before a bracket: the derivative with respect to x.
+        /// </summary>
+        private static readonly System.Text.RegularExpressions.Regex Derivative = new System.Text.RegularExpressions.Regex(@"\Gd/d([A-Za-z])( |(?=\[))");
+
+        /// <summary>
+        /// Index of the last relation of the tier outside any group, or -1. A tag such as &lt;E&gt;
+        /// is no relation.
+        /// </summary>
+        private static int FindRelation(string s, string[] tier, out string relation)
+        {
+            int found = -1;
+            relation = null;
+            for (int i = 0; i < s.Length;)
+            {
+                bool tag = s[i] == '<' && i + 2 < s.Length && s[i + 2] == '>';
+                var at = Relations.SelectMany(x => x).FirstOrDefault(r => string.CompareOrdinal(s, i, r, 0, r.Length) == 0 && !(tag && r == "<"));
+                if (at != null)
+                {
+                    if (tier.Contains(at)) { found = i; relation = at; }
+                    i += at.Length;
+                    continue;
+                }
+
+                int next = SkipGroup(s, i);
+                i = tag && next == i + 1 ? i + 3 : next;
+            }
+
+            return found;
+        }
+
+        /// <summary>
+        /// True when the text has no relation and no ± outside its groups, so the grammar reads it.
+        /// </summary>
+        private static bool IsPlain(string s)
+        {
+            string relation;
+            return Relations.All(tier => FindRelation(s, tier, out relation) < 0) && FindTopLevel(s, '\\') < 0;
+        }
+
+        /// <summary>
         /// Splits at the signs that start a new term; a sign right after *, / or another sign belongs
         /// to the factor that follows it.
         /// </summary>
@@ -185,7 +268,8 @@ namespace Solver2.Parser
                 if (body.StartsWith("+") || body.StartsWith("-"))
                 {
                     negative = body[0] == '-';
-                    body = body.Substring(1);
+                    // A plus after the sign, as in "-+1y", adds nothing.
+                    body = body.Substring(1).TrimStart('+');
                 }
 
                 var translated = Term(body, placeholders);
@@ -202,6 +286,19 @@ namespace Solver2.Parser
         /// </summary>
         private static string Term(string t, List<Node> placeholders)
         {
+            // "d/dx [f]" is the derivative of f and "d/dx f" that of the rest of the term.
+            for (int i = 0; i < t.Length; i = SkipGroup(t, i))
+            {
+                var derivative = Derivative.Match(t, i);
+                if (!derivative.Success) continue;
+                int start = i + derivative.Length;
+                bool bracket = start < t.Length && t[start] == '[';
+                int end = bracket ? SkipGroup(t, start) : t.Length;
+                var arg = bracket ? t.Substring(start + 1, end - start - 2) : t.Substring(start);
+                var node = new Solver2._0.Operators.UnaryOperators.Differentiation(MakeNode(arg), new Variable(derivative.Groups[1].Value));
+                return Term(t.Substring(0, i) + Add(placeholders, node) + t.Substring(end), placeholders);
+            }
+
             // a÷b is a division, not a fraction.
             int divide = FindTopLevel(t, '÷');
             if (divide >= 0)
@@ -221,9 +318,9 @@ namespace Solver2.Parser
         {
             s = s.Trim(' ');
             if (s.StartsWith("+")) s = s.Substring(1);
-            if (s.StartsWith("(") && SkipGroup(s, 0) == s.Length)
-                return Expr(s.Substring(1, s.Length - 2), placeholders);
-            return Expr(s, placeholders);
+            if (s.StartsWith("(") && SkipGroup(s, 0) == s.Length && s.EndsWith(")"))
+                s = s.Substring(1, s.Length - 2);
+            return IsPlain(s) ? Expr(s, placeholders) : Add(placeholders, MakeNode(s));
         }
 
         private static string Factors(string t, List<Node> placeholders)
@@ -235,10 +332,31 @@ namespace Solver2.Parser
                 char c = t[i];
                 int end = SkipGroup(t, i);
                 string inner = end - i >= 2 ? t.Substring(i + 1, end - i - 2) : "";
+                // A prime, percent, factorial or degree sign applies to the factor (a whole number) before it.
+                int factorEnd = end;
+                while (char.IsDigit(c) && factorEnd < t.Length && (char.IsDigit(t[factorEnd]) || t[factorEnd] == '.')) factorEnd++;
+                if (factorEnd < t.Length && "'%!°".IndexOf(t[factorEnd]) >= 0)
+                {
+                    bool paren = c == '(' && t[end - 1] == ')';
+                    var node = MakeNode(paren ? inner : t.Substring(i, factorEnd - i));
+                    for (; factorEnd < t.Length && "'%!°".IndexOf(t[factorEnd]) >= 0; factorEnd++)
+                    {
+                        node = t[factorEnd] == '°' ? (node is RationalNumber ? new Degree(((RationalNumber)node).Value) : (Node)new Solver.Solver2.Operators.BinaryOperators.Concatenation(node, Solver.Solver2.LiteralNodes.OperatorLiteral.Degrees))
+                            : t[factorEnd] == '\'' ? new Solver.Solver2.LiteralNodes.PrimeLiteral(node, 1)
+                            : t[factorEnd] == '%' ? new Solver.Solver2.Operators.UnaryOperators.Percent(node, paren)
+                            : (Node)new Solver.Solver2.Operators.UnaryOperators.Factorial(node, paren);
+                    }
+
+                    sb.Append(Add(placeholders, node));
+                    i = factorEnd;
+                    continue;
+                }
+
                 switch (c)
                 {
                     case '(':
-                        sb.Append("(" + Expr(inner, placeholders) + ")");
+                    case '[':
+                        sb.Append(c == '(' && t[end - 1] == ')' && IsPlain(inner) ? "(" + Expr(inner, placeholders) + ")" : Add(placeholders, MakeNode(t.Substring(i, end - i))));
                         break;
                     case '{':
                         sb.Append("{" + Expr(inner, placeholders) + "}");
@@ -253,6 +371,14 @@ namespace Solver2.Parser
                         sb.Append(Radical(inner, placeholders));
                         break;
                     case '@':
+                        // "@sin()&(x)", a function whose argument was read apart from it, takes the group after it.
+                        if (inner.EndsWith("()") && end < t.Length && t[end] == '(')
+                        {
+                            int argEnd = SkipGroup(t, end);
+                            inner = inner.Substring(0, inner.Length - 1) + t.Substring(end + 1, argEnd - end - 1);
+                            end = argEnd;
+                        }
+
                         sb.Append(Function(inner, placeholders));
                         break;
                     case '`':
@@ -267,13 +393,73 @@ namespace Solver2.Parser
                         }
                         else if (c == '<' && t[i + 1] == 'A')
                         {
-                            // <A>integral,[lower,upper,]integrand,variable<a>
+                            // <A>integral,[lower,upper,]integrand,variable<a> or <A>sum,from,to,term<a>
                             var parts = SplitList(t.Substring(i + 3, end - i - 6)).Select(x => x.Trim()).ToList();
+                            if (parts[0] == "sum")
+                            {
+                                sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.SumLiteral(MakeNode(parts[3]), MakeNode(parts[1]), MakeNode(parts[2]))));
+                                i = end;
+                                continue;
+                            }
+
                             var integrand = MakeNode(parts[parts.Count - 2]);
                             var variable = (Variable)MakeNode(parts[parts.Count - 1]);
                             sb.Append(Add(placeholders, parts.Count == 5
                                 ? new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable, true, MakeNode(parts[1]), MakeNode(parts[2]))
                                 : new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable)));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<Z>SET,", 0, 7) == 0)
+                        {
+                            // <Z>SET,a,b<z> is the set {a,b}; <Z>SET,x|...<z> is built from x.
+                            var items = t.Substring(i + 7, end - i - 10);
+                            var builder = System.Text.RegularExpressions.Regex.Match(items, @"^\+?([A-Za-z])\|");
+                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.SetLiteral(builder.Success
+                                ? new Solver.Solver2.LiteralNodes.ExpressionListLiteral(new Variable(builder.Groups[1].Value), "|", MakeNode(items.Substring(builder.Length)))
+                                : MakeNode(items))));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<Z>table,", 0, 9) == 0)
+                        {
+                            // <Z>table,a,b:c,d<z>: "," between the cells of a column, ":" between columns.
+                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.TableLiteral(MakeNode(t.Substring(i + 9, end - i - 12)))));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<Z>BOLD,", 0, 8) == 0)
+                        {
+                            var node = MakeNode(t.Substring(i + 8, end - i - 11));
+                            node.AddAttribute(new Solver.Solver2.Attributes.Bold());
+                            sb.Append(Add(placeholders, node));
+                        }
+                        else if (string.CompareOrdinal(t, i, "MATRIX", 0, 6) == 0)
+                        {
+                            // MATRIXa,b:c,dENDMATRIX: "," between columns, ":" between rows; MATRIXD, a determinant.
+                            bool det = string.CompareOrdinal(t, i, "MATRIXD,", 0, 8) == 0;
+                            // The <n> of a double matrix (n columns left of its bar) is not shown.
+                            var cells = System.Text.RegularExpressions.Regex.Replace(t.Substring(i + (det ? 8 : 6), end - i - (det ? 17 : 15)), @"^<\d+>", "");
+                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.MatrixLiteral(MakeNode(cells), det)));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<U>over,", 0, 8) == 0)
+                        {
+                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(MakeNode(t.Substring(i + 8, end - i - 11)))));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<V>sci,", 0, 7) == 0)
+                        {
+                            // <V>sci,a,n<v> is a*10^n.
+                            var parts = t.Substring(i + 7, end - i - 10).Split(',');
+                            sb.Append(Add(placeholders, MakeNode("+" + parts[0] + "*10^" + parts[1] + "^")));
+                        }
+                        else if (char.IsLetter(c) && i + 1 < t.Length && t[i + 1] == '\u0304')
+                        {
+                            // x̄, a letter with a combining overbar.
+                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(new Variable(c.ToString()))));
+                            end = i + 2;
+                        }
+                        else if (c == '<' && t[i + 1] == 'O')
+                        {
+                            // <O>f,x<o> is f(x); <O>fogmode,fog<o> is the composite f∘g.
+                            var parts = t.Substring(i + 3, end - i - 6).Split(new[] { ',' }, 2);
+                            var functions = parts[1].Split('o');
+                            sb.Append(Add(placeholders, parts[0] == "fogmode"
+                                ? new Solver.Solver2.LiteralNodes.CompositeFunctionLiteral(functions[0], functions[1])
+                                : (Node)new Solver.Solver2.LiteralNodes.FunctionLiteral(new Variable(parts[0].TrimStart('+')), MakeNode(parts[1]))));
                         }
                         else if (c == '<' && t[i + 1] == 'Z' && t.IndexOf(',', i, end - i) < 0)
                         {
@@ -328,17 +514,18 @@ namespace Solver2.Parser
         }
 
         /// <summary>
-        /// ";n;(radicand)" from "~;n;(radicand)~"; the index 2 is not shown.
+        /// ";n;(radicand)" from "~;n;(radicand)~" or "radicand" from "~radicand~"; the index 2 is not shown.
         /// </summary>
         private static string Radical(string inner, List<Node> placeholders)
         {
-            int second = inner.IndexOf(';', 1);
-            if (!inner.StartsWith(";") || second < 0)
+            int second = inner.StartsWith(";") ? inner.IndexOf(';', 1) : -1;
+            if (inner.StartsWith(";") && second < 0)
             {
                 throw new ParseException("Bad radical ~" + inner + "~");
             }
 
-            var index = inner.Substring(1, second - 1).Trim().TrimStart('+');
+            // "~radicand~" with no index is a square root.
+            var index = second < 0 ? "2" : inner.Substring(1, second - 1).Trim().TrimStart('+');
             var radicand = Group(inner.Substring(second + 1), placeholders);
             if (index == "2")
             {

@@ -30,7 +30,8 @@ namespace Solver.Solver2.Explanations
         private Regex _newlineAndSurroundingWhitespaceRegex = new Regex(@"[^\S\n]*\n[^\S\n]*");
         private string _solverFormat;
         private static Language _translator;
-        private static string wordRegexString = @"([A-Za-z](('?[a-z])*|-([Aa]xis|[Ii]ntercept|[Hh]and))[:,\.]?)|(and/or)";
+        // A word may open or close a parenthesis, as in "The GCF (Greatest Common Factor) is".
+        private static string wordRegexString = @"(\(?[A-Za-z](('?[a-z])*|-([Aa]xis|[Ii]ntercept|[Hh]and))\)?[:,\.]?)|(and/or)";
         private static Regex textRegex = new Regex(@"(\s|<[Nn]>)((\s|<[Nn]>)*"+wordRegexString+@"(\s|<[Nn]>)*)+(\s|<[Nn]>)");
 
         public Explanation(string description, params object[] objects)

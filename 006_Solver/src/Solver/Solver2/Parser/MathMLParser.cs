@@ -32,13 +32,20 @@ namespace Solver.Solver2.Parser
         private static Regex _zeroWidthSpaces = new Regex("[\uFEFF\u200B]+");
         private static Regex _whitespace = new Regex(@"[^\S\n]+");
 
+        // The MathML entities that Node.ToMathML writes; XML itself declares none of them.
+        private static readonly Dictionary<string, string> _entities = new Dictionary<string, string>
+        {
+            { "&InvisibleTimes;", "\u2062" }, { "&sdot;", "⋅" }, { "&times;", "×" }, { "&int;", "∫" }, { "&cong;", "≅" },
+            { "&prime;", "′" }, { "&Prime;", "″" }, { "&OverBar;", "‾" }, { "&Cross;", "⨯" },
+        };
+
         public static Explanation Parse(string mathML)
         {
             XmlDocument doc = new XmlDocument();
             // With no resolver set, external entities and DTDs are not fetched while loading the
             // XML.
             doc.XmlResolver = null;
-            doc.LoadXml(mathML);
+            doc.LoadXml(_entities.Aggregate(mathML, (text, entity) => text.Replace(entity.Key, entity.Value)));
             return MakeExplanation(doc.DocumentElement);
         }
 
@@ -458,7 +465,8 @@ namespace Solver.Solver2.Parser
                             }
                         }
 
-                        if (innerText.Equals("?"))
+                        // "?" and invisible times (U+2062) stand for nothing; factors side by side multiply.
+                        if (innerText.Equals("?") || innerText.Equals("\u2062"))
                         {
                             return new EmptyLiteral();
                         }

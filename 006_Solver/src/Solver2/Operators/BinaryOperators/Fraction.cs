@@ -557,7 +557,7 @@ namespace Solver2.Operators.BinaryOperators {
 		/// </summary>
 		public override string ToSolverFormatUndecorated() {
 			string num = Numerator.ToSolverFormat();
-			if (NumeratorParen || SolverParser.SovlerMoreThanOneTerm(num) ||
+			if (NumeratorParen || Numerator is Fraction || SolverParser.SovlerMoreThanOneTerm(num) ||
 				Numerator.HasLeadingNegative() || (Numerator is Exponentiation && !(((Exponentiation)Numerator).Base is Factors.Factor))) {
 				num = "+(" + num + ")";
 			}
