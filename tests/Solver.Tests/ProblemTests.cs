@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 using Solver;
 using Solver.Input;
 using Xunit;
@@ -62,6 +63,35 @@ namespace Solver.Tests
             StepHolder system = Solve("<mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>x</mi><mo>-</mo><mi>y</mi><mo>=</mo><mn>1</mn>", 168, "Solve by Addition/Elimination", out problem);
             Assert.True(problem.success, problem._errorMessage);
             Assert.Matches(@"x=3.*y=2|\(3,2\)", system.last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void FunctionNameTakesTheParenthesesAfterItAsItsArgument()
+        {
+            SolverSetup.Initialize();
+            string paren = "<mo>(</mo><mi>x</mi><mo>)</mo>";
+
+            Assert.Equal("+@sin(+x)&", Problem.MathMLtoExplanation("<math><mi>sin</mi><mo>&#x2061;</mo>" + paren + "</math>").ToSolverFormat());
+            Assert.Equal("+@sin(+x)&", Problem.MathMLtoExplanation("<math><mi>sin</mi><mrow>" + paren + "</mrow></math>").ToSolverFormat());
+            Assert.Equal("+@log\u0002e\u0003(+x)&*x", Problem.MathMLtoExplanation("<math><mi>ln</mi>" + paren + "<mo>&#x22C5;</mo><mi>x</mi></math>").ToSolverFormat());
+            Assert.Equal("+x(+x)", Problem.MathMLtoExplanation("<math><mi>x</mi>" + paren + "</math>").ToSolverFormat());
+        }
+
+        [Fact]
+        public void RootCountingAndTangentLinesWriteTheirStepsInTheFunctionsVariable()
+        {
+            Problem problem;
+            StepHolder roots = Solve("<mi>y</mi><mo>=</mo><msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", 100, "Determine the Possible Number of Real Roots", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("f(x)=+x^+3^-2x+1", roots[0].ToString());
+
+            StepHolder tangents = Solve("<msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><msup><mi>y</mi><mn>2</mn></msup><mo>=</mo><mn>25</mn>", 773, "Find the Horizontal Tangent Line", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.EndsWith("#y=5,y=-5#.", tangents.Last().OutputExplanation);
+
+            StepHolder rewritten = Solve("<mn>3</mn><mo>+</mo><mn>4</mn><mi>i</mi>", 1049, "Rewrite Using Negative Exponents", out problem);
+            Assert.DoesNotContain(rewritten, step => step.ToString().EndsWith("/"));
+            Assert.NotEmpty(rewritten.ToHTML(CultureInfo.InvariantCulture, true));
         }
 
         [Fact]

@@ -3738,7 +3738,7 @@ namespace Solver
                         back.add("", "A tangent line cannot be found at an imaginary point. The point at #x=" + tanF + "# does not exist on the real coordinate system, so a tangent line cannot be found from the root #" + tanF + "#.");
                     }
                 } tempStr = tempStr.TrimEnd(',');
-                if(tempStr != "") { back.add(tempStr, "The horizontal tangent lines are #" + tempStr + ".#"); }
+                if(tempStr != "") { back.add(tempStr, "The horizontal tangent lines are #" + tempStr + "#."); }
                 else { back.add("No horizontal tangent lines", "There are no horizontal tangent lines on the function."); }
             }
             else
@@ -3752,7 +3752,7 @@ namespace Solver
                     }
                     else { tempStr += "y=" + soln + ","; }
                 } tempStr = tempStr.TrimEnd(',');
-                if(tempStr != "") { back.add(tempStr, "The horizontal tangent lines are #" + tempStr + ".#"); }
+                if(tempStr != "") { back.add(tempStr, "The horizontal tangent lines are #" + tempStr + "#."); }
                 else { back.add("No horizontal tangent lines", "There are no horizontal tangent lines on the function."); }
             }
         }

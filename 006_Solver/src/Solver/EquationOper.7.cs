@@ -750,7 +750,7 @@ namespace Solver
             // window.
             StepHolder tmpSt = new FunctionOper(newStr, ProbInfo).Evaluate("+0", false);
 
-            tmpSt.CreateMoreSteps(string.Format("Find the first point when #x=0#. In this case, #y={0}# and the point is #(0,{0}).#", tmpSt.rightSide()));
+            tmpSt.CreateMoreSteps(string.Format("Find the first point when #x=0#. In this case, #y={0}# and the point is #(0,{0})#.", tmpSt.rightSide()));
 
             pI.startPoly = "y=";
             pI.merge(tmpSt);
@@ -770,7 +770,7 @@ namespace Solver
             }
 
             tmpSt = new FunctionOper(newStr, ProbInfo).Evaluate("+1", false);
-            tmpSt.CreateMoreSteps("Find another point when #x=1#. In this case, #y=" + tmpSt.rightSide() + "# and the point is #(1," + tmpSt.rightSide() + ").#");
+            tmpSt.CreateMoreSteps("Find another point when #x=1#. In this case, #y=" + tmpSt.rightSide() + "# and the point is #(1," + tmpSt.rightSide() + ")#.");
             pI.merge(tmpSt);
 
             string secondPoint = "";

@@ -234,7 +234,7 @@ namespace Solver
                 case "perfect_trinomial_new": return new PolyOper(prob, pInfo).findPerfectTrinomialNew();
                 case "poly_find_the_tangent_line_at_the_given_point_using_the_limit_definition": return new PolyOper(prob, pInfo).findTanUsingLimitDef();
                 case "all_zeros": return new SimplePolyOper(prob, pInfo).allZeros();
-                case "possible_roots": return new SimplePolyOper(prob, pInfo).PossibleRoots();
+                case "possible_roots": return new PolyFunctionEquationOper(prob, pInfo).FindPossibleRealRoots();
                 case "estimate": return new SimplePolyOper(prob, pInfo).estimate();
                 case "find_k_in_trinomial": return new SimplePolyOper(prob, pInfo).findKTrinomial();
                 case "identify_the_common_factors": return new SimplePolyOper(prob, pInfo).findCommonFactors();

@@ -960,7 +960,7 @@ namespace Solver.Core {
                         tempHolder.add(hold + "/" + divide, "The exponent for variable #" + var + "# is #" + repDegree + "#. Since the exponent is positive, switch it to negative and put the variable in the denominator.", "", "", false, false, false, false, "", 1, null);
                     } else {
                         hold += var + "^" + repDegree + "^";
-                        tempHolder.add(hold + "/" + divide, "The exponent for variable #" + var + "# is #" + repDegree + "#. Since the exponent is negative, leave the variable where it is.", "", "", false, false, false, false, "", 1, null);
+                        tempHolder.add(divide == "" ? hold : hold + "/" + divide, "The exponent for variable #" + var + "# is #" + repDegree + "#. Since the exponent is negative, leave the variable where it is.", "", "", false, false, false, false, "", 1, null);
                     }
                 }
                 // Joins the kept coefficient and variables with the moved denominator. An empty

@@ -671,7 +671,7 @@ namespace Solver.Core
                             }
                             else {
                                 orgExp = "The binomial can be factored using the difference of perfect roots formula:" +
-                                    " #x^n^-y^n^=(x-y)(x^(n-1)^ + x^(n-2)^y + ... + xy^(n-2)^ + y^(n-1)^).#";
+                                    " #x^n^-y^n^=(x-y)(x^(n-1)^ + x^(n-2)^y + ... + xy^(n-2)^ + y^(n-1)^)#.";
                                 factorSteps.factorMethod = "differenceofroots";
                             }
                             factorSteps.add(beginText, orgExp);

@@ -1410,6 +1410,19 @@ namespace Solver.Solver2.Parser
                     end = letterEnd;
                     return new global::Solver2.Operators.UnaryOperators.Function(letter, paren.GetContents());
                 }
+                // A function name before parentheses, with or without the function application
+                // sign between them, takes the parentheses as its argument: "sin(x)".
+                int nameAt = parenEnd >= 1 && OperatorLiteral.FunctionApplication.Equals(nodes[parenEnd]) ? parenEnd - 1 : parenEnd;
+                if (nameAt >= 0 && (nameAt < parenEnd || nodes[nameAt] is global::Solver2.Operators.UnaryOperators.Function ||
+                    nodes[nameAt] is Log || nodes[nameAt] is Exponentiation power && power.Base is global::Solver2.Operators.UnaryOperators.Function))
+                {
+                    var applied = MakeFunctionAppl(new List<Node> { nodes[nameAt], OperatorLiteral.FunctionApplication, paren }, 2, out int appliedEnd);
+                    if (applied != null)
+                    {
+                        end = nameAt - 1;
+                        return applied;
+                    }
+                }
                 end = parenEnd;
                 return paren;
             }
