@@ -142,7 +142,7 @@ namespace Solver2.Parser
                 }
                 else if (char.IsDigit(c) && MixedNumberAt(s, i, out end, out var mixed))
                 {
-                    sb.Append(Add(placeholders, mixed));
+                    sb.Append(ManualParser.Add(placeholders, mixed));
                 }
                 else if (c == '(')
                 {
@@ -182,7 +182,7 @@ namespace Solver2.Parser
                     var inner = Inner(s, i + 1, end);
                     int comma = inner.LastIndexOf(',');
                     var integration = new Solver2._0.Operators.UnaryOperators.Integration(MakeNode(inner.Substring(0, comma)), (Variable)MakeNode(inner.Substring(comma + 1)));
-                    sb.Append(Add(placeholders, integration));
+                    sb.Append(ManualParser.Add(placeholders, integration));
                 }
                 else if (string.CompareOrdinal(s, i, "lim[", 0, 4) == 0)
                 {
@@ -191,13 +191,13 @@ namespace Solver2.Parser
                     int colon = inner.IndexOf(':');
                     int comma = FindTopLevel(inner, ',');
                     var limit = new Solver.Solver2.Operators.UnaryOperators.Limit(MakeNode(inner.Substring(comma + 1)), (Variable)MakeNode(inner.Substring(0, colon)), MakeNode(inner.Substring(colon + 1, comma - colon - 1)));
-                    sb.Append(Add(placeholders, limit));
+                    sb.Append(ManualParser.Add(placeholders, limit));
                 }
                 else if (char.IsLetter(c) && i + 1 < s.Length && s[i + 1] == '[')
                 {
                     // A subscripted variable: z[1].
                     end = SkipGroup(s, i + 1);
-                    sb.Append(Add(placeholders, new Variable(c.ToString(), MakeNode(Inner(s, i + 1, end)))));
+                    sb.Append(ManualParser.Add(placeholders, new Variable(c.ToString(), MakeNode(Inner(s, i + 1, end)))));
                 }
                 else
                 {
@@ -248,12 +248,6 @@ namespace Solver2.Parser
             mixed = new MixedNumber(uint.Parse(s.Substring(i, j - i)), uint.Parse(numerator), uint.Parse(denominator));
             end = denEnd;
             return true;
-        }
-
-        private static string Add(List<Node> placeholders, Node node)
-        {
-            placeholders.Add(node);
-            return " " + ManualParser.Placeholder + (placeholders.Count - 1) + " ";
         }
     }
 }

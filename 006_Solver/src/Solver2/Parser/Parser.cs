@@ -91,6 +91,15 @@ namespace Solver2.Parser
         internal const string Placeholder = "§";
         internal const int Placeholders = 64;
 
+        /// <summary>
+        /// Keeps node aside and returns the placeholder name that stands for it in the text.
+        /// </summary>
+        internal static string Add(List<Node> placeholders, Node node)
+        {
+            placeholders.Add(node);
+            return " " + Placeholder + (placeholders.Count - 1) + " ";
+        }
+
         public static Node MakeNode(string str)
         {
             // Irony leaves Root null when the text cannot be parsed; the first parser message then

@@ -296,14 +296,14 @@ namespace Solver2.Parser
                 int end = bracket ? SkipGroup(t, start) : t.Length;
                 var arg = bracket ? t.Substring(start + 1, end - start - 2) : t.Substring(start);
                 var node = new Solver2._0.Operators.UnaryOperators.Differentiation(MakeNode(arg), new Variable(derivative.Groups[1].Value));
-                return Term(t.Substring(0, i) + Add(placeholders, node) + t.Substring(end), placeholders);
+                return Term(t.Substring(0, i) + ManualParser.Add(placeholders, node) + t.Substring(end), placeholders);
             }
 
             // a÷b is a division, not a fraction.
             int divide = FindTopLevel(t, '÷');
             if (divide >= 0)
             {
-                return Add(placeholders, new Division(MakeNode(t.Substring(0, divide)), MakeNode(t.Substring(divide + 1))));
+                return ManualParser.Add(placeholders, new Division(MakeNode(t.Substring(0, divide)), MakeNode(t.Substring(divide + 1))));
             }
 
             int slash = FindTopLevel(t, '/');
@@ -320,7 +320,7 @@ namespace Solver2.Parser
             if (s.StartsWith("+")) s = s.Substring(1);
             if (s.StartsWith("(") && SkipGroup(s, 0) == s.Length && s.EndsWith(")"))
                 s = s.Substring(1, s.Length - 2);
-            return IsPlain(s) ? Expr(s, placeholders) : Add(placeholders, MakeNode(s));
+            return IsPlain(s) ? Expr(s, placeholders) : ManualParser.Add(placeholders, MakeNode(s));
         }
 
         private static string Factors(string t, List<Node> placeholders)
@@ -347,7 +347,7 @@ namespace Solver2.Parser
                             : (Node)new Solver.Solver2.Operators.UnaryOperators.Factorial(node, paren);
                     }
 
-                    sb.Append(Add(placeholders, node));
+                    sb.Append(ManualParser.Add(placeholders, node));
                     i = factorEnd;
                     continue;
                 }
@@ -356,7 +356,7 @@ namespace Solver2.Parser
                 {
                     case '(':
                     case '[':
-                        sb.Append(c == '(' && t[end - 1] == ')' && IsPlain(inner) ? "(" + Expr(inner, placeholders) + ")" : Add(placeholders, MakeNode(t.Substring(i, end - i))));
+                        sb.Append(c == '(' && t[end - 1] == ')' && IsPlain(inner) ? "(" + Expr(inner, placeholders) + ")" : ManualParser.Add(placeholders, MakeNode(t.Substring(i, end - i))));
                         break;
                     case '{':
                         sb.Append("{" + Expr(inner, placeholders) + "}");
@@ -389,7 +389,7 @@ namespace Solver2.Parser
                         {
                             // MIXEDw,n/dENDMIXED
                             var parts = t.Substring(i + 5, end - i - 13).Split(',', '/');
-                            sb.Append(Add(placeholders, new MixedNumber(uint.Parse(parts[0]), uint.Parse(parts[1]), uint.Parse(parts[2]))));
+                            sb.Append(ManualParser.Add(placeholders, new MixedNumber(uint.Parse(parts[0]), uint.Parse(parts[1]), uint.Parse(parts[2]))));
                         }
                         else if (c == '<' && t[i + 1] == 'A')
                         {
@@ -397,14 +397,14 @@ namespace Solver2.Parser
                             var parts = SplitList(t.Substring(i + 3, end - i - 6)).Select(x => x.Trim()).ToList();
                             if (parts[0] == "sum")
                             {
-                                sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.SumLiteral(MakeNode(parts[3]), MakeNode(parts[1]), MakeNode(parts[2]))));
+                                sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.SumLiteral(MakeNode(parts[3]), MakeNode(parts[1]), MakeNode(parts[2]))));
                                 i = end;
                                 continue;
                             }
 
                             var integrand = MakeNode(parts[parts.Count - 2]);
                             var variable = (Variable)MakeNode(parts[parts.Count - 1]);
-                            sb.Append(Add(placeholders, parts.Count == 5
+                            sb.Append(ManualParser.Add(placeholders, parts.Count == 5
                                 ? new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable, true, MakeNode(parts[1]), MakeNode(parts[2]))
                                 : new Solver2._0.Operators.UnaryOperators.Integration(integrand, variable)));
                         }
@@ -413,20 +413,20 @@ namespace Solver2.Parser
                             // <Z>SET,a,b<z> is the set {a,b}; <Z>SET,x|...<z> is built from x.
                             var items = t.Substring(i + 7, end - i - 10);
                             var builder = System.Text.RegularExpressions.Regex.Match(items, @"^\+?([A-Za-z])\|");
-                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.SetLiteral(builder.Success
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.SetLiteral(builder.Success
                                 ? new Solver.Solver2.LiteralNodes.ExpressionListLiteral(new Variable(builder.Groups[1].Value), "|", MakeNode(items.Substring(builder.Length)))
                                 : MakeNode(items))));
                         }
                         else if (string.CompareOrdinal(t, i, "<Z>table,", 0, 9) == 0)
                         {
                             // <Z>table,a,b:c,d<z>: "," between the cells of a column, ":" between columns.
-                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.TableLiteral(MakeNode(t.Substring(i + 9, end - i - 12)))));
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.TableLiteral(MakeNode(t.Substring(i + 9, end - i - 12)))));
                         }
                         else if (string.CompareOrdinal(t, i, "<Z>BOLD,", 0, 8) == 0)
                         {
                             var node = MakeNode(t.Substring(i + 8, end - i - 11));
                             node.AddAttribute(new Solver.Solver2.Attributes.Bold());
-                            sb.Append(Add(placeholders, node));
+                            sb.Append(ManualParser.Add(placeholders, node));
                         }
                         else if (string.CompareOrdinal(t, i, "MATRIX", 0, 6) == 0)
                         {
@@ -434,22 +434,22 @@ namespace Solver2.Parser
                             bool det = string.CompareOrdinal(t, i, "MATRIXD,", 0, 8) == 0;
                             // The <n> of a double matrix (n columns left of its bar) is not shown.
                             var cells = System.Text.RegularExpressions.Regex.Replace(t.Substring(i + (det ? 8 : 6), end - i - (det ? 17 : 15)), @"^<\d+>", "");
-                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.MatrixLiteral(MakeNode(cells), det)));
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.MatrixLiteral(MakeNode(cells), det)));
                         }
                         else if (string.CompareOrdinal(t, i, "<U>over,", 0, 8) == 0)
                         {
-                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(MakeNode(t.Substring(i + 8, end - i - 11)))));
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(MakeNode(t.Substring(i + 8, end - i - 11)))));
                         }
                         else if (string.CompareOrdinal(t, i, "<V>sci,", 0, 7) == 0)
                         {
                             // <V>sci,a,n<v> is a*10^n.
                             var parts = t.Substring(i + 7, end - i - 10).Split(',');
-                            sb.Append(Add(placeholders, MakeNode("+" + parts[0] + "*10^" + parts[1] + "^")));
+                            sb.Append(ManualParser.Add(placeholders, MakeNode("+" + parts[0] + "*10^" + parts[1] + "^")));
                         }
                         else if (char.IsLetter(c) && i + 1 < t.Length && t[i + 1] == '\u0304')
                         {
                             // x̄, a letter with a combining overbar.
-                            sb.Append(Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(new Variable(c.ToString()))));
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.OverBarLiteral(new Variable(c.ToString()))));
                             end = i + 2;
                         }
                         else if (c == '<' && t[i + 1] == 'O')
@@ -457,18 +457,18 @@ namespace Solver2.Parser
                             // <O>f,x<o> is f(x); <O>fogmode,fog<o> is the composite f∘g.
                             var parts = t.Substring(i + 3, end - i - 6).Split(new[] { ',' }, 2);
                             var functions = parts[1].Split('o');
-                            sb.Append(Add(placeholders, parts[0] == "fogmode"
+                            sb.Append(ManualParser.Add(placeholders, parts[0] == "fogmode"
                                 ? new Solver.Solver2.LiteralNodes.CompositeFunctionLiteral(functions[0], functions[1])
                                 : (Node)new Solver.Solver2.LiteralNodes.FunctionLiteral(new Variable(parts[0].TrimStart('+')), MakeNode(parts[1]))));
                         }
                         else if (c == '<' && t[i + 1] == 'Z' && t.IndexOf(',', i, end - i) < 0)
                         {
                             // A symbol such as <Z>TRI<z> (Δ) stays a name in its tags.
-                            sb.Append(Add(placeholders, new Variable(t.Substring(i, end - i))));
+                            sb.Append(ManualParser.Add(placeholders, new Variable(t.Substring(i, end - i))));
                         }
                         else if (string.CompareOrdinal(t, i, "INFINITY", 0, 8) == 0)
                         {
-                            sb.Append(Add(placeholders, new Solver.Solver2.Factors.Infinity(true)));
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.Factors.Infinity(true)));
                             end = i + 8;
                         }
                         else if (char.IsLetter(c) && i + 1 < t.Length && t[i + 1] == '「')
@@ -476,7 +476,7 @@ namespace Solver2.Parser
                             // A subscripted variable: x「1」.
                             int subEnd = SkipGroup(t, i + 1);
                             var subscript = MakeNode(t.Substring(i + 2, subEnd - i - 3));
-                            sb.Append(Add(placeholders, new Variable(c.ToString(), subscript)));
+                            sb.Append(ManualParser.Add(placeholders, new Variable(c.ToString(), subscript)));
                             end = subEnd;
                         }
                         else if (c == '<' && (t[i + 1] == 'X' || t[i + 1] == 'C'))
@@ -493,11 +493,11 @@ namespace Solver2.Parser
 
                             var node = MakeNode(part);
                             node.AddAttribute(attribute);
-                            sb.Append(Add(placeholders, node));
+                            sb.Append(ManualParser.Add(placeholders, node));
                         }
                         else if (StandIns.IndexOf(c) >= 0)
                         {
-                            sb.Append(Add(placeholders, new Variable(c.ToString())));
+                            sb.Append(ManualParser.Add(placeholders, new Variable(c.ToString())));
                         }
                         else
                         {
@@ -567,11 +567,5 @@ namespace Solver2.Parser
         /// 13 and the letters it prints them as) are variables. That is why only spaces are trimmed.
         /// </summary>
         private const string StandIns = "\b\t\n\v\f\rΓßδετ";
-
-        private static string Add(List<Node> placeholders, Node node)
-        {
-            placeholders.Add(node);
-            return " " + ManualParser.Placeholder + (placeholders.Count - 1) + " ";
-        }
     }
 }
