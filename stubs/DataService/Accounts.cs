@@ -2,13 +2,14 @@
 // saving a user, passwords, subscriptions). Billing is outside: nothing here sells or renews a
 // subscription; a user keeps the subscription the store already holds.
 using System;
+using System.Text.RegularExpressions;
 
 namespace DataService
 {
     public class Accounts
     {
         // The MessageId values the ZalleTo client knows.
-        public const int ErrorEmailEmpty = 20, ErrorEmailTaken = 22, ErrorPasswordEmpty = 30, ErrorPasswordIncorrect = 32,
+        public const int ErrorEmailEmpty = 20, ErrorEmailInvalid = 21, ErrorEmailTaken = 22, ErrorPasswordEmpty = 30, ErrorPasswordIncorrect = 32,
             ErrorPasswordMismatch = 34, ErrorUserNotFound = 40, ErrorFacebookEmailNotProvided = 41, ErrorEmailIsFacebookUser = 61;
 
         readonly Store store;
@@ -17,6 +18,9 @@ namespace DataService
         {
             this.store = store;
         }
+
+        /// <summary>Whether the address is of the form name@domain.</summary>
+        public static bool IsEmail(string email) => Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$");
 
         public SyvilinUser ByID(int id) => store.User("MWuserID = @id", ("@id", id));
 
@@ -39,6 +43,7 @@ namespace DataService
         public (SyvilinUser, int) SignUp(string email, string password, string device, string anonUserId)
         {
             if (string.IsNullOrEmpty(email)) return (new SyvilinUser(), ErrorEmailEmpty);
+            if (!IsEmail(email)) return (new SyvilinUser(), ErrorEmailInvalid);
             if (string.IsNullOrEmpty(password)) return (new SyvilinUser(), ErrorPasswordEmpty);
             if (ByEmail(email).MWuserID != 0) return (new SyvilinUser(), ErrorEmailTaken);
             SyvilinUser user = new SyvilinUser { MWemail = email, MWpassword = store.CreateHash(password), MWsignupDevice = device ?? "", MWAnonUserID = anonUserId ?? "" };

@@ -36,6 +36,7 @@ namespace DataService
             {
                 string email = (string)body["email"];
                 int error = string.IsNullOrEmpty(email) ? Accounts.ErrorEmailEmpty
+                    : !Accounts.IsEmail(email) ? Accounts.ErrorEmailInvalid
                     : accounts.SignIn(user.MWemail, (string)body["password"]).Item2 != 0 ? Accounts.ErrorPasswordIncorrect
                     : accounts.ByEmail(email).MWuserID is int other && other != 0 && other != user.MWuserID ? Accounts.ErrorEmailTaken : 0;
                 if (error == 0)

@@ -43,6 +43,11 @@ namespace DataService.Tests
         [Fact]
         public async Task SignUpThenSignInChecksPasswordAndToken()
         {
+            JObject malformed = await Post("signUp/", new { email = "nope", password = "secret1", device = "test" });
+            Assert.Equal(-1, (int)malformed["status"]);
+            Assert.Equal(21, (int)malformed["messageId"]);
+            Assert.Equal(40, (int)(await Post("signIn/", new { email = "nope", password = "secret1" }))["messageId"]);
+
             JObject signUp = await Post("signUp/", new { email = "ann@test.example", password = "secret1", device = "test" });
             Assert.Equal(1, (int)signUp["status"]);
 
