@@ -28,14 +28,41 @@ namespace Solver.Tests
             var menu = new ChapterMenu(new ProductName { isAlgebra = true }, false);
 
             var chapters = menu.GetChapterList();
-            Assert.Equal("Word Problems", chapters[0]);
+            // Word Problems has no topic with an example: an empty chapter, left out of the list.
+            Assert.Equal("Matrices and Vectors", chapters[0]);
             Assert.Contains("Expressions and Polynomials", chapters);
             Assert.Contains(menu.GetSubjectsForChapter("Expressions and Polynomials"), s => s.id == 78);
             // Keys of five characters or fewer are chapter indexes.
-            Assert.Equal(new[] { 414, 5000 }, menu.GetSubjectsForChapter("0").Select(s => s.id));
+            Assert.Equal(new[] { 276, 277, 1053 }, menu.GetSubjectsForChapter("8").Select(s => s.id));
 
             menu.ci = new CultureInfo("es");
             Assert.Contains("Expresiones y polinomios", menu.GetChapterList());
+        }
+
+        [Fact]
+        public void EveryTopicOfTheExamplesTreeHasAnExample()
+        {
+            SolverSetup.Initialize();
+            var listed = Variables.GChapterData.Values.SelectMany(p => p.Values).SelectMany(c => c).Where(s => s.id != 0).ToList();
+
+            Assert.NotEmpty(listed);
+            Assert.All(listed, s => Assert.True(s.title != "" && Variables.AsciiGExample.ContainsKey(s.id), "topic " + s.id));
+        }
+
+        // The example ZalleTo generates (complexity 4), as the editor's MathML, solved for its topic.
+        [Theory]
+        [InlineData(3, "3x-5≤2x+1", "<mn>3</mn><mi>x</mi><mo>-</mo><mn>5</mn><mo>≤</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", "+x<=+6")]
+        [InlineData(407, "(2x^(3)-3x^(2)-3x+2)/(x-2)", "<mfrac><mrow><mn>2</mn><msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>3</mn><mi>x</mi><mo>+</mo><mn>2</mn></mrow><mrow><mi>x</mi><mo>-</mo><mn>2</mn></mrow></mfrac>", "+(+2x^+2^+x-1)")]
+        [InlineData(524, "FV=5000,r=6%,t=8", "<mi>F</mi><mi>V</mi><mo>=</mo><mn>5000</mn><mo>,</mo><mi>r</mi><mo>=</mo><mn>6</mn><mo>%</mo><mo>,</mo><mi>t</mi><mo>=</mo><mn>8</mn>", "PV=+3137.0618567091370616949540463")]
+        [InlineData(282, "12,15,11,18,15,20,14", "<mn>12</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>11</mn><mo>,</mo><mn>18</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>20</mn><mo>,</mo><mn>14</mn>", "15.0")]
+        [InlineData(85, "3x^(2)-10x+8", "<mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>10</mn><mi>x</mi><mo>+</mo><mn>8</mn>", "+(+x-2)(+3x-4)")]
+        public void AnExampleOfTheTreeSolvesForItsTopic(int topicId, string example, string mathML, string answer)
+        {
+            var topic = new Subject(topicId.ToString());
+            Assert.Equal(example, new Example(topic) { complexity = 4 }.ToAsciiMath());
+
+            var problem = new Problem("<div><math>" + mathML + "</math></div>", "Algebra", topicId, topic.title, new CultureInfo("en"));
+            Assert.Equal(answer, problem.Solve().last);
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace Solver
             { "poly_roots", new[] { "x^3^-6x^2^+11x-6", "x^4^-5x^2^+4" } },
             { "poly_roots_func", new[] { "f(x)=x^3^-6x^2^+11x-6", "f(x)=x^4^-5x^2^+4" } },
             { "factor_theorem", new[] { "f(x)=x^3^-7x-6", "f(x)=2x^3^-3x^2^-11x+6" } },
-            { "poly_div", new[] { "(x^2^+5x+6)/(x+2)", "(2x^3^-3x^2^+x-4)/(x-1)" } },
+            { "poly_div", new[] { "(x^2^+5x+6)/(x+2)", "(2x^3^-3x^2^-3x+2)/(x-2)" } },
             { "lcm_list", new[] { "4,6", "x^2^-4,x+2" } },
             { "lcd_list", new[] { "(1)/(4),(1)/(6)", "(1)/(x^2^-1),(1)/(x+1)" } },
             { "rational", new[] { "(x^2^-4)/(x+2)", "(x^2^+5x+6)/(x^2^-9)" } },
@@ -205,7 +205,7 @@ namespace Solver
 
             // Finance
             { "future_value", new[] { "P=1000,r=5%,t=3", "P=2500,r=4.5%,t=10" } },
-            { "present_value", new[] { "A=1000,r=5%,t=3", "A=5000,r=6%,t=8" } },
+            { "present_value", new[] { "FV=1000,r=5%,t=3", "FV=5000,r=6%,t=8" } },
         };
 
         public Example(Subject subject)
