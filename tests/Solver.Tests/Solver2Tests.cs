@@ -52,6 +52,34 @@ namespace Solver.Tests
             Assert.IsType<Radical>(SolverParser.MakeNode("~5~"));
         }
 
+        [Theory]
+        [InlineData("*-i", "-i")]
+        [InlineData("m「sec」", "m[sec]")]
+        [InlineData("<Z>T<z>=tan^-1^(y/x)", "<Z>T<z>=tan({y}/{x})^{-1}")]
+        [InlineData("<Z>tally,7<z>", "||||| ||")]
+        public void SolverParserReadsTheTextsOfTheSolversSteps(string text, string read)
+        {
+            Assert.Equal(read, SolverParser.MakeNode(text).ToString());
+        }
+
+        [Theory]
+        [InlineData("<mn>60</mn><mi>r</mi><mi>p</mi><mi>m</mi>", 481, "<mi>sec</mi>")]
+        [InlineData(Quadratic, 62, "<div class='Explanation'>Not Linear</div></div>")]
+        [InlineData(Quadratic, 37, "</script> is not suported.")]
+        [InlineData("<mi>sin</mi><mo>&#x2061;</mo><mo>(</mo><mi>x</mi><mo>)</mo><mo>=</mo><mfrac><mn>3</mn><mn>5</mn></mfrac>", 221, "<mi>csc</mi>")]
+        public void SolutionsRenderTheirStepsAsHtml(string math, int topicId, string shown)
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem("<div><math>" + math + "</math></div>", "Algebra", topicId, "", new CultureInfo("en"));
+
+            string html = problem.Solve().ToHTML(new CultureInfo("en"), true);
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Contains(shown, html);
+        }
+
+        private const string Quadratic = "<msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>5</mn><mi>x</mi><mo>+</mo><mn>6</mn><mo>=</mo><mn>0</mn>";
+
         [Fact]
         public void DerivativeStepsRenderAsHtml()
         {

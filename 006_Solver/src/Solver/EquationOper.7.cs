@@ -362,7 +362,7 @@ namespace Solver
             // multi-term left side is reported as unsupported.
             if (leftSide.numberOfTerms > 1 && !leftSide.hasFraction)
             {
-                stepby.add("Not suported", "#" + CEqTxt.str + " is not suported.#");
+                stepby.add("Not suported", "#" + CEqTxt.str + "# is not suported.");
             }
             else
             {

@@ -349,6 +349,8 @@ namespace Solver.Equations
         {
             var sh = new StepHolder();
             sh.merge(FindSlopeYIntercept("", true));
+            // An equation that is not a line has no slope to take the negative reciprocal of.
+            if (sh.last == "Not Linear") return sh;
             string slope = null;
             // A last step whose text contains "slope" after its first character is treated as a
             // vertical line. Otherwise the slope is the right side of the last step.

@@ -35,9 +35,7 @@ namespace Solver2.Parser
                 "m", "n", "o", "p", "q", "r", "s", "t", "u", "v", "w", "x", "y", "z", "?", "θ", "α", "β", "λ", "μ", "σ"}
                 .Concat(Enumerable.Range('A', 26).Select(c => ((char)c).ToString()))
                 .Concat(Enumerable.Range(0, Placeholders).Select(n => Placeholder + n)).ToArray());
-            IdentTerminal functionNameT = it.GetIdentifierTerminal("functionNameT",
-                "ln", "log", "sin", "cos", "tan", "sec", "csc", "cot", "sqr",
-                "sqrt", "abs", "arcsin", "arccos", "arctan", "arcsec", "arccsc", "arccot");
+            IdentTerminal functionNameT = it.GetIdentifierTerminal("functionNameT", FunctionNames);
             IdentTerminal constantT = it.GetIdentifierTerminal("constantT", "pi", "e", "i");
             NumberLiteral numberT = new NumberLiteral("numberT");
             // Integer literals are read as doubles so that whole numbers and decimals share one
@@ -84,6 +82,12 @@ namespace Solver2.Parser
             Root = addition;
         }
 
+
+        /// <summary>
+        /// The names functionNameT reads; SolverParser also reads them written bare.
+        /// </summary>
+        internal static readonly string[] FunctionNames = { "ln", "log", "sin", "cos", "tan", "sec", "csc", "cot", "sqr",
+            "sqrt", "abs", "arcsin", "arccos", "arctan", "arcsec", "arccsc", "arccot" };
 
         /// <summary>
         /// The prefix and count of the placeholder variable names.

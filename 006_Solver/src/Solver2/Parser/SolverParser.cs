@@ -261,7 +261,8 @@ namespace Solver2.Parser
         private static string Expr(string s, List<Node> placeholders)
         {
             var sb = new StringBuilder();
-            foreach (var term in SplitTerms(s.Trim(' ')))
+            // A factor cut out of a product keeps the '*' before it, as "*-i" or the "(*x)" of "(+2x*x)/(*x)".
+            foreach (var term in SplitTerms(s.Trim(' ').TrimStart('*')))
             {
                 var body = term;
                 bool negative = false;
@@ -326,6 +327,7 @@ namespace Solver2.Parser
         private static string Factors(string t, List<Node> placeholders)
         {
             var sb = new StringBuilder();
+            string name;
             int i = 0;
             while (i < t.Length)
             {
@@ -422,6 +424,10 @@ namespace Solver2.Parser
                             // <Z>table,a,b:c,d<z>: "," between the cells of a column, ":" between columns.
                             sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.TableLiteral(MakeNode(t.Substring(i + 9, end - i - 12)))));
                         }
+                        else if (string.CompareOrdinal(t, i, "<Z>tally,", 0, 9) == 0)
+                        {
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.TallyLiteral(int.Parse(t.Substring(i + 9, end - i - 12)))));
+                        }
                         else if (string.CompareOrdinal(t, i, "<Z>BOLD,", 0, 8) == 0)
                         {
                             var node = MakeNode(t.Substring(i + 8, end - i - 11));
@@ -494,6 +500,19 @@ namespace Solver2.Parser
                             var node = MakeNode(part);
                             node.AddAttribute(attribute);
                             sb.Append(ManualParser.Add(placeholders, node));
+                        }
+                        else if ((name = ManualParser.FunctionNames.Where(f => string.CompareOrdinal(t, i, f, 0, f.Length) == 0).OrderByDescending(f => f.Length).FirstOrDefault()) != null
+                                 && (i + name.Length == t.Length || t[i + name.Length] == '^'))
+                        {
+                            // A function name written without @ and &: alone, a word, as the unit in "60sec" or
+                            // the subscript in m「sec」; before a power, the function raised to it, as in
+                            // "tan^-1^(y/x)" or "sin^2^x".
+                            bool word = i + name.Length == t.Length;
+                            int arg = word ? t.Length : SkipGroup(t, i + name.Length);
+                            bool group = arg < t.Length && t[arg] == '(';
+                            end = group ? SkipGroup(t, arg) : t.Length;
+                            sb.Append(word ? ManualParser.Add(placeholders, new Variable(name))
+                                : Function(group ? t.Substring(i, end - i) : t.Substring(i, arg - i) + "(" + t.Substring(arg) + ")", placeholders));
                         }
                         else if (StandIns.IndexOf(c) >= 0)
                         {

@@ -2793,7 +2793,7 @@ namespace Solver.Equations.Systems
 
                             if (equal != "")
                             {
-                                other = "To find the value of #@" + original + val + "&#, use the fact that #" + usedE + "# then substitute in the known values.";
+                                other = "To find the value of #@" + original + "(" + val + ")&#, use the fact that #" + usedE + "# then substitute in the known values.";
 
                                 tmp.add(equal, other);
                                 StepReplacer sr = new StepReplacer(true, false, "", false, false);
