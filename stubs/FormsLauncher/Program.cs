@@ -75,9 +75,13 @@ namespace FormsLauncher
             return parser;
         }
 
+        /// <summary>The function names the editor writes as one identifier.</summary>
+        static readonly string[] FunctionNames = { "sin", "cos", "tan", "sec", "csc", "cot", "log", "ln" };
+
         /// <summary>
-        /// The editor's markup of what was typed (an empty editor is its bare div): numbers, letters and
-        /// operators in a row of MathML, with a^b as a superscript of the element before and after the caret.
+        /// The editor's markup of what was typed (an empty editor is its bare div): numbers, letters (a
+        /// function name as one identifier) and operators in a row of MathML, with a^b as a superscript of
+        /// the element before and after the caret.
         /// </summary>
         static string EditorMathML(string line)
         {
@@ -88,6 +92,9 @@ namespace FormsLauncher
             {
                 string name = char.IsDigit(line[i]) || line[i] == '.' ? "mn" : char.IsLetter(line[i]) ? "mi" : "mo";
                 for (j = i + 1; name == "mn" && j < line.Length && (char.IsDigit(line[j]) || line[j] == '.'); j++) { }
+                string function = name == "mi" ? FunctionNames.FirstOrDefault(f => string.CompareOrdinal(line, i, f, 0, f.Length) == 0) : null;
+                if (function != null)
+                    j = i + function.Length;
                 if (!char.IsWhiteSpace(line[i]))
                     elements.Add("<" + name + ">" + System.Security.SecurityElement.Escape(line.Substring(i, j - i)) + "</" + name + ">");
             }

@@ -66,6 +66,31 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void SimplifyAppliesThePythagoreanIdentityCondensesLogsAndAddsRationalExpressions()
+        {
+            Problem problem;
+            string sinCos = "<msup><mi>sin</mi><mn>2</mn></msup><mo>(</mo><mi>x</mi><mo>)</mo><mo>+</mo><msup><mi>cos</mi><mn>2</mn></msup><mo>(</mo><mi>x</mi><mo>)</mo>";
+            Assert.Equal("1", Solve(sinCos, 2, "Simplify", out problem).last.Replace("+", ""));
+
+            StepHolder logs = Solve("<mi>log</mi><mo>(</mo><mn>2</mn><mo>)</mo><mo>+</mo><mi>log</mi><mo>(</mo><mn>5</mn><mo>)</mo>", 204, "Simplify/Condense", out problem);
+            Assert.Contains(logs, step => step.ToString() == "log(10)");
+            Assert.Equal("1", logs.last.Replace("+", ""));
+
+            string sum = "<mfrac><mn>1</mn><mi>x</mi></mfrac><mo>+</mo><mfrac><mn>2</mn><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfrac>";
+            Assert.Equal("(3x1)/x(x1)", Solve(sum, 2, "Simplify", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void PartialFractionsOfOneOverADifferenceOfSquares()
+        {
+            Problem problem;
+            StepHolder steps = Solve("<mfrac><mn>1</mn><mrow><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>1</mn></mrow></mfrac>", 12, "Split Using Partial Fraction Decomposition", out problem);
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("-1/2(+x+1)+1/2(+x-1)", steps.last);
+        }
+
+        [Fact]
         public void FunctionNameTakesTheParenthesesAfterItAsItsArgument()
         {
             SolverSetup.Initialize();

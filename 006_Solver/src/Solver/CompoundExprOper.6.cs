@@ -341,8 +341,8 @@ namespace Solver
                     && !fact.power.isNotOne && !fact.hasPercent && !fact.hasFactorial && !fact.hasMixedNumber() && !fact.isScientific()
                     && !fact.insideParen.getExpr(0).IsFraction)
                 {
-                    string front = new PolyOper(numerator.frontTerm.str + "*" + fact.insideParen.str, probInfo).simplify(false)
-                        .lastOrOriginal(numerator.frontTerm.str + "*" + fact.insideParen.str);
+                    string front = new PolyOper(numerator.frontTerm.str + "*(" + fact.insideParen.str + ")", probInfo).simplify(false)
+                        .lastOrOriginal(numerator.frontTerm.str + "*(" + fact.insideParen.str + ")");
                     string result = new ExprStr(front).addplus() + numerator.getPrecedingFactors(fact) + numerator.getRemainingFactors(fact)
                         + "/" + cExprTxt.denominator.str;
                     rSteps.add(result, "Remove the parentheses around #" + fact.insideParen.str + "# in the numerator and move the single term to the front of the expression.");

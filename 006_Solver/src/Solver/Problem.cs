@@ -188,6 +188,8 @@ namespace Solver
                 case "simplify":
                 case "simple_evaluate":
                     if (isEquation) return new EquationOper(prob, pInfo, var, prob).Simplify(false);
+                    // Simplify/Condense writes the logs as one: numeric logs are combined, not split.
+                    if (_topicId == 204) return new PolyOper(prob, pInfo) { CombineNumericLogs = true }.simplify();
                     return ExpressionOper(prob, pInfo).Simplify();
                 case "evaluate":
                     if (isEquation) return new FunctionAndEquationOper(prob, pInfo).Evaluate();

@@ -379,7 +379,8 @@ namespace Solver2.Operators.BinaryOperators
         }
 
         /// <summary>
-        /// Adds two terms: numbers, like terms (3x+2x = 5x) and fractions over the same denominator.
+        /// Adds two terms: numbers, like terms (3x+2x = 5x), fractions and, when the options combine
+        /// numeric logs, logs of one base.
         /// </summary>
         internal override Node Evaluate(SimplifyOptions so = null)
         {
@@ -408,14 +409,26 @@ namespace Solver2.Operators.BinaryOperators
                 return new Fraction(numerator, leftFraction.Denominator, false, false, this, new Explanation("Combine the numerators over the common denominator.")) { Difficulty = DifficultyMap.CombineFractions };
             }
 
-            // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4.
-            if ((leftFraction != null || rightFraction != null) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>())
+            // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
+            // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
+            if ((leftFraction != null || rightFraction != null) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
+                || leftFraction != null && rightFraction != null && (leftFraction.Denominator.Any<Variable>() || rightFraction.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
                 if (!combined.Error)
                 {
                     return combined;
                 }
+            }
+
+            // Logs of one base are condensed when the options combine numeric logs:
+            // log(a)+log(b) = log(ab), log(a)-log(b) = log(a/b).
+            var leftLog = LeftChild as Log;
+            var rightLog = (RightChild.HasLeadingNegative() ? RightChild.Negate() : RightChild) as Log;
+            if (so != null && so.CombineNumericLogs && !so.DontCombineLog && leftLog != null && rightLog != null && leftLog.Base.ValueEquals(rightLog.Base))
+            {
+                var argument = RightChild is Log ? (Node)new Multiplication(leftLog.Argument.Clone(), rightLog.Argument.Clone()) : new Fraction(leftLog.Argument.Clone(), rightLog.Argument.Clone());
+                return new Log(leftLog.Base.Clone(), argument, leftLog.ShowBase).SkipIntermediateSteps(this, new Explanation("Combine {0} using the {1} rule of logarithms.", this, RightChild is Log ? "product" : "quotient"), DifficultyMap.AddTerms);
             }
 
             if (LeftChild.Any<Variable>() || RightChild.Any<Variable>())
@@ -565,10 +578,16 @@ namespace Solver2.Operators.BinaryOperators
         }
 
         /// <summary>
-        /// Returns the sum with the sign of its right term changed, e.g. √2+1 gives √2-1.
+        /// Returns the sum with the sign of its right term changed, e.g. √2+1 gives √2-1; an error for a
+        /// sum with no radical, which has nothing to rationalize.
         /// </summary>
         internal Addition GetRadicalConjugate()
         {
+            if (!Any<Radical>())
+            {
+                return MakeError(new Explanation("{0} has no radical to rationalize.", this));
+            }
+
             return new Addition(LeftChild, RightChild.Negate(), true, LeftSideParen, false, this, new Explanation("Find the conjugate of {0}.", this));
         }
 
@@ -870,6 +889,12 @@ namespace Solver2.Operators.BinaryOperators
             // The terms are simplified first, one step at a time.
             var ans = base.SimplifyStep(so);
             if (!ans.Error && !ReferenceEquals(ans, this))
+            {
+                return ans;
+            }
+
+            ans = ApplyPythagoreanIdentity();
+            if (!ans.Error)
             {
                 return ans;
             }
