@@ -1103,8 +1103,7 @@ namespace Syvilin
 		        Solver.Input.ChapterMenu myChapterDropMenu = new Solver.Input.ChapterMenu(ProductInfo, false);
 		        myChapterDropMenu.TimeOutLength = 5000;
 				myChapterDropMenu.Breakdown = ProbBreakArray;
-				string DefaultQueryAsEntered = "";
-				myChapterDropMenu.ProbIn = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
+				myChapterDropMenu.SetExplProbIn(Problem.MathMLtoExplanation(SolverMathML(getStr, ProductInfo)));
                 if (String.IsNullOrEmpty(myChapterDropMenu.ProbIn) | myChapterDropMenu.ProbIn.IndexOf("<C>") > -1)
                 {
                     Array.Resize(ref returnChoices, 2);
@@ -1135,6 +1134,25 @@ namespace Syvilin
         	}
         }
         
+        /// <summary>
+        /// The typed problem as the MathML the Solver reads (what the editor hands ZalleTo): FixInput
+        /// writes it in the display tags; the Solver's replaceExpTags turns the exponent tags into its
+        /// text, where a fraction is "a/b" and a root "~x~"; the Solver's reader of its text makes the
+        /// node, which writes the MathML. Text it can't read gives no MathML, which the Solver reports.
+        /// </summary>
+        public string SolverMathML(string getStr, ProductName ProductInfo)
+        {
+            Collection<WordInfo> ProbBreakArray = new Collection<WordInfo>();
+            string DefaultQueryAsEntered = "";
+            string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
+            try {
+                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R>", "~").Replace("<r>", "~");
+                return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";
+            } catch (Exception ex) {
+                return "";
+            }
+        }
+
         public ProductName ResetProdID(string getTitle) {
             ProductName myInfo = new ProductName();
             string[] splitCookie = getTitle.Split(": ".ToCharArray());

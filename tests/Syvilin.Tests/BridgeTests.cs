@@ -106,12 +106,36 @@ namespace Syvilin.Tests
         }
 
         [Fact]
+        public void TopicsOfATypedPolynomial()
+        {
+            app.Sent(() => app.Bridge.setSubject("Algebra"));
+            string sent = app.Sent(() => app.Bridge.getTopics("x^2-5x+6"));
+            Assert.Contains("\\\"Factor\\\",\\\"78\\\"", sent);
+            Assert.Contains("\\\"Find the Roots (Zeros)\\\"", sent);
+        }
+
+        [Fact]
+        public void SolveReadsFunctions()
+        {
+            app.Sent(() => app.Bridge.setSubject("Calculus"));
+            string sent = app.Sent(() => app.Bridge.solve("{\"input\":\"x^2-ln(x)\",\"topicId\":\"14\",\"topicText\":\"Find the Derivative - d/dx\"}"));
+            Assert.Contains("\\\"last\\\":\\\"2x-1/x\\\"", sent);
+        }
+
+        [Fact]
+        public void ExampleOfATopicWithoutOneIsReported()
+        {
+            string sent = app.Sent(() => app.Bridge.generateExample("{\"subject\":\"Algebra\",\"topicId\":\"1\"}"));
+            Assert.Contains("showMessage(\"Topic 1 has no example.\")", sent);
+        }
+
+        [Fact]
         public void ExamplesOpenIntoChaptersAndPutAProblemOnMain()
         {
             string chapters = app.Sent(() => app.Bridge.expandExampleNode("{\"value\":\"Algebra\",\"text\":\"Algebra\",\"english\":\"Algebra\",\"category\":\"subject\"}"));
             Assert.Contains("\\\"Equations\\\",\\\"chapter\\\"", chapters);
             string example = app.Sent(() => app.Bridge.generateExample("{\"subject\":\"Algebra\",\"topicId\":\"30\"}"));
-            Assert.Contains("loadProblem(\"[\\\"Algebra\\\",\\\"x^(2)-5x+6=0\\\",\\\"30\\\"]\")", example);
+            Assert.Contains("loadProblem(\"[\\\"Algebra\\\",\\\"x^2-5x+6=0\\\",\\\"30\\\"]\")", example);
         }
 
         [Fact]

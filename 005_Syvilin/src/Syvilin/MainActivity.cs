@@ -272,7 +272,7 @@ namespace Syvilin
             Globals.problem.TopicText = d["topicText"];
             Globals.problem.InputText = d["input"];
 
-            Problem problem = new Problem(toMathML(d["input"]), Globals.subject, topicID, d["topicText"], CultureInfo.CurrentCulture);
+            Problem problem = new Problem(Globals.formatting.SolverMathML(d["input"], Globals.getProduct(Globals.subject)), Globals.subject, topicID, d["topicText"], CultureInfo.CurrentCulture);
             StepHolder steps = problem.Solve();
             bool stepByStep = Globals.hasSubscription;
             string html = problem.success ? steps.ToHTML(CultureInfo.CurrentCulture, stepByStep) : problem._errorMessage;
@@ -304,87 +304,6 @@ namespace Syvilin
                 { "html", Globals.formatting.FindGlossaryTerms(html, true, false) },
                 { "last", problem.success ? Solver.Core.AlgStr.removeFrontPlusOrStarStatic(Solver.Example.changeToInputFormat(steps.last)) : "" }
             }));
-        }
-
-        /// <summary>
-        /// The typed problem as the MathML the solver reads: numbers, names and operators in a row,
-        /// each ( ) group a row of its own, "a^b" a power and "a/b" a fraction (powers bind first).
-        /// </summary>
-        static string toMathML(string input)
-        {
-            Stack<List<string>> groups = new Stack<List<string>>();
-            List<string> row = new List<string>();
-            int i = 0;
-            while (i < input.Length)
-            {
-                int j = i + 1;
-                string element = "mo";
-                if (char.IsDigit(input[i]) || input[i] == '.')
-                {
-                    element = "mn";
-                    while (j < input.Length && (char.IsDigit(input[j]) || input[j] == '.'))
-                    {
-                        j++;
-                    }
-                }
-                else if (char.IsLetter(input[i]))
-                {
-                    element = "mi";
-                }
-                string text = "<" + element + ">" + System.Security.SecurityElement.Escape(input.Substring(i, j - i)) + "</" + element + ">";
-                if (input[i] == '(')
-                {
-                    groups.Push(row);
-                    row = new List<string> { text };
-                }
-                else if (input[i] == ')' && groups.Count > 0)
-                {
-                    row.Add(text);
-                    string group = "<mrow>" + string.Concat(fractions(row)) + "</mrow>";
-                    row = groups.Pop();
-                    addElement(row, group);
-                }
-                else if (!char.IsWhiteSpace(input[i]))
-                {
-                    addElement(row, text);
-                }
-                i = j;
-            }
-            while (groups.Count > 0)
-            {
-                List<string> open = row;
-                row = groups.Pop();
-                row.AddRange(open);
-            }
-            return "<math>" + string.Concat(fractions(row)) + "</math>";
-        }
-
-        /// <summary>Adds an element to the row; after a "^" it becomes the power of the element before.</summary>
-        static void addElement(List<string> row, string element)
-        {
-            int n = row.Count;
-            if (n >= 2 && row[n - 1] == "<mo>^</mo>" && !element.StartsWith("<mo>"))
-            {
-                row[n - 2] = "<msup>" + row[n - 2] + element + "</msup>";
-                row.RemoveAt(n - 1);
-                return;
-            }
-            row.Add(element);
-        }
-
-        /// <summary>Each "a / b" of the row, left to right, as the fraction of its neighbours.</summary>
-        static List<string> fractions(List<string> row)
-        {
-            for (int k = 1; k < row.Count - 1; k++)
-            {
-                if (row[k] == "<mo>/</mo>")
-                {
-                    row[k - 1] = "<mfrac>" + row[k - 1] + row[k + 1] + "</mfrac>";
-                    row.RemoveRange(k, 2);
-                    k--;
-                }
-            }
-            return row;
         }
 
         public void saveProblem(string data)
@@ -445,12 +364,23 @@ namespace Syvilin
         {
             Dictionary<string, string> d = read(data);
             Solver.Subject topic = new Solver.Subject(d["topicId"]);
+            string example;
+            try
+            {
+                // The input notation, which ExampleFormat writes as it is typed.
+                example = Globals.ExampleFormat(new Solver.Example(topic) { complexity = Globals.user.MWexampleDifficulty }.ToInputFormat());
+            }
+            catch (InvalidOperationException e)
+            {
+                callPage("showMessage", e.Message);
+                return;
+            }
             Globals.subject = d["subject"];
             Globals.problem = new SyvilinProblem();
             Globals.problem.SubjectID = Globals.getSubject(d["subject"]);
             Globals.problem.TopicID = topic.id;
             Globals.problem.TopicText = topic.userScreen;
-            Globals.problem.InputText = Globals.ExampleFormat(new Solver.Example(topic) { complexity = Globals.user.MWexampleDifficulty }.ToAsciiMath());
+            Globals.problem.InputText = example;
             showPage("main");
         }
 

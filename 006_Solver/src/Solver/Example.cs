@@ -258,7 +258,8 @@ namespace Solver
                 foreach (string problem in problems)
                 {
                     string solverText = Problem.addInitialPlusSigns(problem);
-                    input.Add(AlgStr.removeFrontPlusOrStarStatic(changeToInputFormat(solverText)));
+                    // The function marks "@" and "&" have no place in the input notation: "@sin(x)&" is "sin(x)".
+                    input.Add(AlgStr.removeFrontPlusOrStarStatic(changeToInputFormat(solverText)).Replace("@", "").Replace("&", ""));
                     // Text the engine can't read (chemistry, word and table input) keeps only its
                     // input notation; a failing example must not stop the set-up.
                     try
@@ -307,8 +308,21 @@ namespace Solver
         /// </summary>
         public string ToAsciiMath()
         {
+            return Pick(Variables.AsciiGExample);
+        }
+
+        /// <summary>
+        /// The same example in the input notation (GExample) that the apps' ExampleFormat reads.
+        /// </summary>
+        public string ToInputFormat()
+        {
+            return Pick(Variables.GExample);
+        }
+
+        private string Pick(Dictionary<int, Collection<string>> table)
+        {
             Collection<string> examples;
-            if (!Variables.AsciiGExample.TryGetValue(_subject.id, out examples))
+            if (!table.TryGetValue(_subject.id, out examples))
             {
                 throw new InvalidOperationException("Topic " + _subject.id + " has no example.");
             }

@@ -1106,13 +1106,16 @@ namespace Solver2.Operators.BinaryOperators
                 left = sb + "<mfenced><mrow>\n" + left + sb + "</mrow></mfenced>\n";
             }
 
-            var right = RightChild.ToMathML(ci, depth + 1);
+            // A subtraction (the right side carries its minus) writes the minus as the operator between
+            // the sides, as the editor does, so MathMLParser reads it back as a subtraction.
+            bool minus = ImpliedOperator && !RightSideParen && RightChild.HasLeadingNegative();
+            var right = (minus ? RightChild.Negate() : RightChild).ToMathML(ci, depth + 1);
             if (RightSideParen)
             {
                 right = sb + "<mfenced><mrow>\n" + right + sb + "</mrow></mfenced>\n";
             }
 
-            return sb + "<mrow>\n" + left + (ImpliedOperator ? "" : sb + "<mo>+</mo>\n") + right + sb + "</mrow>\n";
+            return sb + "<mrow>\n" + left + (minus ? sb + "<mo>-</mo>\n" : ImpliedOperator ? "" : sb + "<mo>+</mo>\n") + right + sb + "</mrow>\n";
         }
 
         /// <summary>
