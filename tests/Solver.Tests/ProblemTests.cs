@@ -91,6 +91,16 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void RationalExponentsRewriteARadical()
+        {
+            Problem problem;
+            StepHolder steps = Solve("<msqrt><msup><mi>x</mi><mn>3</mn></msup></msqrt>", 118, "Rewrite with Rational (Fractional) Exponents", out problem);
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("x^3/2^", steps.last.Replace("+", ""));
+        }
+
+        [Fact]
         public void FunctionNameTakesTheParenthesesAfterItAsItsArgument()
         {
             SolverSetup.Initialize();

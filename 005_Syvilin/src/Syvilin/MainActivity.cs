@@ -275,11 +275,22 @@ namespace Syvilin
             Problem problem = new Problem(Globals.formatting.SolverMathML(d["input"], Globals.getProduct(Globals.subject)), Globals.subject, topicID, d["topicText"], CultureInfo.CurrentCulture);
             StepHolder steps = problem.Solve();
             bool stepByStep = Globals.hasSubscription;
-            string html = problem.success ? steps.ToHTML(CultureInfo.CurrentCulture, stepByStep) : problem._errorMessage;
-            if (problem.success && !stepByStep)
+            string html;
+            try
             {
-                // The answer alone: the last step's math, without its explanation and its own steps.
-                html = string.Concat(steps[steps.Count - 1].Skip(1).Select(line => "<div class='Explanation'>" + line.ToHTML(CultureInfo.CurrentCulture, false) + "</div>"));
+                html = problem.success ? steps.ToHTML(CultureInfo.CurrentCulture, stepByStep) : problem._errorMessage;
+                if (problem.success && !stepByStep)
+                {
+                    // The answer alone: the last step's math, without its explanation and its own steps.
+                    html = string.Concat(steps[steps.Count - 1].Skip(1).Select(line => "<div class='Explanation'>" + line.ToHTML(CultureInfo.CurrentCulture, false) + "</div>"));
+                }
+            }
+            catch (Exception)
+            {
+                // Steps that can't be shown end the solution in the Solver's error.
+                problem.success = false;
+                problem._errorMessage = "The problem could not be solved for this topic.";
+                html = problem._errorMessage;
             }
 
             SyvilinSolution solution = new SyvilinSolution();

@@ -284,8 +284,10 @@ namespace Solver
                 case "coeff_of_determination": return new EquationOper(prob, pInfo, var, prob).coefficientOfDetermination();
                 case "eq_find_the_tangent_line_at_the_given_point_using_the_limit_definition": return new EquationOper(prob, pInfo, var, prob).FindTanUsingLimitDef();
                 case "convert_log": return new EquationOper(prob, pInfo, var, prob).ConvertToLog();
-                case "convert_exp":
-                case "convert_to_exponential": return new EquationOper(prob, pInfo, var, prob).ConvertToExp();
+                case "convert_exp": return new EquationOper(prob, pInfo, var, prob).ConvertToExp();
+                case "convert_to_exponential":
+                    if (isEquation) return new EquationOper(prob, pInfo, var, prob).ConvertToFractionalExponents();
+                    return new PolyOper(prob, pInfo).convertToExp();
                 case "solve_singleVarEq_graphically": return new EquationOper(prob, pInfo, var, prob).SolveGraphically();
                 case "find_standard_form": return new EquationOperCore(prob, pInfo, var, prob).FindStandardForm();
                 case "find_xy_constant_of_variation": return new LinearEquationOper(prob, pInfo, var, prob).FindxyConstantOfVariation();
