@@ -15,7 +15,8 @@ namespace Solver
         /// <summary>
         /// Long division of the numerator by the denominator on a LongPolyDivision grid, one step
         /// per action. The last step is quotient + remainder/divisor, for example (x²+3x+5)/(x+1)
-        /// gives x+2+3/(x+1). Nothing is done unless both parts are polynomials in the variable.
+        /// gives x+2+3/(x+1). Nothing is done unless both parts are polynomials in the variable and
+        /// the numerator's degree is not below the denominator's.
         /// </summary>
         public StepHolder polyDiv()
         {
@@ -29,6 +30,8 @@ namespace Solver
             if (!dividend.IsPolynomialIn(wrt) || !divisor.IsPolynomialIn(wrt))
                 return rSteps;
             decimal divisorDegree = divisor.GetPolynomialDegree(wrt).Value;
+            if (dividend.GetPolynomialDegree(wrt).Value < divisorDegree)
+                return rSteps;
             LongPolyDivision division = new LongPolyDivision(dividend, divisor, wrt);
             rSteps.Add(new ProbStep { new Explanation("Set up the polynomials to be divided in long division format."), division.GetExplanation() });
             // Each round divides the leading terms, multiplies back, subtracts and brings the next
