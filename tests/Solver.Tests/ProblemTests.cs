@@ -81,6 +81,18 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ATrigEquationEndsInItsPeriodicSolutions()
+        {
+            SolverSetup.Initialize();
+            string paren = "<mo>(</mo><mi>x</mi><mo>)</mo><mo>=</mo>";
+            var sin = new Problem("<div><math><mn>2</mn><mi>sin</mi>" + paren + "<mn>1</mn></math></div>", "Trigonometry", 1, "Solve for x", new CultureInfo("en"));
+            var cos = new Problem("<div><math><mi>cos</mi>" + paren + "<mn>0</mn></math></div>", "Trigonometry", 1, "Solve for x", new CultureInfo("en"));
+
+            Assert.Equal("x=`/6\\2`n,5`/6\\2`n", sin.Solve().last);
+            Assert.Equal("x=`/2\\`n", cos.Solve().last);
+        }
+
+        [Fact]
         public void PartialFractionsOfOneOverADifferenceOfSquares()
         {
             Problem problem;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Solver.AbsoluteValue;
 using Solver.Core;
 
@@ -7,10 +8,10 @@ namespace Solver.Equations
 {
     /// <summary>
     /// The shortcut checks of the equation solver, tried after every rewrite: an equation without
-    /// the variable, a never-negative side compared with a negative number, a lone power or
-    /// exponential term equal to a constant, an absolute value or a radical alone on the left. A
-    /// check that settles the equation sets problemComplete; one that does not apply returns an
-    /// empty StepHolder and leaves CEqTxt as it was.
+    /// the variable, a never-negative side compared with a negative number, a lone power,
+    /// exponential or trig term equal to a constant, an absolute value or a radical alone on the
+    /// left. A check that settles the equation sets problemComplete; one that does not apply
+    /// returns an empty StepHolder and leaves CEqTxt as it was.
     /// </summary>
     internal class EquationOperShortcuts : EquationOperBase
     {
@@ -65,6 +66,10 @@ namespace Solver.Equations
                         r.merge(TakeLogBothSides(exponentBase(left)));
                     }
                 }
+                else if (left.hasVarInTrig(Var))
+                {
+                    r.merge(solveSingleTrig(left));
+                }
                 else if (isPowerOfVar(left))
                 {
                     r.merge(SolveByTakingRoot());
@@ -97,6 +102,99 @@ namespace Solver.Equations
                 }
             }
             return "e";
+        }
+
+        /// <summary>
+        /// a·trig(u)=k, one of the six trig functions of an argument u linear in Var: the trig
+        /// term is isolated and the inverse function (TrigTermOper.inverseTrigVal) gives the first
+        /// angle; for sin/csc and cos/sec the angle where the function takes the value again in
+        /// its period is added (not with OnlyOneTrig). Each solution is written base\period n, as
+        /// the readers of periodic solutions split it at "\" (NoTrigPeriod: the angles alone);
+        /// two angles half a period apart make one solution repeating every half period.
+        /// </summary>
+        private StepHolder solveSingleTrig(CompoundExprStr left)
+        {
+            StepHolder r = new StepHolder();
+            FactorStr fctr = left.numerator.getFactor(0);
+            TrigTermStr trig = new TrigTermStr(fctr.str);
+            if (CEqTxt.Equal != "=" || left.numerator.FactorCount != 1 || left.numerator.frontTerm.hasVariable(Var) || !fctr.power.isOne() ||
+                trig.isArc() || trig.arcType() == "" || trig.inside.FindDegreeLagrange(Var, 1) != 1)
+            {
+                return r;
+            }
+            EquationStr saved = CEqTxt;
+            r.merge(DivideEachTerm(left.getExprExceptVar(Var)));
+            string value = CEqTxt.RightSide.str;
+            StepHolder inverse = new TrigTermOper("@" + trig.arcType() + "(" + value + ")&", ProbInfo).inverseTrigVal(CEqTxt.RightSide.getExpr(0));
+            if (inverse.Count == 0)
+            {
+                CEqTxt = saved;
+                return new StepHolder();
+            }
+            if (inverse.problemComplete)
+            {
+                r.add("No Solution", "#" + value + "# is outside the range of the " + trig.typeName + " function, so #" + CEqTxt.str + "# has no solution.");
+                r.noSolution = true;
+                r.problemComplete = true;
+                return r;
+            }
+            string u = trig.inside.replaceFrontPlus();
+            r.startPoly = u + "=";
+            r.merge(inverse);
+            r.startPoly = "";
+
+            bool sine = trig.isSin() || trig.isCsc();
+            bool twoAngles = sine || trig.isCos() || trig.isSec();
+            string period = twoAngles ? "2`" : "`";
+            List<double> angles = new List<double> { new ExprStr(inverse.last).toDecimal() };
+            if (twoAngles && !OnlyOneTrig)
+            {
+                double second = ((sine ? Math.PI : 2 * Math.PI) - angles[0] + 2 * Math.PI) % (2 * Math.PI);
+                if (Math.Abs(second - angles[0]) > 1e-6)
+                {
+                    r.add(u + "=" + angle(second), "The " + trig.typeName + " function takes the value #" + value + "# again in its period, at #" +
+                          (sine ? "`" : "2`") + "-(" + inverse.last + ")#.");
+                    angles.Add(second);
+                    angles.Sort();
+                }
+                if (!NoTrigPeriod && angles.Count == 2 && Math.Abs(angles[1] - angles[0] - Math.PI) < 1e-6)
+                {
+                    angles.RemoveAt(1);
+                    period = "`";
+                }
+            }
+
+            // u's coefficient of Var divides the period: the solutions of bx+c=base.
+            CompoundExprStr b = trig.inside.getExprAll().First(e => e.hasVariable(Var)).getExprExceptVar(Var);
+            string varPeriod = new PolyOper("(" + period + ")/(" + (b.isNegative ? b.changeSign().str : b.str) + ")", ProbInfo).simplify(false).lastOrOriginal(period).TrimStart('+');
+            string periodN = (varPeriod.Contains("/") ? "(" + varPeriod + ")" : varPeriod) + "n";
+            string answer = "";
+            foreach (double a in angles)
+            {
+                string root = angle(a);
+                if (u != Var)
+                {
+                    StepHolder solved = new EquationOperCore(u + "=" + root, ProbInfo, Var).Solve();
+                    r.merge(solved, "Solve #" + u + "=" + root + "# for #" + Var + "#.");
+                    root = new EquationStr(solved.lastOrOriginal(u + "=" + root)).RightSide.str.TrimStart('+');
+                }
+                answer += "," + root + (NoTrigPeriod ? "" : "\\" + periodN);
+            }
+            answer = Var + "=" + answer.Substring(1);
+            if (answer != r.last)
+            {
+                r.add(answer, NoTrigPeriod ? "The solutions of #" + saved.str + "#." : "The solutions repeat every #" + varPeriod + "#: adding #" +
+                      periodN + "#, where #n# is an integer, gives all of them.");
+            }
+            CEqTxt = new EquationStr(r.last);
+            r.problemComplete = true;
+            return r;
+        }
+
+        // An angle in radians as the Solver writes it: a multiple of ` (pi) when it is one.
+        private static string angle(double radians)
+        {
+            return new PiStr(Convert.ToString(radians)).checkStandardAngle().str;
         }
 
         /// <summary>
