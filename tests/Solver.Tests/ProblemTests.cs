@@ -130,6 +130,25 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ComplexProductsAndSumsEndInTheirAnswers()
+        {
+            Problem problem;
+            string product = "<mo>(</mo><mn>2</mn><mo>+</mo><mn>3</mn><mi>i</mi><mo>)</mo><mo>(</mo><mn>1</mn><mo>-</mo><mi>i</mi><mo>)</mo>";
+            Assert.Equal("+(+5+i)", Solve(product, 271, "Simplify", out problem).last);
+            string sum = "<mo>(</mo><mn>4</mn><mo>-</mo><mn>2</mn><mi>i</mi><mo>)</mo><mo>+</mo><mo>(</mo><mn>3</mn><mo>+</mo><mn>5</mn><mi>i</mi><mo>)</mo>";
+            Assert.Equal("+7+3i", Solve(sum, 271, "Simplify", out problem).last);
+        }
+
+        [Fact]
+        public void PrimeTestOfAnInequalityWithANegativeLeadingTermEndsWithAMessage()
+        {
+            Problem problem;
+            string inequality = "<mi>x</mi><mo>+</mo><mn>1</mn><mo>&#x2264;</mo><mn>3</mn><mi>x</mi><mo>-</mo><mn>5</mn>";
+            Assert.Empty(Solve(inequality, 19, "Determine if Prime", out problem));
+            Assert.Equal("The problem could not be solved for this topic.", problem._errorMessage);
+        }
+
+        [Fact]
         public void InputThatIsNotMathFailsWithAMessage()
         {
             SolverSetup.Initialize();

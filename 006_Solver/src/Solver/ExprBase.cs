@@ -44,11 +44,12 @@ namespace Solver
         }
 
         /// <summary>
-        /// A zero such as "-0" or "+0.0" counts as neither negative nor positive.
+        /// A zero such as "-0" or "+0.0" counts as neither negative nor positive; a factor "*-x"
+        /// is negative.
         /// </summary>
         public bool isNegative
         {
-            get { return oper == "-" && !isZeroText(absNoSign()); }
+            get { return oper == "*" ? new ExprStr(str.Substring(1)).isNegative : oper == "-" && !isZeroText(absNoSign()); }
         }
 
         public bool isPositive

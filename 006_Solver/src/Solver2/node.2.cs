@@ -665,17 +665,17 @@ namespace Solver2
 			Fraction fracA=posA as Fraction;
 			Fraction fracB=posB as Fraction;
 			if(fracA==null) {
-				if(posA is Multiplication) {
+				if(posA is Multiplication && a is Multiplication) {
 					var m=((Multiplication)posA);
 					// A product without a fraction contributes only 1 over the common denominator
-					// of its two factors.
+					// of its two factors; a term negated into -1 times itself is not split again.
 					fracA=new Fraction(1, GetNiceCommonDenominator(m.LeftChild, m.RightChild), false, false, null, null);
 				} else {
 					fracA=new Fraction(posA, 1, false, false, null, null);
 				}
 			}
 			if(fracB==null) {
-				if(posB is Multiplication) {
+				if(posB is Multiplication && b is Multiplication) {
 					var m=((Multiplication)posB);
 					fracB=new Fraction(1, GetNiceCommonDenominator(m.LeftChild, m.RightChild), false, false, null, null);
 				} else {

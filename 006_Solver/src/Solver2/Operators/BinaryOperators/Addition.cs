@@ -431,7 +431,7 @@ namespace Solver2.Operators.BinaryOperators
                 return new Log(leftLog.Base.Clone(), argument, leftLog.ShowBase).SkipIntermediateSteps(this, new Explanation("Combine {0} using the {1} rule of logarithms.", this, RightChild is Log ? "product" : "quotient"), DifficultyMap.AddTerms);
             }
 
-            if (LeftChild.Any<Variable>() || RightChild.Any<Variable>())
+            if (LeftChild.Any<Variable>() || RightChild.Any<Variable>() || Any<Constant>(x => x.Equals(Imaginary.Unit)))
             {
                 var left = LeftChild as Multiplication ?? LeftChild.InsertMultiplicationLeftIdentity();
                 var right = RightChild as Multiplication ?? RightChild.InsertMultiplicationLeftIdentity();
