@@ -89,6 +89,7 @@ namespace Solver.Tests
             Assert.True(problem.success, problem._errorMessage);
             Assert.Equal("-1/2(+x+1)+1/2(+x-1)", steps.last);
             Assert.Equal("+2/(+x+1)-1/(+x+2)", Solve("<mfrac><mrow><mi>x</mi><mo>+</mo><mn>3</mn></mrow><mrow><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>3</mn><mi>x</mi><mo>+</mo><mn>2</mn></mrow></mfrac>", 12, "Split Using Partial Fraction Decomposition", out problem).last);
+            Assert.Equal("+x^+2^+1-3/2(+x+1)+3/2(+x-1)", Solve("<mfrac><mrow><msup><mi>x</mi><mn>4</mn></msup><mo>+</mo><mn>2</mn></mrow><mrow><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>1</mn></mrow></mfrac>", 12, "Split Using Partial Fraction Decomposition", out problem).last);
         }
 
         [Fact]

@@ -52,10 +52,10 @@ namespace Solver
                 string denVar = new CompoundFactorStr(new Core.PolyOper(cExprTxt.denominator.str, probInfo).simplify(false).lastOrOriginal(cExprTxt.denominator.str)).get_order(varToUse);
                 // The orders are compared as numbers parsed from strings, so get_order must return
                 // text that double.Parse accepts.
-                if ((double.Parse(numVar) > double.Parse(denVar)))
+                if ((double.Parse(numVar) >= double.Parse(denVar)))
                 {
-                    // When the numerator's order is higher, polynomial division runs first; only
-                    // the remainder fraction is split, and the polynomial part is put back in
+                    // When the numerator's order is not lower, polynomial division runs first;
+                    // only the remainder fraction is split, and the polynomial part is put back in
                     // front afterwards.
                     partialFractionsSteps.merge(polyDiv());
                     if (partialFractionsSteps.last != "")

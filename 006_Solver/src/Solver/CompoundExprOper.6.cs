@@ -24,8 +24,8 @@ namespace Solver
             string var = cExprTxt.getVarNoConstants(0);
             if (!cExprTxt.IsFraction || var == "")
                 return rSteps;
-            Node dividend = SolverParser.MakeNode(cExprTxt.numerator.str);
-            Node divisor = SolverParser.MakeNode(cExprTxt.denominator.str);
+            Node dividend = SolverParser.MakeNode(cExprTxt.numerator.str).ExpandCompletely();
+            Node divisor = SolverParser.MakeNode(cExprTxt.denominator.str).ExpandCompletely();
             Variable wrt = new Variable(var);
             if (!dividend.IsPolynomialIn(wrt) || !divisor.IsPolynomialIn(wrt))
                 return rSteps;
@@ -34,8 +34,8 @@ namespace Solver
                 return rSteps;
             LongPolyDivision division = new LongPolyDivision(dividend, divisor, wrt);
             rSteps.Add(new ProbStep { new Explanation("Set up the polynomials to be divided in long division format."), division.GetExplanation() });
-            // Each round divides the leading terms, multiplies back, subtracts and brings the next
-            // term down, until the working polynomial's degree is below the divisor's.
+            // Each round divides the leading terms, multiplies back, subtracts and brings the rest
+            // of the dividend down, until the working polynomial's degree is below the divisor's.
             for (int round = 0; round < 20; round++)
             {
                 division.DivideByHighest();
@@ -46,7 +46,7 @@ namespace Solver
                 rSteps.Add(new ProbStep { new Explanation("The expression needs to be subtracted from the dividend, so change all the signs in the last row."), division.GetExplanation() });
                 division.AddPolys();
                 rSteps.Add(new ProbStep { new Explanation("After changing the signs, add the last dividend to the multiplied polynomial to find the new dividend."), division.GetExplanation() });
-                if (division.MoreToPull())
+                while (division.MoreToPull())
                 {
                     division.PullDownDividend();
                     rSteps.Add(new ProbStep { new Explanation("Pull the next term from the original dividend down into the current dividend."), division.GetExplanation() });
@@ -54,8 +54,8 @@ namespace Solver
                 if (division.GetLastPoly().GetPolynomialDegree(wrt).Value < divisorDegree)
                     break;
             }
-            Node remainder = division.GetLastPoly();
-            Node answer = division.GetQuotient();
+            Node remainder = division.GetLastPoly().Simplify();
+            Node answer = division.GetQuotient().Simplify();
             if (!remainder.Equals(RationalNumber.Zero))
                 answer = Addition.MakeFromList(new List<Node> { answer, new Fraction(remainder, divisor) });
             rSteps.Add(new ProbStep { new Explanation("The final expression is the quotient plus the remainder over the divisor."), new Explanation("{0}", answer) });
