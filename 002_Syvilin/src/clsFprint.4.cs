@@ -111,7 +111,8 @@ namespace Syvilin
 
 		/// <summary>
 		/// "~" takes the group or the number or name after it as a root: "~(x+1)" gives
-		/// "&lt;R&gt;x+1&lt;r&gt;". In input mode an empty root gets a "?".
+		/// "&lt;R&gt;x+1&lt;r&gt;", and "~3:(x)" the root of index 3 "&lt;R&gt;&lt;I&gt;3&lt;i&gt;x&lt;r&gt;".
+		/// In input mode an empty root gets a "?".
 		/// </summary>
 		public string InsertRTags(string getString, bool InputMode)
 		{
@@ -384,7 +385,8 @@ namespace Syvilin
 					modString.Append(getString[i]);
 					continue;
 				}
-				int start = i + 1;
+				string index = Tag == 'R' ? Regex.Match(getString.Substring(i + 1), @"^\d+:").Value : "";
+				int start = i + 1 + index.Length;
 				int end = start;
 				if (end < getString.Length && getString[end] == '&') {
 					end += 1;
@@ -414,7 +416,7 @@ namespace Syvilin
 					modString.Append(Mark);
 					continue;
 				}
-				modString.Append("<" + Tag + ">" + InsertOperatorTags(inner.Length == 0 ? "?" : inner, Mark, Tag, InputMode) + "<" + char.ToLower(Tag) + ">");
+				modString.Append("<" + Tag + ">" + (index.Length > 0 ? "<I>" + index.TrimEnd(':') + "<i>" : "") + InsertOperatorTags(inner.Length == 0 ? "?" : inner, Mark, Tag, InputMode) + "<" + char.ToLower(Tag) + ">");
 				i = end - 1;
 			}
 			return modString.ToString();

@@ -1137,8 +1137,9 @@ namespace Syvilin
         /// <summary>
         /// The typed problem as the MathML the Solver reads (what the editor hands ZalleTo): FixInput
         /// writes it in the display tags; the Solver's replaceExpTags turns the exponent tags into its
-        /// text, where a fraction is "a/b" and a root "~x~"; the Solver's reader of its text makes the
-        /// node, which writes the MathML. Text it can't read gives no MathML, which the Solver reports.
+        /// text, where a fraction is "a/b" and a root "~x~" ("~;n;x~" of index n); the Solver's reader
+        /// of its text makes the node, which writes the MathML. Text it can't read gives no MathML,
+        /// which the Solver reports.
         /// </summary>
         public string SolverMathML(string getStr, ProductName ProductInfo)
         {
@@ -1146,7 +1147,7 @@ namespace Syvilin
             string DefaultQueryAsEntered = "";
             string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
             try {
-                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R>", "~").Replace("<r>", "~");
+                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~");
                 return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";
             } catch (Exception ex) {
                 return "";

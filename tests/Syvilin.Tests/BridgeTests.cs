@@ -97,12 +97,13 @@ namespace Syvilin.Tests
         }
 
         [Fact]
-        public void SolveReadsPowersAndFractions()
+        public void SolveReadsPowersFractionsAndRoots()
         {
             string power = app.Sent(() => app.Bridge.solve("{\"input\":\"x^3\",\"topicId\":\"14\",\"topicText\":\"Find the Derivative - d/dx\"}"));
             Assert.Contains("\\\"last\\\":\\\"3x^2\\\"", power);
             string fraction = app.Sent(() => app.Bridge.solve("{\"input\":\"1/2+1/3\",\"topicId\":\"2\",\"topicText\":\"Simplify\"}"));
             Assert.Contains("\\\"last\\\":\\\"5/6\\\"", fraction);
+            Assert.Contains("\\\"last\\\":\\\"x*~3:(54x)\\\"", app.Sent(() => app.Bridge.solve("{\"input\":\"√3:(54x^4)\",\"topicId\":\"65\",\"topicText\":\"Simplify\"}")));
         }
 
         [Fact]
