@@ -93,6 +93,20 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ALogEquationIsRewrittenInExponentialFormAndItsSolutionsChecked()
+        {
+            Problem problem;
+            string eq = "<mo>)</mo><mo>=</mo><mn>";
+            Assert.Equal("x=100", Solve("<mi>log</mi><mo>(</mo><mi>x</mi>" + eq + "2</mn>", 1, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x=e^3^", Solve("<mi>ln</mi><mo>(</mo><mi>x</mi>" + eq + "3</mn>", 1, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x=7", Solve("<msub><mi>log</mi><mn>2</mn></msub><mo>(</mo><mi>x</mi><mo>+</mo><mn>1</mn>" + eq + "3</mn>", 1, "Solve for x", out problem).last.Replace("+", ""));
+            // x=-2 of x^2-3x=10 is no solution of the original equation.
+            Assert.Equal("x=5", Solve("<mi>log</mi><mo>(</mo><mi>x</mi><mo>)</mo><mo>+</mo><mi>log</mi><mo>(</mo><mi>x</mi><mo>-</mo><mn>3</mn>" + eq + "1</mn>", 1, "Solve for x", out problem).last);
+            // Checking x=100 in 2=log(x) simplifies log(100) through the prime factors of 100.
+            Assert.Equal("x=100", Solve("<mn>2</mn><mo>=</mo><mi>log</mi><mo>(</mo><mi>x</mi><mo>)</mo>", 1, "Solve for x", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void PartialFractionsOfOneOverADifferenceOfSquares()
         {
             Problem problem;
@@ -122,7 +136,7 @@ namespace Solver.Tests
 
             Assert.Equal("+@sin(+x)&", Problem.MathMLtoExplanation("<math><mi>sin</mi><mo>&#x2061;</mo>" + paren + "</math>").ToSolverFormat());
             Assert.Equal("+@sin(+x)&", Problem.MathMLtoExplanation("<math><mi>sin</mi><mrow>" + paren + "</mrow></math>").ToSolverFormat());
-            Assert.Equal("+@log\u0002e\u0003(+x)&*x", Problem.MathMLtoExplanation("<math><mi>ln</mi>" + paren + "<mo>&#x22C5;</mo><mi>x</mi></math>").ToSolverFormat());
+            Assert.Equal("+@log「e」(+x)&*x", Problem.MathMLtoExplanation("<math><mi>ln</mi>" + paren + "<mo>&#x22C5;</mo><mi>x</mi></math>").ToSolverFormat());
             Assert.Equal("+x(+x)", Problem.MathMLtoExplanation("<math><mi>x</mi>" + paren + "</math>").ToSolverFormat());
         }
 

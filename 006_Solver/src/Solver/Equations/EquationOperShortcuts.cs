@@ -9,7 +9,7 @@ namespace Solver.Equations
     /// <summary>
     /// The shortcut checks of the equation solver, tried after every rewrite: an equation without
     /// the variable, a never-negative side compared with a negative number, a lone power,
-    /// exponential or trig term equal to a constant, an absolute value or a radical alone on the
+    /// exponential, trig or log term equal to a constant, an absolute value or a radical alone on the
     /// left. A check that settles the equation sets problemComplete; one that does not apply
     /// returns an empty StepHolder and leaves CEqTxt as it was.
     /// </summary>
@@ -69,6 +69,10 @@ namespace Solver.Equations
                 else if (left.hasVarInTrig(Var))
                 {
                     r.merge(solveSingleTrig(left));
+                }
+                else if (left.hasVarInLogFactor(Var))
+                {
+                    r.merge(solveSingleLog(left));
                 }
                 else if (isPowerOfVar(left))
                 {
@@ -187,6 +191,35 @@ namespace Solver.Equations
                       periodN + "#, where #n# is an integer, gives all of them.");
             }
             CEqTxt = new EquationStr(r.last);
+            r.problemComplete = true;
+            return r;
+        }
+
+        /// <summary>
+        /// a·log_b(u)=k, one logarithm of the variable equal to a constant: EquationOper.ConvertToExp
+        /// rewrites it as b^k^=u, which is solved. A logarithm is defined for positive arguments
+        /// only, so the solutions are checked against the original equation (ValidateSolutionsEq).
+        /// </summary>
+        private StepHolder solveSingleLog(CompoundExprStr left)
+        {
+            StepHolder r = new StepHolder();
+            if (CEqTxt.Equal != "=" || left.IsFraction || left.numerator.FactorCount != 1 || left.numerator.frontTerm.hasVariable(Var) ||
+                !left.numerator.getFactor(0).power.isOne())
+            {
+                return r;
+            }
+            EquationStr saved = CEqTxt;
+            r.merge(new EquationOper(CEqTxt.str, ProbInfo, Var).ConvertToExp());
+            string exp = r.last;
+            StepHolder solved = new EquationOperCore(exp, ProbInfo, Var).Solve();
+            CEqTxt = new EquationStr(solved.lastOrOriginal(exp));
+            if (!solved.noSolution && !CEqTxt.get_equationComplete(Var))
+            {
+                CEqTxt = saved;
+                return new StepHolder();
+            }
+            r.merge(solved, "Solve #" + exp + "# for #" + Var + "#.");
+            r.merge(ValidateSolutionsEq(string.IsNullOrEmpty(OrigEquation) ? saved.str : OrigEquation));
             r.problemComplete = true;
             return r;
         }

@@ -483,20 +483,21 @@ namespace Solver2.Factors
                 foreach (var p in RationalNumber.RangeIntegers(2, this))
                 {
                     // Trial division stops at the square root of the remaining value, and whatever
-                    // is left is itself prime. For 12 this gives 2*(2*3). The nested right-hand
-                    // replacement keeps the product as a right-leaning chain.
+                    // is left is itself prime. For 12 this gives 2*(2*3). The remaining value, the
+                    // innermost right factor, is replaced by its split, so the product stays a
+                    // right-leaning chain: 100 gives 2*(2*(5*5)).
                     while (p.CompareTo(workValue.Sqrt()) <= 0 && workValue.IsDivisibleBy(p))
                     {
                         var tempMult = workValue.FactorOutRational(p);
-                        workValue = (RationalNumber)tempMult.RightChild;
                         if (factorization == null)
                         {
                             factorization = tempMult;
                         }
                         else
                         {
-                            factorization = (Multiplication)factorization.ReplaceRight(tempMult);
+                            factorization = (Multiplication)factorization.Apply(workValue, x => tempMult);
                         }
+                        workValue = (RationalNumber)tempMult.RightChild;
                     }
                     // Once p passes sqrt(workValue), the remaining value is prime (or 1) and is
                     // already the rightmost factor. Returning this when nothing was factored means

@@ -11,7 +11,7 @@ namespace Solver2.Parser
     /// <summary>
     /// Reads the solver's string format (the text of ExprStr, PolyStr and friends) into a Node.
     /// The format writes each term with its sign, x^2 as "x^2^", a fraction as "+(num)/denom", a
-    /// root as "~;n;(radicand)~", a function as "@sin(x)&" (a log base between \u0002 and \u0003),
+    /// root as "~;n;(radicand)~", a function as "@sin(x)&" (a log base between 「 and 」, or \u0002 and \u0003),
     /// π as "`", ∞ as "INFINITY", ± as a backslash and ÷ as "÷"; "d/dx [f]" and f' are derivatives,
     /// 5! and 25% follow their factor, and sets, tables, matrices, intervals and relations (",", ":",
     /// "&lt;=", "$" for ≠ ...) become literal nodes. The rest is rewritten into the markers of
@@ -555,7 +555,7 @@ namespace Solver2.Parser
         }
 
         /// <summary>
-        /// "sin(x)", "sin^2^(x)" or "log\u0002b\u0003(x)" from between "@" and "&".
+        /// "sin(x)", "sin^2^(x)" or "log\u0002b\u0003(x)" or "log「b」(x)" from between "@" and "&".
         /// </summary>
         private static string Function(string inner, List<Node> placeholders)
         {
@@ -566,7 +566,7 @@ namespace Solver2.Parser
             while (i < inner.Length && inner[i] != '(')
             {
                 int end = SkipGroup(inner, i);
-                if (inner[i] == '\u0002') logBase = inner.Substring(i + 1, end - i - 2);
+                if (inner[i] == '\u0002' || inner[i] == '「') logBase = inner.Substring(i + 1, end - i - 2);
                 else if (inner[i] == '^') power = inner.Substring(i + 1, end - i - 2);
                 i = end;
             }

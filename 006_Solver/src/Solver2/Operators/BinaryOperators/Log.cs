@@ -572,7 +572,7 @@ namespace Solver2.Operators.BinaryOperators
         public override string ToSolverFormatUndecorated()
         {
             string op = @"log";
-            string baseS = Base.Equals(new RationalNumber(10)) ? "" : "\u0002" + RemoveLeadingPlus(Base.ToSolverFormat()) + "\u0003";
+            string baseS = Base.Equals(new RationalNumber(10)) ? "" : "「" + RemoveLeadingPlus(Base.ToSolverFormat()) + "」";
             return @"+@" + op + baseS + "(" + Argument.ToSolverFormat() + ")&";
         }
 
