@@ -55,6 +55,7 @@ namespace Solver.Tests
         [InlineData(407, "(2x^(3)-3x^(2)-3x+2)/(x-2)", "<mfrac><mrow><mn>2</mn><msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>3</mn><mi>x</mi><mo>+</mo><mn>2</mn></mrow><mrow><mi>x</mi><mo>-</mo><mn>2</mn></mrow></mfrac>", "+(+2x^+2^+x-1)")]
         [InlineData(524, "FV=5000,r=6%,t=8", "<mi>F</mi><mi>V</mi><mo>=</mo><mn>5000</mn><mo>,</mo><mi>r</mi><mo>=</mo><mn>6</mn><mo>%</mo><mo>,</mo><mi>t</mi><mo>=</mo><mn>8</mn>", "PV=+3137.0618567091370616949540463")]
         [InlineData(282, "12,15,11,18,15,20,14", "<mn>12</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>11</mn><mo>,</mo><mn>18</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>20</mn><mo>,</mo><mn>14</mn>", "15.0")]
+        [InlineData(417, "(5)/(6)*(2)/(7)", "<mfrac><mn>5</mn><mn>6</mn></mfrac><mo>&sdot;</mo><mfrac><mn>2</mn><mn>7</mn></mfrac>", "+5/21")]
         [InlineData(85, "3x^(2)-10x+8", "<mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>10</mn><mi>x</mi><mo>+</mo><mn>8</mn>", "+(+x-2)(+3x-4)")]
         public void AnExampleOfTheTreeSolvesForItsTopic(int topicId, string example, string mathML, string answer)
         {

@@ -283,7 +283,8 @@ namespace Solver2.Parser
         }
 
         /// <summary>
-        /// A term "a/b" is the fraction of everything before the slash over everything after it.
+        /// A term "a/b" is the fraction of everything before the slash over everything after it up to
+        /// a "*", where the solver's terms split (PolyBase): a/b*c/d is (a/b)(c/d).
         /// </summary>
         private static string Term(string t, List<Node> placeholders)
         {
@@ -309,6 +310,8 @@ namespace Solver2.Parser
 
             int slash = FindTopLevel(t, '/');
             if (slash < 0) return Factors(t, placeholders);
+            int times = FindTopLevel(t.Substring(slash), '*');
+            if (times >= 0) return Term(t.Substring(0, slash + times), placeholders) + "*" + Expr(t.Substring(slash + times + 1), placeholders);
             return "<F>" + Group(t.Substring(0, slash), placeholders) + "/" + Group(t.Substring(slash + 1), placeholders) + "<f>";
         }
 

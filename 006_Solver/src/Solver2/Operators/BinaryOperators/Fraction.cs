@@ -553,7 +553,7 @@ namespace Solver2.Operators.BinaryOperators {
 		/// <summary>
 		/// The numerator is marked with "+(" when it has several terms, a leading negative, an
 		/// explicit parenthesis, or a power whose base is not a Factor. A leading "+" on the
-		/// denominator is stripped.
+		/// denominator is stripped; a denominator with a "*" is wrapped, as a "*" ends the fraction.
 		/// </summary>
 		public override string ToSolverFormatUndecorated() {
 			string num = Numerator.ToSolverFormat();
@@ -562,7 +562,7 @@ namespace Solver2.Operators.BinaryOperators {
 				num = "+(" + num + ")";
 			}
 			string denom = Denominator.ToSolverFormat();
-			if (DenominatorParen || Denominator is Fraction || SolverParser.SovlerMoreThanOneTerm(denom)) {
+			if (DenominatorParen || Denominator is Fraction || SolverParser.SovlerMoreThanOneTerm(denom) || denom.Contains("*")) {
 				denom = "(" + denom + ")";
 			}
 
