@@ -154,6 +154,43 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AnInverseMatrixSolvesASystemWhoseConstantIsAlsoACoefficient()
+        {
+            Problem problem;
+            string system = "<mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>x</mi><mo>-</mo><mi>y</mi><mo>=</mo><mn>1</mn>";
+            Assert.Matches("^x=3.*y=2", Solve(system, 633, "Solve Using an Inverse Matrix", out problem).last);
+        }
+
+        [Fact]
+        public void TheSumOfTheFirstTermsAndTheLcdOfAListEndInTheirNumbers()
+        {
+            Problem problem;
+            string list = "<mn>2</mn><mo>,</mo><mn>4</mn><mo>,</mo><mn>6</mn><mo>,</mo><mn>8</mn>";
+            Assert.Equal("S「5」=30", Solve(list, 279, "Find the Sum of the First 5 Terms", out problem).last);
+            string fractions = "<mfrac><mn>1</mn><mn>4</mn></mfrac><mo>,</mo><mfrac><mn>1</mn><mn>6</mn></mfrac>";
+            Assert.Equal("+12", Solve(fractions, 97, "Find the LCD", out problem).last);
+        }
+
+        [Fact]
+        public void TheAreaBetweenTwoCurvesIsPositiveAndSimplified()
+        {
+            Problem problem;
+            string parabolaAndLine = "<mi>y</mi><mo>=</mo><msup><mi>x</mi><mn>2</mn></msup><mo>,</mo><mi>y</mi><mo>=</mo><mi>x</mi>";
+            Assert.Equal("+1/6", Solve(parabolaAndLine, 219, "Find the Area Between the Curves", out problem).last);
+            string parabolaAndAxis = "<mi>y</mi><mo>=</mo><mn>4</mn><mo>-</mo><msup><mi>x</mi><mn>2</mn></msup><mo>,</mo><mi>y</mi><mo>=</mo><mn>0</mn>";
+            Assert.Equal("+32/3", Solve(parabolaAndAxis, 219, "Find the Area Between the Curves", out problem).last);
+        }
+
+        [Fact]
+        public void APointWithANegativeXHasItsPolarAngleAndExponentialFunction()
+        {
+            Problem problem;
+            string point = "<mo>(</mo><mo>-</mo><mn>2</mn><mo>,</mo><mn>5</mn><mo>)</mo>";
+            Assert.Equal("(+~;2;(+29)~,111.801409486352^o^)", Solve(point, 186, "Convert to Polar Coordinates", out problem).last);
+            Assert.Equal("f(x)=(+~;2;(+5)~/5)^+x^,f(x)=(-~;2;(+5)~/5)^+x^", Solve(point, 1090, "Find the Exponential Function Given a Point", out problem).last);
+        }
+
+        [Fact]
         public void PrimeTestOfAnInequalityWithANegativeLeadingTermEndsWithAMessage()
         {
             Problem problem;

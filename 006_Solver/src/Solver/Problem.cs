@@ -261,7 +261,7 @@ namespace Solver
                 case "find_the_polynomial_containing_the_factor": return new PolyListOper(prob, pInfo).findPolynomialContainingFactor();
                 case "compare_expressions": return new PolyListOper(prob, pInfo).compareExpression();
                 case "list_fact_lcm": return new PolyListOper(prob, pInfo).LCMPolyNew();
-                case "list_fact_lcd": return new PolyListOper(prob, pInfo).LCMPoly();
+                case "list_fact_lcd": return new CompoundPolyOper(prob, pInfo).findLCD();
                 case "find_GCF_for_list_of_numbers": return new PolyListOper(prob, pInfo).findGCFForPolyList();
 
                 // Equations

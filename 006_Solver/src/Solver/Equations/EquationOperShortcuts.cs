@@ -215,7 +215,7 @@ namespace Solver.Equations
             {
                 MonomialStr term = num.frontTerm;
                 PowStr pwr = term.getPower(Var, 1);
-                return term.valu.isOne && term.VarListNoConstantsA().Count == 1 && pwr.isNotOne && !pwr.hasVariable();
+                return term.valu.isOne && term.VarListNoConstantsA().Count == 1 && pwr.isNotOne && !pwr.hasVariable() && !pwr.insideParen.getExpr(0).isNegative;
             }
             return false;
         }

@@ -228,7 +228,7 @@ namespace Solver.Points
 			// Math.Atan only returns angles between -π/2 and π/2. For negative x, a term is added
 			// so the angle falls on the left side.
 			if (_cPointTxt.X.isNegative) {
-				ansFinal = new PolyOper (ansFinal + "+`", _probInfo).simplify (false).last;
+				ansFinal = new PolyOper (ansFinal + "+`", _probInfo).getSimplified ();
 			}
 
 			// Converts radians to degrees, rounded to GRoundVar digits. For example, π/4 ≈ 0.7854,

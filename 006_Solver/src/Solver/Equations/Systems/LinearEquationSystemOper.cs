@@ -329,26 +329,24 @@ namespace Solver.Equations.Systems
             String coefAug = CreateMatrix().last;
 
             Collection<String> answerarr = new Collection<String>();
+            Collection<String> coefRows = new Collection<String>();
 
             // Rows are split on ':' and elements on ','. The last element of each row is the
             // right-hand constant, and the last row's element still carries "ENDMATRIX" until the
-            // next line strips it.
+            // next line strips it. The rest of each row is the coefficient matrix: for
+            // "MATRIX1,2,5:3,4,6ENDMATRIX" the constants are 5 and 6 and "MATRIX1,2:3,4ENDMATRIX" remains.
             foreach (String mElem in coefAug.Split(new Char[] { ':' }))
             {
                 String[] mElemArr = mElem.Split(new Char[] { ',' });
                 answerarr.Add(mElemArr[mElemArr.Length - 1]);
+                coefRows.Add(String.Join(",", mElemArr, 0, mElemArr.Length - 1));
             }
             answerarr[answerarr.Count - 1] = answerarr[answerarr.Count - 1].Replace("ENDMATRIX", "");
+            coefAug = String.Join(":", coefRows) + "ENDMATRIX";
             MatrixStr answer = new MatrixStr(answerarr.Count, 1, false);
 
             for (int i = 0; i < answerarr.Count; i++)
             {
-                // Removes each row's constant from the string, leaving the coefficient matrix. For
-                // "MATRIX1,2,5:3,4,6ENDMATRIX" the constants are 5 and 6, and what remains is
-                // "MATRIX1,2:3,4ENDMATRIX". Replace hits every match, so a constant shared by two
-                // rows is removed from both in one pass.
-                coefAug = coefAug.Replace("," + answerarr[i] + ":", ":")
-                  .Replace("," + answerarr[i] + "ENDMATRIX", "ENDMATRIX");
                 answer.set_element(i, 0, new ExprStr(answerarr[i]));
             }
 

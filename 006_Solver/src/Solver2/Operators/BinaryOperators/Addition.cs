@@ -411,7 +411,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
             // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
-            if ((leftFraction != null || rightFraction != null) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
+            if ((leftFraction != null || rightFraction != null || RightChild.HasLeadingNegative() && RightChild.Negate() is Fraction) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
                 || leftFraction != null && rightFraction != null && (leftFraction.Denominator.Any<Variable>() || rightFraction.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
@@ -515,13 +515,15 @@ namespace Solver2.Operators.BinaryOperators
         internal Node CombineFractions()
         {
             var terms = EnumerateOver<Addition>().ToList();
-            if (!terms.Any(x => x is Fraction))
+            // A fraction subtracted (-1 times it) counts as a fraction whose numerator takes the minus.
+            var fractions = terms.Select(x => (x.HasLeadingNegative() ? x.Negate() : x) as Fraction).ToList();
+            if (!fractions.Any(x => x != null))
             {
                 return MakeError(new Explanation("There are no fractions to combine in {0}.", this));
             }
 
             var denominators = new List<Node>();
-            foreach (var term in terms.OfType<Fraction>())
+            foreach (var term in fractions.Where(x => x != null))
             {
                 if (!denominators.Any(x => x.ValueEquals(term.Denominator)))
                 {
@@ -530,10 +532,11 @@ namespace Solver2.Operators.BinaryOperators
             }
 
             var numerators = new List<Node>();
-            foreach (var term in terms)
+            for (int i = 0; i < terms.Count; i++)
             {
-                var fraction = term as Fraction;
-                var factors = new List<Node> { fraction == null ? term : fraction.Numerator };
+                var term = terms[i];
+                var fraction = fractions[i];
+                var factors = new List<Node> { fraction == null ? term : ReferenceEquals(fraction, term) ? fraction.Numerator : fraction.Numerator.Negate() };
                 factors.AddRange(denominators.Where(x => fraction == null || !x.ValueEquals(fraction.Denominator)).Select(x => x.Clone()));
                 numerators.Add(factors.Count == 1 ? factors[0] : Multiplication.MakeFromList(factors));
             }
