@@ -158,8 +158,8 @@ namespace Solver.Lists
 
                 if (IsArith)
                 {
-                    // Example: for 2, 5, 8 and n=4, a「4」=11 and S「4」=4*(2+11)/2=26.
-                    eqn = "S「n」=n*(a「1」PLUSa「n」)/2";
+                    // Example: for 2, 5, 8 and n=4, a「4」=11 and S「4」=4/2*(2+11)=26.
+                    eqn = "S「n」=n/2*(a「1」PLUSa「n」)";
                     sh2.add(eqn, "This is the formula to find the sum of the first #n# terms of the sequence.  To evaluate it, the values of the first and #n#th terms must be found.");
                     // FindTheNthTerm identifies the sequence again and leaves a「n」 as its last
                     // step. That step's right side, after addplus, is appended after a「1」 in the
@@ -167,10 +167,10 @@ namespace Solver.Lists
                     sh2.merge(FindTheNthTerm(n, noidentify));
                     EquationStr temp = new EquationStr(sh2.last);
                     String addPlus = temp.RightSide.addplus();
-                    eqn = "S「" + n + "」=" + n + "*(" + ListTxt.ItemsExprStr[0].str + addPlus + ")/2";
+                    eqn = "S「" + n + "」=" + n + "/2*(" + ListTxt.ItemsExprStr[0].str + addPlus + ")";
                     sh2.add(eqn, "Replace the variables with the known values to find #S「" + n + "」#.");
                     sh2.startPoly = "S「" + n + "」=";
-                    StepHolder tempSH = new PolyOper(n + "*(" + ListTxt.ItemsExprStr[0].str + addPlus + ")/2", ProbInfo).simplify(false);
+                    StepHolder tempSH = new PolyOper(n + "/2*(" + ListTxt.ItemsExprStr[0].str + addPlus + ")", ProbInfo).simplify(false);
                     sh2.merge(tempSH);
                     if (!fracOrInt)
                     {
