@@ -56,6 +56,15 @@ namespace Solver.Tests
         [InlineData(524, "FV=5000,r=6%,t=8", "<mi>F</mi><mi>V</mi><mo>=</mo><mn>5000</mn><mo>,</mo><mi>r</mi><mo>=</mo><mn>6</mn><mo>%</mo><mo>,</mo><mi>t</mi><mo>=</mo><mn>8</mn>", "PV=+3137.0618567091370616949540463")]
         [InlineData(282, "12,15,11,18,15,20,14", "<mn>12</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>11</mn><mo>,</mo><mn>18</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>20</mn><mo>,</mo><mn>14</mn>", "15.0")]
         [InlineData(85, "3x^(2)-10x+8", "<mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>10</mn><mi>x</mi><mo>+</mo><mn>8</mn>", "+(+x-2)(+3x-4)")]
+        // A plus after a times sign (10*+0.5), an nth root evaluated, a point with its b=, a sum with no fraction
+        // in an identity, negative exponents, a÷b, a subtracted rational expression.
+        [InlineData(308, "n=20,p=0.3", "<mi>n</mi><mo>=</mo><mn>20</mn><mo>,</mo><mi>p</mi><mo>=</mo><mn>0.3</mn>", "<Z>mu<z>=+6.0")]
+        [InlineData(289, "12,15,11,18,15,20,14", "<mn>12</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>11</mn><mo>,</mo><mn>18</mn><mo>,</mo><mn>15</mn><mo>,</mo><mn>20</mn><mo>,</mo><mn>14</mn>", "14.7")]
+        [InlineData(574, "(-1,4),b=-2", "<mfenced><mrow><mo>-</mo><mn>1</mn><mo>,</mo><mn>4</mn></mrow></mfenced><mo>,</mo><mi>b</mi><mo>=</mo><mo>-</mo><mn>2</mn>", "+y=-6x-2")]
+        [InlineData(347, "sec^(2)(x)-tan^(2)(x)=1", "<msup><mi>sec</mi><mn>2</mn></msup><mfenced><mi>x</mi></mfenced><mo>-</mo><msup><mi>tan</mi><mn>2</mn></msup><mfenced><mi>x</mi></mfenced><mo>=</mo><mn>1</mn>", "+1")]
+        [InlineData(75, "(3x^(-2))/(y^(-3))", "<mfrac><mrow><mn>3</mn><msup><mi>x</mi><mrow><mo>-</mo><mn>2</mn></mrow></msup></mrow><msup><mi>y</mi><mrow><mo>-</mo><mn>3</mn></mrow></msup></mfrac>", "+3y^+3^/x^+2^")]
+        [InlineData(418, "(7)/(8)-:(1)/(4)", "<mfrac><mn>7</mn><mn>8</mn></mfrac><mo>÷</mo><mfrac><mn>1</mn><mn>4</mn></mfrac>", "+7/2")]
+        [InlineData(124, "(x)/(x-1)-(2)/(x+1)", "<mfrac><mi>x</mi><mrow><mi>x</mi><mo>-</mo><mn>1</mn></mrow></mfrac><mo>-</mo><mfrac><mn>2</mn><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfrac>", "+(+x^+2^-x+2)/(+x-1)(+x+1)")]
         public void AnExampleOfTheTreeSolvesForItsTopic(int topicId, string example, string mathML, string answer)
         {
             var topic = new Subject(topicId.ToString());
@@ -63,6 +72,16 @@ namespace Solver.Tests
 
             var problem = new Problem("<div><math>" + mathML + "</math></div>", "Algebra", topicId, topic.title, new CultureInfo("en"));
             Assert.Equal(answer, problem.Solve().last);
+        }
+
+        [Fact]
+        public void TheImplicitTopicNamesItsDerivative()
+        {
+            var topic = new Subject("379");
+            Assert.Equal("Find dy/dx", topic.title);
+
+            var problem = new Problem("<div><math><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><msup><mi>y</mi><mn>2</mn></msup><mo>=</mo><mn>25</mn></math></div>", "Calculus", 379, topic.title, new CultureInfo("en"));
+            Assert.Equal("dy/dx=-x/y", problem.Solve().last);
         }
 
         [Fact]

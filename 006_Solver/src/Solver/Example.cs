@@ -162,12 +162,12 @@ namespace Solver
 
             // Points and lines
             { "point", new[] { "(3,4)", "(-2,5)" } },
-            { "point_yint", new[] { "(2,5),3", "(-1,4),-2" } },
+            { "point_yint", new[] { "(2,5),b=3", "(-1,4),b=-2" } },
             { "two_points", new[] { "(1,2),(4,6)", "(-3,5),(2,-1)" } },
             { "line_segment", new[] { "(1,2),(4,6)", "(-3,5),(2,-1)" } },
             { "three_points", new[] { "(0,1),(1,2),(2,5)", "(-1,6),(1,2),(2,3)" } },
             { "line_point", new[] { "y=2x+1,(1,3)", "3x+y=4,(2,-1)" } },
-            { "vector_norm", new[] { "(3,4)", "(1,2,2)" } },
+            { "vector_norm", new[] { "(3,4)", "(5,12)" } },
             { "vector_norm_complex", new[] { "3+4i", "5-12i" } },
 
             // Statistics and probability
@@ -298,7 +298,7 @@ namespace Solver
             {
                 title = CultureInfo.InvariantCulture.TextInfo.ToTitleCase(topic.solveMethod.Replace('_', ' '));
             }
-            title = title.Replace("@VAR", "x").Replace("@NTH", "5th").Replace("@NUM", "5");
+            title = title.Replace("@VAR", "x").Replace("@IMPLICIT", "dy/dx").Replace("@NTH", "5th").Replace("@NUM", "5");
             return Regex.Replace(title, @"\s*@\w+", "").Trim();
         }
 

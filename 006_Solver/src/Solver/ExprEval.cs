@@ -346,6 +346,11 @@ namespace Solver
                      {
                         return System.Math.Log(EvaluateExpression(rExpr)) / System.Math.Log(EvaluateExpression(strFunction.Split("「」".ToCharArray())[1]));
                      }
+                     else if (System.Text.RegularExpressions.Regex.IsMatch(strFunction, "^sqr[0-9]+:$"))
+                     {
+                        // The nth root "~n:(x)" of the input format, as changeToInputFormat writes it: x^(1/n).
+                        return EvaluateNthRoot("(" + rExpr + ")", "(1/" + strFunction.Substring(3, strFunction.Length - 4) + ")");
+                     }
                      else
                      {
                         break;

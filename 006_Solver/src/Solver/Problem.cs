@@ -190,6 +190,8 @@ namespace Solver
                     if (isEquation) return new EquationOper(prob, pInfo, var, prob).Simplify(false);
                     // Simplify/Condense writes the logs as one: numeric logs are combined, not split.
                     if (_topicId == 204) return new PolyOper(prob, pInfo) { CombineNumericLogs = true }.simplify();
+                    // A simplified term has no negative exponents, as the sums' simplify writes it: x^-2^ is 1/x^2^.
+                    pInfo.noNegExp = true;
                     return ExpressionOper(prob, pInfo).Simplify();
                 case "evaluate":
                     if (isEquation) return new FunctionAndEquationOper(prob, pInfo).Evaluate();
@@ -219,7 +221,10 @@ namespace Solver
                 case "poly_div": return new CompoundExprOper(prob, pInfo).polyDiv();
                 case "syn_div": return new CompoundExprOper(prob, pInfo).synDiv();
                 case "poly_div_remainder": return new CompoundExprOper(prob, pInfo).polyDivRemainder();
-                case "divide_expr": return new CompoundPolyOper(prob, pInfo).divideExpr(false);
+                case "divide_expr":
+                    // divideExpr divides out a fraction's factors; a÷b is divided by the simplify.
+                    if (prob.Contains("÷")) return new PolyOper(prob, pInfo).simplify();
+                    return new CompoundPolyOper(prob, pInfo).divideExpr(false);
                 case "find_lcd": return new CompoundPolyOper(prob, pInfo).findLCD();
                 case "reciprocal": return new SimpleExprOper(prob, pInfo).reciprocal();
                 case "long_division": return new SimpleExprOper(prob, pInfo).longDivision();
@@ -269,7 +274,8 @@ namespace Solver
                 case "solve_by_completing_the_square": return new QuadraticEquationOper(prob, pInfo, var, prob).SolveByCompleteTheSquare();
                 case "nature_of_roots": return new QuadraticEquationOper(prob, pInfo, var, prob).NatureOfRoots();
                 case "solve_by_factoring": return new EquationOper(prob, pInfo, var, prob).SolveByFactoring();
-                case "implicit": return new EquationOper(prob, pInfo, var, prob).ImplicitDiff(Regex.Replace(_topicText, "^Find ", ""));
+                // The derivative the topic text names ("Find dy/dx"), else dy/dx, as the text may be "Find @IMPLICIT".
+                case "implicit": return new EquationOper(prob, pInfo, var, prob).ImplicitDiff(Regex.Match(_topicText + " dy/dx", @"d\w/d\w").Value);
                 case "newtons_method":
                     // The equation and the first approximation "x1=…".
                     var newton = new EquationSystemStr(prob);

@@ -518,8 +518,9 @@ namespace Solver2.Parser
                         {
                             sb.Append(ManualParser.Add(placeholders, new Variable(c.ToString())));
                         }
-                        else
+                        else if (c != '+' || i == 0 || t[i - 1] != '*')
                         {
+                            // A plus after a times sign, as in "10*+0.5", adds nothing.
                             sb.Append(c);
                         }
 

@@ -412,7 +412,7 @@ namespace Solver2.Operators.BinaryOperators
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
             // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
             if ((leftFraction != null || rightFraction != null) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
-                || leftFraction != null && rightFraction != null && (leftFraction.Denominator.Any<Variable>() || rightFraction.Denominator.Any<Variable>()))
+                || leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
                 if (!combined.Error)
@@ -515,13 +515,13 @@ namespace Solver2.Operators.BinaryOperators
         internal Node CombineFractions()
         {
             var terms = EnumerateOver<Addition>().ToList();
-            if (!terms.Any(x => x is Fraction))
+            if (!terms.Any(x => x.IsTypeIgnoreNegative<Fraction>()))
             {
-                return MakeError(new Explanation("There are no fractions to combine in {0}.", this));
+                return Fraction.MakeError(new Explanation("There are no fractions to combine in {0}.", this));
             }
 
             var denominators = new List<Node>();
-            foreach (var term in terms.OfType<Fraction>())
+            foreach (var term in terms.Select(x => x.AsTypeIgnoreNegative<Fraction>()).Where(x => x != null))
             {
                 if (!denominators.Any(x => x.ValueEquals(term.Denominator)))
                 {
@@ -532,8 +532,9 @@ namespace Solver2.Operators.BinaryOperators
             var numerators = new List<Node>();
             foreach (var term in terms)
             {
-                var fraction = term as Fraction;
-                var factors = new List<Node> { fraction == null ? term : fraction.Numerator };
+                // A subtracted fraction -a/b puts -a over the common denominator.
+                var fraction = term.AsTypeIgnoreNegative<Fraction>();
+                var factors = new List<Node> { fraction == null ? term : term is Fraction ? fraction.Numerator : fraction.Numerator.Negate() };
                 factors.AddRange(denominators.Where(x => fraction == null || !x.ValueEquals(fraction.Denominator)).Select(x => x.Clone()));
                 numerators.Add(factors.Count == 1 ? factors[0] : Multiplication.MakeFromList(factors));
             }
