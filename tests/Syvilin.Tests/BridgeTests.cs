@@ -103,7 +103,7 @@ namespace Syvilin.Tests
             Assert.Contains("\\\"last\\\":\\\"3x^2\\\"", power);
             string fraction = app.Sent(() => app.Bridge.solve("{\"input\":\"1/2+1/3\",\"topicId\":\"2\",\"topicText\":\"Simplify\"}"));
             Assert.Contains("\\\"last\\\":\\\"5/6\\\"", fraction);
-            Assert.Contains("\\\"last\\\":\\\"x*~3:(54x)\\\"", app.Sent(() => app.Bridge.solve("{\"input\":\"√3:(54x^4)\",\"topicId\":\"65\",\"topicText\":\"Simplify\"}")));
+            Assert.Contains("\\\"last\\\":\\\"3x*~3:(2x)\\\"", app.Sent(() => app.Bridge.solve("{\"input\":\"√3:(54x^4)\",\"topicId\":\"65\",\"topicText\":\"Simplify\"}")));
         }
 
         [Fact]

@@ -411,8 +411,8 @@ namespace Solver2.Operators.BinaryOperators
 
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
             // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
-            if ((leftFraction != null || rightFraction != null || RightChild.HasLeadingNegative() && RightChild.Negate() is Fraction) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
-                || leftFraction != null && rightFraction != null && (leftFraction.Denominator.Any<Variable>() || rightFraction.Denominator.Any<Variable>()))
+            if ((leftFraction != null || RightChild.IsTypeIgnoreNegative<Fraction>()) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
+                || leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
                 if (!combined.Error)
@@ -515,15 +515,13 @@ namespace Solver2.Operators.BinaryOperators
         internal Node CombineFractions()
         {
             var terms = EnumerateOver<Addition>().ToList();
-            // A fraction subtracted (-1 times it) counts as a fraction whose numerator takes the minus.
-            var fractions = terms.Select(x => (x.HasLeadingNegative() ? x.Negate() : x) as Fraction).ToList();
-            if (!fractions.Any(x => x != null))
+            if (!terms.Any(x => x.IsTypeIgnoreNegative<Fraction>()))
             {
-                return MakeError(new Explanation("There are no fractions to combine in {0}.", this));
+                return Fraction.MakeError(new Explanation("There are no fractions to combine in {0}.", this));
             }
 
             var denominators = new List<Node>();
-            foreach (var term in fractions.Where(x => x != null))
+            foreach (var term in terms.Select(x => x.AsTypeIgnoreNegative<Fraction>()).Where(x => x != null))
             {
                 if (!denominators.Any(x => x.ValueEquals(term.Denominator)))
                 {
@@ -532,11 +530,11 @@ namespace Solver2.Operators.BinaryOperators
             }
 
             var numerators = new List<Node>();
-            for (int i = 0; i < terms.Count; i++)
+            foreach (var term in terms)
             {
-                var term = terms[i];
-                var fraction = fractions[i];
-                var factors = new List<Node> { fraction == null ? term : ReferenceEquals(fraction, term) ? fraction.Numerator : fraction.Numerator.Negate() };
+                // A subtracted fraction -a/b puts -a over the common denominator.
+                var fraction = term.AsTypeIgnoreNegative<Fraction>();
+                var factors = new List<Node> { fraction == null ? term : term is Fraction ? fraction.Numerator : fraction.Numerator.Negate() };
                 factors.AddRange(denominators.Where(x => fraction == null || !x.ValueEquals(fraction.Denominator)).Select(x => x.Clone()));
                 numerators.Add(factors.Count == 1 ? factors[0] : Multiplication.MakeFromList(factors));
             }
