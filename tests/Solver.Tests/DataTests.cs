@@ -66,12 +66,20 @@ namespace Solver.Tests
         [InlineData(75, "(3x^(-2))/(y^(-3))", "<mfrac><mrow><mn>3</mn><msup><mi>x</mi><mrow><mo>-</mo><mn>2</mn></mrow></msup></mrow><msup><mi>y</mi><mrow><mo>-</mo><mn>3</mn></mrow></msup></mfrac>", "+3y^+3^/x^+2^")]
         [InlineData(418, "(7)/(8)-:(1)/(4)", "<mfrac><mn>7</mn><mn>8</mn></mfrac><mo>÷</mo><mfrac><mn>1</mn><mn>4</mn></mfrac>", "+7/2")]
         [InlineData(124, "(x)/(x-1)-(2)/(x+1)", "<mfrac><mi>x</mi><mrow><mi>x</mi><mo>-</mo><mn>1</mn></mrow></mfrac><mo>-</mo><mfrac><mn>2</mn><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfrac>", "+(+x^+2^-x+2)/(+x-1)(+x+1)")]
+        // With no MathML given, the example's own (Variables.MathMLGExample): an integral's d is read as its
+        // differential, like radicals add, the implicit, absolute value and radical product examples solve.
+        [InlineData(377, "\\int4x^(3)-2xdx", null, "+x^+4^-x^+2^+C")]
+        [InlineData(378, "\\int2x(x^(2)+1)^(3)dx", null, "+(+(+x^+2^+1)^+4^)/4+C")]
+        [InlineData(120, "2\\sqrt(12)+\\sqrt(27)", null, "+7~;2;(+3)~")]
+        [InlineData(379, "x^(2)-xy=5", null, "dy/dx=+2-y/x")]
+        [InlineData(69, "|3-8|-|-2|", null, "+3")]
+        [InlineData(122, "2\\sqrt(3)*3\\sqrt(6)", null, "+18~;2;(+2)~")]
         public void AnExampleOfTheTreeSolvesForItsTopic(int topicId, string example, string mathML, string answer)
         {
             var topic = new Subject(topicId.ToString());
             Assert.Equal(example, new Example(topic) { complexity = 4 }.ToAsciiMath());
 
-            var problem = new Problem("<div><math>" + mathML + "</math></div>", "Algebra", topicId, topic.title, new CultureInfo("en"));
+            var problem = new Problem("<div><math>" + (mathML ?? Variables.MathMLGExample[topicId].Last()) + "</math></div>", "Algebra", topicId, topic.title, new CultureInfo("en"));
             Assert.Equal(answer, problem.Solve().last);
         }
 

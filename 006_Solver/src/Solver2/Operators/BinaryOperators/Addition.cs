@@ -379,7 +379,7 @@ namespace Solver2.Operators.BinaryOperators
         }
 
         /// <summary>
-        /// Adds two terms: numbers, like terms (3x+2x = 5x), fractions and, when the options combine
+        /// Adds two terms: numbers, like terms (3x+2x = 5x, 2√3+√3 = 3√3), fractions and, when the options combine
         /// numeric logs, logs of one base.
         /// </summary>
         internal override Node Evaluate(SimplifyOptions so = null)
@@ -431,7 +431,7 @@ namespace Solver2.Operators.BinaryOperators
                 return new Log(leftLog.Base.Clone(), argument, leftLog.ShowBase).SkipIntermediateSteps(this, new Explanation("Combine {0} using the {1} rule of logarithms.", this, RightChild is Log ? "product" : "quotient"), DifficultyMap.AddTerms);
             }
 
-            if (LeftChild.Any<Variable>() || RightChild.Any<Variable>() || Any<Constant>(x => x.Equals(Imaginary.Unit)))
+            if (LeftChild.Any<Variable>() || RightChild.Any<Variable>() || Any<Constant>(x => x.Equals(Imaginary.Unit)) || Any<Radical>())
             {
                 var left = LeftChild as Multiplication ?? LeftChild.InsertMultiplicationLeftIdentity();
                 var right = RightChild as Multiplication ?? RightChild.InsertMultiplicationLeftIdentity();

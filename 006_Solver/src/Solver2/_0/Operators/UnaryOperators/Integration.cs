@@ -891,13 +891,13 @@ namespace Solver2._0.Operators.UnaryOperators
 
         internal override string ToMathMLUndecorated(CultureInfo ci, int depth)
         {
-            var dVar = new Multiplication(Make("d"), WithRespectTo);
             string spaceTd = "<mo>&int;</mo>";
             if (IsDefinite)
             {
                 spaceTd = "<msubsup>" + spaceTd + LowerLimit.ToMathML(ci, 0) + UpperLimit.ToMathML(ci, 0) + " </msubsup>";
             }
-            return "<mrow>" +  spaceTd+ Arg.ToMathML(ci, 0)  + dVar.ToMathML(ci, 0) + "</mrow>";
+            // The differential d is an operator, as MathMLParser.MakeIntegral reads it, not a factor of the variable.
+            return "<mrow>" +  spaceTd+ Arg.ToMathML(ci, 0)  + "<mo>d</mo>" + WithRespectTo.ToMathML(ci, 0) + "</mrow>";
         }
 
         public override string ToLatex()
