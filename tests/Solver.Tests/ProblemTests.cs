@@ -66,6 +66,17 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AnExpressionAlreadyInTheFormAskedForIsItsOwnAnswer()
+        {
+            Problem problem;
+            string quadratic = "<msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>5</mn><mi>x</mi><mo>+</mo><mn>6</mn>";
+            Assert.Equal("x^2^-5x6", Solve(quadratic, 2, "Simplify", out problem).last.Replace("+", ""));
+            Assert.Equal("x^2^-5x6", Solve(quadratic, 637, "Reorder in Descending Order", out problem).last.Replace("+", ""));
+            Assert.Equal("x^2^-5x6", Solve(quadratic, 94, "Combine", out problem).last.Replace("+", ""));
+            Assert.Equal("5x", Solve("<mn>2</mn><mi>x</mi><mo>+</mo><mn>3</mn><mi>x</mi>", 94, "Combine", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void SimplifyAppliesThePythagoreanIdentityCondensesLogsAndAddsRationalExpressions()
         {
             Problem problem;
@@ -155,6 +166,16 @@ namespace Solver.Tests
             StepHolder rewritten = Solve("<mn>3</mn><mo>+</mo><mn>4</mn><mi>i</mi>", 1049, "Rewrite Using Negative Exponents", out problem);
             Assert.DoesNotContain(rewritten, step => step.ToString().EndsWith("/"));
             Assert.NotEmpty(rewritten.ToHTML(CultureInfo.InvariantCulture, true));
+        }
+
+        [Fact]
+        public void TheRationalRootsTestFindsWholeAndFractionRoots()
+        {
+            Problem problem;
+            string quadratic = "<msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>5</mn><mi>x</mi><mo>+</mo><mn>6</mn>";
+            Assert.Equal("x=2,3", Solve(quadratic, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
+            string line = "<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>";
+            Assert.Equal("x=-1/2", Solve(line, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
         }
 
         [Fact]

@@ -192,7 +192,7 @@ namespace Solver
                     if (_topicId == 204) return new PolyOper(prob, pInfo) { CombineNumericLogs = true }.simplify();
                     // A simplified term has no negative exponents, as the sums' simplify writes it: x^-2^ is 1/x^2^.
                     pInfo.noNegExp = true;
-                    return ExpressionOper(prob, pInfo).Simplify();
+                    return AsItStands(ExpressionOper(prob, pInfo).Simplify(), prob, "Simplify the expression.");
                 case "evaluate":
                     if (isEquation) return new FunctionAndEquationOper(prob, pInfo).Evaluate();
                     return ExpressionOper(prob, pInfo).Simplify();
@@ -215,7 +215,10 @@ namespace Solver
                     bool isIdentity;
                     return global::Solver2.Node.SolverVerifyIdentity(prob.Substring(0, eq), prob.Substring(eq + 1), out isIdentity);
                 case "simplify_function": return new FunctionOper(prob, pInfo).Simplify();
-                case "combine": return new SimplePolyOper(prob, pInfo).combineExpr();
+                case "combine":
+                    // combineExpr joins fractions over a like denominator; like terms are combined by combineLikeTerms.
+                    StepHolder combined = new SimplePolyOper(prob, pInfo).combineExpr();
+                    return AsItStands(combined.Count > 0 ? combined : new SimplePolyOper(prob, pInfo).combineLikeTerms(), prob, "Combine all similar terms in the polynomial.");
                 case "convert_to_radical": return new ExprOper(prob, pInfo).convertToRadical();
                 case "partial_fractions": return new CompoundExprOper(prob, pInfo).partialFractions();
                 case "poly_div": return new CompoundExprOper(prob, pInfo).polyDiv();
@@ -255,7 +258,7 @@ namespace Solver
                 case "long_subtraction": return new SimplePolyOper(prob, pInfo).longSub(false);
                 case "long_multiplication": return new SimplePolyOper(prob, pInfo).LongMult(false);
                 case "reorder_the_polynomial_in_ascending_order": return new SimplePolyOper(prob, pInfo).ascendingOrder();
-                case "reorder_the_polynomial_in_descending_order": return new SimplePolyOper(prob, pInfo).descendingOrder();
+                case "reorder_the_polynomial_in_descending_order": return AsItStands(new SimplePolyOper(prob, pInfo).descendingOrder(), prob, "Reorder the polynomial in descending order.");
                 case "vector_length": return new SimplePolyOper(prob, pInfo).vector_length();
                 case "binomial_theorem": return new CompoundFactorOper(prob, pInfo, false).binomialTheorem(new FactorStr(prob), true);
                 case "pascals_triangle": return new CompoundFactorOper(prob, pInfo, false).PascalsTriangle(new FactorStr(prob));
@@ -777,6 +780,21 @@ namespace Solver
                 return new PolyOper(prob, pInfo);
             }
             return new ExprOper(prob, pInfo);
+        }
+
+        /// <summary>
+        /// The simplifiers give no steps for an expression already in the form asked for (as the
+        /// first commit's QuadraticEquationOper notes); the answer is then the expression as it stands.
+        /// </summary>
+        private static StepHolder AsItStands(StepHolder steps, string prob, string explanation)
+        {
+            // ExprOper.simplify gives null, not an empty holder, for a term of two characters or fewer.
+            steps = steps ?? new StepHolder();
+            if (steps.Count == 0)
+            {
+                steps.add(prob, explanation);
+            }
+            return steps;
         }
 
         /// <summary>

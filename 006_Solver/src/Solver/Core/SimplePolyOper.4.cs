@@ -98,8 +98,8 @@ namespace Solver.Core
                 }
             }
             ArrayList possibleRoots = new ArrayList();
-            // The candidates are tested again. Fractions are rewritten "a.0/b" so the simplifier
-            // yields a decimal that float.Parse accepts instead of an exact fraction. The test is
+            // The candidates are tested again, each as its decimal value (a simplify of a bare
+            // number or fraction has no step to give it). The test is
             // an exact float comparison with 0, so a root whose value does not come out as exactly
             // 0 in float is not kept.
             var evaluator = new GraphEvaluate("y=" + cPolyTxt.str.Replace(cPolyTxt.getVar(0), "x"), "x");
@@ -108,7 +108,7 @@ namespace Solver.Core
                 float val = 0f;
                 if (!retval.noSolution)
                 {
-                    val = float.Parse(new PolyOper("(" + str.Replace("/", ".0/") + ")", probInfo).simplify(false).last);
+                    val = float.Parse(new ExprStr(str).toDecimalStr());
                     if (evaluator.evaluate(val) == 0)
                     {
                         possibleRoots.Add(str);
@@ -146,7 +146,7 @@ namespace Solver.Core
                     double val = 0;
                     if (possibleRoot.IndexOf("/") >= 0)
                     {
-                        val = float.Parse(new PolyOper(possibleRoot.Replace("/", ".0/"), probInfo).simplify(false).last);
+                        val = float.Parse(new ExprStr(possibleRoot).toDecimalStr());
                     }
                     else
                     {
@@ -328,7 +328,7 @@ namespace Solver.Core
                     // divided out again. If j were 0 here this would index -1; the branches above
                     // always increment j first.
                     possibleRoot = Convert.ToString(possibleRoots[(j - 1)]);
-                    val = float.Parse(new PolyOper("(" + possibleRoot.Replace("/", ".0/") + ")", probInfo).simplify(false).last);
+                    val = float.Parse(new ExprStr(possibleRoot).toDecimalStr());
                     if (tmpCpolytxt.evaluate(val) == 0)
                     {
                         possibleRoots.Add(possibleRoot);
