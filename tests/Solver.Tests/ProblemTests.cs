@@ -48,6 +48,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AnEquationAlreadySolvedForTheVariableIsItsOwnAnswer()
+        {
+            Problem problem;
+            string line = "<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>";
+            Assert.Equal("y=2x1", Solve(line, 1, "Solve for y", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void SimplifyDerivativeAndASystemEndInTheirAnswers()
         {
             Problem problem;
@@ -157,6 +165,41 @@ namespace Solver.Tests
             Assert.NotEmpty(rewritten.ToHTML(CultureInfo.InvariantCulture, true));
         }
 
+        private const string Cubic = "<msup><mi>x</mi><mn>3</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi>";
+
+        private static StepHolder SolveCalculus(int topicId, string topicText, out Problem problem)
+        {
+            SolverSetup.Initialize();
+            problem = new Problem("<div><math>" + Cubic + "</math></div>", "Calculus", topicId, topicText, new CultureInfo("en"));
+            return problem.Solve();
+        }
+
+        [Fact]
+        public void ADerivativeWithoutRealZerosGivesNoCriticalPointsAndAlwaysIncreases()
+        {
+            // The domain of the derivative (3x^2+2, or the number 2) is all real numbers.
+            Problem problem;
+            Assert.Equal("No critical points found", SolveCalculus(607, "Find the Critical Points", out problem).last);
+            Assert.Equal("Always Increasing", Solve("<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", 1116, "Find Where Increasing/Decreasing", out problem).last);
+        }
+
+        [Fact]
+        public void TheGraphOfACubicTakesItsPointsAroundTheInflectionPointInX()
+        {
+            Problem problem;
+            StepHolder graph = SolveCalculus(1077, "Graph", out problem);
+            Assert.Contains("(+0,+0)", graph.Select(step => step.ToString()));
+            Assert.Contains("table,x,-2,-1,+0,+1,+2:y,-12,-3,+0,+3,+12", graph.last);
+            Assert.NotEmpty(graph.ToHTML(CultureInfo.InvariantCulture, true));
+        }
+
+        [Fact]
+        public void AFactorWithoutRealZerosListsNoMultiplicity()
+        {
+            Problem problem;
+            Assert.Equal("x=0 (Multiplicity of 1)", SolveCalculus(58, "Identify the Zeros and Their Multiplicities", out problem).last);
+        }
+
         [Fact]
         public void ComplexProductsAndSumsEndInTheirAnswers()
         {
@@ -183,6 +226,30 @@ namespace Solver.Tests
             Assert.Equal("S「5」=30", Solve(list, 279, "Find the Sum of the First 5 Terms", out problem).last);
             string fractions = "<mfrac><mn>1</mn><mn>4</mn></mfrac><mo>,</mo><mfrac><mn>1</mn><mn>6</mn></mfrac>";
             Assert.Equal("+12", Solve(fractions, 97, "Find the LCD", out problem).last);
+        }
+
+        [Fact]
+        public void TheDataRangeOfAListIsItsLargestMinusItsSmallestValue()
+        {
+            Problem problem;
+            Assert.Equal("7", Solve(Data, 1045, "Find the Data Range", out problem).last);
+        }
+
+        [Fact]
+        public void TheRelativeFrequenciesOfAShortListAreTakenPerItem()
+        {
+            Problem problem;
+            Assert.Equal("<Z>table,Item,2,3,7,9:Frequency,1,1,2,1:f「i」,0.2,0.2,0.4,0.2<z>", Solve(Data, 1057, "Find the Relative Frequency", out problem).last);
+        }
+
+        private const string Data = "<mn>3</mn><mo>,</mo><mn>7</mn><mo>,</mo><mn>7</mn><mo>,</mo><mn>2</mn><mo>,</mo><mn>9</mn>";
+
+        [Fact]
+        public void ThePerpendicularSlopeOfTheLineThroughTwoPoints()
+        {
+            Problem problem;
+            string points = "<mo>(</mo><mn>1</mn><mo>,</mo><mn>2</mn><mo>)</mo><mo>,</mo><mo>(</mo><mn>4</mn><mo>,</mo><mn>6</mn><mo>)</mo>";
+            Assert.Equal("-3/4", Solve(points, 1093, "Find the Slope of the Perpendicular Line to the Line Through the Two Points", out problem).last);
         }
 
         [Fact]

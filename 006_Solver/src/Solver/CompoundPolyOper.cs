@@ -1862,6 +1862,7 @@ namespace Solver
             // Without variables the domain is all real numbers.
             if(!cPolyTxt.hasVariableNoConst)
             {
+                back.allRealNumbers = true;
                 if(undefinedOnly)
                 {
                     back.add("Defined on all real numbers", "Since the expression contains no variables, it is defined on all real numbers.");
@@ -2090,6 +2091,8 @@ namespace Solver
                 asymptotes = back.GetAsymptotesFromStr(ast.last);
             }
             back.graphInput = back.getGraphInput(saveOriginal) + "_" + asymptotes;
+            // The callers read the flag: a domain of all real numbers sets it.
+            back.allRealNumbers = back.allRealNumbers || back.last.StartsWith("(-INFINITY,INFINITY)");
             return back;
         }
         /// <summary>

@@ -488,7 +488,7 @@ namespace Solver
                 // If the second derivative comes out empty, the equation text itself is set to
                 // zero instead.
                 string tempNewEq = tempSecDer.rightSide() == "" ? CEqTxt.str + "=0" : tempSecDer.rightSide() + "=0";
-                StepHolder tempsh1x = new EquationOper(tempNewEq, ProbInfo, Var).Solve();
+                StepHolder tempsh1x = new EquationOper(tempNewEq, ProbInfo, "x").Solve();
                 toReturn.add(tempNewEq, "Set the second derivative #" + tempSecDer.lastOrOriginal(CEqTxt.str) + "# equal to zero.", "", "", false, false, false, false, "", 1);
                 toReturn.merge(tempsh1x, "Solve #" + tempNewEq + "# to find the inflection point #x# coordinate.");
                 string xPartIP = tempsh1x.rightSide();

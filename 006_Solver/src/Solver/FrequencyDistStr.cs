@@ -88,10 +88,11 @@ namespace Solver
                 if (classes[i].IndexOf("x") < 0)
                 {
                     classes_list.Add(classes[i]);
-                    // Each class must look like "lower-upper"; a class without '-' throws on index
-                    // 1, and a negative lower limit splits on its own minus sign.
+                    // Each class looks like "lower-upper", or a single item (the Item table of a
+                    // short list) whose limits are both the item; a negative lower limit splits on
+                    // its own minus sign.
                     lower_Limits.Add(new ExprStr(classes[i].Split('-')[0]).toDecimal());
-                    upper_Limits.Add(new ExprStr(classes[i].Split('-')[1]).toDecimal());
+                    upper_Limits.Add(new ExprStr(classes[i].Split('-').Last()).toDecimal());
                     frequency_list.Add((new ExprStr(tmp_frec[i])).toDecimal());
                 }
             }
@@ -166,7 +167,7 @@ namespace Solver
             for (int i = 0; i < classes_list.Count; i++)
             {
                 lower_Limits.Add(new ExprStr(classes_list[i].Split('-')[0]).toDecimal());
-                upper_Limits.Add(new ExprStr(classes_list[i].Split('-')[1]).toDecimal());
+                upper_Limits.Add(new ExprStr(classes_list[i].Split('-').Last()).toDecimal());
             }
 
             // Class text loses its trailing comma but frequencies keep one, which getColumn

@@ -184,7 +184,11 @@ namespace Solver
                 case "solve":
                     if (isSystem) return new EquationSystemOper(prob, pInfo).SolveEach();
                     if (isFunction) return new FunctionOper(prob, pInfo).Solve();
-                    return new EquationOper(prob, pInfo, var, prob).Solve();
+                    // The solver gives no steps for an equation already solved for the variable (its
+                    // callers take the original then): the equation is its own answer.
+                    StepHolder solved = new EquationOper(prob, pInfo, var, prob).Solve();
+                    if (solved.Count == 0 && eqStr.get_equationComplete(var)) solved.add(prob, "The equation is already solved for #" + var + "#.");
+                    return solved;
                 case "simplify":
                 case "simple_evaluate":
                     if (isEquation) return new EquationOper(prob, pInfo, var, prob).Simplify(false);
@@ -408,7 +412,7 @@ namespace Solver
                 case "given_two_points_find_circle_eq": return new LineSegmentOper(prob, pInfo).GivenTwoPointsFindCircleEq(Regex.Match(_topicText, "Center (.*)$").Groups[1].Value.Replace("π", "`"));
                 case "given_two_points_find_parabola_eq": return new LineSegmentOper(prob, pInfo).GivenTwoPointsFindParabolaEq(Regex.Match(_topicText, "Vertex (.*)$").Groups[1].Value.Replace("π", "`"));
                 case "slope_of_perpendicular_line":
-                    if (prob.StartsWith("(")) return new LineSegmentOper(prob, pInfo).FindPerSlopeToLineThroughTwoPoints();
+                    if (prob.TrimStart('+').StartsWith("(")) return new LineSegmentOper(prob, pInfo).FindPerSlopeToLineThroughTwoPoints();
                     return new PolyFunctionEquationOper(prob, pInfo).FindPerpendicularSlope();
 
                 // Functions
@@ -639,7 +643,7 @@ namespace Solver
                 case "frequency_distribution_find_class_limits": return new FrequencyDistOper(prob, pInfo).limits();
                 case "frequency_distribution_find_class_midpoint": return new FrequencyDistOper(prob, pInfo).midpoints();
                 case "frequency_distribution_find_class_width": return new FrequencyDistOper(prob, pInfo).classWidth();
-                case "frequency_distribution_find_data_range_for_list": return new FrequencyDistOper(prob, pInfo).dataRange();
+                case "frequency_distribution_find_data_range_for_list": return new DataListOper(prob, pInfo).Range();
                 case "frequency_distribution_mean": return new FrequencyDistOper(prob, pInfo).mean();
                 case "frequency_distribution_median_class_interval": return new FrequencyDistOper(prob, pInfo).medianClassInterval();
                 case "frequency_distribution_modalClass": return new FrequencyDistOper(prob, pInfo).modalClass();

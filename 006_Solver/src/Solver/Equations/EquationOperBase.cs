@@ -3055,9 +3055,9 @@ namespace Solver.Equations
                     if(Multiplicity)
                     {
                         solList1 = solList1 + "  (Multiplicity of " + resFactors.frontTerm.getPower(Var, 1)
-                            .str + ")";
+                            .replaceFrontPlus() + ")";
                         criticalExplanation = new Explanation("{0} (Multiplicity of {1})", new object[] { Var + CEqTxt.Equal + tmpstr
-                            , resFactors.frontTerm.getPower(Var, 1).str});
+                            , resFactors.frontTerm.getPower(Var, 1).replaceFrontPlus()});
                     }
                     else
                     {
@@ -3187,6 +3187,12 @@ namespace Solver.Equations
                         stp.problemComplete = true;
                         return stp;
                     }
+                }
+
+                // A factor with no solution (x^2+2=0) gives no root to list with a multiplicity.
+                if(st1.noSolution && Multiplicity)
+                {
+                    continue;
                 }
 
                 string absTmpCEqTxt;
