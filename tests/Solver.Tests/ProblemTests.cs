@@ -66,6 +66,25 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void TheDerivativeOfAProductWithTheFunctionFirstTakesTheProductRule()
+        {
+            Problem problem;
+            string product = "<mrow><mi>sin</mi><mfenced><mi>x</mi></mfenced></mrow><mo>&InvisibleTimes;</mo><msup><mi>x</mi><mn>2</mn></msup>";
+            StepHolder derivative = Solve(product, 14, "Find the Derivative - d/dx", out problem);
+
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("+2x@sin(+x)&+x^+2^@cos(+x)&", derivative.last);
+        }
+
+        [Fact]
+        public void AProductThatKeepsItsTangentSimplifiesInSineAndCosine()
+        {
+            Problem problem;
+            string product = "<mrow><mi>tan</mi><mfenced><mi>x</mi></mfenced></mrow><mo>&InvisibleTimes;</mo><mrow><mi>cos</mi><mfenced><mi>x</mi></mfenced></mrow>";
+            Assert.Equal("+@sin(+x)&", Solve(product, 2, "Simplify", out problem).last);
+        }
+
+        [Fact]
         public void SimplifyAppliesThePythagoreanIdentityCondensesLogsAndAddsRationalExpressions()
         {
             Problem problem;
@@ -202,6 +221,38 @@ namespace Solver.Tests
             string point = "<mo>(</mo><mo>-</mo><mn>2</mn><mo>,</mo><mn>5</mn><mo>)</mo>";
             Assert.Equal("(+~;2;(+29)~,111.801409486352^o^)", Solve(point, 186, "Convert to Polar Coordinates", out problem).last);
             Assert.Equal("f(x)=(+~;2;(+5)~/5)^+x^,f(x)=(-~;2;(+5)~/5)^+x^", Solve(point, 1090, "Find the Exponential Function Given a Point", out problem).last);
+        }
+
+        [Fact]
+        public void TheLineThroughTwoPointsAddsItsIntercept()
+        {
+            Problem problem;
+            string points = "<mfenced open=\"(\" close=\")\"><mrow><mn>1</mn><mo>,</mo><mn>2</mn></mrow></mfenced><mo>,</mo><mfenced open=\"(\" close=\")\"><mrow><mn>4</mn><mo>,</mo><mn>6</mn></mrow></mfenced>";
+            Assert.Equal("+y=+4/3*x+2/3", Solve(points, 184, "Find the Equation Using Two Points", out problem).last);
+        }
+
+        [Fact]
+        public void DividingOutAFactoredNumeratorEndsInItsTerms()
+        {
+            Problem problem;
+            string quotient = "<mfrac><mrow><mn>4</mn><mi>x</mi><mo>+</mo><mn>2</mn></mrow><mn>3</mn></mfrac>";
+            Assert.Equal("+4x/3+2/3", Solve(quotient, 13, "Divide", out problem).last);
+        }
+
+        [Fact]
+        public void AConversionToExactlyOneUnitKeepsItsOne()
+        {
+            Problem problem;
+            string inches = "<mn>63360</mn><mo>&InvisibleTimes;</mo><mi>i</mi><mo>&InvisibleTimes;</mo><mi>n</mi>";
+            Assert.Equal("+1mi", Solve(inches, 460, "Convert to Miles", out problem).last);
+        }
+
+        [Fact]
+        public void ContinuousInterestEvaluatesItsPercentRate()
+        {
+            Problem problem;
+            string values = "<mi>P</mi><mo>=</mo><mn>1000</mn><mo>,</mo><mi>r</mi><mo>=</mo><mn>5</mn><mi>%</mi><mo>,</mo><mi>t</mi><mo>=</mo><mn>3</mn>";
+            Assert.StartsWith("F=1161.83", Solve(values, 527, "Find the Continuous Interest Future Value", out problem).last);
         }
 
         [Fact]

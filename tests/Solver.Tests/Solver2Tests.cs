@@ -57,6 +57,7 @@ namespace Solver.Tests
         [InlineData("m「sec」", "m[sec]")]
         [InlineData("<Z>T<z>=tan^-1^(y/x)", "<Z>T<z>=tan({y}/{x})^{-1}")]
         [InlineData("<Z>tally,7<z>", "||||| ||")]
+        [InlineData("θ=@aco((+16)/(+2~;2;(+65)~))&", "θ=arccos({16}/{2√{65}})")]
         public void SolverParserReadsTheTextsOfTheSolversSteps(string text, string read)
         {
             Assert.Equal(read, SolverParser.MakeNode(text).ToString());
@@ -84,8 +85,8 @@ namespace Solver.Tests
         public void DerivativeStepsRenderAsHtml()
         {
             SolverSetup.Initialize();
-            var problem = new Problem("<div><math><mfrac><msup><mrow><mo>(</mo><mi>x</mi><mo>+</mo><mn>1</mn><mo>)</mo></mrow><mn>2</mn></msup><mi>x</mi></mfrac></math></div>",
-                "Algebra", 14, "Find the Derivative - d/dx", new System.Globalization.CultureInfo("en"));
+            var problem = new Problem("<div><math><msup><mi>x</mi><mn>3</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi></math></div>",
+                "Calculus", 375, "Find the 2nd Derivative", new System.Globalization.CultureInfo("en"));
 
             string html = problem.Solve().ToHTML(new System.Globalization.CultureInfo("en"), true);
 

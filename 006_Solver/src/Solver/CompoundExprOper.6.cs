@@ -121,7 +121,7 @@ namespace Solver
                 sum = new PolyOper(cExprTxt.numerator.frontTerm.str + "(" + sum + ")", probInfo).simplify(false).lastOrOriginal(sum);
             string split = new CompoundPolyStr(sum).divideEachTerm(new CompoundExprStr(cExprTxt.denominator.str));
             rSteps.add(split, "Divide each term in the numerator by the denominator #" + cExprTxt.denominator.str + "#.");
-            rSteps.merge(new PolyOper(split, probInfo, false, false, false, false, true).simplify(false));
+            rSteps.merge(new PolyOper(split, probInfo, false, false, false, false, true) { ForceDivideOut = true }.simplify(false));
             return rSteps;
         }
 

@@ -174,6 +174,12 @@ namespace Solver
          if (cExprTxt.str.Length > 2 || cExprTxt.str.Contains("!"))
          {
             var sh = cOper.Simplify();
+            // The trig simplify keeps tan, sec, csc and cot (TrigExprOper's six-argument constructor sets
+            // _noSinCos whatever it is given); a product they leave as it is may cancel in sin and cos: tan(x)cos(x) is sin(x).
+            if (cOper is Trigonometry.TrigExprOper && sh.Count == 0)
+            {
+               sh = new Trigonometry.TrigExprOper(cExprTxt.str, probInfo).simplify();
+            }
             if (noVariables)
             {
                GCompleted.addSimplifySteps(cExprTxt.str, sh);

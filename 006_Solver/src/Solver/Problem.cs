@@ -197,9 +197,7 @@ namespace Solver
                     if (isEquation) return new FunctionAndEquationOper(prob, pInfo).Evaluate();
                     return ExpressionOper(prob, pInfo).Simplify();
                 case "fact_any": return ExpressionOper(prob, pInfo).Factor();
-                case "derivative":
-                    if (isEquation) return new PolyFunctionEquationOper(prob, pInfo).FindDerivative(var);
-                    return ExpressionOper(prob, pInfo).Derivative(var, new ImplicitInfo(), new ArrayList());
+                case "derivative": return new PolyFunctionEquationOper(prob, pInfo).FindDerivative(var);
                 case "limit": return new LimitOper(prob, pInfo).EvaluateLimit();
                 case "limit_squeeze": return new LimitOper(prob, pInfo).EvaluateLimitSqueeze();
                 case "lhospital": return new LimitOper(prob, pInfo).EvaluateLimitLHospital();
@@ -503,12 +501,12 @@ namespace Solver
                 // Points
                 case "midpoint": return new LineSegmentOper(prob, pInfo).FindMidpoint();
                 case "distance": return new LineSegmentOper(prob, pInfo).FindDistance(true);
-                case "two_points_slope":
-                case "two_point_slope":
                 case "points_find_slope":
                 case "rate_of_change_two_points": return new LineSegmentOper(prob, pInfo).FindSlope();
                 case "slope_yint_two_points": return new LineSegmentOper(prob, pInfo).FindSlopeYInt();
                 case "points_eq": return new LineSegmentOper(prob, pInfo).FindEquationWithPoints();
+                case "two_points_slope":
+                case "two_point_slope":
                 case "point_slope": return new LineSegmentOper(prob, pInfo).FindPointSlopeEquation();
                 case "twoPoints_OnePointwithVar_slopeEquation": return new LineSegmentOper(prob, pInfo).TwoPointsAndSlopeEquation();
                 case "find_circle_eq_given_the_end_points_of_the_diameter": return new LineSegmentOper(prob, pInfo).FindCircleEqGivenDiameterEndPoints();

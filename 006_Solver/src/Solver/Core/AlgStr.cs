@@ -1258,6 +1258,8 @@ namespace Solver.Core
             // before 'e' is replaced, because the replacement digits could otherwise break the
             // marker.
             _str = _str.Replace("^+o^", "*" + Math.PI + "/180");
+            // A percent is a hundredth (the evaluator reads a bare % as the remainder): 5%*3 is (5/100)*3.
+            _str = System.Text.RegularExpressions.Regex.Replace(_str, @"([0-9.]+)%", "($1/100)");
             // sec and sin are protected as upper case, because the next steps replace every 'e'
             // with Math.E and delete every 'i'. Other names that contain e or i, such as "csc" or
             // "ceil", are not protected.

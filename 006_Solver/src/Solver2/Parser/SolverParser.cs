@@ -566,6 +566,9 @@ namespace Solver2.Parser
             int i = 0;
             while (i < inner.Length && char.IsLetter(inner[i])) i++;
             var name = inner.Substring(0, i);
+            // The Solver writes inverse trig by its short names, as InverseTrig does: "@aco(x)&" is arccos(x).
+            string longName;
+            if (InverseTrigNames.TryGetValue(name, out longName)) name = longName;
             string logBase = null, power = null;
             while (i < inner.Length && inner[i] != '(')
             {
@@ -584,6 +587,11 @@ namespace Solver2.Parser
             var result = name + (logBase == null ? "" : "「" + Expr(logBase, placeholders) + "」") + "(" + Expr(arg, placeholders) + ")";
             return power == null ? result : result + "<E>" + Expr(power, placeholders) + "<e>";
         }
+
+        private static readonly Dictionary<string, string> InverseTrigNames = new Dictionary<string, string>
+        {
+            { "asi", "arcsin" }, { "aco", "arccos" }, { "ata", "arctan" }, { "ase", "arcsec" }, { "acs", "arccsc" }, { "act", "arccot" }
+        };
 
         /// <summary>
         /// The letters Solver.StepReplacer puts in place of trig and other parts (control codes 8 to

@@ -75,6 +75,11 @@ namespace Solver.Solver2.Factors
                 // an expression that holds only the intermediate unit.
                 replacement = replacement.Simplify(null).MakeMoreDetail(replacement, new Explanation("Cancel."));
             }
+            // The simplify writes a result of one unit as the bare unit (1mi as mi); the answer keeps its 1.
+            if (replacement is Unit)
+            {
+                replacement = new Multiplication(RationalNumber.One, replacement.Clone(), true, true, false, false, replacement.StepParent, replacement.Explanation) { MoreDetail = replacement.MoreDetail };
+            }
 
             return replacement.ToStepHolder(false);
         }

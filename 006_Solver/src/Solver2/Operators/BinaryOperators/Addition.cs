@@ -411,7 +411,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
             // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
-            if ((leftFraction != null || RightChild.IsTypeIgnoreNegative<Fraction>()) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
+            if ((LeftChild.IsTypeIgnoreNegative<Fraction>() || RightChild.IsTypeIgnoreNegative<Fraction>()) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
                 || leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
