@@ -48,6 +48,52 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AQuadraticThatDoesNotFactorGoesOnToTheQuadraticFormula()
+        {
+            Problem problem;
+            string quadratic = "<msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi><mo>-</mo><mn>1</mn><mo>=</mo><mn>0</mn>";
+            Assert.Equal("x=-1~;2;(2)~,-1-~;2;(2)~", Solve(quadratic, 1, "Solve for x", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void CompletingTheSquareTakesTheRootAndRemovesTheBrackets()
+        {
+            Problem problem;
+            string quadratic = "<msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi><mo>-</mo><mn>1</mn><mo>=</mo><mn>0</mn>";
+            StepHolder steps = Solve(quadratic, 29, "Solve by Completing the Square", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("x=-1\\~;2;(2)~", steps.last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void ASquareRootOfSeveralChildrenIsOneRowAndItsEquationIsSolved()
+        {
+            Problem problem;
+            string radical = "<msqrt><mi>x</mi><mo>+</mo><mn>3</mn></msqrt><mo>=</mo><mn>5</mn>";
+            Assert.Equal("x=22", Solve(radical, 1, "Solve for x", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void ConicTopicsIdentifyTheConicAndTakeAPolynomialAsAParabola()
+        {
+            Problem problem;
+            string circle = "<msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><msup><mi>y</mi><mn>2</mn></msup><mo>=</mo><mn>4</mn>";
+            Assert.Equal("Circle", Solve(circle, 1180, "Identify the Conic", out problem).last);
+            string polynomial = "<msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>5</mn><mi>x</mi><mo>+</mo><mn>6</mn>";
+            Assert.Equal("(5/2,-1/4)", Solve(polynomial, 156, "Find the Vertex", out problem).last.Replace("+", ""));
+            // The range reads the parabola's direction from the steps of its vertex.
+            Assert.StartsWith("[-1/4,INFINITY)", Solve(polynomial, 55, "Find the Range", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void TheFifthDerivativeIsLabelledByItsOrder()
+        {
+            Problem problem;
+            string cubic = "<msup><mi>x</mi><mn>3</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi>";
+            Assert.Equal("f^(5)^(x)=0", Solve(cubic, 375, "Find the 5th Derivative", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void SimplifyDerivativeAndASystemEndInTheirAnswers()
         {
             Problem problem;

@@ -672,9 +672,9 @@ namespace Solver
                 var findMins = new ConicOper(CEqTxt.str, ProbInfo).ConicComponents(false, true, false, false, false, false, false, true);
                 sH.merge(findMins, "Locate the vertex of the parabola.");
 
-                // The open direction is read from the second-to-last sub-step of the last step, so
-                // this depends on the order in which ConicComponents writes them.
-                var openUp = findMins.localStep[findMins.stepCount - 1].MoreSteps;
+                // The open direction is read from the second-to-last step, so this depends on the
+                // order in which ConicComponents writes them (merge leaves findMins's steps as they are).
+                var openUp = findMins;
                 string openUpOrDown =  StepHolder.cleanOutputStep(openUp[openUp.Count - 2].stepText, openUp[openUp.Count - 2].dontFormat);
 
                 if(openUpOrDown.Contains("Opens Up"))

@@ -302,12 +302,13 @@ namespace Solver
                 case "equation_parallel_any": return new LinearEquationOper(prob, pInfo, var, prob).ParallelAny();
                 case "equation_perp_any": return new LinearEquationOper(prob, pInfo, var, prob).PerpAny();
                 case "parabola_std_form": return new ConicOper(prob, pInfo).ParabolaStdForm();
+                // A polynomial is the parabola y=polynomial, as the first commit's callers hand it on.
                 case "conic_section":
-                case "function_parabola": return new ConicOper(prob, pInfo).SetupConic();
+                case "function_parabola": return new ConicOper(isEquation ? prob : "y=" + prob, pInfo).SetupConic();
                 case "function_vertex":
-                case "vertex_equation": return new ConicOper(prob, pInfo).SetupConic(true, false, false, false);
+                case "vertex_equation": return new ConicOper(isEquation ? prob : "y=" + prob, pInfo).SetupConic(true, false, false, false);
                 case "axis_of_symmetry_equation":
-                case "function_axis_of_symmetry": return new ConicOper(prob, pInfo).SetupConic(false, false, false, true);
+                case "function_axis_of_symmetry": return new ConicOper(isEquation ? prob : "y=" + prob, pInfo).SetupConic(false, false, false, true);
                 case "conic_center": return new ConicOper(prob, pInfo).ConicComponents(centerOnly: true);
                 case "conic_vertices": return new ConicOper(prob, pInfo).ConicComponents(verticesOnly: true);
                 case "conic_foci":

@@ -131,7 +131,8 @@ namespace Solver
         /// Appends the steps of other, each framed by this holder's startPoly/endPoly unless
         /// IgnoreMergeStartEndPoly is set. With an explanation the steps are first collapsed into
         /// one step (as CreateMoreSteps). Result flags set on other are set here, and its non-empty
-        /// side data replace these. Returns false, changing nothing, when other has no steps.
+        /// side data replace these. Returns false, changing nothing, when other has no steps or its
+        /// steps only repeat the ones this holder ends with.
         /// </summary>
         public bool merge(StepHolder other, string expl = null)
         {
@@ -181,10 +182,14 @@ namespace Solver
         private bool mergeSteps(StepHolder other, List<ProbStep> steps, bool copyResults)
         {
             int offset = Count;
-            foreach (ProbStep p in steps)
+            List<ProbStep> framed = steps.Select(p => IgnoreMergeStartEndPoly ? p : p.StartEndPoly(startPoly, endPoly)).ToList();
+            // Steps that repeat the ones this holder ends with (math and explanation) are nothing
+            // new: a loop merging a "...Once" step ends when the same step comes again.
+            if (framed.Count <= Count && framed.Select((p, i) => p.Equals(this[offset - framed.Count + i]) && p.getExpl() == this[offset - framed.Count + i].getExpl()).All(same => same))
             {
-                Add(IgnoreMergeStartEndPoly ? p : p.StartEndPoly(startPoly, endPoly));
+                return false;
             }
+            AddRange(framed);
             if (steps == other)
             {
                 foreach (KeyValuePair<int, string> alt in other.altSteps)

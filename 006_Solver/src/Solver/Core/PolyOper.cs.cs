@@ -541,11 +541,11 @@ namespace Solver.Core {
                 string prob = (tempH.last != "" ? new EquationStr(tempH.last).RightSide.replaceFrontPlus() : _cPolyTxt.replaceFrontPlus());
                 string suffix = AlgStr.addNumberSuffix(i);
                 // Builds the label shown before each derivative. Rounds 2 and 3 add a prime,
-                // giving f''(x)= and f'''(x)=. Round 4 drops the primes and writes f^+(4)^(x)=.
+                // giving f''(x)= and f'''(x)=. From round 4 on the label is f^+(i)^(x)=.
                 if (i > 1 && i < 4) {
                     tempStart = tempStart.Split('(')[0] + "'(" + tempStart.Split('(')[1];
                 } else if (i > 3) {
-                    tempStart = tempStart.Split('(')[0].Replace("'", "") + "^+(" + i + ")^(" + tempStart.Split('(')[1];
+                    tempStart = "f^+(" + i + ")^(" + var + ")=";
                 }
                 tempH = new PolyOper(prob, _probInfo).derivative(var, ii, new ArrayList());
                 tempH.CreateMoreSteps(new Solver.Solver2.Explanations.Explanation("Find the " + suffix + " derivative."));

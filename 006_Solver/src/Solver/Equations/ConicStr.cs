@@ -81,8 +81,9 @@ namespace Solver.Equations
             double   coeffYX = coeffsY[1];
             double   coeffX = coeffsX[0];
             double   coeffY = coeffsY[0];
-            // The value at (1,1) minus every single-variable term leaves the mixed term.
-            double coeffE = eq.evaluate(1, 1) - coeffX2 - coeffY2 - coeffXY - coeffYX - coeffX - coeffY;
+            // The value at (1,1) minus every single-variable term leaves the mixed term; coeffX
+            // and coeffY are both the constant, f(0,0), which is taken away once.
+            double coeffE = eq.evaluate(1, 1) - coeffX2 - coeffY2 - coeffXY - coeffYX - coeffX;
 
             return new double[] { coeffX2, coeffE, coeffY2, coeffXY, coeffYX, coeffX };// x2, xy, y2, x, y, e
         }

@@ -2598,6 +2598,12 @@ namespace Solver.Equations
                             if (ProbInfo.subject.id == 29)
                             {
                                 StepHolder tmpStp2 = new PolyOper(negEq.LeftSide.str, ProbInfo).simplify(false);
+                                // Solver2 reads a bracketed sum such as "+(x+1)" as the sum itself
+                                // and gives no step for it; the brackets are removed here.
+                                if (tmpStp2.last == "")
+                                {
+                                    tmpStp2 = new PolyOper(negEq.LeftSide.str, ProbInfo).removeExtraParen();
+                                }
                                 stp.endPoly = negEq.Equal + negEq.RightSide.str;
                                 stp.merge(tmpStp2, "Simplify the left side of the equation.");
                                 stp.endPoly = "";

@@ -572,7 +572,16 @@ namespace Solver.Equations
                 }
                 CEqTxt = saved;
             }
-            r.merge(SolveByFactoring());
+            EquationStr unfactored = CEqTxt;
+            StepHolder factored = SolveByFactoring();
+            // If there are no factor solutions, the quadratic solver is tried (SolveByFactoring
+            // returns early when its factors are not set equal to 0).
+            if (!factored.problemComplete && unfactored.FindDegreeLagrange(Var, 10) == 2)
+            {
+                CEqTxt = unfactored;
+                factored = new QuadraticEquationOper(CEqTxt.str, ProbInfo, Var).QuadraticEquation(false, false, false, true, true);
+            }
+            r.merge(factored);
             return r;
         }
 

@@ -539,7 +539,8 @@ namespace Solver.Solver2.Parser
                 case "msqrt":
                     {
                         // We compare this to the exact same code for mroot, but no degree node is given here.
-                        var rootedNode = RemoveParens(MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[0]), out bool hasParens);
+                        // Several children with no mrow around them are one row, as MathML reads them.
+                        var rootedNode = RemoveParens(xmlNode.ChildNodes.Count > 1 ? MakeExpression(xmlNode.ChildNodes) : MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[0]), out bool hasParens);
                         return new global::Solver2.Operators.BinaryOperators.Radical(RationalNumber.Two, rootedNode, false);
                     }
 
