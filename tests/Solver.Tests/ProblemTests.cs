@@ -358,11 +358,15 @@ namespace Solver.Tests
         }
 
         [Fact]
-        public void TheLineThroughTwoPointsAddsItsIntercept()
+        public void TwoPointsGiveTheLineThroughThemAndTheAngleBetweenThem()
         {
             Problem problem;
             string points = "<mfenced open=\"(\" close=\")\"><mrow><mn>1</mn><mo>,</mo><mn>2</mn></mrow></mfenced><mo>,</mo><mfenced open=\"(\" close=\")\"><mrow><mn>4</mn><mo>,</mo><mn>6</mn></mrow></mfenced>";
             Assert.Equal("+y=+4/3*x+2/3", Solve(points, 184, "Find the Equation Using Two Points", out problem).last);
+            StepHolder pointSlope = Solve(points, 191, "Find the Equation Using Point-Slope Form", out problem);
+            Assert.Equal("+y=+4/3*x+2/3", pointSlope.last);
+            StepHolder angle = Solve(points, 643, "Find the Angle Between the Vectors", out problem);
+            Assert.Equal("θ=7.125016348902^o^", angle.last);
         }
 
         [Fact]

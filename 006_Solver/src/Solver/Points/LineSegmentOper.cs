@@ -509,7 +509,8 @@ namespace Solver.Points
 
             retStr.add("θ=" + tempstr, "Substitute the values into the equation for the angle between the vectors.");
             retStr.merge(new PolyOper(tempstr, _probInfo).simplify(false), "Simplify.");
-
+            // The angle is given in degrees, converted as ConvertToPolar converts its angle.
+            retStr.add("θ=" + Math.Round(Convert.ToDouble(new ExprStr(retStr.last).toDecimalStr()) * 180d / Math.PI, Solver.General.Variables.GRoundVar) + "^o^", "Convert the angle to degrees.");
 
             return retStr;
         }
