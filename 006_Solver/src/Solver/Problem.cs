@@ -187,8 +187,7 @@ namespace Solver
                     // The solver gives no steps for an equation already solved for the variable (its
                     // callers take the original then): the equation is its own answer.
                     StepHolder solved = new EquationOper(prob, pInfo, var, prob).Solve();
-                    if (solved.Count == 0 && eqStr.get_equationComplete(var)) solved.add(prob, "The equation is already solved for #" + var + "#.");
-                    return solved;
+                    return eqStr.get_equationComplete(var) ? AsItStands(solved, prob, "The equation is already solved for #" + var + "#.") : solved;
                 case "simplify":
                 case "simple_evaluate":
                     if (isEquation) return new EquationOper(prob, pInfo, var, prob).Simplify(false);
@@ -786,8 +785,8 @@ namespace Solver
         }
 
         /// <summary>
-        /// The simplifiers give no steps for an expression already in the form asked for (as the
-        /// first commit's QuadraticEquationOper notes); the answer is then the expression as it stands.
+        /// The simplifiers and the solver give no steps for a problem already in the form asked for (as
+        /// the first commit's QuadraticEquationOper notes); the answer is then the problem as it stands.
         /// </summary>
         private static StepHolder AsItStands(StepHolder steps, string prob, string explanation)
         {
