@@ -1146,6 +1146,10 @@ namespace Syvilin
             Collection<WordInfo> ProbBreakArray = new Collection<WordInfo>();
             string DefaultQueryAsEntered = "";
             string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
+            if (ProbBreakArray.Any(word => !word.isProblem))
+                // Words FixInput split out (a word problem, "add 3 and 5") stay text, as in the
+                // editor's MathML, around each piece of math read alone.
+                return "<div>" + string.Join(" ", ProbBreakArray.Select(word => word.isProblem ? SolverMathML(word.text, ProductInfo) : System.Security.SecurityElement.Escape(word.text))) + "</div>";
             try {
                 string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~");
                 return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";

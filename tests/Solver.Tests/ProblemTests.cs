@@ -56,6 +56,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AWordProblemOfATemplateIsSolvedAsItsTranslation()
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem("<div>add <math><mn>3</mn></math> and <math><mn>5</mn></math></div>", "Basic Math", 2, "Simplify", new CultureInfo("en"));
+            Assert.Equal("8", problem.Solve().last.Replace("+", ""));
+        }
+
+        [Fact]
         public void AQuadraticThatDoesNotFactorGoesOnToTheQuadraticFormula()
         {
             Problem problem;

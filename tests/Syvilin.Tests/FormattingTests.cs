@@ -42,6 +42,14 @@ namespace Syvilin.Tests
         }
 
         [Fact]
+        public void PopulateSubjectsOffersTheTopicsOfAWordProblemsTemplate()
+        {
+            Collection<WordInfo> words = new Collection<WordInfo>();
+            string[] topics = formatting.PopulateSubjects("what is 20 percent of 50", "Syvilin: Basic Math", "", "", Globals.getProduct("Basic Math"), ref words);
+            Assert.Equal(new[] { "Simplify", "2", "0" }, topics);
+        }
+
+        [Fact]
         public void FindGlossaryTermsMarksAGlossaryWord()
         {
             string marked = formatting.FindGlossaryTerms("Find the absolute value of the number.", true, false);

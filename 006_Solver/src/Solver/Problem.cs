@@ -115,7 +115,11 @@ namespace Solver
 
         private StepHolder SolveForTopic()
         {
-            string prob = MathMLtoExplanation(_mathML).ToSolverFormat().Trim();
+            Explanation explanation = MathMLtoExplanation(_mathML);
+            // A word problem of a stored template ("add 3 and 5") is solved as its translation
+            // ("3+5"), the problem ChapterMenu's word_prob branch offers the template's topics for.
+            WordProblemTemplate wpTemplate = explanation.CountWords() > 0 ? WordProblemTemplate.GetTemplate(explanation) : null;
+            string prob = (wpTemplate == null ? explanation.ToSolverFormat() : wpTemplate.Translate(explanation)).Trim();
             if (prob == "")
             {
                 throw new ArgumentException("empty problem");
