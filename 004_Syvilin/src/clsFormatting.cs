@@ -1147,7 +1147,7 @@ namespace Syvilin
             string DefaultQueryAsEntered = "";
             string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
             try {
-                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~");
+                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX");
                 return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";
             } catch (Exception ex) {
                 return "";

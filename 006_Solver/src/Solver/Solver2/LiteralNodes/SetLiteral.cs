@@ -74,7 +74,9 @@ namespace Solver.Solver2.LiteralNodes
         {
             var sb = new StringBuilder();
             string tabBeforeBegin = new string(' ', depth);
-            sb.Append(tabBeforeBegin + "<mfenced open=\"{\" close=\"}\" separators=\"\">\n");
+            // The braces are written as the editor writes them, which MathMLParser reads back as a
+            // set (it takes an mfenced's braces for round ones).
+            sb.Append(tabBeforeBegin + "<mrow>\n" + tabBeforeBegin + "<mo>{</mo>\n");
             // Writes every child but the last with a comma after it; an empty set would throw on
             // the last child.
             for (int i = 0; i < ChildNodes.Count - 1; i++)
@@ -83,7 +85,7 @@ namespace Solver.Solver2.LiteralNodes
                 sb.Append(tabBeforeBegin + "<mo>,</mo>\n");
             }
             sb.Append(ChildNodes[ChildNodes.Count - 1].ToMathML(ci, depth + 1));
-            sb.Append(tabBeforeBegin + "</mfenced>\n");
+            sb.Append(tabBeforeBegin + "<mo>}</mo>\n" + tabBeforeBegin + "</mrow>\n");
             return sb.ToString();
         }
 
