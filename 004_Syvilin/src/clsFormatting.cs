@@ -1148,6 +1148,17 @@ namespace Syvilin
             string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
             try {
                 string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX");
+                // A triangle <G>tri,...<g> (angles A, C, B and sides AC, CB, AB, as TriangleStr reads them)
+                // is no math: the editor writes the class "tri" before the table of its angles and sides,
+                // which MathMLParser reads into a ShapeLiteral.
+                if (text.StartsWith("<G>tri,")) {
+                    string[] values = text.Substring(7, text.Length - 10).Split(',');
+                    string[] names = {"A", "C", "B", "AC", "BC", "AB"};
+                    string rows = "";
+                    for (int i = 0; i < names.Length; i++)
+                        rows += "<mtr><mtd><mi>" + names[i] + "</mi><mo>=</mo></mtd><mtd>" + Solver2.Parser.SolverParser.MakeNode(values[i]).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</mtd></mtr>";
+                    return "<div><span class=\"tri\"></span><math><mtable>" + rows + "</mtable></math></div>";
+                }
                 return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";
             } catch (Exception ex) {
                 return "";

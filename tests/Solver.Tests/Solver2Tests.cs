@@ -132,6 +132,9 @@ namespace Solver.Tests
             // Products are written with the named entity &InvisibleTimes;, which XML does not declare.
             string mathML = SolverParser.MakeNode("+2x+3=+7").ToMathML(CultureInfo.InvariantCulture);
             Assert.Equal("+2x+3=+7", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
+            // A set writes its braces as the editor does, so it reads back as a set, not as a point.
+            mathML = SolverParser.MakeNode("<Z>SET,1,2,3<z>").ToMathML(CultureInfo.InvariantCulture);
+            Assert.Equal("+<Z>SET,+1,+2,+3<z>", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
         }
 
         [Fact]

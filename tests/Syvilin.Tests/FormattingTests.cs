@@ -42,6 +42,15 @@ namespace Syvilin.Tests
         }
 
         [Fact]
+        public void PopulateSubjectsListsTheTopicsOfATypedMatrixAndTriangle()
+        {
+            // M[..] and T[..] (angles A, C, B, sides AC, CB, AB, names) reach the Solver as the editor's matrix and triangle.
+            Collection<WordInfo> words = new Collection<WordInfo>();
+            Assert.Contains("256", formatting.PopulateSubjects("M[1,2:3,4]", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words));
+            Assert.Contains("394", formatting.PopulateSubjects("T[37,90,53,3,4,5,A,C,B]", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
+        }
+
+        [Fact]
         public void FindGlossaryTermsMarksAGlossaryWord()
         {
             string marked = formatting.FindGlossaryTerms("Find the absolute value of the number.", true, false);
