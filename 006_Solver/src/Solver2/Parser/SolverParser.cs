@@ -124,8 +124,8 @@ namespace Solver2.Parser
                 default:
                     // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>,
                     // crossed-out <X>...<x> and colored <C><I>color<i>...<c> parts, functions <O>f,x<o>,
-                    // overbars <U>over,x<u>, scientific notation <V>sci,a,n<v> and matrices MATRIX...ENDMATRIX.
-                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" }, new[] { "<O>", "<o>" }, new[] { "<U>", "<u>" }, new[] { "<V>", "<v>" }, new[] { "MATRIX", "ENDMATRIX" } })
+                    // overbars <U>over,x<u>, scientific notation <V>sci,a,n<v>, matrices MATRIX...ENDMATRIX and limits LIMIT...ENDLIMIT.
+                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" }, new[] { "<O>", "<o>" }, new[] { "<U>", "<u>" }, new[] { "<V>", "<v>" }, new[] { "MATRIX", "ENDMATRIX" }, new[] { "LIMIT", "ENDLIMIT" } })
                     {
                         if (string.CompareOrdinal(s, i, tags[0], 0, tags[0].Length) == 0)
                         {
@@ -444,6 +444,23 @@ namespace Solver2.Parser
                             // The <n> of a double matrix (n columns left of its bar) is not shown.
                             var cells = System.Text.RegularExpressions.Regex.Replace(t.Substring(i + (det ? 8 : 6), end - i - (det ? 17 : 15)), @"^<\d+>", "");
                             sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.MatrixLiteral(MakeNode(cells), det)));
+                        }
+                        else if (string.CompareOrdinal(t, i, "LIMIT", 0, 5) == 0)
+                        {
+                            // LIMITx:a,fENDLIMIT is the limit of f as x approaches a (LimitStr); "^+^" or "^{+}^"
+                            // after a takes it from the right, "^-^" or "^{-}^" from the left. The editor's lim
+                            // leaves f empty, which FixLimitParen writes "()" before a '*'; LimitStr moves the
+                            // factors that followed in after it ("+()*2x"), so the empty group and its '*' go.
+                            var body = t.Substring(i + 5, end - i - 13);
+                            int colon = body.IndexOf(':'), comma = FindTopLevel(body, ',');
+                            var approach = body.Substring(colon + 1, comma - colon - 1);
+                            var side = System.Text.RegularExpressions.Regex.Match(approach, @"\^\{?([+-])\}?\^$");
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.Operators.UnaryOperators.Limit(
+                                MakeNode(body.Substring(comma + 1).Replace("()*", "")), new Variable(body.Substring(0, colon).Trim().TrimStart('+')),
+                                MakeNode(approach.Substring(0, approach.Length - side.Length)),
+                                !side.Success ? Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.TwoSided
+                                : side.Groups[1].Value == "+" ? Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.RightSided
+                                : Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.LeftSided)));
                         }
                         else if (string.CompareOrdinal(t, i, "<U>over,", 0, 8) == 0)
                         {
