@@ -1148,6 +1148,8 @@ namespace Syvilin
             string tags = FixInput(getStr, true, false, ref DefaultQueryAsEntered, ProductInfo.isGraphing, false, ProductInfo, ref ProbBreakArray);
             try {
                 string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~");
+                // A limit's tags are the Solver's LIMIT and ENDLIMIT, as AlgStr writes them back.
+                text = text.Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT");
                 return "<math>" + Solver2.Parser.SolverParser.MakeNode(text).ToMathML(System.Globalization.CultureInfo.InvariantCulture) + "</math>";
             } catch (Exception ex) {
                 return "";

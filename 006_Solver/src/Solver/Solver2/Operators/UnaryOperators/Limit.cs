@@ -180,11 +180,14 @@ namespace Solver.Solver2.Operators.UnaryOperators
             sb.Append(indentationString + "<mrow>\n");
             sb.Append(indentationString1 + "<munder>\n");
             sb.Append(indentationString2 + "<mo>lim</mo>\n");
+            // The under part is the editor's: a row holding the row "x → (a)", as MathMLParser reads it.
+            sb.Append(indentationString2 + "<mrow>\n");
             sb.Append(indentationString3 + "<mrow>\n");
             sb.Append(FromLimit.ToMathML(ci, 4));
             sb.Append(indentationString4 + "<mo>&#x2192;</mo>\n");
-            sb.Append(ToLimit.ToMathML(ci, 4));
+            sb.Append(indentationString4 + "<mrow>\n" + ToLimit.ToMathML(ci, 4) + indentationString4 + "</mrow>\n");
             sb.Append(indentationString3 + "</mrow>\n");
+            sb.Append(indentationString2 + "</mrow>\n");
             sb.Append(indentationString1 + "</munder>\n");
             // U+2061 is the MathML function-application operator that joins lim to its argument.
             sb.Append(indentationString1 + "<mo>&#8289;</mo>\n");
