@@ -101,6 +101,18 @@ namespace Solver.Tests
             Assert.Equal("f^(5)^(x)=0", Solve(cubic, 375, "Find the 5th Derivative", out problem).last.Replace("+", ""));
         }
 
+        [Theory]
+        // SolverParser reads the limit text the limit topics hand it; the editor's lim before 2x
+        // leaves an empty body "()" that LimitStr puts before "*2x".
+        [InlineData("<mn>2</mn></mrow></mrow></mrow></munder><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>1</mn>", 273, "Evaluate", "5")]
+        [InlineData("<mn>3</mn></mrow></mrow></mrow></munder><mn>2</mn><mi>x</mi>", 1166, "Evaluate from the Left", "6")]
+        public void ALimitIsEvaluated(string approachAndFunction, int topicId, string topicText, string answer)
+        {
+            Problem problem;
+            string limit = "<munder><mo>lim</mo><mrow><mrow><mi>x</mi><mo>→</mo><mrow>" + approachAndFunction;
+            Assert.Equal(answer, Solve(limit, topicId, topicText, out problem).last.Replace("+", ""));
+        }
+
         [Fact]
         public void SimplifyDerivativeAndASystemEndInTheirAnswers()
         {

@@ -132,6 +132,9 @@ namespace Solver.Tests
             // Products are written with the named entity &InvisibleTimes;, which XML does not declare.
             string mathML = SolverParser.MakeNode("+2x+3=+7").ToMathML(CultureInfo.InvariantCulture);
             Assert.Equal("+2x+3=+7", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
+            // A limit's under part is written as the editor writes it.
+            mathML = SolverParser.MakeNode("LIMITx:2,+x^2^+1ENDLIMIT").ToMathML(CultureInfo.InvariantCulture);
+            Assert.Equal("+LIMITx:2,x^+2^+1ENDLIMIT", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
         }
 
         [Fact]

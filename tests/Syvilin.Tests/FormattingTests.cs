@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using Solver;
 using Syvilin;
 using Xunit;
@@ -39,6 +40,14 @@ namespace Syvilin.Tests
             Assert.True(topics.Length >= 3);
             Assert.NotEqual("", topics[0]);
             Assert.True(int.Parse(topics[1]) > 0);
+        }
+
+        [Fact]
+        public void PopulateSubjectsListsTheTopicsOfATypedLimit()
+        {
+            Collection<WordInfo> words = new Collection<WordInfo>();
+            string[] topics = formatting.PopulateSubjects("lim[x:2,x^2+1]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words);
+            Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
         }
 
         [Fact]
