@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using Solver;
 using Syvilin;
 using Xunit;
@@ -50,12 +51,14 @@ namespace Syvilin.Tests
         }
 
         [Fact]
-        public void PopulateSubjectsListsTheTopicsOfATypedMatrixAndTriangle()
+        public void PopulateSubjectsListsTheTopicsOfATypedMatrixTriangleAndLimit()
         {
-            // M[..] and T[..] (angles A, C, B, sides AC, CB, AB, names) reach the Solver as the editor's matrix and triangle.
+            // M[..], T[..] (angles A, C, B, sides AC, CB, AB, names) and lim[..] reach the Solver as the editor's matrix, triangle and limit.
             Collection<WordInfo> words = new Collection<WordInfo>();
             Assert.Contains("256", formatting.PopulateSubjects("M[1,2:3,4]", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words));
             Assert.Contains("394", formatting.PopulateSubjects("T[37,90,53,3,4,5,A,C,B]", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
+            string[] topics = formatting.PopulateSubjects("lim[x:2,x^2+1]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words);
+            Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
         }
 
         [Fact]
