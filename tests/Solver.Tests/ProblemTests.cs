@@ -91,6 +91,10 @@ namespace Solver.Tests
             Assert.Equal("(5/2,-1/4)", Solve(polynomial, 156, "Find the Vertex", out problem).last.Replace("+", ""));
             // The range reads the parabola's direction from the steps of its vertex.
             Assert.StartsWith("[-1/4,INFINITY)", Solve(polynomial, 55, "Find the Range", out problem).last.Replace("+", ""));
+            // A function is the parabola y=its right side, in the steps as in the conic's test.
+            string function = "<mi>f</mi><mo>(</mo><mi>x</mi><mo>)</mo><mo>=</mo><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>1</mn>";
+            Assert.Equal("(0,1)", Solve(function, 156, "Find the Vertex", out problem).last.Replace("+", ""));
+            Assert.EndsWith("Two Complex Roots<n>", Solve(function, 1094, "Determine the Nature of the Roots Using the Discriminant", out problem).last);
         }
 
         [Fact]
@@ -174,6 +178,9 @@ namespace Solver.Tests
 
             Assert.Equal("x=`/6\\2`n,5`/6\\2`n", sin.Solve().last);
             Assert.Equal("x=`/2\\`n", cos.Solve().last);
+            // The period of sin(3x) is a third of sin's.
+            var triple = new Problem("<div><math><mn>2</mn><mi>sin</mi><mo>(</mo><mn>3</mn><mi>x</mi><mo>)</mo><mo>=</mo><mn>0</mn></math></div>", "Trigonometry", 1, "Solve for x", new CultureInfo("en"));
+            Assert.Equal("x=0\\(`/3)n", triple.Solve().last);
         }
 
         [Fact]
@@ -188,6 +195,8 @@ namespace Solver.Tests
             Assert.Equal("x=5", Solve("<mi>log</mi><mo>(</mo><mi>x</mi><mo>)</mo><mo>+</mo><mi>log</mi><mo>(</mo><mi>x</mi><mo>-</mo><mn>3</mn>" + eq + "1</mn>", 1, "Solve for x", out problem).last);
             // Checking x=100 in 2=log(x) simplifies log(100) through the prime factors of 100.
             Assert.Equal("x=100", Solve("<mn>2</mn><mo>=</mo><mi>log</mi><mo>(</mo><mi>x</mi><mo>)</mo>", 1, "Solve for x", out problem).last.Replace("+", ""));
+            // A power of e takes the natural logarithm.
+            Assert.Equal("x=@log「e」(5)&", Solve("<msup><mi>e</mi><mi>x</mi></msup><mo>=</mo><mn>5</mn>", 1, "Solve for x", out problem).last.Replace("+", ""));
         }
 
         [Fact]
@@ -302,6 +311,8 @@ namespace Solver.Tests
             Problem problem;
             string system = "<mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>x</mi><mo>-</mo><mi>y</mi><mo>=</mo><mn>1</mn>";
             Assert.Matches("^x=3.*y=2", Solve(system, 633, "Solve Using an Inverse Matrix", out problem).last);
+            string matrix = "<mrow><mo>[</mo><mtable><mtr><mtd><mn>1</mn></mtd><mtd><mn>2</mn></mtd></mtr><mtr><mtd><mn>3</mn></mtd><mtd><mn>4</mn></mtd></mtr></mtable><mo>]</mo></mrow>";
+            Assert.Equal("MATRIX-2,1:3/2,-1/2ENDMATRIX", Solve(matrix, 254, "Find the Inverse", out problem).last);
         }
 
         [Fact]
@@ -310,6 +321,8 @@ namespace Solver.Tests
             Problem problem;
             string list = "<mn>2</mn><mo>,</mo><mn>4</mn><mo>,</mo><mn>6</mn><mo>,</mo><mn>8</mn>";
             Assert.Equal("S「5」=30", Solve(list, 279, "Find the Sum of the First 5 Terms", out problem).last);
+            string geometric = "<mn>2</mn><mo>,</mo><mn>4</mn><mo>,</mo><mn>8</mn><mo>,</mo><mn>16</mn>";
+            Assert.Equal("S「4」=30", Solve(geometric, 1050, "Find the Sum of the Series", out problem).last);
             string fractions = "<mfrac><mn>1</mn><mn>4</mn></mfrac><mo>,</mo><mfrac><mn>1</mn><mn>6</mn></mfrac>";
             Assert.Equal("+12", Solve(fractions, 97, "Find the LCD", out problem).last);
         }

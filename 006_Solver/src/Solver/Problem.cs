@@ -276,7 +276,8 @@ namespace Solver
                 // Equations
                 case "quadratic_eq": return new QuadraticEquationOper(prob, pInfo, var, prob).QuadraticEquation(true);
                 case "solve_by_completing_the_square": return new QuadraticEquationOper(prob, pInfo, var, prob).SolveByCompleteTheSquare();
-                case "nature_of_roots": return new QuadraticEquationOper(prob, pInfo, var, prob).NatureOfRoots();
+                // A function's roots are those of its right side, as disQuadratic takes them.
+                case "nature_of_roots": return new QuadraticEquationOper(isFunction ? new FunctionStr(prob).RightSide.str : prob, pInfo, var, prob).NatureOfRoots();
                 case "solve_by_factoring": return new EquationOper(prob, pInfo, var, prob).SolveByFactoring();
                 // The derivative the topic text names ("Find dy/dx"), else dy/dx, as the text may be "Find @IMPLICIT".
                 case "implicit": return new EquationOper(prob, pInfo, var, prob).ImplicitDiff(Regex.Match(_topicText + " dy/dx", @"d\w/d\w").Value);
@@ -606,6 +607,9 @@ namespace Solver
                 case "sum_first_nth": return new SequenceOper(prob, pInfo).FindTheSumN(NthFromTopic());
                 case "sum_infinite_series": return new SequenceOper(prob, pInfo).FindSumInfiniteSeries();
                 case "sum_series":
+                    // 1050 takes a list of terms (numSequence), which is summed as a sequence of that many terms.
+                    if (isList) return new SequenceOper(prob, pInfo).FindTheSumN(prob.Split(',').Length);
+                    return new SeriesOper(prob, pInfo).Evaluate(false);
                 case "evaluate_series": return new SeriesOper(prob, pInfo).Evaluate(false);
                 case "evaluate_series_formula": return new SeriesOper(prob, pInfo).Evaluate(true);
                 case "series_converge": return new SeriesOper(prob, pInfo).CheckDivergent();
@@ -716,7 +720,8 @@ namespace Solver
                 case "determinant": return new MatrixOper(prob, pInfo).determinant();
                 case "matrix_echelon": return new MatrixOper(prob, pInfo).reducedRowEchelon(false, false);
                 case "matrix_nullspace": return new MatrixOper(prob, pInfo).nullspace();
-                case "matrix_inverse":
+                // MatrixOper.inverse writes the double matrix [A|I] that DoubleMatrixOper reduces.
+                case "matrix_inverse": return new MatrixOper(prob, pInfo).inverse();
                 case "matrix_oper_inverse": return new DoubleMatrixOper(prob).findInverse();
                 case "solve_matrixEq_plus_setOfMatrices_for_each_var_but_one": return new EquationMatrixSysOper(prob, pInfo).Solve();
                 case "trans_kernel": return new LinearTransformation(prob).kernel();

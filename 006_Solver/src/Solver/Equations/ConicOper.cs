@@ -35,7 +35,10 @@ namespace Solver.Equations
             // Function notation is rewritten as y=..., so that the conic tests always see an
             // equation in x and y.
             if (_cConicTxt.isFunction())
+            {
                 _cConicTxt = new ConicStr("y=" + new FunctionStr(_cConicTxt.str).RightSide.str);
+                CEqTxt = new EquationStr(_cConicTxt.str);
+            }
         }
         public StepHolder ConicComponents
             (

@@ -1176,7 +1176,7 @@ namespace Solver.Equations
             else
             {
                 var u = new ExprStr(CEqTxt.LeftSide.getExpr(0).str);
-                if(u.numerator.valuWithVars.hasExp())
+                if(u.numerator.valu.hasExp())
                 {
                     var t = u.numerator.valu;
                     leftTermStr = t.numOnly();

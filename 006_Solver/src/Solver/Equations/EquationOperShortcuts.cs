@@ -96,13 +96,13 @@ namespace Solver.Equations
             if (!left.IsCompound)
             {
                 ExprStr u = new ExprStr(left.str);
-                if (u.numerator.valuWithVars.hasExp())
+                if (u.numerator.valu.hasExp())
                 {
                     return u.numerator.valu.numOnly();
                 }
                 if (u.numerator.constant.hasExp)
                 {
-                    return u.numerator.constant.str;
+                    return u.numerator.constant.getVar(0);
                 }
             }
             return "e";
@@ -170,7 +170,9 @@ namespace Solver.Equations
 
             // u's coefficient of Var divides the period: the solutions of bx+c=base.
             CompoundExprStr b = trig.inside.getExprAll().First(e => e.hasVariable(Var)).getExprExceptVar(Var);
-            string varPeriod = new PolyOper("(" + period + ")/(" + (b.isNegative ? b.changeSign().str : b.str) + ")", ProbInfo).simplify(false).lastOrOriginal(period).TrimStart('+');
+            string bAbs = (b.isNegative ? b.changeSign().str : b.str).TrimStart('+');
+            // A quotient the simplify has nothing to do to (`/3) is its own simplest form.
+            string varPeriod = new PolyOper("(" + period + ")/(" + bAbs + ")", ProbInfo).simplify(false).lastOrOriginal(period + "/" + bAbs).TrimStart('+');
             string periodN = (varPeriod.Contains("/") ? "(" + varPeriod + ")" : varPeriod) + "n";
             string answer = "";
             foreach (double a in angles)
