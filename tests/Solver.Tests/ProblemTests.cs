@@ -259,6 +259,45 @@ namespace Solver.Tests
             Assert.Equal("Always Increasing", Solve("<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", 1116, "Find Where Increasing/Decreasing", out problem).last);
         }
 
+        private const string Rational = "<mfrac><mrow><mi>x</mi><mo>-</mo><mn>1</mn></mrow><mrow><mi>x</mi><mo>+</mo><mn>2</mn></mrow></mfrac>";
+
+        [Fact]
+        public void ALineIsSurjectiveAsItsRangeIsAllRealNumbers()
+        {
+            Problem problem;
+            Assert.Equal("Surjective (Onto)", Solve("<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", 647, "Determine if Surjective (Onto)", out problem).last);
+        }
+
+        [Fact]
+        public void ARationalExpressionSplitForItsDegreeIsNotCombinedAgain()
+        {
+            // Setting it equal to zero simplifies with DivideIt, which splits (x-1)/(x+2).
+            Problem problem;
+            Assert.Equal("Not Linear", Solve(Rational, 1085, "Determine if Linear", out problem).last);
+        }
+
+        [Fact]
+        public void AValueWhereTheFunctionIsUndefinedIsNoCriticalPoint()
+        {
+            Problem problem;
+            Assert.Equal("No critical points found", Solve(Rational, 607, "Find the Critical Points", out problem).last);
+        }
+
+        [Fact]
+        public void TheRootOfARationalFunctionClearsItsDenominator()
+        {
+            Problem problem;
+            Assert.Equal("x=1", Solve(Rational, 30, "Find the Roots (Zeros)", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void TheInverseOfARationalFunctionDividesOutTheFactorOfX()
+        {
+            // x-xy=1+2y factors to x(1-y)=1+2y, which is divided by 1-y.
+            Problem problem;
+            Assert.Equal("f^-1^(x)=+(+1+2x)/(+1-1x)", Solve(Rational, 1126, "Find the Inverse", out problem).last);
+        }
+
         [Fact]
         public void TheGraphOfACubicTakesItsPointsAroundTheInflectionPointInX()
         {

@@ -232,6 +232,8 @@ namespace Solver
                 range = range.Trim(',').Replace(" ,", " or ");
 
                 sH.add(range, "The range is the set of all valid #y# values. Use the graph to find the range."); 
+                // The inverse's domain step sets allRealNumbers; surjective_onTo and the graph read it here.
+                sH.allRealNumbers = inverseRange.allRealNumbers;
                 // The flag is set here even though only a single step was added; the closing
                 // summary depends on it.
                 rangeExplanationNotAdded = true;

@@ -1215,6 +1215,12 @@ namespace Solver.Equations
                         r.merge(SolveByTakingAbs());
 
                     }
+                    // A compound term N/D with the variable in D, such as (x-1)/(x+2), is cleared
+                    // of its denominator as a simple one is above.
+                    else if (CEqTxt.LeftSide.getExpr(0).denominator.hasVariable(Var))
+                    {
+                        r.merge(SolveVarInDenom());
+                    }
 
 
 

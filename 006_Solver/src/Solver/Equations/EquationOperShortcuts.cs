@@ -82,6 +82,13 @@ namespace Solver.Equations
                         r.problemComplete = true;
                     }
                 }
+                else if (left.IsCompound && left.numerator.frontTerm.hasVariable(Var) && !left.getExprExceptVar(Var).hasVariable(Var))
+                {
+                    // Var times compound factors free of it, x(1-y)=1+2y as FactoringMultiVar leaves it:
+                    // SolveFor divides only a simple term's coefficient out, and would expand this one.
+                    r.merge(DivideEachTerm(left.getExprExceptVar(Var)));
+                    r.problemComplete = CEqTxt.get_equationComplete(Var);
+                }
             }
             return r;
         }

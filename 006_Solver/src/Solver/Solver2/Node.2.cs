@@ -262,9 +262,13 @@ namespace Solver2
                 }
             }
 
-            // An undefined status adds its explanation after all the steps.
+            // An undefined status adds its explanation after all the steps and sets the holder's
+            // undefined flag, which the callers read (FunctionOper.Evaluate, FindCriticalPoints).
             if (Status == StatusEnum.Undefined)
+            {
                 result.add("Undefined", UndefinedExplanation.ToSolverFormat());
+                result.undefined = true;
+            }
 
             return result;
         }

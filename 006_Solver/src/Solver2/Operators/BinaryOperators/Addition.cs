@@ -403,7 +403,10 @@ namespace Solver2.Operators.BinaryOperators
 
             var leftFraction = LeftChild as Fraction;
             var rightFraction = RightChild as Fraction;
-            if (leftFraction != null && rightFraction != null && leftFraction.Denominator.ValueEquals(rightFraction.Denominator))
+            // DivideIt splits a fraction over the terms of its numerator (Fraction.DistributeDenominator):
+            // fractions of the variable are then not put back over their common denominator.
+            bool combineFractions = so == null || !so.DivideIt || !Any<Variable>();
+            if (combineFractions && leftFraction != null && rightFraction != null && leftFraction.Denominator.ValueEquals(rightFraction.Denominator))
             {
                 var numerator = new Addition(leftFraction.Numerator, rightFraction.Numerator);
                 return new Fraction(numerator, leftFraction.Denominator, false, false, this, new Explanation("Combine the numerators over the common denominator.")) { Difficulty = DifficultyMap.CombineFractions };
@@ -412,7 +415,7 @@ namespace Solver2.Operators.BinaryOperators
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
             // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
             if ((LeftChild.IsTypeIgnoreNegative<Fraction>() || RightChild.IsTypeIgnoreNegative<Fraction>()) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
-                || leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
+                || combineFractions && leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
                 if (!combined.Error)
