@@ -403,19 +403,17 @@ namespace Solver2.Operators.BinaryOperators
 
             var leftFraction = LeftChild as Fraction;
             var rightFraction = RightChild as Fraction;
-            // DivideIt splits a fraction over the terms of its numerator (Fraction.DistributeDenominator):
-            // fractions of the variable are then not put back over their common denominator.
-            bool combineFractions = so == null || !so.DivideIt || !Any<Variable>();
-            if (combineFractions && leftFraction != null && rightFraction != null && leftFraction.Denominator.ValueEquals(rightFraction.Denominator))
+            if (leftFraction != null && rightFraction != null && leftFraction.Denominator.ValueEquals(rightFraction.Denominator))
             {
                 var numerator = new Addition(leftFraction.Numerator, rightFraction.Numerator);
                 return new Fraction(numerator, leftFraction.Denominator, false, false, this, new Explanation("Combine the numerators over the common denominator.")) { Difficulty = DifficultyMap.CombineFractions };
             }
 
             // Numbers and numeric fractions are added over a common denominator: 2+3/4 = (2*4+3)/4;
-            // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)).
+            // so are two rational expressions: 1/x+2/(x+1) = (1(x+1)+2x)/(x(x+1)), but not those
+            // DivideIt split apart (Fraction.DistributeDenominator: (x-1)/(x+2) = x/(x+2)-1/(x+2)).
             if ((LeftChild.IsTypeIgnoreNegative<Fraction>() || RightChild.IsTypeIgnoreNegative<Fraction>()) && !LeftChild.Any<Variable>() && !RightChild.Any<Variable>()
-                || combineFractions && leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
+                || (so == null || !so.DivideIt) && leftFraction != null && RightChild.AsTypeIgnoreNegative<Fraction>() is Fraction subtracted && (leftFraction.Denominator.Any<Variable>() || subtracted.Denominator.Any<Variable>()))
             {
                 var combined = CombineFractions();
                 if (!combined.Error)
