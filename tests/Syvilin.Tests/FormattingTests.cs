@@ -59,6 +59,8 @@ namespace Syvilin.Tests
             Assert.Contains("394", formatting.PopulateSubjects("T[37,90,53,3,4,5,A,C,B]", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
             string[] topics = formatting.PopulateSubjects("lim[x:2,x^2+1]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words);
             Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
+            // P[..] (value,condition:value,condition) reaches it as the editor's piecewise "{ table".
+            Assert.Contains("1161", formatting.PopulateSubjects("f(x)=P[x^2,x<0:x+1,x>=0]", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words));
         }
 
         [Fact]

@@ -124,8 +124,9 @@ namespace Solver2.Parser
                 default:
                     // Tagged parts: MIXED...ENDMIXED, symbols and sets <Z>...<z>, integrals <A>...<a>,
                     // crossed-out <X>...<x> and colored <C><I>color<i>...<c> parts, functions <O>f,x<o>,
-                    // overbars <U>over,x<u>, scientific notation <V>sci,a,n<v>, matrices MATRIX...ENDMATRIX and limits LIMIT...ENDLIMIT.
-                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" }, new[] { "<O>", "<o>" }, new[] { "<U>", "<u>" }, new[] { "<V>", "<v>" }, new[] { "MATRIX", "ENDMATRIX" }, new[] { "LIMIT", "ENDLIMIT" } })
+                    // overbars <U>over,x<u>, scientific notation <V>sci,a,n<v>, matrices MATRIX...ENDMATRIX, limits LIMIT...ENDLIMIT
+                    // and piecewise functions <W>...<w>.
+                    foreach (var tags in new[] { new[] { "MIXED", "ENDMIXED" }, new[] { "<Z>", "<z>" }, new[] { "<A>", "<a>" }, new[] { "<X>", "<x>" }, new[] { "<C>", "<c>" }, new[] { "<O>", "<o>" }, new[] { "<U>", "<u>" }, new[] { "<V>", "<v>" }, new[] { "MATRIX", "ENDMATRIX" }, new[] { "LIMIT", "ENDLIMIT" }, new[] { "<W>", "<w>" } })
                     {
                         if (string.CompareOrdinal(s, i, tags[0], 0, tags[0].Length) == 0)
                         {
@@ -461,6 +462,11 @@ namespace Solver2.Parser
                                 !side.Success ? Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.TwoSided
                                 : side.Groups[1].Value == "+" ? Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.RightSided
                                 : Solver.Solver2.Operators.UnaryOperators.Limit.Sidedness.LeftSided)));
+                        }
+                        else if (string.CompareOrdinal(t, i, "<W>", 0, 3) == 0)
+                        {
+                            // <W>value,condition:value,condition<w>: "," between value and condition, ":" between pieces.
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.PiecewiseLiteral(MakeNode(t.Substring(i + 3, end - i - 6)))));
                         }
                         else if (string.CompareOrdinal(t, i, "<U>over,", 0, 8) == 0)
                         {
