@@ -138,6 +138,9 @@ namespace Solver.Tests
             // A limit's under part is written as the editor writes it.
             mathML = SolverParser.MakeNode("LIMITx:2,+x^2^+1ENDLIMIT").ToMathML(CultureInfo.InvariantCulture);
             Assert.Equal("+LIMITx:2,x^+2^+1ENDLIMIT", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
+            // A definite integral's bounds are written in an msubsup around the integral sign.
+            mathML = SolverParser.MakeNode("<A>integral,0,1,x<E>2<e>,x<a>").ToMathML(CultureInfo.InvariantCulture);
+            Assert.Equal("+<A>integral,+0,+1,+x^+2^,+x<a>", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
         }
 
         [Fact]

@@ -576,6 +576,11 @@ namespace Solver.Solver2.Parser
                         var mainNode = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[0]);
                         var subscriptNode = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[1]);
                         var superscriptNode = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[2]);
+                        // Solver2 writes a definite integral's bounds as ∫ with a subscript and superscript.
+                        if (new OperatorLiteral(OperatorType.Integral).Equals(mainNode))
+                        {
+                            return new Integration(new EmptyLiteral(), new Variable(""), true, subscriptNode, superscriptNode);
+                        }
                         // The subscript is applied first so x_i^2 becomes (x_i)², not x_(i²).
                         return MakeSuperscript(MakeSubscript(mainNode, subscriptNode), superscriptNode);
                     }
