@@ -375,6 +375,20 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ASetOfVectorsIsWrittenAsTheMatrixOfItsColumnsAndSolvedForEachOfItsRows()
+        {
+            Problem problem;
+            string column = "<mrow><mo>[</mo><mtable><mtr><mtd><mn>{0}</mn></mtd></mtr><mtr><mtd><mn>{1}</mn></mtd></mtr></mtable><mo>]</mo></mrow>";
+            string set = "<mo>{</mo>" + string.Format(column, 1, 2) + "<mo>,</mo>" + string.Format(column, 2, 4) + "<mo>}</mo>";
+            Assert.Equal("<Z>SET,MATRIX-2:1ENDMATRIX<z>", Solve(set, 238, "Find the Null Space", out problem).last);
+            Assert.Equal("Linearly Dependent", Solve(set, 237, "Determine if Linearly Dependent", out problem).last);
+            string independent = "<mo>{</mo>" + string.Format(column, 1, 0) + "<mo>,</mo>" + string.Format(column, 0, 1) + "<mo>}</mo>";
+            Assert.Equal("Linearly Independent", Solve(independent, 237, "Determine if Linearly Dependent", out problem).last);
+            // The span of the dependent vectors has one vector in its basis.
+            Assert.Equal("dim(+S)=+1", Solve("<mo>&lt;</mo>" + set + "<mo>&gt;</mo>", 241, "Find the Dimension", out problem).last);
+        }
+
+        [Fact]
         public void TheSumOfTheFirstTermsAndTheLcdOfAListEndInTheirNumbers()
         {
             Problem problem;

@@ -135,6 +135,9 @@ namespace Solver.Tests
             // A set writes its braces as the editor does, so it reads back as a set, not as a point.
             mathML = SolverParser.MakeNode("<Z>SET,1,2,3<z>").ToMathML(CultureInfo.InvariantCulture);
             Assert.Equal("+<Z>SET,+1,+2,+3<z>", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
+            // A span <Z>ISET,..<z> writes its angle brackets and braces as operators, read back as a span.
+            mathML = SolverParser.MakeNode("<Z>ISET,MATRIX1:2ENDMATRIX,MATRIX2:4ENDMATRIX<z>").ToMathML(CultureInfo.InvariantCulture);
+            Assert.Equal("+<Z>ISET,+MATRIX+1:+2ENDMATRIX,+MATRIX+2:+4ENDMATRIX<z>", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());
             // A limit's under part is written as the editor writes it.
             mathML = SolverParser.MakeNode("LIMITx:2,+x^2^+1ENDLIMIT").ToMathML(CultureInfo.InvariantCulture);
             Assert.Equal("+LIMITx:2,x^+2^+1ENDLIMIT", Problem.MathMLtoExplanation("<div><math>" + mathML + "</math></div>").ToSolverFormat());

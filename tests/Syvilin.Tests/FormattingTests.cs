@@ -57,6 +57,8 @@ namespace Syvilin.Tests
             Collection<WordInfo> words = new Collection<WordInfo>();
             Assert.Contains("256", formatting.PopulateSubjects("M[1,2:3,4]", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words));
             Assert.Contains("394", formatting.PopulateSubjects("T[37,90,53,3,4,5,A,C,B]", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
+            // C[..], a span, reaches the Solver as <Z>ISET,..<z>, offered Find the Basis.
+            Assert.Contains("240", formatting.PopulateSubjects("C[M[1:2],M[2:4]]", "Syvilin: Linear Algebra", "", "", Globals.getProduct("Linear Algebra"), ref words));
             string[] topics = formatting.PopulateSubjects("lim[x:2,x^2+1]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words);
             Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
         }

@@ -68,7 +68,7 @@ namespace Solver
             }
 
             int i = 0;
-            if (n.columnCount() == 1)
+            if (vectors(0).columnCount() == 1)
             {
                 foreach (MatrixStr m in vectorsa())
                 {
@@ -162,11 +162,12 @@ namespace Solver
                 }
                 if (i == 0)
                 {
-                    eqs += "<N>" + strSum + "=+0<n>";
+                    eqs += strSum + "=+0";
                     ps.Add(new Explanation("{0}", strSum + "=0"));
                 }
                 else
                 {
+                    eqs += "<N>" + strSum + "=+0<n>";
                     ps.Add(new Explanation("{0}", strSum + "=0"));
                 }
             }

@@ -422,6 +422,11 @@ namespace Solver2.Parser
                                 ? new Solver.Solver2.LiteralNodes.ExpressionListLiteral(new Variable(builder.Groups[1].Value), "|", MakeNode(items.Substring(builder.Length)))
                                 : MakeNode(items))));
                         }
+                        else if (string.CompareOrdinal(t, i, "<Z>ISET,", 0, 8) == 0)
+                        {
+                            // <Z>ISET,a,b<z> is the span <{a,b}> of the vectors a and b.
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.ISetLiteral(MakeNode(t.Substring(i + 8, end - i - 11)))));
+                        }
                         else if (string.CompareOrdinal(t, i, "<Z>table,", 0, 9) == 0)
                         {
                             // <Z>table,a,b:c,d<z>: "," between the cells of a column, ":" between columns.

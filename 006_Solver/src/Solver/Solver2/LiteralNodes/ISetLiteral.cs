@@ -39,11 +39,11 @@ namespace Solver.Solver2.LiteralNodes
             string innerIndent = new string(' ', depth + 1);
 
             sb.Append(indent).Append("<mrow>\n");
-                sb.Append(innerIndent).Append("<mfenced open=\"<\" close=\">\" separators=\"\">\n");
-                    sb.Append(innerIndent).Append("<mfenced open=\"{\" close=\"}\" separators=\"\">\n");
-                        sb.Append(list.ToMathML(ci, depth + 1));
-                    sb.Append(innerIndent).Append("</mfenced>\n");
-                sb.Append(innerIndent).Append("</mfenced>\n");
+                // The angle brackets and braces are written as the editor writes a set's braces,
+                // which MathMLParser reads back as a span (it has no mfenced of "<" and ">").
+                sb.Append(innerIndent).Append("<mo>&lt;</mo>\n").Append(innerIndent).Append("<mo>{</mo>\n");
+                sb.Append(list.ToMathML(ci, depth + 1));
+                sb.Append(innerIndent).Append("<mo>}</mo>\n").Append(innerIndent).Append("<mo>&gt;</mo>\n");
             sb.Append(indent).Append("</mrow>\n");
 
             return sb.ToString();

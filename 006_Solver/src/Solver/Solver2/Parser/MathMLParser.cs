@@ -1444,6 +1444,14 @@ namespace Solver.Solver2.Parser
                 return set;
             }
 
+            int spanEnd;
+            var span = MakeSpan(nodes, start, out spanEnd);
+            if (span != null)
+            {
+                end = spanEnd;
+                return span;
+            }
+
             int integralEnd;
             var integral = MakeIntegral(nodes, start, out integralEnd);
             if (integral != null)
@@ -1656,6 +1664,23 @@ namespace Solver.Solver2.Parser
                 {
                     end = list - 1;
                     return new SetLiteral(insideBraces);
+                }
+            }
+            end = start;
+            return null;
+        }
+
+        /// <summary>The span &lt;{a,b}&gt; of a set of vectors: a set's braces between "&lt;" and "&gt;", as ISetLiteral writes it.</summary>
+        private static ISetLiteral MakeSpan(List<Node> nodes, int start, out int end)
+        {
+            if (start >= 1 && nodes[start].Equals(OperatorLiteral.GreaterThan) && nodes[start - 1].Equals(OperatorLiteral.RightBrace))
+            {
+                int list;
+                Node insideBraces = MakeList(nodes, start - 2, out list);
+                if (insideBraces != null && list >= 1 && nodes[list].Equals(OperatorLiteral.LeftBrace) && nodes[list - 1].Equals(OperatorLiteral.LessThan))
+                {
+                    end = list - 2;
+                    return new ISetLiteral(insideBraces);
                 }
             }
             end = start;
