@@ -1151,7 +1151,7 @@ namespace Syvilin
                 // editor's MathML, around each piece of math read alone.
                 return "<div>" + string.Join(" ", ProbBreakArray.Select(word => word.isProblem ? SolverMathML(word.text, ProductInfo) : System.Security.SecurityElement.Escape(word.text))) + "</div>";
             try {
-                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX").Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT");
+                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX").Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT").Replace("<Z>I<z>", "INFINITY").Replace("<Z>T<z>", "θ");
                 // A triangle <G>tri,...<g> (angles A, C, B and sides AC, CB, AB, as TriangleStr reads them)
                 // is no math: the editor writes the class "tri" before the table of its angles and sides,
                 // which MathMLParser reads into a ShapeLiteral.

@@ -59,6 +59,9 @@ namespace Syvilin.Tests
             Assert.Contains("394", formatting.PopulateSubjects("T[37,90,53,3,4,5,A,C,B]", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
             string[] topics = formatting.PopulateSubjects("lim[x:2,x^2+1]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words);
             Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
+            // A typed I (∞) and T (θ), <Z>I<z> and <Z>T<z>, reach the Solver as INFINITY and θ.
+            Assert.Equal(new[] { "Evaluate", "273" }, formatting.PopulateSubjects("lim[x:I,1/x]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words).Take(2));
+            Assert.Contains("Solve for θ", formatting.PopulateSubjects("2sin(T)=1", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
         }
 
         [Fact]
