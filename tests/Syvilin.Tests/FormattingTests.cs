@@ -51,7 +51,7 @@ namespace Syvilin.Tests
         }
 
         [Fact]
-        public void PopulateSubjectsListsTheTopicsOfATypedMatrixTriangleAndLimit()
+        public void PopulateSubjectsListsTheTopicsOfEachTypedForm()
         {
             // M[..], T[..] (angles A, C, B, sides AC, CB, AB, names) and lim[..] reach the Solver as the editor's matrix, triangle and limit.
             Collection<WordInfo> words = new Collection<WordInfo>();
@@ -63,6 +63,9 @@ namespace Syvilin.Tests
             Assert.Equal(new[] { "Evaluate", "273" }, topics.Take(2));
             // P[..] (value,condition:value,condition) reaches it as the editor's piecewise "{ table".
             Assert.Contains("1161", formatting.PopulateSubjects("f(x)=P[x^2,x<0:x+1,x>=0]", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words));
+            // A typed I (∞) and T (θ), <Z>I<z> and <Z>T<z>, reach the Solver as INFINITY and θ.
+            Assert.Equal(new[] { "Evaluate", "273" }, formatting.PopulateSubjects("lim[x:I,1/x]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words).Take(2));
+            Assert.Contains("Solve for θ", formatting.PopulateSubjects("2sin(T)=1", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
         }
 
         [Fact]
