@@ -387,6 +387,17 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ASummationPutsEachValueOfItsSignedVariableIntoTheTerm()
+        {
+            // The app's MathML: the ∑ with k=1 under it, a function application and the term; the
+            // solver text writes the variable as "+k".
+            Problem problem;
+            string sum = "<munderover><mo>&#x2211;</mo><mrow><mi>k</mi><mo>=</mo><mn>1</mn></mrow><mn>5</mn></munderover><mo>&#x2061;</mo><mrow>";
+            Assert.Equal("+30", Solve(sum + "<mn>2</mn><mi>k</mi></mrow>", 280, "Evaluate", out problem).last);
+            Assert.Equal("+55", Solve(sum + "<msup><mi>k</mi><mn>2</mn></msup></mrow>", 1123, "Evaluate Using Summation Formulas", out problem).last);
+        }
+
+        [Fact]
         public void TheDataRangeOfAListIsItsLargestMinusItsSmallestValue()
         {
             Problem problem;

@@ -19,7 +19,7 @@ namespace Solver.Calculus
             if (parts.Length < 4)
                 return;
             string[] bound = parts[1].Split('=');
-            Var = bound[0];
+            Var = bound[0].TrimStart('+');
             lower = bound.Length > 1 ? bound[1] : "";
             upper = parts[2];
             string body = parts[3];
