@@ -50,6 +50,8 @@ namespace Solver.Tests
             Assert.IsType<Solver.Solver2.Operators.UnaryOperators.Percent>(SolverParser.MakeNode("+12.5%"));
             Assert.IsType<Solver.Solver2.Operators.UnaryOperators.Factorial>(SolverParser.MakeNode("+(n-k)!"));
             Assert.IsType<Radical>(SolverParser.MakeNode("~5~"));
+            // SeriesOper writes the sums it splits a summation into as "<A>+sum,..".
+            Assert.IsType<Solver.Solver2.LiteralNodes.SumLiteral>(SolverParser.MakeNode("<A>+sum,n=1,+3,+1<a>"));
         }
 
         [Theory]

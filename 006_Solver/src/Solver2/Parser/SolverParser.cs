@@ -398,9 +398,9 @@ namespace Solver2.Parser
                         }
                         else if (c == '<' && t[i + 1] == 'A')
                         {
-                            // <A>integral,[lower,upper,]integrand,variable<a> or <A>sum,from,to,term<a>
+                            // <A>integral,[lower,upper,]integrand,variable<a> or <A>sum,from,to,term<a> (SeriesOper writes "+sum")
                             var parts = SplitList(t.Substring(i + 3, end - i - 6)).Select(x => x.Trim()).ToList();
-                            if (parts[0] == "sum")
+                            if (parts[0].TrimStart('+') == "sum")
                             {
                                 sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.SumLiteral(MakeNode(parts[3]), MakeNode(parts[1]), MakeNode(parts[2]))));
                                 i = end;
