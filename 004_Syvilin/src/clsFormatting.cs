@@ -1103,7 +1103,13 @@ namespace Syvilin
 		        Solver.Input.ChapterMenu myChapterDropMenu = new Solver.Input.ChapterMenu(ProductInfo, false);
 		        myChapterDropMenu.TimeOutLength = 5000;
 				myChapterDropMenu.Breakdown = ProbBreakArray;
-				myChapterDropMenu.SetExplProbIn(Problem.MathMLtoExplanation(SolverMathML(getStr, ProductInfo)));
+				Solver.Solver2.Explanations.Explanation problem = Problem.MathMLtoExplanation(SolverMathML(getStr, ProductInfo));
+				if (ProductInfo.isChemistry) {
+					// Chemistry is found in the text as typed, which the chemistry methods read.
+					myChapterDropMenu.UserProbExplanation = problem;
+					myChapterDropMenu.ProbIn = Problem.ChemistryText(problem.ToSolverFormat());
+				} else
+					myChapterDropMenu.SetExplProbIn(problem);
                 if (String.IsNullOrEmpty(myChapterDropMenu.ProbIn) | myChapterDropMenu.ProbIn.IndexOf("<C>") > -1)
                 {
                     Array.Resize(ref returnChoices, 2);
@@ -1151,7 +1157,7 @@ namespace Syvilin
                 // editor's MathML, around each piece of math read alone.
                 return "<div>" + string.Join(" ", ProbBreakArray.Select(word => word.isProblem ? SolverMathML(word.text, ProductInfo) : System.Security.SecurityElement.Escape(word.text))) + "</div>";
             try {
-                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX").Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT").Replace("<Z>I<z>", "INFINITY").Replace("<Z>T<z>", "θ");
+                string text = Problem.replaceExpTags(tags, true).Replace("<F>", "").Replace("<f>", "").Replace("<R><I>", "~;").Replace("<i>", ";").Replace("<R>", "~").Replace("<r>", "~").Replace("<M>", "MATRIX").Replace("<m>", "ENDMATRIX").Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT").Replace("<Z>I<z>", "INFINITY").Replace("<Z>T<z>", "θ").Replace("<S>", "「").Replace("<s>", "」");
                 // A triangle <G>tri,...<g> (angles A, C, B and sides AC, CB, AB, as TriangleStr reads them)
                 // is no math: the editor writes the class "tri" before the table of its angles and sides,
                 // which MathMLParser reads into a ShapeLiteral.

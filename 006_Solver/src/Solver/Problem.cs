@@ -740,26 +740,26 @@ namespace Solver
                 case "vector_arith": return new VectorPoly(prob, pInfo).simplify();
 
                 // Chemistry
-                case "balance": return new ChemEquationOper(prob, pInfo).balance();
-                case "mass_of_molecule": return new MoleculeOper(prob, pInfo).moleMass();
-                case "atomic_mass": return new ElementOper(prob, pInfo).AtomicMass();
-                case "atomic_number": return new ElementOper(prob, pInfo).AtomicNumber();
-                case "protons": return new ElementOper(prob, pInfo).NumberOfProtons();
-                case "electrons": return new ElementOper(prob, pInfo).NumberOfElectrons();
-                case "neutrons": return new ElementOper(prob, pInfo).NumberOfNeutrons();
-                case "elec_config": return new ElementOper(prob, pInfo).ElectronConfig();
-                case "mass_of_atom": return new ElementOper(prob, pInfo).MassOfSingleAtom();
-                case "concentration": return new Solutions(prob, pInfo).concentration();
-                case "mass_of_solute": return new Solutions(prob, pInfo).massOfSolute();
-                case "moles_of_solute": return new Solutions(prob, pInfo).molesOfSolute();
-                case "find_mass": return new StoichiometryOper(prob, pInfo).findMass();
-                case "find_volume": return new StoichiometryOper(prob, pInfo).findVolume();
-                case "specific_heat": return new HeatCurve(prob, pInfo).specificHeat();
-                case "warm_water": return new HeatCurve(prob, pInfo).warmWater();
-                case "mass_req_heat": return new HeatCurve(prob, pInfo).massReq();
-                case "ph": return new AcidBases(prob, pInfo).ph();
-                case "type_of_ion": return new IonOper(prob).typeOfIon();
-                case "find_partial": return new DaltonsLaw(prob).findPartialPressures();
+                case "balance": return new ChemEquationOper(ChemistryText(prob), pInfo).balance();
+                case "mass_of_molecule": return new MoleculeOper(ChemistryText(prob), pInfo).moleMass();
+                case "atomic_mass": return new ElementOper(ChemistryText(prob), pInfo).AtomicMass();
+                case "atomic_number": return new ElementOper(ChemistryText(prob), pInfo).AtomicNumber();
+                case "protons": return new ElementOper(ChemistryText(prob), pInfo).NumberOfProtons();
+                case "electrons": return new ElementOper(ChemistryText(prob), pInfo).NumberOfElectrons();
+                case "neutrons": return new ElementOper(ChemistryText(prob), pInfo).NumberOfNeutrons();
+                case "elec_config": return new ElementOper(ChemistryText(prob), pInfo).ElectronConfig();
+                case "mass_of_atom": return new ElementOper(ChemistryText(prob), pInfo).MassOfSingleAtom();
+                case "concentration": return new Solutions(ChemistryText(prob), pInfo).concentration();
+                case "mass_of_solute": return new Solutions(ChemistryText(prob), pInfo).massOfSolute();
+                case "moles_of_solute": return new Solutions(ChemistryText(prob), pInfo).molesOfSolute();
+                case "find_mass": return new StoichiometryOper(ChemistryText(prob), pInfo).findMass();
+                case "find_volume": return new StoichiometryOper(ChemistryText(prob), pInfo).findVolume();
+                case "specific_heat": return new HeatCurve(ChemistryText(prob), pInfo).specificHeat();
+                case "warm_water": return new HeatCurve(ChemistryText(prob), pInfo).warmWater();
+                case "mass_req_heat": return new HeatCurve(ChemistryText(prob), pInfo).massReq();
+                case "ph": return new AcidBases(ChemistryText(prob), pInfo).ph();
+                case "type_of_ion": return new IonOper(ChemistryText(prob)).typeOfIon();
+                case "find_partial": return new DaltonsLaw(ChemistryText(prob)).findPartialPressures();
 
                 // Finance
                 case "simple_interest": return new FinanceOper(prob).simpleInterest();
@@ -835,6 +835,15 @@ namespace Solver
             var number = global::Solver2.Parser.SolverParser.MakeNode(Regex.Match(prob, @"[-+]?[0-9]*\.?[0-9]+").Value);
             var numUnit = new global::Solver2.Operators.BinaryOperators.Multiplication(number, new global::Solver.Solver2.Factors.Unit(fromType));
             return global::Solver.Solver2.Factors.Unit.GetConversionSteps(numUnit, new global::Solver.Solver2.Factors.Unit(toType));
+        }
+
+        /// <summary>
+        /// The problem as the chemistry methods read it, as typed: the solver's text without the
+        /// sign it puts before each term and subscript ("+H「+2」+O「+2」" gives "H「2」+O「2」").
+        /// </summary>
+        public static string ChemistryText(string str)
+        {
+            return Regex.Replace(str, @"(^|[\s=(>,「])\+", "$1");
         }
 
         /// <summary>
