@@ -56,6 +56,18 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
+        {
+            SolverSetup.Initialize();
+            // The chemistry methods read the text without the Solver's signs: "Fe", not "+Fe".
+            var problem = new Problem("<math><mi>Fe</mi></math>", "Chemistry", 530, "", new CultureInfo("en"));
+            Assert.Equal("26 protons", problem.Solve().last.Replace("+", ""));
+            string water = "<msub><mi>H</mi><mn>2</mn></msub><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>H</mi><mn>2</mn></msub><mi>O</mi>";
+            problem = new Problem("<math>" + water + "</math>", "Chemistry", 537, "Balance", new CultureInfo("en"));
+            Assert.Equal("2H「2」+O「2」=>2H「2」O", problem.Solve().last);
+        }
+
+        [Fact]
         public void AWordProblemOfATemplateIsSolvedAsItsTranslation()
         {
             SolverSetup.Initialize();

@@ -66,6 +66,8 @@ namespace Syvilin.Tests
             // A typed I (∞) and T (θ), <Z>I<z> and <Z>T<z>, reach the Solver as INFINITY and θ.
             Assert.Equal(new[] { "Evaluate", "273" }, formatting.PopulateSubjects("lim[x:I,1/x]", "Syvilin: Calculus", "", "", Globals.getProduct("Calculus"), ref words).Take(2));
             Assert.Contains("Solve for θ", formatting.PopulateSubjects("2sin(T)=1", "Syvilin: Trigonometry", "", "", Globals.getProduct("Trigonometry"), ref words));
+            // A formula's digits, <S>2<s>, reach the Solver as 「2」, and its equation is found as typed, without the Solver's signs.
+            Assert.Equal(new[] { "Balance", "537" }, formatting.PopulateSubjects("H2+O2=H2O", "Syvilin: Chemistry", "", "", Globals.getProduct("Chemistry"), ref words).Take(2));
         }
 
         [Fact]
