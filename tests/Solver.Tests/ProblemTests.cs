@@ -532,5 +532,13 @@ namespace Solver.Tests
             Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
             Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
         }
+
+        [Fact]
+        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
+        {
+            SolverSetup.Initialize();
+            StepHolder chromium = new Problem("<math><mrow><mi>C</mi><mo>&InvisibleTimes;</mo><mi>r</mi></mrow></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
+            Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
+        }
     }
 }

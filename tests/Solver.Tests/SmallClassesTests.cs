@@ -46,7 +46,7 @@ namespace Solver.Tests
         {
             Element chromium = new Element("Cr");
             Assert.Equal(24, chromium.atomicNumber);
-            Assert.Equal("1s^2^2s^2^2p^6^3s^2^3p^6^4s^1^3d^5^", chromium.electronConfig);
+            Assert.Equal("1s^2^2s^2^2p^6^3s^2^3p^6^4s^{1}^3d^5^", chromium.electronConfig);
             Assert.Equal(0, new Element("Xx").atomicMass);
         }
 

@@ -82,7 +82,10 @@ namespace Solver
             return (int)Math.Round(atomicMass, MidpointRounding.AwayFromZero);
         }
 
-        /// <summary>The ground-state electron configuration in solver format, e.g. "1s^2^2s^2^2p^2^" for carbon.</summary>
+        /// <summary>
+        /// The ground-state electron configuration in solver format, e.g. "1s^2^2s^2^2p^2^" for carbon.
+        /// A single electron is written "^{1}^", since a step's text loses an exponent of 1 (ProbStep.cleanStep).
+        /// </summary>
         public string electronConfig
         {
             get
@@ -102,7 +105,7 @@ namespace Solver
                 string config = "";
                 foreach (string shell in FillOrder)
                     if (count[shell] > 0)
-                        config += shell + "^" + count[shell] + "^";
+                        config += shell + "^" + (count[shell] == 1 ? "{1}" : count[shell].ToString()) + "^";
                 return config;
             }
         }
