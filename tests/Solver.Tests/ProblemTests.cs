@@ -539,6 +539,10 @@ namespace Solver.Tests
             SolverSetup.Initialize();
             StepHolder chromium = new Problem("<math><mrow><mi>C</mi><mo>&InvisibleTimes;</mo><mi>r</mi></mrow></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
             Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
+
+            StepHolder iron = new Problem("<math><mrow><mi>F</mi><mo>&InvisibleTimes;</mo><mi>e</mi></mrow></math>", "Chemistry", 533, "Find the Mass of a Single Atom", new CultureInfo("en")).Solve();
+            Assert.Equal("+0.000000000000000000000092735", iron.last);
+            Assert.Contains("<mn>55.845</mn>", iron.ToHTML(new CultureInfo("en"), true));
         }
     }
 }

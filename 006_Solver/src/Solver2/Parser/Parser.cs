@@ -282,8 +282,9 @@ namespace Solver2.Parser
                 case "numberT":
                 {
                     // The token text is parsed again as decimal rather than taking the double
-                    // token value, so the literal's digits are read exactly.
-                    return new RationalNumber(decimal.Parse(ptn.ChildNodes[0].Token.ValueString));
+                    // token value, so the literal's digits are read exactly; a small value's text
+                    // is in exponent form ("9.2735E-23").
+                    return new RationalNumber(decimal.Parse(ptn.ChildNodes[0].Token.ValueString, System.Globalization.NumberStyles.Float));
                 }
                 case "variableT":
                 {
