@@ -544,5 +544,17 @@ namespace Solver.Tests
             Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
             Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
         }
+
+        [Fact]
+        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
+        {
+            SolverSetup.Initialize();
+            StepHolder chromium = new Problem("<math><mrow><mi>C</mi><mo>&InvisibleTimes;</mo><mi>r</mi></mrow></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
+            Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
+
+            StepHolder iron = new Problem("<math><mrow><mi>F</mi><mo>&InvisibleTimes;</mo><mi>e</mi></mrow></math>", "Chemistry", 533, "Find the Mass of a Single Atom", new CultureInfo("en")).Solve();
+            Assert.Equal("+0.000000000000000000000092735", iron.last);
+            Assert.Contains("<mn>55.845</mn>", iron.ToHTML(new CultureInfo("en"), true));
+        }
     }
 }
