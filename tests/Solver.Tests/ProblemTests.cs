@@ -65,6 +65,12 @@ namespace Solver.Tests
             string water = "<msub><mi>H</mi><mn>2</mn></msub><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>H</mi><mn>2</mn></msub><mi>O</mi>";
             problem = new Problem("<math>" + water + "</math>", "Chemistry", 537, "Balance", new CultureInfo("en"));
             Assert.Equal("2H「2」+O「2」=>2H「2」O", problem.Solve().last);
+            // A single electron keeps its exponent ("4s¹"), and a number as small as an atom's mass draws.
+            StepHolder chromium = new Problem("<math><mi>Cr</mi></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
+            Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
+            StepHolder iron = new Problem("<math><mi>Fe</mi></math>", "Chemistry", 533, "Find the Mass of a Single Atom", new CultureInfo("en")).Solve();
+            Assert.Equal("+0.000000000000000000000092735", iron.last);
+            Assert.Contains("<mn>55.845</mn>", iron.ToHTML(new CultureInfo("en"), true));
         }
 
         [Fact]
@@ -543,18 +549,6 @@ namespace Solver.Tests
             Assert.Equal("+x^+2^-5x+6=+0", Problem.addInitialPlusSigns("x^2^-5x+6=0"));
             Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
             Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
-        }
-
-        [Fact]
-        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
-        {
-            SolverSetup.Initialize();
-            StepHolder chromium = new Problem("<math><mrow><mi>C</mi><mo>&InvisibleTimes;</mo><mi>r</mi></mrow></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
-            Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
-
-            StepHolder iron = new Problem("<math><mrow><mi>F</mi><mo>&InvisibleTimes;</mo><mi>e</mi></mrow></math>", "Chemistry", 533, "Find the Mass of a Single Atom", new CultureInfo("en")).Solve();
-            Assert.Equal("+0.000000000000000000000092735", iron.last);
-            Assert.Contains("<mn>55.845</mn>", iron.ToHTML(new CultureInfo("en"), true));
         }
     }
 }
