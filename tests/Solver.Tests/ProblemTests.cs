@@ -526,6 +526,26 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
+        {
+            SolverSetup.Initialize();
+            Problem problem;
+            StepHolder steps;
+            // The formula's (OH)「2」 is a group with a subscript.
+            steps = (problem = new Problem("<math><mi>C</mi><mi>a</mi><msub><mfenced><mrow><mi>O</mi><mi>H</mi></mrow></mfenced><mn>2</mn></msub></math>", "Chemistry", 534, "Find the Mass of 1 Mole", new CultureInfo("en"))).Solve();
+            Assert.Equal("Ca(OH)「2」=74.092g", steps.last);
+            Assert.Contains("<mfenced", steps.ToHTML(new CultureInfo("en"), true));
+            // The mass reaches the steps as 100#g#, the unit a word.
+            steps = (problem = new Problem("<div>What mass of ice at 0C can be melted by the heat needed to heat 100g of water from 20C to 80C?</div>", "Chemistry", 553, "Find the Mass Required", new CultureInfo("en"))).Solve();
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.StartsWith("11.11", steps.last);
+            // The first step's subscript of words is drawn in its math.
+            steps = (problem = new Problem("<math><msub><mi>H</mi><mn>2</mn></msub><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>H</mi><mn>2</mn></msub><mi>O</mi></math>", "Chemistry", 537, "Balance", new CultureInfo("en"))).Solve();
+            Assert.Equal("2H「2」+O「2」=>2H「2」O", steps.last);
+            Assert.Contains("<mi>n</mi>", steps.ToHTML(new CultureInfo("en"), true));
+        }
+
+        [Fact]
         public void SolverTextKeepsTermSignsAndExponentGroups()
         {
             Assert.Equal("+x^+2^-5x+6=+0", Problem.addInitialPlusSigns("x^2^-5x+6=0"));

@@ -264,7 +264,8 @@ namespace Solver
             string newEquation2 = null;
             string newEquation3 = null;
             string newEquation4 = null;
-            result.add("(" + cChemEq.leftsideC.replaceFrontPlus() + ")「number of atoms and total charge」 = (" + cChemEq.rightsideC.replaceFrontPlus() + ")「number of atoms and total charge」", "To balance an equation of a chemical reaction is to make the number of atoms for each element in the reaction and the total charge are the same for both the reactants and the products.");
+            // The math is one Explanation object: handed to add() as text, the words of its subscript would be cut out of it as text.
+            result.add(new ProbStep(new Explanation("To balance an equation of a chemical reaction is to make the number of atoms for each element in the reaction and the total charge are the same for both the reactants and the products."), new Explanation("{0}", "(" + cChemEq.leftsideC.replaceFrontPlus() + ")「number of atoms and total charge」 = (" + cChemEq.rightsideC.replaceFrontPlus() + ")「number of atoms and total charge」")));
             // An already balanced input produces a single step and never enters the loop.
             if (cChemEq.isBalanced()) result.add(cChemEq.strFormat(), "This equation is balanced.");
             else

@@ -117,6 +117,8 @@ namespace Solver2.Parser
                 case '{': close = '}'; break;
                 case '「': close = '」'; break;
                 case '\u0002': close = '\u0003'; break;
+                // A word between #s, as the unit in "100#g#".
+                case '#': close = '#'; break;
                 case '@': close = '&'; break;
                 case '~': close = '~'; break;
                 case '^': close = '^'; break;
@@ -362,6 +364,15 @@ namespace Solver2.Parser
                 {
                     case '(':
                     case '[':
+                        if (end < t.Length && t[end] == '「')
+                        {
+                            // A group with a subscript, as the (OH)「2」 of Ca(OH)「2」.
+                            int subEnd = SkipGroup(t, end);
+                            sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.ParenthesesLiteral(MakeNode(inner), MakeNode(t.Substring(end + 1, subEnd - end - 2)), c == '[', t[end - 1] == ']')));
+                            end = subEnd;
+                            break;
+                        }
+
                         sb.Append(c == '(' && t[end - 1] == ')' && IsPlain(inner) ? "(" + Expr(inner, placeholders) + ")" : ManualParser.Add(placeholders, MakeNode(t.Substring(i, end - i))));
                         break;
                     case '{':
@@ -389,6 +400,9 @@ namespace Solver2.Parser
                         break;
                     case '`':
                         sb.Append("pi");
+                        break;
+                    case '#':
+                        sb.Append(ManualParser.Add(placeholders, new Solver.Solver2.LiteralNodes.WordLiteral(inner)));
                         break;
                     default:
                         if (c == 'M' && end > i + 1 && t[i + 1] == 'I')
