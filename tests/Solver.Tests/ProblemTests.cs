@@ -64,7 +64,21 @@ namespace Solver.Tests
             Assert.Equal("26 protons", problem.Solve().last.Replace("+", ""));
             string water = "<msub><mi>H</mi><mn>2</mn></msub><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>H</mi><mn>2</mn></msub><mi>O</mi>";
             problem = new Problem("<math>" + water + "</math>", "Chemistry", 537, "Balance", new CultureInfo("en"));
-            Assert.Equal("2H「2」+O「2」=>2H「2」O", problem.Solve().last);
+            StepHolder steps = problem.Solve();
+            Assert.Equal("2H「2」+O「2」=>2H「2」O", steps.last);
+            // The first step's subscript of words is drawn in its math.
+            Assert.Contains("<mi>n</mi>", steps.ToHTML(new CultureInfo("en"), true));
+            // A molecule whose coefficient is already set keeps the one "+" its text carries.
+            string rust = "<mi>Fe</mi><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>Fe</mi><mn>2</mn></msub><msub><mi>O</mi><mn>3</mn></msub>";
+            Assert.Equal("4Fe+3O「2」=>2Fe「2」O「3」", new Problem("<math>" + rust + "</math>", "Chemistry", 537, "Balance", new CultureInfo("en")).Solve().last);
+            // The formula's (OH)「2」 is a group with a subscript.
+            steps = (problem = new Problem("<math><mi>C</mi><mi>a</mi><msub><mfenced><mrow><mi>O</mi><mi>H</mi></mrow></mfenced><mn>2</mn></msub></math>", "Chemistry", 534, "Find the Mass of 1 Mole", new CultureInfo("en"))).Solve();
+            Assert.Equal("Ca(OH)「2」=74.092g", steps.last);
+            Assert.Contains("<mfenced", steps.ToHTML(new CultureInfo("en"), true));
+            // The mass reaches the steps as 100#g#, the unit a word.
+            steps = (problem = new Problem("<div>What mass of ice at 0C can be melted by the heat needed to heat 100g of water from 20C to 80C?</div>", "Chemistry", 553, "Find the Mass Required", new CultureInfo("en"))).Solve();
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.StartsWith("11.11", steps.last);
             // A single electron keeps its exponent ("4s¹"), and a number as small as an atom's mass draws.
             StepHolder chromium = new Problem("<math><mi>Cr</mi></math>", "Chemistry", 535, "Find the Electron Configuration", new CultureInfo("en")).Solve();
             Assert.EndsWith("4s^{1}^3d^5^", chromium.last);
@@ -541,26 +555,6 @@ namespace Solver.Tests
             Assert.Contains("=", linearEquation);
             Assert.Contains("x", linearEquation);
             Assert.Equal("Find the Roots (Zeros)", new Subject("30").title);
-        }
-
-        [Fact]
-        public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
-        {
-            SolverSetup.Initialize();
-            Problem problem;
-            StepHolder steps;
-            // The formula's (OH)「2」 is a group with a subscript.
-            steps = (problem = new Problem("<math><mi>C</mi><mi>a</mi><msub><mfenced><mrow><mi>O</mi><mi>H</mi></mrow></mfenced><mn>2</mn></msub></math>", "Chemistry", 534, "Find the Mass of 1 Mole", new CultureInfo("en"))).Solve();
-            Assert.Equal("Ca(OH)「2」=74.092g", steps.last);
-            Assert.Contains("<mfenced", steps.ToHTML(new CultureInfo("en"), true));
-            // The mass reaches the steps as 100#g#, the unit a word.
-            steps = (problem = new Problem("<div>What mass of ice at 0C can be melted by the heat needed to heat 100g of water from 20C to 80C?</div>", "Chemistry", 553, "Find the Mass Required", new CultureInfo("en"))).Solve();
-            Assert.True(problem.success, problem._errorMessage);
-            Assert.StartsWith("11.11", steps.last);
-            // The first step's subscript of words is drawn in its math.
-            steps = (problem = new Problem("<math><msub><mi>H</mi><mn>2</mn></msub><mo>+</mo><msub><mi>O</mi><mn>2</mn></msub><mo>=</mo><msub><mi>H</mi><mn>2</mn></msub><mi>O</mi></math>", "Chemistry", 537, "Balance", new CultureInfo("en"))).Solve();
-            Assert.Equal("2H「2」+O「2」=>2H「2」O", steps.last);
-            Assert.Contains("<mi>n</mi>", steps.ToHTML(new CultureInfo("en"), true));
         }
 
         [Fact]

@@ -213,8 +213,8 @@ namespace Solver
         /// <summary>
         /// Multiplies every coefficient by mult to clear a denominator. The molecule named by
         /// except, on the side given by rside, is kept as written because it already carries its
-        /// new coefficient. Each molecule is written with a leading "+", and a coefficient of 1 is
-        /// omitted.
+        /// new coefficient and its "+". Each molecule is written with a leading "+", and a
+        /// coefficient of 1 is omitted.
         /// </summary>
         public string multiplyWholeEquation(string str, int mult, string except, Boolean rside)
         {
@@ -230,7 +230,7 @@ namespace Solver
                 }
                 else
                 {
-                    newStr += "+" + m.str;
+                    newStr += m.str;
                 }
             }
             newStr += "=>";
@@ -244,7 +244,7 @@ namespace Solver
                 }
                 else
                 {
-                    newStr += "+" + m.str;
+                    newStr += m.str;
                 }
             }
             return newStr;
