@@ -85,6 +85,12 @@ namespace Solver.Tests
             StepHolder iron = new Problem("<math><mi>Fe</mi></math>", "Chemistry", 533, "Find the Mass of a Single Atom", new CultureInfo("en")).Solve();
             Assert.Equal("+0.000000000000000000000092735", iron.last);
             Assert.Contains("<mn>55.845</mn>", iron.ToHTML(new CultureInfo("en"), true));
+            // 78% N2,21% O2,760mm: each share reaches DaltonsLaw with the space before its gas.
+            string air = "<mrow><mrow><mn>78</mn><mi>%</mi></mrow><mo>&InvisibleTimes;</mo><msub><mi>N</mi><mn>2</mn></msub></mrow><mo>,</mo><mrow><mrow><mn>21</mn><mi>%</mi></mrow><mo>&InvisibleTimes;</mo><msub><mi>O</mi><mn>2</mn></msub></mrow><mo>,</mo><mrow><mn>760</mn><mo>&InvisibleTimes;</mo><mi>m</mi><mo>&InvisibleTimes;</mo><mi>m</mi></mrow>";
+            steps = (problem = new Problem("<math>" + air + "</math>", "Chemistry", 550, "Find the Partial Pressures (Dalton's Law)", new CultureInfo("en"))).Solve();
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Contains("<mn>592.8</mn>", steps.ToHTML(new CultureInfo("en"), true));
+            Assert.Contains("<mn>159.6</mn>", steps.ToHTML(new CultureInfo("en"), true));
         }
 
         [Fact]
@@ -564,5 +570,6 @@ namespace Solver.Tests
             Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
             Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
         }
+
     }
 }

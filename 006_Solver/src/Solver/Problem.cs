@@ -839,11 +839,13 @@ namespace Solver
 
         /// <summary>
         /// The problem as the chemistry methods read it, as typed: the solver's text without the
-        /// sign it puts before each term and subscript ("+H「+2」+O「+2」" gives "H「2」+O「2」").
+        /// sign it puts before each term and subscript ("+H「+2」+O「+2」" gives "H「2」+O「2」"),
+        /// and a share with the space before its gas that the product dropped ("+78%N「+2」" gives
+        /// "78% N「2」").
         /// </summary>
         public static string ChemistryText(string str)
         {
-            return Regex.Replace(str, @"(^|[\s=(>,「])\+", "$1");
+            return Regex.Replace(Regex.Replace(str, @"(^|[\s=(>,「])\+", "$1"), "%(?=[A-Za-z])", "% ");
         }
 
         /// <summary>
