@@ -91,6 +91,9 @@ namespace Solver.Tests
             Assert.True(problem.success, problem._errorMessage);
             Assert.Contains("<mn>592.8</mn>", steps.ToHTML(new CultureInfo("en"), true));
             Assert.Contains("<mn>159.6</mn>", steps.ToHTML(new CultureInfo("en"), true));
+            // The pH steps draw their ions H+ and [H+].
+            string acid = "<div><math><mn>0.05</mn><mi>M</mi></math> <math><msub><mi>H</mi><mn>2</mn></msub><mi>S</mi><msub><mi>O</mi><mn>4</mn></msub></math> solution</div>";
+            Assert.Contains("<mn>0.99999999</mn>", new Problem(acid, "Chemistry", 554, "Find the pH", new CultureInfo("en")).Solve().ToHTML(new CultureInfo("en"), true));
         }
 
         [Fact]
