@@ -91,8 +91,13 @@ namespace Solver.Tests
             Assert.True(problem.success, problem._errorMessage);
             Assert.Contains("<mn>592.8</mn>", steps.ToHTML(new CultureInfo("en"), true));
             Assert.Contains("<mn>159.6</mn>", steps.ToHTML(new CultureInfo("en"), true));
+            // Each gas's share stands under its own name only.
+            Assert.All(steps.Where(step => step.stepText.Contains("%")), step => Assert.Equal(step.stepText.Contains("78%"), step.stepText.EndsWith("N「2」")));
             // The pH steps draw their ions H+ and [H+].
             string acid = "<div><math><mn>0.05</mn><mi>M</mi></math> <math><msub><mi>H</mi><mn>2</mn></msub><mi>S</mi><msub><mi>O</mi><mn>4</mn></msub></math> solution</div>";
+            Assert.Contains("<mn>0.99999999</mn>", new Problem(acid, "Chemistry", 554, "Find the pH", new CultureInfo("en")).Solve().ToHTML(new CultureInfo("en"), true));
+            // One H per molecule: the moles are already a number, and the step's "1 H+" draws.
+            acid = "<div><math><mn>0.1</mn><mi>M</mi></math> <math><mi>H</mi><mi>C</mi><mi>l</mi></math> solution</div>";
             Assert.Contains("<mn>0.99999999</mn>", new Problem(acid, "Chemistry", 554, "Find the pH", new CultureInfo("en")).Solve().ToHTML(new CultureInfo("en"), true));
         }
 

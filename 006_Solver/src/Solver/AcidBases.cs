@@ -196,9 +196,7 @@ namespace Solver
 				stphd.startPoly="pH=";
 				poly="-@log("+numMoles+")&";
 				stphd.add(poly,"Fill in the known values.");
-				// The final step parses the simplified last value as a float, so the moles text
-				// must reduce to a plain number or float.Parse throws.
-				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).last))),"Simplify the expression.");
+				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).lastOrOriginal(numMoles)))),"Simplify the expression.");
 			}
 			else if (isStrongBase(molecule))
 			{
@@ -223,7 +221,7 @@ namespace Solver
 				stphd.startPoly="pOH=";
 				poly="-@log("+numMoles+")&";
 				stphd.add(poly,"Fill in the known values.");
-				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).last))),"Simplify the expression.");
+				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).lastOrOriginal(numMoles)))),"Simplify the expression.");
 				// startPoly is cleared so the pH line is not prefixed with "pOH=", and rightSide
 				// still reads the pOH value just added.
 				stphd.startPoly="";
@@ -248,7 +246,7 @@ namespace Solver
 				stphd.startPoly="pH=";
 				poly="-@log("+numMoles+")&";
 				stphd.add(poly,"Fill in the known values.");
-				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).last))),"Simplify the expression.");
+				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).lastOrOriginal(numMoles)))),"Simplify the expression.");
 			}
 			else if (isWeakBase(molecule))
 			{
@@ -265,7 +263,7 @@ namespace Solver
 				stphd.startPoly="pOH=";
 				poly="-@log("+numMoles+")&";
 				stphd.add(poly,"Fill in the known values.");
-				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).last))),"Simplify the expression.");
+				stphd.add(Convert.ToString(-1*Math.Log10(float.Parse(new PolyOper("("+numMoles+")",probInfo).simplify(false).lastOrOriginal(numMoles)))),"Simplify the expression.");
 				stphd.startPoly="";
 				stphd.add("pH=14-pOH=" + Convert.ToString(14-float.Parse(stphd.rightSide())),
 					"The #pH# is related to the #pOH# by subtracting it from #14#.");

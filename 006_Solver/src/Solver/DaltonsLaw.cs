@@ -55,13 +55,12 @@ namespace Solver
         public StepHolder findPartialPressures() {
             StepHolder final = new StepHolder();
 
-            StepHolder adding = new StepHolder();
-            StepHolder simplifyTwoPressures = new StepHolder();
-
             // Hashtable enumeration order is unspecified, so the gases' steps need not follow
             // input order. With no percentages, an empty holder is returned.
             foreach (String name in percentages.Keys) {
                 final.endPoly = " pressure of " + name;
+                StepHolder adding = new StepHolder();
+                StepHolder simplifyTwoPressures = new StepHolder();
 
                 // The expression is share times total, e.g. "79%*1atm".
                 adding.add(Convert.ToString(percentages[name]) + "*" + pressure, "Dalton's Law states that when a gas is made up of a mixture of different gases, the total pressure of the mixture is equal to the sum of the partial pressures of the components.");

@@ -35,8 +35,8 @@ namespace Solver2.Parser
             if (str == "!") return new Solver.Solver2.LiteralNodes.OperatorLiteral(Solver.Solver2.LiteralNodes.OperatorType.Factorial);
             // An empty side, as in ">=1" or a step that ends in "=", is left blank.
             if (str == "") return new Solver.Solver2.LiteralNodes.EmptyLiteral();
-            // An ion written with its charge after its name, as the H+ and OH- of the pH steps, is one word.
-            if (System.Text.RegularExpressions.Regex.IsMatch(str, "^[A-Z][A-Za-z]*[+-]$")) return new Solver.Solver2.LiteralNodes.WordLiteral(str);
+            // An ion written with its charge after its name, as the H+, OH- and "1 H+" of the pH steps, is one word.
+            if (System.Text.RegularExpressions.Regex.IsMatch(str, "^([0-9]+ )?[A-Z][A-Za-z]*[+-]$")) return new Solver.Solver2.LiteralNodes.WordLiteral(str);
 
             // A list, relation or ± in parentheses, such as a point "(x,y)", and anything in square
             // brackets, such as an interval "[a,b)", keeps its brackets as a literal.
