@@ -32,11 +32,11 @@ namespace Ocr
 
                 // Components are classified by comparing to the line's opposite edges. Any
                 // component that meets neither test is left out of both expressions.
-                if (box.Bottom < line.Bottom)
+                if (box.Bottom < line.Top)
                 {
                     Numerator.Add(box);
                 }
-                else if (box.Top > line.Top)
+                else if (box.Top > line.Bottom)
                 {
                     Denominator.Add(box);
                 }
