@@ -245,14 +245,14 @@ namespace Ocr
             List<string> rightMarkers = new List<string> { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
             double matrixElementCount = corpusWordCount * .001;
             foreach (string leftMarker in leftMarkers)
-                for (int i = 0; i < matrixElementCount / leftMarker.Count(); i++)
+                for (int i = 0; i < matrixElementCount / leftMarkers.Count; i++)
                 {
                     AddPair("startMatrix", Context.Layout.Unknown, Context.Spacing.Unknown, leftMarker);
                     AddPair("delimRow", Context.Layout.Unknown, Context.Spacing.Unknown, leftMarker);
                     AddPair("delimElement", Context.Layout.Unknown, Context.Spacing.Unknown, leftMarker);
                 }
             foreach (string rightMarker in rightMarkers)
-                for (int i = 0; i < matrixElementCount / rightMarker.Count(); i++)
+                for (int i = 0; i < matrixElementCount / rightMarkers.Count; i++)
                 {
                     AddPair(rightMarker, Context.Layout.Unknown, Context.Spacing.Unknown, "endMatrix");
                     AddPair(rightMarker, Context.Layout.Unknown, Context.Spacing.Unknown, "delimRow");
