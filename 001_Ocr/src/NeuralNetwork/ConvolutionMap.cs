@@ -14,10 +14,10 @@ namespace Ocr.NeuralNetwork
         int _offset;
 
         /// <summary>
-        /// Output width is the input width minus half the kernel, e.g. 32 with a 5 kernel gives 30.
+        /// Output width is the input width minus the kernel plus one, e.g. 32 with a 5 kernel gives 28.
         /// </summary>
         public ConvolutionMap(int kernalSize, params FeatureMap[] featureMaps)
-            : base(featureMaps.First().Width - kernalSize / 2)
+            : base(featureMaps.First().Width - kernalSize + 1)
         {
             KernalSize = kernalSize;
             InputFeatureMaps = featureMaps;
