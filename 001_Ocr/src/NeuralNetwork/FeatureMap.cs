@@ -62,7 +62,7 @@ namespace Ocr.NeuralNetwork
                     // input needs at least Width*Height entries laid out row by row, or this
                     // throws IndexOutOfRangeException.
                     Values[x, y] = input[x + y*Width];
-                    _sums[x, y] = SigmoidDiff(input[x + y*Width]);
+                    _sums[x, y] = input[x + y*Width];
                 }
         }
 
@@ -74,7 +74,7 @@ namespace Ocr.NeuralNetwork
                     double value = Sigmoid(Values[x, y]);
 
                     double err = target[x, y] - value;
-                    double derivative = SigmoidDiff(value);
+                    double derivative = S/A*(A - value)*(A + value);
 
                     Gradient[x, y] = derivative*err;
                 }
