@@ -168,17 +168,19 @@ namespace Ocr {
             for (int j = 0; j < Height; j += exp) {
                 for (int i = 0; i < Width; i += exp) {
                     sum = 0;
-                    for (int jk = 0; jk < exp; jk++) {
-                        for (int ik = 0; ik < exp; ik++) {
+                    int bw = Math.Min (exp, Width - i);
+                    int bh = Math.Min (exp, Height - j);
+                    for (int jk = 0; jk < bh; jk++) {
+                        for (int ik = 0; ik < bw; ik++) {
                             sum += GetPixel (i + ik, j + jk);
                         }
                     }
                     // Every pixel of a block is overwritten with the block average. Example: a 2x2
                     // block of 10, 20, 30, 40 becomes four 25s.
-                    avg = (int)(sum / Math.Pow (exp, 2));
+                    avg = sum / (bw * bh);
 
-                    for (int jk = 0; jk < exp; jk++) {
-                        for (int ik = 0; ik < exp; ik++) {
+                    for (int jk = 0; jk < bh; jk++) {
+                        for (int ik = 0; ik < bw; ik++) {
                             Data[i + ik + (j + jk) * Width] = (byte)avg;
                         }
                     }
@@ -253,7 +255,7 @@ namespace Ocr {
             Rotate = (int)totalRotate;
             // A quarter turn swaps the dimensions, so Width and Height always describe the rotated
             // view that GetPixel reads.
-            if (newRotate % 180 == 90) {
+            if (Math.Round (newRotate / 90.0) * 90 % 180 == 90) {
                 //swap the widths
                 var temp = Width;
                 Width = Height;
@@ -2360,6 +2362,7 @@ namespace Ocr {
                         boxList.RemoveRange (index, j - index + 1);
                         boxList.Insert (index, matrix);
                         expr.SetBoxList (boxList);
+                        break;
                     }
                 }
             }
