@@ -54,9 +54,10 @@ namespace Ocr.Parser
 
         public static ChoiceParser<T> operator |(Parser<T> a, Parser<T> b)
         {
-            // Appends to an existing choice in place, regardless of names, so the left operand is
-            // changed.
-            if (a is ChoiceParser<T> choice)
+            // Appends to an existing unnamed choice in place, so that unnamed left operand is
+            // changed; a named choice is nested instead.
+            if (a is ChoiceParser<T> choice &&
+                a.Name == null)
             {
                 choice.Add(b);
                 return choice;
