@@ -30,8 +30,10 @@ namespace Ocr.Parser
                 if (repeatRes is GoodParserResult<T> good)
                 {
                     hits++;
+                    bool consumed = !Equals(good.Input, input);
                     input = good.Input;
                     ast.Add(good.Ast);
+                    if (!consumed) break;
                 }
             } while (input.HasNext() && !(untilRes is GoodParserResult<T>) && repeatRes is GoodParserResult<T>);
 
