@@ -28,8 +28,10 @@ namespace Ocr.Parser
                 if (res is GoodParserResult<T> good)
                 {
                     hits++;
+                    bool advanced = !object.Equals(good.Input, input);
                     input = good.Input;
                     ast.Add(good.Ast);
+                    if (!advanced) break;
                 }
             } while (input.HasNext() && res is GoodParserResult<T>);
 
