@@ -527,11 +527,11 @@ namespace Ocr
 					foreach(string key in SavedWords)
 					{
 						double prob = 1;
-						bool isWord = true;
-						for(int i = 1; i <= key.Length; i++)
+						bool isWord = key.Length < s.Item2.Count;
+						for(int i = 1; isWord && i <= key.Length; i++)
 						{
-							// When the key is longer than the path, the letters past its start are
-							// skipped rather than rejecting the word.
+							// When the key does not fit in the path before the trailing item, the
+							// word is rejected.
 							if(i <= s.Item2.Count)
 							{
 								// The index is offset by one extra place because the last edge is
