@@ -122,6 +122,17 @@ namespace Ocr.RegEx
                     }
                 }
             }
+            foreach (var col in stateCollection)
+            {
+                NfaState universal;
+                if (col.TryGetValue("universal", out universal))
+                {
+                    foreach (var outSet in result.Values)
+                    {
+                        outSet.UnionWith(universal);
+                    }
+                }
+            }
             // With optional whitespace, a whitespace token keeps every current state alive as well
             // as following any explicit whitespace edges.
             if (_optionalWhitespace)
