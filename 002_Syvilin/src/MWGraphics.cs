@@ -166,9 +166,12 @@ namespace Syvilin
             paint.AntiAlias = true;
             paint.Color = Color.Rgb(pPen.Color.R, pPen.Color.G, pPen.Color.B);
             paint.StrokeWidth = pPen.Width;
-            // DrawLines joins points in pairs, so this draws segment 1-2 and segment 3-4 as
-            // straight lines, with no curve and nothing between points 2 and 3.
-            _Graphics.DrawLines(new float[8] { pX1, PY1, pX2, PY2, pX3, pY3, pX4, pY4}, paint);
+            // A cubic curve from point 1 to point 4, with points 2 and 3 as control points.
+            paint.SetStyle(Paint.Style.Stroke);
+            Path path = new Path();
+            path.MoveTo(pX1, PY1);
+            path.CubicTo(pX2, PY2, pX3, pY3, pX4, pY4);
+            _Graphics.DrawPath(path, paint);
         }
         /// <summary>
         /// Joins the points with straight segments in order, with no smoothing. An empty array

@@ -228,5 +228,6 @@ namespace Android.Graphics
     {
         public void MoveTo(float x, float y) { }
         public void LineTo(float x, float y) { }
+        public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) { }
     }
 }
