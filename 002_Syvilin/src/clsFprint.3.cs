@@ -349,7 +349,7 @@ namespace Syvilin
 		{
 			int tagLoc1 = -1;
 			for (int i = getPointerLoc - 1; i >= 0; i += -1) {
-				if (getString[i].ToString() == WhatTag.ToUpper() & i < getString.Length) {
+				if (getString[i].ToString() == WhatTag.ToUpper() & i < getString.Length - 1) {
 					if (getString[i + 1] == '[' | getString[i + 1] == '>') {
 						tagLoc1 = i;
 						break;
@@ -807,7 +807,7 @@ namespace Syvilin
 								} else if (modString[k] == ']') {
 									modifyFlag = true;
 									break;
-								} else if ((modString[k] == '.' | modString[k] == '/' | modString[k] == 'F' | modString[k] == 'f' | modString[k] == '<' | modString[k] == '>') & k > 3 && modString.Substring(j - 3, 3).ToLower() == "log") {
+								} else if ((modString[k] == '.' | modString[k] == '/' | modString[k] == 'F' | modString[k] == 'f' | modString[k] == '<' | modString[k] == '>') & j > 2 && modString.Substring(j - 3, 3).ToLower() == "log") {
 									k += 1;
 									skipNum += 1;
 								} else {
