@@ -571,7 +571,7 @@ namespace Syvilin
                                 // afterwards.
                                 if ((!printIt)&!ReturnV)
 								{
-                                    SaveYValue = CurrentDim.Y;
+                                    SaveYValue = Y;
                                     SaveBotYValue = saveBottomY;
 								}
 
@@ -581,7 +581,7 @@ namespace Syvilin
                                 if ((!printIt)&!ReturnV)
 								{
                                     saveBottomY = SaveBotYValue;
-                                    CurrentDim.Y = Convert.ToInt32(SaveYValue);
+                                    Y = SaveYValue;
 								}
 							}
 							else if(CharArray[Count2 + 1].ToString() == "X")
