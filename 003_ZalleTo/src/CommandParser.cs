@@ -188,6 +188,8 @@ namespace ZalleTo
             else
             {
                 ShowErrorBubble();
+                Globals.InjectJS("$.publish('solving/done');", WebViewType.Chat);
+                Globals.SolvingDone();
             }
         }
 
