@@ -200,7 +200,7 @@ namespace ZalleTo
 			{
 				// nope, nothing to do here
 			}
-			return true;
+			return false;
 		}
 
 		/// <summary>
