@@ -1177,7 +1177,7 @@ namespace Syvilin
 
         public ProductName ResetProdID(string getTitle) {
             ProductName myInfo = new ProductName();
-            string[] splitCookie = getTitle.Split(": ".ToCharArray());
+            string[] splitCookie = getTitle.Split(new string[] { ": " }, StringSplitOptions.None);
             if (splitCookie[1].StartsWith("Basic Math")) {
             	SetProductName(ref myInfo, ref myInfo.isBasicMath);
             } else if (splitCookie[1].StartsWith("Pre-Algebra")) {
