@@ -109,6 +109,7 @@ namespace Android.App
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons += " [" + text + "]"; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons += " [" + text + "]"; return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons += " [" + text + "]"; return this; }
+            public Builder SetCancelable(bool cancelable) { return this; }
 
             public AlertDialog Show()
             {

@@ -33,6 +33,7 @@ namespace Syvilin {
 				builder.SetMessage(message);
 				builder.SetPositiveButton("Yes", (senderAlert, args) => { result.Confirm(); });
 				builder.SetNegativeButton("No", (senderAlert, args) => { result.Cancel(); });
+				builder.SetCancelable(false);
 				builder.Show();
 			});
 			return true;
