@@ -61,11 +61,12 @@ namespace Prover
                         var d = elements[curE];
                         // The set of done slots is copied so sibling branches do not see each
                         // other's picks.
-                        foreach (var e in fillCombinations(d, j, new SortedSet<int>(done), ret, ePos + 1))
+                        foreach (var e in fillCombinations(d, j, new SortedSet<int>(done), ret, ePos))
                         {
                             yield return e;
                         }
                     }
+                    break;
                 }
             }
 
