@@ -51,12 +51,12 @@ namespace Prover
             {
                 // Six orderings come from alternating swaps of (b,c) and (a,b); after the sixth,
                 // one more (a,b) swap returns the triple to its start.
-                if (cnt >= 2 * 3 + 1)
+                if (cnt >= 2 * 3)
                 {
                     this.Swap(ref a, ref b);
                     return false;
                 }
-                if (cnt % 2 == 0)
+                if (cnt % 2 == 1)
                 {
                     // Swapping equal values would repeat an ordering, so skip that step and try
                     // the next one.
