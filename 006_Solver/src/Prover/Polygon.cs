@@ -156,7 +156,7 @@ namespace Prover
                 } else if (shape is Point)
                 {
                     while (ourShapes.MoveNext() && !(ourShapes.Current is Angle));
-                    if (ourShapes.Current == null || (ourShapes.Current as Angle).vertex.CompareTo(shape) != 0) {
+                    if (!(ourShapes.Current is Angle) || (ourShapes.Current as Angle).vertex.CompareTo(shape) != 0) {
                         return false;
                     }
                 } else if (shape is Line)
