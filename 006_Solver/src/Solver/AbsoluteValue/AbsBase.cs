@@ -47,7 +47,7 @@ namespace Solver.AbsoluteValue
                             break;
                         }
                     }
-                    if (boolean.val && !(ch == char.Parse("|")))
+                    if (boolean.val && !((ch == char.Parse("|")) && (num == 0)))
                     {
                         str = str + System.Convert.ToString(ch);
                     }
@@ -126,7 +126,7 @@ namespace Solver.AbsoluteValue
                     if (flag2)
                     {
                         // Skips the closing bar itself; num counts top-level bars seen so far.
-                        if ((ch != char.Parse("|")) || (num != 2))
+                        if ((ch != char.Parse("|")) || (num2 != 0) || (num != 2))
                         {
                             str = str + System.Convert.ToString(ch);
                         }
