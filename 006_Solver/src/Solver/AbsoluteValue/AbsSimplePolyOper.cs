@@ -135,7 +135,7 @@ namespace Solver.AbsoluteValue
                 }
 	        }
 
-            // With one absolute value, any term with a factor that is not an absolute value factor
+            // With one absolute value, a side holding bars with no absolute value factor of its own
             // clears pass, and then nothing at all is added to the holder.
             bool pass = true;
             if (absCount == 1)
@@ -143,13 +143,13 @@ namespace Solver.AbsoluteValue
                 foreach (ExprStr expr in _cPolyTxt.getExprAll())
                 {
                     CompoundFactorStr cnf = new CompoundFactorStr(expr.numerator.str);
-                    if (cnf.getFactors().Any(f=>!f.isAbsFactor()))
+                    if (expr.numerator.hasABS && !cnf.getFactors().Any(f => f.isAbsFactor()))
                     {
                         pass = false;
                     }
 
                     CompoundFactorStr cdf = new CompoundFactorStr(expr.denominator.str);
-                    if (cdf.getFactors().Any(f => !f.isAbsFactor()))
+                    if (expr.denominator.hasABS && !cdf.getFactors().Any(f => f.isAbsFactor()))
                     {
                         pass = false;
                     }
