@@ -47,7 +47,7 @@ namespace Solver
 			acids.Add(new Acid ("hydrofluoric acid","HF", Convert.ToSingle(6.31 * Math.Pow(10, -4)), Convert.ToSingle(3.2)));
 			acids.Add(new Acid ("lactic acid",		"H(C3H5O3)", Convert.ToSingle(8.32 * Math.Pow(10, -4)), Convert.ToSingle(3.08)));
 			acids.Add(new Acid ("nitrous acid",		"HNO2", Convert.ToSingle(5.62 * Math.Pow(10, -4)), Convert.ToSingle(3.25)));
-			acids.Add(new Acid ("octanoic acid",	"H(C8H15O2)", Convert.ToSingle(1.29 * Math.Pow(10, -4)), Convert.ToSingle(4.89)));
+			acids.Add(new Acid ("octanoic acid",	"H(C8H15O2)", Convert.ToSingle(1.29 * Math.Pow(10, -5)), Convert.ToSingle(4.89)));
 			acids.Add(new Acid ("oxalic acid",		"H2(C204)", Convert.ToSingle(5.89 * Math.Pow(10, -2)), Convert.ToSingle(1.23)));
 			acids.Add(new Acid ("pentanoic acid",	"H(C5H9O2)", Convert.ToSingle(3.31 * Math.Pow(10, -5)), Convert.ToSingle(4.84)));
 			acids.Add(new Acid ("phosphoric acid",	"H3PO4", Convert.ToSingle(6.92 * Math.Pow(10, -3)), Convert.ToSingle(2.16)));
