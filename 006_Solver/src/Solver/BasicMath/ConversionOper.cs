@@ -830,13 +830,13 @@ namespace Solver.BasicMath
             Solver2.Explanations.Explanation why;
             int exp = 0;
             var value = CValueTxt.ToDouble();
-            if (Math.Abs(value) >= 1 & Math.Abs(value) < 10)
+            if ((Math.Abs(value) >= 1 & Math.Abs(value) < 10) || value == 0)
             {
                 sh.Add(new ProbStep
                     {
                         Explanation.MakeWordExplanation("The scientific notation for numbers between {0} and {1} is the same as regular notation.",
                             global::Solver2.Factors.RationalNumber.One, new global::Solver2.Factors.RationalNumber(10)),
-                        new Explanation("{0}", value + ".0")
+                        new Explanation("{0}", value % 1 == 0 ? value + ".0" : value.ToString())
                     }
                     );
 
@@ -990,11 +990,11 @@ namespace Solver.BasicMath
         public StepHolder ConvertPercentGradeToDegree()
         {
             var sh = new StepHolder();
-            string ins = "@tan^-1^(" + CValueTxt.str.Replace("%", "") + ")&";
+            string ins = CValueTxt.str.Replace("%", "") + "/100";
             
-            sh.merge(new TanOper(ins, this._probInfo).inverse());
-            sh.add(sh.last + "/100", "Divide by #100#.");
+            sh.add(ins, "Divide by #100#.");
             sh.merge(new PolyOper(sh.last, this._probInfo).simplify());
+            sh.merge(new TanOper("@tan^-1^(" + sh.last + ")&", this._probInfo).inverse());
             return sh;
         }
 
