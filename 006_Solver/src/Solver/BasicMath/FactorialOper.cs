@@ -49,7 +49,11 @@ namespace Solver.BasicMath
 			var addstr = "";
 			if (!_expr.hasVariable())
 			{
-				if (_expr.IsCompound && _expr.numerator.hasFactorial && _expr.IsFraction)	s.startPoly = ("/" + _expr.denominator.str);
+				if (_expr.IsCompound && _expr.numerator.hasFactorial && _expr.IsFraction)
+				{
+					s.startPoly = ("/" + _expr.denominator.str);
+					_expr = new CompoundExprStr(_expr.numerator.str);
+				}
 				if (s.last != "")	_expr = new CompoundExprStr(s.last);
 				if (!_expr.IsCompound & !_expr.IsFraction & !_expr.hasDecimal() & !_expr.hasVariable())
 				{
