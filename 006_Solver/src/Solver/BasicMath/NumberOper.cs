@@ -35,13 +35,13 @@ namespace Solver.BasicMath
 		{
 			var s = new StepHolder();
 			var addstr = "";
-			var num = Convert.ToString(Math.Abs(double.Parse(_cExprTxt.str)));
-			if (num.Contains("E"))	num = _cExprTxt.replaceFrontPlus();
 			if (_cExprTxt.hasDecimal() || _cExprTxt.hasVariable())
 			{
 				s.add("Can't be expanded", "This expression cannot be expanded because it has a constant or a decimal value.");
 				return s;
 			}
+			var num = Convert.ToString(Math.Abs(double.Parse(_cExprTxt.str)));
+			if (num.Contains("E"))	num = _cExprTxt.replaceFrontPlus();
 			for (var c = 0; c <= num.Length - 1; c++)
 			{
 				var slen = num.Length - c;
@@ -335,7 +335,7 @@ namespace Solver.BasicMath
 			var probInfo = new ProblemInfo();
 			var cop = new ConversionOper(_cExprTxt.str, probInfo);
 			double num = Convert.ToDouble(new ExprStr(_cExprTxt.str.Replace("^+o^", "").Replace("°", "")).toDecimalStr());
-			if (!_cExprTxt.str.Contains("o") && num < 6.28 && num > -6.28 || _cExprTxt.str.Contains("`"))
+			if (!_cExprTxt.str.Contains("o") && !_cExprTxt.str.Contains("°") && num < 6.28 && num > -6.28 || _cExprTxt.str.Contains("`"))
 			{
 				s.merge(cop.RadiansToDegrees());
 				s.CreateMoreSteps("Convert the radian measure to degrees.");
