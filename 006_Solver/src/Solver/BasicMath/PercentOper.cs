@@ -106,9 +106,9 @@ namespace Solver.BasicMath
             if (_hasPercent)
             {
                 stepHolder.merge(BasicSimplify());
-                // Mixed numbers get parentheses so "/100" divides the whole value, e.g. (2
-                // 1/2)/100 rather than 2 1/2/100.
-                str = flag2 ? ("(" + _expr.str.Replace("%", "") + ")/100") : (_expr.str.Replace("%", "") + "/100");
+                // Mixed numbers and fractions get parentheses so "/100" divides the whole value,
+                // e.g. (2 1/2)/100 rather than 2 1/2/100.
+                str = flag2 || _expr.IsFraction ? ("(" + _expr.str.Replace("%", "") + ")/100") : (_expr.str.Replace("%", "") + "/100");
                 var probStep = new ProbStep();
                 probStep.Add(new Explanation("Convert the percentage to a fraction by placing the expression over {0}.  Percentage means 'out of {0}'.", 100));
                 probStep.Add(new Explanation("{0}", str));
@@ -281,14 +281,14 @@ namespace Solver.BasicMath
         {
             var stepHolder = new StepHolder();
             var str = "";
-            // Non-fractions are first turned into a fraction, which the decimal step then divides
-            // out.
-            if (!_expr.IsFraction)
+            // Non-fractions and percentages are first turned into a fraction, which the decimal
+            // step then divides out.
+            if (!_expr.IsFraction || _hasPercent)
                 stepHolder.merge(ConvertToFraction(true));
             if (_expr.IsFraction)
                 str = "Convert the fraction to a decimal by dividing the numerator by the denominator to approximate the decimal result.";
-            // When _expr has a percent, this explanation replaces the fraction one.
-            if (_expr.hasPercent)
+            // When the input had a percent, this explanation replaces the fraction one.
+            if (_hasPercent)
                 str = "Convert the percentage to a decimal by moving the decimal point two places to the left by dividing by #100#.";
             stepHolder.add(_expr.toDecimalStr(), str);
             stepHolder.merge(new PolyOper(_expr.toDecimalStr(), _probInfo, false, false, false, false, true, false, false, false, true, false, false, false, false).simplify(false));
