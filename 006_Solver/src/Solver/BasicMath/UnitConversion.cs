@@ -174,7 +174,10 @@ namespace Solver.BasicMath
                         // For Fahrenheit the number before the unit letter is taken as the reading
                         // and put into 5/9*(F-32).
                         var regex = new Regex("([0-9\\.]+)" + key);
-                        var str4 = Regex.Split(regex.Replace(prob, "SPLIT$1SPLIT"), "SPLIT")[1];
+                        var match = regex.Match(prob);
+                        if (!match.Success)
+                            continue;
+                        var str4 = match.Groups[1].Value;
                         str3 = str3.Replace(str2, str4);
                         var str5 = "";
                         foreach (string key1 in Vars.Keys)
@@ -182,7 +185,7 @@ namespace Solver.BasicMath
                             if (System.Convert.ToString(Vars[key1]) == System.Convert.ToString(Baseconv[str2]))
                                 str5 = key1;
                         }
-                        prob = prob.Replace(key, "(" + str3 + ")*" + str5);
+                        prob = regex.Replace(prob, "(" + str3 + ")*" + str5, 1);
                     }
                 }
             }
