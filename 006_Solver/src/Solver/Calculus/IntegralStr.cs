@@ -67,8 +67,9 @@ namespace Solver.Calculus
             // The tags and "integral," markers are stripped so that only comma separated fields
             // remain. For example "<A>integral,0,1,x^2,dx<a>" gives four fields: "0", "1", "x^2",
             // "dx".
+            string body = this._str.Contains("<A>") ? this._str.Substring(this._str.IndexOf("<A>")) : this._str;
             string[] inVars =
-                this._str.Replace("<A>integral,", string.Empty)
+                body.Replace("<A>integral,", string.Empty)
                     .Replace("<a>", string.Empty)
                     .Replace("+<A>+integral,", string.Empty)
                     .Replace("+integral,", string.Empty)
