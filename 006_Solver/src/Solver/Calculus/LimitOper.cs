@@ -118,12 +118,20 @@ namespace Solver.Calculus
 
 
                     // A radical in the numerator is rationalized first, then this method runs
-                    // again. It recurses on the unchanged _cLimitTxt, so the recursion ends only
-                    // if that path produces no radical numerator.
+                    // again on the rationalized result, only when that result has no radical
+                    // numerator.
                     if (Ex2.numerator.hasRadical)
                     {
-                        st.merge(this.RationalizeNumerator());
-                        st.merge(this.InfiniteApproach());
+                        StepHolder rationalized = this.RationalizeNumerator();
+                        st.merge(rationalized);
+                        if (rationalized.last != string.Empty && !new CompoundExprStr(rationalized.last).numerator.hasRadical)
+                        {
+                            st.merge(
+                                new LimitOper(
+                                    "+LIMIT" + this._cLimitTxt.Var + ":" + this._cLimitTxt.Approaches + "," + rationalized.last
+                                    + "ENDLIMIT", 
+                                    this._probInfo).InfiniteApproach());
+                        }
                     }
                     else if (!Ex2.hasTrig & !Ex2.hasLog & !Ex2.hasRadical)
                     {
@@ -257,11 +265,11 @@ namespace Solver.Calculus
                         false, 
                         string.Empty);
 
-                    startPoly = "+0";
+                    startPoly += "+0";
                 }
                 else
                 {
-                    startPoly = term2.str;
+                    startPoly += term2.str;
                 }
             }
 
