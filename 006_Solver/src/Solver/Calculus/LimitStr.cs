@@ -23,10 +23,11 @@ namespace Solver.Calculus
             // same parser.
             inTxt = inTxt.Replace("<L>", "LIMIT").Replace("<l>", "ENDLIMIT");
 
-            // When text follows ENDLIMIT, the leading text and the trailing text are moved inside
+            // When text follows ENDLIMIT or precedes LIMIT (other than plus signs), the leading
+            // text and the trailing text are moved inside
             // the limit. For example "2LIMITx:0,ENDLIMITx" becomes "+LIMITx:0,2x ENDLIMIT" with no
             // space.
-            if (!inTxt.EndsWith("ENDLIMIT"))
+            if (!inTxt.EndsWith("ENDLIMIT") || !inTxt.TrimStart('+').StartsWith("LIMIT"))
             {
                 string limitTxt = "+LIMIT";
 
@@ -34,7 +35,7 @@ namespace Solver.Calculus
 
                 string[] stra = inTxt.Split('?')[1].Split('$');
                 string[] strb = stra[0].Split(',');
-                limitTxt = limitTxt + strb[0] + "," + inTxt.Split('?')[0] + strb[1] + stra[1] + "ENDLIMIT";
+                limitTxt = limitTxt + strb[0] + "," + inTxt.Split('?')[0] + (strb.Length > 1 ? strb[1] : string.Empty) + stra[1] + "ENDLIMIT";
                 inTxt = limitTxt;
             }
 
