@@ -80,10 +80,10 @@ namespace Solver.Calculus
             }
             else
             {
-                // Plain text replacement of the variable name, so it also replaces that letter
-                // inside longer names.
-                string st4 = _integralTxt.Integrand.str.Replace(_integralTxt.Var, _integralTxt.RangeHigh.str) + "-[" +
-                             _integralTxt.Integrand.str.Replace(_integralTxt.Var, _integralTxt.RangeLow.str) + "]";
+                // The variable is substituted by the upper bound; a constant upper bound gives zero.
+                string st4 = drV.isZero()
+                                 ? "0"
+                                 : _integralTxt.Integrand.Substitute(_integralTxt.Var, _integralTxt.RangeHigh.str, false);
                 rtn.add(st4,
                         "Using the fundamental theorem of calculus the derivative of the integral can be evaluated as #" +
                         st4 + "#.");
