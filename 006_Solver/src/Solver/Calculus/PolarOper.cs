@@ -95,11 +95,11 @@ namespace Solver.Calculus
                             }
                         }
                     }
-                    else if (e.hasVariable("T"))
+                    else if (e.hasVariable('θ'.ToString()))
                     {
-                        // A non-trig term in T sets sN. A later trig argument overwrites it, and
+                        // A non-trig term in θ sets sN. A later trig argument overwrites it, and
                         // such an equation then reads as a rose or circle.
-                        sN = e.getExprExceptVar("T").str;
+                        sN = e.getExprExceptVar('θ'.ToString()).str;
                     }
                     else if (!e.hasVariable())
                     {
@@ -144,9 +144,8 @@ namespace Solver.Calculus
 
                     if (sNum == "+")
                     {
-                        // A bare "+" constant sets sCos, not sNum, so sNum stays "+" for the
-                        // comparison below.
-                        sCos = "+1";
+                        // A bare "+" constant means a constant of +1.
+                        sNum = "+1";
                     }
                     else if (sNum == "-")
                     {
