@@ -91,6 +91,10 @@ namespace Solver.Calculus
                         }
                     }
                 }
+                else if(new ExprStr(cSeriesTxt.upper).hasInfinity)
+                {
+                    // Other infinite sums get no steps from this branch.
+                }
                 else if(Convert.ToDecimal(cSeriesTxt.upper) -Convert.ToDecimal(cSeriesTxt.lower) >= 10 &&
                     SeriesHasFormula() == true)
                 {
@@ -373,7 +377,7 @@ namespace Solver.Calculus
                 //linear eq
                 case 1:
                     mySteps.add("<A>sum,k=1,n,k<a>=(n(n+1))/2", "The formula for the summation of a polynomial with degree #1# is:");
-                    newSeries = front + "((" + cSeriesTxt.upper + "(" + cSeriesTxt.upper + "+1))/2)";
+                    newSeries = front + "(((" + cSeriesTxt.upper + ")((" + cSeriesTxt.upper + ")+1))/2)";
 
                     mySteps.add(newSeries, front == "" ? "Substitute the values into the formula." : "Substitute the values into the formula, also making sure to multiply by the front term #" + front + "#.");
                     mySteps.merge(new PolyOper(newSeries, _probInfo).simplify(false), "Simplify.");
@@ -385,7 +389,7 @@ namespace Solver.Calculus
                     // A numeric upper bound needs an explicit '*' so that "2*10" is not read as
                     // the number 210.
                     if(!new ExprStr(cSeriesTxt.upper).IsNumeric()){
-                        newSeries = front + "((" + cSeriesTxt.upper + "(" + cSeriesTxt.upper + "+1)(2" + cSeriesTxt.upper + "+1))/6)";
+                        newSeries = front + "(((" + cSeriesTxt.upper + ")((" + cSeriesTxt.upper + ")+1)(2(" + cSeriesTxt.upper + ")+1))/6)";
                     }else{
                         newSeries = front + "((" + cSeriesTxt.upper + "(" + cSeriesTxt.upper + "+1)(2*" + cSeriesTxt.upper + "+1))/6)";
                     }
@@ -396,7 +400,7 @@ namespace Solver.Calculus
                 case 3:
                     mySteps.add("<A>sum,k=1,n,k^3^<a>=(n^2^(n+1)^2^)/4", "The formula for the summation of a polynomial with degree #3# is:");
 
-                    newSeries = front + "((" + cSeriesTxt.upper + "^2^(" + cSeriesTxt.upper + "+1)^2^)/4)";
+                    newSeries = front + "(((" + cSeriesTxt.upper + ")^2^((" + cSeriesTxt.upper + ")+1)^2^)/4)";
 
                     mySteps.add(newSeries, front == "" ? "Substitute the values into the formula." : "Substitute the values into the formula, also making sure to multiply by the front term #" + front + "#.");
                     mySteps.merge(new PolyOper(newSeries, _probInfo).simplify(false), "Simplify.");
@@ -558,7 +562,7 @@ namespace Solver.Calculus
                     StepHolder formulaSeries = new StepHolder();
                     // The same threshold of 10 terms as in Evaluate decides between the formula
                     // and writing out every term.
-                    if (Convert.ToDecimal(new SeriesStr(tempNewSeriesTxt).upper) -Convert.ToDecimal(new SeriesStr(tempNewSeriesTxt).lower) >= 10)
+                    if (!new ExprStr(new SeriesStr(tempNewSeriesTxt).upper).isJustNumber || Convert.ToDecimal(new SeriesStr(tempNewSeriesTxt).upper) -Convert.ToDecimal(new SeriesStr(tempNewSeriesTxt).lower) >= 10)
                     {
                         
                         //chekcs if expression in series can be simplified
