@@ -439,6 +439,7 @@ namespace Solver
             string oldeqntoSolve = eqnToSolve;
             Boolean solvingSystem = false; string ans1;
             int n2 = 0;
+            System.Collections.Generic.HashSet<Tuple<string, string, Boolean>> seenStates = new System.Collections.Generic.HashSet<Tuple<string, string, Boolean>>();
 
             do {
                 n2++;
@@ -590,7 +591,15 @@ namespace Solver
 
                 }
 
-            } while (matrix.Contains("!"));
+            } while (matrix.Contains("!") && seenStates.Add(Tuple.Create(eqnToSolve, variableEq, solvingSystem)));
+            if (matrix.Contains("!"))
+            {
+                ProbStep noSolution = new ProbStep();
+                noSolution.Add(new Explanation("The chemical equation cannot be balanced."));
+                noSolution.Add(new Explanation("No solution"));
+                result.Add(noSolution);
+                return result;
+            }
             matrix = new ChemEquation(matrix).strFormat();
             result.merge(newBalanceSteps(new ChemEquation(matrix)));
             return result;
