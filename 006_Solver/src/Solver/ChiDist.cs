@@ -173,18 +173,20 @@ namespace Solver
             //Incorporates Riemann Sums. Simple calculus that computer says is correct but the book uses a look up table.
             StepHolder ret = new StepHolder();
             double area = 0;
-            // Sums the density from 0 up to the z value in steps of 0.001. prob is evaluated at i
-            // in z-space while still using the fields mean and sigma, so the result matches the
-            // standard normal only when mean is 0 and sigma is 1.
+            // Sums the standard normal density from 0 up to the z value in steps of 0.001. prob is
+            // evaluated at the x value matching i and scaled by sigma to give the z-space density.
+            // A negative z gives the negated area between z and 0.
+            if (x < mean)
+                return -this.area(2 * mean - x, mean, sigma);
             for (float i = 0; i <= (x - mean) / sigma; i += Convert.ToSingle(.001))
             {
-                // For z <= 0 the loop body adds nothing, so the area is 0.
+                // For z == 0 the loop body adds nothing, so the area is 0.
                 if (i >= (x - mean) / sigma)
                 {
                     break;
                 }
                 else
-                    area = area + (prob(i) * .001);
+                    area = area + (prob(this.mean + i * this.sigma) * this.sigma * .001);
             }
             return area;
         }
@@ -196,7 +198,7 @@ namespace Solver
             string WorkString = "";
             ret.startPoly = "s「u」=";
             ret.add("s/~(n)~", "To find the standard error of the mean, divide the standard deviation by the square root of the number of samples.");
-            WorkString = sigma + "/(~" + n + ")~";
+            WorkString = sigma + "/~(" + n + ")~";
             ret.add(WorkString, "Fill in the known values.");
             StepHolder inSimp = new Core.PolyOper(WorkString, _probInfo).simplify(false);
             inSimp.add(new PolyStr(inSimp.last).toDecimalStr(), "Divide.");
