@@ -309,8 +309,7 @@ namespace Solver
             string resultE = "";
             // Splits the numerator factors into two groups. The first group is constant negative
             // bases raised to a power containing the variable, for example (-1)^n^. The second,
-            // remNum, holds the remaining factor. Only the last such factor survives in remNum,
-            // because each assignment overwrites it.
+            // remNum, holds the remaining factors, each appended in turn.
             if (cExprTxt.numerator.FactorCount >= 1)
             {
                 foreach (FactorStr curF in cExprTxt.numerator.getFactors())
@@ -327,12 +326,12 @@ namespace Solver
                         }
                         else
                         {
-                            remNum = curF.str;
+                            remNum += curF.str;
                         }
                     }
                     else
                     {
-                        remNum = curF.str;
+                        remNum += curF.str;
                     }
                 }
                 if (cExprTxt.IsFraction)
@@ -679,7 +678,7 @@ namespace Solver
             StepHolder multOut = new CompoundExprOper(cExprTxt.numerator.str, probInfo).MultiplyOutExpr(false);
             if (multOut.last != "")
             {
-                curFrac = new CompoundExprStr(multOut.last);
+                curFrac = new CompoundExprStr(cExprTxt.IsFraction ? "(" + multOut.last + ")/" + cExprTxt.denominator.str : multOut.last);
             }
             else
             {
