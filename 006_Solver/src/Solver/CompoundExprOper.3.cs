@@ -482,6 +482,10 @@ namespace Solver
                     if (cExprTxt.numerator.FactorCount > 1 || (!cExprTxt.numerator.frontTerm.isOne && cExprTxt.numerator.FactorCount >= 1 || cExprTxt.numerator.getFactor(0).power.isNotOne))
                     {
                         multHold.merge(new PolyOper(cExprTxt.numerator.str, probInfo).simplify(false));
+                        if ((multHold.last != ""))
+                        {
+                            cExprTxt = new CompoundExprStr(multHold.last);
+                        }
                     }
                 }
                 if ((!numOnly))
@@ -980,6 +984,8 @@ namespace Solver
                                 {
                                     dArray.Add(se.denominator.str);
                                 }
+                                abNum = "";
+                                abDen = "";
                                 for (int k = 0; k <= nArray.Count - 1; k++)
                                 {
                                     if (k != i)
