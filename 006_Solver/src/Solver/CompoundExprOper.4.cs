@@ -24,6 +24,8 @@ namespace Solver
                 // roots are merged here.
                 if (fact.isRadicalFactor() && !fact.power.isNotOne)
                 {
+                    string sBetween = "";
+                    bool pastFact = false;
                     foreach (FactorStr matchFact in cFact.getFactors())
                     {
                         // Comparing ids keeps a factor from being paired with itself, so a single
@@ -32,7 +34,7 @@ namespace Solver
                         {
                             if (matchFact.isRadicalFactor())
                             {
-                                if (!fact.power.isNotOne)
+                                if (!matchFact.power.isNotOne)
                                 {
                                     RadicalTermStr ta = new RadicalTermStr(fact.str);
                                     RadicalTermStr tb = new RadicalTermStr(matchFact.str);
@@ -46,10 +48,10 @@ namespace Solver
                                         sResult = "~;" + ta.index + ";((" + ta.insideRadicalParen
                                         + ")(" + tb.insideRadicalParen + "))~";
                                         rSteps.startPoly = sSoFar;
-                                        // The end text is everything except the matched factor, so
-                                        // the matched root is dropped from the rest of the
-                                        // expression after it is merged into the result.
-                                        rSteps.endPoly = cFact.getRemainingFactors(matchFact);
+                                        // The end text is the factors between the two roots and those
+                                        // after the matched one, so the matched root is dropped from the
+                                        // rest of the expression after it is merged into the result.
+                                        rSteps.endPoly = sBetween + cFact.getRemainingFactors(matchFact);
                                         rSteps.add(sResult, "Multiply #" + fact.str
                                             + "# by #" + matchFact.str + "# to get #" + sResult
                                             + "#.", "", "", false, false,
@@ -58,8 +60,17 @@ namespace Solver
                                     }
                                 }
                             }
+                            if (pastFact)
+                            {
+                                sBetween = sBetween + matchFact.str;
+                            }
+                        }
+                        else
+                        {
+                            pastFact = true;
                         }
                     }
+                    sSoFar = sSoFar + fact.str;
                 }
                 else
                 {
@@ -107,6 +118,8 @@ namespace Solver
                         // When the power equals the index, the front term and radicand alone form
                         // the result; for example the cube root of x raised to 3 becomes x.
                         sResult = cfact.frontTerm.str + cFact.insideRadicalStr;
+                        rSteps.startPoly = "";
+                        rSteps.endPoly = cfact.getRemainingFactors(fact);
                         rSteps.add(sResult, sExpl, "", "", false, false, false, false, "", 1);
                     }
                     else
@@ -437,7 +450,7 @@ namespace Solver
 							// again.
 							explPre = new ExprStr(explPre).addplus();
 							rSteps.add(explPre, "To eliminate the radical from the denominator, "
-								+ "multiply #" + rational + "# by #" + rational + "# to get #" + insideRoot + "#.",
+								+ "multiply #" + rational + "# by #" + eliminateRad + "# to get #" + insideRoot + "#.",
 								"", "", false, false, false, false, "", 1);
 							StepHolder sh = (new PolyOper(explPre, probInfo)).simplify(false);
 							sh.CreateMoreSteps("Simplify the rationalized expression.");
@@ -941,6 +954,10 @@ namespace Solver
 							sResult = sResult + "^" + (new FactorStr(shTemp.last).power.str) + "^";
 						}
                     }
+                    else
+                    {
+                        sResult = sResult + cFact.str;
+                    }
                 }
                 if (rSteps.last != "")
                 {
@@ -1009,6 +1026,10 @@ namespace Solver
 						expl_postStep = cExprTxt.numerator.getRemainingFactors(cFact);
 
 						rSteps.endPoly = expl_postStep;
+						if (cExprTxt.IsFraction)
+						{
+							rSteps.endPoly = rSteps.endPoly + "/" + cExprTxt.denominator.str;
+						}
 						StepHolder sh = simplifyExponentsOnce(cFact);
 
 						rSteps.merge(sh);
@@ -1061,6 +1082,10 @@ namespace Solver
 						// after it.
 						rSteps.endPoly = ")" + cExprTxt.numerator.getRemainingFactors(1);
 					}
+					if (cExprTxt.denominator.ToString() != "")
+					{
+						rSteps.endPoly = String.Concat(rSteps.endPoly, "/", cExprTxt.denominator);
+					}
 					rSteps.merge(multiplyPolyValueOnce(cExprTxt.numerator));
 
 					string innerTermValueToBeDisplayed = null;
@@ -1077,7 +1102,6 @@ namespace Solver
 
 					if (cExprTxt.denominator.ToString() != "")
 					{
-						rSteps.endPoly = String.Concat(rSteps.endPoly, "/", cExprTxt.denominator);
 						expl_preStep += " in the numerator.";
 						expl_conclusion += " in the numerator.";
 					}
