@@ -137,6 +137,7 @@ namespace Solver
 
                 if (workFactor.FactorCount > 1)
                 {
+                    workStp = new StepHolder();
                     // Only factors with power one are multiplied; a raised factor leaves stp null
                     // and ends the loop through the empty workStp.
                     if (!workFactor.getFactor(0).power.isNotOne && !workFactor.getFactor(1).power.isNotOne)
@@ -531,16 +532,16 @@ namespace Solver
                 {
                     sum = fact1.insideParen.str;
                     // Parsed as float with the current culture; base 0.5 is convergent and 2 is
-                    // divergent. Only r<1 is tested, so negative bases also count as convergent.
-                    if (float.Parse(fact1.insideParen.toDecimalStr()) < 1)
+                    // divergent. The absolute value of r is compared with 1.
+                    if (Math.Abs(float.Parse(fact1.insideParen.toDecimalStr())) < 1)
                     {
                         decimalComp = "Convergent";
-                        result = "The series is a geometric series with #r=" + sum + "#, since #r<1# the series is convergent.";
+                        result = "The series is a geometric series with #r=" + sum + "#, since #|r|<1# the series is convergent.";
                     }
                     else
                     {
                         decimalComp = "Divergent";
-                        result = "The series is a geometric series with #r=" + sum + "#, since #r>=1# the series is divergent.";
+                        result = "The series is a geometric series with #r=" + sum + "#, since #|r|>=1# the series is divergent.";
                     }
                     e.add(decimalComp, result);
                 }
