@@ -183,6 +183,8 @@ namespace Solver
             {
                 ExprOper exprSolver = new ExprOper(cExprTxt.str, probInfo);
                 stepList.merge(exprSolver.simplify());
+                foreach (string key in replacer.used)
+                    stepList.replaceVarWithValue(key, replacer.get_val(key));
                 return stepList;
             }
             if (forceReplace == false)
@@ -338,6 +340,8 @@ namespace Solver
                         // the multiplier.
                         if (cExprNumer.oper == "-" && lcdReplacer != "")
                             lcdReplacer = new PolyOper(@"-(" + lcdReplacer + ")", probInfo).simplify(false).last;
+                        if (new PolyStr(lcdReplacer).numberOfTerms > 1)
+                            lcdReplacer = "(" + lcdReplacer + ")";
                         if (lcdReplacer != "")
                         {
                             combineNumerOfNumerHolder += expr.addplus() + "*" + lcdReplacer + "/" + lcdReplacer;
@@ -398,8 +402,8 @@ namespace Solver
         }
 
         /// <summary>
-        /// Builds the same rewrite twice, once in each direction. The second pass keeps appending
-        /// to newNumer and newDenom from the first pass, because they are not reset.
+        /// Builds the same rewrite twice, once in each direction. The second pass starts newNumer
+        /// and newDenom afresh.
         /// </summary>
         public StepHolder toNegExp()
         {
@@ -450,6 +454,8 @@ namespace Solver
             }
 
             changed = false;
+            newNumer = "";
+            newDenom = "";
             foreach (FactorStr tFactor in cExprTxt.numerator.getFactors())
             {
                 if (!tFactor.power.isNegative)
@@ -669,10 +675,14 @@ namespace Solver
                     stepList.endPoly = "";
                     if (!new ExprStr(outerRadical).isOne())
                         stepList.startPoly = outerRadical + "(";
+                    else
+                        stepList.startPoly = "(";
                     if (cExprTxt.IsFraction)
                         stepList.endPoly = ")" + cExprTxt.numerator.getRemainingFactors(fact) + "/" + cExprTxt.denominator;
                     else if (cExprTxt.numerator.getRemainingFactors(fact) != "")
                         stepList.endPoly = ")" + cExprTxt.numerator.getRemainingFactors(fact);
+                    else
+                        stepList.endPoly = ")";
                     stepList.merge(tempRad);
 
                     // When makeRadical made no step, the inner polynomial's own conversion result,
