@@ -2540,7 +2540,7 @@ namespace Solver
                 origStr = expr1.numerator.getRemainingFactors(0);
                 if(expr2.denominator.FactorCount > 0)
                 {
-                    origStr = "/" + expr2.denominator.getRemainingFactors(0);
+                    origStr += "/" + expr2.denominator.getRemainingFactors(0);
                 }
                 StepHolder cStep = new CompoundExprOper(origStr, probInfo).reduce();
                 if(cStep.last != "" | simpSteps.last != "")
@@ -3799,7 +3799,7 @@ namespace Solver
                         {
                             if(!(ans.Contains("i")))
                             {
-                                if(ans.Contains("n"))
+                                if(ans.Contains("n") && ans.Contains("\\"))
                                 {
                                     string[] nSplit = ans.Split('\\');
                                     tanF = ans.Replace(ans, nSplit[0]);
@@ -3834,7 +3834,7 @@ namespace Solver
                         string tanF = "";
                         if(!(solveFunct.Contains("i")))
                         {
-                            if(solveFunct.Contains("n"))
+                            if(solveFunct.Contains("n") && solveFunct.Contains("\\"))
                             {
                                 string[] nSplit = solveFunct.Split('\\');
                                 tanF = solveFunct.Replace(solveFunct, nSplit[0]);
@@ -3846,7 +3846,7 @@ namespace Solver
                             }
                             back.merge(function.Evaluate(tanF), "Solve the original function #f(" + var + ")=" + cPolyTxt.str + "# at #" + var + "=" + tanF + "#.");
                             tempStr += "y=" + back.last;
-                            if(solveFunct.Contains("n"))
+                            if(nIncrease != "")
                             {
                                 StepHolder test = function.Evaluate(tanF + "+" + nIncrease);
                                 // The second tangent is only added when its value differs from the
