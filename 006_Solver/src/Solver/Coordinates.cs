@@ -61,10 +61,10 @@ internal class Coordinates
 		{
 			coordinates.y2 = y2;
 		}
-		// w and h are integer properties of this instance, so w / 2 and h / 2 are truncated. The
+		// w and h are integer properties of the merged box, so w / 2 and h / 2 are truncated. The
 		// centre is the integer half-size plus the corner, e.g. x1=2, x2=7 gives 5 / 2 + 2 = 4.
-		coordinates.center_y = Convert.ToSingle(h / 2 + coordinates.y1);
-		coordinates.center_x = Convert.ToSingle(w / 2 + coordinates.x1);
+		coordinates.center_y = Convert.ToSingle(coordinates.h / 2 + coordinates.y1);
+		coordinates.center_x = Convert.ToSingle(coordinates.w / 2 + coordinates.x1);
 		x1 = coordinates.x1;
 		x2 = coordinates.x2;
 		y1 = coordinates.y1;
