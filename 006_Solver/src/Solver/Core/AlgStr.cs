@@ -22,9 +22,9 @@ namespace Solver.Core
     public abstract class AlgStr
     {
         /// <summary>
-        /// These four lists are filled on first use and then cached, but nothing resets them when
-        /// str changes through sets_str or a direct write. A list read after such a change still
-        /// describes the old text.
+        /// These four lists are filled on first use and then cached. sets_str resets them, but a
+        /// direct write to str does not. A list read after such a write still describes the old
+        /// text.
         /// </summary>
         private List<string> _fullVarList;
         private Collection<string> _varList;
@@ -62,6 +62,12 @@ namespace Solver.Core
         public void sets_str(string ins)
         {
             str = ins;
+            _fullVarList = null;
+            _varList = null;
+            _varListNoConstants = null;
+            _constantList = null;
+            _num = "";
+            _den = "";
         }
         public int cCharInt(string v)
         {
@@ -1104,7 +1110,7 @@ namespace Solver.Core
         {
             get
             {
-                return str.IndexOf("I") >= 0;
+                return str.Contains("INFINITY") || System.Text.RegularExpressions.Regex.IsMatch(str, "(?<![A-Za-z<])I(?![A-Za-z>])");
             }
         }
 
