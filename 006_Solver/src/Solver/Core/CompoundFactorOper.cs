@@ -273,9 +273,6 @@ namespace Solver.Core
                                     if (retStep.startPoly != "")
                                         factorTemp.removeFrontOper();
                                     retStep.merge(factorTemp);
-                                    // factorTemp is merged twice here, so its steps appear twice
-                                    // in retStep.
-                                    retStep.merge(factorTemp);
 
 
                                 }
@@ -534,11 +531,11 @@ namespace Solver.Core
                         {
                             if (factor.insideParen.hasInfinity && factor.insideParen.getExpr(0).isNegative)
                             {
-                                // Odd exponent with a negative infinite base keeps the sign, so
-                                // "(INFINITY)" is written only when the power is odd. double.Parse
+                                // Even exponent with a negative infinite base loses the sign, so
+                                // "(INFINITY)" is written only when the power is even. double.Parse
                                 // throws on a non-numeric exponent such as one that holds a
                                 // variable.
-                                if (factor.insideParen.getExpr(0).isNegative && ((double.Parse(factor.power.insideParen.getExpr(0).str) % 2) != 0))
+                                if (factor.insideParen.getExpr(0).isNegative && ((double.Parse(factor.power.insideParen.getExpr(0).str) % 2) == 0))
                                     problem += "(INFINITY)";
                                 else
                                     problem = problem + "(" + factor.insideParen.str + ")";
@@ -823,12 +820,9 @@ namespace Solver.Core
                      // this will keep the loop from continuing, but we should do more research into fixing the bug instead of
                      // simply having this catch - hack - until then
 
-                     ArrayList Error = null;
-                     // Error is null here, so this Add throws a NullReferenceException; that
-                     // exception is what ends the loop after ten passes, and the steps gathered so
-                     // far are lost to this call. Callers see an exception, not a partial
-                     // StepHolder.
-                     Error.Add(0);
+                     // The loop ends here after ten passes, and the steps gathered so far are
+                     // returned as a partial StepHolder.
+                     break;
                 }
             } while (retStep.merge(expandExpOnce(isFactoring, true)));
             return retStep;
@@ -853,11 +847,9 @@ namespace Solver.Core
                      // this will keep the loop from continuing, but we should do more research into fixing the bug instead of
                      // simply having this catch - hack - until then
 
-                     ArrayList Error = null;
-                     // Error is null, so this Add throws and aborts the expansion once eleven
-                     // passes have run without expandExpOnce reporting no change. Nothing gathered
-                     // in retStep is returned on that path.
-                     Error.Add(0);
+                     // The loop stops here once eleven passes have run without expandExpOnce
+                     // reporting no change, and the steps gathered in retStep are returned.
+                     break;
                 }
             } while (retStep.merge(expandExpOnce(isFactoring, false)));
             return retStep;
@@ -1127,16 +1119,17 @@ namespace Solver.Core
                             explanation = getExpandExpl(fact);
                             bool expanded = false;
 
-                            if (temp <= 5.0)
+                            if (temp <= 5.0 || (fact.insideParen.numberOfTerms > 2 && !_probInfo.pName.isCalculus))
                             {
 
                                 // Powers up to 2 are always expanded by repeated multiplication.
                                 // Powers from 3 to 5 are expanded that way only when the subject
                                 // screen is a Definition screen or neither a Derivative nor an
-                                // Integral screen. Higher powers, or the excluded screens, fall
-                                // through to the binomial theorem, and only outside calculus
-                                // problems.
-                                if (temp <= 2.0 || (_probInfo.subject != null && (_probInfo.subject.userScreen.Contains("Definition") || (!_probInfo.subject.userScreen.Contains("Derivative") && !_probInfo.subject.userScreen.Contains("Integral")))))
+                                // Integral screen. Higher powers of a sum of more than two terms
+                                // are multiplied out outside calculus problems. Other higher
+                                // powers, or the excluded screens, fall through to the binomial
+                                // theorem, and only outside calculus problems.
+                                if (temp <= 2.0 || temp > 5.0 || (_probInfo.subject != null && (_probInfo.subject.userScreen.Contains("Definition") || (!_probInfo.subject.userScreen.Contains("Derivative") && !_probInfo.subject.userScreen.Contains("Integral")))))
                                 {
                                     //expand the terms inside the parens by multiplying
                                     for (int i = 1; i <= System.Convert.ToInt32(temp); i++)
@@ -1457,9 +1450,6 @@ namespace Solver.Core
                 exploded = exploded + "+" + tempStep2.get_stepTextUnformat(0) + "*";
                 calculated = calculated + "+" + tempStep2.get_stepTextUnformat(0) + "*";
                 midStr = midStr + "+" + tempStep2.last + "*";
-                // simplified is appended with the whole running midStr on every pass, not only the
-                // new term. Its text therefore repeats earlier terms once for each later k.
-                simplified = simplified + midStr;
 
                 if (factExpr1.hasExp || factExpr1.isNegative)
                 {
@@ -1491,6 +1481,8 @@ namespace Solver.Core
                 }
             }
 
+
+            simplified = midStr;
 
             if (val != "")
             {
