@@ -935,11 +935,11 @@ namespace Solver.Core
                         // set equal to 0.
                         if (sh.last.Contains("Can't"))
                         {
-                            // probIn is changed in place to an equation, so it is treated as an
-                            // equation from here on.
-                            probIn += "=+0";
-                            sh.add(probIn, "The Rational Roots Test can't be used to find the roots. Try setting the expression equal to #0# and finding the roots of the equation.");
-                            sh.merge(new EquationOper(probIn, probInfo, p.varList(0)).Solve());
+                            // The expression set equal to 0 is solved as an equation, while
+                            // probIn keeps the expression as typed.
+                            string zeroEq = probIn + "=+0";
+                            sh.add(zeroEq, "The Rational Roots Test can't be used to find the roots. Try setting the expression equal to #0# and finding the roots of the equation.");
+                            sh.merge(new EquationOper(zeroEq, probInfo, p.varList(0)).Solve());
                         }
                         // A final solve runs only when the last step has no "No", no "Can't" and
                         // no "x=" at the start. In other words, it runs only when no answer or
@@ -1033,9 +1033,10 @@ namespace Solver.Core
                     sh.add("No Roots", "Since the expression has no variables it has no roots.");
                 }
             }
-            // This final assignment overrides every graphInput set in the branches above, so all
-            // three branches graph "y=" plus the input's right side.
-            sh.graphInput = "y="+new EquationStr(probIn).RightSide.str;
+            // This final assignment overrides every graphInput set in the branches above. An
+            // expression graphs "y=" plus the expression; the other branches graph "y=" plus the
+            // input's right side.
+            sh.graphInput = isPoly ? "y=" + probIn : "y="+new EquationStr(probIn).RightSide.str;
             return sh;
         }
         public StepHolder FindMaxRealRoots()
@@ -1866,8 +1867,8 @@ namespace Solver.Core
 
             // The first equation is matched against a single-letter assignment such as "x=3",
             // which is how a point is written.
-            if (new Regex("[a-z]=[-+]*[0-9]+").IsMatch(ptStr.str))
-                ptStr = new EquationSystemStr(probIn).get_equation(0);
+            if (new Regex("^[-+]?[a-z]=[-+]*[0-9.]+$").IsMatch(ptStr.str))
+                ptStr = new EquationSystemStr(probIn).get_equation(1);
 
             if (ptStr.isFunction()) 
             {
