@@ -267,6 +267,7 @@ namespace Solver.Core {
                 SimplePolyOper spOper = new SimplePolyOper(_cPolyTxt.str, _probInfo, ForceToSingle, Orig, DivideIt, false, false, ForceArrange, DontFactor, NoRational, false, false, NoExpand, false);
                 spOper.FactorCloseParenType = FactorCloseParenType;
                 spOper.FactorOpenParenType = FactorOpenParenType;
+                tempH2 = spOper.simplify();
                 tempHolder.merge(tempH2);
                 if (tempHolder.problemComplete) {
                     return tempHolder;
@@ -303,6 +304,7 @@ namespace Solver.Core {
             }
             if (_cPolyTxt.hasTrigExpr && tempHolder.last != "" && tempHolder.last != origStr) {
                 TrigPolyOper trigPolyOper = new TrigPolyOper(_cPolyTxt.str, _probInfo, true, (_probInfo.pName.isCalculus && !_cPolyTxt.hasCoTrig), NoDoubleTriple, DivideIt, NoMinimize, false);
+                tempH = trigPolyOper.simplify();
                 tempHolder.merge(tempH);
             }
             if (tempHolder.last != "") {
@@ -916,10 +918,10 @@ namespace Solver.Core {
             StepHolder tempHolder = new StepHolder();
             PolyOper pm = null;
             int x = 0;
-            if (tempHolder.last != "") {
+            if (_cPolyTxt.str != "") {
                 do {
-                    if (tempHolder.last != "") {
-                        pm = new PolyOper(tempHolder.last, _probInfo, false, false, false, true, false, false, false, false, true, false, false, false, false);
+                    if (pm == null || tempHolder.last != "") {
+                        pm = new PolyOper(tempHolder.lastOrOriginal(_cPolyTxt.str), _probInfo, false, false, false, true, false, false, false, false, true, false, false, false, false);
                     }
                     x++;
                 } while (tempHolder.merge(pm.factor(false)) & x != 3);
@@ -1167,13 +1169,18 @@ namespace Solver.Core {
                     }
                     ScientificStr nScinot = new ScientificStr(nStr);
                     ScientificStr dScinot = new ScientificStr(dStr);
-                    tempHolder.add("(n*10^a^)*(m*10^b^)=(n*m)*10^(a-b)^", "Multiplication of two scientific notation expressions #n*10^a^# and #m*10^b^# can be represented as a combination of the bases and exponents.", "", "", false, false, false, false, "", 1, null);
-                    tempHolder.add(_cPolyTxt.str + "=(" + nScinot.Val + "*" + dScinot.Val + ")*10^(" + nScinot.Exp + "+" + dScinot.Exp + ")^",
+                    bool isDiv = _cPolyTxt.hasDivision();
+                    if (isDiv) {
+                        tempHolder.add("(n*10^a^)/(m*10^b^)=(n/m)*10^(a-b)^", "Division of two scientific notation expressions #n*10^a^# and #m*10^b^# can be represented as a combination of the bases and exponents.", "", "", false, false, false, false, "", 1, null);
+                    } else {
+                        tempHolder.add("(n*10^a^)*(m*10^b^)=(n*m)*10^(a+b)^", "Multiplication of two scientific notation expressions #n*10^a^# and #m*10^b^# can be represented as a combination of the bases and exponents.", "", "", false, false, false, false, "", 1, null);
+                    }
+                    tempHolder.add(_cPolyTxt.str + "=(" + nScinot.Val + (isDiv ? "/" : "*") + dScinot.Val + ")*10^(" + nScinot.Exp + (isDiv ? "-" : "+") + dScinot.Exp + ")^",
                         "Substitute the values into the equation.", "", "", false, false, false, false, "", 1, null);
                     // Multiplication rule: multiply the mantissas and add the exponents. For
-                    // example, (3*10^2)(2*10^4) = 6*10^6.
-                    finalDub = new PolyOper("(" + nScinot.Val + ")*(" + dScinot.Val + ")", _probInfo).simplify().toDecimal();
-                    finalExp = new PolyOper("(" + nScinot.Exp + ")+(" + dScinot.Exp + ")", _probInfo).simplify().toDecimal();
+                    // example, (3*10^2)(2*10^4) = 6*10^6. With '÷', divide and subtract instead.
+                    finalDub = new PolyOper("(" + nScinot.Val + ")" + (isDiv ? "/" : "*") + "(" + dScinot.Val + ")", _probInfo).simplify().toDecimal();
+                    finalExp = new PolyOper("(" + nScinot.Exp + ")" + (isDiv ? "-" : "+") + "(" + dScinot.Exp + ")", _probInfo).simplify().toDecimal();
 
                 }
             } else {
