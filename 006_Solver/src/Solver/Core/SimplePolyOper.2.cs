@@ -75,7 +75,7 @@ namespace Solver.Core
                 ExprStr str9 = new ExprStr(str6);
                 if (paren)
                 {
-                    input = "-(" + input + ")";
+                    input = "-(" + str2.str + new ExprStr(new PolyOper(str6 + "*" + holder.rightSide(), this.probInfo).simplify(false).last).addplus() + ")";
                     str9 = new ExprStr(new PolyOper("-1*" + str6, this.probInfo).simplify(false).last);
                 }
                 else
@@ -696,7 +696,7 @@ namespace Solver.Core
         /// <summary>
         /// This draws a multiplication with a carry row, the two factors, one row per partial
         /// product in resultArray, and the final answer. Unlike drawAddSub, the rows are read left
-        /// to right in list order. resultArray is enumerated without a null check.
+        /// to right in list order. A null resultArray is treated as an empty list.
         /// </summary>
         public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row, string answer)
         {
@@ -755,6 +755,10 @@ namespace Solver.Core
                 }
             }
             str = str + str2 + "<u><n>";
+            if (resultArray == null)
+            {
+                resultArray = new ArrayList();
+            }
             int num5 = 0;
             foreach (string txt2 in resultArray)
             {
