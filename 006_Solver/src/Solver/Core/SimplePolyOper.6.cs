@@ -567,13 +567,15 @@ namespace Solver.Core
             {
                 foreach (ExprStr eStr_op in cPolyTxt.getExprAll())
                 {
-                    val1 = 0.0;
+                    double termDeg = 0.0;
                     foreach (string v_o in eStr_op.numerator.VarListNoConstantsA())
                     {
                         // Only exponents of the requested variable are counted. Other variables in
                         // the same term do not add to the degree.
-                        if (v_o == var) val1 = val1 + eStr_op.numerator.getPower(v_o, 1).insideParen.getExpr(0).numerator.valu.ToDouble();
+                        if (v_o == var) termDeg = termDeg + eStr_op.numerator.getPower(v_o, 1).insideParen.getExpr(0).numerator.valu.ToDouble();
                     }
+                    if (termDeg > val1)
+                        val1 = termDeg;
                 }
                 string s = System.Convert.ToString(val1);
                 sh.@add(s, "The degree is the sum of the exponents of the specified variable in the expression.  In this case, the degree of #" + var + "# is #" + s + "#.");
