@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Solver.Solver2.Explanations;
 
 namespace Solver.Core
@@ -152,10 +153,7 @@ namespace Solver.Core
                 // substituted back.
                 powStr = powStr.Replace("Power Set=", "").Replace("<z>,<Z>", "?").Replace("<z>,+<Z>", "?").Replace("<Z>", "").Replace("SET,", "").Replace("<z>", "").Replace("++", "+");
 
-                for (int i = 0; i < ary.Length; i++)
-                {
-                    powStr = powStr.Replace(Convert.ToString(i) + "a", dd[Convert.ToString(i) + "a"]);
-                }
+                powStr = Regex.Replace(powStr, "(?<![0-9])[0-9]+a", m => dd.ContainsKey(m.Value) ? dd[m.Value] : m.Value);
                 // Within a subset the members become a product, and the "?" markers go back to
                 // being commas between subsets.
                 powStr = powStr.TrimEnd('+').TrimEnd(',').Replace(",+", "*").Replace(",", "*").Replace("?", ",").Replace(" ", "").TrimEnd(',');
