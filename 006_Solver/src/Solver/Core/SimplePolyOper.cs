@@ -967,7 +967,7 @@ namespace Solver.Core
             {
                 // expr1 itself is excluded by the id check above, so it is put back at the front
                 // here.
-                if (!_forceToSingle && !cPolyTxt.hasVarInDenom())
+                if (!_forceToSingle)
                 {
                     sameDenomPoly = expr1.addplus() + sameDenomPoly;
                 }
@@ -1255,11 +1255,14 @@ namespace Solver.Core
                     if (new ExprStr(tempHolder2.last).isNegative)
                     {
                         ExprStr t = new ExprStr(tempHolder.last + divideType + tempHolder2.last);
-                        simp = t.numerator.str + divideType + "(" + t.denominator.str + ")";
+                        string prod = AlgStr.addplus(t.numerator.str + divideType + "(" + t.denominator.str + ")");
+                        holder.startPoly = simp;
+                        holder.endPoly = poly.getRemainingExpr(other);
                         string exp = "Multiply #" + currExpr.str + "# by #" + other.removeMultDot().str + "# to get #" + t.str + "#.";
-                        holder.add(simp, exp, "", "", false, false, false, false, "", 1);
-                        holder.merge(new ExprOper(simp, probInfo).simplify());
+                        holder.add(prod, exp, "", "", false, false, false, false, "", 1);
+                        holder.merge(new ExprOper(prod, probInfo).simplify());
                         holder.CreateMoreSteps(exp);
+                        donext = true;
                     }
                     else if (tempHolder.last != "")
                     {
