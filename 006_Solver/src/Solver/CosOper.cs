@@ -168,7 +168,7 @@ namespace Solver
                 }
                 if (!probInfo.forceRadians)
                 {
-                    if (new ConversionOper(tempExpr.str, probInfo).InDegrees() || probInfo.forceDegrees)
+                    if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
                     {
                         // Degrees are converted to radians before calling Math.Cos. Rounding to 12
                         // places lets checkStandardValues recognise exact values, for example
@@ -255,8 +255,8 @@ namespace Solver
                     new Equality(new Cos(new Addition(A, B, true, false, false), false),
                         new Addition(
                             new Multiplication(new Cos(A, false), new Cos(B, false), true, true, false, false),
-                            new Multiplication(new Sin(A, false), new Sin(B, false), true, true, false, false),
-                            true, false, false).Negate())
+                            new Multiplication(new Sin(A, false), new Sin(B, false), true, true, false, false).Negate(),
+                            true, false, false))
                 );
                 // With both terms of the same sign, this uses cos(A+B) = cosA cosB - sinA sinB.
                 newStr = "@cos(" + expr2.str + ")&*@cos(" + expr1.str + ")&-@sin(" + expr2.str + ")&*@sin(" + expr1.str + ")&"; //this is the subtraction version

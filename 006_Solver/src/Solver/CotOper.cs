@@ -60,7 +60,7 @@ namespace Solver
             string outPut = null;
             var ph = new StepHolder();
             // Degree markers are stripped so the argument parses as a number; InDegrees() is later
-            // asked about the stripped text.
+            // asked about the original text.
             var cot = new CompoundPolyStr(cTrigTxt.inside.str.Replace("^+o^", "").Replace("°", ""));
             bool rad = false;
 
@@ -89,7 +89,7 @@ namespace Solver
                         test2 = Regex.Match(cot.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(cot.toDecimalStr(false, 0));
 
                     if (!probInfo.forceRadians)
-                        if (new ConversionOper(cot.str, probInfo).InDegrees() || probInfo.forceDegrees)
+                        if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
                             outPut = new PiStr(Math.Round((1 / Math.Tan(test2 * Math.PI / 180)), 12).ToString()).checkStandardValues().str;
                         else
                             rad = true;

@@ -106,7 +106,7 @@ namespace Solver
                         test2 = Regex.Match(csc.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(csc.toDecimalStr(false, 0));
 
                     if (!probInfo.forceRadians)
-                        if (new ConversionOper(csc.str, probInfo).InDegrees() || probInfo.forceDegrees)
+                        if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
                             outPut = new PiStr(Math.Round(1 / Math.Sin(test2 * Math.PI / 180), 12).ToString()).checkStandardValues().str;
                         else
                             rad = true;

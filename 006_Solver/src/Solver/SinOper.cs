@@ -151,7 +151,7 @@ namespace Solver
                     test2 = Regex.Match(sin.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(sin.toDecimalStr(false, 0));
 
                 if (!probInfo.forceRadians)
-                    if (new ConversionOper(sin.str, probInfo).InDegrees() || probInfo.forceDegrees)
+                    if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
                         output = new PiStr(Math.Round(Math.Sin(test2 * Math.PI / 180), 12).ToString()).checkStandardValues().str;
                     else
                         rad = true;

@@ -206,7 +206,7 @@ namespace Solver
           // Forced radians always wins. Otherwise a degree-marked angle or forced degrees converts
           // with ang*pi/180, so 45 becomes about 0.7854 and its tangent is 1. Rounding to 12
           // places lets standard values such as 1 or √3 be recognised.
-          if (!probInfo.forceRadians && (new ConversionOper(newInside.str, probInfo).InDegrees() || probInfo.forceDegrees))
+          if (!probInfo.forceRadians && (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees))
             ans = new PiStr(Math.Round(Math.Tan(ang*Math.PI/180), 12).ToString()).checkStandardValues().str;
           else
             ans = new PiStr(Math.Round(Math.Tan(ang), 12).ToString()).checkStandardValues().str;
