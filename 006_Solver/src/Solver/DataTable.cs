@@ -31,11 +31,15 @@ namespace Solver
             _probInfo = probInfo;
 
             EquationSystemStr StrIn = new EquationSystemStr();
+            string aText = "";
             if (_str.IndexOf("a=") >= 0)
-                a = Convert.ToSingle(new Equations.EquationStr(_str.Split('a')[1]).RightSide.str);
-            // The "a=" suffix is removed by rebuilding it from the parsed float; if the float's
-            // text differs from the input, the suffix stays.
-            string[] p = _str.Replace(",a=" + a, "").Split(':');
+            {
+                aText = _str.Substring(_str.LastIndexOf("a=") + 2);
+                a = Convert.ToSingle(new Equations.EquationStr("=" + aText).RightSide.str);
+            }
+            // The "a=" suffix, with or without the sign the solver puts in front, is removed using
+            // its text exactly as typed in the input.
+            string[] p = _str.Replace(",a=" + aText, "").Replace(",+a=" + aText, "").Split(':');
             // In each column the first item is the label; n counts only the y values after the
             // label.
             foreach (string el in p[1].Split(','))
