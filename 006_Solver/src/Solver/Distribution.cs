@@ -61,7 +61,7 @@ namespace Solver
             steps.add("s/~(n)~", "To find the standard error the mean, divide the standard deviation by the number of samples using the Central Limit Theorem.");
             // The value of sigma is inserted as a float, and n is inserted as the text from the
             // input.
-            temp = sigma + "/(~" + n + ")~";
+            temp = sigma + "/~(" + n + ")~";
             steps.add(temp, "Fill in the known values.");
             StepHolder temp2 = new PolyOper(temp, _probInfo).simplify(false);
             temp2.add(new PolyStr(temp2.last).toDecimalStr(), "Divide.");
@@ -169,14 +169,14 @@ namespace Solver
                     steps.add("p("+x_eq+")="+four_forces,real_one);
                     for (int i = 0; i < Convert.ToInt16(x_eq.RightSide.str); i++)
                     {
+                        stepstemp = new StepHolder();
                         // Each term is handed on as a single-value equation "x=i" together with
                         // the original n and p equations.
                         force_binomial = "x=" + Convert.ToString(i) + "," + n_eq.str + "," + p_eq.str;
                         stepstemp.merge(new NormalDist(force_binomial, _probInfo).eventProbBinomial());
                         stepstemp.CreateMoreSteps("Find the probability of #p(" + Convert.ToString(i) + ")#.");
-                        // stepstemp is never cleared, so steps from earlier terms are merged again
-                        // on each pass, while stepstemp.last still holds the newest term's result
-                        // for the sum.
+                        // stepstemp is cleared on each pass, so only this term's steps are merged,
+                        // and stepstemp.last holds this term's result for the sum.
                         steps.merge(stepstemp);
                         total_s = total_s + stepstemp.last + "+";
                     }
@@ -192,6 +192,7 @@ namespace Solver
                     steps.add("p(" + x_eq + ")=" + four_forces, real_one);
                     for (int i = Convert.ToInt16(x_eq.RightSide.str)+1; i <= Convert.ToInt16(n_eq.RightSide.str); i++)
                     {
+                        stepstemp = new StepHolder();
                         force_binomial = "x=" + Convert.ToString(i) + "," + n_eq.str + "," + p_eq.str;
                         stepstemp.merge (new NormalDist(force_binomial, _probInfo).eventProbBinomial());
                         stepstemp.CreateMoreSteps("Find the probability of #P(" + Convert.ToString(i) + ")#.");
@@ -210,6 +211,7 @@ namespace Solver
                     steps.add("p(" + x_eq + ")=" + four_forces, real_one);
                     for (int i = 0; i <= Convert.ToInt16(x_eq.RightSide.str); i++)
                     {
+                        stepstemp = new StepHolder();
                         force_binomial = "x=" + Convert.ToString(i) + "," + n_eq.str + "," + p_eq.str;
                         stepstemp.merge(new NormalDist(force_binomial, _probInfo).eventProbBinomial());
                         stepstemp.CreateMoreSteps("Find the probability of #P(" + Convert.ToString(i) + ")#.");
@@ -228,6 +230,7 @@ namespace Solver
                     steps.add("p(" + x_eq + ")=" + four_forces, real_one);
                     for (int i = Convert.ToInt16(x_eq.RightSide.str); i <= Convert.ToInt16(n_eq.RightSide.str); i++)
                     {
+                        stepstemp = new StepHolder();
                         force_binomial = "x=" + Convert.ToString(i) + "," + n_eq.str + "," + p_eq.str;
                         stepstemp.merge(new NormalDist(force_binomial, _probInfo).eventProbBinomial());
                         stepstemp.CreateMoreSteps("Find the probability of #P(" + Convert.ToString(i) + ")#.");
@@ -276,17 +279,17 @@ namespace Solver
             // and holds at least one term; with n=5 and x>4 that is just P(x=5).
             if (x_eq.EqualType == ">" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= -1)
                 p0 = true;
-            // Accepts x >= k only for 0 <= k < n; k equal to n is rejected here even though P(x=5)
-            // with n=5 would be a one-term sum.
-            if (x_eq.EqualType == ">=" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
+            // Accepts x >= k only for 0 <= k <= n; with n=5 and x>=5 that is the one-term sum
+            // P(x=5).
+            if (x_eq.EqualType == ">=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
                 p1 = true;
             // Accepts x < k only for 0 < k < n+2; the summed range is 0..k-1, so k=1 gives just
             // P(x=0) and k=n+1 covers 0..n.
             if (x_eq.EqualType == "<" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) + 2 && Convert.ToInt16(x_eq.RightSide.str)>0)
                 p2 = true;
-            // Accepts x <= k only for 1 < k <= n, so k=0 and k=1 are rejected here before any sum
-            // is built; with n=4 and x<=2 the sum is P(0)+P(1)+P(2).
-            if (x_eq.EqualType == "<=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) > 1)
+            // Accepts x <= k only for 0 <= k <= n, so the summed range 0..k holds at least one
+            // term; with n=4 and x<=2 the sum is P(0)+P(1)+P(2).
+            if (x_eq.EqualType == "<=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
                 p3 = true;
 
             if (p0 || p1 || p2 || p3)
