@@ -127,7 +127,7 @@ namespace Solver
                         return steps;
                     }
                     trigFunc = new Csc(x, true); baseFormula = new Fraction(new WordLiteral("hyp"), new WordLiteral("opp"));
-                    opp = rightSide; hyp = sign;
+                    opp = val < 0 ? "-" + rightSide : rightSide; hyp = sign;
                 }
                 else if (trigStr.isSec())
                 {
@@ -138,7 +138,7 @@ namespace Solver
                         return steps;
                     }
                     trigFunc = new Sec(x, true); baseFormula = new Fraction(new WordLiteral("hyp"), new WordLiteral("adj"));
-                    adj = rightSide; hyp = sign;
+                    adj = val < 0 ? "-" + rightSide : rightSide; hyp = sign;
                 }
                 
 
@@ -449,10 +449,8 @@ namespace Solver
 
                                 right = new TrigPolyOper(ProbInfo).evaluateTrigPoly(right, new EquationStr(result0 + "=" + result));
                             }
-                            // Entered when the right side has sec, the same test as the block
-                            // above, so the csc definition is substituted only alongside sec and
-                            // never on a csc test of its own.
-                            if (statement.RightSide.hasSec)
+                            // Entered when the right side has csc.
+                            if (statement.RightSide.hasCsc)
                             {
                                 string result0 = "@csc(" + trigStr.inside + ")&";
                                 string result = "(" + hyp + ")/(" + opp + ")";
