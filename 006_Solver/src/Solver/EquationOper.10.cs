@@ -101,7 +101,7 @@ namespace Solver
                                 //SoE
                                 if (vSoE.Contains("$"))
                                 {
-                                    vSoE = vSoE.Replace(" and ", " or ").Replace(" or " + XValues.ElementAt(i - 1).Value + "<" + Var, "," + XValues.ElementAt(i - 1).Value + " and " + Var + "<=" + XValues.ElementAt(i).Value);
+                                    vSoE = vSoE.Replace(" and ", " or ").Replace(" or " + Var + "<" + XValues.ElementAt(i - 1).Value, "," + XValues.ElementAt(i - 1).Value + " and " + Var + "<=" + XValues.ElementAt(i).Value);
                                 }
                                 else if (vSoE == "" && i - 1 == 0)
                                 {
