@@ -120,8 +120,8 @@ namespace Solver
                 pstr.str = pstr.str.Replace("+-", "-").Replace("-+", "-").Replace("+(-", "-").Replace("-(+", "-");
             }
             // Alternation check: the first term sets the sign expected next, and isALowerBoundNow
-            // becomes false when a term that should be negative is not. Only positions that follow
-            // a non-negative term are tested, so a term that should be positive is never checked.
+            // becomes false when a term that should be negative is not, or when a term that should
+            // be positive is negative.
             foreach (ExprStr expr in pstr.getExprAll())
             {
                 if (expr.id == 0)
@@ -140,6 +140,10 @@ namespace Solver
                     }
                     else
                     {
+                        if (expr.isNegative)
+                        {
+                            isALowerBoundNow = false;
+                        }
                         isALowerBound = true;
                     }
                 }
