@@ -253,7 +253,7 @@ namespace Solver
                 // Both sides of the last result are negated to undo the sign flip from
                 // substituting -x and -y. For example, -y=-x^3 becomes -(-y)=-(-x^3). This assumes
                 // h.last has exactly one '='.
-                var lt = "-("+h.leftside() + ")=-("+h.last.Split(new char[] { '=' })[1] + ")";
+                var lt = "-("+h7.leftside() + ")=-("+h7.last.Split(new char[] { '=' })[1] + ")";
                 h7.merge(new EquationOperCore(lt, ProbInfo, lt).Simplify());
                 h7.CreateMoreSteps("Solve for #"+h7.leftside()+"#.");
                 h.merge(h7, "Simplify.");
