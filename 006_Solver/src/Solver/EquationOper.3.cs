@@ -443,6 +443,7 @@ namespace Solver
                     string maxY = new Core.PolyOper("(+1)+(-(" + abcdTrig["c"] + "))", ProbInfo).getSimplified();
                     minY = new Core.PolyOper("(" + minY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
                     maxY = new Core.PolyOper("(" + maxY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
+                    if (new ExprStr(abcdTrig["b"]).toDecimal() < 0) { string swapY = minY; minY = maxY; maxY = swapY; }
                     interval = "[" + minY + "," + maxY + "]";
                     inequality = minY + "<=y<=" + maxY;
                     setBuilder = "<Z>SET,y|" + inequality + "<z>";
@@ -467,7 +468,8 @@ namespace Solver
             return returnValue;
         }
         /// <summary>
-        /// States the range of an arccos equation. y=a·arccos(..)+d spans [d, |a|`+d]; for a=2 and
+        /// States the range of an arccos equation. y=a·arccos(..)+d spans [d, |a|`+d], or
+        /// [d-|a|`, d] when a is negative; for a=2 and
         /// d=1 that gives [1,2`+1].
         /// </summary>
         public StepHolder ArcCosRange(Dictionary<string, string> abcdTrig, string var, bool showInterval, bool showInequality, bool showSetNotation)
@@ -487,6 +489,7 @@ namespace Solver
                 {
                     string minY = new Core.PolyOper(abcdTrig["d"], ProbInfo).simplify(false).lastOrOriginal(abcdTrig["d"]);
                     string maxY = new Core.PolyOper("((" + abcdTrig["a"].TrimStart('-') + ")*(`))+(" + abcdTrig["d"] + ")", ProbInfo).getSimplified();
+                    if (AMult < 0) { maxY = minY; minY = new Core.PolyOper("((" + abcdTrig["a"] + ")*(`))+(" + abcdTrig["d"] + ")", ProbInfo).getSimplified(); }
                     interval = "[" + minY + "," + maxY + "]";
                     inequality = minY + "<=y<=" + maxY;
                     setBuilder = "<Z>SET,y|" + inequality + "<z>";
@@ -506,6 +509,7 @@ namespace Solver
                     string maxY = new Core.PolyOper("(+1)+(-(" + abcdTrig["c"] + "))", ProbInfo).getSimplified();
                     minY = new Core.PolyOper("(" + minY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
                     maxY = new Core.PolyOper("(" + maxY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
+                    if (new ExprStr(abcdTrig["b"]).toDecimal() < 0) { string swapY = minY; minY = maxY; maxY = swapY; }
                     interval = "[" + minY + "," + maxY + "]";
                     inequality = minY + "<=y<=" + maxY;
                     setBuilder = "<Z>SET,y|" + inequality + "<z>";
@@ -675,8 +679,9 @@ namespace Solver
                     string maxY = new Core.PolyOper("(+1)+(-(" + abcdTrig["c"] + "))", ProbInfo).getSimplified();
                     minY = new Core.PolyOper("(" + minY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
                     maxY = new Core.PolyOper("(" + maxY + ")/(" + abcdTrig["b"] + ")", ProbInfo).getSimplified();
+                    if (new ExprStr(abcdTrig["b"]).toDecimal() < 0) { string swapY = minY; minY = maxY; maxY = swapY; }
                     interval = "(-INFINITY," + minY + "]<Z>U<z>[" + maxY + ",+INFINITY)";
-                    inequality = "y<" + minY + "<Z>U<z>y>" + maxY;
+                    inequality = "y<=" + minY + "<Z>U<z>y>=" + maxY;
                     setBuilder = "<Z>SET,y|" + inequality + "<z>";
                 }
             }
