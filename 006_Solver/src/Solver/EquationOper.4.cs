@@ -55,6 +55,12 @@ namespace Solver {
                     // used |b|.
                     less = new PolyOper("(" + less + ")/(" + abcdTrig["b"] + ")", this.ProbInfo).getSimplified();
                     greater = new PolyOper("(" + greater + ")/(" + abcdTrig["b"] + ")", this.ProbInfo).getSimplified();
+                    if ((new ExprStr(abcdTrig["b"])).toDecimal() < 0)
+                    {
+                        var tmp = less;
+                        less = greater;
+                        greater = tmp;
+                    }
                     answer = "(-INFINITY," + less + "]<Z>U<z>[" + greater + ",+INFINITY)";
                     inequality = "y<=" + less + "<Z>U<z>y>=" + greater;
                     set = "<Z>SET,y|" + inequality + "<z>";
