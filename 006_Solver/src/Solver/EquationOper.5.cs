@@ -351,23 +351,24 @@ namespace Solver
                             else if(insideOfRadical.FindDegreeLagrange(sqrtObj.getVar(), 10) > 2)
                             {
                                 useVertex = true; // "=".
+                                if(adjustedStrings.isNegative) useStartingPointOpp = true;
 
-                                CEqTxt = new EquationStr(CEqTxt.str.Replace(adjustedStrings.str, "+(+0)"));
+                                CEqTxt = new EquationStr(CEqTxt.str.Replace(adjustedStrings.str, adjustedStrings.isNegative ? "-(+0)" : "+(+0)"));
 
                                 var ans = new PolyOper(CEqTxt.RightSide.str, ProbInfo).simplify(false).lastOrOriginal(CEqTxt.RightSide.str);
 
                                 // Check if we're careful about abs.
                                 if(canNotBeZero)
                                 {
-                                    ineqGraph = CEqTxt.LeftSide.str + ">" + ans;
-                                    graphInitialize = "(" + ans + ",+INFINITY)";
-                                    text = "<Z>SET,y|y>" + ans + "<z>";
+                                    ineqGraph = CEqTxt.LeftSide.str + (adjustedStrings.isNegative ? "<" : ">") + ans;
+                                    graphInitialize = adjustedStrings.isNegative ? "(-INFINITY," + ans + ")" : "(" + ans + ",+INFINITY)";
+                                    text = "<Z>SET,y|y" + (adjustedStrings.isNegative ? "<" : ">") + ans + "<z>";
                                 }
                                 else
                                 {
-                                    ineqGraph = CEqTxt.LeftSide.str + ">=" + ans;
-                                    graphInitialize = "[" + ans + ",+INFINITY)";
-                                    text = "<Z>SET,y|y>=" + ans + "<z>";
+                                    ineqGraph = CEqTxt.LeftSide.str + (adjustedStrings.isNegative ? "<=" : ">=") + ans;
+                                    graphInitialize = adjustedStrings.isNegative ? "(-INFINITY," + ans + "]" : "[" + ans + ",+INFINITY)";
+                                    text = "<Z>SET,y|y" + (adjustedStrings.isNegative ? "<=" : ">=") + ans + "<z>";
                                 }                          
                             }
                             else
