@@ -684,7 +684,7 @@ namespace Solver
             sh.endPoly = CEqTxt.Equal + CEqTxt.RightSide.str;
             StepHolder left = new PolyOper(CEqTxt.LeftSide.str, ProbInfo).multiply();
 
-            if (sh.last != "")
+            if (left.last != "")
             {
                 sh.merge(left);
                 CEqTxt = new EquationStr(sh.lastOrOriginal(CEqTxt.LeftSide.str));
