@@ -246,14 +246,14 @@ namespace Solver {
                 Dictionary<double, string> slopeChangeXVals = DVandS3.Values;
 
                 // Dictionary.Add throws if a key is already present. An x found by more than one
-                // pass, such as a point that is both undefined and a jump, would fail here,
-                // because these loops do not check ContainsKey.
+                // pass, such as a point that is both undefined and a jump, is added only once,
+                // because these loops check ContainsKey.
                 foreach (double key in undefinedXVals.Keys)
-                    xVals.Add(key, key.ToString());
+                    if (!xVals.ContainsKey(key)) xVals.Add(key, key.ToString());
                 foreach (double key in bigJumpXVals.Keys)
-                    xVals.Add(key, key.ToString());
+                    if (!xVals.ContainsKey(key)) xVals.Add(key, key.ToString());
                 foreach (double key in slopeChangeXVals.Keys)
-                    xVals.Add(key, key.ToString());
+                    if (!xVals.ContainsKey(key)) xVals.Add(key, key.ToString());
 
                 // When exactly one pass found boundaries, its own interval text is used directly.
                 // Combined intervals are built only when two or more passes found points.
@@ -277,7 +277,7 @@ namespace Solver {
 
                     PolyStr getY = new PolyStr(CEqTxt.RightSide.str);
 
-                    SH = FindIntervals(xVals, getY);
+                    SH = FindIntervals(finalxVals, getY);
                     finalAns = SH.last;
                 }
             }
