@@ -382,7 +382,7 @@ namespace Solver
             // variable. (0,0) is tried first, then (0,1), then (1,1); each one is used only if it
             // does not lie on the boundary, because a point on the boundary cannot tell the two
             // sides apart.
-            if (IsInequality && new PolyStr(CEqTxt.str).numberOfTermsContainingVar(Var) > 1)
+            if (originalEquation.IsInequality && new PolyStr(CEqTxt.str).numberOfTermsContainingVar(Var) > 1)
             {
                 String testPoint;
                 if (!new EquationOper(CEqTxt.str, ProbInfo, "y").IsPointOnEquation(new PointStr("(0,0)")))
