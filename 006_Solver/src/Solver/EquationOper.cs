@@ -619,10 +619,10 @@ namespace Solver
 
         public StepHolder DetermineIfTrue()
         {
-            // Because && binds tighter than ||, the "=" check applies only to the left-log case. A
-            // right-side log with a numeric left side takes the log path for any relation type.
-            if (CEqTxt.EqualType=="=" && CEqTxt.LeftSide.numberOfTerms == 1 && CEqTxt.LeftSide.hasLog && CEqTxt.RightSide.IsNumeric()   ||
-                (CEqTxt.RightSide.numberOfTerms == 1 && CEqTxt.RightSide.hasLog && CEqTxt.LeftSide.IsNumeric()))
+            // The log path is taken only for "=" relations, with a single log term on one side and
+            // a numeric other side.
+            if (CEqTxt.EqualType=="=" && (CEqTxt.LeftSide.numberOfTerms == 1 && CEqTxt.LeftSide.hasLog && CEqTxt.RightSide.IsNumeric()   ||
+                (CEqTxt.RightSide.numberOfTerms == 1 && CEqTxt.RightSide.hasLog && CEqTxt.LeftSide.IsNumeric())))
             {
                 return DetermineIfLogEqIsTrue();
             }
