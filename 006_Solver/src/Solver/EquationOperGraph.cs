@@ -773,7 +773,7 @@ namespace Solver
                         }
                         // Results that fail this check are held back in nonIntPoints and only used
                         // if too few of the others are found.
-                        if ((!(new ExprStr(xVal)).numerator.valu.isDecimal()) && (tempReturn.Count != numberOfPoints))
+                        else if ((!(new ExprStr(xVal)).numerator.valu.isDecimal()) && (tempReturn.Count != numberOfPoints))
                         {
                             tempReturn.Add("(" + i + "," + new ExprStr(xVal).toDecimalStr() + ")", templs);
 
@@ -812,7 +812,7 @@ namespace Solver
                                 }
                             }
                         }
-                        if ((!(new ExprStr(xVal)).numerator.valu.isDecimal()) && (tempReturn.Count != numberOfPoints))
+                        else if ((!(new ExprStr(xVal)).numerator.valu.isDecimal()) && (tempReturn.Count != numberOfPoints))
                         {
                             ExprStr tempPoly = new ExprStr(templs.rightSide());
                             string tempEq = new EquationStr(templs.last).LeftSide.str + "=";
