@@ -657,7 +657,7 @@ namespace Solver
                     // the graph gets a number. The fallback text keeps the original poly.
                     for (int i = -20; i < 21; i++)
                     {
-                        graphAsym = graphAsym + "Asymptote:x=" + (new PolyOper(newXCoe + "((" + i + ")*3.1415926535)" + poly.Replace("`", "(3.1415926535)"), ProbInfo).simplify(false)).lastOrOriginal(newXCoe + "((" + i + ")*3.1415926535)" + poly) + "_";
+                        graphAsym = graphAsym + "Asymptote:x=" + (new PolyOper(newXCoe + "((" + i + ")*3.1415926535)+(" + poly.Replace("`", "(3.1415926535)") + ")", ProbInfo).simplify(false)).lastOrOriginal(newXCoe + "((" + i + ")*3.1415926535)+(" + poly + ")") + "_";
                     }
 
                     mathparser.add(" " + asymLine, "The vertical asymptotes for #" + CEqTxt.str + "# occur at #" + linePer1.Split('=')[1] + "#, #" + linePer2.Split('=')[1] + "# , and every #" + asymLine +
