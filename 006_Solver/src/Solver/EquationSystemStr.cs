@@ -354,14 +354,17 @@ namespace Solver
             {
                 foreach (EquationStr eq2 in getAllEq())
                 {
+                    int k1 = 0;
                     foreach (CompoundExprStr cr1 in eq1.LeftSide.getExprAll())
                     {
+                        int k2 = 0;
                         foreach (CompoundExprStr cr2 in eq2.LeftSide.getExprAll())
                         {
-                            // This matches when any two left-side terms, including a term against
-                            // itself, share a non-empty variable string.
-                            if (cr1.numerator.frontTerm.vars != "" & cr1.numerator.frontTerm.vars == cr2.numerator.frontTerm.vars)
+                            // This matches when any two distinct left-side terms share a
+                            // non-empty variable string.
+                            if ((!ReferenceEquals(eq1, eq2) || k1 != k2) & cr1.numerator.frontTerm.vars != "" & cr1.numerator.frontTerm.vars == cr2.numerator.frontTerm.vars)
                                 return true;
+                            k2++;
                         }
 
                         foreach (CompoundExprStr cr2 in eq2.RightSide.getExprAll())
@@ -369,11 +372,12 @@ namespace Solver
                             if (cr1.numerator.frontTerm.vars != "" & cr1.numerator.frontTerm.vars == cr2.numerator.frontTerm.vars)
                                 return true;
                         }
+                        k1++;
                     }
                 }
             }
 
-            return true;
+            return false;
         }
 
         public bool isXYSystem()
