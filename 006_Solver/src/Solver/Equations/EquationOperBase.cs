@@ -49,7 +49,7 @@ namespace Solver.Equations
                 return terms[0];
             }
             Node acc = terms[0];
-            return terms.Aggregate(acc, (current1, term) => new Addition(current1, term));
+            return terms.Skip(1).Aggregate(acc, (current1, term) => new Addition(current1, term));
         }
 
         public StepHolder SetEqualToZero (bool divideIt, bool noSimplify)
@@ -1064,11 +1064,11 @@ namespace Solver.Equations
                 if ( !noSimp )
                 {
                     stp.startPoly = tmpEq.LeftSide.str + CEqTxt.Equal;
-                    // The right side is simplified first. tmpEq is then rebuilt from newstr, so
-                    // the left side is simplified from the text before the right-side simplify.
+                    // The right side is simplified first. tmpEq is then rebuilt from that result,
+                    // so the left side is simplified with the simplified right side kept.
                     StepHolder tmpStp = new PolyOper(tmpEq.RightSide.str, ProbInfo).simplify(false);
                     stp.merge(tmpStp);
-                    tmpEq = new EquationStr(newstr);
+                    tmpEq = new EquationStr(stp.lastOrOriginal(newstr));
                     stp.startPoly = "";
                     stp.endPoly = CEqTxt.Equal + tmpEq.RightSide.str;
                     tmpStp = new PolyOper(tmpEq.LeftSide.str, ProbInfo) { ForceArrange = forceArrange }.simplify(false);
