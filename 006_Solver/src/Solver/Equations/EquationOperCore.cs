@@ -537,7 +537,7 @@ namespace Solver.Equations
             if (CEqTxt.str.Contains("*") || CEqTxt.str.Contains(";3;"))
             {
                 StepHolder s = Simplify(true);
-                CEqTxt = new EquationStr(s.last);
+                CEqTxt = new EquationStr(s.lastOrOriginal(CEqTxt.str));
             }
 
 
