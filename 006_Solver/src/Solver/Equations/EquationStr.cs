@@ -177,7 +177,7 @@ namespace Solver.Equations
                 rightSide = rightSide.Replace(")(", "),(");
                 rightSide = rightSide.Replace(") (", "),(");
                 rightSide = rightSide.Replace("),(", ";");
-                return rightSide.Contains("=") && rightSide.Contains(";") && rightSide.Contains("(") && rightSide.Contains(")");
+                return this.str.Contains("=") && rightSide.Contains(";") && rightSide.Contains("(") && rightSide.Contains(")");
 
             }
         }
