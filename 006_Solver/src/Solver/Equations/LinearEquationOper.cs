@@ -296,7 +296,7 @@ namespace Solver.Equations
                 // graphInput pairs the equation with the y-intercept point, written after an
                 // underscore.
                 if (yint == "No y-intercept")
-                    sh.graphInput = CEqTxt.str + "_(0," + yint + ")";
+                    sh.graphInput = CEqTxt.str;
                 else
                     sh.graphInput = CEqTxt.str + "_(0," + yint + ")";
                 sh.showSlope = true;
