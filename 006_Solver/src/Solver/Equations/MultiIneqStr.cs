@@ -55,7 +55,7 @@ namespace Solver.Equations
                 if (Equal1 == "")
                     Equal1 = "=";
                 //split up the multiStr [left eq1 mid eq2 right] on the return a seqment
-                string use = str;
+                string use = str.Replace("<O>", "").Replace("<o>", "");
                 // The longer sign is replaced first so "<=" is not cut into "<" plus a stray "=".
                 if (Equal1.Length >= Equal2.Length)
                 {
@@ -75,7 +75,7 @@ namespace Solver.Equations
         {
             get
             {
-                string use = str;
+                string use = str.Replace("<O>", "").Replace("<o>", "");
 
                 if (Equal1.Length >= Equal2.Length)
                 {
@@ -96,7 +96,7 @@ namespace Solver.Equations
             get
             {
                 string use, outt;
-                use = str;
+                use = str.Replace("<O>", "").Replace("<o>", "");
                 // With only one comparison there is no right part, so an empty polynomial is
                 // returned.
                 if (Equal2.Length == 0)
