@@ -170,7 +170,7 @@ namespace Solver.Equations.Other
             final.add(ans, explain);
             // The interval filter here only runs for non-trig equations; the trig values above
             // were already kept only when they lie inside the interval.
-            if(!_cEqIntTxt.Equation.hasTrig)
+            if(!cEquation.hasTrig)
             {
                 string tempAns = mainVar + "=";
                 bool ai = true;
