@@ -101,6 +101,10 @@ namespace Solver.Equations
         {
             return SolveByCompleteTheSquare(false);
         }
+        private static string FlipRelation(string rel)
+        {
+            return new string(rel.Select(ch => ch == '<' ? '>' : ch == '>' ? '<' : ch).ToArray());
+        }
         public StepHolder QuadraticEquation(bool initialProb)
         {
             return QuadraticEquation(initialProb, false);
@@ -430,7 +434,7 @@ namespace Solver.Equations
             {
                 if (CEqTxt.RightSide.hasVarInDenom())
                 {
-                    CEqTxt = new EquationStr(CEqTxt.RightSide.str + "=" + CEqTxt.LeftSide);
+                    CEqTxt = new EquationStr(CEqTxt.RightSide.str + FlipRelation(CEqTxt.Equal) + CEqTxt.LeftSide);
                     simpLeftCompVarInExpScientNotat.add(CEqTxt.str
                         , "Switch sides to get #" + CEqTxt + "#.", "", "");
                 }
@@ -532,6 +536,7 @@ namespace Solver.Equations
                         // For a term with a radical, only the '~'-separated pieces that hold Var
                         // are joined with '*' to judge its degree. This keeps the radicand out of
                         // the degree count.
+                        divParts = "";
                         foreach (var str in expr.str.Split('~'))
                         {
                             if (str.Contains(Var))
@@ -908,7 +913,9 @@ namespace Solver.Equations
         {
             var sol = new StepHolder();
             sol.merge(QuadraticEquation(  true, false, true, true, true));
-            var disc = Convert.ToDouble(sol.last);
+            double disc;
+            if (!Double.TryParse(sol.last, out disc))
+                return sol;
             var desc = new ProbStep();
             var literalNode = SolverParser.MakeNode("<Z>TRI<z>");
             desc.Add(Explanation.MakeWordExplanation("The nature of the roots of the quadratic can fall into one of three categories depending on the value of the discriminant ({0}):", literalNode));
