@@ -2521,7 +2521,7 @@ namespace Solver.Equations.Systems
             bool setCsc = false;
             // The inequality equation gives the function's sign, and the equation gives another
             // function's sign. The quadrant where both signs hold fixes the answer.
-            if ((eqsNo > 0) && (!has3))
+            if ((eqsNo >= 0) && (!has3))
             {
                 TrigTermStr tmp1 = new TrigTermStr(tt.LeftSide.str);
                 List<string> signs = GetQuadrant(tmp1, tt.RightSide.str, tt.Equal);
@@ -3930,7 +3930,7 @@ namespace Solver.Equations.Systems
                     AreaSolutionSetup a = new AreaSolutionSetup { Eq1 = eq1, Eq2 = eq2, Sol = s, IsXEqual = isXequal };
                     // An id of -1 marks a limit that comes from a bound rather than from an
                     // intersection of curves.
-                    if (eq1 == -1 | eq2 == -1)
+                    if (eq1 == -1 | eq2 == -1 | isXequal)
                     {
                         a.IsVarEqual = true;
                     }
@@ -4103,6 +4103,7 @@ namespace Solver.Equations.Systems
                 if (!(new ExprStr(soln).hasVariable("i"))) //never imag number will always
                 {
                     string temp1 = eq.ConvertIneqSolutionToDecimal(soln);
+                    if (tmpSolutions.ContainsKey(Convert.ToString(Double.Parse(temp1)))) continue;
                     // The decimal value is the key, so two written forms of the same number
                     // collapse into one entry.
                     tmpSolutions.Add(Convert.ToString(Double.Parse(temp1)), soln);
