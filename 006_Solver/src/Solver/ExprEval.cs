@@ -315,8 +315,8 @@ namespace Solver
                   case "ata":
                      return System.Math.Atan(EvaluateExpression(rExpr));
                   case "act":
-                     // Inverse cotangent is computed as atan(-x) + tan(1).
-                     return System.Math.Atan(EvaluateExpression("-(" + (rExpr + ")"))) + System.Math.Tan(1);
+                     // Inverse cotangent is computed as atan(-x) + pi/2.
+                     return System.Math.Atan(EvaluateExpression("-(" + (rExpr + ")"))) + (System.Math.PI / 2);
                   case "ase":
                      return System.Math.Acos(EvaluateExpression("1/(" + (rExpr + ")")));
                   case "acs":
