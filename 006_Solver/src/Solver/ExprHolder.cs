@@ -982,7 +982,7 @@ namespace Solver
                     var xlmn = innerStr_[i];
                     // The base is every character outside the top-level caret pair. Carets nested
                     // in brackets or @…& groups stay with the base.
-                    if (xlmn == '^' && cd == 0 && countAt == 0)
+                    if (xlmn == '^' && cd == 0 && countAt == 0 && pcoi == 0)
                     {
                         isO = !isO;
                     }
