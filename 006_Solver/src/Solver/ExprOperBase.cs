@@ -315,8 +315,6 @@ namespace Solver
                 simp.replaceVarWithValue(str, stepRep.get_val(str));
             }
 
-            sh.merge(simp);
-
             // Minimize trig stuff?
             if (simp.toPolyStr().hasTrig && !simp.toPolyStr().hasConstant)
             {
@@ -496,6 +494,10 @@ namespace Solver
                 sh.merge(denSimp);
 
                 sh.startPoly = factoredVersion;
+                if (denSimp.hasStepThatNeedsParen())
+                {
+                    sh.endPoly = sh.endPoly.Substring(1);
+                }
 
                 StepReplacer stepRep = new StepReplacer();
                 StepHolder simp = new CompoundPolyOper(stepRep.replaceOutExpr(new PolyStr(equation)), probInfo,
