@@ -95,9 +95,9 @@ namespace Solver
             // between paired carets.
             st2 = cFinStr.futureValue.var + "=" + cFinStr.principal.useVar + "(1+" + cFinStr.rate.useVar + ")^" + cFinStr.time.useVar + "^";
             resultStep.add(st2, st1);
-            // The rate value is appended directly after "1" with no '+'. The rate text's own sign,
-            // or the lack of one, decides the operator.
-            st2 = cFinStr.principal.val + "*(1" + cFinStr.rate.val + ")^" + cFinStr.time.val + "^";
+            // The rate value is appended after "1". The rate text's own sign decides the operator,
+            // and a '+' is inserted when it has none.
+            st2 = cFinStr.principal.val + "*(1" + (cFinStr.rate.val.StartsWith("-") || cFinStr.rate.val.StartsWith("+") ? "" : "+") + cFinStr.rate.val + ")^" + cFinStr.time.val + "^";
             string fv = new PolyStr(st2).toDecimalStr();
 
             resultStep.startPoly = "F=";
