@@ -18,6 +18,7 @@ namespace Solver
         public FrequencyDistOper(string str, Input.ProblemInfo probInfo)
         {
             cFrequencyDistTxt = new FrequencyDistStr(str);
+            this.probInfo = probInfo;
         }
 
         /// <summary>
