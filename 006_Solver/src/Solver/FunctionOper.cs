@@ -408,6 +408,7 @@ namespace Solver
             string lastOut = new PolyOper("", probInfo).evaluate(cFuncTxt.RightSide.str, cFuncTxtStr, cFuncTxt.Var).last;
             retStr.add(lastOut, answer);
             simpE = new PolyOper(lastOut, probInfo).simplify(false);
+            cFuncTxt.Var = cFuncTxtStr;
             if (simpE.last != "")
             {
                 retStr.merge(simpE);
@@ -460,11 +461,11 @@ namespace Solver
 
             simpE = new PolyOper(lastOut, probInfo).simplify(false);
             string polyStrToTestWith = simpE.last;
-            // An empty simplification means f(-x) was already simplest, so the original right side
+            // An empty simplification means f(-x) was already simplest, so the substituted function
             // is used for the test.
             if (simpE.last == "")
             {
-                polyStrToTestWith = cFuncTxt.RightSide.str;
+                polyStrToTestWith = lastOut;
             }
             if (polyStrToTestWith != "")
             {
@@ -623,8 +624,8 @@ namespace Solver
                 quadStr = new PolyStr(cFuncTxt.RightSide.str);
                 string bestMoa = "";
                 // The sign of a decides the label: a < 0 opens downward, so the vertex is a
-                // maximum. float.Parse throws if a is not a plain number.
-                if (float.Parse(quadStr.get_a(var)) < 0)
+                // maximum.
+                if (Convert.ToDouble(new CompoundExprStr(quadStr.get_a(var)).toDecimalStr()) < 0)
                 {
                     bestMoa = "max";
                 }
@@ -652,7 +653,7 @@ namespace Solver
                 retStr.merge(new PolyOper(simE, probInfo).simplify(false));
                 string comment = null;
                 string loc = "";
-                if (float.Parse(quadStr.get_a(var)) < 0)
+                if (Convert.ToDouble(new CompoundExprStr(quadStr.get_a(var)).toDecimalStr()) < 0)
                 {
                     comment = "The maximum value of the function is at #" + var + "=-b/2a#.  This is a maximum value because #a# is less than #0#.";
                     loc = "maximum";
@@ -991,9 +992,9 @@ namespace Solver
                 }
                 else
                 {
-                    // A single-term root is appended directly, so a root text such as "-3" gives
-                    // the divisor (x-3).
-                    divisor = "(" + cFuncTxt.RightSide.getVar(0) + root + ")";
+                    // A single-term root is subtracted from the variable, so a root text such as
+                    // "-3" gives the divisor (x-(-3)).
+                    divisor = "(" + cFuncTxt.RightSide.getVar(0) + "-(" + root + "))";
                 }
                 if (divisor.Contains("("))
                 {
@@ -2289,8 +2290,8 @@ namespace Solver
         var pointEval = new StepHolder();
         var evalOper = new FunctionOper(cFuncTxt.str, probInfo);
         string solutions = new FunctionStr(solveHolder.last).RightSide.str;
-        // Any "i" in the solver output is taken as no real solution.
-        if (solveHolder.noSolution || solveHolder.last.Contains("i"))
+        // Output in which every solution contains "i" is taken as no real solution.
+        if (solveHolder.noSolution || (solveHolder.last.Contains("i") && solutions.Split(',').All(s => s.Contains("i"))))
         {
             retStr.add("No Inflection Points", "No values found that can make the second derivative equal to #0#, #" + zeroEq + "# so we have no inflection points in this case.");
             retStr.graphInput = retStr.getGraphInput(cFuncTxt.RightSide.str);
@@ -2426,6 +2427,7 @@ namespace Solver
             {
                 testValue = Convert.ToString(compound.toDecimalStr());
             }
+            evalHolder = new StepHolder();
             evalHolder.merge(secondDerivOper.Evaluate(testValue));
             var result = new FunctionStr(evalHolder.last);
             if (!result.RightSide.isNegative)
@@ -2595,6 +2597,7 @@ namespace Solver
                 {
                     testValue = Convert.ToString(compound.toDecimalStr());
                 }
+                evalHolder = new StepHolder();
                 evalHolder.merge(secondDerivOper.Evaluate(testValue));
                 evalHolder.CreateMoreSteps("Substitute any number such as, #" + testValue + "# from the interval #" + interval + "# in the second derivative #" + secondDeriv + "# to check if the result is negative or positive. If the result is negative, the second derivative (the rate of change of the slope) is decreasing, which means that the graph is concave down on the interval #" + interval + "#. If the result is positive, the second derivative (the rate of the slope) is increasing, which means that the graph is concave up on the interval #" + interval + "#.");
                 retStr.merge(evalHolder);
@@ -2689,15 +2692,15 @@ namespace Solver
         var explanation = new Explanation("Solve {0} for {1}. {2}.",
             new Equality(SolverParser.MakeNode(derivative),
                 new Fraction(
-                    new Addition(new FunctionLiteral(new Variable("f", null, null, null), new Variable("b", null, null, null), 0, null, null), new FunctionLiteral(new Variable("f", null, null, null), new Variable("a", null, null, null), 0, null, null), true, false, false, null, null).Negate(),
-                    new Addition(new Variable("b", null, null, null), new Variable("a", null, null, null), true, false, false, null, null).Negate(),
+                    new Addition(new FunctionLiteral(new Variable("f", null, null, null), new Variable("b", null, null, null), 0, null, null), new FunctionLiteral(new Variable("f", null, null, null), new Variable("a", null, null, null), 0, null, null).Negate(), true, false, false, null, null),
+                    new Addition(new Variable("b", null, null, null), new Variable("a", null, null, null).Negate(), true, false, false, null, null),
                     false, false, null, null),
                 null, null),
             new Variable(variable, null, null, null),
             new Equality(SolverParser.MakeNode(derivative),
                 new Fraction(
-                    new Addition(new FunctionLiteral(new Variable("f", null, null, null), SolverParser.MakeNode(highStr), 0, null, null), new FunctionLiteral(new Variable("f", null, null, null), SolverParser.MakeNode(lowStr), 0, null, null), true, false, false, null, null).Negate(),
-                    new Addition(SolverParser.MakeNode(highStr), SolverParser.MakeNode(lowStr), true, false, false, null, null).Negate(),
+                    new Addition(new FunctionLiteral(new Variable("f", null, null, null), SolverParser.MakeNode(highStr), 0, null, null), new FunctionLiteral(new Variable("f", null, null, null), SolverParser.MakeNode(lowStr), 0, null, null).Negate(), true, false, false, null, null),
+                    new Addition(SolverParser.MakeNode(highStr), SolverParser.MakeNode(lowStr).Negate(), true, false, false, null, null),
                     false, false, null, null),
                 null, null));
         solveHolder.CreateMoreSteps(explanation);
@@ -3159,7 +3162,7 @@ namespace Solver
 
             // An equation "v=" on the variable gives the x value, "y=" gives the y value, and a
             // point literal gives both.
-            if (strP.str.Contains(strP.getVarNoConstants(0) + "="))
+            if (strP.str.Contains(strP.getVarNoConstants(0) + "=") && !strP.str.StartsWith("y="))
             {
                 xVal = strP.RightSide.str;
             }
@@ -3404,6 +3407,8 @@ namespace Solver
                 {
                     foreach (var ecTx in ecS)
                     {
+                        newOut5 = new StepHolder();
+                        newOut6 = new StepHolder();
                         newOut5.merge(funO.Evaluate(ecTx));
                         newOut5.CreateMoreSteps("Substitute #" + ecTx + "# in #" + funcTxt + "# to get the y-coordinate of a point where the tangent line is parallel to the given line #" + newEq1Out + "#. In this case, the y-coordinate is #" + newOut5.last + "#.");
                         retStr.merge(newOut5);
