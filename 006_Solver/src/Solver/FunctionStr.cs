@@ -193,7 +193,7 @@ namespace Solver
 		public string GetFunctionName(string func)
 		{
 			string result;
-			if (func.Contains("<O>") || Variables.FunctionDeclaration.IsMatch(str) || Variables.FunctionDeclaration2.IsMatch(str) || Variables.FunctionEvaluate.IsMatch(str) || Variables.FunctionEvaluate2.IsMatch(str) || Variables.FunctionStart.IsMatch(str))
+			if (func.Contains("<O>") || Variables.FunctionDeclaration.IsMatch(func) || Variables.FunctionDeclaration2.IsMatch(func) || Variables.FunctionEvaluate.IsMatch(func) || Variables.FunctionEvaluate2.IsMatch(func) || Variables.FunctionStart.IsMatch(func))
 			{
 				result = new FunctionStr(func).FuncName;
 			}
