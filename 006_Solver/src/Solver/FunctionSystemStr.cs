@@ -127,7 +127,7 @@ namespace Solver
 											do
 											{
 												num++;
-												c = text2[num];
+												c = (num < text2.Length) ? text2[num] : '\0';
 												this.derivativeNumber++;
 											}
 											while (c == '\'');
