@@ -473,13 +473,13 @@ namespace Solver.Functions
                     if (_cMultiFuncTxt.get_operationValue("fogmode").str != "")
                     {
                         //if function has a function value. then replaces var with functionvalue
-                        valueOfVar = new PolyStr(_completedFog.TrimEnd(')')).Substitute(funcVar, _cMultiFuncTxt.get_operationValue("fogmode").str, false);
+                        valueOfVar = new PolyStr(TrimWrapperParen(_completedFog)).Substitute(funcVar, _cMultiFuncTxt.get_operationValue("fogmode").str, false);
                         toReturn.add(valueOfVar, "Evaluate the result function by replacing #" + funcVar + "# with #" + _cMultiFuncTxt.get_operationValue("fogmode").str + "# in the function.", "", "", false, false, false, false, "", 1);
                     }
                     else
                     {
                         //otherwise replaces var with the operation value
-                        valueOfVar = new PolyStr(_completedFog.TrimEnd(')')).Substitute(funcVar, _cMultiFuncTxt.get_operationValue("oper").str, false);
+                        valueOfVar = new PolyStr(TrimWrapperParen(_completedFog)).Substitute(funcVar, _cMultiFuncTxt.get_operationValue("oper").str, false);
                         toReturn.add(valueOfVar, "Evaluate the result function by replacing #" + funcVar + "# with #" + _cMultiFuncTxt.get_operationValue("oper").str + "# in the function.", "", "", false, false, false, false, "", 1);
                     }
                     var tempAnsSteps = new PolyOper(valueOfVar, _probInfo).simplify(false);
@@ -545,9 +545,9 @@ namespace Solver.Functions
                         }
                         else
                         {
-                            var evalAns = new StepHolder();
                             foreach (var x in argOfFunc)
                             {
+                                var evalAns = new StepHolder();
                                 var funcExpr = funcName + "(" + x + ")";
                                 toReturn.startPoly = funcExpr + "=";
                                 valueOfVar = funcToEval.RightSide.Substitute(funcToEval.Var, x, false);
@@ -555,7 +555,7 @@ namespace Solver.Functions
                                 evalAns.merge(new PolyOper(valueOfVar, _probInfo).simplify(false));
                                 toReturn.merge(evalAns, "Simplify the evaluated function.");
                                 toReturn.startPoly = "";
-                                var newExpr = _cMultiFuncTxt.get_equation(1).str.Replace(funcExpr, "(" + evalAns.last + ")");
+                                var newExpr = _cMultiFuncTxt.get_equation(1).str.Replace(funcExpr, "(" + evalAns.lastOrOriginal(valueOfVar) + ")");
                                 // Rebuilds the system after each replacement so that the next
                                 // argument's get_equation(1) sees the already-substituted
                                 // expression.
@@ -573,6 +573,16 @@ namespace Solver.Functions
                 }
             }
             return toReturn;
+        }
+
+        /// <summary>
+        /// Removes one trailing ')' only when it has no matching '('.
+        /// </summary>
+        private static string TrimWrapperParen(string expr)
+        {
+            if (expr.EndsWith(")") && expr.Count(c => c == ')') > expr.Count(c => c == '('))
+                return expr.Substring(0, expr.Length - 1);
+            return expr;
         }
 
         public StepHolder Composite()
@@ -657,7 +667,7 @@ namespace Solver.Functions
 
                 startFunc = _cMultiFuncTxt.fogMode(x).TrimStart("+".ToCharArray()).TrimEnd("+".ToCharArray());
                 endFunc = _cMultiFuncTxt.fogMode(x + 1).TrimStart("+".ToCharArray()).TrimEnd("+".ToCharArray());
-                var fogFunc = Convert.ToString(allFogFunc[startFunc]);
+                var fogFunc = allFogFunc.ContainsKey(startFunc) ? Convert.ToString(allFogFunc[startFunc]) : "";
 
                 //evaluation of each FOG instance:
                 if (!allFogVar.ContainsKey(startFunc))
@@ -706,7 +716,7 @@ namespace Solver.Functions
             finalresult.startPoly = "";
             finalresult.endPoly = "";
             // Removes the outermost "name(" prefix so that OperationValue can substitute directly
-            // into the bare expression. OperationValue then trims the trailing ')'.
+            // into the bare expression. OperationValue then trims the unmatched trailing ')'.
             _completedFog = new EquationStr(finalresult.last).RightSide.str.Replace(outerFunc, "");
             return finalresult;
         }
@@ -1784,7 +1794,7 @@ namespace Solver.Functions
                     
                     var b = new PointStr("");
 
-                    if (xIntCollection.Count > 0)
+                    if (xIntCollection2.Count > 0)
                     {
                         b = xIntCollection2[0];
                     }
