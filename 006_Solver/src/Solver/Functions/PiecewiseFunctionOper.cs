@@ -193,7 +193,7 @@ namespace Solver.Functions {
                     foreach (string ex in stepHold) {
                         // Both neighbouring expressions get the same boundary value; restriction
                         // records the values already used, so one boundary is not checked twice.
-                        if (withXReplaced == "" || withXReplaced.Replace("<N><n>", "?").Split('?')[1] == "") {
+                        if (withXReplaced == "" || withXReplaced.Split(',')[1] == "") {
                             if (results1 != "" && !restriction.Contains(results1)) {
                                 withXReplaced = withXReplaced + ex.Replace(varName, "(" + new ExprStr(results1).replaceFrontPlus() + ")") + ",";
                                 domainAdd = true;
