@@ -13,7 +13,7 @@ namespace Solver.General
         {
             ["and"] = new Dictionary<string, string>
                     {
-                    {@"(?:\w+[ ]?)+[ ]?and[ ]+(?:\w+[ ]?)+", Topic.And }, 
+                    {@"\w+(?:[ ]\w+)*[ ]and[ ]+\w+(?:[ ]\w+)*", Topic.And }, 
                     },
             ["and_split"] = new Dictionary<string, string>/* This is the bullcrap required to split up multi-token WHO statements. Both of the 
                      * form: WHO is John and Mike, and WHO is John and Mike are. Splits to just John and Mike. */
