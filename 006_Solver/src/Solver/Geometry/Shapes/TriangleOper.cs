@@ -870,6 +870,10 @@ namespace Solver.Geometry.Shapes
             if (CTriTxt.knownSideCount() != 0 && !solveForX && sideHasVar)
             {
                 StepHolder.merge(FindSidesHasVar(sideHasVar));
+                if (StepHolder.last == "Invalid")
+                {
+                    return StepHolder;
+                }
                 StepHolder.Add(new ProbStep(new Explanation("These are the results for all angles and sides for the given triangle."),
                     new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(SolverParser.MakeNode("A"),SolverParser.MakeNode(CTriTxt.get_angle("A").value),null,null)),
                     new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(SolverParser.MakeNode("B"),SolverParser.MakeNode(CTriTxt.get_angle("B").value),null,null)),
