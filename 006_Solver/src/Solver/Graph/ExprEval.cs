@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Solver.Graph
 {
@@ -350,9 +351,9 @@ namespace Solver.Graph
 
             double retValue;
 
-            // Anything left must be a plain number, parsed with the current culture's format.
+            // Anything left must be a plain number, parsed with the invariant culture's format.
             // Otherwise a FormatException is thrown.
-            if (Double.TryParse(workingExpression, out retValue))
+            if (Double.TryParse(workingExpression, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out retValue))
                 return retValue;
 
             throw new FormatException("Error evaluating '" + expression + "' as a constant.");
