@@ -115,6 +115,8 @@ namespace Solver
                 paramEquations = graphStringCls;
                 return;
             }
+            _xMin = xMin;
+            _xMax = xMax;
             System.Threading.Thread tr = new System.Threading.Thread(newSub);
             tr.Start();
             bool r = false;
@@ -141,8 +143,8 @@ namespace Solver
                 tr.Join();
             }
             
-            // The range is stored only after the worker ends, so newSub and setupGraphable never
-            // see these bounds during set-up.
+            // The range is stored before set-up starts, so newSub and setupGraphable see these
+            // bounds, and it is stored again after the worker ends.
             _xMin = xMin;
             _xMax = xMax;
         }
@@ -801,6 +803,11 @@ namespace Solver
             _isCircle = false;
             _isEllipse = false;
             _nothingToGraph = false;
+            isdy = false;
+            swapXY = false;
+            _hasXyTerm = false;
+            _hasXy2Term = false;
+            _altYEqual = Convert.ToSingle(NullVariable);
 
             specialCases.Clear();
             v1x = 0;
@@ -810,9 +817,9 @@ namespace Solver
             _centerX = 0;
             _centerY = 0;
 
-            // The alternate x value is reset to 0, not to NullVariable, so altXEqual reports true
-            // after a reset.
-            _altXEqual = 0;
+            // The alternate x value is reset to NullVariable, so altXEqual reports false after a
+            // reset.
+            _altXEqual = NullVariable;
             _majRadius = 0;
             _minRadius = 0;
             _points.Clear();
@@ -1482,6 +1489,7 @@ namespace Solver
 			}
             catch (System.Threading.ThreadAbortException tae)
             {
+                Variables.GRoundVar = round6;
                 throw tae;
             }
 			catch
