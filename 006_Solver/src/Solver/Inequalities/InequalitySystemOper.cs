@@ -61,7 +61,7 @@ namespace Solver.Inequalities {
       }
 
       result.Add(step);
-      result.graphInput = fix;
+      result.graphInput = fix.TrimEnd('_').Replace("u", "x");
       return result;
     }
   }
