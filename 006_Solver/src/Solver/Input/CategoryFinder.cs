@@ -636,7 +636,7 @@ namespace Solver.Input
         /// <summary>
         /// With one '(', the equal-sign case is a number set, and a bracket group at the end of the
         /// input is a point. Point labels are skipped when a variable appears inside the brackets.
-        /// Split(')')[1] assumes at least one ')', or it throws.
+        /// Input with no ')' gets no point label.
         /// </summary>
         public static List<string> SetPointNumberSetOrSolutionSetsCategories(CompoundPolyStr inPoly)
         {
@@ -646,13 +646,13 @@ namespace Solver.Input
                 {
                     ClearAndAdd("number_set");
                 }
-                else if (inPoly.hasVariable() && inPoly.variableCount == 1 &&
+                else if (inPoly.hasVariable() && inPoly.variableCount == 1 && inPoly.str.Contains(")") &&
                          inPoly.str.Split(')')[1] == string.Empty)
                 {
                     if (!HasVarInPoint(inPoly.str))
                         ClearAndAdd("point");
                 }
-                else if (inPoly.str.Split(')')[1] == string.Empty &&
+                else if (inPoly.str.Contains(")") && inPoly.str.Split(')')[1] == string.Empty &&
                          inPoly.str.TrimStart('+').Split('(')[0] == string.Empty)
                 {
                     if (!HasVarInPoint(inPoly.str))
@@ -1316,9 +1316,10 @@ namespace Solver.Input
             // fallback passes checkChem false so it does not loop back here.
             if (productName.isChemistry & checkChem)
             {
-                _category = FindCategChem(userProb, productName);
+                var chemCategory = FindCategChem(userProb, productName);
                 if (productName.IsChemistryOnly())
-                    return _category;
+                    return chemCategory;
+                _category = chemCategory ?? _category;
             }
 
             var swapInternationalCharacters = UpdateUserProb(userProb);
@@ -4788,7 +4789,7 @@ namespace Solver.Input
             if (userProb.Contains("<C>") || userProb == string.Empty)
             {
                 // Tagged chemistry input and empty input return null, not an empty list. The
-                // caller then assigns null to _category.
+                // caller then keeps its current _category list.
                 return null;
             }
             else if (userProb.Contains("Using the ") && userProb.Contains(" find the "))
