@@ -1098,9 +1098,9 @@ namespace Solver.Input
                 if (Variables.GChapterData[ProductInfo.name()][key][0].id != 0 | showEmptyChapters)
                 {
                     var english = key;
-                    // Unlike GetChapterList, this uses ci without a null check, and it translates
-                    // even when the culture is English.
-                    temp.Add(english, language.TranslateExample(english, ci.TwoLetterISOLanguageName));
+                    // Unlike GetChapterList, this translates even when the culture is English. With
+                    // no culture set, the English name is supplied.
+                    temp.Add(english, ci == null ? english : language.TranslateExample(english, ci.TwoLetterISOLanguageName));
                 }
             }
 
@@ -1304,6 +1304,10 @@ namespace Solver.Input
                 if (!(Variables.GChapterData.ContainsKey(key)) && key != "")
                 {
                     Variables.GChapterData.Add(key, topicCollection);
+                }
+                if (!(Variables.GChapterLookup.ContainsKey(key)) && key != "")
+                {
+                    Variables.GChapterLookup.Add(key, prodIDMap);
                 }
                 sr.Close();
                 str.Close();
