@@ -285,7 +285,7 @@ namespace Solver.Input
                     if (Variables.GTranslationData.ContainsKey(expl.formattedString) && Variables.GTranslationData[expl.formattedString].ContainsKey(language))
                     {
                         formattedStep = Variables.GTranslationData[expl.formattedString][language];
-                        foreach (KeyValuePair<string, string> pair in expl.xVals)
+                        foreach (KeyValuePair<string, string> pair in expl.xVals.OrderByDescending(p => p.Key.Length))
                         {
                             // Explanation values are wrapped back in '#' so the math sections stay
                             // marked the way ExplIntoTemplate found them.
@@ -295,10 +295,10 @@ namespace Solver.Input
                     }
                 }
                 TranslationStruct stepText = StepIntoTemplate(step.stepText);
-                if (Variables.GTranslationData.ContainsKey(stepText.formattedString) && Variables.GTranslationData[stepText.formattedString].ContainsKey(language))
+                if (stepText.formattedString != null && Variables.GTranslationData.ContainsKey(stepText.formattedString) && Variables.GTranslationData[stepText.formattedString].ContainsKey(language))
                 {
                     translatedStep = Variables.GTranslationData[stepText.formattedString][language];//get string from TranslationData
-                    foreach (KeyValuePair<string, string> pair in stepText.xVals)
+                    foreach (KeyValuePair<string, string> pair in stepText.xVals.OrderByDescending(p => p.Key.Length))
                     {
                         translatedStep = translatedStep.Replace(pair.Key, pair.Value);
                     }
@@ -412,10 +412,9 @@ namespace Solver.Input
                                     // A math span with words is split further, so its words stay
                                     // in the template and only its math pieces become
                                     // placeholders.
-                                    KeyValuePair<string, int> mathCas = replaceMathInStep(wordOrRaw, xCount);
+                                    KeyValuePair<string, int> mathCas = replaceMathInStep(wordOrRaw, xCount, xVals);
                                     formatted += mathCas.Key;
                                     xCount = mathCas.Value;
-                                    xVals.Add("X" + xCount, wordOrRaw);
                                 }
                                 else
                                 {
@@ -496,10 +495,10 @@ namespace Solver.Input
 
         /// <summary>
         /// Uses the same split and English-word test as StepIntoTemplate, without the short-word
-        /// list. Numbering continues from count, and the next unused number is returned with the
-        /// template.
+        /// list. Numbering continues from count, each math piece is recorded in xVals under its
+        /// placeholder, and the next unused number is returned with the template.
         /// </summary>
-        private KeyValuePair<string, int> replaceMathInStep(string input, int count)
+        private KeyValuePair<string, int> replaceMathInStep(string input, int count, Dictionary<string, string> xVals)
         {
             string formatted = "";
             string[] delimiters = {" ", "<N>", "<n>", "<C><I>-8355712<i>", "<C><I>-16572022<i>", "<c>"};
@@ -520,6 +519,7 @@ namespace Solver.Input
                 }
                 else
                 {
+                    xVals.Add("X" + count, word);
                     formatted += "X" + count + delimiter; // Replace word
                     count++;
                 }
