@@ -103,7 +103,7 @@ namespace Solver.Input
                 }
             }
 
-            // If no split is found, an empty list is returned and the token produces nothing.
+            // If no split is found, the whole token is kept as one math token.
             if (newWord != "" && newProb != "")
             {
                 if (left)
@@ -116,6 +116,10 @@ namespace Solver.Input
                     ret.Add(new InputToken { IsProblem = true, Token = newProb });
                     ret.Add(new InputToken { IsWord = true, Token = newWord });
                 }
+            }
+            else
+            {
+                ret.Add(new InputToken { IsProblem = true, Token = w });
             }
 
             return ret;
