@@ -317,11 +317,8 @@ namespace Solver
             bool flag = true;
             for (int i = 0; i <= (str4.rowCount() - 1); i++)
             {
-                CompoundFactorStr str5 = new CompoundFactorStr(str4.get_element(i, 0).str);
-                // str5 and str6 are parsed from the same element, so this comparison does not fail
-                // on its own.
-                CompoundFactorStr str6 = new CompoundFactorStr(str4.get_element(i, 0).str);
-                if (!str5.frontTerm.get_isEquivalentTo(str6.frontTerm))
+                // The scaled result must equal the scalar times the untransformed row.
+                if (!SolverParser.MakeNode(str4.get_element(i, 0).str).Simplify().ValueEquals(SolverParser.MakeNode(str2 + "(" + this._transForm.get_element(i, 0).str + ")").Simplify()))
                 {
                     flag = false;
                 }
