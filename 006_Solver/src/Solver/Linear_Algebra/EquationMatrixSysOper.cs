@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Solver.Equations;
 using Solver.Solver2.Explanations;
 using Solver.Input;
@@ -29,11 +31,12 @@ namespace Solver.Linear_Algebra
         {
             StepHolder sh = new StepHolder();
             string eqMainStr = _equation.str;
-            foreach (string key in _matrices.Keys)
+            if (_matrices.Count > 0)
             {
-                // Names are replaced as plain text wherever they occur, in the dictionary's
-                // enumeration order. The leading '+' is trimmed from the matrix text first.
-                eqMainStr = eqMainStr.Replace(key, _matrices[key].TrimStart('+'));
+                // Names are replaced in a single pass, longest name first, so inserted text is not rescanned.
+                // The leading '+' is trimmed from the matrix text first.
+                string pattern = string.Join("|", _matrices.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape));
+                eqMainStr = Regex.Replace(eqMainStr, pattern, m => _matrices[m.Value].TrimStart('+'));
             }
             sh.merge(new MatrixEquationOper(eqMainStr, probInfo).solveMatrix());
             return sh;
