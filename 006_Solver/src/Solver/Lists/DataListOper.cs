@@ -69,9 +69,9 @@ namespace Solver.Lists
             {
                 if (n == -1)
                 {
-                    // The displayed estimate uses the count without duplicates, while NumOfClasses
-                    // uses the count including duplicates.
-                    string startPoint = "1+3.322@log[10]("+ListTxt.CountDataNoDuplicates()+")&=" + Convert.ToString(1.0 + 3.322 * Math.Log10(ListTxt.CountDataNoDuplicates()));
+                    // The displayed estimate uses the count including duplicates, the same count
+                    // that NumOfClasses uses.
+                    string startPoint = "1+3.322@log[10]("+ListTxt.CountDataIncludingDuplicates()+")&=" + Convert.ToString(1.0 + 3.322 * Math.Log10(ListTxt.CountDataIncludingDuplicates()));
                     sh.add(startPoint, "The number of classes can be estimated using the rounded output of Sturge's rule, #N=1+3.322@log[10](n)&#, where #N# is the number of classes and #n# is the number of items in the data set.", "", "");
                     sh.add(numOfClasses.ToString(CultureInfo.InvariantCulture), "Select #" + numOfClasses + "# classes for this example.", "", "");
                 }
@@ -345,7 +345,8 @@ namespace Solver.Lists
             {
                 // Array layout is [lower boundary, upper boundary, count]. For class 2-6 this is
                 // [1.5, 6.5, 0].
-                dict.Add(c, new double[] { new ExprStr(c.Split('-')[0]).toDecimal() - 0.5, new ExprStr(c.Split('-')[1]).toDecimal() + 0.5, 0 });
+                int sep = c.IndexOf('-', 1);
+                dict.Add(c, new double[] { new ExprStr(c.Substring(0, sep)).toDecimal() - 0.5, new ExprStr(c.Substring(sep + 1)).toDecimal() + 0.5, 0 });
             }
 
             foreach (double value in values)
