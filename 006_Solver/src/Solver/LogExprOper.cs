@@ -134,6 +134,7 @@ namespace Solver
                             StepHolder processed_step = new LogTermOper(str_hold, probInfo, false, false).simplify();
                             processed_step.removeFrontOper();
                             subStep.merge(processed_step);
+                            innerTerm = new LogTermStr(str_hold);
                         }
                     }
                 }
@@ -234,8 +235,8 @@ namespace Solver
                         break;
                     }
                     // Non-log factors before the first log are kept as prefix text. Each one
-                    // overwrites the last rather than appending.
-                    ret.startPoly = f.str;
+                    // is appended to the prefix.
+                    ret.startPoly += f.str;
                 }
             }
             if (ret.last != "")
@@ -257,7 +258,7 @@ namespace Solver
                 }
                 else
                 {
-                    ret.startPoly = "(" + cLogTxt.denominator.frontTerm.absNoSign();
+                    ret.startPoly += "(" + cLogTxt.denominator.frontTerm.absNoSign();
                     ret.endPoly = ")";
                 }
                 foreach (FactorStr f in cLogTxt.denominator.getFactors())
@@ -267,7 +268,7 @@ namespace Solver
                         ret.merge(new LogTermOper(f.str, probInfo, _makeDecimal, false).logApprox());
                         break;
                     }
-                    ret.startPoly = f.str;
+                    ret.startPoly += f.str;
                 }
             }
             return ret;
@@ -638,7 +639,7 @@ namespace Solver
                 }
                 else
                 {
-                    subStep.startPoly = "(" + cLogTxt.denominator.frontTerm.absNoSign();
+                    subStep.startPoly += "(" + cLogTxt.denominator.frontTerm.absNoSign();
                     subStep.endPoly = ")";
                 }
                 foreach (FactorStr f in cLogTxt.denominator.getFactors())
@@ -648,7 +649,7 @@ namespace Solver
                         subStep.merge(new LogTermOper(f.str, probInfo, _makeDecimal, false).expand());
                         break;
                     }
-                    subStep.startPoly = f.str;
+                    subStep.startPoly += f.str;
                 }
             }
             if (subStep.last != "")
