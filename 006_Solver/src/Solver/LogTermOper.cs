@@ -211,7 +211,7 @@ namespace Solver
                 CompoundExprStr insideCed = cLogTxt.inside.getExpr(0);
                 // The string is built in the solver's own notation. "@log" starts a log and "&"
                 // closes it, and the front coefficient is kept on both logs of the difference.
-                StepHolder logStepH = new LogPolyOper(cLogTxt.oper + "@" + cLogTxt.logPlusBaseStr + "(" + insideCed.numerator.str + ")&-(" + cLogTxt.oper + "@" + cLogTxt.logPlusBaseStr + "(" + insideCed.denominator.str + ")&)", probInfo).expand();
+                StepHolder logStepH = new LogPolyOper(cLogTxt.numerator.frontTerm.str + "@" + cLogTxt.logPlusBaseStr + "(" + insideCed.numerator.str + ")&-(" + cLogTxt.numerator.frontTerm.str + "@" + cLogTxt.logPlusBaseStr + "(" + insideCed.denominator.str + ")&)", probInfo).expand();
                 //expand into the form that the rest of the logarithm function handles, this becomes the begin
                 retStep.add(logStepH.last);
             }
@@ -397,7 +397,7 @@ namespace Solver
                 {
                     logApproxStr = cLogTxt.frontExpr.str + "*";
                 }
-                logApproxStr = "@log" + ProbChr.OPENBASE + "e" + ProbChr.CLOSEBASE + "(" + cLogTxt.inside.str + ")&";
+                logApproxStr = logApproxStr + "@log" + ProbChr.OPENBASE + "e" + ProbChr.CLOSEBASE + "(" + cLogTxt.inside.str + ")&";
                 logApproxStr = logApproxStr + "/@log" + ProbChr.OPENBASE + "e" + ProbChr.CLOSEBASE + "(" + cLogTxt.baseIdent + ")&";
                 retStep.add(logApproxStr, "To find an approximate value of #" + cLogTxt.str + "#, use the formula #log「n」a=ln(a)/ln(n)#.");
                 // The quotient of natural logs is evaluated as a whole in this second step.
@@ -707,9 +707,9 @@ namespace Solver
                         denAttempt = Math.Round(Math.Pow(10, Math.Log10(double.Parse(testFractionDen)) / testBase));
 
                         //check to make sure both calculations are integers, if one is not, then the answer is a recursive equation
-                        if (Convert.ToInt32(numAttempt) == numAttempt)
+                        if (Math.Pow(numAttempt, testBase) == double.Parse(testFractionNum))
                         {
-                            if (Convert.ToInt32(denAttempt) == denAttempt)
+                            if (Math.Pow(denAttempt, testBase) == double.Parse(testFractionDen))
                             {
                                 logResult = numAttempt + "/" + denAttempt;
                             }
@@ -790,7 +790,7 @@ namespace Solver
                         {
                             //test for inclusion as an exponent only
                             string testforexp = insideCed.numerator.frontTerm.getPower(cLogTxt.baseIdent, 1).str;
-                            testforexp = "1";
+                            if (testforexp == "") { testforexp = "1"; }
                             logResult = cLogTxt.numerator.frontTerm.str + "(" + testforexp + ")";
                             if (!insideCed.getExprExceptVar(cLogTxt.baseIdent).isOne())
                             {
@@ -979,7 +979,7 @@ namespace Solver
                                         // A power in the denominator is pulled out with a minus
                                         // sign, because log(1/x^n) = -n·log(x).
                                         pulledOutTerm = "-" + insideMs.getPower(insideVar).removeFrontOper();
-                                        pulledOutBase = insideCed.denominator.getFactor(0).insideParen.str;
+                                        pulledOutBase = insideVar;
                                     }
                                 }
                             }
