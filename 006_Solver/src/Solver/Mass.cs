@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Solver
@@ -21,7 +22,7 @@ namespace Solver
 		{
 			str = ins;
 			// Removing all letters has to leave a parseable float; otherwise float.Parse throws.
-			m = float.Parse(Regex.Replace(str, @"[a-zA-Z]*", ""));
+			m = float.Parse(Regex.Replace(str, @"[a-zA-Z]*", ""), CultureInfo.InvariantCulture);
 			un = Regex.Replace(str, @"[\+\-\.0-9]*", "");
 		}
 		
