@@ -37,6 +37,7 @@ namespace Solver
 
 			var step = setup(prob);
 
+			stepList.Clear();
 			var stepAll = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("Solver.steps_list.txt"));
 			while (stepAll.Peek() >= 0)
 			{
