@@ -110,9 +110,8 @@ namespace Solver
                             nextStr1 += cStep.lastOrOriginal(mExpr.str) + ",";
 
                             // The inverse step reports failure with the literal text "Inverse
-                            // cannot be found.". Only a first, failing inverse leaves exactly that
-                            // text in the list; in that case the solve stops there.
-                            if (!(nextStr1.TrimEnd(new[] { ',' }) == "Inverse cannot be found."))
+                            // cannot be found.". When any inverse fails, the solve stops there.
+                            if (!(cStep.lastOrOriginal(mExpr.str) == "Inverse cannot be found."))
                                 continue;
 
                             stepHolder.add("The matrix equation cannot be solved", "There is no invese matrix for #" + mExpr.str + "# and the matrix equation #" + cMatrixEqStr.str + "# can not be solved.");
@@ -147,8 +146,8 @@ namespace Solver
                 string[] array = nextStr1.Replace("ENDMATRIX,", "ENDMATRIX?").Split(new[] { '?' });
                 for (int j = 0; j < array.Length; j++)
                 {
-                    nextStr2 = array[j] + "*" + cMatrixEqStr.LeftSide.replaceFrontPlus() + "=" + cMatrixEqStr.RightSide.str +
-                               "*" + array[j];
+                    nextStr2 = array[j] + "*" + cMatrixEqStr.LeftSide.replaceFrontPlus() + "=" + array[j] + "*" +
+                               cMatrixEqStr.RightSide.str;
                     stepHolder.add(nextStr2, "Assuming that #X# is the matrix to solve for, multiply the inverse matrix #" +
                                              array[j] + "# by both sides of the equation #" + cMatrixEqStr.str + "#.");
                     stepHolder.merge(new MatrixEquationOper(nextStr2, probInfo).simplifyMatrixEquation());
