@@ -133,7 +133,7 @@ namespace Solver
             string mat = "";
             int counter = 0;
 
-            string[] temp = str.Replace("ENDMATRIX", "ENDMATRIX?").Replace("ENDMATRIX*", "ENDMATRIX?").TrimEnd(new[] { '?' }).Split(new[] { '?' });
+            string[] temp = str.Replace("ENDMATRIX*", "ENDMATRIX").Replace("ENDMATRIX", "ENDMATRIX?").TrimEnd(new[] { '?' }).Split(new[] { '?' });
             for (int i = 0; i < temp.Length; i++)
             {
                 if (temp[i] == matrix) counter++;
@@ -141,7 +141,7 @@ namespace Solver
                 // Only the first occurrence of the given matrix is left out; later duplicates are
                 // kept.
                 if (temp[i] != matrix || (temp[i] == matrix && counter > 1))
-                    mat += temp[i];
+                    mat += (mat == "" ? "" : "*") + temp[i];
 
             }
             return mat;
