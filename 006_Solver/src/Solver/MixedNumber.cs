@@ -386,6 +386,11 @@ namespace Solver
 			string fracPart = getFractionalPart();
 			// lastOrOriginal keeps the unreduced fraction when simplifying produces no step.
 			newFrac = (new PolyOper(fracPart, new ProblemInfo())).simplify(false).lastOrOriginal(fracPart);
+			// A fractional part of zero, as in 2.0, leaves the whole number alone.
+			if (new ExprStr(newFrac).isZero())
+			{
+				return cExprTxt.oper + new ExprStr(wholeNumber).removeFrontOper();
+			}
 			newFrac = cExprTxt.oper +
 			   "MIXED" +
 			   (new ExprStr(wholeNumber).removeFrontOper()) +
@@ -412,7 +417,8 @@ namespace Solver
 
 			string overTenPow = "10^" + numDigits + "^";
 			// Leading zeros are trimmed from the numerator, so ".05" gives "+5/100".
-			string convertToFrac = (dStr.StartsWith("-") ? "-" : "+") + new ExprStr(dStr).replaceFrontPlus().Split(".".ToCharArray())[1].TrimStart("0".ToCharArray()) + "/1" + frac2;
+			string numPart = new ExprStr(dStr).replaceFrontPlus().Split(".".ToCharArray())[1].TrimStart("0".ToCharArray());
+			string convertToFrac = (dStr.StartsWith("-") ? "-" : "+") + (numPart == "" ? "0" : numPart) + "/1" + frac2;
 
 			frac2 = "1" + frac2;
 
