@@ -223,13 +223,13 @@ namespace Solver
 						else if (lastChar == ")")
 						{
 							// Only a single digit after ")" is taken as the group count; a
-							// following letter is not carried into the next group.
+							// following letter starts the next group.
 							if (char.IsNumber(c))
 							{
 								groupStr = groupStr + Convert.ToString(c);
 							}
 							this._groups.Add(new MoleculeGroup(groupStr));
-							groupStr = "";
+							groupStr = char.IsNumber(c) ? "" : Convert.ToString(c);
 						}
 						else if (!((groupStr == "+" | groupStr == "" | groupStr == "(") & char.IsNumber(c)))
 						{
@@ -619,8 +619,8 @@ namespace Solver
 				
 				bool rtnVal = false;
 				
-				// The length-1 test means only the bare string "S" can be true.
-				if (_str.Length == 1 && _str.Contains("S") && !_str.Contains("Li") && !_str.Contains("Na") && !_str.Contains("K") && _str != "(NH4)2S")
+				// Only a formula ending in sulfur with an optional count, e.g. "FeS" or "Ag2S", can be true.
+				if (Regex.IsMatch(_str, "S[0-9]*$") && !_str.Contains("Li") && !_str.Contains("Na") && !_str.Contains("K") && _str != "(NH4)2S")
 				{
 					rtnVal = true;
 				}
