@@ -222,14 +222,15 @@ namespace Solver
 						}
 						else if (lastChar == ")")
 						{
-							// Only a single digit after ")" is taken as the group count; a
-							// following letter starts the next group.
+							// Every digit after ")" is taken as the group count, as lastChar stays ")";
+							// a following letter starts the next group.
 							if (char.IsNumber(c))
 							{
 								groupStr = groupStr + Convert.ToString(c);
+								continue;
 							}
 							this._groups.Add(new MoleculeGroup(groupStr));
-							groupStr = char.IsNumber(c) ? "" : Convert.ToString(c);
+							groupStr = Convert.ToString(c);
 						}
 						else if (!((groupStr == "+" | groupStr == "" | groupStr == "(") & char.IsNumber(c)))
 						{

@@ -23,10 +23,10 @@ namespace Solver
 				// Text without ")" after index 0 counts once.
 				if (_str.IndexOf(")") > 0)
 				{
-					// Only the last character is read, so a count of 10 or more comes back as its
-					// last digit.
-					string checkForNo = _str.Substring(_str.Length - 1);
-					if (checkForNo == ")")
+					// Every character after the last ")" is read, so a count of 10 or more comes back
+					// whole.
+					string checkForNo = _str.Substring(_str.LastIndexOf(")") + 1);
+					if (checkForNo == "")
 					{
 						return "1";
 					}
@@ -46,8 +46,8 @@ namespace Solver
 		{
 			get
 			{
-				System.Text.RegularExpressions.Regex moleculeInGroup = new System.Text.RegularExpressions.Regex(@"\)[0-9]");
-				// Removes ")" together with one following digit, then removes "(", which leaves
+				System.Text.RegularExpressions.Regex moleculeInGroup = new System.Text.RegularExpressions.Regex(@"\)[0-9]+");
+				// Removes ")" together with all following digits, then removes "(", which leaves
 				// only the inner formula.
 				return new Molecule(moleculeInGroup.Replace(_str, "").Replace("(", ""));
 			}
