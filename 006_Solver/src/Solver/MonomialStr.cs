@@ -939,7 +939,7 @@ namespace Solver
 			// A coefficient of -1 before variables is shortened to "-", as in "-1x" to "-x".
 			if (checker.numerator.vars != "" & checker.numerator.valu.isNegOne)
 			{
-				addStr = addStr.Replace("-1", "-");
+				if (addStr.StartsWith("-1")) { addStr = "-" + addStr.Substring(2); }
 			}
 			// A plus sign right after a division sign is removed, and a leading sign is made sure
 			// of.
