@@ -61,13 +61,13 @@ namespace Solver
 
 		/// <summary>
 		/// Keys are ordered by value. Equal values are matched after rounding to 5 places and
-		/// handled once. A key whose value is 0 never passes the first check.
+		/// handled once.
 		/// </summary>
 		public ArrayList sortValues(bool highToLow)
 		{
 			ArrayList arrayList = new ArrayList();
 			ArrayList arrayList2 = new ArrayList();
-			float num = 0f;
+			float num = float.NaN;
 			foreach (string key in this.Keys)
 			{
 				float num2 = Convert.ToSingle(this[key]);
