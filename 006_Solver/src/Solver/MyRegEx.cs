@@ -11,9 +11,9 @@ namespace Solver
 
 		public string getValue(string str, string pattern, bool commaOptional)
 		{
-			// This is a literal text replace, not a regex, so the result is whatever follows the
-			// literal pattern text up to the next SPLIT marker.
-			string text = str.Replace(pattern, "SPLIT$1SPLIT");
+			// This is a regex replace, so the result is the first capture group of the
+			// pattern's match, up to the next SPLIT marker.
+			string text = Regex.Replace(str, pattern, "SPLIT$1SPLIT");
 			string result;
 			if (text.IndexOf("SPLIT") >= 0)
 			{
