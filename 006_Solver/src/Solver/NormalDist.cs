@@ -229,8 +229,8 @@ namespace Solver
         }
 
         /// <summary>
-        /// Reports area(z, 0), the area from 0 up to the test statistic, so a statistic at or below
-        /// 0 yields 0.
+        /// Reports the tail area beyond the test statistic: the left tail for a "&lt;" claim, the
+        /// right tail for a "&gt;" claim, and both tails otherwise.
         /// </summary>
         public StepHolder pvalue()
         {
@@ -239,15 +239,16 @@ namespace Solver
             StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The p-value is the probability of obtaining a test statistic at least as extreme as the one that was actually observed, assuming that the null hypothesis is true.", new object[0]));
-            probStep.Add(new Explanation("{0}", new object[] { area(float.Parse(stepHolder.last), 0f) }));
+            probStep.Add(new Explanation("{0}", new object[] { meanEq.Equal.Contains("<") ? area(float.Parse(stepHolder.last), -10f) : (meanEq.Equal.Contains(">") ? 1f - area(float.Parse(stepHolder.last), -10f) : 2f * area(-Math.Abs(float.Parse(stepHolder.last)), -10f)) }));
             stepHolder1.Add(probStep);
             return stepHolder;
         }
 
         /// <summary>
         /// Critical t with n - 1 degrees of freedom. A "&lt;" or "&gt;" in meanEq uses the full a
-        /// (one tail); any other operator uses a/2 (two tails). The value is shown as returned,
-        /// negative for a below 0.5. n must parse as an int.
+        /// (one tail); any other operator uses a/2 (two tails). A "&gt;" claim shows the positive
+        /// right-tail value; otherwise the value is shown as returned, negative for a below 0.5.
+        /// n must parse as an int.
         /// </summary>
         public StepHolder criticalT()
         {
@@ -276,7 +277,7 @@ namespace Solver
             }
             else
             {
-                num = findTvalue(float.Parse(a), int.Parse(n) - 1);
+                num = Math.Abs(findTvalue(float.Parse(a), int.Parse(n) - 1));
                 string str2 = num.ToString();
                 StepHolder stepHolder3 = stepHolder;
                 ProbStep probStep2 = new ProbStep();
@@ -307,9 +308,9 @@ namespace Solver
                     // Examples: a = 0.025 gives z = -1.96, and n = 25 with a = 0.05 gives t ≈
                     // -1.711.
                     num1 = InvStudentTDistribution((long)(int.Parse(n) - 1), (double)float.Parse(a));
-                    // A positive statistic is compared with the right-tail critical value, so the
+                    // A claim without "<" is tested against the right-tail critical value, so the
                     // sign is dropped.
-                    if (num > 0)
+                    if (meanEq.Equal.IndexOf("<") < 0)
                     {
                         num1 = Math.Abs(num1);
                     }
@@ -322,7 +323,7 @@ namespace Solver
                 else
                 {
                     num1 = probToZscore((float)(double)float.Parse(a));
-                    if (num > 0)
+                    if (meanEq.Equal.IndexOf("<") < 0)
                     {
                         num1 = Math.Abs(num1);
                     }
@@ -391,7 +392,7 @@ namespace Solver
             double num = 0;
             if (int.Parse(n) >= 30)
             {
-                num = probToZscore((float)(double)float.Parse(a));
+                num = probToZscore((float)(double)float.Parse(a) / 2f);
                 if (single > 0)
                 {
                     num = Math.Abs(num);
@@ -405,7 +406,7 @@ namespace Solver
             else
             {
                 str = "t";
-                num = InvStudentTDistribution((long)(int.Parse(n) - 1), double.Parse(a));
+                num = InvStudentTDistribution((long)(int.Parse(n) - 1), double.Parse(a) / 2);
                 if (single > 0)
                 {
                     num = Math.Abs(num);
@@ -1943,9 +1944,13 @@ namespace Solver
                 stepHolder.merge(tScore(uxb, sxb));
             }
             float single = float.Parse(stepHolder.last);
-            // The critical value comes from the z table at the full a and keeps the lower-tail
-            // sign.
+            // The critical value comes from the z table at the full a. It keeps the lower-tail
+            // sign for a "<" claim and is made positive otherwise.
             double num = probToZscore((float)(double)float.Parse(a));
+            if (meanEq.Equal.IndexOf("<") < 0)
+            {
+                num = Math.Abs(num);
+            }
             StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}.", new object[] { a }));
@@ -2035,7 +2040,7 @@ namespace Solver
             StepHolder stepHolder2 = new StepHolder();
             stepHolder2.add("x/n", "The population proportion is the number of true results (#x#) divided by the total samples (#n#).", "", "", false, false, false, false, "", 1, null);
             stepHolder2.add(string.Concat(x, "/(", n, ")"), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            stepHolder2.add((new PolyStr(stepHolder.rightSide())).toDecimalStr(), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
+            stepHolder2.add((new PolyStr(string.Concat(x, "/(", n, ")"))).toDecimalStr(), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             stepHolder.merge(stepHolder2, "Find the population proportion.");
             // rightSide() here is read right after the proportion steps are merged.
             stepHolder.add(string.Concat(new string[] { "(", stepHolder.rightSide(), "-(", p, "))/~((", p, "*", q, ")/(", n, "))~" }), "Fill in the known values to find #z#.", "", "", false, false, false, false, "", 1, null);
@@ -2312,7 +2317,7 @@ namespace Solver
             {
                 stepHolder.merge(zScore(range.Center.str));
                 string last = stepHolder.last;
-                stepHolder.merge(probZscore(string.Concat(last, range.Equal1, last)));
+                stepHolder.merge(probZscore(string.Concat("z", range.Equal1, last)));
             }
             else
             {
@@ -2599,7 +2604,7 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(alpha());
-            a = stepHolder.last;
+            a = stepHolder.rightSide();
             stepHolder.merge(p_hat());
             string last = stepHolder.last;
             stepHolder.merge(q_hat());
@@ -2612,7 +2617,7 @@ namespace Solver
             sigma = (float)Math.Sqrt((new ExprStr(last)).toDecimal() * (new ExprStr(str)).toDecimal() / (new ExprStr(n)).toDecimal());
             stepHolder1.add(Convert.ToString(sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             stepHolder.merge(stepHolder1, "Find the standard error.");
-            string str2 = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(last) / 2f)) : Convert.ToString(findTvalue((float)(double)float.Parse(last) / 2, int.Parse(n) - 1)));
+            string str2 = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(a) / 2f)) : Convert.ToString(findTvalue((float)(double)float.Parse(a) / 2, int.Parse(n) - 1)));
             // The lookups return lower-tail, negative values, so only the magnitude is kept.
             str2 = Convert.ToString(Math.Abs(float.Parse(str2)));
             stepHolder.add(str2, "Use the table to find #z「α」#.", "", "", false, false, false, false, "", 1, null);
