@@ -117,7 +117,7 @@ namespace Solver
             for (int i = 0; i < cNumberSetStr.list.Count; i++)
             {
                 // Each equation element is solved for x, and its right side is used as a root.
-                // Other elements are appended without a comma.
+                // Other elements are appended as roots directly.
                 if (cNumberSetStr.list[i].isEquation)
                 {
                     StepHolder tempSH = new StepHolder();
@@ -128,7 +128,7 @@ namespace Solver
                 }
                 else
                 {
-                    input += cNumberSetStr.list[i];
+                    input += cNumberSetStr.list[i] + ",";
                 }
             }
             // When any equation was solved, the roots are rebuilt as a set string and the method
@@ -148,8 +148,8 @@ namespace Solver
                 ExprStr sln2;
                 string answer = "";
                 // Only the first two elements are used. Equal values, after removing a leading
-                // plus, give a double root. Fewer than two elements makes the index throw.
-                if (cNumberSetStr.list[0].replaceFrontPlus() == cNumberSetStr.list[1].replaceFrontPlus())
+                // plus, give a double root. A single element is also a double root.
+                if (cNumberSetStr.list.Count == 1 || cNumberSetStr.list[0].replaceFrontPlus() == cNumberSetStr.list[1].replaceFrontPlus())
                 {
                     sln1 = cNumberSetStr.list[0];
                     sln2 = cNumberSetStr.list[0];
