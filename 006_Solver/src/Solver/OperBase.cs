@@ -61,7 +61,7 @@ namespace Solver
 			// The function names are swapped for unused single letters so that replacing the
 			// variable does not change their letters, as with the "s" or "c" in "sec".
 			string[] reservedWords = "sin,cos,tan,cot,sec,csc,log,sinh,cosh,tanh".Split(',');
-			char[] replacementChars = findNewVars(reservedWords.Length, instr);
+			char[] replacementChars = findNewVars(reservedWords.Length, instr + valTosub);
 
 			/////replace all occurence of 'x' with (value)
 			var swapper = new Dictionary<string, string>();
@@ -69,7 +69,7 @@ namespace Solver
 			foreach (string series in reservedWords)
 			{
 				// The swap is undone after substitution using this letter-to-name map, so each
-				// placeholder must be a letter not found in instr.
+				// placeholder must be a letter not found in instr or in the value.
 				swapper.Add(replacementChars[index].ToString(), series);
 				retVal = retVal.Replace(series, replacementChars[index].ToString());
 				index++;
@@ -204,12 +204,12 @@ namespace Solver
 				bool prevIsParen = (prevLetter == '(' || prevLetter == '[');
 				bool nextIsParen = (nextLetter == '(' || nextLetter == '[');
 				bool nCloseParen = (nextLetter == ')' || nextLetter == ']');
-				bool nextIsOper = (nextLetter == '+' || nextLetter == '-' || nextLetter == '*' || nextLetter == '/');
+				bool nextIsOper = (nextLetter == '+' || nextLetter == '-');
 
 
 				if (cChar == varToSub)
 				{
-					// Right after an opening parenthesis and before an operator or a parenthesis,
+					// Right after an opening parenthesis and before a plus, a minus or a parenthesis,
 					// the value goes in without extra parentheses; anywhere else it is wrapped so
 					// that a sign or product stays grouped.
 					if (prevIsParen || ((new ExprStr(valToSub)).isNegative && prevIsParen))
@@ -254,11 +254,11 @@ namespace Solver
 						// carets, so the text matches what the parser reads.
 						if (strTrig.power.isNotOne)
 						{
-							val = "@" + strTrig.type + "^" + strTrig.power.str + "^" + strTrig.insideWithParen().Replace(varToSub, "(" + valToSub + ")") + "&";
+							val = "@" + strTrig.type + "^" + strTrig.power.str + "^" + strTrig.insideWithParen() + "&";
 						}
 						else
 						{
-							val = "@" + strTrig.type + strTrig.insideWithParen().Replace(varToSub, "(" + valToSub + ")") + "&";
+							val = "@" + strTrig.type + strTrig.insideWithParen() + "&";
 						}
 					}
 					// Sub 'x' for (value)
