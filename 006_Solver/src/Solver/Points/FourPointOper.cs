@@ -55,19 +55,19 @@ namespace Solver.Points
             bool p1p2TOp2p3 = Math.Abs(P1P2Dist - P2P3Dist) < 0.001;
             bool p1p2TOp2p4 = Math.Abs(P1P2Dist - P2P4Dist) < 0.001;
             bool p1p2TOp3p4 = Math.Abs(P1P2Dist - P3P4Dist) < 0.001;
-            // Each distance from p1 must equal at least one other distance. Distances from p2 and
-            // p3 to the fourth point are only compared as partners of these, never among
-            // themselves alone.
-            bool bigCheckp1p2 = p1p2TOp1p3 || p1p2TOp1p4 || p1p2TOp2p3 || p1p2TOp2p4 || p1p2TOp3p4;
+            // Each distance from p1 must equal the distance between the other two points, so all
+            // three pairs of opposite segments match. Distances from p2 and p3 to the fourth point
+            // are only compared as partners of these, never among themselves alone.
+            bool bigCheckp1p2 = p1p2TOp3p4;
             bool p1p3TOp1p4 = Math.Abs(P1P3Dist - P1P4Dist) < 0.001;
             bool p1p3TOp2p3 = Math.Abs(P1P3Dist - P2P3Dist) < 0.001;
             bool p1p3TOp2p4 = Math.Abs(P1P3Dist - P2P4Dist) < 0.001;
             bool p1p3TOp3p4 = Math.Abs(P1P3Dist - P3P4Dist) < 0.001;
-            bool bigCheckp1p3 = p1p3TOp1p4 || p1p3TOp2p3 || p1p3TOp2p4 || p1p3TOp3p4;   
+            bool bigCheckp1p3 = p1p3TOp2p4;   
             bool p1p4TOp2p3 = Math.Abs(P1P4Dist - P2P3Dist) < 0.001;
             bool p1p4TOp2p4 = Math.Abs(P1P4Dist - P2P4Dist) < 0.001;
             bool p1p4TOp3p4 = Math.Abs(P1P4Dist - P3P4Dist) < 0.001;
-            bool bigCheckp1p4 = p1p4TOp2p3 || p1p4TOp2p4 || p1p4TOp3p4;
+            bool bigCheckp1p4 = p1p4TOp2p3;
             #endregion
             #region min and max vars
             string smallerLength = "";
