@@ -57,13 +57,12 @@ namespace Solver.Points
             get
             {
                 var temp = _str;
-                // Assumes both endpoints were parsed; with fewer than two points P1Str or P2Str is
-                // null and this throws.
+                // Assumes P1 was parsed; a missing P2 is skipped.
                 if (_p1Str.Label != "")
                 {
                     temp = temp.Replace(_p1Str.Label, "");
                 }
-                if (_p2Str.Label != "")
+                if (_p2Str != null && _p2Str.Label != "")
                 {
                     temp = temp.Replace(_p2Str.Label, "");
                 }
