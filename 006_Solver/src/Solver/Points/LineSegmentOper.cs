@@ -259,6 +259,13 @@ namespace Solver.Points
             }
 
             var toFind = FindSlope();
+            if (toFind.rightSide() == "Undefined")
+            {
+                retStep.merge(toFind, "Find the value of the slope.");
+                retStep.add("x=" + _cLineSegTxt.P1Str.X.str, "The slope is undefined, so the line is vertical and has no y-intercept. The equation of the line is #x=" + _cLineSegTxt.P1Str.X.str + "#.");
+                retStep.graphInput = "x=" + _cLineSegTxt.P1Str.X.str + "_" + _cLineSegTxt.P1Str.Str + "_" + _cLineSegTxt.P2Str.Str;
+                return retStep;
+            }
             // Only the value of m is kept from the last slope step. This works because the slope
             // steps are prefixed with "m=".
             var tempSlope = toFind.last.Replace("m=", "");
@@ -911,6 +918,19 @@ namespace Solver.Points
             var returnStr = new StepHolder();
             returnStr.merge(this.FindSlope());
             var tempstr = returnStr.rightSide();
+
+            if (tempstr == "Undefined" || tempstr.TrimStart('+') == "0")
+            {
+                var midHolder = new StepHolder();
+                midHolder.merge(FindMidpoint());
+                var mid = new PointStr(midHolder.last);
+                var perLine = tempstr == "Undefined" ? "y=" + mid.Y.str : "x=" + mid.X.str;
+                returnStr.add(tempstr == "Undefined" ? "0" : "Undefined", tempstr == "Undefined"
+                    ? "The line through the two points is vertical, so the perpendicular line is horizontal, and its slope is #0#."
+                    : "The line through the two points is horizontal, so the perpendicular line is vertical, and its slope is undefined.");
+                returnStr.graphInput = returnStr.graphInput + "_" + perLine;
+                return returnStr;
+            }
 
             returnStr.add("m「Perpendicular」=-1/m", "The slope of a perpendicular line is the negative reciprocal of the slope of the line that passes through the two givin points.");
             var perSlope = "";
