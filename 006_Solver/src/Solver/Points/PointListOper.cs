@@ -153,21 +153,23 @@ namespace Solver.Points
                 if ((new CompoundPolyStr(pStr.X.str)).hasMixed() || (new CompoundPolyStr(pStr.Y.str)).hasMixed())
                 {
                     graph = graph + pStr.Str + ",";
+                    string simplified = pStr.Str;
                     if ((new CompoundPolyStr(pStr.X.str)).hasMixed())
                     {
-                        Eq = Eq + pStr.Str.Replace(pStr.X.str, (new PolyOper(pStr.X.str,_cProbInfo)).simplify(false).last) + ",";
+                        simplified = simplified.Replace(pStr.X.str, (new PolyOper(pStr.X.str,_cProbInfo)).simplify(false).last);
                     }
                     if ((new CompoundPolyStr(pStr.Y.str)).hasMixed())
                     {
-                        Eq = Eq + pStr.Str.Replace(pStr.Y.str, (new PolyOper(pStr.Y.str,_cProbInfo)).simplify(false).last) + ",";
+                        simplified = simplified.Replace(pStr.Y.str, (new PolyOper(pStr.Y.str,_cProbInfo)).simplify(false).last);
                     }
+                    Eq = Eq + simplified + ",";
                 }
                 else
                 {
                     graph = graph + new PointStr(pStr.Str).Point+ ",";
-                    // Eq is reset to the whole graph string here, which drops simplified entries
-                    // added for earlier mixed points.
-                    Eq = graph;
+                    // The plain point is appended to Eq, keeping simplified entries added for
+                    // earlier mixed points.
+                    Eq = Eq + new PointStr(pStr.Str).Point + ",";
                 }
 
             }
