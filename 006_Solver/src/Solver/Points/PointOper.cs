@@ -218,9 +218,10 @@ namespace Solver.Points
 			holder.merge (h);
 			CompoundExprStr expr = new CompoundExprStr (ansHL);
 			string val = expr.toDecimalStr ();
-			// When y/x is undefined (x is zero), atan(+∞) is used, which gives π/2.
+			// When y/x is undefined (x is zero), atan(±∞) is used with the sign of y, which gives
+			// π/2 or -π/2.
 			if (h.divideByZero || h.undefined || ansHL == "Undefined") {
-				ansFinal = new PiStr (System.Convert.ToString (Math.Atan (double.PositiveInfinity))).checkStandardAngle ().str;
+				ansFinal = new PiStr (System.Convert.ToString (Math.Atan (_cPointTxt.Y.isNegative ? double.NegativeInfinity : double.PositiveInfinity))).checkStandardAngle ().str;
 			} else {
 				ansFinal = new PiStr (System.Convert.ToString (Math.Atan (System.Convert.ToDouble (val)))).checkStandardAngle ().str;
 			}
