@@ -67,8 +67,8 @@ namespace Solver.Points
 			if (Str.Contains("<N>"))
 			{
 				// Only the first two pieces are read; text after a second separator is ignored.
-				string val1 = Str.Replace("<n>", "").Replace("<N>", "W").Split("W".ToCharArray())[0];
-				string val2 = Str.Replace("<n>", "").Replace("<N>", "W").Split("W".ToCharArray())[1];
+				string val1 = Str.Replace("<n>", "").Split(new[] { "<N>" }, System.StringSplitOptions.None)[0];
+				string val2 = Str.Replace("<n>", "").Split(new[] { "<N>" }, System.StringSplitOptions.None)[1];
 				if (val1.Contains("=") && val2.Contains("="))
 				{
 					if (val1.Contains("m"))
