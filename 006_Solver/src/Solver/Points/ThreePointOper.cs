@@ -591,8 +591,7 @@ namespace Solver.Points
 
             // The longest of the three distances is taken as the diagonal and the other two as the
             // sides. If the two largest distances are equal, none of these branches runs, dist1,
-            // dist2 and diagonal stay empty, and the later parse of the empty strings decides the
-            // result.
+            // dist2 and diagonal stay empty, and the method returns false.
             if (tmpAng > tmpCaf && tmpAng > tmpAbv)
             {
                 diagonal = Convert.ToString(tmpAng);
@@ -636,6 +635,9 @@ namespace Solver.Points
                 }
             }
             
+            if (diagonal == "")
+                return false;
+
             //l^2+w^2=d^2
             string leftSide = dist1 + "^2^+" + dist2 + "^2^";
             string rightSide = diagonal + "^2^";
