@@ -123,9 +123,10 @@ namespace Solver
                 new PolyOper(testRoot, cProbInfo).simplify(false);
             stepholder.add(testRoot, "Replace #" + varname + "# with #" + holderTemp.rightSide() + "# in #" + poly1 + "# to find if it is a root of the polynomial.");
             stepholder.merge(testRootReplaced);
-            // Convert.ToInt16 throws if the simplified substitution is not a plain integer, such
-            // as a fraction or an expression that still has a variable.
-            if (Convert.ToInt16(testRootReplaced.last) == 0)
+            // A simplified substitution that is not a plain number, such as a fraction or an
+            // expression that still has a variable, is treated as not equal to zero.
+            double rootValue;
+            if (double.TryParse(testRootReplaced.last, out rootValue) && rootValue == 0)
             {
                 stepholder.add(poly2 + " is a factor of " + val1, "Since #" + holderTemp.last + "# is a root of the polynomial, #" + poly2 + "# is a factor of the polynomial.", "", "", false, false, false, false, "");
             }
@@ -265,6 +266,7 @@ namespace Solver
                     possibleFactors.CreateMoreSteps("Find all the possible roots for #" + poly1.str + "#.");
                     holder.merge(possibleFactors);
                     string[] tempPossibleFactors = possibleFactors.last.Split(',');
+                    string factorVar = poly1.getVar(0);
                     // Each candidate root is tried twice, as (x-r) on even j and (x+r) on odd j,
                     // so index = j/2 walks the root list once. Only the first factor that divides
                     // with no fraction left is taken, then the loop restarts on the quotient.
@@ -274,17 +276,17 @@ namespace Solver
                         string possibleFactor = "";
                         if (j % 2 == 0)
                         {
-                            possibleFactor = "(x-" + tempPossibleFactors[index].Replace("\\", "") + ")";
+                            possibleFactor = "(" + factorVar + "-" + tempPossibleFactors[index].Replace("\\", "") + ")";
                         }
                         else
                         {
-                            possibleFactor = "(x+" + tempPossibleFactors[index].Replace("\\", "") + ")";
+                            possibleFactor = "(" + factorVar + "+" + tempPossibleFactors[index].Replace("\\", "") + ")";
                         }
                         // An empty root string would give "(x+)" or "(x-)", which do not parse as
-                        // factors; those collapse to "(x)", so a zero root tests division by x.
-                        if (possibleFactor == "(x+)" || possibleFactor == "(x-)")
+                        // factors; those collapse to "(x)", so a zero root tests division by the variable.
+                        if (possibleFactor == "(" + factorVar + "+)" || possibleFactor == "(" + factorVar + "-)")
                         {
-                            possibleFactor = "(x)";
+                            possibleFactor = "(" + factorVar + ")";
                         }
                         string newPolyToDivide = "+(" +
                                              poly1.str +
