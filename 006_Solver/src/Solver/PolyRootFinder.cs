@@ -93,6 +93,11 @@ namespace Solver
                             test++;
                         }
 
+                        else
+                        {
+                            xGuess = xGuess + .1;
+                        }
+
                 }
                 while (xGuess < 1000.0f);
              
@@ -229,10 +234,10 @@ namespace Solver
                  }
              }
 
-             // A single-root list leaves holderr empty and this index throws, so degree 1 is not
-             // supported here.
-             p = (ComplexNumber)holderr[0];
-             for (int ab= 1; ab<=holderr.Count - 1; ab++)
+             // The product starts from the leading coefficient, so a single-root list gives just
+             // that coefficient.
+             p = leadingCoefficient(inVals.Count);
+             for (int ab= 0; ab<=holderr.Count - 1; ab++)
                  p = p.multiply((ComplexNumber)holderr[ab]);
 
 
@@ -241,6 +246,19 @@ namespace Solver
 
               return denom1.subtract(total4);
 
+         }
+
+         //sums the coefficients of the terms whose power equals the degree.
+         private ComplexNumber leadingCoefficient(int degree)
+         {
+             string var = ceqtxt.getVar(0);
+             ComplexNumber lead = new ComplexNumber(0.0f, 0.0f);
+             foreach (CompoundExprStr ytm1 in ceqtxt.LeftSide.getExprAll())
+             {
+                 if (ytm1.hasVariable(var) && float.Parse(ytm1.numerator.frontTerm.getPower(var, 1).str) == degree)
+                     lead = lead.add(new ComplexNumber(ytm1.numerator.frontTerm.valu.ToSingle(),0.0f).divideBy(new ComplexNumber(ytm1.denominator.frontTerm.valu.ToSingle(),0.0f)));
+             }
+             return lead;
          }
 
          //evaluates a complex number in the equation.
