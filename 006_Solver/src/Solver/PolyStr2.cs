@@ -549,6 +549,7 @@ namespace Solver
           // Reorders str in place to descending powers, so a, b and c are read by term position;
           // this mutates the polynomial.
           str = dq.descendingOrder().lastOrOriginal(str);
+          didGetExprAll = false; _getExprAlla = null; _getExprAllStr = new Collection<string>(); _numberOfTerms = -1;
           return getCoef(0,var).ToString();
       }//end get_a
 
@@ -557,6 +558,7 @@ namespace Solver
       {
           SimplePolyOper dq = new SimplePolyOper(str,new ProblemInfo());
           str = dq.descendingOrder().lastOrOriginal(str);
+          didGetExprAll = false; _getExprAlla = null; _getExprAllStr = new Collection<string>(); _numberOfTerms = -1;
           return getCoef(1,var).ToString();
       }//end gets
 
@@ -565,6 +567,7 @@ namespace Solver
       {
           SimplePolyOper dq = new SimplePolyOper(str,new ProblemInfo());
           str = dq.descendingOrder().lastOrOriginal(str);
+          didGetExprAll = false; _getExprAlla = null; _getExprAllStr = new Collection<string>(); _numberOfTerms = -1;
           // With more than three terms, c is taken as the concatenation of every term from the
           // third on.
           if (this.numberOfTerms > 3)
