@@ -139,21 +139,23 @@ namespace Solver
                         // Zero coefficients are left out so each equation shows only the nonzero
                         // terms.
                         if (s1 != "")
-                            if (!(new ExprStr(s)).isZero())
+                            if (v < m.columnCount() - 1)
                                 eqCol = eqCol + (new ExprStr(s1 + var1).addplus());
                             else eqCol = eqCol + (new ExprStr(s1).addplus());
                     }
                     i = i + 1;
                 }
 
+                if (allPolyString == "")
+                    allPolyString = eqCol;
+                else allPolyString = allPolyString + "," + eqCol;
                 probStep4.Add(new Solver.Solver2.Explanations.Explanation("{0}",eqCol));
             }
           
 
             StepHolder steps2 = new StepHolder();
             steps2.Add(probStep4);
-            // allPolyString was reset to empty before this call, so the solver receives an empty
-            // string here.
+            // allPolyString holds the coefficient equations built above, one per row.
             steps2.merge( new Solver.Equations.Systems.LinearEquationSystemOper(allPolyString, probInfo).SolveGauss(false, false, true, null, null, "")); 
 
             EquationSystemStr es = new EquationSystemStr(steps2.last);
