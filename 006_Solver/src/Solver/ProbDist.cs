@@ -146,26 +146,25 @@ namespace Solver
         }
         /// <summary>
         /// Sums density strips of width 0.001 from 0 up to the standardized bound (x-mean)/sigma. A
-        /// bound at or below the mean gives 0, since the loop never runs.
+        /// bound below the mean gives a negative area.
         /// </summary>
         public double area(float x, float mean, float sigma)
         {
             StepHolder sh = new StepHolder();
             double area = 0;
             // The loop step is a float, so rounding errors add up over many strips.
-            for (float i = 0; i <= (x - mean) / sigma; i += Convert.ToSingle(.001))
+            for (float i = 0; i <= Math.Abs((x - mean) / sigma); i += Convert.ToSingle(.001))
             {
-                if (i >= (x - mean) / sigma)
+                if (i >= Math.Abs((x - mean) / sigma))
                 {
 
 
                     break;
                 }
-                // prob(i) is evaluated at the standardized i, with the stored mean and sigma, not
-                // at x.
-                area += prob(i) * .001;
+                // The standard normal density is evaluated at the standardized i, not at x.
+                area += Math.Exp(-i * i / 2) / Math.Sqrt(2 * Math.PI) * .001;
             }
-            return area;
+            return (x - mean) / sigma < 0 ? -area : area;
         }
         /// <summary>
         /// Standard error = sigma/sqrt(n), using the stored sigma and the n string as parsed.
@@ -177,7 +176,7 @@ namespace Solver
 
             sh.startPoly = "s「u」=";
             sh.add("s/~(n)~", "To find the standard error the mean, divide the standard deviation by the number of samples using the Central Limit Theorem.");
-            s = Convert.ToString(sigma) + "/(~" + Convert.ToString(n) + ")~";
+            s = Convert.ToString(sigma) + "/~(" + Convert.ToString(n) + ")~";
             sh.add(s, "Fill in the known values.");
 
             StepHolder sh2 = new PolyOper(s, _probInfo).simplify(false);
