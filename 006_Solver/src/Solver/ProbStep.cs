@@ -163,9 +163,9 @@ namespace Solver
             outStep = outStep.Replace("+-", "-").Replace("++", "+");
             outStep = outStep.Replace("-+", "-").Replace("--", "+");
             outStep = outStep.Replace("#", ""); //New Solver, skips the "#" symbol for 'unknown expression'
-            // The "-/" and exponent rewrites only matter when a "1" is present, so text without
-            // one skips the character walk.
-            if (outStep.Contains("1"))
+            // The "-/" rewrite needs a "-/" and the exponent rewrite a "1", so text with
+            // neither skips the character walk.
+            if (outStep.Contains("1") || outStep.Contains("-/"))
             {
                 // A bare leading minus on a fraction gets an explicit numerator, e.g. "-/2"
                 // becomes "-1/2".
@@ -443,10 +443,12 @@ namespace Solver
 
                 if (hack.MoreSteps != null && !dontUseStartEndPoly)
                 {
+                    StepHolder wrapped = new StepHolder();
                     for (int i = 0; i < hack.MoreSteps.Count; i++)
                     {
-                        hack.MoreSteps[i] = hack.MoreSteps[i].StartEndPoly(startPoly, endPoly);
+                        wrapped.Add(hack.MoreSteps[i].StartEndPoly(startPoly, endPoly));
                     }
+                    hack.MoreSteps = wrapped;
                 }
 
 
