@@ -48,8 +48,8 @@ namespace Solver
                     return fin;
                 }
                 // c is n-r, the exponent of the factorial that cancels. The product runs n down to
-                // n-r+1. Example: 5P2 gives 5*4. For r = 0 the loop is empty and foRefine stays
-                // "".
+                // n-r+1. Example: 5P2 gives 5*4. For r = 0 the loop is empty and foRefine is set
+                // to "1".
                 string c = Convert.ToString(Int32.Parse(first) - Int32.Parse(second));
                 thisStr = first + "!/((" + first + "-" + second + ")!)";
                 fin.add(thisStr, "Fill in the known values.");
@@ -59,6 +59,10 @@ namespace Solver
                     foRefine += ii + "*";
                 }
                 foRefine = foRefine.TrimEnd("*".ToCharArray());
+                if (foRefine == "")
+                {
+                    foRefine = "1";
+                }
                 fin.add(foRefine, "Cancel out the common factorial factors.");
                 // When findFactorials is true, the product is left unsimplified, so the caller can
                 // cancel factorials across a fraction first.
