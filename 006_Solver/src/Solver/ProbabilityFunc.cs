@@ -128,7 +128,7 @@ namespace Solver
 
             string condio = null;
 
-            toReturn.startPoly = "P(" + v1 + "|" + v2 + ")=";
+            toReturn.startPoly = "P(" + v2 + "|" + v1 + ")=";
             condio = "P(" + v1 + ")*P(" + v2 + ")/P(" + v1 + ")";
             toReturn.add(condio, "The conditional probability is the probability of both events occurring divided by the probability of the first event occurring.");
 
