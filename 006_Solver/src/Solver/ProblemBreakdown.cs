@@ -117,13 +117,12 @@ namespace Solver
         }
 
         /// <summary>
-        /// Edit-distance style table with an early exit once any cell exceeds maxDist. The table is
-        /// sized one short of each string, so the last characters never take part, and strings of
-        /// length 0 or 1 give a zero-sized dimension, making the final read throw.
+        /// Edit-distance style table with an early exit once any cell exceeds maxDist. The table has
+        /// one more row and column than the string lengths, so every character takes part.
         /// </summary>
         public static int LevenDist(String s, String t, int maxDist)
         {
-            int n = s.Length - 1; int m = t.Length - 1;
+            int n = s.Length + 1; int m = t.Length + 1;
             int[,] matrix = new int[n, m];
 
             for (int i = 0; i < n; i++) { matrix[i, 0] = i; }
@@ -133,7 +132,7 @@ namespace Solver
                 for (int j = 1; j < n; j++)
                 {
                     // The inner index walks s and the outer walks t, so matrix rows follow s.
-                    if (s[j] == t[i])
+                    if (s[j - 1] == t[i - 1])
                     {
                         matrix[j, i] = matrix[j - 1, i - 1];
                     }
