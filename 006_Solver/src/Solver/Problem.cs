@@ -129,7 +129,7 @@ namespace Solver
             // is not put in its place; only the variable is filled in, as in the topic list.
             var subject = new Subject(_topicId);
             subject.userScreen = subject.userScreen.Replace("@VAR", var);
-            var pInfo = new ProblemInfo { subject = subject, pName = ProductName.ResetProdID(":" + _subject) };
+            var pInfo = new ProblemInfo { subject = subject, pName = ProductName.ResetProdID(": " + _subject) };
             return SolveMethod(subject.solveMethod, prob, pInfo, var);
         }
 

@@ -166,10 +166,11 @@ namespace Solver
         {
             ProductName _p = new ProductName();
 
-            // Split treats ": " as two separator characters, not one string, so a colon and a
-            // space each split, and "A: B" gives "A", "", "B". Index 1 is then empty and no branch
-            // below matches. A title with no colon or space throws IndexOutOfRangeException.
-            string[] parsedTitle = getTitle.Split(": ".ToCharArray());
+            // Split on the whole ": " string, so "A: B" gives "A", "B". A title without ": "
+            // has no product part and leaves every flag false.
+            string[] parsedTitle = getTitle.Split(new[] { ": " }, StringSplitOptions.None);
+            if (parsedTitle.Length < 2)
+                return _p;
 
             // Only the first match sets a flag. A title that matches no prefix leaves every flag
             // false, so name() falls back to "algebra".
