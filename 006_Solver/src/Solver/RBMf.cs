@@ -183,7 +183,7 @@ public class RBMf
 				hv2[i, j] += array3[j] * array2[i];
 				if (i == 0)
 				{
-					hh[j] = array[j] - array3[j];
+					hh[j] = Convert.ToDouble(hh[j]) + (array[j] - array3[j]);
 				}
 			}
 		}
@@ -204,6 +204,7 @@ public class RBMf
 		{
 			float num = 0f;
 			biasesh[i] += alpha * Convert.ToSingle(hh[i]) / (float)trainingCount;
+			hh[i] = 0.0;
 			for (int j = 0; j <= ic - 1; j++)
 			{
 				num = hv1[j, i] / (float)trainingCount - hv2[j, i] / (float)trainingCount;
