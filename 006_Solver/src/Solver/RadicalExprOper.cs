@@ -527,6 +527,7 @@ namespace Solver
                     {
                         var sh = new StepHolder();
                         sh.merge(new Solver.Core.PolyOper(pAns, this.probInfo).simplify(false), "Simplify.");
+                        stepH.merge(sh);
                     }
                 }
                 else
@@ -776,7 +777,7 @@ namespace Solver
                             var t = new RadicalExprOper("~;" + CRadTxt.index + ";(" + encapsulatedStep.last + ")~", probInfo).simplify().last;
                             if (!t.Contains("~") && t != "")
                             {
-                                stepH.merge(simplify());
+                                stepH.merge(encapsulatedStep);
                             }
                             else
                             {
@@ -1423,11 +1424,11 @@ namespace Solver
                     //checks if the constant is negative
                     if (val.StartsWith("-"))
                     {
-                        step = "1/(" + val + ")*@ase(-|x|/" + val + ")&";
+                        step = "1/(" + val + ")*@ase(-|" + var + "|/" + val + ")&";
                     }
                     else
                     {
-                        step = "1/" + val + "*@ase(|x|/" + val + ")&";
+                        step = "1/" + val + "*@ase(|" + var + "|/" + val + ")&";
                     }
 
                     stepH.add(step, "Use the formula #<A>integral,1/u~;2;(u^2^-a^2^)~,u<a>=1/a*@ase(|u|/a)&# to find the integral of #" + CRadTxt.str + "# where #a=" + val + "#.", "", "");
