@@ -101,7 +101,7 @@ namespace Solver
                     }
 
                     // Tildes themselves are never copied here, so "~;2;8~+x" yields "+x".
-                    if (((start && !isRad)&& !c.Equals('~')) || (prependMinus && s != ""))                    
+                    if (((start && !isRad)&& !c.Equals('~')) || (prependMinus && (s != "" || isRad)))                    
                         s += Convert.ToString(c);
                 }
                 return s;
