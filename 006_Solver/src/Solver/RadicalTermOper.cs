@@ -282,7 +282,7 @@ namespace Solver
                 if (ss.FactorCount > 0 || ss.frontTerm.vars != "")
                 {
                     stepHolder2.startPoly = "";
-                    stepHolder2.endPoly = stepHolder2.endPoly + "~" + insideRadOpenParen + ss.frontTerm.vars + ss.getRemainingFactors(0) + insideRadCloseParen + "~" + cRadTxt.afterRadical;
+                    stepHolder2.endPoly = stepHolder2.endPoly + "~;" + cRadTxt.index + ";" + insideRadOpenParen + ss.frontTerm.vars + ss.getRemainingFactors(0) + insideRadCloseParen + "~" + cRadTxt.afterRadical;
                 }
                 float y = ss.frontTerm.valu.ToSingle();
                 bool neg = false;
@@ -325,8 +325,8 @@ namespace Solver
                     // An extracted factor of +1 means nothing came out, so no step is added.
                     if (stepHolder.outTerm != "+1")
                     {
-                        stepHolder2.endPoly = "";
-                        stepHolder2.startPoly = "";
+                        stepHolder2.endPoly = cRadTxt.afterRadical;
+                        stepHolder2.startPoly = cRadTxt.beforeRadical != "" && !new ExprStr(cRadTxt.beforeRadical).isOne() ? (cRadTxt.beforeRadical + "*").Replace("-*", "-1*") : "";
                         if (!new ExprStr(stepHolder.insidefactor).isOne() && ss.getRemainingFactors(0) + factorOut != "")
                         {
                             factors = stepHolder.insidefactor + ss.getRemainingFactors(0) + factorOut;
