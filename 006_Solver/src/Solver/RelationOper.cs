@@ -214,9 +214,9 @@ namespace Solver
                         "Use the x-value of point #" + cFunctionPointsStr.points[i].Str + "# and the slope and y-intercept through the first two points to find the linear y-value.");
                     ret.startPoly = "";
 
-                    // Exact double comparison: a point such as y = 1/3 computed through toDecimal
-                    // can differ in the last bit and be reported as not linear.
-                    if (testY != Y)
+                    // Compared at single precision so that a point such as y = 1/3 computed through
+                    // toDecimal is not reported as not linear for a last-bit difference.
+                    if ((float)testY != (float)Y)
                     {
                         isLinear = false;
                         ret.add(testY + "$" + Y, "Since #" + testY + "# does not equal #" + Y + "# using the slope and y-intercept of a linear equation through the first two points, the relation cannot be linear.");
