@@ -62,8 +62,8 @@ namespace Solver
                     if (secondFunction.points[i].Y.get_isEquivalentTo(firstFunction.points[j].X))
                     {
                         compEvaluate = compEvaluate + firstFunction.name + "(" + secondFunction.points[i].Y + ")=" + firstFunction.points[j].Y + ",";
-                        // The pair shown is (inner y, outer y), not (original x, outer y).
-                        pairs = pairs + "(" + secondFunction.points[i].Y + "," + firstFunction.points[j].Y + "),";
+                        // The pair shown is (original x, outer y).
+                        pairs = pairs + "(" + secondFunction.points[i].X + "," + firstFunction.points[j].Y + "),";
                         valuesMatch = true;
                         break;
                     }
