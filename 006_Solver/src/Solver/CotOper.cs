@@ -129,7 +129,7 @@ namespace Solver
 
             var tempPH = new StepHolder();
 
-            tempPH.add(inside, "Replace #cot# with #1/tan# in order to use the #tan# sum/difference formulas.");
+            tempPH.add("@tan(" + cTrigTxt.inside.str + ")&", "Replace #cot# with #1/tan# in order to use the #tan# sum/difference formulas.");
 
             tempPH.merge(new TrigTermOper("@tan(" + cTrigTxt.inside.str + ")&", probInfo).sumDifference());
 

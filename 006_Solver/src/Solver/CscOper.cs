@@ -146,7 +146,7 @@ namespace Solver
 
             var tempPH = new StepHolder();
 
-            tempPH.add(inside, "Replace #csc# with #1/sin# in order to use the #sin# sum/difference formulas.");
+            tempPH.add("+@sin(" + cTrigTxt.inside.str + ")&", "Replace #csc# with #1/sin# in order to use the #sin# sum/difference formulas.");
 
             tempPH.merge(new TrigTermOper("@sin(" + cTrigTxt.inside.str + ")&", probInfo).sumDifference());
 

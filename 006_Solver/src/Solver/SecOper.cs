@@ -94,7 +94,7 @@ namespace Solver
                         test2 = Regex.Match(sec.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(sec.toDecimalStr(false, 0));
 
                     if (!probInfo.forceRadians)
-                        if (new ConversionOper(sec.str, probInfo).InDegrees() || probInfo.forceDegrees)
+                        if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
                             outPut = new PiStr(Math.Round(1 / Math.Cos(test2 * Math.PI / 180), 12).ToString()).checkStandardValues().str;
                         else
                             rad = true;
@@ -134,7 +134,7 @@ namespace Solver
 
             var tempPH = new StepHolder();
 
-            tempPH.add(inside, "Replace #sec# with #1/cos# in order to use the #cos# sum/difference formulas.");
+            tempPH.add("+@cos(" + cTrigTxt.inside.str + ")&", "Replace #sec# with #1/cos# in order to use the #cos# sum/difference formulas.");
 
             tempPH.merge(new TrigTermOper("@cos(" + cTrigTxt.inside.str + ")&", probInfo).sumDifference());
 
