@@ -294,9 +294,8 @@ namespace Solver
         /// </summary>
         public bool get_approxParallel(int id)
         {
-            // angle1 is taken as an absolute value, so it is never negative, while angle2 keeps
-            // its sign.
-            double angle1 = Math.Abs(get_approxAngle(endPoint1));
+            // angle1 and angle2 both keep their sign.
+            double angle1 = get_approxAngle(endPoint1);
             double angle2 = topLevel.get_segment(id).get_approxAngle(topLevel.get_segment(id).endPoint2);
             
 
@@ -880,11 +879,11 @@ namespace Solver
         }
 
         /// <summary>
-        /// Parses _mid as an integer, so this throws unless the stored midpoint text is numeric.
+        /// Returns the step id recorded for the midpoint.
         /// </summary>
         public int getMidPointStep()
         {
-            return Int32.Parse(_mid);
+            return _midStep;
         }
 
         public Hashtable congruentTo()
@@ -926,7 +925,7 @@ namespace Solver
             _end2 = segments[1];
 
             //base name swap it round if end1 is > end2
-            if (double.Parse(_end1) > double.Parse(_end2))
+            if (string.CompareOrdinal(_end1, _end2) > 0)
             {
                 _name = "<U>over," + _end2 + _end1 + "<u>";
             }
@@ -984,6 +983,7 @@ namespace Solver
                         calcString = _name + "<PERP>" + temp;
                         cStep = gD.addProofStep(calcString, "Given", "Given", "");
                     }
+                    _per.Add(new SegStepPair { name = temp, stepId = cStep });
                 }
                 else if (calc == "bis")
                 {
@@ -992,6 +992,7 @@ namespace Solver
                         calcString = temp + "is the bisector of " + _name;
                         cStep = gD.addProofStep(calcString, "Given", "Given", "");
                     }
+                    _bis.Add(new SegStepPair { name = temp, stepId = cStep });
                 }
                 else if (calc == "perpbis")
                 {
@@ -1000,6 +1001,7 @@ namespace Solver
                         calcString = temp + "is the perpendicular bisector of " + _name;
                         cStep = gD.addProofStep(calcString, "Given", "Given", "");
                     }
+                    _perpBis.Add(new SegStepPair { name = temp, stepId = cStep });
                 }
                 else if (calc == "par")
                 {
@@ -1008,6 +1010,7 @@ namespace Solver
                         calcString = temp + "<PAR>" + _name;
                         cStep = gD.addProofStep(calcString, "Given", "Given", "");
                     }
+                    _par.Add(new SegStepPair { name = temp, stepId = cStep });
                 }
                 else if (calc == "inc")
                 {
