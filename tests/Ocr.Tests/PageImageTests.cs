@@ -125,5 +125,25 @@ namespace Ocr.Tests
             Assert.Equal(new[] { "startExpression", "startFrac", "delimFrac", "endFrac", "endExpression" },
                          tokens.Where(token => Marker.MarkerStrings.Contains(token)));
         }
+
+        [Fact]
+        public void AGrainyPhotoOfOddSizeIsSmoothedAndFindsTheFractionLayout()
+        {
+            // Grain of 0..40 grey levels makes the page noisy, so it is averaged in 2x2 blocks
+            // first; width and height are odd, so the last blocks are cut short.
+            const int width = 301, height = 151;
+            var random = new System.Random(1);
+            var grey = Enumerable.Range(0, width * height).Select(i => (byte)(255 - random.Next(41))).ToArray();
+            foreach (var (left, top, right, bottom) in new[] { (140, 40, 153, 42), (140, 61, 153, 63), (140, 40, 142, 63), (151, 40, 153, 63),
+                                                               (125, 72, 175, 74),
+                                                               (140, 83, 153, 85), (140, 104, 153, 106), (140, 83, 142, 106), (151, 83, 153, 106) })
+                for (int y = top; y <= bottom; y++)
+                    for (int x = left; x <= right; x++)
+                        grey[x + y * width] = (byte)random.Next(41);
+
+            var tokens = Tokens(new PageImage(grey, width, height)).Split(' ');
+            Assert.Equal(new[] { "startExpression", "startFrac", "delimFrac", "endFrac", "endExpression" },
+                         tokens.Where(token => Marker.MarkerStrings.Contains(token)));
+        }
     }
 }

@@ -56,6 +56,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AnAbsoluteValueTimesAFactorIsRewrittenAsTwoPieces()
+        {
+            Problem problem;
+            string abs = "<mfenced><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfenced><mo>&InvisibleTimes;</mo><mrow><mo>|</mo><mrow><mi>x</mi><mo>-</mo><mn>2</mn></mrow><mo>|</mo></mrow>";
+            Assert.Equal("<W>+x^+2^-x-2,+x>=+2:-x^+2^+x+2,+x<+2<w>", Solve(abs, 683, "Rewrite the Absolute Value as Piecewise", out problem).last);
+        }
+
+        [Fact]
         public void ChemistryProblemsReachTheChemistryMethodsAsTyped()
         {
             SolverSetup.Initialize();
@@ -99,6 +107,14 @@ namespace Solver.Tests
             // One H per molecule: the moles are already a number, and the step's "1 H+" draws.
             acid = "<div><math><mn>0.1</mn><mi>M</mi></math> <math><mi>H</mi><mi>C</mi><mi>l</mi></math> solution</div>";
             Assert.Contains("<mn>0.99999999</mn>", new Problem(acid, "Chemistry", 554, "Find the pH", new CultureInfo("en")).Solve().ToHTML(new CultureInfo("en"), true));
+        }
+
+        [Fact]
+        public void AGroupCountOfTwoDigitsMultipliesTheWholeGroup()
+        {
+            SolverSetup.Initialize();
+            string carbonyl = "<msub><mi>Ru</mi><mn>3</mn></msub><msub><mfenced><mrow><mi>C</mi><mi>O</mi></mrow></mfenced><mn>12</mn></msub>";
+            Assert.Equal("Ru「3」(CO)「12」=639.330g", new Problem("<math>" + carbonyl + "</math>", "Chemistry", 534, "Find the Mass of 1 Mole", new CultureInfo("en")).Solve().last);
         }
 
         [Fact]
@@ -152,6 +168,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void TheRangeOfANegatedArcCosineRunsFromItsLowestValueUpToItsShift()
+        {
+            Problem problem;
+            string arccos = "<mi>y</mi><mo>=</mo><mo>-</mo><mn>2</mn><mi>arccos</mi><mfenced><mi>x</mi></mfenced>";
+            Assert.StartsWith("[-2`,0]", Solve(arccos, 55, "Find the Range", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void TheFifthDerivativeIsLabelledByItsOrder()
         {
             Problem problem;
@@ -179,6 +203,8 @@ namespace Solver.Tests
             Assert.True(problem.success, problem._errorMessage);
             Assert.Equal("5x", sum.last.Replace("+", ""));
             Assert.Equal("3x12", Solve("<mn>3</mn><mo>(</mo><mi>x</mi><mo>+</mo><mn>4</mn><mo>)</mo>", 2, "Simplify", out problem).last.Replace("+", ""));
+            string binomial = "<msup><mfenced><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfenced><mn>6</mn></msup>";
+            Assert.Equal("x^6^6x^5^15x^4^20x^3^15x^2^6x1", Solve(binomial, 2, "Simplify", out problem).last.Replace("+", ""));
 
             StepHolder derivative = Solve("<msup><mi>x</mi><mn>3</mn></msup>", 14, "Find the Derivative - d/dx", out problem);
             Assert.True(problem.success, problem._errorMessage);
@@ -250,6 +276,19 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AConstantAngleWithADegreeSignIsEvaluatedInDegrees()
+        {
+            SolverSetup.Initialize();
+            // 2.5° is not read as 2.5 radians.
+            string angle = "<mfenced><mrow><mn>2.5</mn><mi>°</mi></mrow></mfenced>";
+            var cos = new Problem("<div><math><mi>cos</mi>" + angle + "</math></div>", "Trigonometry", 395, "Evaluate", new CultureInfo("en"));
+            var sin = new Problem("<div><math><mi>sin</mi>" + angle + "</math></div>", "Trigonometry", 395, "Evaluate", new CultureInfo("en"));
+
+            Assert.Equal("+0.999048221582", cos.Solve().last);
+            Assert.Equal("+0.043619387365", sin.Solve().last);
+        }
+
+        [Fact]
         public void ALogEquationIsRewrittenInExponentialFormAndItsSolutionsChecked()
         {
             Problem problem;
@@ -316,6 +355,16 @@ namespace Solver.Tests
             Assert.NotEmpty(rewritten.ToHTML(CultureInfo.InvariantCulture, true));
         }
 
+        [Fact]
+        public void TheTangentLineAtAPointIsFoundWhicheverEquationComesFirst()
+        {
+            Problem problem;
+            string point = "<mi>x</mi><mo>=</mo><mn>1</mn>";
+            string curve = "<mi>y</mi><mo>=</mo><mn>3</mn><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>1</mn>";
+            Assert.Equal("+y=+6x-2", Solve(point + "<mo>,</mo>" + curve, 1120, "Find the Tangent Line at x=1", out problem).last);
+            Assert.Equal("+y=+6x-2", Solve(curve + "<mo>,</mo>" + point, 1120, "Find the Tangent Line at x=1", out problem).last);
+        }
+
         private const string Cubic = "<msup><mi>x</mi><mn>3</mn></msup><mo>+</mo><mn>2</mn><mi>x</mi>";
 
         private static StepHolder SolveCalculus(int topicId, string topicText, out Problem problem)
@@ -341,6 +390,14 @@ namespace Solver.Tests
         {
             Problem problem;
             Assert.Equal("Surjective (Onto)", Solve("<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>", 647, "Determine if Surjective (Onto)", out problem).last);
+        }
+
+        [Fact]
+        public void TheRangeOfANegatedEvenRadicalRunsDownFromItsStartingValue()
+        {
+            Problem problem;
+            string radical = "<mi>y</mi><mo>=</mo><mo>-</mo><msqrt><msup><mi>x</mi><mn>4</mn></msup></msqrt><mo>+</mo><mn>3</mn>";
+            Assert.StartsWith("(-INFINITY,3]", Solve(radical, 55, "Find the Range", out problem).last.Replace("+", ""));
         }
 
         [Fact]
@@ -411,6 +468,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ADivisionInScientificNotationDividesTheNumbersAndSubtractsTheExponents()
+        {
+            Problem problem;
+            string quotient = "<mrow><mn>8</mn><mo>&sdot;</mo><msup><mn>10</mn><mn>5</mn></msup></mrow><mo>÷</mo><mrow><mn>2</mn><mo>&sdot;</mo><msup><mn>10</mn><mn>2</mn></msup></mrow>";
+            Assert.Equal("4*10^3^", Solve(quotient, 1153, "Evaluate Using Scientific Notation", out problem).last);
+        }
+
+        [Fact]
         public void AnInverseMatrixSolvesASystemWhoseConstantIsAlsoACoefficient()
         {
             Problem problem;
@@ -458,6 +523,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ASummationUpToASumKeepsThatBoundWholeInTheFormula()
+        {
+            Problem problem;
+            string sum = "<munderover><mo>&#x2211;</mo><mrow><mi>k</mi><mo>=</mo><mn>1</mn></mrow><mrow><mi>n</mi><mo>+</mo><mn>1</mn></mrow></munderover><mo>&#x2061;</mo><mrow><mi>k</mi></mrow>";
+            Assert.Equal("(n1)(n2)/2", Solve(sum, 1123, "Evaluate Using Summation Formulas", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void TheDataRangeOfAListIsItsLargestMinusItsSmallestValue()
         {
             Problem problem;
@@ -469,6 +542,26 @@ namespace Solver.Tests
         {
             Problem problem;
             Assert.Equal("<Z>table,Item,2,3,7,9:Frequency,1,1,2,1:f「i」,0.2,0.2,0.4,0.2<z>", Solve(Data, 1057, "Find the Relative Frequency", out problem).last);
+        }
+
+        [Fact]
+        public void ALessThanClaimIsNotSupportedByAStatisticAboveTheMean()
+        {
+            Problem problem;
+            string claim = "<msub><mi>μ</mi><mi>x̄</mi></msub><mo>&lt;</mo><mn>50</mn><mo>,</mo><mi>x̄</mi><mo>=</mo><mn>50.5</mn><mo>,</mo><mi>σ</mi><mo>=</mo><mn>10</mn><mo>,</mo><mi>n</mi><mo>=</mo><mn>100</mn><mo>,</mo><mi>α</mi><mo>=</mo><mn>0.05</mn>";
+            StepHolder steps = Solve(claim, 315, "Test the Claim about the Mean", out problem);
+            Assert.Equal("0.5>-1.65", steps.last);
+            Assert.Contains("not sufficient evidence", steps.ToHTML(new CultureInfo("en"), true));
+        }
+
+        [Fact]
+        public void TheMarginOfErrorTakesTheCriticalValueAtHalfOfAlpha()
+        {
+            Problem problem;
+            string sample = "<mn>40</mn><mi>%</mi><mo>,</mo><mi>n</mi><mo>=</mo><mn>100</mn><mo>,</mo><mn>0.95</mn>";
+            StepHolder steps = Solve(sample, 1064, "Find the Appropriate Margin of Error", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("0.09602", steps.last);
         }
 
         private const string Data = "<mn>3</mn><mo>,</mo><mn>7</mn><mo>,</mo><mn>7</mn><mo>,</mo><mn>2</mn><mo>,</mo><mn>9</mn>";
@@ -501,6 +594,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void APointStraightBelowTheOriginHasAPolarAngleOf270Degrees()
+        {
+            Problem problem;
+            string point = "<mo>(</mo><mn>0</mn><mo>,</mo><mo>-</mo><mn>3</mn><mo>)</mo>";
+            Assert.Equal("(+3,270^o^)", Solve(point, 186, "Convert to Polar Coordinates", out problem).last);
+        }
+
+        [Fact]
         public void TwoPointsGiveTheLineThroughThemAndTheAngleBetweenThem()
         {
             Problem problem;
@@ -510,6 +611,22 @@ namespace Solver.Tests
             Assert.Equal("+y=+4/3*x+2/3", pointSlope.last);
             StepHolder angle = Solve(points, 643, "Find the Angle Between the Vectors", out problem);
             Assert.Equal("θ=7.125016348902^o^", angle.last);
+        }
+
+        [Fact]
+        public void TwoPointsOnAVerticalLineHaveNoSlopeOrYIntercept()
+        {
+            Problem problem;
+            string points = "<mfenced open=\"(\" close=\")\"><mrow><mn>2</mn><mo>,</mo><mn>1</mn></mrow></mfenced><mo>,</mo><mfenced open=\"(\" close=\")\"><mrow><mn>2</mn><mo>,</mo><mn>5</mn></mrow></mfenced>";
+            Assert.Equal("x=+2", Solve(points, 746, "Find the Slope and Y-Intercept", out problem).last);
+        }
+
+        [Fact]
+        public void FourPointsThatAreNotARectangleHaveNoRectangleArea()
+        {
+            Problem problem;
+            string points = "<mo>(</mo><mn>0</mn><mo>,</mo><mn>0</mn><mo>)</mo><mo>,</mo><mo>(</mo><mn>0</mn><mo>,</mo><mn>2</mn><mo>)</mo><mo>,</mo><mo>(</mo><mn>2</mn><mo>,</mo><mn>1</mn><mo>)</mo><mo>,</mo><mo>(</mo><mn>4</mn><mo>,</mo><mn>1</mn><mo>)</mo>";
+            Assert.Equal("Not a rectangle", Solve(points, 690, "Find the Square or Rectangle Area", out problem).last);
         }
 
         [Fact]
@@ -534,6 +651,31 @@ namespace Solver.Tests
             Problem problem;
             string values = "<mi>P</mi><mo>=</mo><mn>1000</mn><mo>,</mo><mi>r</mi><mo>=</mo><mn>5</mn><mi>%</mi><mo>,</mo><mi>t</mi><mo>=</mo><mn>3</mn>";
             Assert.StartsWith("F=1161.83", Solve(values, 527, "Find the Continuous Interest Future Value", out problem).last);
+        }
+
+        [Fact]
+        public void APercentOfAFractionIsDividedByAHundred()
+        {
+            Problem problem;
+            string half = "<mfrac><mn>1</mn><mn>2</mn></mfrac><mi>%</mi>";
+            StepHolder steps = Solve(half, 402, "Convert to a Decimal", out problem);
+            Assert.Contains("+1/200", steps.Select(step => step.stepText));
+            Assert.Equal("0.005", steps.last);
+        }
+
+        [Fact]
+        public void AnAngleJustOverAFullTurnIsInTheQuadrantOfWhatRemains()
+        {
+            Problem problem;
+            Assert.Equal("Quadrant 1", Solve("<mn>362</mn><mi>°</mi>", 644, "Find the Quadrant of the Angle", out problem).last);
+        }
+
+        [Fact]
+        public void ZeroAndANumberBetweenOneAndTenAreTheirOwnScientificNotation()
+        {
+            Problem problem;
+            Assert.Equal("2.5", Solve("<mn>2.5</mn>", 482, "Convert to Scientific Notation", out problem).last);
+            Assert.Equal("0.0", Solve("<mn>0</mn>", 482, "Convert to Scientific Notation", out problem).last);
         }
 
         [Fact]

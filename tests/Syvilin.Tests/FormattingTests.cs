@@ -40,6 +40,9 @@ namespace Syvilin.Tests
             Assert.True(topics.Length >= 3);
             Assert.NotEqual("", topics[0]);
             Assert.True(int.Parse(topics[1]) > 0);
+            // Brackets right after a first letter, holding a decimal, group as brackets do.
+            topics = formatting.PopulateSubjects("x[10.5-x]=3", "Syvilin: Algebra", "", "", Globals.getProduct("Algebra"), ref words);
+            Assert.Equal("Solve for x", topics[0]);
         }
 
         [Fact]
