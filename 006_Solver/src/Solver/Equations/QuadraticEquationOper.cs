@@ -101,10 +101,6 @@ namespace Solver.Equations
         {
             return SolveByCompleteTheSquare(false);
         }
-        private static string FlipRelation(string rel)
-        {
-            return new string(rel.Select(ch => ch == '<' ? '>' : ch == '>' ? '<' : ch).ToArray());
-        }
         public StepHolder QuadraticEquation(bool initialProb)
         {
             return QuadraticEquation(initialProb, false);
@@ -434,7 +430,7 @@ namespace Solver.Equations
             {
                 if (CEqTxt.RightSide.hasVarInDenom())
                 {
-                    CEqTxt = new EquationStr(CEqTxt.RightSide.str + FlipRelation(CEqTxt.Equal) + CEqTxt.LeftSide);
+                    CEqTxt = new EquationStr(CEqTxt.RightSide.str + CEqTxt.FlipEqual() + CEqTxt.LeftSide);
                     simpLeftCompVarInExpScientNotat.add(CEqTxt.str
                         , "Switch sides to get #" + CEqTxt + "#.", "", "");
                 }
