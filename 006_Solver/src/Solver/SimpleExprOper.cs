@@ -526,7 +526,7 @@ namespace Solver
                 result = this.cExprTxt.str + "*@log" + ProbChr.OPENBASE + "e" + ProbChr.CLOSEBASE + "(" + this.cExprTxt.numerator.valuWithVars.numOnly() + ")&";
                 if (stepTxt != "1")
                 {
-                    stepTxt = string.Concat(stepTxt, "*", stepTxt);
+                    result = string.Concat(result, "*(", stepTxt, ")");
                 }
                 stepHolder.add(result, string.Concat(new string[] { "The derivative of #", this.cExprTxt.str, "# is #", result, "#." }));
             }
@@ -1178,11 +1178,15 @@ namespace Solver
             {
                 string numeratorBase = this.cExprTxt.numerator.valu.numOnly();
                 string denominatorBase = this.cExprTxt.denominator.valu.numOnly();
-                // The remainder is built from the constant and variable parts of both numerator
-                // and denominator. An empty denominator part leaves a trailing "/", which is
-                // trimmed.
-                string remainder = string.Concat(this.cExprTxt.numerator.constant.str, this.cExprTxt.numerator.vars, "/", this.cExprTxt.numerator.constant.str, this.cExprTxt.denominator.vars);
+                // The remainder is built from the variable parts of both numerator and
+                // denominator, which include their constants. An empty denominator part leaves a
+                // trailing "/", which is trimmed; an empty numerator part gets a 1.
+                string remainder = string.Concat(this.cExprTxt.numerator.vars, "/", this.cExprTxt.denominator.vars);
                 remainder = remainder.TrimEnd("/".ToCharArray());
+                if (remainder.StartsWith("/"))
+                {
+                    remainder = string.Concat("1", remainder);
+                }
                 result = string.Concat(new string[] { this.cExprTxt.oper, "(", numeratorBase, "/", denominatorBase, ")^", this.cExprTxt.denominator.valu.power().insideParen.str, "^" });
                 if (remainder != "")
                 {
@@ -1220,7 +1224,7 @@ namespace Solver
                 }
                 else
                 {
-                    prefix = string.Concat(this.cExprTxt.oper, this.cExprTxt.numerator.vars);
+                    prefix = string.Concat(this.cExprTxt.oper, this.cExprTxt.numerator.vars == "" ? "1" : this.cExprTxt.numerator.vars);
                     StepHolder negated = (new Core.PolyOper(string.Concat("-(", difference, ")"), this.probInfo)).simplify(false);
                     reduced = string.Concat(new string[] { prefix, "/", this.cExprTxt.denominator.valu.numOnly(), "^(", negated.last, ")^", this.cExprTxt.denominator.vars });
                 }
@@ -1838,8 +1842,8 @@ namespace Solver
                     // the term kept alongside it.
                     if (exponentFactor.frontTerm.isNegOne && !isConstant)
                     {
-                        newTxt = this.cExprTxt.numerator.vars;
-                        if (this.cExprTxt.IsFraction)
+                        newTxt = inTerm.vars;
+                        if (this.cExprTxt.IsFraction && !isDenom)
                         {
                             newTxt = string.Concat(newTxt, "/", this.cExprTxt.denominator.str);
                         }
@@ -1847,7 +1851,7 @@ namespace Solver
                         {
                             newTxt = string.Concat(newTxt, "*");
                         }
-                        newTxt = string.Concat(new string[] { newTxt, this.cExprTxt.oper, "1/", this.cExprTxt.numerator.valu.numOnly(), "^", exponentFactor.str.TrimStart("-".ToCharArray()), "^" });
+                        newTxt = string.Concat(new string[] { newTxt, isDenom ? inTerm.oper : this.cExprTxt.oper, "1/", inTerm.valu.numOnly(), "^", exponentFactor.str.TrimStart("-".ToCharArray()), "^" });
                         stepHolder.startPoly = "";
                         stepHolder.endPoly = "";
                         stepHolder.add(newTxt, "Remove the negative exponent in the numerator.");
