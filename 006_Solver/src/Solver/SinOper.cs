@@ -91,7 +91,7 @@ namespace Solver
         {
             var ph = new StepHolder();
             string outputStr = "";
-            outputStr = "\\~(1-@cos(" + inside + ")&/2)~";
+            outputStr = "\\~((1-@cos(" + inside + ")&)/2)~";
             ph.add(outputStr, "Simplify the expression using the half angle formula.");
             return ph;
         }
@@ -219,7 +219,7 @@ namespace Solver
                 {
                     explanation = new Explanation("Use the sum formula for sine to simplify the expression. The formula states that {0}.",
                         new Equality(new Sin(new Addition(arg0, arg1)), new Addition(new Multiplication(new Sin(arg0), new Cos(arg1)), new Multiplication(new Cos(arg0), new Sin(arg1)))));
-                    outputStr = "@sin(" + temp1.str + ")&@cos(" + temp2.abs() + ")&+@cos(" + temp1.str + ")&@sin(" + temp2.abs() + ")&";
+                    outputStr = "@sin(" + temp1.str + ")&@cos(" + temp2.abs() + ")&+@cos(" + temp1.str + ")&@sin(" + temp2.str + ")&";
                 }
 
                 ph.Add(new ProbStep {explanation, new Explanation("{0}", outputStr)});
