@@ -95,8 +95,8 @@ namespace Solver
 				m = Regex.Split(Regex.Replace(prob, "concentration of ([0-9.0kg]+) .*", "SPLIT$1SPLIT"), "SPLIT")[0];
 				molecule = Regex.Split(Regex.Replace(prob, "of ([A-Za-z0-9]+) in", "SPLIT$1SPLIT"), "SPLIT")[1];
 			}
-			// The captured volume keeps its unit letters, for example "250mL"; only the L is
-			// stripped when substituting.
+			// The captured volume keeps its unit letters, for example "250mL"; mL becomes a
+			// division by 1000 and the L is stripped when substituting.
 			v = Regex.Split(Regex.Replace(prob, "in ([0-9\\.Llmd]+)", "SPLIT$1SPLIT"), "SPLIT")[1];
 
 			temp = "F「w」CV=m";
@@ -136,11 +136,11 @@ namespace Solver
 				// exponent 3 becomes "2500".
 				string r = (v.Val.ToDouble() * Math.Pow(10, v.Exp.toDecimal())).ToString("####################################.###########################################");
 
-				wrapperMsg.add(r + "/((" + this.v.Replace("L", "") + ")(" + f + "))", "Substitute in the known values.", "");
+				wrapperMsg.add(r + "/((" + this.v.Replace("mL", "/1000").Replace("L", "") + ")(" + f + "))", "Substitute in the known values.", "");
 			}
 			else
 			{
-				wrapperMsg.add(m.Replace("g", "").Replace("Find the concentration of", "") + "/((" + this.v.Replace("L", "") + ")(" + f + "))", "Substitute in the known values.", "");
+				wrapperMsg.add(m.Replace("g", "").Replace("Find the concentration of", "") + "/((" + this.v.Replace("mL", "/1000").Replace("L", "") + ")(" + f + "))", "Substitute in the known values.", "");
 			}
 			// rightSide now returns the substituted fraction just added, which is what gets
 			// simplified.
