@@ -438,11 +438,10 @@ namespace Solver.Solver2.Explanations
         internal Explanation AppendToEndOfExplanation(Explanation newEnd)
         {
             var description = newEnd.description;
-            for (var i = 0; i < newEnd.objects.Count; i++)
+            for (var i = newEnd.objects.Count - 1; i >= 0; i--)
             {
-                // Indexes are shifted upward one at a time starting from 0. If there are more new
-                // objects than existing ones, a shifted index can later be shifted again, for
-                // example {0}→{2}→{4} when each side has two objects.
+                // Indexes are shifted upward one at a time starting from the highest, so an
+                // already shifted index is never shifted again.
                 description = description.Replace("{" + i + "}", "{" + (i + _objects.Count) + "}");
             }
             // Only trailing periods are removed from the first part before joining. The result
