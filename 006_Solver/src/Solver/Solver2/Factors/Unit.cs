@@ -67,7 +67,9 @@ namespace Solver.Solver2.Factors
             // Each conversion adds two shown steps: the multiplication by the factor, then the
             // simplified result labelled as a cancel. The previous node becomes the step parent,
             // so the steps chain in order. cm to km, for example, goes cm->m and then m->km.
-            foreach (var conversion in UnitConversion.Path(start.Type, target.Type))
+            var path = UnitConversion.Path(start.Type, target.Type);
+            if(path == null){toReturn.Add(new ProbStep { new Explanation("Conversion between these units is not supported.") }); return toReturn;}
+            foreach (var conversion in path)
             {
                 replacement = new Multiplication(replacement, conversion.toFraction(), true, true, false, false, replacement, new Explanation("Convert {0} to {1} by multiplying by {2}.",
                     new Unit(conversion.From), new Unit(conversion.To), conversion.toFraction()));
