@@ -170,8 +170,8 @@ namespace Solver.Solver2
                 newMaxClosed = MinClosed;
             }
 
-            // Applies only when the power is even and the lower result is positive.
-            if (power % 2 == 0 && newMin > 0)
+            // Applies only when the power is even and the interval strictly spans zero.
+            if (power % 2 == 0 && MinValue < 0 && MaxValue > 0)
             {
                 // There is a chance that the result is zero.
                 newMin = 0;
