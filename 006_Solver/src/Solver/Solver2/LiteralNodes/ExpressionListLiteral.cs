@@ -110,13 +110,14 @@ namespace Solver.Solver2.LiteralNodes
                     sb.Append(
                         Relations[i].Equals("<N>") ? "\\n" :
                         Relations[i].Equals("_") ? "\\n" :
-                        Relations[i].Equals("<Z>U<z>") ? "\\uu" :
-                        Relations[i].Equals("<Z>X<z>") ? "\\nn" :
-                        Relations[i].Equals("<Z>E<z>") ? "\\in" :
-                        Relations[i].Equals("$") ? "!=" :
-                        Relations[i].Equals("APPROX") ? "~~" :
-                        Relations[i].Equals("=>") ? "rArr" :
-                        Relations[i].Equals("<->") ? "harr" :
+                        Relations[i].Equals("\n") ? "\\n" :
+                        Relations[i].Equals("<Z>U<z>") || Relations[i].Equals("∪") ? "\\uu" :
+                        Relations[i].Equals("<Z>X<z>") || Relations[i].Equals("∩") ? "\\nn" :
+                        Relations[i].Equals("<Z>E<z>") || Relations[i].Equals("∈") ? "\\in" :
+                        Relations[i].Equals("$") || Relations[i].Equals("≠") ? "!=" :
+                        Relations[i].Equals("APPROX") || Relations[i].Equals("≈") ? "~~" :
+                        Relations[i].Equals("=>") || Relations[i].Equals("→") ? "rArr" :
+                        Relations[i].Equals("<->") || Relations[i].Equals("↔") ? "harr" :
                         Relations[i]
                         );
                 }
@@ -266,6 +267,14 @@ namespace Solver.Solver2.LiteralNodes
                     return "APPROX";
                 case "→":
                     return "=>";
+                case "↔":
+                    return "<->";
+                case "∪":
+                    return "<Z>U<z>";
+                case "∩":
+                    return "<Z>X<z>";
+                case "∈":
+                    return "<Z>E<z>";
                 default:
                     return relation;
             }
@@ -292,8 +301,10 @@ namespace Solver.Solver2.LiteralNodes
                 case "APPROX":
                     return "\\approx ";
                 case "<Z>U<z>":
+                case "∪":
                     return "\\cup ";
                 case "<Z>X<z>":
+                case "∩":
                     return "\\cap ";
                 case "<Z>E<z>":
                 case "∈":
@@ -302,11 +313,14 @@ namespace Solver.Solver2.LiteralNodes
                     return "\\not\\in ";
                 case "=>":
                 case "->":
+                case "→":
                     return "\\rightarrow ";
                 case "<->":
+                case "↔":
                     return "\\leftrightarrow ";
                 case "<N>":
                 case "_":
+                case "\n":
                     return "\\newline ";
                 case ",":
                     return " , ";
