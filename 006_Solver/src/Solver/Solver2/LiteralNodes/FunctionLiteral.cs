@@ -117,9 +117,10 @@ namespace Solver.Solver2.LiteralNodes
             FunctionLiteral n = o as FunctionLiteral;
             if (n == null) return false;
 
-            // NumberOfPrime is not compared, so f(x) and f'(x) count as equal; GetHashCode
-            // likewise leaves it out, which keeps equal objects hashing alike.
-            return FunctionIdent.Equals(n.FunctionIdent) && Arg.Equals(n.Arg);
+            // NumberOfPrime is compared too, so f(x) and f'(x) differ; GetHashCode leaves it
+            // out, which still keeps equal objects hashing alike.
+            return FunctionIdent.Equals(n.FunctionIdent) && Arg.Equals(n.Arg)
+                && NumberOfPrime == n.NumberOfPrime;
         }
 
         public override int GetHashCode()
