@@ -52,7 +52,7 @@ namespace Solver.Solver2.LiteralNodes
         public override string ToLatex()
         {
             // Rendered as angle brackets around braces, matching the "<{ }>" form of ToString.
-            return "\\left\\langle\\left{" + list.ToLatex() + "\\right}\\right\\rangle";
+            return "\\left\\langle\\left\\{" + list.ToLatex() + "\\right\\}\\right\\rangle";
         }
 
         public override string ToAsciiMath()
