@@ -90,6 +90,13 @@ namespace Solver.Solver2.LiteralNodes
             Separators = separators.ToList();
         }
 
+        private MatrixLiteral(IEnumerable<Node> children, IEnumerable<Separator> separators, bool isDet,
+                Node stepParent, Explanation explanation)
+                : this(children, separators, stepParent, explanation)
+        {
+            IsDet = isDet;
+        }
+
         /// <summary>
         /// True when there is no column break, so every row holds one cell; a 1x1 matrix also
         /// counts.
@@ -294,9 +301,8 @@ namespace Solver.Solver2.LiteralNodes
 
         internal override Node Clone()
         {
-            // The cell nodes are shared with the clone, and IsDet is not passed on, so a cloned
-            // determinant becomes a plain matrix.
-            return new MatrixLiteral(ChildNodes, Separators, this, Explanation);
+            // The cell nodes are shared with the clone.
+            return new MatrixLiteral(ChildNodes, Separators, IsDet, this, Explanation);
         }
 
         protected enum Separator
