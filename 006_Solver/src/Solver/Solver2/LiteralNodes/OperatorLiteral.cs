@@ -302,9 +302,9 @@ namespace Solver.Solver2.LiteralNodes
 				case OperatorType.RightBracket:
 					return "\\right] ";
 				case OperatorType.LeftBrace:
-					return "\\left{ ";
+					return "\\left\\{ ";
 				case OperatorType.RightBrace:
-					return "\\right} ";
+					return "\\right\\} ";
 				case OperatorType.Percent:
 					return "\\%";
 				case OperatorType.Union:
@@ -312,7 +312,7 @@ namespace Solver.Solver2.LiteralNodes
 				case OperatorType.Intersection:
 					return "\\cap ";
 				case OperatorType.Factorial:
-					return "\\!";
+					return "!";
 				case OperatorType.Colon:
 					return "\\colon ";
 				case OperatorType.Comma:
