@@ -193,11 +193,11 @@ namespace Solver.Solver2.LiteralNodes
 			str.Append("{");
 
 			// Each column separator becomes ",if " and each row separator closes the row with
-			// "),". For the cells a | b with a Column separator this gives "{(a,if (b:}"; the
-			// parenthesis opened before the last cell is left unclosed.
+			// "),". For the cells a | b with a Column separator this gives "{(a,if b):}"; the
+			// last row is closed after its last cell.
 			for (int i = 0; i < ChildNodes.Count; i++)
 			{
-				str.Append("(" + ChildNodes[i].ToAsciiMath());
+				str.Append((i == 0 || i > Separators.Count || Separators[i - 1] == Separator.RowSeparator ? "(" : "") + ChildNodes[i].ToAsciiMath());
 
 				if (i < Separators.Count)
 				{
@@ -210,6 +210,11 @@ namespace Solver.Solver2.LiteralNodes
 					{
 						str.Append("),");
 					}
+				}
+
+				else
+				{
+					str.Append(")");
 				}
 			}
 
