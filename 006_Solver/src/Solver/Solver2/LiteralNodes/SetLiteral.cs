@@ -77,14 +77,15 @@ namespace Solver.Solver2.LiteralNodes
             // The braces are written as the editor writes them, which MathMLParser reads back as a
             // set (it takes an mfenced's braces for round ones).
             sb.Append(tabBeforeBegin + "<mrow>\n" + tabBeforeBegin + "<mo>{</mo>\n");
-            // Writes every child but the last with a comma after it; an empty set would throw on
-            // the last child.
+            // Writes every child but the last with a comma after it; an empty set writes only the
+            // fence.
             for (int i = 0; i < ChildNodes.Count - 1; i++)
             {
                 sb.Append(ChildNodes[i].ToMathML(ci, depth + 1));
                 sb.Append(tabBeforeBegin + "<mo>,</mo>\n");
             }
-            sb.Append(ChildNodes[ChildNodes.Count - 1].ToMathML(ci, depth + 1));
+            if (ChildNodes.Count > 0)
+                sb.Append(ChildNodes[ChildNodes.Count - 1].ToMathML(ci, depth + 1));
             sb.Append(tabBeforeBegin + "<mo>}</mo>\n" + tabBeforeBegin + "</mrow>\n");
             return sb.ToString();
         }
@@ -95,8 +96,8 @@ namespace Solver.Solver2.LiteralNodes
             // The first child opens the brace and every later child is prefixed with a comma; an
             // empty set yields only the closing brace.
             for (var i = 0; i < ChildNodes.Count; i++)
-                result += result == "" ? "\\left{" + ChildNodes[i].ToLatex() : "," + ChildNodes[i].ToLatex();
-            result += "\\right}";
+                result += result == "" ? "\\left\\{" + ChildNodes[i].ToLatex() : "," + ChildNodes[i].ToLatex();
+            result += "\\right\\}";
             return result;
         }
 
