@@ -69,7 +69,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
 
         internal Node SimplifyStepInternal(SimplifyOptions so = null)
         {
-            Node simplified = base.SimplifyStep();
+            Node simplified = base.SimplifyStep(so);
             //Until we can know with certainty whether our input is positive or negative, wait until all other simplification is done to make changes.
             if (simplified != this)
                 return simplified;
@@ -219,7 +219,7 @@ namespace Solver.Solver2.Operators.UnaryOperators
         {
             // The failed-options set is copied, not shared, so failures recorded on the clone do
             // not affect this node.
-            return new AbsoluteValue(Arg, this, Explanation) { failedSimplifyAttempts = new HashSet<SimplifyOptions>(failedSimplifyAttempts) };
+            return new AbsoluteValue(Arg.Clone(), this, Explanation) { failedSimplifyAttempts = new HashSet<SimplifyOptions>(failedSimplifyAttempts) };
         }
 
         /// <summary>
