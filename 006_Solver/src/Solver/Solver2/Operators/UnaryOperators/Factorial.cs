@@ -25,9 +25,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
 
         internal override UnaryOperation CopyAndReplaceArg(Node newArg)
         {
-            // Only the argument is carried over. Paren, the step parent and the explanation are
+            // The argument and Paren are carried over. The step parent and the explanation are
             // reset to their defaults.
-            return new Factorial(newArg);
+            return new Factorial(newArg, Paren);
         }
 
         /// <summary>
