@@ -27,9 +27,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
 
         internal override UnaryOperation CopyAndReplaceArg(Node newArg)
         {
-            // Only the argument is carried over. Paren, the step parent and the explanation fall
-            // back to their defaults.
-            return new Percent(newArg);
+            // The argument is replaced. Paren and the explanation are carried over, and this node
+            // becomes the step parent.
+            return new Percent(newArg, Paren, this, Explanation);
         }
 
         /// <summary>
