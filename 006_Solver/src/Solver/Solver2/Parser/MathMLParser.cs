@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 using Solver2;
 using Solver2.Factors;
@@ -427,7 +428,7 @@ namespace Solver.Solver2.Parser
                                         break;
                                     default:
                                         // Numbers are parsed after to make sure the whole number is parsed together.
-                                        if (decimal.TryParse(item, out decimal realNum))
+                                        if (decimal.TryParse(item, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal realNum))
                                         {
                                             solverNodes.Add(new RationalNumber(realNum));
                                         }
@@ -442,7 +443,7 @@ namespace Solver.Solver2.Parser
                             return ParseNodesIntoNode(solverNodes);
                         }
 
-                        if (decimal.TryParse(innerText, out decimal realNum2))
+                        if (decimal.TryParse(innerText, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal realNum2))
                         {
                             return new RationalNumber(realNum2);
                         }
@@ -612,6 +613,7 @@ namespace Solver.Solver2.Parser
                         // short (i.e. shorter than the largest table row).
                         int rowLimit = table.Count(x => !x.All(y => y is EmptyLiteral));
                         int colLimit = table.Max(x => x.Count);
+                        table.RemoveAll(x => x.All(y => y is EmptyLiteral));
                         var nodes = new Node[rowLimit, colLimit];
                         for (int rowIndex = 0; rowIndex < rowLimit; rowIndex++)
                         {
@@ -861,6 +863,7 @@ namespace Solver.Solver2.Parser
             // Blank rows are dropped like in mtable and the rest padded to the widest row.
             var maxRows = nodes.Count(x => !x.All(y => y is EmptyLiteral));
             var maxCols = nodes.Max(x => x.Count);
+            nodes.RemoveAll(x => x.All(y => y is EmptyLiteral));
             var items = new Node[maxRows, maxCols];
             for (int r = 0; r < maxRows; r++)
             {
