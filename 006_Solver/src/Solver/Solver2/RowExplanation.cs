@@ -322,7 +322,7 @@ namespace Solver.Solver2
                 }
             }
             // When the range holds no numeric cell, numstr is empty and decimal.Parse throws.
-            return new global::Solver2.Factors.RationalNumber(decimal.Parse(numstr));
+            return new global::Solver2.Factors.RationalNumber(decimal.Parse(numstr, CultureInfo.InvariantCulture));
         }
 
         private bool IsDigit(GridCell gc)
