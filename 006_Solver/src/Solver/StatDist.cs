@@ -307,12 +307,11 @@ namespace Solver
                 {
                     xvalProbPairs.Add(Convert.ToString(data[i]), Convert.ToString(prob[i]));
                 }
-                // The bound is whichever side of eq is not the bare "x".
-                string x = "";
-                if (eq.RightSide.str == "x")
-                    x = eq.LeftSide.str;
-                else
-                    x = eq.RightSide.str;
+                // A bound on the left, as in 2<x, is moved to the right with the relation flipped
+                // (x>2), so the bound is the right side.
+                if (eq.RightSide.replaceFrontPlus() == "x")
+                    eq = new EquationStr(eq.RightSide.str + eq.FlipEqual() + eq.LeftSide.str);
+                string x = eq.RightSide.str;
                 string val="";
                 string equation = "";
                 
@@ -486,7 +485,7 @@ namespace Solver
             else if (eq.str.Contains("=") && eq.str.Contains("<") && !eq.str.Contains(">"))
             {
 
-                if (x == min || Convert.ToDouble(x) < Convert.ToDouble(min) || Convert.ToDouble(x) > Convert.ToDouble(max))
+                if (Convert.ToDouble(x) < Convert.ToDouble(min) || Convert.ToDouble(x) > Convert.ToDouble(max))
                 {
                     isValidX = false;
                 }
@@ -498,7 +497,7 @@ namespace Solver
             else if (eq.str.Contains("=") && !eq.str.Contains("<") && eq.str.Contains(">"))
             {
 
-                if (x == max || Convert.ToDouble(x) > Convert.ToDouble(max) || Convert.ToDouble(x) < Convert.ToDouble(min))
+                if (Convert.ToDouble(x) > Convert.ToDouble(max) || Convert.ToDouble(x) < Convert.ToDouble(min))
                 {
                     isValidX = false;
                 }
