@@ -96,7 +96,7 @@ namespace Solver
             var letter_hold = 0;
             ArrayList slack_val = new ArrayList();
             // The first pass only assigns slack names. It must skip exactly the same constraints
-            // as the second pass so that slack_val[oe] lines up with each constraint.
+            // as the second pass so that slack_val[ie] lines up with each inequality.
             foreach (EquationStr ee in cSysMax.constraints.getAllEq())
             {
                 // A constraint with at most one variable and a zero right side, such as x>=0, is a
@@ -105,15 +105,15 @@ namespace Solver
                 if (ee.IsInequality)
                 {
                     string sme;
-                    // Slack names count down from "Z". Every candidate is added to slack_val,
-                    // including ones that clash with an existing variable. This is why the second
-                    // pass indexes by oe rather than by the clash-free names.
+                    // Slack names count down from "Z". Candidates that clash with an existing
+                    // variable are skipped, so slack_val holds one name per inequality and the
+                    // second pass indexes it by ie.
                     do
                     {
                         sme = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("Z")) - letter_hold));
                         letter_hold++;
-                        slack_val.Add(sme);
                     } while (cSysMax.hasVariable(sme));
+                    slack_val.Add(sme);
                     ie++;
                 }
                 oe++;
@@ -126,6 +126,7 @@ namespace Solver
                 "u", "v"
                 ));
             oe = 0;
+            ie = 0;
             foreach (EquationStr e in cSysMax.constraints.getAllEq())
             {
                 var cnst_str = "";
@@ -138,12 +139,13 @@ namespace Solver
                         // ">=", it is subtracted to remove the surplus.
                         if (e.EqualType.IndexOf("<") >= 0)
                         {
-                            cnst_str = cnst_str + "+" + Convert.ToString(slack_val[oe]);
+                            cnst_str = cnst_str + "+" + Convert.ToString(slack_val[ie]);
                         }
                         else
                         {
-                            cnst_str = cnst_str + "-" + Convert.ToString(slack_val[oe]);
+                            cnst_str = cnst_str + "-" + Convert.ToString(slack_val[ie]);
                         }
+                        ie++;
                     }
                     cnst_str = cnst_str + "=" + e.RightSide.str;
                     oe++;
