@@ -81,7 +81,7 @@ namespace Solver
             var normal = new NormalDist("", _probInfo);
             double colVal = Math.Abs(normal.findTvalue(a / 2, data.n - 2));
             // The shown text uses data.a, not the argument a, so the two can differ.
-            sh.add("t=" + colVal, "Find the critical value for a confidence level of #" + data.a + "# and #" + data.n + "# degrees of freedom.");
+            sh.add("t=" + colVal, "Find the critical value for a confidence level of #" + data.a + "# and #" + (data.n - 2) + "# degrees of freedom.");
             return sh;
         }
         /// <summary>
