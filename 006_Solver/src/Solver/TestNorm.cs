@@ -13,7 +13,7 @@ namespace Solver
             eq1 = "f(x;u,s)=";
             sh.startPoly = eq1;
             // Backtick stands for π, and ~…~ wraps a root.
-            string eq2 = "1/(~(2`)~s*e^(-(x-u)^2^/(2s^2^))";
+            string eq2 = "1/(~(2`)~s)*e^(-(x-u)^2^/(2s^2^))";
             sh.add(eq2, "This is the formula for the normal density function.");
             return sh;
         }
