@@ -67,9 +67,8 @@ namespace Solver
             this._str = ins;
             this.name = ins;
             this.gd = gData;
-            // This assigns to the caller's reference rather than setting topLevel, so topLevel is
-            // left as it was and must be set before init() is called.
-            topDraw = this.topLevel;
+            // Keeps a link to the caller's drawing, so init() can look up the sides.
+            this.topLevel = topDraw;
         }
         public TriStr(string ins, ref DrawingData gData)
         {
