@@ -35,12 +35,11 @@ namespace Solver
                 ins.Replace("triangle", "").TrimStart('+').Replace("<G>", "").Replace("<g>", "").Replace("^+o^", "").Replace(
                     "^o^", "").Replace("^(o)^", "");
             var strSplit = triangleStr.Split(',');
-            // Angle values are keyed by the raw vertex-name fields, not by the letters A, C and B,
-            // so get_angle("A") finds a value only when field 7 reads exactly "A". The names are
-            // not passed through cleanIn here. Two equal names make Hashtable.Add throw.
-            _angles.Add(strSplit[7], cleanIn(strSplit[1]));
-            _angles.Add(strSplit[8], cleanIn(strSplit[2]));
-            _angles.Add(strSplit[9], cleanIn(strSplit[3]));
+            // Angle values are keyed by the letters A, C and B, the same keys get_angle and str()
+            // look up, whatever the vertex-name fields read.
+            _angles.Add("A", cleanIn(strSplit[1]));
+            _angles.Add("C", cleanIn(strSplit[2]));
+            _angles.Add("B", cleanIn(strSplit[3]));
             _len.Add("AC", cleanIn(strSplit[4]));
             _len.Add("CB", cleanIn(strSplit[5]));
             _len.Add("AB", cleanIn(strSplit[6]));
@@ -123,7 +122,7 @@ namespace Solver
         }
 
         /// <summary>
-        /// Iterates the stored angle keys, i.e. the vertex names, and looks each one up again
+        /// Iterates the stored angle keys, i.e. the letters, and looks each one up again
         /// through get_angle.
         /// </summary>
         public int knownAngleCount()
@@ -146,9 +145,7 @@ namespace Solver
         {
             if (angleKey == "A")
             {
-                // The side names built by hypotenuse match "AC" or "AB" only when the vertex names
-                // are the letters themselves. Otherwise the second branch is always taken.
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleSide("AB", Convert.ToString(_len["AB"]));
                 }
@@ -156,7 +153,7 @@ namespace Solver
             }
             if (angleKey == "B")
             {
-                if (hypotenuse.sideName == "AB")
+                if (hypotenuseKey == "AB")
                 {
                     return new TriangleSide("CB", Convert.ToString(_len["CB"]));
                 }
@@ -164,7 +161,7 @@ namespace Solver
             }
             if (angleKey == "C")
             {
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleSide("CB", Convert.ToString(_len["CB"]));
                 }
@@ -216,6 +213,26 @@ namespace Solver
             }
         }
 
+        /// <summary>
+        /// The hypotenuse under its fixed side key (CB, AC or AB), chosen as in hypotenuse; the
+        /// leg lookups compare this key, which does not depend on the vertex names.
+        /// </summary>
+        private string hypotenuseKey
+        {
+            get
+            {
+                if (get_angle("A").value == "90")
+                {
+                    return "CB";
+                }
+                if (get_angle("B").value == "90")
+                {
+                    return "AC";
+                }
+                return "AB";
+            }
+        }
+
         public string angleNameStr(string letter)
         {
             return Convert.ToString(_angleName[letter]);
@@ -253,13 +270,13 @@ namespace Solver
 
         /// <summary>
         /// For a leg, the acute angle at its other end, i.e. the one that is not the right angle.
-        /// The choice depends on the hypotenuse name in the same way as get_adjacent.
+        /// The choice depends on the hypotenuse key in the same way as get_adjacent.
         /// </summary>
         public TriangleAngle get_adjAngle(string side)
         {
             if (side == "CB")
             {
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleAngle(angleNameStr("C"), anglesStr("C"));
                 }
@@ -267,7 +284,7 @@ namespace Solver
             }
             if (side == "AC")
             {
-                if (hypotenuse.sideName == "AB")
+                if (hypotenuseKey == "AB")
                 {
                     return new TriangleAngle(angleNameStr("A"), anglesStr("A"));
                 }
@@ -275,7 +292,7 @@ namespace Solver
             }
             if (side == "AB")
             {
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleAngle(angleNameStr("A"), anglesStr("A"));
                 }
@@ -297,14 +314,14 @@ namespace Solver
         }
 
         /// <summary>
-        /// Given one leg, returns the other leg. It relies on the same hypotenuse name comparison
+        /// Given one leg, returns the other leg. It relies on the same hypotenuse key comparison
         /// as get_adjacent.
         /// </summary>
         public TriangleSide get_otherSide(string side)
         {
             if (side == "CB")
             {
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleSide("AB", len("AB"));
                 }
@@ -312,7 +329,7 @@ namespace Solver
             }
             if (side == "AC")
             {
-                if (hypotenuse.sideName == "AB")
+                if (hypotenuseKey == "AB")
                 {
                     return new TriangleSide("CB", len("CB"));
                 }
@@ -320,7 +337,7 @@ namespace Solver
             }
             if (side == "AB")
             {
-                if (hypotenuse.sideName == "AC")
+                if (hypotenuseKey == "AC")
                 {
                     return new TriangleSide("CB", len("CB"));
                 }
