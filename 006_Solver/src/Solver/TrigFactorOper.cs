@@ -267,14 +267,14 @@ namespace Solver
                     if (fact.isTrigFactor())
                     {
                         TrigTermStr trigTerm = new TrigTermStr(fact.str);
-                        // && binds tighter than |, so a term whose argument equals an argument
-                        // already found matches here even if it is powered or is a cosine.
-                        if (trigTerm.isSin() & !trigTerm.power.isNotOne & insideExpr == "" | trigTerm.inside.str == insideExpr)
+                        // A term matches only when it is unpowered and its argument is either the
+                        // first one found or equal to the argument already found.
+                        if (trigTerm.isSin() & !trigTerm.power.isNotOne & (insideExpr == "" | trigTerm.inside.str == insideExpr))
                         {
                             indexSin = fact.id;
                             insideExpr = trigTerm.inside.str;
                         }
-                        else if (trigTerm.isCos() & !trigTerm.power.isNotOne & insideExpr == "" | trigTerm.inside.str == insideExpr)
+                        else if (trigTerm.isCos() & !trigTerm.power.isNotOne & (insideExpr == "" | trigTerm.inside.str == insideExpr))
                         {
                             indexCos = fact.id;
                             insideExpr = trigTerm.inside.str;
@@ -302,6 +302,8 @@ namespace Solver
                                 }
                             }
                         }
+                        startEnd.add(newStr, "Simplify the expression using the double angle formula.");
+                        cTrigTxt = new ComplexTrigFactorStr(startEnd.last);
                     }
                 }
             }
