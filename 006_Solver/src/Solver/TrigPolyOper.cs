@@ -320,7 +320,7 @@ namespace Solver
                     cTermTemp_CTF = cTermTemp_CTF + "/" + cA_CTF;
                     // When a is zero, the angle comes from this preset value instead of from the
                     // inverse-tangent computation.
-                    c1TanExpr_CTF = "`/2";
+                    c1TanExpr_CTF = cBExpr_CTF.isNegative ? "-`/2" : "`/2";
                 }
             }
             else if (cAExpr_CTF.IsFraction || cAExpr_CTF.isNegative || cAExpr_CTF.hasRadical)
@@ -353,11 +353,11 @@ namespace Solver
                 StepHolder sInvTanSteps = new StepHolder();
 
                 sInvTanSteps.merge (new TanOper(cNewStr_CTF, probInfo).inverse (cB_CTF, cA_CTF));
-                // If TanOper cannot find an exact angle, the numeric Math.Atan of b/a in radians
-                // is used. For example, b=1 and a=2 gives about 0.4636.
+                // If TanOper cannot find an exact angle, the numeric Math.Atan2 of b and a in
+                // radians is used. For example, b=1 and a=2 gives about 0.4636.
                 if (sInvTanSteps.last == "")
                 {
-                    c1TanExpr_CTF = Convert.ToString(System.Math.Atan(double.Parse(cB_CTF) / double.Parse(cA_CTF)));
+                    c1TanExpr_CTF = Convert.ToString(System.Math.Atan2(parseNumberPart(cB_CTF), parseNumberPart(cA_CTF)));
                     steps.add(c1TanExpr_CTF, "The inverse tangent of #" + cTermTemp_CTF + "# is #" + c1TanExpr_CTF + "#.");
 
                 }
@@ -395,6 +395,16 @@ namespace Solver
             steps.add(cNewStr_CTF, cExplain_CTF);
 
             return steps;
+        }
+
+        private static double parseNumberPart(string part)
+        {
+            int iSlash = part.IndexOf('/');
+            if (iSlash < 0)
+            {
+                return double.Parse(part);
+            }
+            return double.Parse(part.Substring(0, iSlash)) / double.Parse(part.Substring(iSlash + 1));
         }
 
         public StepHolder sumDiff()
@@ -1280,9 +1290,9 @@ namespace Solver
                     steps.add(cNewStr_PI, cExplain_PI);
                 }
             }
-            else if ((iCos_PI >= 0 && iNegOnePhySide >= 0) && (!bNegCos))
+            else if ((iCos_PI >= 0 && iNegOnePhySide >= 0) && (!bNegCos) && cTrigTxt.getExpr(iCos_PI).frontExpr.isOne())
             {
-                cNewStr_PI = "+@sin^+2^" + cIn_PI + "&";
+                cNewStr_PI = "-@sin^+2^" + cIn_PI + "&";
                 foreach (TrigExprStr sexpr in cTrigTxt.GetExprAll ())
                 {
                     if (sexpr.id != iCos_PI && sexpr.id != iNegOnePhySide)
@@ -1368,7 +1378,7 @@ namespace Solver
 
 
             //Cot stuff
-            else if (((iCsc_PI >= 0 && iNegOnePhySide >= 0)) && !bNegCsc)
+            else if (((iCsc_PI >= 0 && iNegOnePhySide >= 0)) && !bNegCsc && cTrigTxt.getExpr(iCsc_PI).frontExpr.isOne())
             {
                 cNewStr_PI = "+@cot^+2^" + cIn_PI + "&";
 
@@ -1534,9 +1544,9 @@ namespace Solver
             string cNum = null;
             cIn_PI = new ExprStr(cIn_PI).replaceFrontPlus();
 
-            // This branch fires on any sin^2^ term plus a +1 term, without checking that the sine
-            // coefficient is -2. The explanation still names 1-2sin^2^.
-            if (((iSin_PI >= 0) && (iPhySide_PI >= 0)))
+            // This branch fires on a sin^2^ term with coefficient -2 plus a +1 term. The
+            // explanation names 1-2sin^2^.
+            if (((iSin_PI >= 0) && (iPhySide_PI >= 0)) && cTrigTxt.getExpr(iSin_PI).frontExpr.get_isEquivalentTo(new ExprStr("-2")))
             {
                 // The doubled angle is built by simplifying "+2*" and the argument. For example,
                 // (x) gives 2x, so the result reads cos(2x).
