@@ -64,14 +64,22 @@ namespace Solver
             int x = 0;
             string end = eq.str;
             string chr = null;
+            Hashtable newNames = new Hashtable();
+            string pattern = "sin|cos|tan|cot|csc|sec";
             foreach (string item in eq.varList())
             {
                 chr = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("x")) + x));
-                // This is a plain substring replace, so a variable name that appears inside
-                // another token is renamed there as well.
-                end = end.Replace(item, chr);
+                // All names are renamed in one pass, and function names are matched first so
+                // their letters are left as they are.
+                if (!newNames.ContainsKey(item))
+                {
+                    newNames.Add(item, chr);
+                    pattern += "|" + Regex.Escape(item);
+                }
                 x++;
             }
+            end = Regex.Replace(end, pattern,
+                                m => newNames.ContainsKey(m.Value) ? (string)newNames[m.Value] : m.Value);
             return new EquationStr(end);
         }
 
@@ -220,8 +228,8 @@ namespace Solver
                 randNum = Convert.ToDouble(new Random().Next(10000)) / 10000d;
                 // The value is wrapped in parentheses so that implied products and signs around
                 // the variable still parse.
-                lftStr = lftStr.Replace(vars, "(" + randNum + ")");
-                rtStr = rtStr.Replace(vars, "(" + randNum + ")");
+                lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
             }
             lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
             rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
@@ -345,20 +353,21 @@ namespace Solver
                     useMethod.merge(basicSimplify());
                     break;
             }
-            // The non-short-circuit & evaluates both checkIfDone and stepByStep. Steps are kept
-            // only when the last step matches the right side and step-by-step output was
-            // requested. In every other case the strategy output is discarded.
-            if (checkIfDone(useMethod.last) & probInfo.stepByStep)
+            // Steps are kept only when the last step matches the right side and step-by-step
+            // output was requested. Without step-by-step output the verdict above is final.
+            if (!probInfo.stepByStep || checkIfDone(useMethod.last))
             {
-                ret.merge(useMethod);
+                if (probInfo.stepByStep)
+                    ret.merge(useMethod);
             }
             else if (!_noRecursive)
             {
                 // The reversed attempt uses a fresh ProblemInfo marked only as trigonometry, not
-                // the caller's probInfo. Options from the caller, such as stepByStep, are not
-                // carried over.
+                // the caller's probInfo. Of the caller's options, only stepByStep is carried
+                // over.
                 ProblemInfo X = new ProblemInfo();
                 X.pName.isTrigonometry = true;
+                X.stepByStep = probInfo.stepByStep;
                 // The swapped equation is verified with noRecursive set to true, so at most one
                 // extra attempt is made. It reuses the original input format, so it looks up the
                 // same template key as before.
@@ -477,8 +486,8 @@ namespace Solver
                 // Unlike verify, the samples here are large integers from Random.Next(). The
                 // rounded comparison is therefore made at one arbitrary integer argument.
                 randNum = new Random().Next();
-                lftStr = lftStr.Replace(vars, "(" + randNum + ")");
-                rtStr = rtStr.Replace(vars, "(" + randNum + ")");
+                lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
             }
             lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
             rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
@@ -1320,9 +1329,6 @@ namespace Solver
             if (dontFactorExpr && ret.last != cTrigTxt.str)
             {
                 ret.merge(new TrigPolyOper(ret.last, probInfo, false, false, false, false, false, false).simplify());
-                // perRet is merged a second time here, so its steps appear again after the extra
-                // simplify pass.
-                ret.merge(perRet);
                 interTrigTxt = new TrigPolyStr(ret.last);
                 ret.merge(
                     new TrigPolyOper(ret.last, probInfo, false, false, true, false, false, false).simplify());
@@ -2097,12 +2103,15 @@ namespace Solver
             ret.merge(new CompoundFactorOper(interTrigTxt.str, probInfo).factor());
             ret.merge(checkForPhythIden());
             // If the right side uses sin or cos but the result has neither, the result is
-            // converted back to sin/cos and simplified so the two can be compared. This calls
-            // basicSimplify, which works from cTrigTxt and not from this result.
+            // converted back to sin/cos and simplified so the two can be compared. basicSimplify
+            // works from cTrigTxt, so cTrigTxt holds this result during the call.
             if (!interTrigTxt.hasSin && !interTrigTxt.hasCos && (cTrigEqTxt.RightSide.hasSin || cTrigEqTxt.RightSide.hasCos))
             {
                 ret.merge(convertToSinCos());
+                string oldLeft = cTrigTxt.str;
+                cTrigTxt = new TrigPolyStr(interTrigTxt.str);
                 ret.merge(basicSimplify());
+                cTrigTxt = new TrigPolyStr(oldLeft);
             }
             return ret;
         }

@@ -1,6 +1,7 @@
 using System;
 using Solver.Core;
 using System.Collections;
+using System.Text.RegularExpressions;
 using Solver.Input;
 using Solver.Trigonometry;
 using Solver.Equations;
@@ -36,13 +37,23 @@ namespace Solver
             int count = 0;
             string newStr = eq.str;
             string newVar = null;
+            Hashtable newNames = new Hashtable();
+            string pattern = "sin|cos|tan|cot|csc|sec";
             foreach (string v in eq.varList())
             {
                 // 'x' plus count gives the count-th letter from x, for example count 2 gives 'z'.
                 newVar = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("x")) + count));
-                newStr = newStr.Replace(v, newVar);
+                // All names are renamed in one pass, and function names are matched first so
+                // their letters are left as they are.
+                if (!newNames.ContainsKey(v))
+                {
+                    newNames.Add(v, newVar);
+                    pattern += "|" + Regex.Escape(v);
+                }
                 count++;
             }
+            newStr = Regex.Replace(newStr, pattern,
+                                   m => newNames.ContainsKey(m.Value) ? (string)newNames[m.Value] : m.Value);
             return new EquationStr(newStr);
         }
 
