@@ -2085,7 +2085,10 @@ namespace Solver
                 {
                     ret.replaceVarWithValue(keyVar, outEx.get_val(keyVar));
                 }
-                interTrigTxt = new TrigPolyStr(ret.last);
+                if (ret.last != "")
+                {
+                    interTrigTxt = new TrigPolyStr(ret.last);
+                }
             }
             else
             {

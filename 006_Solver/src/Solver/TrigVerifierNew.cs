@@ -1029,7 +1029,7 @@ namespace Solver
                 if (!checkIfDone(sh.last))
                 {
                     // The nested verifier gets noRecursive set, so it never swaps sides.
-                    sh = new TrigVerifierNew(sh.last + "=" + cTrigEqTxt.RightSide.str, probInfo, true).verify();
+                    sh.merge(new TrigVerifierNew(sh.last + "=" + cTrigEqTxt.RightSide.str, probInfo, true).verify());
                     if (checkIfDone(sh.last))
                     {
                         return sh;
@@ -1436,7 +1436,10 @@ namespace Solver
                 {
                     sh.replaceVarWithValue(f, subVars.get_val(f));
                 }
-                interTrigTxt = new TrigPolyStr(sh.last);
+                if (sh.last != "")
+                {
+                    interTrigTxt = new TrigPolyStr(sh.last);
+                }
             }
             else
             {
