@@ -151,7 +151,7 @@ namespace Solver
             {
                 result = true;
             }
-            else if (Math.Abs(testPoly.Length) - Math.Abs(cGoal.Length) < 5)
+            else if (Math.Abs(testPoly.Length - cGoal.Length) < 5)
             {
                 CompoundPolyStr test = new CompoundPolyStr(testPoly);
                 CompoundPolyStr goalPoly = new CompoundPolyStr(goal);
