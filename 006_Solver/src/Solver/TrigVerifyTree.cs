@@ -350,7 +350,10 @@ namespace Solver
                         sh.replaceVarWithValue(key, replacer.get_val(key));
                     }
                     // Later factoring in this method works on the already factored form.
-                    interTrigTxt = new TrigPolyStr(sh.last);
+                    if (sh.last != "")
+                    {
+                        interTrigTxt = new TrigPolyStr(sh.last);
+                    }
                 }
                 else if (interTrigTxt.numberOfTerms == 1)
                 {
