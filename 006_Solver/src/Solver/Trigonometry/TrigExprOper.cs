@@ -212,9 +212,9 @@ namespace Solver.Trigonometry
             evalLimSH = this.evaluate(cTrigTxt.str, var, lim.Replace("^-^", "").Replace("^+^", ""));
 
             // if the result was undefined (because the denominator is 0) then don't have the simplify pass back an error
-            if (!sh1.divideByZero && !evalLimSH.last.Contains("INFINITY"))
+            if (!evalLimSH.divideByZero && !evalLimSH.last.Contains("INFINITY"))
             {
-                sh1.merge(new PolyOper(sh1.last, probInfo).simplify(false));
+                sh1.merge(new PolyOper(evalLimSH.last, probInfo).simplify(false));
             }
 
             evalLimSH.CreateMoreSteps("Evaluate the limit of #" + cTrigTxt.str + "# at #" + lim.Replace("^-^", "").Replace("^+^", "") + "#.");
@@ -2814,6 +2814,8 @@ namespace Solver.Trigonometry
                                     retSH.add(numRetStr, "Rewrite the expression using the #cosx/sinx=cotx# identity.");
                                     return retSH;
                                 }
+
+                                final += factor2nd.str;
                             }
                         }
                     }
