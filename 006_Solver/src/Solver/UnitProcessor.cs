@@ -116,8 +116,8 @@ namespace Solver
 			SortedList<string, string> sortedList = new SortedList<string, string>();
 			foreach (UnitData unitData in data)
 			{
-				// SortedList.Add throws when two values map to the same variable.
-				sortedList.Add(unitData.variable, unitData.variable);
+				// A variable that several values map to is kept only once.
+				sortedList[unitData.variable] = unitData.variable;
 			}
 			return this.getSolveable(sortedList, data);
 		}
