@@ -31,7 +31,7 @@ namespace Solver
             StepHolder newSh = null;
             string comb = null;
           
-            sh.startPoly = cVectorTxt.frontTerm.str+"(";
+            sh.startPoly = (!cVectorTxt.frontTerm.isOne & !(new MonomialStr(cVectorTxt.frontTerm.str.TrimStart('*')).isNegOne)) ? "(" : cVectorTxt.frontTerm.str+"(";
             foreach (ExprStr c in cVectorTxt.components)
             {
                 sh.endPoly = cVectorTxt.getRemainingComponents(c);
