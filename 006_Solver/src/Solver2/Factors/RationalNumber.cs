@@ -98,9 +98,9 @@ namespace Solver2.Factors
             int diff = minDecimalDigits - decimalCount;
             if (diff > 0)
             {
-                // decimal.Parse uses the current culture, so the "1." literal depends on a culture
-                // whose decimal separator is a period.
-                d *= decimal.Parse("1." + new string('0', diff));
+                // decimal.Parse uses the invariant culture, so the "1." literal is read with a
+                // period as the decimal separator.
+                d *= decimal.Parse("1." + new string('0', diff), CultureInfo.InvariantCulture);
             }
             Value = d;
             KeepPrecision = keepPrecision;
@@ -195,7 +195,7 @@ namespace Solver2.Factors
                 return MakeError(new Explanation("Evaluation of {0} is NaN.", this));
             }
             // A zero double from a non-zero base means the true result was too small to represent.
-            if (d == 0 && !IsZero())
+            if (d == 0 && Value != 0)
             {
                 return MakeError("Underflow error.");
             }
@@ -219,7 +219,7 @@ namespace Solver2.Factors
             {
                 return MakeError(new Explanation("Evaluation of {0} is NaN.", this));
             }
-            if (answer == 0 && !IsZero())
+            if (answer == 0 && Value != 0)
             {
                 return MakeError("Underflow error.");
             }
