@@ -61,8 +61,8 @@ namespace Solver2.MatchDictionary
             SimplifyTrigIdentAddition.Add<Addition>(Node.Make("1-csc(x)^2"), y => FactorOutCoffDo(y.CommuteAddition(), x => x.TransformCsc2MinusOneToCot2()));
             SimplifyTrigIdentAddition.Add<Addition>(Node.Make("-csc(x)^2+1"), y => FactorOutCoffDo(y, x => x.TransformCsc2MinusOneToCot2()));
 
-            SimplifyTrigIdentAddition.Add<Addition>(Node.Make("N+Pcsc(x)^2"), y => FactorOutLeadingTermDo(y, x => x.TransformCsc2MinusOneToCot2()));
-            SimplifyTrigIdentAddition.Add<Addition>(Node.Make("Pcsc(x)^2+N"), y => FactorOutLeadingTermDo(y.CommuteAddition(), x => x.TransformCsc2MinusOneToCot2()));
+            SimplifyTrigIdentAddition.Add<Addition>(Node.Make("N+Pcsc(x)^2"), y => FactorOutCoffDo(y.CommuteAddition(), x => x.TransformCsc2MinusOneToCot2()));
+            SimplifyTrigIdentAddition.Add<Addition>(Node.Make("Pcsc(x)^2+N"), y => FactorOutCoffDo(y, x => x.TransformCsc2MinusOneToCot2()));
 
             SimplifyTrigIdentAddition.Add<Addition>(Node.Make("csc(x)^2-cot(x)^2"), x => x.TransformCsc2MinusCot2ToOne());
             SimplifyTrigIdentAddition.Add<Addition>(Node.Make("-cot(x)^2+csc(x)^2"), x => x.CommuteAddition().TransformCsc2MinusCot2ToOne());
