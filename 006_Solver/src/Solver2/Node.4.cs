@@ -643,11 +643,12 @@ namespace Solver2
 
             var leftValue = left.MakeDoubleApproximation();
             var rightValue = right.MakeDoubleApproximation();
-            if (Math.Abs(leftValue - rightValue) > .0001)
+            if (double.IsNaN(leftValue) != double.IsNaN(rightValue) || Math.Abs(leftValue - rightValue) > .0001)
             {
                 // Two sides are treated as equal when the values differ by at most 0.0001 in
                 // absolute terms, so a small real difference can pass and a large-magnitude value
-                // can fail on rounding alone.
+                // can fail on rounding alone. A side that is NaN (outside its domain, or a node
+                // with no numeric value) differs from one that is not; NaN on both sides passes.
                 return false;
             }
             return true;
