@@ -381,9 +381,12 @@ namespace Solver2 {
                     continue;//leave as is
                 if (checkAfter.Equals('*') || checkAfter.Equals('+') || checkAfter.Equals('-') || checkAfter.Equals('÷') || checkAfter.Equals('^')) {//operator after endlimit so we need parens
                     // Wraps the text between the comma and ENDLIMIT in parentheses. Positions
-                    // recorded for later limits are not shifted, so each insertion moves the
-                    // string by 2 characters relative to the stored indices.
+                    // recorded for later limits are shifted to match the inserted characters.
                     solverForm = solverForm.Substring(0, startOfStuff) + "(" + solverForm.Substring(startOfStuff, endOfStuff - startOfStuff) + ")" + solverForm.Substring(endOfStuff, solverForm.Length - endOfStuff);
+                    for (int k = i + 1; k < commas.Count; k++) {
+                        commas[k] += (commas[k] >= endOfStuff) ? 2 : 1;
+                        endlimits[k] += 2;
+                    }
                 }
             }
             return solverForm;
