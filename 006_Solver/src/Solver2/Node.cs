@@ -271,6 +271,7 @@ namespace Solver2
                     // rational so no bare -1 factor remains.
                     if (((Operators.BinaryOperators.Multiplication)ret).RightChild is Solver2.Factors.RationalNumber)
                         return ret.MakeRationalNumber().SkipIntermediateSteps(ret.StepParent, ret.Explanation);
+                    return ret;
                 }
             }
             var t = this as T;
@@ -645,6 +646,8 @@ namespace Solver2
             foreach (var line in SplitSolverLines(subsOper.last))
             {
                 var splits = line.Split('=');
+                if (splits.Length != 2)
+                    continue;
                 // Each result line must hold exactly one "=" with a variable on the left; other
                 // lines are skipped. A repeated variable makes Add throw.
                 var vbl = Parser.SolverParser.MakeNode(splits[0]) as Solver2.Factors.Variable;
