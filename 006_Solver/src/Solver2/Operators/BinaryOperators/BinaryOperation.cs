@@ -215,7 +215,7 @@ namespace Solver2.Operators.BinaryOperators
             var b = obj as BinaryOperation;
             //Note in the case of quotient, a/b = 1/(b/a)
             //i.e. a reciprocal of the quotient
-            return b != null && LeftChild.Equals(b.LeftChild) && RightChild.Equals(b.RightChild);
+            return b != null && b.GetType() == GetType() && LeftChild.Equals(b.LeftChild) && RightChild.Equals(b.RightChild);
         }
 
         internal override bool ValueEquals(Node obj)
@@ -223,7 +223,7 @@ namespace Solver2.Operators.BinaryOperators
             var b = obj as BinaryOperation;
             //Note in the case of quotient, a/b = 1/(b/a)
             //i.e. a reciprocal of the quotient
-            return b != null && LeftChild.ValueEquals(b.LeftChild) && RightChild.ValueEquals(b.RightChild);
+            return b != null && b.GetType() == GetType() && LeftChild.ValueEquals(b.LeftChild) && RightChild.ValueEquals(b.RightChild);
         }
 
         public override int GetHashCode()
