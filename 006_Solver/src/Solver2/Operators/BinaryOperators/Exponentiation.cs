@@ -1823,10 +1823,10 @@ namespace Solver2.Operators.BinaryOperators
                 while (!currentPoint.SequenceEqual(lastPoint))
                 {
                     var coordSum = currentPoint.Sum();
-                    // Only sums below PointsPerSimplexSide - 1 are recorded, so keys at or above
-                    // that bound keep empty lists; MultinomialTheorem then meets an empty list for
-                    // large exponents rather than a missing key.
-                    if (coordSum < PointsPerSimplexSide - 1)
+                    // Only sums up to PointsPerSimplexSide - 1 are recorded, so keys above that
+                    // bound keep empty lists; MultinomialTheorem refuses those exponents before
+                    // any lookup.
+                    if (coordSum <= PointsPerSimplexSide - 1)
                     {
                         var refDictKey = new Tuple<int, int>(i, coordSum);
                         // The point array can be stored without copying because IncrementPoint
@@ -1852,15 +1852,17 @@ namespace Solver2.Operators.BinaryOperators
                 return Node.MakeError(new Explanation("To apply the multinomial theorem, exponent must be a nonnegative integer: {0}.", this));
 
             var expo = (int)expoRn.Value;
-            // The tables only reach PointsPerSimplexSide, so larger exponents are refused before
-            // any lookup.
-            if (expo > PointsPerSimplexSide)
-                return Node.MakeError(new Explanation("Maximum allowed exponent is {0}.", PointsPerSimplexSide));
+            // The tables only reach PointsPerSimplexSide - 1, so larger exponents are refused
+            // before any lookup.
+            if (expo >= PointsPerSimplexSide)
+                return Node.MakeError(new Explanation("Maximum allowed exponent is {0}.", PointsPerSimplexSide - 1));
 
             var factors = Base.EnumerateOver<Addition>().ToArray();
             // This key depends on the number of addends in the base being within the dictionary's
             // dimension range. Any other count has no entry.
             var dimExpoTuple = new Tuple<int, int>(factors.Length, expo);
+            if (!ExponentTupleEnumerator.ContainsKey(dimExpoTuple))
+                return Node.MakeError(new Explanation("No multinomial expansion for {0} addends.", factors.Length));
             var termList = new List<Node>();
 
             // The expansion is skipped when it would produce more than 10 terms, so the step
