@@ -1169,7 +1169,7 @@ namespace Solver2.Operators.BinaryOperators {
 				// Both numerator and denominator were changed.
 				Fraction testReplaceNum = pythReplace;
 				Fraction testReplaceDenom = new Fraction (pythReplace.Numerator, retval.Denominator);
-				Fraction testReplaceBoth = new Fraction (retval.Numerator, pythReplace.Numerator);
+				Fraction testReplaceBoth = new Fraction (retval.Numerator, pythReplace.Denominator);
 				Fraction old = retval;
 
 				Fraction rResult;
@@ -2672,8 +2672,8 @@ namespace Solver2.Operators.BinaryOperators {
 
 			List<Node> denomFactors = factoredExpr.Denominator.EnumerateOver<Multiplication>().ToList();
 			List<Node> result = new List<Node>();
-			// The subscript counts factors, and quadratic factors use up one more, so every
-			// unknown gets its own subscript.
+			// The subscript is raised for each new unknown, so every unknown gets its own
+			// subscript.
 			int varNum = 0;
 			foreach (Node factor in denomFactors) {
 				varNum++;
@@ -2684,6 +2684,7 @@ namespace Solver2.Operators.BinaryOperators {
 						Node newNum = expFactor.Base;
 						if (i > 1) {
 							newNum = new Exponentiation(newNum, i);
+							varNum++;
 						}
 						Variable varLetter = new Variable("A", new RationalNumber(varNum));
 						result.Add(new Fraction(varLetter, newNum));
@@ -2694,6 +2695,7 @@ namespace Solver2.Operators.BinaryOperators {
 						Node denom = expFactor.Base;
 						if (i > 1) {
 							denom = new Exponentiation(denom, i);
+							varNum++;
 						}
 						Variable varLetter1 = new Variable("A", new RationalNumber(varNum));
 						varNum = varNum + 1;
