@@ -308,6 +308,10 @@ namespace Solver2.Operators.BinaryOperators
             Log rightLog = new Log(LeftChild, rightMult.RightChild);
             rightMult = (Multiplication)rightMult.ReplaceRight(rightMult.RightChild.InsertBinOpAndInverseRight(rightLog));
             Node replaced = ((Log)ReplaceRight(rightMult.FactorBaseLeft())).ApplySectionRight();
+            if (replaced.Error)
+            {
+                return Addition.MakeError(replaced.Explanation);
+            }
             replaced = replaced.SkipIntermediateSteps(this, new Explanation("Rewrite {0} as {1}.", this, replaced));
             return (Addition)replaced;
         }
