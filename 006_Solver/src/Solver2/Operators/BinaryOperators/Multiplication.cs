@@ -1205,7 +1205,7 @@ namespace Solver2.Operators.BinaryOperators
         public override bool Equals(object obj)
         {
             var objAsType = obj as Multiplication;
-            if (objAsType != null && base.Equals(obj) && LeftSideParen.Equals(objAsType.LeftSideParen) && RightSideParen.Equals(objAsType.RightSideParen) && ImpliedNegativeOne.Equals(ImpliedNegativeOne) && OperatorType.Equals(OperatorType))
+            if (objAsType != null && base.Equals(obj) && LeftSideParen.Equals(objAsType.LeftSideParen) && RightSideParen.Equals(objAsType.RightSideParen) && (!LeftChild.Equals(RationalNumber.NegativeOne) || ImpliedNegativeOne == objAsType.ImpliedNegativeOne))
             {
                 return true;
             }
@@ -3880,7 +3880,7 @@ namespace Solver2.Operators.BinaryOperators
         {
             // The reciprocal of a hidden -1 product keeps its sign outside: -x => -(1/x). A
             // numeric result is evaluated, so -2 => -1/2.
-            if (ImpliedNegativeOne)
+            if (ImpliedNegativeOne && LeftChild.Equals(RationalNumber.NegativeOne))
             {
                 var p = new Multiplication(RationalNumber.NegativeOne, RightChild.GetReciprocal());
                 if (p.RightChild is RationalNumber)
