@@ -49,7 +49,7 @@ namespace Solver2.Operators.UnaryOperators
         {
             // The generic function simplification is tried first; only an unchanged result falls
             // through to the absolute-value rules.
-            var ret = base.SimplifyStep();
+            var ret = base.SimplifyStep(so);
             if (ret != this)
             {
                 return ret;
@@ -105,7 +105,7 @@ namespace Solver2.Operators.UnaryOperators
 
         internal override Node Clone()
         {
-            var ret = new AbsoluteValue(Arg, this, Explanation);
+            var ret = new AbsoluteValue(Arg.Clone(), this, Explanation);
             // The failed-options set is copied so the clone neither retries nor shares the set.
             ret.failedSimplifyAttempts = new HashSet<SimplifyOptions>(failedSimplifyAttempts);
             return ret;
