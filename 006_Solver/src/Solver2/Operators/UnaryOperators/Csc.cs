@@ -135,7 +135,12 @@ namespace Solver2.Operators.UnaryOperators
         {
             // At multiples of pi, Math.Sin gives 0 or a tiny value, so the result is infinity or a
             // very large number.
-            return 1 / Math.Sin(Arg.MakeDoubleApproximation());
+            double angle = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                angle = angle * Math.PI / 180;
+            }
+            return 1 / Math.Sin(angle);
 
         }
     }
