@@ -328,7 +328,7 @@ namespace Solver2.Operators.UnaryOperators
         {
             // The argument is simplified first, and that step is returned on its own. Exact and
             // approximate values are only tried once the argument cannot change.
-            Node simplifiedArg = base.SimplifyStep();
+            Node simplifiedArg = base.SimplifyStep(so);
             if (simplifiedArg != this)
             {
                 return simplifiedArg;
@@ -351,7 +351,7 @@ namespace Solver2.Operators.UnaryOperators
         internal override RationalNumber MakeRationalNumber(SimplifyOptions so = null)
         {
             Node ret = ExactValue();
-            if (ret.Error && ret is RationalNumber)
+            if (!ret.Error && ret is RationalNumber)
             {
                 return (RationalNumber) ret;
             }
