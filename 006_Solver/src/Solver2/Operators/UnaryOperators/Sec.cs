@@ -142,7 +142,12 @@ namespace Solver2.Operators.UnaryOperators
         {
             // Near pi/2, Math.Cos is tiny but not zero, so the result is a very large finite
             // number rather than an error.
-            return 1 / Math.Cos(Arg.MakeDoubleApproximation());
+            double angle = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                angle = angle * Math.PI / 180;
+            }
+            return 1 / Math.Cos(angle);
 
         }
 
