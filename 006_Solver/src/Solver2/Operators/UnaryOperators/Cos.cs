@@ -154,7 +154,12 @@ namespace Solver2.Operators.UnaryOperators
 
         internal override double MakeDoubleApproximation()
         {
-            return Math.Cos(Arg.MakeDoubleApproximation());
+            double angle = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                angle = angle * Math.PI / 180.0;
+            }
+            return Math.Cos(angle);
         }
 
         /// <summary>

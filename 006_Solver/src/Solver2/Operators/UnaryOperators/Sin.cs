@@ -198,9 +198,14 @@ namespace Solver2.Operators.UnaryOperators
 
         internal override double MakeDoubleApproximation()
         {
-            // Math.Sin takes radians, so this approximation treats the argument's value as
-            // radians.
-            return Math.Sin(Arg.MakeDoubleApproximation());
+            // Math.Sin takes radians, so an argument given in degrees is converted to radians
+            // first.
+            double value = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                value = value * Math.PI / 180.0;
+            }
+            return Math.Sin(value);
         }
 
         internal override Interval GetMaxRange(Variable wrt)
