@@ -145,7 +145,12 @@ namespace Solver2.Operators.UnaryOperators
         internal override double MakeDoubleApproximation()
         {
             // At an argument of 0, Math.Tan gives 0 and the division yields infinity, not NaN.
-            return 1 / Math.Tan(Arg.MakeDoubleApproximation());
+            double angle = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                angle = angle * Math.PI / 180;
+            }
+            return 1 / Math.Tan(angle);
 
         }
 

@@ -158,7 +158,12 @@ namespace Solver2.Operators.UnaryOperators
         internal override double MakeDoubleApproximation()
         {
             // Math.Tan takes radians; near pi/2 the result is very large rather than undefined.
-            return Math.Tan(Arg.MakeDoubleApproximation());
+            double angle = Arg.MakeDoubleApproximation();
+            if (UseRadians == false)
+            {
+                angle = angle * Math.PI / 180.0;
+            }
+            return Math.Tan(angle);
         }
 
         /// <summary>
