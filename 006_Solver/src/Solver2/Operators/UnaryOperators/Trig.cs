@@ -399,7 +399,7 @@ namespace Solver2.Operators.UnaryOperators
         /// <returns></returns>
         internal Trig RemoveFullRotations()
         {
-            if (Arg is RationalNumber rat) // Arg is rational number
+            if (Arg is RationalNumber rat && UseRadians != true) // Arg is rational number
             {
                 // A degree value with magnitude under 360 is left as is, even when negative.
                 // Negative values of larger magnitude are pushed into the range [0, 360).
@@ -495,7 +495,7 @@ namespace Solver2.Operators.UnaryOperators
         /// <returns></returns>
         internal Tuple<Node, Quadrant> GetReferenceAngle(SimplifyOptions so = null)
         {
-            if (Arg is RationalNumber argRat)
+            if (Arg is RationalNumber argRat && UseRadians != true)
             {
                 // A negative degree is shifted by one turn, so -30 is treated as 330. This assumes
                 // the angle is already in (-360, 360), as RemoveFullRotations leaves it.
