@@ -250,9 +250,8 @@ namespace Solver2 {
         }
 
         /// <summary>
-        /// Shallow copy: the comparer references are shared, not duplicated. DontConvertToReal,
-        /// ForceDivideOut, ForceBaseTen and ShowLogDetail are not copied and take their defaults in
-        /// the new instance.
+        /// Shallow copy: the comparer references are shared, not duplicated. ForceBaseTen and
+        /// ShowLogDetail are not copied and take their defaults in the new instance.
         /// </summary>
         public SimplifyOptions Clone() {
             var so = new SimplifyOptions();
@@ -290,6 +289,8 @@ namespace Solver2 {
             so.NoCheckMultiplyOut = NoCheckMultiplyOut ;
             so.ForceRadians = ForceRadians;
             so.ForceDegrees = ForceDegrees;
+            so.DontConvertToReal = DontConvertToReal;
+            so.ForceDivideOut = ForceDivideOut;
             return so;
         }
 
