@@ -457,6 +457,10 @@ namespace Solver2._0.Operators.UnaryOperators
             }
 
             var coefficientInNumerator = argFrac.Numerator as RationalNumber;
+            if (coefficientInNumerator == null)
+            {
+                return Node.MakeError(new Explanation("Cannot apply arcsec rule to {0}", Arg));
+            }
             Node ret = new Arcsec(WithRespectTo);
             if (!(expAtRight.Base.Equals(RationalNumber.One)))
             {
@@ -465,7 +469,7 @@ namespace Solver2._0.Operators.UnaryOperators
                 ret = new Multiplication(coefficient, arcsecAfterCoefficient);
             }
 
-            if (!(coefficientInNumerator.Equals(RationalNumber.One)))
+            else if (!(coefficientInNumerator.Equals(RationalNumber.One)))
             {
                 Arcsec arcsecAfterCoefficient = new Arcsec(new Fraction(WithRespectTo, expAtRight.Base));
                 ret = new Multiplication(coefficientInNumerator, arcsecAfterCoefficient);
@@ -1907,10 +1911,10 @@ namespace Solver2._0.Operators.UnaryOperators
             // last identity holds for base e.
             Node product1 = new Exponentiation(expArg.Base, add.LeftChild);
             Node product2 = new Exponentiation(expArg.Base, log);
-            Node step1int = new Integration(new Multiplication(product1, product2), WithRespectTo);
+            Node step1int = new Integration(new Multiplication(product1, product2), WithRespectTo, IsDefinite, LowerLimit, UpperLimit);
             step1int = ((Integration) step1int).SkipIntermediateSteps(this, 
                 new Explanation("Rewrite {0} as {1}.", this, step1int));
-            Node step2int = new Integration(new Multiplication(product1, log.Argument), WithRespectTo);
+            Node step2int = new Integration(new Multiplication(product1, log.Argument), WithRespectTo, IsDefinite, LowerLimit, UpperLimit);
             step2int = ((Integration) step2int).SkipIntermediateSteps(step1int,
                 new Explanation("Rewrite {0} as {1}.", product2, log.Argument));
             return (Integration) step2int;
