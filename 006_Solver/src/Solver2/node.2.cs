@@ -262,10 +262,9 @@ namespace Solver2
 				// Only +, * and ^ pass through to their leftmost operand; e.g. 3x+1 gives 3, while
 				// a fraction or a parenthesised left child has no leading rational.
 				if(!bo.LeftChildParen&&(bo is Addition||bo is Multiplication||bo is Exponentiation)) {
-					// The recursive call uses the null-returning form, so GetLeadingCoefficient
-					// only yields One when no leading rational exists at the top level; deeper
-					// misses give null.
-					return bo.LeftChild.GetLeadingRational();
+					// The recursive call keeps the same flag, so GetLeadingCoefficient yields One
+					// whenever no leading rational exists, at any depth.
+					return bo.LeftChild.GetLeadingRational(returnOneIfNoLeadingCoefficient);
 				} else {
 					if(returnOneIfNoLeadingCoefficient) {
 						return RationalNumber.One;
@@ -569,6 +568,7 @@ namespace Solver2
 
 			foreach(var n1 in a.EnumerateOver<Multiplication>(null)) {
 				bool alreadyAddedInMultiplication=false;
+				Node numericLcm=null;
 				var n1Pow=n1.GetPower() as RationalNumber;
 				var n1Base=n1.GetBase();
 				// Factors without a positive integer power (such as x^-2) cannot be merged and are
@@ -585,11 +585,11 @@ namespace Solver2
 						continue;//will add n2 everything when we go through b
 					}
 					if(n1Base is RationalNumber && n2Base is RationalNumber) {
-						// Two numeric bases are replaced by their LCM; e.g. 2 and 3^2 leave
-						// numeric bases 2 and 3.
-						var lcm=LCM(n1Base, n2Base);
+						// Numeric factors are combined into one running LCM of their values;
+						// e.g. 2 and 3^2 give 18.
+						var lcm=LCM(numericLcm??n1.MakeRationalNumber(), n2.MakeRationalNumber());
 						if(!lcm.Error) {
-							factorsUsed.Add(lcm);
+							numericLcm=lcm;
 							alreadyAddedInMultiplication=true;
 							continue;
 						}
@@ -601,6 +601,9 @@ namespace Solver2
 							continue;
 						}
 					}
+				}
+				if(numericLcm!=null) {
+					factorsUsed.Add(numericLcm);
 				}
 				if(!alreadyAddedInMultiplication) {
 					factorsUsed.Add(n1);
