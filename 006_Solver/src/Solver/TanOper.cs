@@ -210,16 +210,16 @@ namespace Solver
             ans = new PiStr(Math.Round(Math.Tan(ang*Math.PI/180), 12).ToString()).checkStandardValues().str;
           else
             ans = new PiStr(Math.Round(Math.Tan(ang), 12).ToString()).checkStandardValues().str;
-          // The leading coefficient is multiplied in before the power is applied, so 2tan²(x)
-          // becomes (2*t)^2. A bare "-" coefficient turns into "-1*" so the product can still be
-          // parsed.
-          if (!cTrigTxt.frontExpr.isOne())
-            ans = (cTrigTxt.frontExpr.str + "*" + ans).Replace("-*", "-1*");
           // Keep the value before the power is added, so the explanation shows the plain tangent
           // value.
           var tempAns = ans;
           if (cTrigTxt.power.isNotOne)
             ans = "(" + ans + ")^" + cTrigTxt.power.str + "^";
+          // The leading coefficient is multiplied in after the power is applied, so 2tan²(x)
+          // becomes 2*(t)^2. A bare "-" coefficient turns into "-1*" so the product can still be
+          // parsed.
+          if (!cTrigTxt.frontExpr.isOne())
+            ans = (cTrigTxt.frontExpr.str + "*" + ans).Replace("-*", "-1*");
           retStep.add(ans, "Take the tangent of #" + cTrigTxt.inside.str + "# to get #" + tempAns + "#.");
           retStep.merge(new PolyOper(ans, probInfo).simplify(false));
         }
@@ -294,13 +294,14 @@ namespace Solver
           b = "@tan(" + molder.str + ")&";
           process = new Solver.Solver2.Explanations.Explanation("Use the sum formula for tangent to simplify the expression. The formula states that {0}.", new Solver.Solver2.Operators.BinaryOperators.Equality(new Tan(new Addition(A, B, true), useRadians: false), new Fraction(new Addition(new Tan(A, useRadians: false), new Tan(B, useRadians: false), true), new Addition(RationalNumber.One, new Multiplication(new Tan(A, useRadians: false), new Tan(B, useRadians: false), true, true).Negate(), true))));
 
-          newPoly = "(@tan(" + firstExpr.str + ")&+@tan(" + molder.abs() + ")&)/(1-@tan(" + firstExpr.str + ")&@tan(" + molder.abs() + ")&)";
+          newPoly = "(@tan(" + firstExpr.str + ")&+@tan(" + molder.str + ")&)/(1-@tan(" + firstExpr.str + ")&@tan(" + molder.str + ")&)";
           retSteps.Add(new ProbStep { process, new Solver.Solver2.Explanations.Explanation("{0}", newPoly) });
         }
 
         // Keep the unsimplified second tangent, because it is expanded again later when more than
         // two angles were joined.
         var mString = b;
+        var aTxt = a;
         var first = new PolyOper(a, probInfo).simplify(false);
         var last = new PolyOper(b, probInfo).simplify(false);
         retSteps.startPoly = a + "=";
@@ -316,8 +317,8 @@ namespace Solver
 
         // Substituted values are wrapped in parentheses, so a value like 1/2 is not split by the
         // operators around it.
-        newPoly = newPoly.Replace(a, "(" + a + ")");
-        newPoly = newPoly.Replace(b, "(" + b + ")");
+        newPoly = newPoly.Replace(aTxt, "(" + a + ")");
+        newPoly = newPoly.Replace(mString, "(" + b + ")");
 
         // The step text must start with a parenthesis, so the whole expression is wrapped when it
         // does not already start with one.
