@@ -246,6 +246,20 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AConstantAndTheOppositeMultipleOfCscSquaredAreVerifiedAsAMultipleOfCotSquared()
+        {
+            Problem problem;
+            string csc2 = "<msup><mi>csc</mi><mn>2</mn></msup><mo>(</mo><mi>x</mi><mo>)</mo>";
+            string cot2 = "<msup><mi>cot</mi><mn>2</mn></msup><mo>(</mo><mi>x</mi><mo>)</mo>";
+            StepHolder steps = Solve("<mn>2</mn><mo>-</mo><mn>2</mn>" + csc2 + "<mo>=</mo><mo>-</mo><mn>2</mn>" + cot2, 347, "Verify the Identity", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("-2@cot^+2^(+x)&", steps[1].stepText);
+            steps = Solve("<mn>3</mn>" + csc2 + "<mo>-</mo><mn>3</mn><mo>=</mo><mn>3</mn>" + cot2, 347, "Verify the Identity", out problem);
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal("+3@cot^+2^(+x)&", steps[1].stepText);
+        }
+
+        [Fact]
         public void SimplifyAppliesThePythagoreanIdentityCondensesLogsAndAddsRationalExpressions()
         {
             Problem problem;
@@ -286,6 +300,24 @@ namespace Solver.Tests
 
             Assert.Equal("+0.999048221582", cos.Solve().last);
             Assert.Equal("+0.043619387365", sin.Solve().last);
+        }
+
+        [Fact]
+        public void TheSineOfTwoNegativeAnglesExpandsWithBothSigns()
+        {
+            Problem problem;
+            // sin(-30-45) is sin(-75), not sin(15).
+            string angle = "<mi>sin</mi><mfenced><mrow><mo>-</mo><mn>30</mn><mo>-</mo><mn>45</mn></mrow></mfenced>";
+            Assert.Equal("+(-~;2;(+2)~-~;2;(+6)~)/4", Solve(angle, 343, "Expand Using Sum/Difference Formulas", out problem).last);
+        }
+
+        [Fact]
+        public void TheTangentOfTwoNegativeAnglesExpandsWithBothSigns()
+        {
+            Problem problem;
+            // tan(-30-45) is tan(-75), not tan(15).
+            string angle = "<mi>tan</mi><mfenced><mrow><mo>-</mo><mn>30</mn><mo>-</mo><mn>45</mn></mrow></mfenced>";
+            Assert.Equal("-2-~;2;(+3)~", Solve(angle, 343, "Expand Using Sum/Difference Formulas", out problem).last);
         }
 
         [Fact]
@@ -336,6 +368,14 @@ namespace Solver.Tests
             Assert.Equal("+@sin(+x)&", Problem.MathMLtoExplanation("<math><mi>sin</mi><mrow>" + paren + "</mrow></math>").ToSolverFormat());
             Assert.Equal("+@log「e」(+x)&*x", Problem.MathMLtoExplanation("<math><mi>ln</mi>" + paren + "<mo>&#x22C5;</mo><mi>x</mi></math>").ToSolverFormat());
             Assert.Equal("+x(+x)", Problem.MathMLtoExplanation("<math><mi>x</mi>" + paren + "</math>").ToSolverFormat());
+        }
+
+        [Fact]
+        public void AUnionTheEditorWritesIsReadInTheSolversNotation()
+        {
+            SolverSetup.Initialize();
+
+            Assert.Equal("+x<+1<Z>U<z>+x>+2", Problem.MathMLtoExplanation("<math><mi>x</mi><mo>&lt;</mo><mn>1</mn><mo>∪</mo><mi>x</mi><mo>&gt;</mo><mn>2</mn></math>").ToSolverFormat());
         }
 
         [Fact]
@@ -401,6 +441,27 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void FractionsOverASumAndAPowerOfTheSameTermsHaveNoLikeDenominator()
+        {
+            // x+2 and x^2 have the same two children; only their operators differ.
+            Problem problem;
+            string sum = "<mfrac><mn>1</mn><mrow><mi>x</mi><mo>+</mo><mn>2</mn></mrow></mfrac><mo>+</mo><mfrac><mn>1</mn><msup><mi>x</mi><mn>2</mn></msup></mfrac>";
+            Assert.Equal("(x^2^x2)/x^2^(x2)", Solve(sum, 2, "Simplify", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
+        public void ADefiniteIntegralOfAPowerWithALogInItsExponentKeepsItsBounds()
+        {
+            // e^(x+ln x) is split into e^x*x; the value from 1 to 2 has no x and no constant C.
+            Problem problem;
+            string integral = "<msubsup><mo>&int;</mo><mn>1</mn><mn>2</mn></msubsup><msup><mi>e</mi><mrow><mi>x</mi><mo>+</mo><mrow><mi>ln</mi><mfenced><mi>x</mi></mfenced></mrow></mrow></msup><mo>d</mo><mi>x</mi>";
+            string value = Solve(integral, 376, "Evaluate", out problem).last;
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.DoesNotContain("x", value);
+            Assert.DoesNotContain("C", value);
+        }
+
+        [Fact]
         public void ARationalExpressionSplitForItsDegreeIsNotCombinedAgain()
         {
             // Setting it equal to zero simplifies with DivideIt, which splits (x-1)/(x+2).
@@ -427,7 +488,7 @@ namespace Solver.Tests
         {
             // x-xy=1+2y factors to x(1-y)=1+2y, which is divided by 1-y.
             Problem problem;
-            Assert.Equal("f^-1^(x)=+(+1+2x)/(+1-1x)", Solve(Rational, 1126, "Find the Inverse", out problem).last);
+            Assert.Equal("f^-1^(x)=+(+1+2x)/(+1-x)", Solve(Rational, 1126, "Find the Inverse", out problem).last);
         }
 
         [Fact]
@@ -719,6 +780,43 @@ namespace Solver.Tests
             Assert.Equal("+x^+2^-5x+6=+0", Problem.addInitialPlusSigns("x^2^-5x+6=0"));
             Assert.Equal("x^(2x+1)^", Problem.replaceExpTags("x<E>2x+1<e>", true));
             Assert.Equal("<R><I>3<i>(+x)<r>", Problem.changeRootToInput("~;3;(+x)~"));
+        }
+
+        [Fact]
+        public void AConcentrationOfAVolumeInMillilitresIsTakenInLitres()
+        {
+            SolverSetup.Initialize();
+            var problem = new Problem("<div>Find the concentration of 5g of NaCl in 250mL</div>", "Chemistry", 558, "Find the Concentration", new CultureInfo("en"));
+            Assert.StartsWith("C=+0.3422", problem.Solve().last);
+        }
+
+        [Fact]
+        public void AProbabilityWithTheBoundOnTheLeftSumsTheSideOfX()
+        {
+            Problem problem;
+            string table = "<mtable><mtr><mtd><mi>x</mi></mtd><mtd><mi>P</mi><mfenced><mi>x</mi></mfenced></mtd></mtr><mtr><mtd><mn>1</mn></mtd><mtd><mn>0.2</mn></mtd></mtr><mtr><mtd><mn>2</mn></mtd><mtd><mn>0.3</mn></mtd></mtr><mtr><mtd><mn>3</mn></mtd><mtd><mn>0.5</mn></mtd></mtr></mtable><mo>,</mo>";
+            Assert.Equal("P(+x>+2)=+0.5", Solve(table + "<mn>2</mn><mo>&lt;</mo><mi>x</mi>", 717, "Find the Probability", out problem).last);
+            Assert.Equal("P(+x<+3)=+0.5", Solve(table + "<mn>3</mn><mo>&gt;</mo><mi>x</mi>", 717, "Find the Probability", out problem).last);
+            // A bound at the smallest value still holds that value.
+            Assert.Equal("P(+x<=+1)=+0.2", Solve(table + "<mi>x</mi><mo>≤</mo><mn>1</mn>", 717, "Find the Probability", out problem).last);
+        }
+
+        [Fact]
+        public void AnObjectiveNamedZGetsSlacksOtherThanZ()
+        {
+            Problem problem;
+            string constraints = "<mo>=</mo><mn>3</mn><mi>x</mi><mo>+</mo><mn>2</mn><mi>y</mi><mo>,</mo><mi>x</mi><mo>+</mo><mi>y</mi><mo>≤</mo><mn>4</mn><mo>,</mo><mi>x</mi><mo>+</mo><mn>3</mn><mi>y</mi><mo>≤</mo><mn>6</mn><mo>,</mo><mi>x</mi><mo>≥</mo><mn>0</mn><mo>,</mo><mi>y</mi><mo>≥</mo><mn>0</mn>";
+            string withP = Solve("<mi>P</mi>" + constraints, 176, "Maximize the Equation given the Constraints", out problem).last;
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.Equal(withP.Replace("P", "Z"), Solve("<mi>Z</mi>" + constraints, 176, "Maximize the Equation given the Constraints", out problem).last);
+        }
+
+        [Fact]
+        public void AVectorComponentKeepsItsBrackets()
+        {
+            Problem problem;
+            string sum = "<mfenced><mrow><mn>2</mn><mfenced><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfenced><mo>,</mo><mn>3</mn></mrow></mfenced><mo>+</mo><mfenced><mrow><mn>1</mn><mo>,</mo><mn>2</mn></mrow></mfenced>";
+            Assert.Equal("(+2x+3,+5)", Solve(sum, 422, "Simplify", out problem).last);
         }
 
     }
