@@ -62,7 +62,7 @@ namespace Solver
             }
         }
 
-        private static List<string> splitOutsideParen(string s, char sep)
+        internal static List<string> splitOutsideParen(string s, char sep)
         {
             List<string> parts = new List<string>();
             int depth = 0, from = 0;

@@ -357,7 +357,7 @@ namespace Solver
                 // radians is used. For example, b=1 and a=2 gives about 0.4636.
                 if (sInvTanSteps.last == "")
                 {
-                    c1TanExpr_CTF = Convert.ToString(System.Math.Atan2(parseNumberPart(cB_CTF), parseNumberPart(cA_CTF)));
+                    c1TanExpr_CTF = Convert.ToString(System.Math.Atan2(cBExpr_CTF.toDecimal(), cAExpr_CTF.toDecimal()));
                     steps.add(c1TanExpr_CTF, "The inverse tangent of #" + cTermTemp_CTF + "# is #" + c1TanExpr_CTF + "#.");
 
                 }
@@ -395,16 +395,6 @@ namespace Solver
             steps.add(cNewStr_CTF, cExplain_CTF);
 
             return steps;
-        }
-
-        private static double parseNumberPart(string part)
-        {
-            int iSlash = part.IndexOf('/');
-            if (iSlash < 0)
-            {
-                return double.Parse(part);
-            }
-            return double.Parse(part.Substring(0, iSlash)) / double.Parse(part.Substring(iSlash + 1));
         }
 
         public StepHolder sumDiff()

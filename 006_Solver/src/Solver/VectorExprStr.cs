@@ -30,9 +30,9 @@ namespace Solver
         {
             ExprStr ex = null;
             int i = 0;
-            // Only enclosing parentheses are removed, and the split is on top-level commas, so a
-            // comma inside a nested call stays within its component.
-            foreach (string s in splitTopLevel(stripEnclosing(new FactorStr(ins).insideParen.str)))
+            // The split is on the commas outside any parentheses, so a comma inside a nested call
+            // stays within its component.
+            foreach (string s in MatrixStr.splitOutsideParen(new FactorStr(ins).insideParen.str, ','))
             {
                 ex = new ExprStr(s);
                 // The ids are the component positions, used by getRemainingComponents.
@@ -41,42 +41,6 @@ namespace Solver
                 i++;
             }
             insSave = ins;
-        }
-
-        private static string stripEnclosing(string s)
-        {
-            while (s.Length >= 2 && s[0] == '(')
-            {
-                int depth = 0;
-                int k = 0;
-                for (; k < s.Length; k++)
-                {
-                    if (s[k] == '(') depth++;
-                    else if (s[k] == ')') depth--;
-                    if (depth == 0) break;
-                }
-                if (k != s.Length - 1) break;
-                s = s.Substring(1, s.Length - 2);
-            }
-            return s;
-        }
-
-        private static string[] splitTopLevel(string s)
-        {
-            ArrayList parts = new ArrayList();
-            int depth = 0, start = 0;
-            for (int k = 0; k < s.Length; k++)
-            {
-                if (s[k] == '(') depth++;
-                else if (s[k] == ')') depth--;
-                else if (s[k] == ',' && depth == 0)
-                {
-                    parts.Add(s.Substring(start, k - start));
-                    start = k + 1;
-                }
-            }
-            parts.Add(s.Substring(start));
-            return (string[])parts.ToArray(typeof(string));
         }
 
         /// <summary>

@@ -83,18 +83,12 @@ namespace Solver.Solver2.LiteralNodes
         }
 
         protected MatrixLiteral(IEnumerable<Node> children, IEnumerable<Separator> separators,
-                Node stepParent = null, Explanation explanation = null)
+                Node stepParent = null, Explanation explanation = null, bool isDet = false)
                 : base(stepParent, explanation)
         {
+            IsDet = isDet;
             ChildNodes = children.ToList();
             Separators = separators.ToList();
-        }
-
-        private MatrixLiteral(IEnumerable<Node> children, IEnumerable<Separator> separators, bool isDet,
-                Node stepParent, Explanation explanation)
-                : this(children, separators, stepParent, explanation)
-        {
-            IsDet = isDet;
         }
 
         /// <summary>
@@ -302,7 +296,7 @@ namespace Solver.Solver2.LiteralNodes
         internal override Node Clone()
         {
             // The cell nodes are shared with the clone.
-            return new MatrixLiteral(ChildNodes, Separators, IsDet, this, Explanation);
+            return new MatrixLiteral(ChildNodes, Separators, this, Explanation, IsDet);
         }
 
         protected enum Separator
