@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Syvilin.Tests
 {
-    /// <summary>clsFormatting (004) as Globals.formatting uses it, drawing through clsFprint (002).</summary>
+    /// <summary>clsFormatting as Globals.formatting uses it, drawing through clsFprint.</summary>
     public class FormattingTests
     {
         static readonly clsFormatting formatting = new clsFormatting { isNewSyvilin = true, isAndroid = true };

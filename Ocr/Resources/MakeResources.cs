@@ -11,14 +11,14 @@
 // replace these files.
 // NeighborTable.txt comes from the library's own NeighborTable.Add, EstimateOtherCharacters and
 // WriteToFile over NeighborCorpus.txt (one neighbor-format token line per problem).
-// Run from the repository root: dotnet run 001_Ocr/Resources/MakeResources.cs
+// Run from the repository root: dotnet run Ocr/Resources/MakeResources.cs
 using System;
 using System.IO;
 using System.Linq;
 using Ocr;
 using Ocr.NeuralNetwork;
 
-string dir = Path.Combine("001_Ocr", "Resources");
+string dir = Path.Combine("Ocr", "Resources");
 var random = new Random(1);
 
 foreach (var (network, file) in new[] { (new Network(true), "weights.bin"), (new Network(false), "FullyConnected_Exponent.bin") })
