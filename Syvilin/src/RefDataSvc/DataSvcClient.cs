@@ -3,7 +3,7 @@
 namespace RefDataSvc {
     public partial class DataSvcClient : System.ServiceModel.ClientBase<RefDataSvc.IDataSvc>, RefDataSvc.IDataSvc {
         
-#if DUPLICATE_EVENTS // the same events stand in DataSvcClient/DataSvcClient.cs
+#if DUPLICATE_EVENTS // the same events stand in DataSvcClient.DelegatesAndEvents.cs
         /// <summary>
         /// Each operation reports through its own event. Handlers run on the context captured when
         /// the call was started.

@@ -100,7 +100,7 @@ namespace RefDataSvc {
         {
         }
 
-#if EVENTS_COPY // events on fields declared nowhere; DataSvcClient/DataSvcClient.cs holds the events
+#if EVENTS_COPY // events on fields declared nowhere; DataSvcClient.DelegatesAndEvents.cs holds the events
         /// <summary>
         /// Raised when an asynchronous getUserByID call finishes. All the completion events below
         /// share one pattern: a custom add and remove that update the backing delegate field
