@@ -114,32 +114,32 @@ namespace RefDataSvc {
             add {
                 // The field is read once before the loop; each retry reuses the value
                 // CompareExchange returned rather than reading the field again.
-                System.EventHandler<getUserByIDCompletedEventArgs> handler = this.ds;
-                System.EventHandler<getUserByIDCompletedEventArgs> handler2;
+                System.EventHandler<getUserByIDCompletedEventArgs> current = this.ds;
+                System.EventHandler<getUserByIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
+                    expected = current;
                     // Combining with a null value returns the existing list unchanged, and
                     // combining onto a null field yields just the new handler.
-                    System.EventHandler<getUserByIDCompletedEventArgs> handler3 = ((System.EventHandler<getUserByIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    // CompareExchange writes handler3 only when the field still equals handler2,
+                    System.EventHandler<getUserByIDCompletedEventArgs> updated = ((System.EventHandler<getUserByIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    // CompareExchange writes updated only when the field still equals expected,
                     // and always returns what the field held, which the loop compares to detect a
                     // race.
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ds, handler3, handler2);
-                } while ((handler != handler2));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ds, updated, expected);
+                } while ((current != expected));
             }
             // Removal follows the same retry loop, so a concurrent add and remove can neither lose
             // a handler nor resurrect one.
             remove {
-                System.EventHandler<getUserByIDCompletedEventArgs> handler = this.ds;
-                System.EventHandler<getUserByIDCompletedEventArgs> handler2;
+                System.EventHandler<getUserByIDCompletedEventArgs> current = this.ds;
+                System.EventHandler<getUserByIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
+                    expected = current;
                     // Remove takes away only the last matching occurrence of value; a handler
                     // added twice must be removed twice, and removing one never added leaves the
                     // list unchanged.
-                    System.EventHandler<getUserByIDCompletedEventArgs> handler3 = ((System.EventHandler<getUserByIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ds, handler3, handler2);
-                } while ((handler != handler2));
+                    System.EventHandler<getUserByIDCompletedEventArgs> updated = ((System.EventHandler<getUserByIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ds, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -149,24 +149,24 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getUserByEmailCompletedEventArgs> getUserByEmailCompleted {
             add {
-                System.EventHandler<getUserByEmailCompletedEventArgs> handler = this.dt;
-                System.EventHandler<getUserByEmailCompletedEventArgs> handler2;
+                System.EventHandler<getUserByEmailCompletedEventArgs> current = this.dt;
+                System.EventHandler<getUserByEmailCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByEmailCompletedEventArgs> handler3 = ((System.EventHandler<getUserByEmailCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
+                    expected = current;
+                    System.EventHandler<getUserByEmailCompletedEventArgs> updated = ((System.EventHandler<getUserByEmailCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
                     // The loop ends as soon as the field still held the value this thread started
                     // from, meaning the swap took effect.
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dt, handler3, handler2);
-                } while ((handler != handler2));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dt, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getUserByEmailCompletedEventArgs> handler = this.dt;
-                System.EventHandler<getUserByEmailCompletedEventArgs> handler2;
+                System.EventHandler<getUserByEmailCompletedEventArgs> current = this.dt;
+                System.EventHandler<getUserByEmailCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByEmailCompletedEventArgs> handler3 = ((System.EventHandler<getUserByEmailCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dt, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByEmailCompletedEventArgs> updated = ((System.EventHandler<getUserByEmailCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dt, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -176,22 +176,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getUserByEmailPasswordCompletedEventArgs> getUserByEmailPasswordCompleted {
             add {
-                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler = this.du;
-                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler2;
+                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> current = this.du;
+                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler3 = ((System.EventHandler<getUserByEmailPasswordCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.du, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByEmailPasswordCompletedEventArgs> updated = ((System.EventHandler<getUserByEmailPasswordCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.du, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler = this.du;
-                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler2;
+                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> current = this.du;
+                System.EventHandler<getUserByEmailPasswordCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByEmailPasswordCompletedEventArgs> handler3 = ((System.EventHandler<getUserByEmailPasswordCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.du, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByEmailPasswordCompletedEventArgs> updated = ((System.EventHandler<getUserByEmailPasswordCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.du, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -200,22 +200,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> getUserByAffiliateCodeCompleted {
             add {
-                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler = this.dv;
-                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler2;
+                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> current = this.dv;
+                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler3 = ((System.EventHandler<getUserByAffiliateCodeCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dv, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> updated = ((System.EventHandler<getUserByAffiliateCodeCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dv, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler = this.dv;
-                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler2;
+                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> current = this.dv;
+                System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> handler3 = ((System.EventHandler<getUserByAffiliateCodeCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dv, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByAffiliateCodeCompletedEventArgs> updated = ((System.EventHandler<getUserByAffiliateCodeCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dv, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -224,22 +224,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getUserByFBIDCompletedEventArgs> getUserByFBIDCompleted {
             add {
-                System.EventHandler<getUserByFBIDCompletedEventArgs> handler = this.dw;
-                System.EventHandler<getUserByFBIDCompletedEventArgs> handler2;
+                System.EventHandler<getUserByFBIDCompletedEventArgs> current = this.dw;
+                System.EventHandler<getUserByFBIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByFBIDCompletedEventArgs> handler3 = ((System.EventHandler<getUserByFBIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dw, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByFBIDCompletedEventArgs> updated = ((System.EventHandler<getUserByFBIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dw, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getUserByFBIDCompletedEventArgs> handler = this.dw;
-                System.EventHandler<getUserByFBIDCompletedEventArgs> handler2;
+                System.EventHandler<getUserByFBIDCompletedEventArgs> current = this.dw;
+                System.EventHandler<getUserByFBIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getUserByFBIDCompletedEventArgs> handler3 = ((System.EventHandler<getUserByFBIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dw, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getUserByFBIDCompletedEventArgs> updated = ((System.EventHandler<getUserByFBIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dw, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -248,22 +248,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getNonPremiumUsersCompletedEventArgs> getNonPremiumUsersCompleted {
             add {
-                System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler = this.dx;
-                System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler2;
+                System.EventHandler<getNonPremiumUsersCompletedEventArgs> current = this.dx;
+                System.EventHandler<getNonPremiumUsersCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler3 = ((System.EventHandler<getNonPremiumUsersCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dx, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getNonPremiumUsersCompletedEventArgs> updated = ((System.EventHandler<getNonPremiumUsersCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dx, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler = this.dx;
-                System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler2;
+                System.EventHandler<getNonPremiumUsersCompletedEventArgs> current = this.dx;
+                System.EventHandler<getNonPremiumUsersCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getNonPremiumUsersCompletedEventArgs> handler3 = ((System.EventHandler<getNonPremiumUsersCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dx, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getNonPremiumUsersCompletedEventArgs> updated = ((System.EventHandler<getNonPremiumUsersCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dx, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -272,22 +272,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> getTotalUsersByAffiliateIDCompleted {
             add {
-                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler = this.dy;
-                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler2;
+                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> current = this.dy;
+                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler3 = ((System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dy, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> updated = ((System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dy, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler = this.dy;
-                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler2;
+                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> current = this.dy;
+                System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> handler3 = ((System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dy, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs> updated = ((System.EventHandler<getTotalUsersByAffiliateIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dy, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -296,22 +296,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<saveUserCompletedEventArgs> saveUserCompleted {
             add {
-                System.EventHandler<saveUserCompletedEventArgs> handler = this.dz;
-                System.EventHandler<saveUserCompletedEventArgs> handler2;
+                System.EventHandler<saveUserCompletedEventArgs> current = this.dz;
+                System.EventHandler<saveUserCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<saveUserCompletedEventArgs> handler3 = ((System.EventHandler<saveUserCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dz, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<saveUserCompletedEventArgs> updated = ((System.EventHandler<saveUserCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dz, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<saveUserCompletedEventArgs> handler = this.dz;
-                System.EventHandler<saveUserCompletedEventArgs> handler2;
+                System.EventHandler<saveUserCompletedEventArgs> current = this.dz;
+                System.EventHandler<saveUserCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<saveUserCompletedEventArgs> handler3 = ((System.EventHandler<saveUserCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.dz, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<saveUserCompletedEventArgs> updated = ((System.EventHandler<saveUserCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.dz, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -320,22 +320,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<deleteUserCompletedEventArgs> deleteUserCompleted {
             add {
-                System.EventHandler<deleteUserCompletedEventArgs> handler = this.ea;
-                System.EventHandler<deleteUserCompletedEventArgs> handler2;
+                System.EventHandler<deleteUserCompletedEventArgs> current = this.ea;
+                System.EventHandler<deleteUserCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<deleteUserCompletedEventArgs> handler3 = ((System.EventHandler<deleteUserCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ea, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<deleteUserCompletedEventArgs> updated = ((System.EventHandler<deleteUserCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ea, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<deleteUserCompletedEventArgs> handler = this.ea;
-                System.EventHandler<deleteUserCompletedEventArgs> handler2;
+                System.EventHandler<deleteUserCompletedEventArgs> current = this.ea;
+                System.EventHandler<deleteUserCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<deleteUserCompletedEventArgs> handler3 = ((System.EventHandler<deleteUserCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ea, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<deleteUserCompletedEventArgs> updated = ((System.EventHandler<deleteUserCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ea, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -344,22 +344,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getFolderCompletedEventArgs> getFolderCompleted {
             add {
-                System.EventHandler<getFolderCompletedEventArgs> handler = this.eb;
-                System.EventHandler<getFolderCompletedEventArgs> handler2;
+                System.EventHandler<getFolderCompletedEventArgs> current = this.eb;
+                System.EventHandler<getFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFolderCompletedEventArgs> handler3 = ((System.EventHandler<getFolderCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eb, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFolderCompletedEventArgs> updated = ((System.EventHandler<getFolderCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eb, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getFolderCompletedEventArgs> handler = this.eb;
-                System.EventHandler<getFolderCompletedEventArgs> handler2;
+                System.EventHandler<getFolderCompletedEventArgs> current = this.eb;
+                System.EventHandler<getFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFolderCompletedEventArgs> handler3 = ((System.EventHandler<getFolderCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eb, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFolderCompletedEventArgs> updated = ((System.EventHandler<getFolderCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eb, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -368,22 +368,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> getAllFoldersByUserIDCompleted {
             add {
-                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler = this.ec;
-                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> current = this.ec;
+                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getAllFoldersByUserIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ec, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> updated = ((System.EventHandler<getAllFoldersByUserIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ec, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler = this.ec;
-                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> current = this.ec;
+                System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getAllFoldersByUserIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ec, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getAllFoldersByUserIDCompletedEventArgs> updated = ((System.EventHandler<getAllFoldersByUserIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ec, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -392,22 +392,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> getAllFoldersByStudentIDCompleted {
             add {
-                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler = this.ed;
-                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler2;
+                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> current = this.ed;
+                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler3 = ((System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ed, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> updated = ((System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ed, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler = this.ed;
-                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler2;
+                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> current = this.ed;
+                System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> handler3 = ((System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ed, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs> updated = ((System.EventHandler<getAllFoldersByStudentIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ed, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -416,22 +416,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getFoldersByUserIDCompletedEventArgs> getFoldersByUserIDCompleted {
             add {
-                System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler = this.ee;
-                System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getFoldersByUserIDCompletedEventArgs> current = this.ee;
+                System.EventHandler<getFoldersByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getFoldersByUserIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ee, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFoldersByUserIDCompletedEventArgs> updated = ((System.EventHandler<getFoldersByUserIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ee, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler = this.ee;
-                System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getFoldersByUserIDCompletedEventArgs> current = this.ee;
+                System.EventHandler<getFoldersByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFoldersByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getFoldersByUserIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ee, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFoldersByUserIDCompletedEventArgs> updated = ((System.EventHandler<getFoldersByUserIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ee, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -440,22 +440,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getFoldersByFolderIDCompletedEventArgs> getFoldersByFolderIDCompleted {
             add {
-                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler = this.ef;
-                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> current = this.ef;
+                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getFoldersByFolderIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ef, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFoldersByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getFoldersByFolderIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ef, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler = this.ef;
-                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> current = this.ef;
+                System.EventHandler<getFoldersByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getFoldersByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getFoldersByFolderIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ef, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getFoldersByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getFoldersByFolderIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ef, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -464,22 +464,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getClassesByStudentIDCompletedEventArgs> getClassesByStudentIDCompleted {
             add {
-                System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler = this.eg;
-                System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler2;
+                System.EventHandler<getClassesByStudentIDCompletedEventArgs> current = this.eg;
+                System.EventHandler<getClassesByStudentIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler3 = ((System.EventHandler<getClassesByStudentIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eg, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getClassesByStudentIDCompletedEventArgs> updated = ((System.EventHandler<getClassesByStudentIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eg, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler = this.eg;
-                System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler2;
+                System.EventHandler<getClassesByStudentIDCompletedEventArgs> current = this.eg;
+                System.EventHandler<getClassesByStudentIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getClassesByStudentIDCompletedEventArgs> handler3 = ((System.EventHandler<getClassesByStudentIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eg, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getClassesByStudentIDCompletedEventArgs> updated = ((System.EventHandler<getClassesByStudentIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eg, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -488,22 +488,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<saveFolderCompletedEventArgs> saveFolderCompleted {
             add {
-                System.EventHandler<saveFolderCompletedEventArgs> handler = this.eh;
-                System.EventHandler<saveFolderCompletedEventArgs> handler2;
+                System.EventHandler<saveFolderCompletedEventArgs> current = this.eh;
+                System.EventHandler<saveFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<saveFolderCompletedEventArgs> handler3 = ((System.EventHandler<saveFolderCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eh, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<saveFolderCompletedEventArgs> updated = ((System.EventHandler<saveFolderCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eh, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<saveFolderCompletedEventArgs> handler = this.eh;
-                System.EventHandler<saveFolderCompletedEventArgs> handler2;
+                System.EventHandler<saveFolderCompletedEventArgs> current = this.eh;
+                System.EventHandler<saveFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<saveFolderCompletedEventArgs> handler3 = ((System.EventHandler<saveFolderCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.eh, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<saveFolderCompletedEventArgs> updated = ((System.EventHandler<saveFolderCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.eh, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -512,22 +512,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<deleteFolderCompletedEventArgs> deleteFolderCompleted {
             add {
-                System.EventHandler<deleteFolderCompletedEventArgs> handler = this.ei;
-                System.EventHandler<deleteFolderCompletedEventArgs> handler2;
+                System.EventHandler<deleteFolderCompletedEventArgs> current = this.ei;
+                System.EventHandler<deleteFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<deleteFolderCompletedEventArgs> handler3 = ((System.EventHandler<deleteFolderCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ei, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<deleteFolderCompletedEventArgs> updated = ((System.EventHandler<deleteFolderCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ei, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<deleteFolderCompletedEventArgs> handler = this.ei;
-                System.EventHandler<deleteFolderCompletedEventArgs> handler2;
+                System.EventHandler<deleteFolderCompletedEventArgs> current = this.ei;
+                System.EventHandler<deleteFolderCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<deleteFolderCompletedEventArgs> handler3 = ((System.EventHandler<deleteFolderCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ei, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<deleteFolderCompletedEventArgs> updated = ((System.EventHandler<deleteFolderCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ei, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -536,22 +536,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getProblemCompletedEventArgs> getProblemCompleted {
             add {
-                System.EventHandler<getProblemCompletedEventArgs> handler = this.ej;
-                System.EventHandler<getProblemCompletedEventArgs> handler2;
+                System.EventHandler<getProblemCompletedEventArgs> current = this.ej;
+                System.EventHandler<getProblemCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemCompletedEventArgs> handler3 = ((System.EventHandler<getProblemCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ej, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemCompletedEventArgs> updated = ((System.EventHandler<getProblemCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ej, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getProblemCompletedEventArgs> handler = this.ej;
-                System.EventHandler<getProblemCompletedEventArgs> handler2;
+                System.EventHandler<getProblemCompletedEventArgs> current = this.ej;
+                System.EventHandler<getProblemCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemCompletedEventArgs> handler3 = ((System.EventHandler<getProblemCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ej, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemCompletedEventArgs> updated = ((System.EventHandler<getProblemCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ej, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -560,22 +560,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getProblemsByUserIDCompletedEventArgs> getProblemsByUserIDCompleted {
             add {
-                System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler = this.ek;
-                System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getProblemsByUserIDCompletedEventArgs> current = this.ek;
+                System.EventHandler<getProblemsByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getProblemsByUserIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ek, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemsByUserIDCompletedEventArgs> updated = ((System.EventHandler<getProblemsByUserIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ek, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler = this.ek;
-                System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getProblemsByUserIDCompletedEventArgs> current = this.ek;
+                System.EventHandler<getProblemsByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemsByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getProblemsByUserIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.ek, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemsByUserIDCompletedEventArgs> updated = ((System.EventHandler<getProblemsByUserIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.ek, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -584,22 +584,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> getMobileProblemsByUserIDCompleted {
             add {
-                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler = this.el;
-                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> current = this.el;
+                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.el, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> updated = ((System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.el, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler = this.el;
-                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler2;
+                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> current = this.el;
+                System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> handler3 = ((System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.el, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs> updated = ((System.EventHandler<getMobileProblemsByUserIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.el, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -608,22 +608,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getProblemsByFolderIDCompletedEventArgs> getProblemsByFolderIDCompleted {
             add {
-                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler = this.em;
-                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> current = this.em;
+                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.em, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemsByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.em, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler = this.em;
-                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> current = this.em;
+                System.EventHandler<getProblemsByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getProblemsByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.em, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getProblemsByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.em, updated, expected);
+                } while ((current != expected));
             }
         }
         
@@ -634,22 +634,22 @@ namespace RefDataSvc {
         /// </summary>
         public event System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> getMobileProblemsByFolderIDCompleted {
             add {
-                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler = this.en;
-                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> current = this.en;
+                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.en, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Combine(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.en, updated, expected);
+                } while ((current != expected));
             }
             remove {
-                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler = this.en;
-                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler2;
+                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> current = this.en;
+                System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> expected;
                 do {
-                    handler2 = handler;
-                    System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> handler3 = ((System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.en, handler3, handler2);
-                } while ((handler != handler2));
+                    expected = current;
+                    System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs> updated = ((System.EventHandler<getMobileProblemsByFolderIDCompletedEventArgs>)(System.Delegate.Remove(expected, value)));
+                    current = System.Threading.Interlocked.CompareExchange(ref this.en, updated, expected);
+                } while ((current != expected));
             }
         }
 #endif
