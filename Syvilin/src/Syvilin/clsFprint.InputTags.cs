@@ -13,40 +13,40 @@ namespace Syvilin
 				getString += "?";
 			}
 			// Each "_"-separated segment is checked on its own; counters restart per segment.
-			string[] holdStrs = null;
-			holdStrs = getString.Split("_".ToCharArray());
-			for (int i = 0; i <= holdStrs.Length - 1; i++) {
+			string[] segments = null;
+			segments = getString.Split("_".ToCharArray());
+			for (int i = 0; i <= segments.Length - 1; i++) {
 				int absCount = 0;
 				int parenCount = 0;
 				int bracketCount = 0;
 				int commaCount = 0;
-				for (int j = 0; j <= holdStrs[i].Length - 1; j++) {
-					if (holdStrs[i][j] == '(') {
+				for (int j = 0; j <= segments[i].Length - 1; j++) {
+					if (segments[i][j] == '(') {
 						parenCount += 1;
-					} else if (holdStrs[i][j] == ')') {
+					} else if (segments[i][j] == ')') {
 						parenCount -= 1;
-					} else if (holdStrs[i][j] == '[') {
+					} else if (segments[i][j] == '[') {
 						bracketCount += 1;
-					} else if (holdStrs[i][j] == ']') {
+					} else if (segments[i][j] == ']') {
 						bracketCount -= 1;
-					} else if (holdStrs[i][j] == '|') {
+					} else if (segments[i][j] == '|') {
 						absCount += 1;
-					} else if (holdStrs[i][j] == '=') {
+					} else if (segments[i][j] == '=') {
 						// "=", "$" and a bare "<" or ">" start a new side, so open groups are not
 						// carried across them. A ">" or "<" that is part of a one-letter tag like
 						// "<C>" (letter in TagStr) does not reset.
 						absCount = 0;
 						parenCount = 0;
 						bracketCount = 0;
-					} else if (holdStrs[i][j] == '$') {
+					} else if (segments[i][j] == '$') {
 						absCount = 0;
 						parenCount = 0;
 						bracketCount = 0;
-					} else if (holdStrs[i][j] == ',') {
+					} else if (segments[i][j] == ',') {
 						commaCount += 1;
-					} else if (holdStrs[i][j] == '>') {
+					} else if (segments[i][j] == '>') {
 						if (j > 1) {
-							if (TagStr.IndexOf(holdStrs[i][j - 1].ToString().ToUpper()) == -1 | holdStrs[i][j - 2].ToString() != "<") {
+							if (TagStr.IndexOf(segments[i][j - 1].ToString().ToUpper()) == -1 | segments[i][j - 2].ToString() != "<") {
 								absCount = 0;
 								parenCount = 0;
 								bracketCount = 0;
@@ -56,9 +56,9 @@ namespace Syvilin
 							parenCount = 0;
 							bracketCount = 0;
 						}
-					} else if (holdStrs[i][j] == '<') {
-						if (j < holdStrs[i].Length - 2) {
-							if (TagStr.IndexOf(holdStrs[i][j + 1].ToString().ToUpper()) == -1 | holdStrs[i][j + 2].ToString() != ">") {
+					} else if (segments[i][j] == '<') {
+						if (j < segments[i].Length - 2) {
+							if (TagStr.IndexOf(segments[i][j + 1].ToString().ToUpper()) == -1 | segments[i][j + 2].ToString() != ">") {
 								absCount = 0;
 								parenCount = 0;
 								bracketCount = 0;
@@ -71,26 +71,26 @@ namespace Syvilin
 					}
 				}
 				bool terminalErr = false;
-				if (holdStrs[i].EndsWith(".")) {
+				if (segments[i].EndsWith(".")) {
 					AddExplanation(" - Please enter a number after the decimal point");
 					terminalErr = true;
-				} else if (holdStrs[i].EndsWith("$") | holdStrs[i].EndsWith("<") | holdStrs[i].EndsWith(">") | holdStrs[i].EndsWith(":") | holdStrs[i].EndsWith("+") | holdStrs[i].EndsWith("-") | holdStrs[i].EndsWith("*") | holdStrs[i].EndsWith("{") | holdStrs[i].EndsWith(",") | holdStrs[i].EndsWith(">=") | holdStrs[i].EndsWith("<=")) {
+				} else if (segments[i].EndsWith("$") | segments[i].EndsWith("<") | segments[i].EndsWith(">") | segments[i].EndsWith(":") | segments[i].EndsWith("+") | segments[i].EndsWith("-") | segments[i].EndsWith("*") | segments[i].EndsWith("{") | segments[i].EndsWith(",") | segments[i].EndsWith(">=") | segments[i].EndsWith("<=")) {
 					terminalErr = true;
-				} else if (holdStrs[i].EndsWith("=") & (getString.IndexOf(",") > -1 | getString.IndexOf("_") > -1 | getString.IndexOf(";") > -1)) {
+				} else if (segments[i].EndsWith("=") & (getString.IndexOf(",") > -1 | getString.IndexOf("_") > -1 | getString.IndexOf(";") > -1)) {
 					terminalErr = true;
-				} else if ((holdStrs[i].EndsWith("U") | holdStrs[i].EndsWith("O")) & !isChemistry) {
+				} else if ((segments[i].EndsWith("U") | segments[i].EndsWith("O")) & !isChemistry) {
 					terminalErr = true;
 				} else if (absCount % 2 == 1) {
 					AddExplanation(" - The <C>|<c> needs a closing <C>|<c>");
 					terminalErr = true;
 				} else if ((parenCount + bracketCount) != 0 | commaCount == 0) {
 					if (parenCount > 0) {
-						if (!(parenCount == 1 & (holdStrs[i].IndexOf("G[") > -1 | holdStrs[i].IndexOf("M[") > -1 | holdStrs[i].IndexOf("P[") > -1))) {
+						if (!(parenCount == 1 & (segments[i].IndexOf("G[") > -1 | segments[i].IndexOf("M[") > -1 | segments[i].IndexOf("P[") > -1))) {
 							AddExplanation(" - The <C>(<c> needs a closing <C>)<c>");
 							terminalErr = true;
 						}
 					} else if (bracketCount > 0) {
-						if (!(bracketCount == 1 & (holdStrs[i].IndexOf("G[") > -1 | holdStrs[i].IndexOf("M[") > -1 | holdStrs[i].IndexOf("P[") > -1)) & !(bracketCount == 2 & holdStrs[i].IndexOf("M[") > -1 & (holdStrs[i].IndexOf("B[") > -1 | holdStrs[i].IndexOf("C[") > -1))) {
+						if (!(bracketCount == 1 & (segments[i].IndexOf("G[") > -1 | segments[i].IndexOf("M[") > -1 | segments[i].IndexOf("P[") > -1)) & !(bracketCount == 2 & segments[i].IndexOf("M[") > -1 & (segments[i].IndexOf("B[") > -1 | segments[i].IndexOf("C[") > -1))) {
 							AddExplanation(" - The <C>[<c> needs a closing <C>]<c>");
 							terminalErr = true;
 						}
@@ -99,11 +99,11 @@ namespace Syvilin
 				// Only a "?" is appended here; InsertCTags later turns every "?" into a
 				// highlighted placeholder.
 				if (terminalErr) {
-					modString += holdStrs[i] + "?";
+					modString += segments[i] + "?";
 				} else {
-					modString += holdStrs[i];
+					modString += segments[i];
 				}
-				if (i < holdStrs.Length - 1) {
+				if (i < segments.Length - 1) {
 					modString += "_";
 				}
 			}
@@ -216,11 +216,11 @@ namespace Syvilin
 			int decCount = 0;
 			int commaCount = 0;
 			// Stack of open "|", "(" and "[" used to report mismatched closers.
-			ArrayList absFlag = new ArrayList();
+			ArrayList openGroups = new ArrayList();
 			bool absOpen = false;
 			ArrayList errLocs = new ArrayList();
 
-			bool parBracCommaErr = false;
+			bool parenBesideBar = false;
 			for (int i = 0; i <= modString.Length - 1; i++) {
 				if (modString[i] != '.' & !char.IsNumber(modString[i])) {
 					decCount = 0;
@@ -228,63 +228,63 @@ namespace Syvilin
 				if (modString[i] == '|') {
 					if (absOpen) {
 						absOpen = false;
-						if (absFlag[absFlag.Count - 1].ToString() != "|") {
+						if (openGroups[openGroups.Count - 1].ToString() != "|") {
 							AddExplanation(" - The <C>|<c> is outside the opening <C>|<c>");
 							errLocs.Add(i);
 						} else {
-							absFlag.RemoveAt(absFlag.Count - 1);
+							openGroups.RemoveAt(openGroups.Count - 1);
 						}
 					} else {
 						absOpen = true;
-						absFlag.Add("|");
+						openGroups.Add("|");
 					}
 				} else if (modString[i] == '(' | modString[i] == '{') {
 					commaCount = 0;
-					parBracCommaErr = false;
+					parenBesideBar = false;
 					if (i > 0) {
 						if (modString[i - 1] == '|') {
-							parBracCommaErr = true;
+							parenBesideBar = true;
 						}
 					}
-					if (!parBracCommaErr) {
-						absFlag.Add("(");
+					if (!parenBesideBar) {
+						openGroups.Add("(");
 					}
 				} else if (modString[i] == ')' | modString[i] == '}') {
-					parBracCommaErr = false;
+					parenBesideBar = false;
 					if (i < modString.Length - 1) {
 						if (modString[i + 1] == '|') {
-							parBracCommaErr = true;
+							parenBesideBar = true;
 						}
 					}
-					if (!parBracCommaErr) {
-						if (absFlag.Count == 0) {
+					if (!parenBesideBar) {
+						if (openGroups.Count == 0) {
 							AddExplanation(" - The <C>)<c> needs an opening <C>(<c>");
 							errLocs.Add(i);
-						} else if (commaCount == 1 & absFlag.Count == 1) {
+						} else if (commaCount == 1 & openGroups.Count == 1) {
 							commaCount = 0;
-							absFlag.RemoveAt(absFlag.Count - 1);
-						} else if (absFlag[absFlag.Count - 1].ToString() != "(") {
+							openGroups.RemoveAt(openGroups.Count - 1);
+						} else if (openGroups[openGroups.Count - 1].ToString() != "(") {
 							AddExplanation(" - The <C>)<c> needs an opening <C>(<c>");
 							errLocs.Add(i);
 						} else {
-							absFlag.RemoveAt(absFlag.Count - 1);
+							openGroups.RemoveAt(openGroups.Count - 1);
 						}
 					}
 				} else if (modString[i] == '[') {
 					commaCount = 0;
-					absFlag.Add("[");
+					openGroups.Add("[");
 				} else if (modString[i] == ']') {
-					if (absFlag.Count == 0) {
+					if (openGroups.Count == 0) {
 						AddExplanation(" - The <C>]<c> needs an opening <C>[<c>");
 						errLocs.Add(i);
-					} else if (commaCount == 1 & absFlag.Count == 1) {
+					} else if (commaCount == 1 & openGroups.Count == 1) {
 						commaCount = 0;
-						absFlag.RemoveAt(absFlag.Count - 1);
-					} else if (absFlag[absFlag.Count - 1].ToString() != "[") {
+						openGroups.RemoveAt(openGroups.Count - 1);
+					} else if (openGroups[openGroups.Count - 1].ToString() != "[") {
 						AddExplanation(" - The <C>]<c> needs an opening <C>[<c>");
 						errLocs.Add(i);
 					} else {
-						absFlag.RemoveAt(absFlag.Count - 1);
+						openGroups.RemoveAt(openGroups.Count - 1);
 					}
 				} else if (modString[i] == '.') {
 					decCount += 1;
@@ -295,37 +295,37 @@ namespace Syvilin
 				} else if (modString[i] == ',') {
 					commaCount += 1;
 				} else if (modString[i] == '=' | modString[i] == '$') {
-					if (absFlag.Count > 0) {
+					if (openGroups.Count > 0) {
 						AddExplanation(" - There are still open parenthesis, brackets, and/or absolute values on the left side of <C>" + modString[i] + "<c>");
 						errLocs.Add(i);
-						absFlag.Clear();
+						openGroups.Clear();
 						absOpen = false;
-						parBracCommaErr = false;
+						parenBesideBar = false;
 					}
 				} else if (modString[i] == '>') {
 					// Reads modString[i - 1], so a ">" at position 0 is not expected here.
-					if (TagStr.IndexOf(modString[i - 1].ToString().ToUpper()) == -1 & absFlag.Count > 0) {
+					if (TagStr.IndexOf(modString[i - 1].ToString().ToUpper()) == -1 & openGroups.Count > 0) {
 						AddExplanation(" - There are still open parenthesis, brackets, and/or absolute values on the left side of <C>><c>");
 						errLocs.Add(i);
-						absFlag.Clear();
+						openGroups.Clear();
 						absOpen = false;
-						parBracCommaErr = false;
+						parenBesideBar = false;
 					}
 				} else if (modString[i] == '<') {
 					if (i < modString.Length - 1) {
-						if (TagStr.IndexOf(modString[i + 1].ToString().ToUpper()) == -1 & absFlag.Count > 0) {
+						if (TagStr.IndexOf(modString[i + 1].ToString().ToUpper()) == -1 & openGroups.Count > 0) {
 							AddExplanation(" - There are still open parenthesis, brackets, and/or absolute values on the left side of <C><<c>");
 							errLocs.Add(i);
-							absFlag.Clear();
+							openGroups.Clear();
 							absOpen = false;
-							parBracCommaErr = false;
+							parenBesideBar = false;
 						}
 					}
 				} else if (modString[i] == '_') {
 					decCount = 0;
-					absFlag.Clear();
+					openGroups.Clear();
 					absOpen = false;
-					parBracCommaErr = false;
+					parenBesideBar = false;
 				}
 			}
 			// Each earlier error gained a "<C>" and a "<c>" (6 chars), so the i-th stored index is
@@ -347,11 +347,11 @@ namespace Syvilin
 		/// </summary>
 		public bool CursorInTag(string getString, int getPointerLoc, bool InputMode, string WhatTag)
 		{
-			int tagLoc1 = -1;
+			int tagStart = -1;
 			for (int i = getPointerLoc - 1; i >= 0; i += -1) {
 				if (getString[i].ToString() == WhatTag.ToUpper() & i < getString.Length - 1) {
 					if (getString[i + 1] == '[' | getString[i + 1] == '>') {
-						tagLoc1 = i;
+						tagStart = i;
 						break;
 					}
 				} else if (getString[i] == ']') {
@@ -362,24 +362,24 @@ namespace Syvilin
 			}
 
 			bool isInTag = false;
-			if (tagLoc1 > -1) {
-				int tagLoc2 = -1;
+			if (tagStart > -1) {
+				int tagEnd = -1;
 				for (int i = getPointerLoc + 1; i <= getString.Length - 1; i++) {
 					if (InputMode) {
 						if (getString[i] == ']') {
-							tagLoc2 = i;
+							tagEnd = i;
 							break;
 						} else if (getString[i] == '[') {
 							break;
 						}
 					} else if (getString[i].ToString() == WhatTag.ToLower()) {
-						tagLoc2 = i;
+						tagEnd = i;
 						break;
 					} else if (getString[i].ToString() == WhatTag.ToUpper()) {
 						break;
 					}
 				}
-				if (tagLoc1 < getPointerLoc & getPointerLoc < tagLoc2) {
+				if (tagStart < getPointerLoc & getPointerLoc < tagEnd) {
 					isInTag = true;
 				}
 			}
@@ -388,13 +388,13 @@ namespace Syvilin
 		public string InsertQMarks(string getString)
 		{
 			string modString = getString;
-			string rN = "sin;cos;tan;sec;cot;csc";
-			string[] rNA = rN.Split(";".ToCharArray());
+			string trigNameList = "sin;cos;tan;sec;cot;csc";
+			string[] trigNames = trigNameList.Split(";".ToCharArray());
 			// Trig names are temporarily prefixed with "(" so a following number is treated like a
 			// closed group's exponent target and bracket checks see an opener; the prefix is
 			// stripped again after the scan.
-			for (int k = 0; k <= rNA.Length - 1; k++) {
-				modString = modString.Replace(rNA[k], "(" + rNA[k]);
+			for (int k = 0; k <= trigNames.Length - 1; k++) {
+				modString = modString.Replace(trigNames[k], "(" + trigNames[k]);
 			}
 			// A leading operator or separator has nothing on its left, so a "?" is placed in
 			// front. Assumes a non-empty input, since modString[0] is read.
@@ -406,17 +406,17 @@ namespace Syvilin
 
 
 			ArrayList errLocs = new ArrayList();
-			bool absFlag = false;
+			bool absOpen = false;
 			int i = 0;
 			do {
 				if (modString[i] == '|') {
-					if (absFlag) {
-						absFlag = false;
+					if (absOpen) {
+						absOpen = false;
 					} else {
-						absFlag = true;
+						absOpen = true;
 					}
 				} else if (modString[i] == '_' | modString[i] == '=' | modString[i] == '$' | modString[i] == '>' | modString[i] == '<') {
-					absFlag = false;
+					absOpen = false;
 				}
 
 				// A letter or backtick followed by a digit gets an implied exponent (math) or a
@@ -466,7 +466,7 @@ namespace Syvilin
 							}
 						}
 					}
-				} else if (")]}".IndexOf(modString[i]) >= 0 | modString[i] == '|' & !absFlag) {
+				} else if (")]}".IndexOf(modString[i]) >= 0 | modString[i] == '|' & !absOpen) {
 					if (i > 0 && "*-+([{<>=$,;".IndexOf(modString[i - 1]) >= 0) {
 						errLocs.Add(i);
 					}
@@ -488,7 +488,7 @@ namespace Syvilin
 							i += skipNum;
 						}
 					}
-				} else if (("([{".IndexOf(modString[i]) >= 0 | modString[i] == '|' & absFlag) & i < modString.Length - 1) {
+				} else if (("([{".IndexOf(modString[i]) >= 0 | modString[i] == '|' & absOpen) & i < modString.Length - 1) {
 					if ("*<>=$,;".IndexOf(modString[i + 1]) >= 0) {
 						errLocs.Add((i + 1));
 					}
@@ -549,8 +549,8 @@ namespace Syvilin
 			}
 			// Undo the temporary "(" added before each trig name; this must run after the "?"
 			// insertions so their offsets matched the padded string.
-			for (i = 0; i <= rNA.Length - 1; i++) {
-				modString = modString.Replace("(" + rNA[i], rNA[i]);
+			for (i = 0; i <= trigNames.Length - 1; i++) {
+				modString = modString.Replace("(" + trigNames[i], trigNames[i]);
 			}
 			modString = modString.Replace("tan+", "tan?+").Replace("tan-", "tan?-").Replace("tan*", "tan?*").Replace("tan/", "tan?/");
 			modString = modString.Replace("sin+", "sin?+").Replace("sin-", "sin?-").Replace("sin*", "sin?*").Replace("sin/", "sin?/");
@@ -567,11 +567,11 @@ namespace Syvilin
 		{
 			string modString = getString;
 			if (getString.IndexOf("_") > -1) {
-				string[] holdStrs = null;
-				holdStrs = getString.Split("_".ToCharArray());
-				modString = holdStrs[0];
-				for (int i = 1; i <= holdStrs.Length - 1; i++) {
-					modString = modString + "<N>" + holdStrs[i] + "<n>";
+				string[] segments = null;
+				segments = getString.Split("_".ToCharArray());
+				modString = segments[0];
+				for (int i = 1; i <= segments.Length - 1; i++) {
+					modString = modString + "<N>" + segments[i] + "<n>";
 				}
 			}
 			return modString;
@@ -581,7 +581,7 @@ namespace Syvilin
 		/// </summary>
 		public string InsertSTags(string getString)
 		{
-			int extraVal = getString.IndexOf("&");
+			int ampersandLoc = getString.IndexOf("&");
 			string modString = getString.Replace("&", "");
 			int i = 0;
 			do {
@@ -605,8 +605,8 @@ namespace Syvilin
 				}
 				i += 1;
 			} while (i < modString.Length);
-			if (extraVal > -1) {
-				modString = modString.Insert(extraVal, "&");
+			if (ampersandLoc > -1) {
+				modString = modString.Insert(ampersandLoc, "&");
 			}
 			return modString;
 		}
@@ -621,10 +621,10 @@ namespace Syvilin
 				// Turns "S[...]" or "S&[...]" into "<A>...<a>", finding the closing "]" by depth
 				// (-1 means the matching one); if no "]" follows, the current position closes it.
 				if (modString.IndexOf("S[") == i | modString.IndexOf("S&[") == i) {
-					bool extraVal = false;
+					bool hasAmpersand = false;
 					if (modString.IndexOf("S&[") == i) {
 						i += 1;
-						extraVal = true;
+						hasAmpersand = true;
 					}
 					int openBrace = 0;
 					i += 1;
@@ -637,7 +637,7 @@ namespace Syvilin
 						// The Substring with length Length-j-1 is empty at the last index, so this
 						// never overruns.
 						if (modString[j] == ']' & openBrace == -1 | modString.Substring(j + 1, modString.Length - j - 1).IndexOf("]") == -1) {
-							if (extraVal) {
+							if (hasAmpersand) {
 								modString = modString.Remove(i, 1).Remove(i - 2, 1).Insert((i - 1), "<A>");
 							} else {
 								modString = modString.Remove(i - 1, 2).Insert((i - 1), "<A>");
@@ -658,16 +658,16 @@ namespace Syvilin
 		{
 			string modString = getString;
 			int i = 0;
-			string innerStuff = "";
+			string integrand = "";
 			if (modString.IndexOf("]") == -1) {
 				return modString;
 			}
 			do {
 				if (modString.IndexOf("I[") == i | modString.IndexOf("I&[") == i) {
-					bool extraVal = false;
+					bool hasAmpersand = false;
 					if (modString.IndexOf("I&[") == i) {
 						i += 1;
-						extraVal = true;
+						hasAmpersand = true;
 					}
 					int openBrace = 0;
 					i += 1;
@@ -681,15 +681,15 @@ namespace Syvilin
 							// The part before the final comma is kept as the integrand; an
 							// integral with no comma gets ",?" so the variable can be filled in
 							// below.
-							innerStuff += modString.Substring(i + 1, j - (i + 1));
-							string[] innerStuffArr = innerStuff.Split(",".ToCharArray());
-							innerStuff = innerStuffArr[Math.Max(0, innerStuffArr.Length - 2)];
-							if (extraVal) {
+							integrand += modString.Substring(i + 1, j - (i + 1));
+							string[] integralArgs = integrand.Split(",".ToCharArray());
+							integrand = integralArgs[Math.Max(0, integralArgs.Length - 2)];
+							if (hasAmpersand) {
 								modString = modString.Remove(i, 1).Remove(i - 2, 1).Insert((i - 1), "<A>");
 							} else {
 								modString = modString.Remove(i - 1, 2).Insert((i - 1), "<A>");
 							}
-							if (innerStuffArr.Length == 1 & innerStuff != "?") {
+							if (integralArgs.Length == 1 & integrand != "?") {
 								modString = modString.Remove(j + 1, 1).Insert(j + 1, ",?<a>");
 							} else {
 								modString = modString.Remove(j + 1, 1).Insert(j + 1, "<a>");
@@ -703,25 +703,25 @@ namespace Syvilin
 			} while (i < modString.Length);
 			modString = modString.Replace("<A>", "<A>integral,");
 			modString = modString.Replace("<A>integral,?<a>", "<A>integral,<a>");
-			if (!(string.IsNullOrEmpty(innerStuff) | innerStuff == null)) {
+			if (!(string.IsNullOrEmpty(integrand) | integrand == null)) {
 				for (int j = 0; j <= AllTagStr.Length - 1; j++) {
-					innerStuff = innerStuff.Replace("<" + AllTagStr[j] + ">", "");
-					innerStuff = innerStuff.Replace("<" + AllTagStr[j].ToString().ToLower() + ">", "");
+					integrand = integrand.Replace("<" + AllTagStr[j] + ">", "");
+					integrand = integrand.Replace("<" + AllTagStr[j].ToString().ToLower() + ">", "");
 				}
 
-				string innerVar = "";
-				if (innerStuff.IndexOf("x") > -1) {
-					innerVar = "x";
+				string integrationVar = "";
+				if (integrand.IndexOf("x") > -1) {
+					integrationVar = "x";
 				} else {
-					for (int j = 0; j <= innerStuff.Length - 1; j++) {
-						if (char.IsLetter(innerStuff[j]) & innerStuff[j].ToString() != "e" & innerStuff[j].ToString() != "i" & innerStuff[j].ToString() != "I" & innerStuff[j].ToString() != "T") {
-							innerVar = innerStuff[j].ToString();
+					for (int j = 0; j <= integrand.Length - 1; j++) {
+						if (char.IsLetter(integrand[j]) & integrand[j].ToString() != "e" & integrand[j].ToString() != "i" & integrand[j].ToString() != "I" & integrand[j].ToString() != "T") {
+							integrationVar = integrand[j].ToString();
 							break;
 						}
 					}
 				}
-				if (!string.IsNullOrEmpty(innerVar)) {
-					modString = modString.Replace("?<a>", innerVar + "<a>");
+				if (!string.IsNullOrEmpty(integrationVar)) {
+					modString = modString.Replace("?<a>", integrationVar + "<a>");
 				}
 			}
 			// Sums were tagged "<A>sum," first, so the later "integral," prefix on the same tag is
@@ -738,10 +738,10 @@ namespace Syvilin
 			}
 			do {
 				if (modString.IndexOf("M[") == i | modString.IndexOf("M&[") == i) {
-					bool extraVal = false;
+					bool hasAmpersand = false;
 					if (modString.IndexOf("M&[") == i) {
 						i += 1;
-						extraVal = true;
+						hasAmpersand = true;
 					}
 					int openBrace = 0;
 					i += 1;
@@ -752,7 +752,7 @@ namespace Syvilin
 							openBrace -= 1;
 						}
 						if (modString[j] == ']' & openBrace == -1 | modString.Substring(j + 1, modString.Length - j - 1).IndexOf("]") == -1) {
-							if (extraVal) {
+							if (hasAmpersand) {
 								modString = modString.Remove(i, 1).Remove(i - 2, 1).Insert((i - 1), "<M>");
 							} else {
 								modString = modString.Remove(i - 1, 2).Insert((i - 1), "<M>");
@@ -791,21 +791,21 @@ namespace Syvilin
 						if (char.IsLetter(modString[j - 1]) | modString[j - 1] == ')' | modString[j - 1] == '}') {
 							int k = j + 1;
 							int skipNum = 0;
-							bool modifyFlag = false;
+							bool isSubscript = false;
 							while (modString.Length > k) {
 								if (char.IsNumber(modString[k])) {
 									k += 1;
 									skipNum += 1;
 								} else if (char.IsLetter(modString[k]) & skipNum == 0) {
 									if (modString[k + 1] == ']' & k > 3 && modString.Substring(k - 4, 3).ToLower() == "log") {
-										modifyFlag = true;
+										isSubscript = true;
 										skipNum += 1;
 										break;
 									} else {
 										break;
 									}
 								} else if (modString[k] == ']') {
-									modifyFlag = true;
+									isSubscript = true;
 									break;
 								} else if ((modString[k] == '.' | modString[k] == '/' | modString[k] == 'F' | modString[k] == 'f' | modString[k] == '<' | modString[k] == '>') & j > 2 && modString.Substring(j - 3, 3).ToLower() == "log") {
 									k += 1;
@@ -814,7 +814,7 @@ namespace Syvilin
 									break;
 								}
 							}
-							if (modifyFlag) {
+							if (isSubscript) {
 								modString = modString.Remove(j, 1).Insert(j, "<S>");
 								// After "[" became "<S>" (two chars longer), the closing "]" sits
 								// at j+3+skipNum.
