@@ -16,21 +16,21 @@ namespace Syvilin
             }
             else
             {
-                string[] s = getString.Split(",".ToCharArray());
-                // The input is "name,argument"; only s[0] and s[1] are read, so text after a
+                string[] parts = getString.Split(",".ToCharArray());
+                // The input is "name,argument"; only parts[0] and parts[1] are read, so text after a
                 // second comma is dropped.
-                if (s[0] == "fogmode")
+                if (parts[0] == "fogmode")
                 {
-                    string[] oSplit = null;
+                    string[] functions = null;
                     // Splitting on the letter "o" also breaks any part that itself contains an
                     // "o".
-                    oSplit = s[1].Split("o".ToCharArray());
-                    for (int i = 0; i <= oSplit.Length - 1; i++)
+                    functions = parts[1].Split("o".ToCharArray());
+                    for (int i = 0; i <= functions.Length - 1; i++)
                     {
-                        fControl(oSplit[i], printIt, false);
-                        if (i < oSplit.Length - 1)
+                        fControl(functions[i], printIt, false);
+                        if (i < functions.Length - 1)
                         {
-                            MWFont opF = Font;
+                            MWFont savedFont = Font;
                             Font = new MWFont(Font.Name, Font.Size * Convert.ToSingle(0.75));
                             X += gr.MeasureString("o", Font).Width * Convert.ToSingle(0.3);
                             // Lowering by 5% of the smaller font's height drops the symbol
@@ -42,13 +42,13 @@ namespace Syvilin
                             X += gr.MeasureString("o", Font).Width * Convert.ToSingle(0.2);
 
                             // The saved font is restored so later parts use full size.
-                            Font = opF;
+                            Font = savedFont;
                         }
                     }
                 }
                 else
                 {
-                    fControl(s[0] + "(" + s[1] + ")", printIt, false);
+                    fControl(parts[0] + "(" + parts[1] + ")", printIt, false);
                 }
             }
         }
