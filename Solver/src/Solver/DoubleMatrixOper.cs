@@ -196,38 +196,38 @@ namespace Solver
         public StepHolder checkMatch(int r, int c, int otherRow)
         {
             StepHolder holder = new StepHolder();
-            string str = null;
-            string str2 = null;
+            string equation = null;
+            string identityValue = null;
             if (r == c)
             {
-                str2 = "+1";
+                identityValue = "+1";
             }
             else
             {
-                str2 = "+0";
+                identityValue = "+0";
             }
             if (r == c)
             {
-                str = this.cMatrixStr.get_element(r, c).str + "*x" + this.cMatrixStr.get_element(otherRow, c).addplus() + "=" + str2;
+                equation = this.cMatrixStr.get_element(r, c).str + "*x" + this.cMatrixStr.get_element(otherRow, c).addplus() + "=" + identityValue;
             }
             else
             {
-                str = this.cMatrixStr.get_element(otherRow, c).str + "*x" + this.cMatrixStr.get_element(r, c).addplus() + "=" + str2;
+                equation = this.cMatrixStr.get_element(otherRow, c).str + "*x" + this.cMatrixStr.get_element(r, c).addplus() + "=" + identityValue;
             }
             // When the equation has no solution no operation is added, so callers see an empty
             // last step and try elsewhere.
-            StepHolder holder2 = new EquationOperCore(str, this.probInfo, "x").Solve();
-            if (!holder2.noSolution)
+            StepHolder solution = new EquationOperCore(equation, this.probInfo, "x").Solve();
+            if (!solution.noSolution)
             {
                 if (r == c)
                 {
                     // Diagonal case: new row r = x*R(r) + 1*R(otherRow).
-                    holder.merge(this.rowOper(new EquationStr(holder2.last).RightSide.str, r, "+1", otherRow, r));
+                    holder.merge(this.rowOper(new EquationStr(solution.last).RightSide.str, r, "+1", otherRow, r));
                 }
                 else
                 {
                     // Off-diagonal case: new row r = x*R(otherRow) + 1*R(r).
-                    holder.merge(this.rowOper(new EquationStr(holder2.last).RightSide.str, otherRow, "+1", r, r));
+                    holder.merge(this.rowOper(new EquationStr(solution.last).RightSide.str, otherRow, "+1", r, r));
                 }
             }
             return holder;
@@ -305,10 +305,10 @@ namespace Solver
             {
                 // Maps each solved variable name (sign stripped) to its value so x and y can be
                 // looked up regardless of equation order.
-                foreach (EquationStr str3 in new EquationSystemStr(eqString).getAllEq())
+                foreach (EquationStr eq in new EquationSystemStr(eqString).getAllEq())
                 {
-                    table[str3.LeftSide.removeFrontOper()] = str3.RightSide.str;
-                    table[str3.LeftSide.removeFrontOper()] = str3.RightSide.str;
+                    table[eq.LeftSide.removeFrontOper()] = eq.RightSide.str;
+                    table[eq.LeftSide.removeFrontOper()] = eq.RightSide.str;
                 }
                 // otherRow still holds the target row of the pass that broke out of the loop, so
                 // the replaced row is the one solved for.
@@ -324,44 +324,44 @@ namespace Solver
         public StepHolder rowOper(string row1Mult, int row1, string row2mult, int row2, int replaceRow)
         {
             StepHolder holder = new StepHolder();
-            string str = null;
-            string str2 = null;
-            MatrixStr str3 = null;
-            // str3 is a copy shown in the first step, with the replaced row written as the
+            string combined = null;
+            string operationText = null;
+            MatrixStr shownMatrix = null;
+            // shownMatrix is a copy shown in the first step, with the replaced row written as the
             // symbolic operation instead of values.
-            str3 = new MatrixStr(this.cMatrixStr.get_str(false, false, -1, -1, false));
-            str3.isDouble = true;
-            string str4 = row1Mult + "*R「" + Convert.ToString((int)(row1 + 1)) + "」" + new ExprStr(row2mult).addplus() + "*R「" + Convert.ToString((int)(row2 + 1)) + "」";
-            str2 = "R「" + Convert.ToString((int)(replaceRow + 1)) + "」=" + row1Mult + "*R「" + Convert.ToString((int)(row1 + 1)) + "」" + new ExprStr(row2mult).addplus() + "*R「" + Convert.ToString((int)(row2 + 1)) + "」";
+            shownMatrix = new MatrixStr(this.cMatrixStr.get_str(false, false, -1, -1, false));
+            shownMatrix.isDouble = true;
+            string operationExpr = row1Mult + "*R「" + Convert.ToString(row1 + 1) + "」" + new ExprStr(row2mult).addplus() + "*R「" + Convert.ToString(row2 + 1) + "」";
+            operationText = "R「" + Convert.ToString(replaceRow + 1) + "」=" + row1Mult + "*R「" + Convert.ToString(row1 + 1) + "」" + new ExprStr(row2mult).addplus() + "*R「" + Convert.ToString(row2 + 1) + "」";
             // Turns the plus between row labels into the PLUS token so the formatter shows it as a
             // literal plus sign rather than arithmetic.
-            str2 = str2.Replace("」+", "」PLUS");
+            operationText = operationText.Replace("」+", "」PLUS");
             // All columns are replaced, including the right half of the double matrix.
             for (int col = 0; col <= (this.cMatrixStr.columnCount() - 1); col++)
             {
-                str = row1Mult + "*" + this.cMatrixStr.get_element(row1, col).str + new ExprStr(row2mult).addplus() + "*" + this.cMatrixStr.get_element(row2, col).str;
-                this.cMatrixStr.set_element(replaceRow, col, new ExprStr(str));
-                str3.set_element(replaceRow, col, new ExprStr(str4));
+                combined = row1Mult + "*" + this.cMatrixStr.get_element(row1, col).str + new ExprStr(row2mult).addplus() + "*" + this.cMatrixStr.get_element(row2, col).str;
+                this.cMatrixStr.set_element(replaceRow, col, new ExprStr(combined));
+                shownMatrix.set_element(replaceRow, col, new ExprStr(operationExpr));
             }
-            string str5 = Convert.ToString((int)(replaceRow + 1));
+            string rowNumber = Convert.ToString(replaceRow + 1);
             ProbStep step2 = new ProbStep();
-            step2.Add(Explanation.MakeWordExplanation("Replace row {0} ({1}) with the row operation {2} in order to convert some elements in the row into their corresponding identity matrix elements.", new object[] { str5, "R「" + str5 + "」", str2 }));
-            step2.Add(new Explanation("{0}", new object[] { ProbStep.cleanStep(str3.get_str(false, false, -1, -1, false)) }));
-            step2.Add(new Explanation("{0}", new object[] { str2 }));
+            step2.Add(Explanation.MakeWordExplanation("Replace row {0} ({1}) with the row operation {2} in order to convert some elements in the row into their corresponding identity matrix elements.", new object[] { rowNumber, "R「" + rowNumber + "」", operationText }));
+            step2.Add(new Explanation("{0}", new object[] { ProbStep.cleanStep(shownMatrix.get_str(false, false, -1, -1, false)) }));
+            step2.Add(new Explanation("{0}", new object[] { operationText }));
             holder.Add(step2);
             ProbStep step3 = new ProbStep();
-            step3.Add(Explanation.MakeWordExplanation("Replace row {0} ({1}) with the actual values of the elements for the row operation {2}.", new object[] { str5, "R「" + str5 + "」", str2 }));
+            step3.Add(Explanation.MakeWordExplanation("Replace row {0} ({1}) with the actual values of the elements for the row operation {2}.", new object[] { rowNumber, "R「" + rowNumber + "」", operationText }));
             step3.Add(new Explanation("{0}", new object[] { ProbStep.cleanStep(this.cMatrixStr.get_str(false, false, -1, -1, false)) }));
-            step3.Add(new Explanation("{0}", new object[] { str2 }));
+            step3.Add(new Explanation("{0}", new object[] { operationText }));
             holder.Add(step3);
 
-            StepHolder holder3 = new MatrixOper(this.cMatrixStr.get_str(false, false, -1, -1, false), this.probInfo).simplifyEachElement();
+            StepHolder simplified = new MatrixOper(this.cMatrixStr.get_str(false, false, -1, -1, false), this.probInfo).simplifyEachElement();
             // The simplifier's output lacks the row count in the matrix markers; these
             // replacements restore the format the double-matrix parser expects before cMatrixStr
             // is rebuilt from it.
-            holder3.replaceVarWithValue("MATRIX", "MATRIX<" + this.cMatrixStr.rows.Count + ">");
-            holder3.replaceVarWithValue("ENDMATRIX<" + this.cMatrixStr.rows.Count + ">", "ENDMATRIX");
-            holder.merge(holder3);
+            simplified.replaceVarWithValue("MATRIX", "MATRIX<" + this.cMatrixStr.rows.Count + ">");
+            simplified.replaceVarWithValue("ENDMATRIX<" + this.cMatrixStr.rows.Count + ">", "ENDMATRIX");
+            holder.merge(simplified);
             this.cMatrixStr = new MatrixStr(holder.last);
             this.cMatrixStr.isDouble = true;
             return holder;
