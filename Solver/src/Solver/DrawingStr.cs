@@ -102,73 +102,73 @@ namespace Solver
 		public ArrayList setupAngleSumToCreate(int angId)
 		{
 			AngleStr angleStr = this.get_angle(angId);
-			ArrayList arrayList = new ArrayList();
+			ArrayList sums = new ArrayList();
 			// A null id throws here, since get_angle returns null when no angle matches.
 			angleStr.topDraw = this;
-			foreach (string text in this.drawDat.points.Keys)
+			foreach (string pointKey in this.drawDat.points.Keys)
 			{
-				string text2 = text.Split(new char[]
+				string pointName = pointKey.Split(new char[]
 				{
 					','
 				})[0];
 				// Keys of the form "name,..." have the name taken, and empty names are skipped.
-				if (!(text2 == ""))
+				if (!(pointName == ""))
 				{
-					int segmentId = this.gD.getSegmentId(text2 + angleStr.pivotPoint);
+					int segmentId = this.gD.getSegmentId(pointName + angleStr.pivotPoint);
 					SegmentStr segment = this.get_segment(segmentId);
 					if (segmentId != 0)
 					{
-						double num = 0.0;
-						num = segment.get_approxAngle(angleStr.pivotPoint);
-						if (angleStr.angIsInBetween(num))
+						double approxAngle = 0.0;
+						approxAngle = segment.get_approxAngle(angleStr.pivotPoint);
+						if (angleStr.angIsInBetween(approxAngle))
 						{
-							int angleId = 0;
-							int angleId2 = 0;
-							angleId = this.gD.getAngleId(angleStr.leftPoint + angleStr.pivotPoint + text2);
-							angleId2 = this.gD.getAngleId(angleStr.rightPoint + angleStr.pivotPoint + text2);
-							ArrayList arrayList2 = new ArrayList();
-							if (angleId != 0)
+							int leftAngleId = 0;
+							int rightAngleId = 0;
+							leftAngleId = this.gD.getAngleId(angleStr.leftPoint + angleStr.pivotPoint + pointName);
+							rightAngleId = this.gD.getAngleId(angleStr.rightPoint + angleStr.pivotPoint + pointName);
+							ArrayList parts = new ArrayList();
+							if (leftAngleId != 0)
 							{
-								arrayList2.Add(angleId);
+								parts.Add(leftAngleId);
 							}
-							if (angleId2 != 0)
+							if (rightAngleId != 0)
 							{
-								arrayList2.Add(angleId2);
+								parts.Add(rightAngleId);
 							}
-							arrayList.Add(arrayList2);
-							ArrayList arrayList3 = (ArrayList)arrayList2.Clone();
-							if (angleId != 0)
+							sums.Add(parts);
+							ArrayList leftExpansion = (ArrayList)parts.Clone();
+							if (leftAngleId != 0)
 							{
-								foreach (object obj in this.setupAngleSumToCreate(angleId))
+								foreach (object subSum in this.setupAngleSumToCreate(leftAngleId))
 								{
-									foreach (object obj2 in ((ArrayList)obj))
+									foreach (object id in ((ArrayList)subSum))
 									{
-										int num2 = (int)obj2;
+										int subAngleId = (int)id;
 										// The same accumulating list is appended once per
 										// sub-result, so the entries share one list instance.
-										arrayList3.Add(num2);
+										leftExpansion.Add(subAngleId);
 									}
-									arrayList.Add(arrayList3);
+									sums.Add(leftExpansion);
 								}
 							}
-							ArrayList arrayList4 = (ArrayList)arrayList2.Clone();
-							if (angleId2 != 0)
+							ArrayList rightExpansion = (ArrayList)parts.Clone();
+							if (rightAngleId != 0)
 							{
-								foreach (object obj3 in this.setupAngleSumToCreate(angleId2))
+								foreach (object subSum in this.setupAngleSumToCreate(rightAngleId))
 								{
-									foreach (object obj4 in ((ArrayList)obj3))
+									foreach (object id in ((ArrayList)subSum))
 									{
-										int num3 = (int)obj4;
-										arrayList4.Add(num3);
+										int subAngleId = (int)id;
+										rightExpansion.Add(subAngleId);
 									}
-									arrayList.Add(arrayList4);
+									sums.Add(rightExpansion);
 								}
 							}
 						}
 					}
 				}
 			}
-			return arrayList;
+			return sums;
 		}
 
 		/// <summary>
@@ -178,59 +178,59 @@ namespace Solver
 		public ArrayList setupSegmentSumToCreate(int segId)
 		{
 			SegmentStr segment = this.get_segment(segId);
-			ArrayList arrayList = new ArrayList();
-			// arrayList2 is created once for all points, so the ids from each split accumulate in
+			ArrayList sums = new ArrayList();
+			// parts is created once for all points, so the ids from each split accumulate in
 			// it.
-			ArrayList arrayList2 = new ArrayList();
-			string text = null;
-			foreach (string text2 in this.drawDat.points.Keys)
+			ArrayList parts = new ArrayList();
+			string pointName = null;
+			foreach (string pointKey in this.drawDat.points.Keys)
 			{
-				text = text2.Split(new char[]
+				pointName = pointKey.Split(new char[]
 				{
 					','
 				})[0];
-				if (segment.checkIfPointOnSegment(text))
+				if (segment.checkIfPointOnSegment(pointName))
 				{
-					int segmentId = this.gD.getSegmentId(segment.endPoint2 + text);
-					int segmentId2 = this.gD.getSegmentId(segment.endPoint1 + text);
+					int segmentId = this.gD.getSegmentId(segment.endPoint2 + pointName);
+					int segmentId2 = this.gD.getSegmentId(segment.endPoint1 + pointName);
 					if (segmentId != 0)
 					{
-						arrayList2.Add(segmentId);
+						parts.Add(segmentId);
 					}
 					if (segmentId2 != 0)
 					{
-						arrayList2.Add(segmentId2);
+						parts.Add(segmentId2);
 					}
-					arrayList.Add(arrayList2);
-					ArrayList arrayList3 = (ArrayList)arrayList2.Clone();
+					sums.Add(parts);
+					ArrayList firstExpansion = (ArrayList)parts.Clone();
 					if (segmentId != 0)
 					{
-						foreach (object obj in this.setupSegmentSumToCreate(segmentId))
+						foreach (object subSum in this.setupSegmentSumToCreate(segmentId))
 						{
-							foreach (object obj2 in ((ArrayList)obj))
+							foreach (object id in ((ArrayList)subSum))
 							{
-								int num = (int)obj2;
-								arrayList3.Add(num);
+								int subSegmentId = (int)id;
+								firstExpansion.Add(subSegmentId);
 							}
-							arrayList.Add(arrayList3);
+							sums.Add(firstExpansion);
 						}
 					}
-					ArrayList arrayList4 = (ArrayList)arrayList2.Clone();
+					ArrayList secondExpansion = (ArrayList)parts.Clone();
 					if (segmentId2 != 0)
 					{
-						foreach (object obj3 in this.setupSegmentSumToCreate(segmentId2))
+						foreach (object subSum in this.setupSegmentSumToCreate(segmentId2))
 						{
-							foreach (object obj4 in ((ArrayList)obj3))
+							foreach (object id in ((ArrayList)subSum))
 							{
-								int num2 = (int)obj4;
-								arrayList4.Add(num2);
+								int subSegmentId = (int)id;
+								secondExpansion.Add(subSegmentId);
 							}
-							arrayList.Add(arrayList4);
+							sums.Add(secondExpansion);
 						}
 					}
 				}
 			}
-			return arrayList;
+			return sums;
 		}
 	}
 }
