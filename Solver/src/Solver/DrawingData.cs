@@ -52,14 +52,14 @@ namespace Solver
 			proofStep.reason = reason;
 			if (uses != "")
 			{
-				foreach (string text in uses.Split(new char[]
+				foreach (string useId in uses.Split(new char[]
 				{
 					','
 				}))
 				{
-					if (text != "")
+					if (useId != "")
 					{
-						proofStep.addUse(text);
+						proofStep.addUse(useId);
 					}
 				}
 			}
@@ -132,9 +132,9 @@ namespace Solver
 				foreach (object obj2 in this._angles)
 				{
 					AngleStr angleStr2 = (AngleStr)obj2;
-					string text = "<ANGLE>" + angleStr2.rightPoint + angleStr2.pivotPoint + angleStr2.leftPoint;
-					string text2 = "<ANGLE>" + angleStr2.leftPoint + angleStr2.pivotPoint + angleStr2.rightPoint;
-					if (angleStr2.name == angName | text == angName | text2 == angName)
+					string reversedName = "<ANGLE>" + angleStr2.rightPoint + angleStr2.pivotPoint + angleStr2.leftPoint;
+					string forwardName = "<ANGLE>" + angleStr2.leftPoint + angleStr2.pivotPoint + angleStr2.rightPoint;
+					if (angleStr2.name == angName | reversedName == angName | forwardName == angName)
 					{
 						result = angleStr2.id;
 					}
@@ -149,22 +149,21 @@ namespace Solver
 			foreach (object obj in this._triangles)
 			{
 				TriStr triStr = (TriStr)obj;
-				int num = triStr.id;
-				string text = triStr.name.Replace("<TRIANGLE>", "");
+				int matchId = triStr.id;
+				string letters = triStr.name.Replace("<TRIANGLE>", "");
 				// A triangle matches when every one of its letters appears in triName, in any
 				// order.
-				for (int i = 0; i < text.Length; i++)
+				for (int i = 0; i < letters.Length; i++)
 				{
-					char c = text[i];
+					char c = letters[i];
 					if (triName.Replace("<TRIANGLE>", "").IndexOf(c) < 0)
 					{
-						num = 0;
+						matchId = 0;
 					}
 				}
-				if (num != 0)
+				if (matchId != 0)
 				{
-					int num2 = num;
-					result = num2;
+					result = matchId;
 					break;
 				}
 			}
