@@ -32,19 +32,19 @@ namespace Solver
             IList<EquationStr> eqStrList = problemStr.getAllEq(); 
 
             //find percentages and save them in the percentages hashtable
-            foreach (EquationStr str2 in eqStrList)
+            foreach (EquationStr eqStr in eqStrList)
             {
-                if (str2.hasPercent) {
+                if (eqStr.hasPercent) {
                     // Each percent entry is split on spaces: the second word becomes the gas name
                     // (key) and the first the share (value), so "79% N2" stores N2 -> "79%". A
                     // repeated gas name makes Hashtable.Add throw.
-                    percentages.Add(str2.str.Split(" ".ToCharArray())[1], str2.str.Split(" ".ToCharArray())[0]);
+                    percentages.Add(eqStr.str.Split(" ".ToCharArray())[1], eqStr.str.Split(" ".ToCharArray())[0]);
                 }
                 else {
                     // Every entry without a percent is taken as the total pressure, so with
                     // several the last one wins. "mm" is wrapped in '#' and spaces are removed, so
                     // "1 atm" becomes "1atm".
-                    pressure = str2.str.Replace("mm", "#mm#").Replace(" ","");
+                    pressure = eqStr.str.Replace("mm", "#mm#").Replace(" ","");
                 }
             }
         }
