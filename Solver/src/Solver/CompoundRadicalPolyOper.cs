@@ -113,17 +113,17 @@ namespace Solver
             // example when each index occurs only once.
             if (resultProbInfo.last == "")
             {
-                var flag = false;
+                var hasUnsharedVariable = false;
                 // Operands match only when they have equal variable counts and every variable of
                 // the first also occurs in the second.
                 if (expr1.variableCount == expr2.variableCount)
                 {
-                    foreach (string text in expr1.varList())
+                    foreach (string variable in expr1.varList())
                     {
-                        if (!expr2.hasVariable(text))
-                            flag = true;
+                        if (!expr2.hasVariable(variable))
+                            hasUnsharedVariable = true;
                     }
-                    if (!flag)
+                    if (!hasUnsharedVariable)
                     {
                         var newValue = "";
                         var compoundPolyStr = new CompoundPolyStr(radicalString);
@@ -155,76 +155,76 @@ namespace Solver
             var resultProbInfo = new StepHolder();
             var radicalExprStr = new RadicalExprStr("");
             var newPolyString = new CompoundPolyStr(rootMult);
-            var array = new string[10];
+            var radicandsByIndex = new string[10];
             var compoundPolyStr = new CompoundPolyStr("");
             // Slots 0 and 1 stay null. Since a null is not equal to "", those slots are never
             // treated as empty.
             for (var i = 2; i <= 9; i++)
             {
-                array[i] = "";
+                radicandsByIndex[i] = "";
             }
             // This counts how many radicals of each index were seen. A single radical of an index
             // gets no multiply step.
-            var array2 = new int[10];
+            var countByIndex = new int[10];
             if (newPolyString.numberOfTerms > 1)
             {
                 foreach (var currCompoundStr in newPolyString.getExprAll())
                 {
                     radicalExprStr = new RadicalExprStr(currCompoundStr.str);
-                    array2[Convert.ToInt32(radicalExprStr.index)]++;
-                    if (array[Convert.ToInt32(radicalExprStr.index)] == "")
-                        array[Convert.ToInt32(radicalExprStr.index)] = radicalExprStr.insideRadicalStr;
+                    countByIndex[Convert.ToInt32(radicalExprStr.index)]++;
+                    if (radicandsByIndex[Convert.ToInt32(radicalExprStr.index)] == "")
+                        radicandsByIndex[Convert.ToInt32(radicalExprStr.index)] = radicalExprStr.insideRadicalStr;
                     else
-                        array[Convert.ToInt32(radicalExprStr.index)] = array[Convert.ToInt32(radicalExprStr.index)] + "(" + radicalExprStr.insideRadical().str + ")";
+                        radicandsByIndex[Convert.ToInt32(radicalExprStr.index)] = radicandsByIndex[Convert.ToInt32(radicalExprStr.index)] + "(" + radicalExprStr.insideRadical().str + ")";
                 }
                 var startPoly = "";
                 var endPoly = "";
-                var resultProbInfo2 = new StepHolder();
+                var simplified = new StepHolder();
                 for (var j = 2; j <= 9; j++)
                 {
-                    if (array[j] != "")
+                    if (radicandsByIndex[j] != "")
                     {
                         // This rebuilds a radical string in the "~;index;(inside)~" form that
                         // RadicalBase parses.
-                        var text = "~;" + j + ";(" + array[j] + ")~";
-                        resultProbInfo2 = new RadicalExprOper(text, probInfo, false, false, false).simplify();
-                        resultProbInfo2.CreateMoreSteps("Multiply out the expressions under the radical.");
-                        if (array2[j] > 1)
+                        var radicalText = "~;" + j + ";(" + radicandsByIndex[j] + ")~";
+                        simplified = new RadicalExprOper(radicalText, probInfo, false, false, false).simplify();
+                        simplified.CreateMoreSteps("Multiply out the expressions under the radical.");
+                        if (countByIndex[j] > 1)
                         {
                             endPoly = "";
-                            var flag = false;
+                            var pastCurrentIndex = false;
                             // endPoly holds the untouched radicals with higher indices that follow
                             // this group, so the step shows the rest of the product.
                             for (var k = 2; k <= 9; k++)
                             {
-                                if (array[k] != "")
+                                if (radicandsByIndex[k] != "")
                                 {
-                                    if (flag)
-                                        endPoly = endPoly + "~;" + k + ";(" + array[k] + ")~";
+                                    if (pastCurrentIndex)
+                                        endPoly = endPoly + "~;" + k + ";(" + radicandsByIndex[k] + ")~";
                                     if (k == j)
-                                        flag = true;
+                                        pastCurrentIndex = true;
                                 }
                             }
                             resultProbInfo.startPoly = startPoly;
                             resultProbInfo.endPoly = endPoly;
                             // When simplifying returns the radicand unchanged, the step is
                             // explained as a square rather than as a multiplication.
-                            if (radicalExprStr.insideRadicalParen == resultProbInfo2.last)
+                            if (radicalExprStr.insideRadicalParen == simplified.last)
                             {
-                                resultProbInfo.add(resultProbInfo2.last, "#" + radicalExprStr.removeFrontOper() + "# squared equals #" + resultProbInfo2.last + "#.");
+                                resultProbInfo.add(simplified.last, "#" + radicalExprStr.removeFrontOper() + "# squared equals #" + simplified.last + "#.");
                             }
                             else
                             {
-                                resultProbInfo.add(text, "Multiply the expressions under the radical.");
-                                resultProbInfo.merge(resultProbInfo2);
+                                resultProbInfo.add(radicalText, "Multiply the expressions under the radical.");
+                                resultProbInfo.merge(simplified);
                             }
                         }
                         // Processed groups pile up in startPoly, so later steps show earlier
                         // results in front of them.
-                        if (resultProbInfo2.last == "")
-                            startPoly += text;
+                        if (simplified.last == "")
+                            startPoly += radicalText;
                         else
-                            startPoly += resultProbInfo2.last;
+                            startPoly += simplified.last;
                     }
                 }
             }
