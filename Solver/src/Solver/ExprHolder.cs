@@ -37,9 +37,9 @@ namespace Solver
         {
             var i = 0L;
             var j = 0L;
-            string ws = null;
-            var dbl = 0.0;
-            string ws1 = null;
+            string wholePart = null;
+            var remainder = 0.0;
+            string fraction = null;
             var rv = Variables.GRoundVar;
             if ((rv < 3)) rv = 3;
             // Rounds to at least three places so float noise such as 0.3333333334 still matches a
@@ -54,22 +54,22 @@ namespace Solver
                 {
                     if ((Convert.ToDouble(str) > 0))
                     {
-                        ws1 = "+1";
+                        fraction = "+1";
                     }
                     else
                     {
-                        ws1 = "-1";
+                        fraction = "-1";
                     }
-                    return new ExprStr(ws1);
+                    return new ExprStr(fraction);
                 }
                 // Splits the culture-formatted number on a period, so this path relies on the
                 // current culture writing the decimal point as a period.
                 var placesAfter_ = Convert.ToString(dbl_noNeg).Split(".".ToCharArray());
-                ws = placesAfter_[0];
+                wholePart = placesAfter_[0];
                 var wsFirstTwo_ = placesAfter_[1];
                 // The whole part is taken out so that only the fractional remainder is matched.
                 // For 2.75 the whole part is 2 and the remainder is 0.75.
-                dbl = dbl_noNeg - Convert.ToDouble(ws);
+                remainder = dbl_noNeg - Convert.ToDouble(wholePart);
 
                 // Tries every denominator from 2 to 100 and stops at the first numerator whose
                 // rounded ratio equals the remainder. A decimal with no match in that range falls
@@ -80,33 +80,33 @@ namespace Solver
                     j = 1;
                     // Numerators run only up to the remainder times i plus one, since a larger j
                     // would give a ratio above the remainder.
-                    while ((j <= Convert.ToInt32(dbl * i) + 1))
+                    while ((j <= Convert.ToInt32(remainder * i) + 1))
                     {
                         // Both sides are cast to float after rounding, so values that differ only
                         // past float precision count as equal.
                         if ((Convert.ToSingle(Math.Round(Convert.ToDouble(j) / Convert.ToDouble(i), rv)) ==
-                             Convert.ToSingle(Math.Round(dbl, rv))))
+                             Convert.ToSingle(Math.Round(remainder, rv))))
                         {
                             // Builds an improper fraction. For 2.75 the match is j=3 at i=4,
                             // giving 4*2+3 = 11, so the result is 11/4.
-                            ws1 = Convert.ToString(i * Convert.ToDouble(ws) + j) + "/" + Convert.ToString(i);
+                            fraction = Convert.ToString(i * Convert.ToDouble(wholePart) + j) + "/" + Convert.ToString(i);
                             if ((isNegative))
                             {
-                                ws1 = "-" + ws1;
+                                fraction = "-" + fraction;
                             }
                             else
                             {
-                                ws1 = "+" + ws1;
+                                fraction = "+" + fraction;
                             }
-                            var a = new SimpleExprOper(ws1, Variables.GProbInfo, false, false, false, false);
+                            var a = new SimpleExprOper(fraction, Variables.GProbInfo, false, false, false, false);
                             // Reduction is kept only when it gives a nonempty result. Otherwise
                             // the unreduced signed fraction is returned.
                             var sh = a.reduce();
                             if ((sh.last != ""))
                             {
-                                ws1 = sh.last;
+                                fraction = sh.last;
                             }
-                            return new ExprStr(ws1);
+                            return new ExprStr(fraction);
                         }
                         j = j + 1;
                     }
@@ -135,8 +135,7 @@ namespace Solver
                     var p = new PolyOper(str.Replace("/", ".0/"), Variables.GProbInfo);
                     return new ExprStr(p.simplify(false).last);
                 }
-                var p1 = new PolyOper(str, Variables.GProbInfo);
-                return new ExprStr(p1.simplify(false).last);
+                return new ExprStr(new PolyOper(str, Variables.GProbInfo).simplify(false).last);
             }
             return new ExprStr(str);
         }
@@ -1381,9 +1380,9 @@ namespace Solver
             {
                 // The sign goes outside the fraction tags and the rest of the numerator goes
                 // inside. The result replaces str.
-                string str2 = numerator.oper + "<F>" + numerator.removeFrontOper() + "/" + denominator.str + "<f>";
-                str = str2;
-                return str2;
+                string withMarkers = numerator.oper + "<F>" + numerator.removeFrontOper() + "/" + denominator.str + "<f>";
+                str = withMarkers;
+                return withMarkers;
             }
             else
             {
@@ -1405,9 +1404,9 @@ namespace Solver
             //create number from decimal;
             long i = 0;
             long j = 0;
-            string ws = null;
-            var dbl = 0.0;
-            string ws1 = null;
+            string wholePart = null;
+            var remainder = 0.0;
+            string fraction = null;
             var rv = Variables.GRoundVar;
             if ((rv < 3)) rv = 3;
             // Works the same as the ExprStr version. The value is rounded to at least three places
@@ -1419,47 +1418,47 @@ namespace Solver
                 {
                     if ((Convert.ToDouble(str) > 0))
                     {
-                        ws1 = "+1";
+                        fraction = "+1";
                     }
                     else
                     {
-                        ws1 = "-1";
+                        fraction = "-1";
                     }
-                    return new ExprStr(ws1);
+                    return new ExprStr(fraction);
                 }
                 var placesAfter_ = Convert.ToString(dbl_noNeg).Split(".".ToCharArray());
-                ws = placesAfter_[0];
+                wholePart = placesAfter_[0];
                 var wsFirstTwo_ = placesAfter_[1];
-                dbl = dbl_noNeg - Convert.ToDouble(ws);
+                remainder = dbl_noNeg - Convert.ToDouble(wholePart);
 
                 // The first numerator over a denominator from 2 to 100 that matches the rounded
                 // remainder wins. For 2.75 that is 11/4.
                 for (i = 2L; i <= 100L; i++)
                 {
-                    for (j = 1L; j <= (Convert.ToInt32(dbl * i) + 1); j++)
+                    for (j = 1L; j <= (Convert.ToInt32(remainder * i) + 1); j++)
                     {
                         if ((Convert.ToSingle(Math.Round((Convert.ToDouble(j) /
                                                           Convert.ToDouble(i)), rv)) ==
-                             Convert.ToSingle(Math.Round(dbl, rv))))
+                             Convert.ToSingle(Math.Round(remainder, rv))))
                         {
-                            ws1 = Convert.ToString((i * Convert.ToDouble(ws)) + j) + "/" + Convert.ToString(i);
+                            fraction = Convert.ToString((i * Convert.ToDouble(wholePart)) + j) + "/" + Convert.ToString(i);
 
                             if ((isNegative))
                             {
-                                ws1 = "-" + ws1;
+                                fraction = "-" + fraction;
                             }
                             else
                             {
-                                ws1 = "+" + ws1;
+                                fraction = "+" + fraction;
                             }
-                            var tols = new SimpleExprOper(ws1, Variables.GProbInfo, false, false, false, false);
+                            var tols = new SimpleExprOper(fraction, Variables.GProbInfo, false, false, false, false);
                             //if it reduces simpler, reduce it
                             var siso = tols.reduce();
                             if ((siso.last != ""))
                             {
-                                ws1 = siso.last;
+                                fraction = siso.last;
                             }
-                            return new ExprStr(ws1);
+                            return new ExprStr(fraction);
                         }
                     }
                 }
