@@ -437,15 +437,15 @@ namespace Solver
                 final = final + "(" + gPrimeNum + ")";
             }
 
-            StepHolder simp1 = new PolyOper(newEquation, probInfo).simplify(false);
+            StepHolder firstTermSimp = new PolyOper(newEquation, probInfo).simplify(false);
             // lastOrOriginal falls back to the unsimplified text when simplification produced no
             // step.
-            string final1 = new PolyOper(final, probInfo).simplify(false).lastOrOriginal(final);
-            string last1 = simp1.lastOrOriginal(newEquation);
+            string secondTerm = new PolyOper(final, probInfo).simplify(false).lastOrOriginal(final);
+            string firstTerm = firstTermSimp.lastOrOriginal(newEquation);
 
             string factoredVersion = null;
 
-            equation = "(" + last1 + final1 + ")";
+            equation = "(" + firstTerm + secondTerm + ")";
 
             equation = equation + "/" + denPower;
             sh.add(equation, "Substitute each function and derivative into the quotient rule formula.", "", "", false, false,
@@ -457,11 +457,11 @@ namespace Solver
             // the simplified denominator and simplified again.
             if (new CompoundPolyStr(sh.rightSide()).hasFraction)
             {
-                equation = last1 + "/" + denPower +
-                   final1 + "/" + denPower;
+                equation = firstTerm + "/" + denPower +
+                   secondTerm + "/" + denPower;
                 // factoredVersion is still null at this point; string concatenation treats null as
                 // empty, so the prefix starts with "(".
-                sh.startPoly = factoredVersion + "(" + last1 + final1 + ")/";
+                sh.startPoly = factoredVersion + "(" + firstTerm + secondTerm + ")/";
 
                 bool needParen = false;
                 if (new FactorStr(den).insideParen.numberOfTerms > 1)
@@ -480,15 +480,15 @@ namespace Solver
                 {
                     sh.startPoly += "(";
                     sh.endPoly = ")" + sh.endPoly;
-                    equation = last1 + "/(" + denSimp.last + ")" + final1 + "/(" + denSimp.last + ")";
+                    equation = firstTerm + "/(" + denSimp.last + ")" + secondTerm + "/(" + denSimp.last + ")";
                 }
                 else if (denSimp.last != "")
                 {
-                    equation = "+(" + last1 + ")/" + denSimp.last + "+(" + final1 + ")/" + denSimp.last;
+                    equation = "+(" + firstTerm + ")/" + denSimp.last + "+(" + secondTerm + ")/" + denSimp.last;
                 }
                 else
                 {
-                    equation = last1 + "/" + denPower + final1 + "/" + denPower;
+                    equation = firstTerm + "/" + denPower + secondTerm + "/" + denPower;
                 }
                 
                 sh.merge(denSimp);
@@ -518,7 +518,7 @@ namespace Solver
         }
 
         /// <summary>
-        /// Builds the chain rule steps for two or three nested functions; part1 and part2 are the
+        /// Builds the chain rule steps for two or three nested functions; outerVar and innerVar are the
         /// substitution variables chosen so they do not collide with var or with variables already
         /// in full.
         /// </summary>
@@ -527,13 +527,13 @@ namespace Solver
         {
             StepHolder simp = new StepHolder();
             string title = "";
-            string title001 = "";
+            string chainRuleExplanation = "";
             string outside = "";
             string f = "";
             string g = "";
             string h = "";
-            string part1 = "";
-            string part2 = "";
+            string outerVar = "";
+            string innerVar = "";
 
             string[] names = null;
             names = "f,g,h,j,k,l,q,r,s,a,b,c,d,e,f".Split(',');
@@ -601,21 +601,21 @@ namespace Solver
                     {
                         if (var == "u" | full.hasVariable("u"))
                         {
-                            part1 = "v";
-                            part2 = "w";
+                            outerVar = "v";
+                            innerVar = "w";
                         }
                         else if (var == "v" | full.hasVariable("v"))
                         {
-                            part1 = "u";
-                            part2 = "w";
+                            outerVar = "u";
+                            innerVar = "w";
                         }
                         else
                         {
-                            part1 = "u";
-                            part2 = "v";
+                            outerVar = "u";
+                            innerVar = "v";
                         }
-                        newFunc = part1 + "^" + power.str + "^";
-                        newFuncEquation = "@" + type + "(" + part2 + ")&";
+                        newFunc = outerVar + "^" + power.str + "^";
+                        newFuncEquation = "@" + type + "(" + innerVar + ")&";
                         outside = "" + inside.str;
                     }
                     else
@@ -729,14 +729,14 @@ namespace Solver
             {
                 // Substituting the inner text by a single variable could also break function names
                 // that contain it; replaceVarInTrig restores them.
-                outerFunc = replaceVarInTrig(newFunc, newFuncEquation, part1);
-                innerFunc = replaceVarInTrig(newFuncEquation, outside, part2);
+                outerFunc = replaceVarInTrig(newFunc, newFuncEquation, outerVar);
+                innerFunc = replaceVarInTrig(newFuncEquation, outside, innerVar);
 
                 title = "(" + f + " o " + g + " o " + h + ")'(" + var + ")=(" + f + "' o " + g + " o " + h + ")*" + g + "'(" + h + ")*" +
                     h + "'";
 
                 title = title + " where";
-                title001 = "The chain rule states that the derivative of a composite function #(" + f + " o " + g + " o " + h + ")# is equal to " +
+                chainRuleExplanation = "The chain rule states that the derivative of a composite function #(" + f + " o " + g + " o " + h + ")# is equal to " +
                     "#(" + f + "' o " + g + " o " + h + ")*" + g + "(" + h + ")*" + h + "#.   To find the derivative of #" + full.str + "#, find the derivatives of " +
                     "each portion of the function and use the chain rule formula.";
             }
@@ -744,27 +744,27 @@ namespace Solver
             {
                 if (var == "u" | full.hasVariable("u"))
                 {
-                    part1 = "v";
-                    part2 = var;
+                    outerVar = "v";
+                    innerVar = var;
                 }
                 else
                 {
-                    part1 = "u";
-                    part2 = var;
+                    outerVar = "u";
+                    innerVar = var;
                 }
 
-                outerFunc = replaceVarInTrig(newFunc, newFuncEquation, part1);
+                outerFunc = replaceVarInTrig(newFunc, newFuncEquation, outerVar);
 
-                title = "d/d" + part1 + " " + outerFunc + "*d/d" + var + " " + newFuncEquation;
+                title = "d/d" + outerVar + " " + outerFunc + "*d/d" + var + " " + newFuncEquation;
 
-                title001 = "The chain rule states that the derivative of a composite function #(" + f + " o " + g + ")'# is equal to " +
+                chainRuleExplanation = "The chain rule states that the derivative of a composite function #(" + f + " o " + g + ")'# is equal to " +
                     "#(" + f + "' o " + g + ")*" + g + "'#.  To find the derivative of #" + full.str + "#, find the derivatives of " +
                     "each portion of the function and use the chain rule formula.";
             }
 
             if (title != "")
             {
-                simp.add(title, title001, "", "", false, false, false, false, "", 1, null);
+                simp.add(title, chainRuleExplanation, "", "", false, false, false, false, "", 1, null);
 
                 StepHolder newFuncSimp = new StepHolder();
                 StepHolder newFuncEquationSimp = new StepHolder();
@@ -776,15 +776,15 @@ namespace Solver
                 // implicit handling is turned off; otherwise y could be read as the function
                 // variable.
                 implicitChainInfo.IsImplicitProb = false; // this was setup so that v and y are the funciton var and y wouldn't be found
-                implicitChainInfo.RespectToVar = part1;
-                newFuncSimp.merge(new PolyOper(outerFunc, probInfo).derivative(part1, usedName, implicitChainInfo, true));
+                implicitChainInfo.RespectToVar = outerVar;
+                newFuncSimp.merge(new PolyOper(outerFunc, probInfo).derivative(outerVar, usedName, implicitChainInfo, true));
                 simp.merge(newFuncSimp, "Find the derivative of #" + newFunc + "#.");
 
-                implicitChainInfo.RespectToVar = part2;
+                implicitChainInfo.RespectToVar = innerVar;
                 // Implicit handling is restored for the inner derivative, which is taken in terms
                 // of the original variable.
                 implicitChainInfo.IsImplicitProb = implicitIdent.IsImplicitProb;
-                newFuncEquationSimp.merge(new PolyOper(innerFunc, probInfo).derivative(part2, usedName, implicitChainInfo, true));
+                newFuncEquationSimp.merge(new PolyOper(innerFunc, probInfo).derivative(innerVar, usedName, implicitChainInfo, true));
                 simp.merge(newFuncEquationSimp, "Find the derivative of #" + newFuncEquation + "#.");
 
                 if (outside != "")
@@ -819,17 +819,17 @@ namespace Solver
 
                     newFuncEquationPart.startPoly = remainingEquation.LeftSide.str + "=";
                     newFuncEquationPart.merge(new PolyOper(remainingEquation.RightSide.str, probInfo).evaluate(
-                        remainingEquation.RightSide.str, part2, outside));
+                        remainingEquation.RightSide.str, innerVar, outside));
                     remainingEquation = new EquationStr(newFuncEquationPart.last);
 
                     EquationStr firstPartEq = new EquationStr(firstPart);
                     firstPartDer.startPoly = firstPartEq.LeftSide.str + "=";
-                    firstPartDer.merge(new PolyOper(firstPart, probInfo).evaluate(firstPartEq.RightSide.str, part1, newFuncEquation));
+                    firstPartDer.merge(new PolyOper(firstPart, probInfo).evaluate(firstPartEq.RightSide.str, outerVar, newFuncEquation));
                     
                     if (firstPartDer.last != "")
                     {
                         firstPartDer.merge(new PolyOper(firstPartDer.last, probInfo).evaluate(new EquationStr(firstPartDer.last).RightSide.str,
-                            part2, outside));
+                            innerVar, outside));
                     }
 
                     firstPartEquation = new EquationStr(firstPartDer.last).RightSide.str;
@@ -842,9 +842,9 @@ namespace Solver
                 {
                     EquationStr firstPartEq = new EquationStr(firstPart);
                     firstPartDer.startPoly = firstPartEq.LeftSide.str + "=";
-                    firstPartDer.merge(new PolyOper(firstPart, probInfo).evaluate(firstPartEq.RightSide.str, part1, newFuncEquation));
+                    firstPartDer.merge(new PolyOper(firstPart, probInfo).evaluate(firstPartEq.RightSide.str, outerVar, newFuncEquation));
                     newFuncEquationPart.merge(new PolyOper(newFuncEquationSimp.last, probInfo).evaluate(
-                        new EquationStr(newFuncEquationSimp.last).RightSide.str, part1, newFuncEquation));
+                        new EquationStr(newFuncEquationSimp.last).RightSide.str, outerVar, newFuncEquation));
 
                     simp.merge(firstPartDer);
                     simp.merge(newFuncEquationPart);
@@ -909,13 +909,13 @@ namespace Solver
                 {
                     StepReplacer stepRep = new StepReplacer();
                     string outEquation = stepRep.replaceOutExpr(new CompoundPolyStr(equation));
-                    StepHolder simp2 = new PolyOper(outEquation, probInfo, false, false, false, false, false, false, false, true, true, false, false, false, false).simplify(false);
-                    simp2.CreateMoreSteps("Simplify the derivative.");
+                    StepHolder simplified = new PolyOper(outEquation, probInfo, false, false, false, false, false, false, false, true, true, false, false, false, false).simplify(false);
+                    simplified.CreateMoreSteps("Simplify the derivative.");
                     foreach (string str in stepRep.used)
                     {
-                        simp2.replaceVarWithValue(str, stepRep.get_val(str));
+                        simplified.replaceVarWithValue(str, stepRep.get_val(str));
                     }
-                    simp.merge(simp2);
+                    simp.merge(simplified);
                 }
             }
             return simp;
@@ -975,10 +975,10 @@ namespace Solver
             Regex chars = new Regex(@"[a-z]+");
 
             // change letters to x
-            string s1 = chars.Replace(expr, "x");
+            string lettersAsX = chars.Replace(expr, "x");
 
             // change numbers to a
-            expr = number.Replace(s1, "a");
+            expr = number.Replace(lettersAsX, "a");
 
 
             // A leading "+" is added inside parentheses so grouped terms match templates that are
@@ -1030,21 +1030,21 @@ namespace Solver
         public StepHolder ratioTest(CompoundExprStr full, string var, string start, string lim)
         {
             StepHolder simp = new StepHolder();
-            string base1 = "";
+            string nextTerm = "";
 
             string equation = "L=LIMIT" + var + ":" + lim + ",a「n+1」/a「n」ENDLIMIT";
             simp.add(equation, "Use the ratio test, for convergence of the series.  If #L<1#, the series absolutely converges.  If #L>1#," +
                 " the series diverges.", "", "", false, false, false, false, "", 1, null);
 
             // a(n+1) is formed by substituting var+1 for var in the general term.
-            base1 = new CompoundExprStr(full.str).Substitute(var, var + "+1", false);
-            string equation1 = "(" + base1 + ")/(" + full.str + ")";
+            nextTerm = new CompoundExprStr(full.str).Substitute(var, var + "+1", false);
+            string ratio = "(" + nextTerm + ")/(" + full.str + ")";
             // The start and end markers wrap every step added while the ratio is simplified in the
             // limit notation, and are cleared before the limit itself is evaluated.
             simp.startPoly = "LIMIT" + var + ":" + lim + ",";
             simp.endPoly = "ENDLIMIT";
-            simp.add(equation1, "Setup the ratio test for the series.", "", "", false, false, false, false, "", 1, null);
-            StepHolder limitSimp = new PolyOper(equation1, probInfo).simplifyForLimit(var);
+            simp.add(ratio, "Setup the ratio test for the series.", "", "", false, false, false, false, "", 1, null);
+            StepHolder limitSimp = new PolyOper(ratio, probInfo).simplifyForLimit(var);
 
             limitSimp.CreateMoreSteps("Simplify the argument of the limit.");
             simp.merge(limitSimp);
