@@ -55,18 +55,18 @@ namespace Solver
         /// </summary>
         public StepHolder errorMean()
         {
-            string temp = null;
+            string filledIn = null;
             StepHolder steps = new StepHolder();
             steps.startPoly = "s「u」=";
             steps.add("s/~(n)~", "To find the standard error the mean, divide the standard deviation by the number of samples using the Central Limit Theorem.");
             // The value of sigma is inserted as a float, and n is inserted as the text from the
             // input.
-            temp = sigma + "/~(" + n + ")~";
-            steps.add(temp, "Fill in the known values.");
-            StepHolder temp2 = new PolyOper(temp, _probInfo).simplify(false);
-            temp2.add(new PolyStr(temp2.last).toDecimalStr(), "Divide.");
-            temp2.CreateMoreSteps("Simplify the result.");
-            steps.merge(temp2);
+            filledIn = sigma + "/~(" + n + ")~";
+            steps.add(filledIn, "Fill in the known values.");
+            StepHolder simplified = new PolyOper(filledIn, _probInfo).simplify(false);
+            simplified.add(new PolyStr(simplified.last).toDecimalStr(), "Divide.");
+            simplified.CreateMoreSteps("Simplify the result.");
+            steps.merge(simplified);
             return steps;
         }
         /// <summary>
@@ -78,9 +78,9 @@ namespace Solver
             steps.startPoly = "<Z>mu<z>=";
             steps.add("n*p", "The mean of a binomial distribution is number of trials multiplied by the probability.");
             steps.add(n+"*"+p, "Fill in the known values.");
-            StepHolder temp = new PolyOper(n + "*" + p, _probInfo).simplify(false);
-            temp.CreateMoreSteps("Evaluate the result.");
-            steps.merge(temp);
+            StepHolder simplified = new PolyOper(n + "*" + p, _probInfo).simplify(false);
+            simplified.CreateMoreSteps("Evaluate the result.");
+            steps.merge(simplified);
             return steps;
         }
         /// <summary>
@@ -92,13 +92,13 @@ namespace Solver
             steps.startPoly = "<Z>sigma<z>^2^=";
             steps.add("n*p*(1-p)", "The mean of a binomial distribution is number of trials multiplied by the probability.");
             // Variance n*p*(1-p); n=10 and p=0.5 give 2.5.
-            string temp = n + "*" + p + "*(1-" + p+")";
+            string filledIn = n + "*" + p + "*(1-" + p+")";
             // A p written with a leading plus would produce "1-+0.3"; folding it gives "1-0.3".
-            temp = temp.Replace("-+", "-");
-            steps.add(temp, "Fill in the known values.");
-            StepHolder temp2 = new PolyOper(temp, _probInfo).simplify(false);
-            temp2.CreateMoreSteps("Evaluate the result.");
-            steps.merge(temp2);
+            filledIn = filledIn.Replace("-+", "-");
+            steps.add(filledIn, "Fill in the known values.");
+            StepHolder simplified = new PolyOper(filledIn, _probInfo).simplify(false);
+            simplified.CreateMoreSteps("Evaluate the result.");
+            steps.merge(simplified);
             return steps;
         }
         public StepHolder binomialStdDev()
@@ -108,12 +108,12 @@ namespace Solver
             steps.add("~(n*p*(1-p))~", "The mean of a binomial distribution is number of trials multiplied by the probability.");
             // Standard deviation is the square root of the variance; n=10 and p=0.5 give the
             // square root of 2.5, about 1.58.
-            string temp = "~(" + n + "*" + p + "*(1-" + p + "))~";
-            temp = temp.Replace("-+", "-");
-            steps.add(temp, "Fill in the known values.");
-            StepHolder temp2 = new PolyOper(temp, _probInfo).simplify(false);
-            temp2.CreateMoreSteps("Evaluate the result.");
-            steps.merge(temp2);
+            string filledIn = "~(" + n + "*" + p + "*(1-" + p + "))~";
+            filledIn = filledIn.Replace("-+", "-");
+            steps.add(filledIn, "Fill in the known values.");
+            StepHolder simplified = new PolyOper(filledIn, _probInfo).simplify(false);
+            simplified.CreateMoreSteps("Evaluate the result.");
+            steps.merge(simplified);
             return steps;
         }
         public StepHolder findProbabilityOfBinomialDistribution()
@@ -271,28 +271,28 @@ namespace Solver
         /// </summary>
         public bool isPossibleToFindProbabilityOfX(EquationStr x_eq,EquationStr n_eq)
         {
-            bool p0 = false;
-            bool p1 = false;
-            bool p2 = false;
-            bool p3 = false;
+            bool greaterFits = false;
+            bool greaterOrEqualFits = false;
+            bool lessFits = false;
+            bool lessOrEqualFits = false;
             // Accepts x > k only for -1 <= k < n, so the summed range k+1..n starts at 0 or above
             // and holds at least one term; with n=5 and x>4 that is just P(x=5).
             if (x_eq.EqualType == ">" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= -1)
-                p0 = true;
+                greaterFits = true;
             // Accepts x >= k only for 0 <= k <= n; with n=5 and x>=5 that is the one-term sum
             // P(x=5).
             if (x_eq.EqualType == ">=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
-                p1 = true;
+                greaterOrEqualFits = true;
             // Accepts x < k only for 0 < k < n+2; the summed range is 0..k-1, so k=1 gives just
             // P(x=0) and k=n+1 covers 0..n.
             if (x_eq.EqualType == "<" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) + 2 && Convert.ToInt16(x_eq.RightSide.str)>0)
-                p2 = true;
+                lessFits = true;
             // Accepts x <= k only for 0 <= k <= n, so the summed range 0..k holds at least one
             // term; with n=4 and x<=2 the sum is P(0)+P(1)+P(2).
             if (x_eq.EqualType == "<=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
-                p3 = true;
+                lessOrEqualFits = true;
 
-            if (p0 || p1 || p2 || p3)
+            if (greaterFits || greaterOrEqualFits || lessFits || lessOrEqualFits)
                 return true;
             return false;
         }
