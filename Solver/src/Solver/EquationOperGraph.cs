@@ -19,10 +19,10 @@ namespace Solver
             StepHolder toReturn = new StepHolder();
             //Things can be merged into here to be used to get the desired step but they won't get added to the returned steps
             StepHolder localsteps = new StepHolder();
-            StepHolder tempsteps2 = new StepHolder();
+            StepHolder swappedDomain = new StepHolder();
             //Used to add points to the graph
             string toGraph = "";
-            string newStr2 = "";
+            string endPointY = "";
 
             // The domain is worked out twice: once as written, and once with x and y swapped, so a
             // radical in y still gets a domain in terms of its own variable.
@@ -31,14 +31,14 @@ namespace Solver
                 localsteps.merge(new FunctionOper("f(x)=" + rightSide.str, ProbInfo).domain());
                 // This swapped copy is what the y-under-radical branch and the closed-domain
                 // fallback read their bounds from.
-                tempsteps2.merge(new FunctionOper("f(x)=" + rightSide.str.Replace("y", "x"), ProbInfo).domain());
+                swappedDomain.merge(new FunctionOper("f(x)=" + rightSide.str.Replace("y", "x"), ProbInfo).domain());
             }
             else
             {
                 localsteps.merge(new EquationOper(start + rightSide.str, ProbInfo, Var).Domain(false));
                 // Var becomes "y" here so the domain of the swapped equation is taken with respect
                 // to y.
-                tempsteps2.merge(new EquationOper(start.Replace("x", "y") + rightSide.str.Replace("y", "x"), ProbInfo, "y").Domain(false));
+                swappedDomain.merge(new EquationOper(start.Replace("x", "y") + rightSide.str.Replace("y", "x"), ProbInfo, "y").Domain(false));
             }
             string varUnderRad = "";
             bool isNegUnderRad = false;
@@ -128,9 +128,9 @@ namespace Solver
                 // logic below runs.
                 return toReturn;
             }
-            string newStr1 = "";
-            string moreInfo = "";
-            string moreInfo2 = "";
+            string endPointX = "";
+            string endPoints = "";
+            string upperXBound = "";
             StepHolder tempendpoint = new StepHolder();
             if (varUnderRad == "x")
             {
@@ -138,24 +138,24 @@ namespace Solver
                 // the swapped domain instead.
                 toReturn.merge(localsteps);
                 //Getting the next to left-most x value from the domain to put into the radical expression to find the radical expression endpoint
-                newStr1 = new EquationStr(localsteps.last.Split('|')[1].Replace("<z>", "").Replace("<n>", "")).RightSide.str;
+                endPointX = new EquationStr(localsteps.last.Split('|')[1].Replace("<z>", "").Replace("<n>", "")).RightSide.str;
                 //Finding the y value
-                tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(newStr1));
-                newStr2 = tempendpoint.rightSide();
-                tempendpoint.CreateMoreSteps("To find the radical expression end point, substitute the #x# value #" + newStr1 + "#, which is the least value in the domain, into #" + newStr + "# to get #y=" + tempendpoint.rightSide() + "#.");
+                tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(endPointX));
+                endPointY = tempendpoint.rightSide();
+                tempendpoint.CreateMoreSteps("To find the radical expression end point, substitute the #x# value #" + endPointX + "#, which is the least value in the domain, into #" + newStr + "# to get #y=" + tempendpoint.rightSide() + "#.");
             }
             else
             {
                 //Add the steps for finding domain in terms of y
-                toReturn.add(tempsteps2.last.Replace("x", "y"), "The domain in term of #y# are all the #y# values that don't make under the radical less than #0#.", "", "", false, false, false, false, "", 1);
+                toReturn.add(swappedDomain.last.Replace("x", "y"), "The domain in term of #y# are all the #y# values that don't make under the radical less than #0#.", "", "", false, false, false, false, "", 1);
 
                 //Getting the y value from the domain in terms of y
-                newStr2 = new EquationStr(tempsteps2.last.Split('|')[1].Replace("<z>", "").Replace("<n>", "")).RightSide.str;
+                endPointY = new EquationStr(swappedDomain.last.Split('|')[1].Replace("<z>", "").Replace("<n>", "")).RightSide.str;
 
                 //Finding the x value
-                tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(newStr2));
-                newStr1 = tempendpoint.rightSide();
-                tempendpoint.CreateMoreSteps("To find the radical expression end point, substitute the #y# value #" + newStr2 + "#, which is the least value in the domain, into #" + newStr.Replace("x", "y") + "# to get #x=f(y)=" + newStr1 + "#.");
+                tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(endPointY));
+                endPointX = tempendpoint.rightSide();
+                tempendpoint.CreateMoreSteps("To find the radical expression end point, substitute the #y# value #" + endPointY + "#, which is the least value in the domain, into #" + newStr.Replace("x", "y") + "# to get #x=f(y)=" + endPointX + "#.");
             }
             double x1 = 0;
             double y1 = 0;
@@ -163,7 +163,7 @@ namespace Solver
             // An empty end-point coordinate means the domain had no single least value to
             // substitute, so both bounds of the first interval are used and two end points are
             // produced.
-            if ((newStr1 == "") || (newStr2 == ""))
+            if ((endPointX == "") || (endPointY == ""))
             {
                 tempend = true;
                 tempendpoint = new StepHolder();
@@ -171,44 +171,44 @@ namespace Solver
                 {
                     // The first interval before "<N>" in the swapped domain gives the x bounds; in
                     // the y branch, the second interval gives the y bounds.
-                    newStr1 = new IntervalStr(tempsteps2.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[0]).leftBound;
-                    tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(newStr1));
-                    moreInfo = "(" + newStr1.TrimStart('+') + "," + tempendpoint.rightSide() + ")";
-                    x1 = new ExprStr(newStr1).toDecimal();
+                    endPointX = new IntervalStr(swappedDomain.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[0]).leftBound;
+                    tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(endPointX));
+                    endPoints = "(" + endPointX.TrimStart('+') + "," + tempendpoint.rightSide() + ")";
+                    x1 = new ExprStr(endPointX).toDecimal();
 
-                    moreInfo2 = new IntervalStr(tempsteps2.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[0]).rightBound;
-                    tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(moreInfo2));
-                    moreInfo = moreInfo + ",(" + moreInfo2.TrimStart('+') + "," + tempendpoint.rightSide() + ")";
+                    upperXBound = new IntervalStr(swappedDomain.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[0]).rightBound;
+                    tempendpoint.merge(new FunctionOper(newStr, ProbInfo).Evaluate(upperXBound));
+                    endPoints = endPoints + ",(" + upperXBound.TrimStart('+') + "," + tempendpoint.rightSide() + ")";
                     // y1 holds the upper x bound here, not a y value; together with x1 it becomes
                     // the range that the sample points are picked from.
-                    y1 = new ExprStr(moreInfo2).toDecimal();
+                    y1 = new ExprStr(upperXBound).toDecimal();
                     toReturn.merge(tempendpoint, "To find the end points, substitute the bounds of the #x# values from the domain into #" + newStr + "#.");
                 }
                 else
                 {
-                    newStr2 = new IntervalStr(tempsteps2.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[1]).leftBound;
-                    tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(newStr2));
-                    moreInfo = "(" + tempendpoint.rightSide() + "," + newStr2 + ")";
+                    endPointY = new IntervalStr(swappedDomain.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[1]).leftBound;
+                    tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(endPointY));
+                    endPoints = "(" + tempendpoint.rightSide() + "," + endPointY + ")";
                     // The lower y bound is moved up by 1 so the sampling starts inside the range,
                     // just past the end point.
-                    x1 = new ExprStr(newStr2).toDecimal() + 1;
+                    x1 = new ExprStr(endPointY).toDecimal() + 1;
 
-                    newStr2 = new IntervalStr(tempsteps2.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[1]).rightBound;
-                    tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(newStr2));
-                    moreInfo = moreInfo + ",(" + tempendpoint.rightSide() + "," + newStr2 + ")";
-                    y1 = new ExprStr(newStr2).toDecimal();
+                    endPointY = new IntervalStr(swappedDomain.last.Replace("<n>", "").Replace("<N>", "?").Split('?')[1]).rightBound;
+                    tempendpoint.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(endPointY));
+                    endPoints = endPoints + ",(" + tempendpoint.rightSide() + "," + endPointY + ")";
+                    y1 = new ExprStr(endPointY).toDecimal();
                     toReturn.merge(tempendpoint, "To find the end points, substitute the bounds of the #y# values from the domain into #" + newStr.Replace("x", "y") + "#.");
                 }
-                toReturn.add(moreInfo, "The end points are #" + moreInfo + "#.", "", "", false, false, false, false, "", 1);
+                toReturn.add(endPoints, "The end points are #" + endPoints + "#.", "", "", false, false, false, false, "", 1);
             }
             else
             {
                 toReturn.merge(tempendpoint);
-                moreInfo = "(" + newStr1.TrimStart('+') + "," + newStr2.TrimStart('+') + ")";
-                toReturn.add(moreInfo, "The radical expression end point is #" + moreInfo + "#.", "", "", false, false, false, false, "", 1);
+                endPoints = "(" + endPointX.TrimStart('+') + "," + endPointY.TrimStart('+') + ")";
+                toReturn.add(endPoints, "The radical expression end point is #" + endPoints + "#.", "", "", false, false, false, false, "", 1);
                 // The displayed end point keeps exact form, but the copy used in the graph point
                 // list has x as a decimal.
-                moreInfo = "(" + new ExprStr(newStr1).toDecimalStr() + "," + newStr2.TrimStart('+') + ")";
+                endPoints = "(" + new ExprStr(endPointX).toDecimalStr() + "," + endPointY.TrimStart('+') + ")";
             }
 
             //Picks a few x values in the domain to put into the original right side to find points closer to the radical expression end point
@@ -228,15 +228,15 @@ namespace Solver
                         // Sampling runs from the end point to 3 past it. For example, end point
                         // x=1 gives x values 1, 2 and 3, and 1 is then skipped as the end point
                         // itself.
-                        x1 = Math.Round(new ExprStr(newStr1).toDecimal(), MidpointRounding.AwayFromZero);
-                        y1 = Math.Round(new ExprStr(newStr1).toDecimal() + 3, MidpointRounding.AwayFromZero);
+                        x1 = Math.Round(new ExprStr(endPointX).toDecimal(), MidpointRounding.AwayFromZero);
+                        y1 = Math.Round(new ExprStr(endPointX).toDecimal() + 3, MidpointRounding.AwayFromZero);
                     }
                     else
                     {
                         // When the radicand is negated the curve runs left of the end point, so
                         // sampling starts 2 below it.
-                        x1 = Math.Round(new ExprStr(newStr1).toDecimal() - 2, MidpointRounding.AwayFromZero);
-                        y1 = Math.Round(new ExprStr(newStr1).toDecimal() + 3, MidpointRounding.AwayFromZero);
+                        x1 = Math.Round(new ExprStr(endPointX).toDecimal() - 2, MidpointRounding.AwayFromZero);
+                        y1 = Math.Round(new ExprStr(endPointX).toDecimal() + 3, MidpointRounding.AwayFromZero);
                     }
                 }
                 else
@@ -251,9 +251,9 @@ namespace Solver
                 {
                     for (double xVal = x1; xVal < y1; xVal += step)
                     {
-                        // The end point is already in moreInfo and is left out here so it is not
+                        // The end point is already in endPoints and is left out here so it is not
                         // listed twice.
-                        if (xVal != new ExprStr(newStr1).toDecimal())
+                        if (xVal != new ExprStr(endPointX).toDecimal())
                         {
                             StepHolder templs = new StepHolder();
                             templs.merge(new FunctionOper(newStr, ProbInfo).Evaluate(xVal.ToString()));
@@ -293,21 +293,21 @@ namespace Solver
                 {
                     if (!isNegUnderRad)
                     {
-                        x1 = new ExprStr(newStr2).toDecimal();
-                        y1 = new ExprStr(newStr2).toDecimal() + 3;
+                        x1 = new ExprStr(endPointY).toDecimal();
+                        y1 = new ExprStr(endPointY).toDecimal() + 3;
                     }
                     else
                     {
-                        x1 = new ExprStr(newStr2).toDecimal() - 2;
-                        y1 = new ExprStr(newStr2).toDecimal();
+                        x1 = new ExprStr(endPointY).toDecimal() - 2;
+                        y1 = new ExprStr(endPointY).toDecimal();
                     }
                 }
                 //Finding the points in the range to put into the original radical expression
                 for (double yVal = x1; yVal < y1; yVal++)
                 {
-                    // moreInfo2 is only set in the closed-domain x branch; here it is converted
-                    // for comparison alongside newStr1.
-                    if (yVal != new ExprStr(newStr1).toDecimal() && yVal != new ExprStr(moreInfo2).toDecimal())
+                    // upperXBound is only set in the closed-domain x branch; here it is converted
+                    // for comparison alongside endPointX.
+                    if (yVal != new ExprStr(endPointX).toDecimal() && yVal != new ExprStr(upperXBound).toDecimal())
                     {
                         StepHolder templs = new StepHolder();
                         templs.merge(new FunctionOper(newStr.Replace("x", "y"), ProbInfo).Evaluate(yVal.ToString()));
@@ -316,7 +316,7 @@ namespace Solver
                             string xVal = Math.Round(new ExprStr(templs.rightSide()).toDecimal(), 2).ToString();
                             // This drops a computed point only when it lands on a recorded end
                             // point.
-                            if (!(((xVal == newStr1) || (xVal == moreInfo2)) && (yVal.ToString() == newStr2)))
+                            if (!(((xVal == endPointX) || (xVal == upperXBound)) && (yVal.ToString() == endPointY)))
                             {
                                 toGraph += "(" + xVal + "," + yVal + "),";
                                 templs.CreateMoreSteps("Substitute the #y# value #" + yVal + "# into #" + rightSide.str + "# to get #x=" + xVal + "#. In this case, the point is #(" + xVal + "," + yVal + ")#.");
@@ -343,7 +343,7 @@ namespace Solver
                 tempColMid = tempColMid / 2;
             }
             // The end point or points always lead the list, ahead of the sampled points.
-            toGraph = moreInfo + "," + toGraph.TrimEnd(',');
+            toGraph = endPoints + "," + toGraph.TrimEnd(',');
             string tableFormat = new PointListOper(toGraph.TrimEnd(','), ProbInfo).ChangeToXyTable();
             tempReturn.startPoly = "";
             tempReturn.add(tableFormat, "The square root can be graphed using the points around the vertex #" + toGraph + "#", "", "", false, false, false, false, "", 1);
@@ -530,10 +530,10 @@ namespace Solver
                 {
                     parts.Add(thepoint.Replace("+", ""));
                 }
-                // larVal and larVal2 track the largest x and y among the kept points, and they
+                // largestX and largestY track the largest x and y among the kept points, and they
                 // later set the window half-width around the inflection point.
-                double larVal = Double.MinValue;
-                double larVal2 = Double.MinValue;
+                double largestX = Double.MinValue;
+                double largestY = Double.MinValue;
                 foreach (string item in tempPointHolder.Keys)
                 {
                     // At most 5 points are kept. For calculus problems the inflection point
@@ -543,13 +543,13 @@ namespace Solver
                         parts.Add(item);
                         toGraph += item + ",";
                         toReturn.merge(tempPointHolder[item], "Find the point at #x=" + new PointStr(item).X.str + "#.");
-                        if (new PointStr(item).X.toDecimal() > larVal)
+                        if (new PointStr(item).X.toDecimal() > largestX)
                         {
-                            larVal = new PointStr(item).X.toDecimal();
+                            largestX = new PointStr(item).X.toDecimal();
                         }
-                        if (new PointStr(item).Y.toDecimal() > larVal2)
+                        if (new PointStr(item).Y.toDecimal() > largestY)
                         {
-                            larVal2 = new PointStr(item).Y.toDecimal();
+                            largestY = new PointStr(item).Y.toDecimal();
                         }
                     }
                 }
@@ -598,19 +598,19 @@ namespace Solver
                 {
                     // The tangent point replaces the tracked extreme when it lies farther from the
                     // inflection point, so the window grows to include it.
-                    if (Math.Abs(IP.X.toDecimal() - tanPoint.X.toDecimal()) > Math.Abs(IP.X.toDecimal() - larVal))
+                    if (Math.Abs(IP.X.toDecimal() - tanPoint.X.toDecimal()) > Math.Abs(IP.X.toDecimal() - largestX))
                     {
-                        larVal = tanPoint.X.toDecimal();
+                        largestX = tanPoint.X.toDecimal();
                     }
-                    if (Math.Abs(IP.Y.toDecimal() - tanPoint.Y.toDecimal()) > Math.Abs(IP.Y.toDecimal() - larVal2))
+                    if (Math.Abs(IP.Y.toDecimal() - tanPoint.Y.toDecimal()) > Math.Abs(IP.Y.toDecimal() - largestY))
                     {
-                        larVal2 = tanPoint.Y.toDecimal();
+                        largestY = tanPoint.Y.toDecimal();
                     }
                 }
 
                 // The window is the larger distance times 4/3. For example, a distance of 3 gives
                 // 4.
-                string viewWidths = new PolyOper(Math.Max(Math.Abs(larVal - IP.X.toDecimal()), Math.Abs(larVal2 - IP.Y.toDecimal())) + "*(4/3)", ProbInfo).simplify(false).toExprStr().toDecimalStr();
+                string viewWidths = new PolyOper(Math.Max(Math.Abs(largestX - IP.X.toDecimal()), Math.Abs(largestY - IP.Y.toDecimal())) + "*(4/3)", ProbInfo).simplify(false).toExprStr().toDecimalStr();
                 // With one point or none, no window is set and the plain graph input is used.
                 if (parts.Count() > 1)
                 {
