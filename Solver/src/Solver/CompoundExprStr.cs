@@ -384,21 +384,21 @@ namespace Solver
 
         public CompoundExprStr getExprExceptVar(string var)
         {
-            string x4 = null;
-            string x5 = null;
-            string x6 = null;
+            string numerPart = null;
+            string denomPart = null;
+            string exceptVar = null;
 
-            x4 = numerator.getExprExceptVar(var);
-            x6 = x4;
+            numerPart = numerator.getExprExceptVar(var);
+            exceptVar = numerPart;
             if (IsFraction)
             {
-                x5 = denominator.getExprExceptVar(var);
-                if (x5 != "")
+                denomPart = denominator.getExprExceptVar(var);
+                if (denomPart != "")
                 {
-                    x6 = x4 + "/" + x5;
+                    exceptVar = numerPart + "/" + denomPart;
                 }
             }
-            return new CompoundExprStr(x6);
+            return new CompoundExprStr(exceptVar);
 
         }
 
@@ -582,8 +582,8 @@ namespace Solver
         public string cleanExpr()
         {
             string outStr = null;
-            string numer2 = null;
-            string denom1 = null;
+            string numer = null;
+            string denom = null;
             // Text that contains the "<X>" marker is returned unchanged.
             if (str.IndexOf("<X>") > 0)
             {
@@ -591,15 +591,15 @@ namespace Solver
             }
             else
             {
-                numer2 = numerator.prepFactor();
-                denom1 = denominator.prepFactor();
-                if (denom1 == "+1")
+                numer = numerator.prepFactor();
+                denom = denominator.prepFactor();
+                if (denom == "+1")
                 {
-                    outStr = numer2;
+                    outStr = numer;
                 }
                 else
                 {
-                    outStr = numer2 + "/" + denom1;
+                    outStr = numer + "/" + denom;
                 }
             }
             return outStr;
