@@ -1589,10 +1589,10 @@ namespace Solver
                             {
                                 if(fact.insideParen.numberOfTerms > 1)
                                 {
-                                    foreach(string str2 in domainHelp(new CompoundPolyStr(fact.insideParen.str), newVar, undefinedOnly, findDefined))
+                                    foreach(string condition in domainHelp(new CompoundPolyStr(fact.insideParen.str), newVar, undefinedOnly, findDefined))
                                     {
-                                        if(!final.Contains(str2))
-                                            final.Add(str2);
+                                        if(!final.Contains(condition))
+                                            final.Add(condition);
                                     }
                                     continue;
                                 }
@@ -1637,10 +1637,10 @@ namespace Solver
                                             final.Add("-1<" + trig.inside.str + "<1");
                                         }
                                     }
-                                    foreach(string str2 in domainHelp(new CompoundPolyStr(trig.inside.str), newVar, false, false))
+                                    foreach(string condition in domainHelp(new CompoundPolyStr(trig.inside.str), newVar, false, false))
                                     {
-                                        if(!final.Contains(str2))
-                                            final.Add(str2);
+                                        if(!final.Contains(condition))
+                                            final.Add(condition);
                                     }
                                     continue;
                                 }
@@ -1665,10 +1665,10 @@ namespace Solver
                                             final.Add(logVar + ">0");
                                         }
                                     }
-                                    foreach(string str2 in domainHelp(new CompoundPolyStr(logVar), newVar, false, false))
+                                    foreach(string condition in domainHelp(new CompoundPolyStr(logVar), newVar, false, false))
                                     {
-                                        if(!final.Contains(str2))
-                                            final.Add(str2);
+                                        if(!final.Contains(condition))
+                                            final.Add(condition);
                                     }
                                     continue;
                                 }
@@ -1700,10 +1700,10 @@ namespace Solver
                                             }
                                         }
                                     }
-                                    foreach(string str2 in domainHelp(new CompoundPolyStr(rad.insideRadicalParen), newVar, false, false))
+                                    foreach(string condition in domainHelp(new CompoundPolyStr(rad.insideRadicalParen), newVar, false, false))
                                     {
-                                        if(!final.Contains(str2))
-                                            final.Add(str2);
+                                        if(!final.Contains(condition))
+                                            final.Add(condition);
                                     }
                                     continue;
                                 }
@@ -1983,10 +1983,10 @@ namespace Solver
                 {
                     // The "except" text is split to get the exclusion and the integer name after
                     // "where".
-                    string temp2 = notEqualHack.Replace("except ", "!").Split('!')[1];
-                    string nInt = temp2.Replace("where ", "!").Split('!')[1].Split(' ')[0];
-                    temp2 = temp2.Replace(" where", "!").Split('!')[0];
-                    outStep.Add(new Explanation("{0} where {1} is an integer", temp2, nInt));
+                    string exclusion = notEqualHack.Replace("except ", "!").Split('!')[1];
+                    string nInt = exclusion.Replace("where ", "!").Split('!')[1].Split(' ')[0];
+                    exclusion = exclusion.Replace(" where", "!").Split('!')[0];
+                    outStep.Add(new Explanation("{0} where {1} is an integer", exclusion, nInt));
                 }
                 else
                 {
@@ -2164,11 +2164,11 @@ namespace Solver
             }
             IOrderedEnumerable<KeyValuePair<double, string>> things = tempVals.OrderByDescending(kvp => kvp.Key);
             back.criticalValues.Clear();
-            foreach(KeyValuePair<double, string> str in things)
+            foreach(KeyValuePair<double, string> pair in things)
             {
-                if(!back.criticalValues.ContainsKey((double)str.Key))
+                if(!back.criticalValues.ContainsKey(pair.Key))
                 {
-                    back.criticalValues.Add(str.Key, str.Value);
+                    back.criticalValues.Add(pair.Key, pair.Value);
                 }
             }
             if(back.steps.last != "" && back.criticalValues.Count > 0)
@@ -2355,10 +2355,10 @@ namespace Solver
         public StepHolder arrangePolyForConic()
         {
             StepHolder back = new StepHolder();
-            string newPoly1 = "";
-            string lastPoly1 = "";
-            string newPoly2 = "";
-            string lastPoly2 = "";
+            string xBrackets = "";
+            string xOthers = "";
+            string yBrackets = "";
+            string yOthers = "";
             StepHolder subback;
             StepHolder subback2;
             foreach(CompoundExprStr expr in cPolyTxt.getExprAll())
@@ -2370,28 +2370,28 @@ namespace Solver
                 {
                     if(expr.IsCompound && parenStr.numberOfTerms == 2)
                     {
-                        newPoly1 += expr.str;
+                        xBrackets += expr.str;
                     }
                     else
                     {
-                        lastPoly1 += expr.str;
+                        xOthers += expr.str;
                     }
                 }
                 else if(expr.hasVariable("y"))
                 {
                     if(expr.IsCompound && parenStr.numberOfTerms == 2)
                     {
-                        newPoly2 += expr.str;
+                        yBrackets += expr.str;
                     }
                     else
                     {
-                        lastPoly2 += expr.str;
+                        yOthers += expr.str;
                     }
                 }
             }
-            back.startPoly = newPoly1;
-            back.endPoly = newPoly2 + lastPoly2;
-            subback = new PolyOper(lastPoly1, probInfo).simplify();
+            back.startPoly = xBrackets;
+            back.endPoly = yBrackets + yOthers;
+            subback = new PolyOper(xOthers, probInfo).simplify();
             back.merge(subback);
             if(subback.last != "")
             {
@@ -2399,12 +2399,12 @@ namespace Solver
             }
             else
             {
-                back.startPoly += lastPoly1;
+                back.startPoly += xOthers;
             }
-            back.startPoly += newPoly2;
+            back.startPoly += yBrackets;
 
             back.endPoly = "";
-            subback2 = new PolyOper(lastPoly2, probInfo).simplify();
+            subback2 = new PolyOper(yOthers, probInfo).simplify();
             back.merge(subback2);
             if(back.last != "")
             {
