@@ -188,17 +188,17 @@ namespace Solver
             {
                 // O and H appear in many compounds, so settling them last avoids undoing the
                 // elements that were fixed earlier.
-                if ((string)key != "O" && (string)key != "H")
+                if (key != "O" && key != "H")
                 {//balance Oxygen & Hydrogen last
                     HashNoORH.Add(key, LeftLocH[key]);
                 }
             }
 
-            System.Collections.ArrayList ar1 = HashNoORH.sortValues(false);
-            if (cex.hasElement("H")) ar1.Add("H");
-            if (cex.hasElement("O")) ar1.Add("O");
+            System.Collections.ArrayList elementOrder = HashNoORH.sortValues(false);
+            if (cex.hasElement("H")) elementOrder.Add("H");
+            if (cex.hasElement("O")) elementOrder.Add("O");
 
-            return ar1;
+            return elementOrder;
         }
         /// <summary>
         /// The right-side list is computed but not returned. Only the left side's order drives
