@@ -105,15 +105,15 @@ namespace Solver
         {
             var showWork = new StepHolder();
             string ps = null;
-            var showWork2 = new StepHolder();
+            var solvedForY = new StepHolder();
             // The given line is first solved for y so its slope can be read from y=mx+b form.
-            showWork2.merge(new EquationOperCore(_cEqTxt.Eq.str.Replace("to", ""), probInfo,"y").Solve());
-            showWork2.CreateMoreSteps("Solve #" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "#.");
-            showWork.merge(showWork2);
-            var showWork3 = new StepHolder();
-            showWork3.merge(new LinearEquationOper(showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")), probInfo,"y").FindSlopeYIntercept("", true, true, false, ""));
-            showWork3.CreateMoreSteps("Find the slope when #" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "#.");
-            showWork.merge(showWork3);
+            solvedForY.merge(new EquationOperCore(_cEqTxt.Eq.str.Replace("to", ""), probInfo,"y").Solve());
+            solvedForY.CreateMoreSteps("Solve #" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "#.");
+            showWork.merge(solvedForY);
+            var slopeSteps = new StepHolder();
+            slopeSteps.merge(new LinearEquationOper(solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")), probInfo,"y").FindSlopeYIntercept("", true, true, false, ""));
+            slopeSteps.CreateMoreSteps("Find the slope when #" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "#.");
+            showWork.merge(slopeSteps);
             string slope = null;
             if(showWork.last.IndexOf("slope")>0)
             { slope = "INFINITY"; }
@@ -121,7 +121,7 @@ namespace Solver
             slope = new EquationStr(showWork.last).RightSide.str;
             string perpslope = null;
             string q = null;
-            perpslope = "The equation of a perpendicular line to #" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "# must have a slope that is the negative reciprocal of the original slope.";
+            perpslope = "The equation of a perpendicular line to #" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "# must have a slope that is the negative reciprocal of the original slope.";
             // A zero slope, with or without a leading '+', has an undefined negative reciprocal,
             // so the answer is the vertical line x = point's x.
             if (slope.TrimStart(new char[]{'+'}) == "0")//perpendicular slope is infinity undefined
@@ -133,7 +133,7 @@ namespace Solver
                 perpslope = "Since the slope for the perpendicular line is #INFINITY#, the line is perpendicular to the x-axis. The equation of this line is of the form #x=c# when #c# is any real number. The equation of the line at point #"+_cEqTxt.Point.Str+"# is #x=" + _cEqTxt.Point.X.str + "#.";
                 showWork.startPoly = "";
                 showWork.add("x=" + _cEqTxt.Point.X.str, perpslope, "", "", false, false, false, false, "");
-                showWork.graphInput = _cEqTxt.Point.Str + "_" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_x=" + _cEqTxt.Point.X.str;
+                showWork.graphInput = _cEqTxt.Point.Str + "_" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_x=" + _cEqTxt.Point.X.str;
             }
             else if (slope.TrimStart(new char[] { '+' }) != "0")
             {
@@ -149,7 +149,7 @@ namespace Solver
                     showWork.startPoly = "";
                     perpslope = "Since the slope for the perpendicular line is #0#, the line is perpendicular to the y-axis. The equation of this line is of the form #y=c# when #c# is any real number. The equation of the line at point #" + _cEqTxt.Point.Str + "# is #y=" + _cEqTxt.Point.Y.str + "#.";
                     showWork.add("y=" + _cEqTxt.Point.Y.str, perpslope, "", "", false, false, false, false, "");
-                    showWork.graphInput = _cEqTxt.Point.Str + "_" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_y=" + _cEqTxt.Point.Y.str;
+                    showWork.graphInput = _cEqTxt.Point.Str + "_" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_y=" + _cEqTxt.Point.Y.str;
                 }
                 else
                 {
@@ -161,17 +161,17 @@ namespace Solver
                     // point-slope call below receives.
                     slope = new PolyOper(ps, probInfo).getSimplified();
                     showWork.add(ps, perpslope, "", "", false, false, false, false, "");
-                    StepHolder gsh3 = new StepHolder();
-                    gsh3.merge(new PolyOper(ps, probInfo).simplify(false));
-                    gsh3.CreateMoreSteps("Simplify #" + ps + "# to find the slope of the perpendicular line.");
-                    showWork.merge(gsh3);
+                    StepHolder perpSlopeSteps = new StepHolder();
+                    perpSlopeSteps.merge(new PolyOper(ps, probInfo).simplify(false));
+                    perpSlopeSteps.CreateMoreSteps("Simplify #" + ps + "# to find the slope of the perpendicular line.");
+                    showWork.merge(perpSlopeSteps);
                     ps = _cEqTxt.Point.Str + ",m=" + slope + "<n>";
                     StepHolder gsh = new StepHolder();
                     gsh.merge(new EquationPointOper(ps, probInfo).SlopeInterceptFormUsing_OneEq_OnePoint());
                     gsh.CreateMoreSteps(new Explanation("Find the equation of the perpendicular line using the point-slope formula."));
                     showWork.startPoly = "";
                     showWork.merge(gsh);
-                    showWork.graphInput = _cEqTxt.Point.Str + "_" + showWork2.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_" + showWork.last;
+                    showWork.graphInput = _cEqTxt.Point.Str + "_" + solvedForY.lastOrOriginal(_cEqTxt.Eq.str.Replace("to", "")) + "_" + showWork.last;
                 }
             }
             return showWork;
@@ -248,9 +248,9 @@ namespace Solver
                 
                 xval = _cEqTxt.Point.X.str;
                 showwork.merge(holder);
-                var holder3 = new PolyOper(holder.last, probInfo).simplify(false);
-                holder3.CreateMoreSteps("Simplify the value of the slope #m#.");
-                showwork.merge(holder3);
+                var slopeSimp = new PolyOper(holder.last, probInfo).simplify(false);
+                slopeSimp.CreateMoreSteps("Simplify the value of the slope #m#.");
+                showwork.merge(slopeSimp);
             }
             showwork.startPoly = "";
             string perpslope = new EquationStr(showwork.last).RightSide.str;
@@ -385,7 +385,7 @@ namespace Solver
 
             StepHolder s_m;
             PointStr showpoint;
-            StepHolder s_h2;
+            StepHolder distanceSteps;
             if (_cEqTxt.Eq.hasVariable("x"))
             {
                 showwork.Add(new ProbStep() { new Explanation("Since the directrix is horizontal, use the equation of a parabola that opens left or right."), new Explanation("{0}", "(y-k)^2^=4p(x-h)") });
@@ -407,16 +407,16 @@ namespace Solver
                 s_m.CreateMoreSteps(new Explanation("Find the vertex."));
                 showwork.merge(s_m);
 
-                s_h2 = new StepHolder();
+                distanceSteps = new StepHolder();
                 // p is the focus coordinate minus the vertex coordinate, so its sign gives the
                 // direction of opening; with the numbers above, p=5-3=2.
-                s_h2.Add(new ProbStep() { new Explanation("The distance from the focus to the vertex and from the vertex to the directrix is {0}. Subtract the {1} coordinate of the vertex from the {1} coordinate of the focus to find {2}.","|p|","x","p"), new Explanation("{0}", "p=" + (_cEqTxt.Point.X.replaceFrontPlus() + "-" + showpoint.X.replaceFrontPlus()).Replace("--", "+")) });
-                s_h2.startPoly = "p=";
-                s_h2.merge(new PolyOper((_cEqTxt.Point.X.replaceFrontPlus() + "-" + showpoint.X.replaceFrontPlus()).Replace("--", "+"), probInfo).simplify(false), "Simplify.");
-                s_h2.startPoly = "";
-                string p = s_h2.rightSide();
-                s_h2.CreateMoreSteps(new Explanation("Find the distance from the focus to the vertex."));
-                showwork.merge(s_h2);
+                distanceSteps.Add(new ProbStep() { new Explanation("The distance from the focus to the vertex and from the vertex to the directrix is {0}. Subtract the {1} coordinate of the vertex from the {1} coordinate of the focus to find {2}.","|p|","x","p"), new Explanation("{0}", "p=" + (_cEqTxt.Point.X.replaceFrontPlus() + "-" + showpoint.X.replaceFrontPlus()).Replace("--", "+")) });
+                distanceSteps.startPoly = "p=";
+                distanceSteps.merge(new PolyOper((_cEqTxt.Point.X.replaceFrontPlus() + "-" + showpoint.X.replaceFrontPlus()).Replace("--", "+"), probInfo).simplify(false), "Simplify.");
+                distanceSteps.startPoly = "";
+                string p = distanceSteps.rightSide();
+                distanceSteps.CreateMoreSteps(new Explanation("Find the distance from the focus to the vertex."));
+                showwork.merge(distanceSteps);
 
                 string fourp = new PolyOper(p + "*" + 4, probInfo).simplify(false).last;
                 showwork.Add(new ProbStep() { new Explanation("Substitute in the known values for the variables into the equation {0}.","(y-k)^2^=4p(x-h)") , new Explanation("{0}", ("(y-" + showpoint.Y.str + ")^2^").Replace("--", "+") + "=4(" + p + ")" + ("(x-" + showpoint.X.replaceFrontPlus() + ")").Replace("--", "+")) });
@@ -438,14 +438,14 @@ namespace Solver
                 s_m.CreateMoreSteps(new Explanation("Find the vertex."));
                 showwork.merge(s_m);
 
-                s_h2 = new StepHolder();
-                s_h2.Add(new ProbStep() { new Explanation("The distance from the focus to the vertex and from the vertex to the directrix is {0}. Subtract the {1} coordinate of the vertex from the {1} coordinate of the focus to find {2}.", "|p|", "y", "p"), new Explanation("{0}", "p=" + (_cEqTxt.Point.Y.replaceFrontPlus() + "-" + showpoint.Y.replaceFrontPlus()).Replace("--", "+")) });
-                s_h2.startPoly = "p=";
-                s_h2.merge(new PolyOper((_cEqTxt.Point.Y.replaceFrontPlus() + "-" + showpoint.Y.replaceFrontPlus()).Replace("--", "+"), probInfo).simplify(false), "Simplify.");
-                s_h2.startPoly = "";
-                string p = s_h2.rightSide();
-                s_h2.CreateMoreSteps(new Explanation("Find the distance from the focus to the vertex."));
-                showwork.merge(s_h2);
+                distanceSteps = new StepHolder();
+                distanceSteps.Add(new ProbStep() { new Explanation("The distance from the focus to the vertex and from the vertex to the directrix is {0}. Subtract the {1} coordinate of the vertex from the {1} coordinate of the focus to find {2}.", "|p|", "y", "p"), new Explanation("{0}", "p=" + (_cEqTxt.Point.Y.replaceFrontPlus() + "-" + showpoint.Y.replaceFrontPlus()).Replace("--", "+")) });
+                distanceSteps.startPoly = "p=";
+                distanceSteps.merge(new PolyOper((_cEqTxt.Point.Y.replaceFrontPlus() + "-" + showpoint.Y.replaceFrontPlus()).Replace("--", "+"), probInfo).simplify(false), "Simplify.");
+                distanceSteps.startPoly = "";
+                string p = distanceSteps.rightSide();
+                distanceSteps.CreateMoreSteps(new Explanation("Find the distance from the focus to the vertex."));
+                showwork.merge(distanceSteps);
 
                 string fourp = new PolyOper(p + "*" + 4, probInfo).simplify(false).last;
                 showwork.Add(new ProbStep() { new Explanation("Substitute in the known values for the variables into the equation {0}.","(x-h)^2^=4p(y-k)") , new Explanation("{0}", ("(x-" + showpoint.X.str + ")^2^").Replace("--", "+") + "=4(" + p + ")" + ("(y-" + showpoint.Y.replaceFrontPlus() + ")").Replace("--", "+")) });
@@ -476,19 +476,19 @@ namespace Solver
                 showingwork.Add(new ProbStep() { new Explanation("Since the slope is {0} this is a vertical line.  Since a vertical line has a constant value of {1} and the line must pass through {2} the equation is {3}",SolverParser.MakeNode("INFINITY"),SolverParser.MakeNode("x"),SolverParser.MakeNode(point),new Equality(SolverParser.MakeNode("x"),SolverParser.MakeNode(new PointStr(point).X.str),null,null)) , new Explanation("{0}", SolverParser.MakeNode(findB)) });
                 return showingwork;
             }
-            StepHolder sh0 = new StepHolder();
-            sh0.merge(new EquationOper(equation, probInfo,"m").Solve());
+            StepHolder mSteps = new StepHolder();
+            mSteps.merge(new EquationOper(equation, probInfo,"m").Solve());
             // When solving for m produces nothing or leaves the equation unchanged, m is already
             // isolated and its right side is used as the slope; only a real rewrite is shown as a
             // "Solve for m" step.
-            if (sh0.last == "" || sh0.last==equation)
+            if (mSteps.last == "" || mSteps.last==equation)
             {
                 mval = new EquationStr(equation).RightSide.str;
             }
             else
             {
-                mval = new EquationStr(sh0.last).RightSide.str;
-                showingwork.merge(sh0, "Solve for #m#.");
+                mval = new EquationStr(mSteps.last).RightSide.str;
+                showingwork.merge(mSteps, "Solve for #m#.");
             }
             showingwork.Add(new ProbStep() { new Explanation("Find the value of {0} using the formula for the equation of a line.",SolverParser.MakeNode("b")) , new Explanation("{0}", SolverParser.MakeNode("y=mx+b")) });
             // A slope that only became infinite or undefined after solving still gets the
@@ -510,11 +510,11 @@ namespace Solver
                 equation = new EquationStr(equation).Substitute("y", new PointStr(point).Y.str, false);
                 showingwork.Add(new ProbStep() { new Explanation("Substitute the value of {0} into the equation.", SolverParser.MakeNode("y")), new Explanation("{0}", SolverParser.MakeNode(equation)) });
             }
-            StepHolder sh1 = new StepHolder();
-            sh1.merge(new EquationOper(showingwork.last, probInfo,"b").Solve());
-            showingwork.merge(sh1, "Find the value of #b#.");
+            StepHolder bSteps = new StepHolder();
+            bSteps.merge(new EquationOper(showingwork.last, probInfo,"b").Solve());
+            showingwork.merge(bSteps, "Find the value of #b#.");
 
-            string bval = new EquationStr(sh1.last).RightSide.str;
+            string bval = new EquationStr(bSteps.last).RightSide.str;
             string mvalsimplified = new PolyOper(mval, probInfo).simplify(false).last;
 
             // Falls back to the unsimplified slope when simplification returns an empty string, so
