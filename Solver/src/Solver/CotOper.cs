@@ -66,14 +66,14 @@ namespace Solver
 
             if (!cot.hasVariableNoConst & !cot.hasImag())
             {
-                string test = cot.hasPI ? new ConversionOper(cot.str, probInfo).ReferenceAngle().last : new ConversionOper(cot.toDecimalStr(false, 0), probInfo).ReferenceAngle().last;
+                string referenceAngle = cot.hasPI ? new ConversionOper(cot.str, probInfo).ReferenceAngle().last : new ConversionOper(cot.toDecimalStr(false, 0), probInfo).ReferenceAngle().last;
                 // Cot is undefined where the reference angle is zero, and also for a literal
                 // ±3.14… argument, which is taken as ±π.
-                if (test == "0" ||
-                    test == "+0" ||
-                    test == "0^o^" ||
-                    test == "+0^o^" ||
-                    test == "0°" ||
+                if (referenceAngle == "0" ||
+                    referenceAngle == "+0" ||
+                    referenceAngle == "0^o^" ||
+                    referenceAngle == "+0^o^" ||
+                    referenceAngle == "0°" ||
                     Regex.Match(cot.str, @"^(?:\+|-)3\.14[0-9]*").Success)
                 {
                     ph.add("Undefined", "The value of the cotangent function is undefined for #" + cot.str + "#.");
@@ -81,23 +81,23 @@ namespace Solver
                 }
                 else
                 {
-                    double test2;
+                    double angle;
                     // A literal 3.14… is replaced by Math.PI so the tangent is taken at π itself.
                     if (cot.isNegative)
-                        test2 = Regex.Match(cot.str, @"^-3\.14[0-9]*").Success ? -Math.PI : Convert.ToDouble(cot.toDecimalStr(false, 0));
+                        angle = Regex.Match(cot.str, @"^-3\.14[0-9]*").Success ? -Math.PI : Convert.ToDouble(cot.toDecimalStr(false, 0));
                     else
-                        test2 = Regex.Match(cot.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(cot.toDecimalStr(false, 0));
+                        angle = Regex.Match(cot.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(cot.toDecimalStr(false, 0));
 
                     if (!probInfo.forceRadians)
                         if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
-                            outPut = new PiStr(Math.Round((1 / Math.Tan(test2 * Math.PI / 180)), 12).ToString()).checkStandardValues().str;
+                            outPut = new PiStr(Math.Round((1 / Math.Tan(angle * Math.PI / 180)), 12).ToString()).checkStandardValues().str;
                         else
                             rad = true;
                     else
                         rad = true;
 
                     if (rad)
-                        outPut = new PiStr(Math.Round((1 / Math.Tan(test2)), 12).ToString()).checkStandardValues().str;
+                        outPut = new PiStr(Math.Round((1 / Math.Tan(angle)), 12).ToString()).checkStandardValues().str;
 
                     // Keeps the bare value for the explanation before the power and coefficient
                     // are wrapped around it.
