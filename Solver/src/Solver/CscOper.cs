@@ -83,14 +83,14 @@ namespace Solver
 
             if (!csc.hasVariableNoConst & !csc.hasImag())
             {
-                string test = csc.hasPI ? new ConversionOper(csc.str, probInfo).ReferenceAngle().last : new ConversionOper(csc.toDecimalStr(false, 0), probInfo).ReferenceAngle().last;
+                string referenceAngle = csc.hasPI ? new ConversionOper(csc.str, probInfo).ReferenceAngle().last : new ConversionOper(csc.toDecimalStr(false, 0), probInfo).ReferenceAngle().last;
                 // Csc is undefined where sine is zero: a zero reference angle or a literal ±3.14…
                 // taken as ±π.
-                if (test == "0" ||
-                    test == "+0" ||
-                    test == "0^o^" ||
-                    test == "+0^o^" ||
-                    test == "0°" ||
+                if (referenceAngle == "0" ||
+                    referenceAngle == "+0" ||
+                    referenceAngle == "0^o^" ||
+                    referenceAngle == "+0^o^" ||
+                    referenceAngle == "0°" ||
                     Regex.Match(csc.str, @"^(?:\+|-)3\.14[0-9]*").Success)
                 {
                     ph.add("Undefined", "The value of the cosecant function is undefined for #" + csc.str + "#.");
@@ -98,23 +98,23 @@ namespace Solver
                 }
                 else
                 {
-                    double test2;
+                    double angle;
                     // A literal 3.14… becomes Math.PI so the sine is taken at π itself.
                     if (csc.isNegative)
-                        test2 = Regex.Match(csc.str, @"^-3\.14[0-9]*").Success ? -Math.PI : Convert.ToDouble(csc.toDecimalStr(false, 0));
+                        angle = Regex.Match(csc.str, @"^-3\.14[0-9]*").Success ? -Math.PI : Convert.ToDouble(csc.toDecimalStr(false, 0));
                     else
-                        test2 = Regex.Match(csc.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(csc.toDecimalStr(false, 0));
+                        angle = Regex.Match(csc.str, @"^(?:\+)3\.14[0-9]*").Success ? Math.PI : Convert.ToDouble(csc.toDecimalStr(false, 0));
 
                     if (!probInfo.forceRadians)
                         if (new ConversionOper(cTrigTxt.inside.str, probInfo).InDegrees() || probInfo.forceDegrees)
-                            outPut = new PiStr(Math.Round(1 / Math.Sin(test2 * Math.PI / 180), 12).ToString()).checkStandardValues().str;
+                            outPut = new PiStr(Math.Round(1 / Math.Sin(angle * Math.PI / 180), 12).ToString()).checkStandardValues().str;
                         else
                             rad = true;
                     else
                         rad = true;
 
                     if (rad)
-                        outPut = new PiStr(Math.Round(1 / Math.Sin(test2), 12).ToString()).checkStandardValues().str;
+                        outPut = new PiStr(Math.Round(1 / Math.Sin(angle), 12).ToString()).checkStandardValues().str;
 
                     // The bare value is saved for the explanation before power and coefficient are
                     // applied.
