@@ -173,30 +173,30 @@ namespace Solver
                 // the region. This works only if the input holds no other 'Q' or 'G'; those would
                 // be read as markers too.
                 string sTemp = inStr.Replace("ENDMIXED", "Q").Replace("MIXED", "G");
-                string Target_0 = "";
+                string rebuilt = "";
                 bool isMixedMode = false;
-                foreach (char nIndex in sTemp)
+                foreach (char symbol in sTemp)
                 {
-                    if (nIndex == char.Parse("Q"))
+                    if (symbol == char.Parse("Q"))
                     {
                         isMixedMode = false;
-                        Target_0 += "ENDMIXED";
+                        rebuilt += "ENDMIXED";
                     }
-                    else if (nIndex == char.Parse("G"))
+                    else if (symbol == char.Parse("G"))
                     {
                         isMixedMode = true;
-                        Target_0 += "MIXED";
+                        rebuilt += "MIXED";
                     }
-                    else if (isMixedMode & nIndex == char.Parse("?"))
+                    else if (isMixedMode & symbol == char.Parse("?"))
                     {
-                        Target_0 += ",";
+                        rebuilt += ",";
                     }
                     else
                     {
-                        Target_0 += Convert.ToString(nIndex);
+                        rebuilt += Convert.ToString(symbol);
                     }
                 }
-                inStr = Target_0;
+                inStr = rebuilt;
             }
 
 
@@ -206,30 +206,30 @@ namespace Solver
                 // Same scheme as MIXED, with 'H' and 'J' as the one-character markers. Any other
                 // 'H' or 'J' in the input is read as a marker.
                 string sTemp = inStr.Replace("ENDMATRIX", "H").Replace("MATRIX", "J");
-                string Target_0 = "";
+                string rebuilt = "";
                 bool isMixedMode = false;
-                foreach (char nIndex in sTemp)
+                foreach (char symbol in sTemp)
                 {
-                    if (nIndex == char.Parse("H"))
+                    if (symbol == char.Parse("H"))
                     {
                         isMixedMode = false;
-                        Target_0 += "ENDMATRIX";
+                        rebuilt += "ENDMATRIX";
                     }
-                    else if (nIndex == char.Parse("J"))
+                    else if (symbol == char.Parse("J"))
                     {
                         isMixedMode = true;
-                        Target_0 += "MATRIX";
+                        rebuilt += "MATRIX";
                     }
-                    else if (isMixedMode & nIndex == char.Parse("?"))
+                    else if (isMixedMode & symbol == char.Parse("?"))
                     {
-                        Target_0 += ",";
+                        rebuilt += ",";
                     }
                     else
                     {
-                        Target_0 += Convert.ToString(nIndex);
+                        rebuilt += Convert.ToString(symbol);
                     }
                 }
-                inStr = Target_0;
+                inStr = rebuilt;
 
             }
 
