@@ -63,8 +63,8 @@ namespace Ocr.RegEx
                         }
                         // '|' binds only the last parsed item with the next one, so "ab|c" parses
                         // as a followed by (b|c).
-                        var overide = stack.Pop();
-                        stack.Push(new UnionRegularExpression(new[] {overide, nextReg}));
+                        var unionLeft = stack.Pop();
+                        stack.Push(new UnionRegularExpression(new[] {unionLeft, nextReg}));
                         break;
                     case '}':
                         ++pos;
@@ -74,13 +74,13 @@ namespace Ocr.RegEx
                         ++pos;
                         // '?' and '*' apply to the most recent item only; at the very start the
                         // stack is empty and Pop throws.
-                        var overide2 = stack.Pop();
-                        stack.Push(new OptionalRegularExpression(overide2));
+                        var optionalItem = stack.Pop();
+                        stack.Push(new OptionalRegularExpression(optionalItem));
                         break;
                     case '*':
                         ++pos;
-                        var overide3 = stack.Pop();
-                        stack.Push(new KleenStarRegularExpression(overide3));
+                        var repeatedItem = stack.Pop();
+                        stack.Push(new KleenStarRegularExpression(repeatedItem));
                         break;
                     default:
                         nextReg = GetNextReg(str, ref pos);
