@@ -329,7 +329,7 @@ namespace Ocr.Graph
 			}
 		}
 
-		Node EvaluateExpressionClosely(PageImage pi, Box boxBefore, Box boxAfter, List<Edge> item2, int i)
+		Node EvaluateExpressionClosely(PageImage pi, Box boxBefore, Box boxAfter, List<Edge> pathEdges, int i)
 		{
 
 			Node newFirstNode = null;
@@ -341,10 +341,10 @@ namespace Ocr.Graph
 				string label2 = boxAfter.BestString;
 				if (boxAfter.IsHorizontalLine())
 				{
-					if (i + 2 < item2.Count)
+					if (i + 2 < pathEdges.Count)
 					{
 						var xDist = boxAfter.Left - boxBefore.Right;
-						var xNextDist = (item2[i + 2].NeighborFormatItem as Box)?.Left - boxAfter.Right;
+						var xNextDist = (pathEdges[i + 2].NeighborFormatItem as Box)?.Left - boxAfter.Right;
 						// distance betwen (expression) is bigger than distance between (expression) and next
 						if (xNextDist != null)
 						{
@@ -353,7 +353,7 @@ namespace Ocr.Graph
 							// of 30 and 10 qualify and 30 and 15 do not.
 							if (xDist > 2*xNextDist.Value)
 							{
-								newFirstNode = item2[i].DstNode;
+								newFirstNode = pathEdges[i].DstNode;
 							}
 						}
 					}
@@ -362,7 +362,7 @@ namespace Ocr.Graph
 				{
 					if (boxAfter.Left - boxBefore.Right > pi.CharScale/2)
 					{
-						newFirstNode = item2[i].DstNode;
+						newFirstNode = pathEdges[i].DstNode;
 					}
 				}
 				else if (label2 != "" && boxAfter.Left - boxBefore.Right > pi.CharScale)
@@ -375,7 +375,7 @@ namespace Ocr.Graph
 												neighborTable.GetProbFor("startExp", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, label2), emissionDist);
 					if (problemStartscore <0.01)
 					{
-						newFirstNode = item2[i].DstNode;
+						newFirstNode = pathEdges[i].DstNode;
 					}
 
 					// "Plain Rule" The big space is too big for us to believe it is an equation within a problem
@@ -384,7 +384,7 @@ namespace Ocr.Graph
 					{
 						if (boxAfter.Left - boxBefore.Right > pi.CharScale )
 						{
-							newFirstNode = item2[i].DstNode;
+							newFirstNode = pathEdges[i].DstNode;
 						}
 					}
 				}
@@ -499,7 +499,7 @@ namespace Ocr.Graph
 			#endregion
 
 			var terminalNodes = new List<Node>();
-			var visitedNodes2 = new List<Node>();
+			var viterbiVisitedNodes = new List<Node>();
 			{
 				var queue = new List<Node>() { this };
 				IsViterbiHead = true;
@@ -516,7 +516,7 @@ namespace Ocr.Graph
 					queue.Remove(node);
 
 					node.CalcViterbi(pi, machine);
-					visitedNodes2.Add(node);
+					viterbiVisitedNodes.Add(node);
 					if (!node.OutEdges.Any())
 						terminalNodes.Add(node);
 					foreach (var dst in node.OutEdges.Select(edge => edge.DstNode))
@@ -538,7 +538,7 @@ namespace Ocr.Graph
 			// With onlyFullPath, only complete paths to the terminal node count; otherwise any
 			// prefix ending in a final machine state is a candidate, which is how partial matches
 			// such as a problem label at the start of a line are found.
-			foreach (var node in onlyFullPath ? terminalNodes : visitedNodes2)
+			foreach (var node in onlyFullPath ? terminalNodes : viterbiVisitedNodes)
 			{
 				foreach (var kvp in node._viterbiTrellisesByState)
 				{
@@ -685,15 +685,14 @@ namespace Ocr.Graph
 									if (!machine.InFailedState(newState))
 									{
 										// "Nearby"
-										var p3 = neighborTable.GetProbFor(neighborLabel, NeighborTable.Context.Layout.Unknown, spacing, "startExp");
-										var p4 = Math.Log(p3);
-										var p5 = neighborTable.GetProbFor("startExp", NeighborTable.Context.Layout.Unknown, spacing, emitLabel);
-										var p6 = Math.Log(p5);
-										var p7 = p4 + p6;
-										var exponentPenalizationLogExxp = p7;
+										var probToMarker = neighborTable.GetProbFor(neighborLabel, NeighborTable.Context.Layout.Unknown, spacing, "startExp");
+										var logProbToMarker = Math.Log(probToMarker);
+										var probFromMarker = neighborTable.GetProbFor("startExp", NeighborTable.Context.Layout.Unknown, spacing, emitLabel);
+										var logProbFromMarker = Math.Log(probFromMarker);
+										var exponentPenalizationLog = logProbToMarker + logProbFromMarker;
 										var transitionProbLog = Math.Log(edge.GetExponentTransitionProbability(trellisEntry.Edge, trellisEntry.Label, emitLabel, pi, Edge.ExponentType.Start));
 
-										var newScore = neighborScore + exponentPenalizationLogExxp + transitionProbLog + currEmissionEst;
+										var newScore = neighborScore + exponentPenalizationLog + transitionProbLog + currEmissionEst;
 
 										edge.DstNode.UpdateTrellisEntry(newState, emitLabel, newScore, trellisEntry, "startExp", edge, newStringList);
 									}
@@ -709,15 +708,14 @@ namespace Ocr.Graph
 									if (!machine.InFailedState(newState))
 									{
 										// "Nearby"
-										var p3 = neighborTable.GetProbFor(neighborLabel, NeighborTable.Context.Layout.Unknown, spacing, "endExp");
-										var p4 = Math.Log(p3);
-										var p5 = neighborTable.GetProbFor("endExp", NeighborTable.Context.Layout.Unknown, spacing, emitLabel);
-										var p6 = Math.Log(p5);
-										var p7 = p4 + p6;
-										var exponentPenalizationLogExxp = p7;
+										var probToMarker = neighborTable.GetProbFor(neighborLabel, NeighborTable.Context.Layout.Unknown, spacing, "endExp");
+										var logProbToMarker = Math.Log(probToMarker);
+										var probFromMarker = neighborTable.GetProbFor("endExp", NeighborTable.Context.Layout.Unknown, spacing, emitLabel);
+										var logProbFromMarker = Math.Log(probFromMarker);
+										var exponentPenalizationLog = logProbToMarker + logProbFromMarker;
 										var transitionProbLog = Math.Log(edge.GetExponentTransitionProbability(trellisEntry.Edge, trellisEntry.Label, emitLabel, pi, Edge.ExponentType.End));
 
-										var newScore = neighborScore + exponentPenalizationLogExxp + transitionProbLog + currEmissionEst;
+										var newScore = neighborScore + exponentPenalizationLog + transitionProbLog + currEmissionEst;
 
 										edge.DstNode.UpdateTrellisEntry(newState, emitLabel, newScore, trellisEntry, "endExp", edge, newStringList);
 									}
