@@ -166,9 +166,9 @@ namespace Ocr
 							action.Info.Add("Space Prob:\t" + e.Item2);
 							for (int i = 0; i < s.Item2.Count; i++)
 							{
-								Edge edge2 = s.Item2[i];
-								var box = edge2.NeighborFormatItem as Box;
-								var marker = edge2.NeighborFormatItem as Marker;
+								Edge pathEdge = s.Item2[i];
+								var box = pathEdge.NeighborFormatItem as Box;
+								var marker = pathEdge.NeighborFormatItem as Marker;
 								if(box != null || (marker != null && marker.Box != null))
 									action.Drawables.Add(new BoxDrawable(box ?? marker.Box, i > s.Item2.Count - 3 ? LineDrawable.ColorType.Green : LineDrawable.ColorType.Red));
 							}
@@ -916,33 +916,33 @@ namespace Ocr
 			if (a.IsDot() && b.IsDot() && c.IsDot())
 				return null;
 			var dist = pi.CharScale / 4;
-			bool ab = false;
+			bool abClose = false;
 			foreach (var ac in a)
 			{
 				foreach (var bc in b)
 				{
-					ab = ab || ac.IsWithinDistanceOf(bc, dist, pi);
+					abClose = abClose || ac.IsWithinDistanceOf(bc, dist, pi);
 				}
 			}
-			bool bc2 = false;
+			bool bcClose = false;
 			foreach (var bc in b)
 			{
 				foreach (var cc in c)
 				{
-					bc2 = bc2 || bc.IsWithinDistanceOf(cc, dist, pi);
+					bcClose = bcClose || bc.IsWithinDistanceOf(cc, dist, pi);
 				}
 			}
-			bool ac2 = false;
+			bool acClose = false;
 			foreach (var ac in a)
 			{
 				foreach (var cc in c)
 				{
-					ac2 = ac2 || ac.IsWithinDistanceOf(cc, dist, pi);
+					acClose = acClose || ac.IsWithinDistanceOf(cc, dist, pi);
 				}
 			}
 			// At least two of the three pairs must be close, so the three boxes form a connected
 			// chain.
-			if ((ab && bc2) || (ab && ac2) || (bc2 && ac2))
+			if ((abClose && bcClose) || (abClose && acClose) || (bcClose && acClose))
 			{
 				var abc = new CharacterBox();
 				foreach (var ac in a)
