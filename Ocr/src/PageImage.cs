@@ -2736,12 +2736,12 @@ namespace Ocr {
                     var score = bestA[labelA] * bestB[labelB];
                     // Vertical offsets are in character heights, so the thresholds below work at
                     // any image scale.
-                    var capDiff = ((double) GetCaplineForBox (b, labelB) - (double) GetCaplineForBox (a, labelA)) / (double) CharScale;
+                    var capDiff = ((double) GetCaplineForBox (b, labelB) - GetCaplineForBox (a, labelA)) / CharScale;
                     if (labelA.Count () == 1 && char.IsLetter (labelA.First ()) && labelB.Count () == 1 && char.IsLetterOrDigit (labelB.First ()) && capDiff > .5) {
                         scoreDict[PositionClass.Normal] += score;
                     }
                     else {
-                        var baseDiff = ((double) GetBaselineForBox (b, labelB) - (double) GetBaselineForBox (a, labelA)) / (double) CharScale;
+                        var baseDiff = ((double) GetBaselineForBox (b, labelB) - GetBaselineForBox (a, labelA)) / CharScale;
                         if (capDiff > 0 && baseDiff >= .4 && !NotEndExp.Contains (labelA)) {
                             scoreDict[PositionClass.EndExp] += score;
                         }
@@ -3014,10 +3014,10 @@ namespace Ocr {
                                 }
                             }
                             else if(!(forwardBestStr == "")){
-                                var p1 = neighborTable.GetProbFor (")", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, forwardBestStr);
-                                var p2 = neighborTable.GetProbFor (")", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, "startExp")*
+                                var directProb = neighborTable.GetProbFor (")", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, forwardBestStr);
+                                var viaExponentProb = neighborTable.GetProbFor (")", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, "startExp")*
                                          neighborTable.GetProbFor ("startExp", NeighborTable.Context.Layout.Unknown, NeighborTable.Context.Spacing.Unknown, forwardBestStr);
-                                if (Math.Max(p2,p1) < .01) {
+                                if (Math.Max(viaExponentProb,directProb) < .01) {
                                     toRemove = true;
                                 }
                                 if (forwardBestStr == "(" || forwardBestStr == "[") {
@@ -3057,11 +3057,11 @@ namespace Ocr {
             if (boxList.Count () >= 3) {
                 var topDotPresent = false;
                 if (boxList[0].IsDot () && boxList[1].Ratio () < 0.25) {
-                    Box cc1 = boxList[0];
-                    Box cc2 = boxList[1];
+                    Box topDot = boxList[0];
+                    Box stroke = boxList[1];
                     // A dot and a thin stroke closer than a quarter character are joined into one
                     // integral sign. Up to three pieces are joined when dots sit on both ends.
-                    var dist = Math.Sqrt (Math.Pow (cc2.Left - cc1.Right, 2) + Math.Pow (cc1.Top - cc2.Bottom, 2));
+                    var dist = Math.Sqrt (Math.Pow (stroke.Left - topDot.Right, 2) + Math.Pow (topDot.Top - stroke.Bottom, 2));
                     if (dist < CharScale / 4.0) {
                         topDotPresent = true;
                     }
@@ -3069,9 +3069,9 @@ namespace Ocr {
                 var modifier = topDotPresent ? 1 : 0;
                 var botDotPresent = false;
                 if (boxList[modifier + 0].Ratio () < 0.25 && boxList[modifier + 1].IsDot ()) {
-                    Box cc1 = boxList[modifier + 0];
-                    Box cc2 = boxList[modifier + 1];
-                    var dist = Math.Sqrt (Math.Pow (cc2.Left - cc1.Right, 2) + Math.Pow (cc1.Top - cc2.Bottom, 2));
+                    Box stroke = boxList[modifier + 0];
+                    Box bottomDot = boxList[modifier + 1];
+                    var dist = Math.Sqrt (Math.Pow (bottomDot.Left - stroke.Right, 2) + Math.Pow (stroke.Top - bottomDot.Bottom, 2));
                     if (dist < CharScale / 4.0) {
                         botDotPresent = true;
                     }
