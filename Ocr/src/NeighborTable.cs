@@ -419,7 +419,7 @@ namespace Ocr
                     Dictionary<string, decimal> follow2Counts = new Dictionary<string, decimal>();
                     foreach (KeyValuePair<string, int> kvp in pairCountsTable[c])
                     {
-                        decimal count = (decimal)kvp.Value;
+                        decimal count = kvp.Value;
                         string prev = c.prev;
                         string curr = kvp.Key;
 
@@ -437,8 +437,8 @@ namespace Ocr
                                 small_count = spacingDictionary[Tuple.Create(prevType, currType, 1)];
                             if (spacingDictionary.ContainsKey(Tuple.Create(prevType, currType, 2)))
                                 big_count = spacingDictionary[Tuple.Create(prevType, currType, 2)];
-                            small = (decimal)small_count / (decimal)(small_count + big_count);
-                            big = (decimal)big_count / (decimal)(small_count + big_count);
+                            small = (decimal)small_count / (small_count + big_count);
+                            big = (decimal)big_count / (small_count + big_count);
                         }
                         follow1Counts.Add(curr, count * small);
                         follow2Counts.Add(curr, count * big);
@@ -1244,7 +1244,7 @@ namespace Ocr
             foreach (string l in labels)
                 totalSingleCount += singleCountsList[l];
             foreach (string l in labels)
-                singleProbsList[l] = (double)singleCountsList[l] / (double)totalSingleCount;
+                singleProbsList[l] = (double)singleCountsList[l] / totalSingleCount;
         }
 
         private void InvalidateProbabilities()
