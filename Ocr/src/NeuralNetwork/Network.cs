@@ -133,20 +133,20 @@ namespace Ocr.NeuralNetwork
                     case 90:
                         // Rotates within the 28x28 grid before placing it with a 2-pixel margin
                         // inside 32x32.
-                        x = 28 - (i / 28) - 1;
-                        y = i % 28;
+                        x = InputImage.MnistSide - (i / InputImage.MnistSide) - 1;
+                        y = i % InputImage.MnistSide;
                         break;
                     case 180:
-                        x = 28 - (i % 28) - 1;
-                        y = 28 - (i / 28) - 1;
+                        x = InputImage.MnistSide - (i % InputImage.MnistSide) - 1;
+                        y = InputImage.MnistSide - (i / InputImage.MnistSide) - 1;
                         break;
                     case 270:
-                        x = i / 28;
-                        y = 28 - (i % 28) - 1;
+                        x = i / InputImage.MnistSide;
+                        y = InputImage.MnistSide - (i % InputImage.MnistSide) - 1;
                         break;
                     default:
-                        x = i % 28;
-                        y = i / 28;
+                        x = i % InputImage.MnistSide;
+                        y = i / InputImage.MnistSide;
                         break;
                 }
 
