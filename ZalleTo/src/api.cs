@@ -187,11 +187,11 @@ namespace ZalleTo
 				// A short 2 second timeout for the probe, on this request only: the client is shared.
 				// The body is a JSON-quoted integer, so the quotes are stripped before conversion.
 				// A non-numeric body throws and falls to the catch.
-				int CurrentYear = Convert.ToInt32((client.GetAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "alive/", new System.Threading.CancellationTokenSource(new TimeSpan(0, 0, 2)).Token).Result.Content.ReadAsStringAsync().Result).ToString().Replace(@"""",""));
-				int thisCurrentYear = DateTime.Now.Year;
+				int serverYear = Convert.ToInt32((client.GetAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "alive/", new System.Threading.CancellationTokenSource(new TimeSpan(0, 0, 2)).Token).Result.Content.ReadAsStringAsync().Result).ToString().Replace(@"""",""));
+				int deviceYear = DateTime.Now.Year;
 				// The reply counts only if it is within one year of the device clock, for example
 				// any of 3 consecutive years around the local year.
-				if (CurrentYear <= thisCurrentYear + 1 && CurrentYear >= thisCurrentYear - 1)
+				if (serverYear <= deviceYear + 1 && serverYear >= deviceYear - 1)
 				{
 					return true;
 				}
@@ -257,7 +257,7 @@ namespace ZalleTo
 					Globals.LogException("ZalleTo.API.anonymousUser", ex);
 					responsedata.status = ResponseStatuses.Failure;
 					responsedata.message = ResponseMessages.Failure;
-					responsedata.messageId = 10;
+					responsedata.messageId = (int)MessageId.ErrorGeneric;
 				}
 				return responsedata;
 		}
@@ -295,7 +295,7 @@ namespace ZalleTo
 					Globals.LogException("ZalleTo.API.signUp", ex);
 					responsedata.status = ResponseStatuses.Failure;
 					responsedata.message = ResponseMessages.Failure;
-					responsedata.messageId = 10;
+					responsedata.messageId = (int)MessageId.ErrorGeneric;
 				}
 				return responsedata;
 
@@ -343,9 +343,9 @@ namespace ZalleTo
 					Globals.LogException("ZalleTo.API.signIn", ex);
 					responsedata.status = ResponseStatuses.Failure;
 					responsedata.message = ResponseMessages.Failure;
-					// Sign-in failures use message id 60, where the other calls use 10. signInFB
-					// sets no message id at all on failure.
-					responsedata.messageId = 60;
+					// Sign-in failures use ErrorLoginFailed, where the other calls use ErrorGeneric.
+					// signInFB sets no message id at all on failure.
+					responsedata.messageId = (int)MessageId.ErrorLoginFailed;
 				}
 				return responsedata;
 		}
@@ -442,7 +442,7 @@ namespace ZalleTo
 					Globals.LogException("ZalleTo.API.forgotPassword", ex);
 					responsedata.status = ResponseStatuses.Failure;
 					responsedata.message = ResponseMessages.Failure;
-					responsedata.messageId = 10;
+					responsedata.messageId = (int)MessageId.ErrorGeneric;
 				}
 				return responsedata;
 		}
@@ -606,8 +606,7 @@ namespace ZalleTo
 		{
 			try
 			{
-				string ReturnValue = Solver.Solver2.Explanations.Glossary.GetDefinition(_data.index, null);
-				return ReturnValue;
+				return Solver.Solver2.Explanations.Glossary.GetDefinition(_data.index, null);
 			}
 			catch (Exception ex)
 			{
@@ -642,7 +641,7 @@ namespace ZalleTo
                 {
                     status = ResponseStatuses.Failure,
                     message = ResponseMessages.Failure,
-                    messageId = 10
+                    messageId = (int)MessageId.ErrorGeneric
                 };
             }
 
@@ -694,8 +693,7 @@ namespace ZalleTo
                 // a sync that throws stays flagged for a later attempt.
                 solution.SyncLock = true;
                 solution.Save();
-                HttpResponseMessage responseMessage = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "syncSolution", new StringContent(JsonData, Encoding.UTF8, "application/json"));
-				HttpResponseMessage response = responseMessage;
+                HttpResponseMessage response = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "syncSolution", new StringContent(JsonData, Encoding.UTF8, "application/json"));
 				if(response.IsSuccessStatusCode)
 				{
 					string _responseString = await response.Content.ReadAsStringAsync();
@@ -756,7 +754,7 @@ namespace ZalleTo
             {
                 Globals.LogException("ZalleTo.API.updatePasswordSettings", ex);
                 responsedata.status = ResponseStatuses.Failure;
-				responsedata.messageId = 10;
+				responsedata.messageId = (int)MessageId.ErrorGeneric;
 				responsedata.message = ResponseMessages.Failure;
 			}
 			return responsedata;
