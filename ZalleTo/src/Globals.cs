@@ -125,10 +125,8 @@ namespace ZalleTo
         /// </summary>
         public static double UnixTicks(this DateTime dt)
         {
-            DateTime d1 = new DateTime(1970, 1, 1);
-            DateTime d2 = dt.ToUniversalTime();
-            TimeSpan ts = new TimeSpan(d2.Ticks - d1.Ticks);
-            return ts.TotalMilliseconds;
+            DateTime utc = dt.ToUniversalTime();
+            return new TimeSpan(utc.Ticks - DataHelper.DateTimeUnixTimestamp.Ticks).TotalMilliseconds;
         }
 
         /// <summary>
@@ -363,8 +361,7 @@ namespace ZalleTo
             {
                 string head = content.Substring(0, index);
                 string tail = content.Substring(index);
-                string whole = head + script + style + tail;
-                content = whole;
+                content = head + script + style + tail;
             }
         }
     }

@@ -255,7 +255,7 @@ namespace ZalleTo
                 }
 
                 // This epoch has no kind, so the milliseconds here are not tied to UTC.
-                DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0);
+                DateTime startTime = DataHelper.DateTimeUnixTimestamp;
                 List<chatHistoryDTO> chatHistory = new List<chatHistoryDTO>();
                 foreach (SolutionDTO _solution in _solutions)
                 {
