@@ -101,15 +101,15 @@ namespace ZalleTo
             if (Globals.localconn == null)
             {
                 // FullMutex opens the connection in the serialized threading mode.
-                var asyncCon = new SQLiteConnectionWithLock(new SQLiteConnectionString(Settings.GetDBPath(), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, true));
+                var sqliteCon = new SQLiteConnectionWithLock(new SQLiteConnectionString(Settings.GetDBPath(), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, true));
                 // Stored before the tables are created and Config.Init runs. Config.Init calls
                 // back into GetConnection, and a null field here would start a second
                 // initialization.
-                Globals.localconn = asyncCon;
+                Globals.localconn = sqliteCon;
 
-                asyncCon.CreateTable<ConfigLocal>();
-                asyncCon.CreateTable<SyvilinUserLocal>();
-                asyncCon.CreateTable<SyvilinSolutionsLocal>();
+                sqliteCon.CreateTable<ConfigLocal>();
+                sqliteCon.CreateTable<SyvilinUserLocal>();
+                sqliteCon.CreateTable<SyvilinSolutionsLocal>();
 
                 // Runs after CreateTable so the ConfigLocal table exists for Config.Get and
                 // Config.Set.
