@@ -162,9 +162,8 @@ namespace ZalleTo
                     var settings = new JsonSerializerSettings();
                     settings.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
 
-                    HttpResponseMessage responseTask = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "saveUser", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
+                    HttpResponseMessage response = await client.PostAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "saveUser", new StringContent(JsonConvert.SerializeObject(this, settings), Encoding.UTF8, "application/json"));
 
-                    var response = responseTask;
                     if (response.IsSuccessStatusCode)
                     {
                         var content = await response.Content.ReadAsStringAsync();
@@ -257,8 +256,7 @@ namespace ZalleTo
                 {
                     HttpClient client = DataSvcHelper.createClient();
 
-                    var result = client.DeleteAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "deleteUser/" + System.Net.WebUtility.UrlEncode(MWuserID.ToString()));
-                    var response = await result;
+                    var response = await client.DeleteAsync(Settings.GetStringResourceValue("APISvcEndpoint") + "deleteUser/" + System.Net.WebUtility.UrlEncode(MWuserID.ToString()));
                     if (response.IsSuccessStatusCode)
                     {
                         var content = await response.Content.ReadAsStringAsync();
