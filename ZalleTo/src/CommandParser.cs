@@ -74,11 +74,9 @@ namespace ZalleTo
                 }
                 else if (Topics.Count == 1)
                 {
-                    int _topicId = Topics.First().Value;
-                    string _topicName = Topics.First().Key;
                     Type = CommandType.SingleTopic;
-                    SelectedTopicId = _topicId;
-                    SelectedTopicText = _topicName;
+                    SelectedTopicId = Topics.First().Value;
+                    SelectedTopicText = Topics.First().Key;
                 }
                 else
                 {
