@@ -97,12 +97,12 @@ namespace Solver.Visitors
 
 
 
-                    TagBuilder fi = new TagBuilder("span")
+                    TagBuilder aboutIcon = new TagBuilder("span")
                                 .AddClass("mw mw-about");
 
                     TagBuilder chatAction = new TagBuilder("div")
                                             .AddClass("chat-action");
-                    chatAction.innerHtml = chatAction.innerHtml + fi.ToString() + " [[ActionShowSteps]]";
+                    chatAction.innerHtml = chatAction.innerHtml + aboutIcon.ToString() + " [[ActionShowSteps]]";
 
                     chatBubble.innerHtml += chatAction.ToString();
                     chatSyvilinBubbles.innerHtml += chatBubble.ToString();
@@ -161,9 +161,7 @@ namespace Solver.Visitors
             TagBuilder chatBubble = new TagBuilder("div")
                                .AddClass("chat-bubble");
 
-            var middleBubble = "chat-bubble-middle";
-
-            chatBubble.AddClass(middleBubble);
+            chatBubble.AddClass("chat-bubble-middle");
 
             TagBuilder chatContent = new TagBuilder("div")
                                      .AddClass("chat-content");
@@ -188,12 +186,12 @@ namespace Solver.Visitors
 
                     chatBubble.innerHtml += chatContent.ToString();
 
-                    TagBuilder fi = new TagBuilder("span")
+                    TagBuilder aboutIcon = new TagBuilder("span")
                                 .AddClass("mw mw-about");
 
                     TagBuilder chatAction = new TagBuilder("div")
                                             .AddClass("chat-action");
-                    chatAction.innerHtml = chatAction.innerHtml + fi.ToString() + " [[ActionShowSteps]]";
+                    chatAction.innerHtml = chatAction.innerHtml + aboutIcon.ToString() + " [[ActionShowSteps]]";
 
                     chatBubble.innerHtml += chatAction.ToString();
                     node.innerHtml += chatBubble.ToString();
@@ -395,19 +393,19 @@ namespace Solver.Visitors
             // The empty span with id total is left for the page to fill in.
             viewStepsDiv.innerHtml += "[MWLocalize_solver.svc_3]Over <strong><span id='total'></span></strong> problems solved![/MWLocalize_solver.svc_3]<br />";
 
-            TagBuilder div1 = new TagBuilder("div")
+            TagBuilder upgradeMsgDiv = new TagBuilder("div")
                                 .SetId("upgrademsg");
-            div1.innerHtml += "[MWLocalize_solver.svc_4]Upgrade now for step-by-step&nbsp;solutions:[/MWLocalize_solver.svc_4]";
-            viewStepsDiv.innerHtml = viewStepsDiv.innerHtml + div1.ToString();
+            upgradeMsgDiv.innerHtml += "[MWLocalize_solver.svc_4]Upgrade now for step-by-step&nbsp;solutions:[/MWLocalize_solver.svc_4]";
+            viewStepsDiv.innerHtml = viewStepsDiv.innerHtml + upgradeMsgDiv.ToString();
 
             viewStepsDiv.innerHtml += "<br />";
 
-            TagBuilder div2 = new TagBuilder("div")
+            TagBuilder viewStepsButtonDiv = new TagBuilder("div")
                                 .SetId("viewstepsbutton")
                                 .AddClass("DefaultButton");
 
-            div2.innerHtml += "[MWLocalize_solver.svc_5]View Steps[/MWLocalize_solver.svc_5]";
-            viewStepsDiv.innerHtml = viewStepsDiv.innerHtml + div2.ToString();
+            viewStepsButtonDiv.innerHtml += "[MWLocalize_solver.svc_5]View Steps[/MWLocalize_solver.svc_5]";
+            viewStepsDiv.innerHtml = viewStepsDiv.innerHtml + viewStepsButtonDiv.ToString();
 
             blurDiv.innerHtml = blurDiv.innerHtml + viewStepsDiv.ToString();
             return blurDiv.ToString();
