@@ -562,7 +562,7 @@ namespace ZalleTo
 
 				Solver.Visitors.TagBuilder tagSolutionHolder = new Solver.Visitors.TagBuilder("div");
 
-				// Step 3: Build the output
+				// Build the output
 				if (stepHolder.Count > 0)
 				{
 					sholderVisitor.Visit(stepHolder, tagSolutionHolder);
