@@ -43,9 +43,9 @@ namespace Solver.Solver2.Operators.UnaryOperators
             }
 
             // The cast to int takes the value as given, and very large arguments can overflow it.
-            var num = (int)rat.Value;
+            var n = (int)rat.Value;
             var nodes = new List<Node>();
-            for (var i = num; i >= 1; i--)
+            for (var i = n; i >= 1; i--)
             {
                 nodes.Add(new RationalNumber(i));
             }
@@ -62,10 +62,10 @@ namespace Solver.Solver2.Operators.UnaryOperators
         }
 
         /// <summary>
-        /// Rewrites n! as a product times a smaller factorial, for example 5! with num 3 becomes
+        /// Rewrites n! as a product times a smaller factorial, for example 5! with lowerBase 3 becomes
         /// 5*4*3!.
         /// </summary>
-        internal Node RewriteFactorial(RationalNumber num)
+        internal Node RewriteFactorial(RationalNumber lowerBase)
         {
             var rat = Arg as RationalNumber;
             if (rat == null || !rat.IsInteger() || !rat.IsNonNegative())
@@ -73,21 +73,21 @@ namespace Solver.Solver2.Operators.UnaryOperators
                 return Node.MakeError("Can only expand non-negative arguments to factorial.");
             }
 
-            var num2 = (int)rat.Value;
-            // num must be strictly smaller than the argument, otherwise no factors would come
-            // before num!.
-            if (num2 <= num.Value)
+            var n = (int)rat.Value;
+            // lowerBase must be strictly smaller than the argument, otherwise no factors would come
+            // before lowerBase!.
+            if (n <= lowerBase.Value)
             {
                 return Node.MakeError("Can only rewrite if the base is greater than the passed in base.");
             }
             var nodes = new List<Node>();
-            // Stops just above num, so num itself is left inside the factorial.
-            for (var i = num2; i > (int)num.Value; i--)
+            // Stops just above lowerBase, so lowerBase itself is left inside the factorial.
+            for (var i = n; i > (int)lowerBase.Value; i--)
             {
                 nodes.Add(new RationalNumber(i));
             }
 
-            var multiplication = new Multiplication(Multiplication.MakeFromFactorArray(nodes.ToArray()), new Factorial(num));
+            var multiplication = new Multiplication(Multiplication.MakeFromFactorArray(nodes.ToArray()), new Factorial(lowerBase));
             return multiplication.SkipIntermediateSteps(this, new Explanation(@"Rewrite {0} as {1}.", this, multiplication));
         }
 
@@ -187,26 +187,26 @@ namespace Solver.Solver2.Operators.UnaryOperators
         internal Node SimplifyStepInternal(SimplifyOptions so = null)
         {
             // Simplifies the argument first, so that (2+1)! becomes 3! before any expansion.
-            var num = base.SimplifyStep();
-            if (!ReferenceEquals(num, this))
+            var simplified = base.SimplifyStep();
+            if (!ReferenceEquals(simplified, this))
             {
-                return num;
+                return simplified;
             }
             // Expansion runs only after the argument can no longer be simplified.
-            num = ExpandFactorialAndSimplify();
-            if (!num.Error)
+            simplified = ExpandFactorialAndSimplify();
+            if (!simplified.Error)
             {
-                return num;
+                return simplified;
             }
             return this;
         }
 
         internal Node SimplifyInsideFactorial()
         {
-            var num = base.SimplifyStep();
-            if (!ReferenceEquals(num, this))
+            var simplified = base.SimplifyStep();
+            if (!ReferenceEquals(simplified, this))
             {
-                return num;
+                return simplified;
             }
             return this;
         }
