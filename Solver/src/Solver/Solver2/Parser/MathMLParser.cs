@@ -354,9 +354,9 @@ namespace Solver.Solver2.Parser
                         var total = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[1]);
                         // Children 1 and 4 hold the total and count; the prescript and placeholder
                         // positions between are ignored.
-                        var num = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[4]);
+                        var count = MakeSolverNodeFromXmlNode(xmlNode.ChildNodes[4]);
 
-                        return new StatLiteral(identifier[0], num, total);
+                        return new StatLiteral(identifier[0], count, total);
                     }
 
                 case "mn":
@@ -1647,13 +1647,13 @@ namespace Solver.Solver2.Parser
             else if (start >= 0 && nodes[start].Equals(OperatorLiteral.AbsoluteValueBar))
             {
                 int bar1 = start - 1;
-                int list;
+                int listEnd;
                 // The closing bar is at start, so the contents are parsed leftward and must end at
                 // an opening bar.
-                Node insideAbsValue = MakeList(nodes, bar1, out list);
-                if (insideAbsValue != null && list >= 0 && nodes[list].Equals(OperatorLiteral.AbsoluteValueBar))
+                Node insideAbsValue = MakeList(nodes, bar1, out listEnd);
+                if (insideAbsValue != null && listEnd >= 0 && nodes[listEnd].Equals(OperatorLiteral.AbsoluteValueBar))
                 {
-                    end = list - 1;
+                    end = listEnd - 1;
                     return new AbsoluteValue(insideAbsValue);
                 }
             }
@@ -1666,11 +1666,11 @@ namespace Solver.Solver2.Parser
             if (start >= 0 && nodes[start].Equals(OperatorLiteral.RightBrace))
             {
                 int leftBracket = start - 1;
-                int list;
-                Node insideBraces = MakeList(nodes, leftBracket, out list);
-                if (insideBraces != null && list >= 0 && nodes[list].Equals(OperatorLiteral.LeftBrace))
+                int listEnd;
+                Node insideBraces = MakeList(nodes, leftBracket, out listEnd);
+                if (insideBraces != null && listEnd >= 0 && nodes[listEnd].Equals(OperatorLiteral.LeftBrace))
                 {
-                    end = list - 1;
+                    end = listEnd - 1;
                     return new SetLiteral(insideBraces);
                 }
             }
@@ -1683,11 +1683,11 @@ namespace Solver.Solver2.Parser
         {
             if (start >= 1 && nodes[start].Equals(OperatorLiteral.GreaterThan) && nodes[start - 1].Equals(OperatorLiteral.RightBrace))
             {
-                int list;
-                Node insideBraces = MakeList(nodes, start - 2, out list);
-                if (insideBraces != null && list >= 1 && nodes[list].Equals(OperatorLiteral.LeftBrace) && nodes[list - 1].Equals(OperatorLiteral.LessThan))
+                int listEnd;
+                Node insideBraces = MakeList(nodes, start - 2, out listEnd);
+                if (insideBraces != null && listEnd >= 1 && nodes[listEnd].Equals(OperatorLiteral.LeftBrace) && nodes[listEnd - 1].Equals(OperatorLiteral.LessThan))
                 {
-                    end = list - 2;
+                    end = listEnd - 2;
                     return new ISetLiteral(insideBraces);
                 }
             }
