@@ -265,26 +265,26 @@ namespace Solver2.Operators.BinaryOperators
         /// </summary>
         internal Multiplication DistributeBaseWithPosIntExponent()
         {
-            var num = this.RightChild as RationalNumber;
-            if (num == null) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-RationalNumber exponent"));
-            if (!num.IsInteger()) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-integer exponent"));
-            if (num.Value < 2) return Multiplication.MakeError(new Explanation("Cannot distribute base under exponent less than 2"));
+            var exponent = this.RightChild as RationalNumber;
+            if (exponent == null) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-RationalNumber exponent"));
+            if (!exponent.IsInteger()) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-integer exponent"));
+            if (exponent.Value < 2) return Multiplication.MakeError(new Explanation("Cannot distribute base under exponent less than 2"));
             if (LeftChild is Variable) return Multiplication.MakeError(new Explanation("Should not distribute when base is a variable"));
 
-            Node nodeB = num.Value == 2
+            Node nodeB = exponent.Value == 2
                          ? this.LeftChild.Clone()
-                         : new Exponentiation(this.LeftChild.Clone(), new RationalNumber(num.Value - 1, 0));
+                         : new Exponentiation(this.LeftChild.Clone(), new RationalNumber(exponent.Value - 1, 0));
             return new Multiplication(this.LeftChild, nodeB, true, true, false, false, this,
                                                         new Explanation("Rewrite the exponentiation as a product."));
         }
 
         internal Multiplication DistributeAnyBaseWithPosIntExponent()
         {
-            var num = this.RightChild as RationalNumber;
-            if (num == null) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-RationalNumber exponent"));
-            if (!num.IsInteger()) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-integer exponent"));
-            if (num.Value < 2) return Multiplication.MakeError(new Explanation("Cannot distribute base under exponent less than 2"));
-            Node nodeB = num.Value == 2 ? this.LeftChild.Clone() : new Exponentiation(this.LeftChild.Clone(), new RationalNumber(num.Value - 1, 0));
+            var exponent = this.RightChild as RationalNumber;
+            if (exponent == null) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-RationalNumber exponent"));
+            if (!exponent.IsInteger()) return Multiplication.MakeError(new Explanation("Cannot distribute base under non-integer exponent"));
+            if (exponent.Value < 2) return Multiplication.MakeError(new Explanation("Cannot distribute base under exponent less than 2"));
+            Node nodeB = exponent.Value == 2 ? this.LeftChild.Clone() : new Exponentiation(this.LeftChild.Clone(), new RationalNumber(exponent.Value - 1, 0));
             return new Multiplication(this.LeftChild, nodeB, true, true, false, false, this,
                                                         new Explanation("Rewrite the exponentiation as a product."));
         }
@@ -295,17 +295,17 @@ namespace Solver2.Operators.BinaryOperators
         /// </summary>
         internal Node ExpandAdditiveBase()
         {
-            var num = this.Exponent as RationalNumber;
-            if (!(this.Base is Addition) || num == null || !num.IsInteger() || num.Value < 2)
+            var exponent = this.Exponent as RationalNumber;
+            if (!(this.Base is Addition) || exponent == null || !exponent.IsInteger() || exponent.Value < 2)
                 return Multiplication.MakeError(new Explanation("Bad input for Multiplication.ExpandAdditiveBase: {0}", this));
 
             // With 2 or below the exponent is 2 here, so n-1 = 1 and both factors reduce to the
             // bare base. Any larger exponent is sent to the multinomial theorem at the bottom.
-            if (num.Value < 3)
+            if (exponent.Value < 3)
             {
                 var fstTwoTerms = (Multiplication)((Exponentiation)Apply(Exponent, x => ((RationalNumber)x).RewriteAsSum(1))).DistributeBaseLeft();
                 fstTwoTerms = (Multiplication)fstTwoTerms.Apply(fstTwoTerms.RightChild, x => ((Exponentiation)x).ApplyRightIdentity());
-                if (num.Value == 2)
+                if (exponent.Value == 2)
                 {
                     var next = (Multiplication)fstTwoTerms.Apply(fstTwoTerms.LeftChild, x => ((Exponentiation)x).ApplyRightIdentity());
                     return (Multiplication)next.SkipIntermediateSteps(this,
@@ -350,8 +350,8 @@ namespace Solver2.Operators.BinaryOperators
 
         internal RationalNumber ApplyZeroInBase()
         {
-            var num = this.LeftChild as RationalNumber;
-            if (num == null || !num.Value.Equals(0))
+            var baseNumber = this.LeftChild as RationalNumber;
+            if (baseNumber == null || !baseNumber.Value.Equals(0))
                 return RationalNumber.MakeError(new Explanation("Zero was not the base."));
             var expo = this.Exponent as RationalNumber;
             // 0 to a zero or negative power is not zero: 0^0 is undefined and a negative power
@@ -542,10 +542,10 @@ namespace Solver2.Operators.BinaryOperators
                         DistributeBaseLeft().
                         ApplyCompletely<Exponentiation>(
                             x => x.ApplyRightIdentity());
-                    Multiplication ret1 = ret;
+                    Multiplication distributedRet = ret;
                     // Only the right factor is checked for a zero exponent, so x^2 taken from x^2
                     // leaves x^2 * 1.
-                    ret = (Multiplication)ret.ApplyRecursivelyWhen<Exponentiation>(x => x.ApplyZeroInExponent(), x => x == ret1.RightChild);
+                    ret = (Multiplication)ret.ApplyRecursivelyWhen<Exponentiation>(x => x.ApplyZeroInExponent(), x => x == distributedRet.RightChild);
                     if (negate)
                         ret = (Multiplication)ret.Negate();
                     ret.SkipIntermediateSteps(this,
@@ -561,10 +561,10 @@ namespace Solver2.Operators.BinaryOperators
                     DistributeBaseLeft().
                     ApplyCompletely<Exponentiation>(
                         x => x.ApplyRightIdentity());
-                Multiplication ret2 = expandedExponent;
+                Multiplication distributed = expandedExponent;
                 expandedExponent = (Multiplication)expandedExponent.ApplyRecursivelyWhen<Exponentiation>(
                     x => x.ApplyZeroInExponent(),
-                    x => x == ret2.RightChild);
+                    x => x == distributed.RightChild);
                 if (negate)
                     expandedExponent = (Multiplication)expandedExponent.Negate();
                 expandedExponent.SkipIntermediateSteps(this,
@@ -584,10 +584,10 @@ namespace Solver2.Operators.BinaryOperators
                     DistributeBaseLeft().
                     ApplyCompletely<Exponentiation>(
                         x => x.ApplyRightIdentity());
-                Multiplication ret2 = expandedExponent;
+                Multiplication distributed = expandedExponent;
                 expandedExponent = (Multiplication)expandedExponent.ApplyRecursivelyWhen<Exponentiation>(
                     x => x.ApplyZeroInExponent(),
-                    x => x == ret2.RightChild);
+                    x => x == distributed.RightChild);
                 if (negate)
                     expandedExponent = (Multiplication)expandedExponent.Negate();
                 expandedExponent.SkipIntermediateSteps(this,
@@ -852,9 +852,9 @@ namespace Solver2.Operators.BinaryOperators
             var mult = DistributeRight() as Multiplication;
             if (mult != null && !mult.Error)
                 yield return mult;
-            var mult2 = DistributeBaseLeft();
-            if (mult2 != null && !mult2.Error)
-                yield return mult2;
+            var distributedBase = DistributeBaseLeft();
+            if (distributedBase != null && !distributedBase.Error)
+                yield return distributedBase;
             foreach (var ret in base.MakeMultiplication())
                 yield return ret;
         }
@@ -971,9 +971,9 @@ namespace Solver2.Operators.BinaryOperators
                 {
                     foreach (var term in this.Match(child, mo, matchPart: true))
                     {
-                        var term1 = term;
-                        // term1 holds the match so the lambda uses this iteration's value.
-                        term.Steps = source.Apply(child, x => term1.Steps);
+                        var capturedTerm = term;
+                        // capturedTerm holds the match so the lambda uses this iteration's value.
+                        term.Steps = source.Apply(child, x => capturedTerm.Steps);
                         yield return term;
                     }
                 }
@@ -1020,8 +1020,8 @@ namespace Solver2.Operators.BinaryOperators
                     {
                         foreach (var term in this.Match(child, mo, matchPart: true, limitMatchPartDepth: limitMatchPartDepth))
                         {
-                            var term1 = term;
-                            term.Steps = expTarget.Apply(child, x => term1.Steps);
+                            var capturedTerm = term;
+                            term.Steps = expTarget.Apply(child, x => capturedTerm.Steps);
                             yield return term;
                         }
                     }
@@ -1180,10 +1180,10 @@ namespace Solver2.Operators.BinaryOperators
                 var asRad = ret as Radical;
                 if (asRad!=null)
                 {
-                    var ret2 = asRad.BasicSimplifyStep(so);
-                    if (!ret2.Error)
-                        return ret2.MakeMoreDetail(this,
-                                          new Explanation("Rewrite {0} as {1}.", this, ret2));
+                    var simplifiedRadical = asRad.BasicSimplifyStep(so);
+                    if (!simplifiedRadical.Error)
+                        return simplifiedRadical.MakeMoreDetail(this,
+                                          new Explanation("Rewrite {0} as {1}.", this, simplifiedRadical));
                 }
                 return ret;
             }
@@ -1223,15 +1223,15 @@ namespace Solver2.Operators.BinaryOperators
         /// </summary>
         internal RationalNumber EvaluateDecimalBaseFractionalExponent()
         {
-            var num = this.Base as RationalNumber;
-            if (num == null || num.IsInteger())
+            var baseNumber = this.Base as RationalNumber;
+            if (baseNumber == null || baseNumber.IsInteger())
                 return RationalNumber.MakeError(new Explanation("Could not evaluate fractional exponent: {0}", this));
             var frac = this.Exponent as Fraction;
             if (frac == null || !(frac.Numerator is RationalNumber) || !(frac.Denominator is RationalNumber))
                 return RationalNumber.MakeError(new Explanation("Could not evaluate fractional exponent: {0}", this));
 
-            var res = num.Pow(frac.EvaluateRationals());
-            var retExpl = new Explanation("Raise {0} to the power of {1} to get {2}.", num, frac, res);
+            var res = baseNumber.Pow(frac.EvaluateRationals());
+            var retExpl = new Explanation("Raise {0} to the power of {1} to get {2}.", baseNumber, frac, res);
             res = (RationalNumber)res.SkipIntermediateSteps(this, retExpl, DifficultyMap.RaiseRationals);
             return res;
         }
@@ -1242,8 +1242,8 @@ namespace Solver2.Operators.BinaryOperators
         /// </summary>
         internal Exponentiation EvaluateFractionalExponent()
         {
-            var num = this.Base as RationalNumber;
-            if (num == null || !num.IsInteger())
+            var baseNumber = this.Base as RationalNumber;
+            if (baseNumber == null || !baseNumber.IsInteger())
                 return MakeError(new
                                      Explanation("Could not evaluate fractional exponent: {0}", this));
             var frac = this.Exponent as Fraction;
@@ -1288,11 +1288,11 @@ namespace Solver2.Operators.BinaryOperators
                 if (retAsExponentiation != null && !(retAsExponentiation.Exponent.Any<RationalNumber>(x => !x.IsInteger())))
                 {
                     // Stuff each factor onto the end of individual bases
-                    var ret2 = ((Exponentiation) retAsExponentiation.Apply(retAsExponentiation.Exponent,
+                    var associated = ((Exponentiation) retAsExponentiation.Apply(retAsExponentiation.Exponent,
                                                             x => ((Multiplication)x).CommuteMultiplication())).
                         AssociateLeftFromMultiplication();
-                    return (Exponentiation) ret2.SkipIntermediateSteps(this,
-                        new Explanation("Rewrite {0} as {1}.", this, ret2));
+                    return (Exponentiation) associated.SkipIntermediateSteps(this,
+                        new Explanation("Rewrite {0} as {1}.", this, associated));
                 }
             }
             return MakeError(new Explanation("Can not raise {0} to {1}.", this, n));
@@ -1538,8 +1538,7 @@ namespace Solver2.Operators.BinaryOperators
 
         internal override Node GetSortedForm(bool descend = true, bool recurse = true)
         {
-            var ret = (Exponentiation) this.Apply(Base, x => x.GetSortedForm(descend));
-            return ret;
+            return (Exponentiation) this.Apply(Base, x => x.GetSortedForm(descend));
         }
 
         /// <summary>
