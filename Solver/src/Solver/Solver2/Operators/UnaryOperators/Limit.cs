@@ -1147,16 +1147,16 @@ namespace Solver.Solver2.Operators.UnaryOperators
             }
             else
             {
-                var num = ToLimit as RationalNumber;
+                var target = ToLimit as RationalNumber;
                 // Only a rational target or an infinity can be sampled, so symbolic targets such
                 // as pi are rejected.
-                if (num == null)
+                if (target == null)
                     return Node.MakeError(new Explanation("Cannot apply SqueezeTheorem"));
                 // At a finite point c, the bounds are sampled at c±0.000001, and the argument is
                 // sampled at c itself.
-                replaceUpper = new Addition(num, _squeezeTheoremEpsilon).EvaluateRationals();
-                replaceLower = new Addition(num, _squeezeTheoremEpsilon.Negate()).EvaluateRationals();
-                replaceArg = num;
+                replaceUpper = new Addition(target, _squeezeTheoremEpsilon).EvaluateRationals();
+                replaceLower = new Addition(target, _squeezeTheoremEpsilon.Negate()).EvaluateRationals();
+                replaceArg = target;
             }
 
             RationalNumber lowerLow;
@@ -1721,14 +1721,14 @@ namespace Solver.Solver2.Operators.UnaryOperators
             {
                 var current = val + delta;
 
-                var num = Arg.ApplyCompletelyWhen<Variable>(x => new RationalNumber((decimal) current), x => x.Equals(FromLimit))
+                var sample = Arg.ApplyCompletelyWhen<Variable>(x => new RationalNumber((decimal) current), x => x.Equals(FromLimit))
                     .Simplify(so).MakeRationalNumber(so);
-                if (num.Error)
+                if (sample.Error)
                     return Node.MakeError(new Explanation("Could not evaluate argument of limit."));
 
-                var numDouble = num.MakeDoubleApproximation();
-                var roundOut = decimal.Round((decimal) numDouble, 3);
-                values.Add(new Tuple<string, string>(current.ToString(), numDouble.ToString()));
+                var sampleDouble = sample.MakeDoubleApproximation();
+                var roundOut = decimal.Round((decimal) sampleDouble, 3);
+                values.Add(new Tuple<string, string>(current.ToString(), sampleDouble.ToString()));
                 // Stop once the value rounded to 3 decimals repeats. At least three rows are
                 // required, so two early values that agree by chance cannot end the table.
                 if (i >= 2 && roundOut == lastRound)
