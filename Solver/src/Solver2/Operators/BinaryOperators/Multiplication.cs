@@ -650,9 +650,9 @@ namespace Solver2.Operators.BinaryOperators
 
                 // The new radicand is simplified separately, so the recorded steps show the power
                 // being computed inside the root.
-                var step4 = rewrit.Apply(((Radical)rewrit).Radicand, x => x.Simplify());
-                step4 = step4.SkipIntermediateSteps(rewrit, new Explanation("Rewrite {0} as {1}.", rewrit, step4));
-                newNode = (Multiplication)newNode.Apply<Radical>(left, x => step4);
+                var simplifiedRadical = rewrit.Apply(((Radical)rewrit).Radicand, x => x.Simplify());
+                simplifiedRadical = simplifiedRadical.SkipIntermediateSteps(rewrit, new Explanation("Rewrite {0} as {1}.", rewrit, simplifiedRadical));
+                newNode = (Multiplication)newNode.Apply<Radical>(left, x => simplifiedRadical);
             }
 
             if (!commonizerRight.Equals(RationalNumber.One))
@@ -672,9 +672,9 @@ namespace Solver2.Operators.BinaryOperators
                 rewrit = ((Exponentiation)rewrit).ToRadical();
                 rewrit = rewrit.SkipIntermediateSteps(exponentiation, new Explanation("Rewrite {0} as {1}.", exponentiation, rewrit));
 
-                var step4 = rewrit.Apply(((Radical)rewrit).Radicand, x => x.Simplify());
-                step4 = step4.SkipIntermediateSteps(rewrit, new Explanation("Rewrite {0} as {1}.", rewrit, step4));
-                newNode = (Multiplication)newNode.Apply<Radical>(right, x => step4);
+                var simplifiedRadical = rewrit.Apply(((Radical)rewrit).Radicand, x => x.Simplify());
+                simplifiedRadical = simplifiedRadical.SkipIntermediateSteps(rewrit, new Explanation("Rewrite {0} as {1}.", rewrit, simplifiedRadical));
+                newNode = (Multiplication)newNode.Apply<Radical>(right, x => simplifiedRadical);
             }
 
             // The "least common index" step is recorded only when at least one side was rewritten.
@@ -857,22 +857,22 @@ namespace Solver2.Operators.BinaryOperators
         /// <returns>A combined fraction.</returns>
         internal Fraction CombineFractions()
         {
-            var f = LeftChild as Fraction;
-            if (f == null)
+            var leftFrac = LeftChild as Fraction;
+            if (leftFrac == null)
             {
                 return Fraction.MakeError(new Explanation("Left child must be a fraction."));
             }
 
-            var f2 = RightChild as Fraction;
-            if (f2 == null)
+            var rightFrac = RightChild as Fraction;
+            if (rightFrac == null)
             {
                 return Fraction.MakeError(new Explanation("Right child must be a fraction."));
             }
 
             // Numerators and denominators are multiplied but not evaluated, so (2/3)(5/7) becomes
             // (2*5)/(3*7). Evaluation is a separate, recorded step.
-            var top = new Multiplication(f.Numerator, f2.Numerator);
-            var bottom = new Multiplication(f.Denominator, f2.Denominator);
+            var top = new Multiplication(leftFrac.Numerator, rightFrac.Numerator);
+            var bottom = new Multiplication(leftFrac.Denominator, rightFrac.Denominator);
             return new Fraction(top, bottom, false, false, this, new Explanation("Combine.")) { Difficulty = DifficultyMap.CombineFractions };
         }
 
@@ -2170,8 +2170,7 @@ namespace Solver2.Operators.BinaryOperators
             // Distribution repeats only on products whose left factor comes from the original left
             // factor. It stops before it reaches into the terms' own products. A zero multiplier
             // is recorded with the multiply-by-zero difficulty.
-            var ans = (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeLeft(), x => x.LeftChild.IsDescendantOf(LeftChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), LeftChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
-            return ans;
+            return (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeLeft(), x => x.LeftChild.IsDescendantOf(LeftChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), LeftChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
         }
 
         /// <summary>
@@ -2190,8 +2189,7 @@ namespace Solver2.Operators.BinaryOperators
                 return Addition.MakeError(new Explanation("Left operand is not addition. Cannot multiply through."));
             }
 
-            var ans = (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeRight(), x => x.RightChild.IsDescendantOf(RightChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), RightChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
-            return ans;
+            return (Addition)ApplyCompletelyWhen<Multiplication>(x => x.DistributeRight(), x => x.RightChild.IsDescendantOf(RightChild)).SkipIntermediateSteps(this, new Explanation("Apply the distributive property."), RightChild.Equals(RationalNumber.Zero) ? DifficultyMap.MultiplyByZero : DifficultyMap.MultiplyThrough);
         }
 
         /// <summary>
@@ -2527,17 +2525,17 @@ namespace Solver2.Operators.BinaryOperators
                 factored = (Multiplication)factored.Apply((Fraction)factored.LeftChild, x => x.SeparateFractions(true));
                 factored = (Multiplication)factored.Apply((Fraction)factored.RightChild, x => x.SeparateFractions(true));
                 factored = factored.MoveLeftUntilGrouped(((Multiplication)factored.RightChild).LeftChild, ((Multiplication)factored.LeftChild).LeftChild);
-                Multiplication combinedf1 = (Multiplication)factored.Apply((Multiplication)((Multiplication)factored.LeftChild).LeftChild, x => x.CombineFractions());
-                combinedf1 = (Multiplication)combinedf1.SkipIntermediateSteps(factoredL);
-                combinedf1 = (Multiplication)combinedf1.Apply((Multiplication)((Fraction)((Multiplication)combinedf1.LeftChild).LeftChild).Numerator, x => x.Commute());
+                Multiplication combinedLeft = (Multiplication)factored.Apply((Multiplication)((Multiplication)factored.LeftChild).LeftChild, x => x.CombineFractions());
+                combinedLeft = (Multiplication)combinedLeft.SkipIntermediateSteps(factoredL);
+                combinedLeft = (Multiplication)combinedLeft.Apply((Multiplication)((Fraction)((Multiplication)combinedLeft.LeftChild).LeftChild).Numerator, x => x.Commute());
                 // When cancelling reduces the whole fraction to a number, this branch is skipped
                 // and appliedCancel stays false.
-                if (!(combinedf1.Apply((Fraction)((Multiplication)combinedf1.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator()) is RationalNumber))
+                if (!(combinedLeft.Apply((Fraction)((Multiplication)combinedLeft.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator()) is RationalNumber))
                 {
-                    combinedf1 = (Multiplication)combinedf1.Apply((Fraction)((Multiplication)combinedf1.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator());
-                    combinedf1 = (Multiplication)combinedf1.AssociateRight();
-                    combinedf1 = (Multiplication)combinedf1.ApplyLeftIdentity();
-                    combinedf1 = combinedf1.SetImpliedOperator(this.ImpliedOperator);
+                    combinedLeft = (Multiplication)combinedLeft.Apply((Fraction)((Multiplication)combinedLeft.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator());
+                    combinedLeft = (Multiplication)combinedLeft.AssociateRight();
+                    combinedLeft = (Multiplication)combinedLeft.ApplyLeftIdentity();
+                    combinedLeft = combinedLeft.SetImpliedOperator(this.ImpliedOperator);
                     var target = factoredL;
                     // Each cancelled factor is crossed out once in each place. These crossed-out
                     // versions are only used for the recorded steps.
@@ -2563,7 +2561,7 @@ namespace Solver2.Operators.BinaryOperators
                     }
 
                     target = (Multiplication)target.SkipIntermediateSteps(factoredL, "Cancel the common factor.", DifficultyMap.CancelFractions);
-                    curMult = (Multiplication)combinedf1.SkipIntermediateSteps(target, "Rewrite the expression.", DifficultyMap.CancelFractions);
+                    curMult = (Multiplication)combinedLeft.SkipIntermediateSteps(target, "Rewrite the expression.", DifficultyMap.CancelFractions);
                     curMult = (Multiplication)curMult.MakeMoreDetail(this, new Explanation("Cancel the common factor of {0}.", ltRCancel));
                     appliedCancel = true;
                     cancelled = curMult;
@@ -2626,13 +2624,13 @@ namespace Solver2.Operators.BinaryOperators
                 factored = (Multiplication)factored.Apply((Fraction)factored.RightChild, x => x.SeparateFractions(true));
                 factored = factored.MoveLeftUntilGrouped(((Multiplication)factored.RightChild).LeftChild, ((Multiplication)factored.LeftChild).LeftChild);
 
-                Multiplication combinedR1 = (Multiplication)factored.Apply((Multiplication)((Multiplication)factored.LeftChild).LeftChild, x => x.CombineFractions());
-                combinedR1 = (Multiplication)combinedR1.SkipIntermediateSteps(factoredR);
-                combinedR1 = (Multiplication)combinedR1.Apply((Multiplication)((Fraction)((Multiplication)combinedR1.LeftChild).LeftChild).Numerator, x => x.Commute());
-                combinedR1 = (Multiplication)combinedR1.Apply((Fraction)((Multiplication)combinedR1.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator());
-                combinedR1 = (Multiplication)combinedR1.AssociateRight();
-                combinedR1 = (Multiplication)combinedR1.ApplyLeftIdentity();
-                combinedR1 = combinedR1.SetImpliedOperator(this.ImpliedOperator);
+                Multiplication combinedRight = (Multiplication)factored.Apply((Multiplication)((Multiplication)factored.LeftChild).LeftChild, x => x.CombineFractions());
+                combinedRight = (Multiplication)combinedRight.SkipIntermediateSteps(factoredR);
+                combinedRight = (Multiplication)combinedRight.Apply((Multiplication)((Fraction)((Multiplication)combinedRight.LeftChild).LeftChild).Numerator, x => x.Commute());
+                combinedRight = (Multiplication)combinedRight.Apply((Fraction)((Multiplication)combinedRight.LeftChild).LeftChild, x => x.CancelNumeratorAndDenominator());
+                combinedRight = (Multiplication)combinedRight.AssociateRight();
+                combinedRight = (Multiplication)combinedRight.ApplyLeftIdentity();
+                combinedRight = combinedRight.SetImpliedOperator(this.ImpliedOperator);
 
                 Multiplication targetR = factoredR;
                 foreach (var cancelee in rtLCancel.EnumerateOver<Multiplication>())
@@ -2657,7 +2655,7 @@ namespace Solver2.Operators.BinaryOperators
                 }
 
                 targetR = (Multiplication)targetR.SkipIntermediateSteps(factoredR, "Cancel the common factor.", DifficultyMap.CancelFractions);
-                curMult = (Multiplication)combinedR1.SkipIntermediateSteps(targetR, "Rewrite the expression.", DifficultyMap.CancelFractions);
+                curMult = (Multiplication)combinedRight.SkipIntermediateSteps(targetR, "Rewrite the expression.", DifficultyMap.CancelFractions);
                 curMult = (Multiplication)curMult.MakeMoreDetail(cancelled, new Explanation("Cancel the common factor of {0}.", rtLCancel));
                 appliedCancel = true;
             }
@@ -3843,17 +3841,17 @@ namespace Solver2.Operators.BinaryOperators
 
         internal override bool IsPolyInTanWithDerivative(Variable x)
         {
-            Node secx22 = new Exponentiation(new Sec(x), RationalNumber.Two);
+            Node secSquared = new Exponentiation(new Sec(x), RationalNumber.Two);
             Node tanDeriv = new Tan(x);
             // This recognises a polynomial in tan(x) times sec(x)^2, the form whose antiderivative
             // follows by substituting u = tan x.
             if (Solver2.MatchDictionary.MatchDictionary.Polynomial.Contains(LeftChild, tanDeriv))
             {
-                return RightChild.Equals(secx22) || RightChild.IsPolyInTanWithDerivative(x);
+                return RightChild.Equals(secSquared) || RightChild.IsPolyInTanWithDerivative(x);
             }
             else if (Solver2.MatchDictionary.MatchDictionary.Polynomial.Contains(RightChild, tanDeriv))
             {
-                return LeftChild.Equals(secx22) || LeftChild.IsPolyInTanWithDerivative(x);
+                return LeftChild.Equals(secSquared) || LeftChild.IsPolyInTanWithDerivative(x);
             }
 
             return false;
@@ -4261,13 +4259,13 @@ namespace Solver2.Operators.BinaryOperators
         /// <returns>The multiplication or error.</returns>
         internal Multiplication MultiplyScientificNotation()
         {
-            var left = LeftChild as Multiplication;
-            var right = LeftChild as RationalNumber;
-            var right2 = RightChild as Multiplication;
-            var right22 = RightChild as RationalNumber;
+            var leftMult = LeftChild as Multiplication;
+            var leftNumber = LeftChild as RationalNumber;
+            var rightMult = RightChild as Multiplication;
+            var rightNumber = RightChild as RationalNumber;
 
-            var lIsSci = left != null && left.IsScientificNotation();
-            var rIsSci = right2 != null && right2.IsScientificNotation();
+            var lIsSci = leftMult != null && leftMult.IsScientificNotation();
+            var rIsSci = rightMult != null && rightMult.IsScientificNotation();
             if (!lIsSci && !rIsSci)
             {
                 return MakeError("Neither left child nor right child is in scientific notation.");
@@ -4275,7 +4273,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // A side that is not in scientific notation must be a plain number. It is converted
             // first, when that conversion is considered worthwhile.
-            if ((!lIsSci && right == null) || (!rIsSci && right22 == null))
+            if ((!lIsSci && leftNumber == null) || (!rIsSci && rightNumber == null))
             {
                 return MakeError("Each child must be either in scientific notation or a rational number.");
             }
@@ -4284,36 +4282,36 @@ namespace Solver2.Operators.BinaryOperators
             if (!lIsSci)
             {
                 thisNode = (Multiplication)thisNode.Apply((RationalNumber)thisNode.LeftChild, x => x.ConvertToScientificNotationIfDesirable());
-                left = thisNode.LeftChild as Multiplication;
-                right = thisNode.LeftChild as RationalNumber;
-                lIsSci = left != null && left.IsScientificNotation();
+                leftMult = thisNode.LeftChild as Multiplication;
+                leftNumber = thisNode.LeftChild as RationalNumber;
+                lIsSci = leftMult != null && leftMult.IsScientificNotation();
             }
 
             if (!rIsSci)
             {
                 thisNode = (Multiplication)thisNode.Apply((RationalNumber)thisNode.RightChild, x => x.ConvertToScientificNotationIfDesirable());
-                right2 = thisNode.RightChild as Multiplication;
-                right22 = thisNode.RightChild as RationalNumber;
-                rIsSci = right2 != null && right2.IsScientificNotation();
+                rightMult = thisNode.RightChild as Multiplication;
+                rightNumber = thisNode.RightChild as RationalNumber;
+                rIsSci = rightMult != null && rightMult.IsScientificNotation();
             }
 
-            var leftCo = new RationalNumber(lIsSci ? ((RationalNumber)left.LeftChild).Value : right.Value);
-            var rightCo = new RationalNumber(rIsSci ? ((RationalNumber)right2.LeftChild).Value : right22.Value);
+            var leftCo = new RationalNumber(lIsSci ? ((RationalNumber)leftMult.LeftChild).Value : leftNumber.Value);
+            var rightCo = new RationalNumber(rIsSci ? ((RationalNumber)rightMult.LeftChild).Value : rightNumber.Value);
 
             // With only one side in scientific notation there is only one power of 10. With both
             // sides the two powers are multiplied, and that product is evaluated below.
             Node pto;
             if (!lIsSci)
             {
-                pto = new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)right2.RightChild).Exponent).Value));
+                pto = new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)rightMult.RightChild).Exponent).Value));
             }
             else if (!rIsSci)
             {
-                pto = new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)left.RightChild).Exponent).Value));
+                pto = new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)leftMult.RightChild).Exponent).Value));
             }
             else
             {
-                pto = new Multiplication(new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)left.RightChild).Exponent).Value)), new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)right2.RightChild).Exponent).Value)));
+                pto = new Multiplication(new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)leftMult.RightChild).Exponent).Value)), new Exponentiation(new RationalNumber(10), new RationalNumber(((RationalNumber)((Exponentiation)rightMult.RightChild).Exponent).Value)));
             }
 
             // The coefficients and the powers of 10 are grouped, (a·b)(10^m·10^n), and each group
