@@ -335,7 +335,7 @@ namespace Solver2.Operators.BinaryOperators
                     // The whole reassociation is then collapsed into a single step under the same
                     // explanation.
                     bo = (BinaryOperation)bo.ApplyCompletely<BinaryOperation>(x => x.AssociateLeft(), true, false);
-                    //Negative one is assiciated left and causes hash errors when we try to replace (Issue #165)
+                    //Negative one is assiciated left and causes hash errors when we try to replace
                     //But really this is just a matter of remembering negative one is express (+/-)(1)
 
                     //Only applies with multiplication and negative one involved
