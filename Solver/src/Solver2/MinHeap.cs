@@ -9,17 +9,17 @@ namespace Solver2
     /// </summary>
     public class MinHeap
     {
-        private ArrayList list;
+        private ArrayList _items;
 
         public MinHeap()
         {
-            list = new ArrayList();
+            _items = new ArrayList();
         }
 
-        public void Add(object obj, int priority)
+        public void Add(object item, int priority)
         {
-            list.Add(Tuple.Create(obj, priority));
-            int i = list.Count - 1;
+            _items.Add(Tuple.Create(item, priority));
+            int i = _items.Count - 1;
             // Sift up: swap with the parent at (i-1)/2 while strictly smaller, so equal priorities
             // keep insertion position relative to their parent.
             for (int j = (i - 1)/2; i > 0 && PriorityAt(i) < PriorityAt(j); i = j, j = (i - 1)/2)
@@ -31,36 +31,36 @@ namespace Solver2
         /// </summary>
         public object Next()
         {
-            if (list.Count == 0)
+            if (_items.Count == 0)
                 return null;
-            object o = list[0];
+            object root = _items[0];
             // Moves the last element to the root, then sifts it down; with one element the root is
             // removed and the loop is skipped.
-            object o2 = list[list.Count - 1];
-            list[0] = o2;
-            list.RemoveAt(list.Count - 1);
+            object last = _items[_items.Count - 1];
+            _items[0] = last;
+            _items.RemoveAt(_items.Count - 1);
             int i = 0;
             int j = i*2 + 1, k = i*2 + 2;
-            while (j < list.Count)
+            while (j < _items.Count)
             {
-                bool kInBounds = k < list.Count;
-                var before1 = PriorityAt(i) > PriorityAt(j);
-                var before2 = kInBounds && PriorityAt(i) > PriorityAt(k);
-                if (before1 && !before2) 
+                bool kInBounds = k < _items.Count;
+                var leftChildSmaller = PriorityAt(i) > PriorityAt(j);
+                var rightChildSmaller = kInBounds && PriorityAt(i) > PriorityAt(k);
+                if (leftChildSmaller && !rightChildSmaller) 
                 {
                     Swap(i, j);
                     i = j;
                     j = i*2 + 1;
                     k = i*2 + 2;
                 }
-                else if (!before1 && before2) 
+                else if (!leftChildSmaller && rightChildSmaller) 
                 {
                     Swap(i, k);
                     i = k;
                     j = i * 2 + 1;
                     k = i * 2 + 2;
                 }
-                else if (before1 && before2)
+                else if (leftChildSmaller && rightChildSmaller)
                 {
                     // When both children are smaller, swap with the smaller one, preferring the
                     // left on ties, so the heap order holds.
@@ -82,24 +82,24 @@ namespace Solver2
                 else
                     break;
             }
-            return (o as Tuple<object, int>).Item1;
+            return (root as Tuple<object, int>).Item1;
         }
 
         public bool Any()
         {
-            return list.Count != 0;
+            return _items.Count != 0;
         }
 
         private void Swap(int i, int j)
         {
-            var t = list[i];
-            list[i] = list[j];
-            list[j] = t;
+            var t = _items[i];
+            _items[i] = _items[j];
+            _items[j] = t;
         }
 
         private int PriorityAt(int i)
         {
-            return (list[i] as Tuple<object, int>).Item2;
+            return (_items[i] as Tuple<object, int>).Item2;
         }
     }
 }
