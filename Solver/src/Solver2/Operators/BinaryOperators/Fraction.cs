@@ -719,11 +719,9 @@ namespace Solver2.Operators.BinaryOperators {
 					if (!numFactorArg.Equals (RationalNumber.One) && !denomFactorArg.Equals (RationalNumber.One)) {
 
 						if (numFactorArg.Value > denomFactorArg.Value) {
-							Node factoredResult = result.Apply (maximalNumFactorial, x => x.RewriteFactorial (denomFactorArg));
-							return factoredResult;
+							return result.Apply (maximalNumFactorial, x => x.RewriteFactorial (denomFactorArg));
 						} else {
-							Node factoredResult = result.Apply (maximalDenomFactorial, x => x.RewriteFactorial (numFactorArg));
-							return factoredResult;
+							return result.Apply (maximalDenomFactorial, x => x.RewriteFactorial (numFactorArg));
 						}
 					}
 				}
@@ -836,8 +834,8 @@ namespace Solver2.Operators.BinaryOperators {
 
 		internal Multiplication FactorFlippedDenominatorRight() {
 			Multiplication factoredResult = FactorNumeratorLeft();
-			Multiplication ret1 = factoredResult;
-			factoredResult = (Multiplication)factoredResult.ApplyRecursivelyWhen<Fraction>(x => x.FlipFraction(), (x) => x == ret1.RightChild, true, false, false);
+			Multiplication unflipped = factoredResult;
+			factoredResult = (Multiplication)factoredResult.ApplyRecursivelyWhen<Fraction>(x => x.FlipFraction(), (x) => x == unflipped.RightChild, true, false, false);
 			return (Multiplication)factoredResult.SkipIntermediateSteps(this, new Explanation("Multiply by the reciprocal of the fraction to divide by {0}.", RightChild));
 		}
 
