@@ -48,8 +48,8 @@ namespace Solver2._0.Operators.UnaryOperators
 
         public override bool Equals(Object obj)
         {
-            Differentiation diff2 = obj as Differentiation;
-            return (null != diff2 && diff2.Arg.Equals(Arg) && diff2.WithRespectTo.Equals(WithRespectTo) && diff2.FunctionOfWithRespectTo.Equals(FunctionOfWithRespectTo));
+            Differentiation other = obj as Differentiation;
+            return (null != other && other.Arg.Equals(Arg) && other.WithRespectTo.Equals(WithRespectTo) && other.FunctionOfWithRespectTo.Equals(FunctionOfWithRespectTo));
         }
 
         internal override IEnumerable<MatchObject> Match(Node source, MatchObject mo = null, bool matchPart = false, bool limitMatchPartDepth = false)
@@ -808,8 +808,8 @@ namespace Solver2._0.Operators.UnaryOperators
         /// </summary>
         internal override Node BasicSimplifyStep(SimplifyOptions so = null)
         {
-            var obj = ConvertFromRadicalStep();
-            if (!obj.Error) return obj;
+            var converted = ConvertFromRadicalStep();
+            if (!converted.Error) return converted;
 
             return base.BasicSimplifyStep(so);
         }
@@ -853,8 +853,7 @@ namespace Solver2._0.Operators.UnaryOperators
         {
             Multiplication denominator = new Multiplication(Make("d"), WithRespectTo, true);
             Fraction fraction = new Fraction(Make("d"), denominator);
-            var retVal = fraction.ToMathML(ci, 0) + "<mrow><mo>[</mo>" + Arg.ToMathML(ci, 0) + "<mo>]</mo></mrow>";
-            return retVal;
+            return fraction.ToMathML(ci, 0) + "<mrow><mo>[</mo>" + Arg.ToMathML(ci, 0) + "<mo>]</mo></mrow>";
         }
 
         public override String ToLatex()
