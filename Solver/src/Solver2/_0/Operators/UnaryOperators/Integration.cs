@@ -848,11 +848,11 @@ namespace Solver2._0.Operators.UnaryOperators
             {
                 term1 = new DoubleEvaluation(term1, WithRespectTo, LowerLimit, UpperLimit);
             }
-            Node int2 = new Multiplication(unsubstitutedV, du);
+            Node vdu = new Multiplication(unsubstitutedV, du);
             if (du.Equals(RationalNumber.One))
-                int2 = ((Multiplication)int2).ApplyRightIdentity();
+                vdu = ((Multiplication)vdu).ApplyRightIdentity();
             Node term2 =
-                new Integration(int2, WithRespectTo, IsDefinite, LowerLimit, UpperLimit)
+                new Integration(vdu, WithRespectTo, IsDefinite, LowerLimit, UpperLimit)
                     .Negate();
 
             Addition ret = new Addition(term1, term2);
