@@ -153,7 +153,7 @@ namespace Solver.Solver2.Explanations
             }
             var strings = new List<object>();
             var strStep = 0;
-            var num = 0;
+            var placeholderIndex = 0;
             var format = "";
             // Pieces alternate between text and math, starting with text. For "a #x# b" the format
             // is "a {0} b" with one math string "x". An odd number of '#' leaves the last piece as
@@ -168,8 +168,8 @@ namespace Solver.Solver2.Explanations
                 else
                 {
                     strings.Add(new SolverMathString(portion));// Make sure to handle escape Characters in the HTML and XML conversions
-                    format += "{"+num+"}";
-                    num++;
+                    format += "{"+placeholderIndex+"}";
+                    placeholderIndex++;
                     strStep = 0;
                 }
             }
@@ -296,8 +296,7 @@ namespace Solver.Solver2.Explanations
                 }
             }
 
-            var returnthis = string.Format(description, objs.ToArray());
-            return returnthis;
+            return string.Format(description, objs.ToArray());
         }
 
         public override string ToSolverFormat()
@@ -634,8 +633,7 @@ namespace Solver.Solver2.Explanations
             }
             var progressStep = string.Format(_description, xs);
 
-            var answer = _translator.TranslateFormattedStringTest(progressStep);
-            return answer;
+            return _translator.TranslateFormattedStringTest(progressStep);
         }
 
         public string GetTranslationFormat()
