@@ -146,13 +146,13 @@ namespace Solver.Solver2
                 // After the final addition _rowOffset has been incremented once per partial
                 // product plus one, so 3 + _rowOffset is the summed answer row. For a one-digit
                 // multiplier it is the single partial-product row.
-                RationalNumber num = Grid.GetNumber(3 + _rowOffset, Int32.MinValue, Int32.MaxValue);
+                RationalNumber answer = Grid.GetNumber(3 + _rowOffset, Int32.MinValue, Int32.MaxValue);
                 // Digits were multiplied as integers with decimal points ignored. The point is
                 // restored by dividing by 10 once per combined decimal place. Example: 1.5 × 0.25
                 // gives 15 × 25 = 375, and three divisions give 0.375.
                 int numDecimals = FirstNum.NumDigitsAfterDecimal + SecondNum.NumDigitsAfterDecimal;
                 for (int i = 0; i < numDecimals; i++)
-                    num = new RationalNumber(num.Value / 10);
+                    answer = new RationalNumber(answer.Value / 10);
 
                 if (numDecimals > 0)
                     expl = new Explanation(
@@ -160,9 +160,9 @@ namespace Solver.Solver2
                         "In this case, there is a total of {0}, so the answer must have {0} decimal places as well.",
                         new RationalNumber(numDecimals));
                 else
-                    expl = new Explanation("The result of {0} is {1}.", new Multiplication(FirstNum, SecondNum, true, true), num);
+                    expl = new Explanation("The result of {0} is {1}.", new Multiplication(FirstNum, SecondNum, true, true), answer);
 
-                return num;
+                return answer;
             }
 
             expl = null;
