@@ -252,22 +252,22 @@ namespace Solver2._0
 
 			foreach (DifficultyMap node in nodeList)
 			{
-				string str = node._niceName;
+				string line = node._niceName;
 
-				foreach (DifficultyMap node2 in nodeList)
+				foreach (DifficultyMap otherNode in nodeList)
 				{
-					str += ",";
-					if (Array.IndexOf(node._children, node2) > -1)
+					line += ",";
+					if (Array.IndexOf(node._children, otherNode) > -1)
 					{
-						str += "1";
+						line += "1";
 					}
 					else
 					{
-						str += "0";
+						line += "0";
 					}
 				}
 
-				lines.Add(str);
+				lines.Add(line);
 			}
 
 			// Overwrites DifficultyMap.csv on the current user's desktop.
