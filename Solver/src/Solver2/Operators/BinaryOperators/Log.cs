@@ -642,8 +642,7 @@ namespace Solver2.Operators.BinaryOperators
                 Node n5 = n4.ApplyCompletely((Log x) => x.Evaluate());
                 Node clean = n5.Clean(new SimplifyOptions() { DontCombineLog = true });
                 Node replaceevaluations = DifficultyMap.MakeMoreDetail(clean);
-                StepHolder toReturn = replaceevaluations.ToStepHolder(false);
-                return toReturn;
+                return replaceevaluations.ToStepHolder(false);
             }
             return new StepHolder();
         }
@@ -782,14 +781,12 @@ namespace Solver2.Operators.BinaryOperators
                     // remove it later.
                     if (fracArg.Numerator.Equals(RationalNumber.One))
                     {
-                        Log log1a = (Log)Apply(fracArg, x => x.WriteAsReciprocalToNegOne().AssociateRightFromExponentiation());
-                         return log1a;
+                        return (Log)Apply(fracArg, x => x.WriteAsReciprocalToNegOne().AssociateRightFromExponentiation());
                     }
                     Multiplication fracArgAsMult = fracArg.ToMultiplication();
                     Exponentiation rightExp = fracArgAsMult.RightChild as Exponentiation;
                     fracArgAsMult = (Multiplication)fracArgAsMult.Apply(rightExp, x => x.AssociateRightFromExponentiation());
-                    Log log2 = (Log)Apply(Argument, x=>fracArgAsMult);
-                    return log2;
+                    return (Log)Apply(Argument, x=>fracArgAsMult);
                 }
             }
             return MakeError(new Explanation("Should not rewrite fractional arg as multiplication: {0}", this));
