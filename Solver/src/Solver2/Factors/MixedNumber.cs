@@ -45,8 +45,7 @@ namespace Solver2.Factors
 
         public int CompareTo(MixedNumber other)
         {
-            var a = MakeDoubleApproximation().CompareTo(other.MakeDoubleApproximation());
-            return a;
+            return MakeDoubleApproximation().CompareTo(other.MakeDoubleApproximation());
         }
 
         internal override double MakeDoubleApproximation()
