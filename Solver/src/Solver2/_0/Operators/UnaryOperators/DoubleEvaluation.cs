@@ -90,8 +90,7 @@ namespace Solver2._0.Operators.UnaryOperators
 
     public override string ToSeoText(SeoTextOptions options)
     {
-      var part = this.Arg.ToSeoText(options) + " from " + this.LowerLimit.ToSeoText(options) + " to " + this.UpperLimit.ToSeoText(options);
-      return part;
+      return this.Arg.ToSeoText(options) + " from " + this.LowerLimit.ToSeoText(options) + " to " + this.UpperLimit.ToSeoText(options);
     }
 
     internal override string ToMathMLUndecorated(CultureInfo ci, int depth)
