@@ -301,7 +301,7 @@ namespace Solver2.Operators.BinaryOperators
 
             // With 2 or below the exponent is 2 here, so n-1 = 1 and both factors reduce to the
             // bare base. Any larger exponent is sent to the multinomial theorem at the bottom.
-            if (exponent.Value < 3)
+            if (exponent.Value < MinPowerForMultinomialTheorem)
             {
                 var fstTwoTerms = (Multiplication)((Exponentiation)Apply(Exponent, x => ((RationalNumber)x).RewriteAsSum(1))).DistributeBaseLeft();
                 fstTwoTerms = (Multiplication)fstTwoTerms.Apply(fstTwoTerms.RightChild, x => ((Exponentiation)x).ApplyRightIdentity());
@@ -971,9 +971,9 @@ namespace Solver2.Operators.BinaryOperators
                 {
                     foreach (var term in this.Match(child, mo, matchPart: true))
                     {
-                        var capturedTerm = term;
-                        // capturedTerm holds the match so the lambda uses this iteration's value.
-                        term.Steps = source.Apply(child, x => capturedTerm.Steps);
+                        var capturedMatch = term;
+                        // capturedMatch holds the match so the lambda uses this iteration's value.
+                        term.Steps = source.Apply(child, x => capturedMatch.Steps);
                         yield return term;
                     }
                 }
@@ -1020,8 +1020,8 @@ namespace Solver2.Operators.BinaryOperators
                     {
                         foreach (var term in this.Match(child, mo, matchPart: true, limitMatchPartDepth: limitMatchPartDepth))
                         {
-                            var capturedTerm = term;
-                            term.Steps = expTarget.Apply(child, x => capturedTerm.Steps);
+                            var capturedMatch = term;
+                            term.Steps = expTarget.Apply(child, x => capturedMatch.Steps);
                             yield return term;
                         }
                     }
