@@ -456,8 +456,8 @@ namespace Solver2.Operators.BinaryOperators {
 				if (!(source is Fraction)) {
 					foreach (Node child in source.Children()) {
 						foreach (MatchObject next in Match(child, mo, true)) {
-							MatchObject mo1 = next;
-							next.Steps = source.Apply(child, x => mo1.Steps);
+							MatchObject capturedMatch = next;
+							next.Steps = source.Apply(child, x => capturedMatch.Steps);
 							yield return next;
 						}
 					}
@@ -479,8 +479,8 @@ namespace Solver2.Operators.BinaryOperators {
 				if (matchPart && (source is Fraction)) {
 					foreach (Node child in fractionTarget.Children()) {
 						foreach (MatchObject next in Match(child, mo, true, limitMatchPartDepth)) {
-							MatchObject mo2 = next;
-							next.Steps = fractionTarget.Apply(child, x => mo2.Steps);
+							MatchObject capturedMatch = next;
+							next.Steps = fractionTarget.Apply(child, x => capturedMatch.Steps);
 							yield return next;
 						}
 					}
@@ -2987,7 +2987,7 @@ namespace Solver2.Operators.BinaryOperators {
 						replaceButCantFailSinceIsAFieldAndWeFailToSave = replace.FactorNumeratorLeft ();
 					}
 					Multiplication rep = replaceButCantFailSinceIsAFieldAndWeFailToSave as Multiplication;
-					var tempVar2r = rep;
+					var unwrappedRep = rep;
 					Explanation tempExpl = rep.Explanation;
 					bool first = false;
 					bool second = false;
@@ -3013,8 +3013,8 @@ namespace Solver2.Operators.BinaryOperators {
 					// When cross-cancelling gives back the original product, or changes nothing
 					// after both sides were wrapped as fractions, the unwrapped product is used.
 					// This avoids showing an x/1 step.
-					if (tempChangeRep.Equals(tempVar2r) || rep.Equals(tempChangeRep) & first & second) {
-						tempChangeRep = tempVar2r;
+					if (tempChangeRep.Equals(unwrappedRep) || rep.Equals(tempChangeRep) & first & second) {
+						tempChangeRep = unwrappedRep;
 					}
 					rep = tempChangeRep as Multiplication;
 					if (rep == null) {
@@ -3089,11 +3089,10 @@ namespace Solver2.Operators.BinaryOperators {
 					Fraction temp = rep.CombineFractions ();
 					if (!temp.Error) {
 						temp = (Fraction)temp.ApplyCompletely<Multiplication> (x => x.ApplyLeftOrRightIdentity ());
-						Fraction temp2 = temp;
-						if (temp2 != null && !so.PreferSinAndCos) {
-							Node temp2SinRatio = temp2.SinCosRatioToTrig ();
-							if (!temp2SinRatio.Error) {
-								return temp2SinRatio;
+						if (temp != null && !so.PreferSinAndCos) {
+							Node trigRatio = temp.SinCosRatioToTrig ();
+							if (!trigRatio.Error) {
+								return trigRatio;
 							}
 
 						}
