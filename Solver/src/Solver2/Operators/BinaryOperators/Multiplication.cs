@@ -1410,11 +1410,11 @@ namespace Solver2.Operators.BinaryOperators
                 // one of (c^d) to match a^b
                 foreach (var part in source.Children())
                 {
-                    foreach (var mo2 in Match(part, mo, true, false))
+                    foreach (var subMatch in Match(part, mo, true, false))
                     {
-                        var mo1 = mo2;
-                        mo2.Steps = source.Apply(part, x => mo1.Steps);
-                        yield return mo2;
+                        var capturedMatch = subMatch;
+                        subMatch.Steps = source.Apply(part, x => capturedMatch.Steps);
+                        yield return subMatch;
                     }
                 }
             }
@@ -1423,17 +1423,17 @@ namespace Solver2.Operators.BinaryOperators
             // source.
             if (mo.IsOptional(LeftChild))
             {
-                foreach (var mo2 in RightChild.Match(source, mo))
+                foreach (var subMatch in RightChild.Match(source, mo))
                 {
-                    yield return mo2;
+                    yield return subMatch;
                 }
             }
 
             if (mo.IsOptional(RightChild))
             {
-                foreach (var mo2 in LeftChild.Match(source, mo))
+                foreach (var subMatch in LeftChild.Match(source, mo))
                 {
-                    yield return mo2;
+                    yield return subMatch;
                 }
             }
 
@@ -1493,11 +1493,11 @@ namespace Solver2.Operators.BinaryOperators
                 {
                     foreach (var part in multTarget.Children())
                     {
-                        foreach (var mo2 in Match(part, mo, true, limitMatchPartDepth))
+                        foreach (var subMatch in Match(part, mo, true, limitMatchPartDepth))
                         {
-                            var mo1 = mo2;
-                            mo2.Steps = multTarget.Apply(part, x => mo1.Steps);
-                            yield return mo2;
+                            var capturedMatch = subMatch;
+                            subMatch.Steps = multTarget.Apply(part, x => capturedMatch.Steps);
+                            yield return subMatch;
                         }
                     }
                 }
@@ -3589,8 +3589,8 @@ namespace Solver2.Operators.BinaryOperators
                 // the remainder, then regrouped, so 6xy factored by 2x gives 2x(3y).
                 foreach (var factorPart in factor.EnumerateOver<Multiplication>())
                 {
-                    var fact1 = factorPart;
-                    result = (Multiplication)result.Apply(nextResult, x => x.FactorOut(fact1));
+                    var capturedFactor = factorPart;
+                    result = (Multiplication)result.Apply(nextResult, x => x.FactorOut(capturedFactor));
                     if (!firstNode && !result.Error)
                     {
                         result = (Multiplication)result.AssociateLeft();
