@@ -1024,11 +1024,11 @@ namespace Solver2.Operators.BinaryOperators
             {
                 foreach (var part in source.Children())
                 {
-                    foreach (var mo2 in Match(part, mo, true, false))
+                    foreach (var subMatch in Match(part, mo, true, false))
                     {
-                        var mo1 = mo2;
-                        mo2.Steps = source.Apply(part, x => mo1.Steps);
-                        yield return mo2;
+                        var capturedMatch = subMatch;
+                        subMatch.Steps = source.Apply(part, x => capturedMatch.Steps);
+                        yield return subMatch;
                     }
                 }
             }
@@ -1036,17 +1036,17 @@ namespace Solver2.Operators.BinaryOperators
             // An optional addend may be absent, so the other addend alone may match the source.
             if (mo.IsOptional(LeftChild))
             {
-                foreach (var mo2 in RightChild.Match(source, mo))
+                foreach (var subMatch in RightChild.Match(source, mo))
                 {
-                    yield return mo2;
+                    yield return subMatch;
                 }
             }
 
             if (mo.IsOptional(RightChild))
             {
-                foreach (var mo2 in LeftChild.Match(source, mo))
+                foreach (var subMatch in LeftChild.Match(source, mo))
                 {
-                    yield return mo2;
+                    yield return subMatch;
                 }
             }
 
@@ -1061,11 +1061,11 @@ namespace Solver2.Operators.BinaryOperators
                 {
                     foreach (var part in target.Children())
                     {
-                        foreach (var mo2 in Match(part, mo, true, limitMatchPartDepth))
+                        foreach (var subMatch in Match(part, mo, true, limitMatchPartDepth))
                         {
-                            var mo1 = mo2;
-                            mo2.Steps = target.Apply(part, x => mo1.Steps);
-                            yield return mo2;
+                            var capturedMatch = subMatch;
+                            subMatch.Steps = target.Apply(part, x => capturedMatch.Steps);
+                            yield return subMatch;
                         }
                     }
                 }
