@@ -158,8 +158,8 @@ namespace Solver2.Operators.BinaryOperators
                 {
                     foreach (var item in Match(child, mo, true, false))
                     {
-                        var mo1 = item;
-                        item.Steps = source.Apply(child, x => mo1.Steps);
+                        var capturedMatch = item;
+                        item.Steps = source.Apply(child, x => capturedMatch.Steps);
                         yield return item;
                     }
                 }
@@ -174,8 +174,8 @@ namespace Solver2.Operators.BinaryOperators
                     {
                         foreach (var item in Match(child, mo, true, limitMatchPartDepth))
                         {
-                            var mo1 = item;
-                            item.Steps = radicalTarget.Apply(child, x => mo1.Steps);
+                            var capturedMatch = item;
+                            item.Steps = radicalTarget.Apply(child, x => capturedMatch.Steps);
                             yield return item;
                         }
                     }
