@@ -176,8 +176,8 @@ namespace Solver2.Operators.UnaryOperators
                     foreach (MatchObject c in Match(child, mo, true))
                     {
                         //need to copy so the lambda works
-                        var mo1 = c;
-                        c.Steps = source.Apply(child, x => mo1.Steps);
+                        var capturedMatch = c;
+                        c.Steps = source.Apply(child, x => capturedMatch.Steps);
                         yield return c;
                     }
                 }
@@ -194,8 +194,8 @@ namespace Solver2.Operators.UnaryOperators
                         foreach (MatchObject c in Match(child, mo, true, limitMatchPartDepth))
                         {
                             //need to copy so the lambda works
-                            var mo1 = c;
-                            c.Steps = sourceFunc.Apply(child, x => mo1.Steps);
+                            var capturedMatch = c;
+                            c.Steps = sourceFunc.Apply(child, x => capturedMatch.Steps);
                             yield return c;
                         }
                     }
