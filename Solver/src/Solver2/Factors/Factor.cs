@@ -38,8 +38,8 @@ namespace Solver2.Factors
                     {
                         foreach (var c in Match(child, mo, true))
                         {
-                            var mo1 = c;
-                            c.Steps = source.Apply<Node>(child, x => mo1.Steps);
+                            var capturedMatch = c;
+                            c.Steps = source.Apply<Node>(child, x => capturedMatch.Steps);
                             yield return c;
                         }
                     }
