@@ -823,26 +823,26 @@ namespace Solver2.Operators.BinaryOperators
                         p = p || (leftChildComparison.RightChild.ContainsOver<T>(target) && leftChildComparison.GetLeftChildParen());
 
                         counter = this.ReplaceLeft(counter);
-                        var x = counter as Addition;
-                        if (x != null)
+                        var counterAsAddition = counter as Addition;
+                        if (counterAsAddition != null)
                         {
-                            var a = x.SetLeftChildParen(this.GetLeftChildParen() || p);
+                            var a = counterAsAddition.SetLeftChildParen(this.GetLeftChildParen() || p);
                             if (!a.Error)
                                 counter = a;
-                            x = counter as Addition;
-                            a = x.SetRightChildParen(this.GetRightChildParen());
+                            counterAsAddition = counter as Addition;
+                            a = counterAsAddition.SetRightChildParen(this.GetRightChildParen());
                             if (!a.Error)
                                 counter = a;
                         }
 
-                        var x2 = counter as Multiplication;
-                        if (x2 != null)
+                        var counterAsMultiplication = counter as Multiplication;
+                        if (counterAsMultiplication != null)
                         {
-                            var a = x2.SetLeftChildParen(this.GetLeftChildParen() || p);
+                            var a = counterAsMultiplication.SetLeftChildParen(this.GetLeftChildParen() || p);
                             if (!a.Error)
                                 counter = a;
-                            x2 = counter as Multiplication;
-                            a = x2.SetRightChildParen(this.GetRightChildParen());
+                            counterAsMultiplication = counter as Multiplication;
+                            a = counterAsMultiplication.SetRightChildParen(this.GetRightChildParen());
                             if (!a.Error)
                                 counter = a;
                         }
@@ -861,26 +861,26 @@ namespace Solver2.Operators.BinaryOperators
                         var p = rightChildComparison.LeftChild.ContainsOver<T>(target) && rightChildComparison.GetRightChildParen();
                         p = p || (rightChildComparison.RightChild.ContainsOver<T>(target) && rightChildComparison.GetLeftChildParen());
                         counter = this.ReplaceRight(counter);
-                        var x = counter as Addition;
-                        if (x != null)
+                        var counterAsAddition = counter as Addition;
+                        if (counterAsAddition != null)
                         {
-                            var a = x.SetRightChildParen(this.GetRightChildParen() || p);
+                            var a = counterAsAddition.SetRightChildParen(this.GetRightChildParen() || p);
                             if (!a.Error)
                                 counter = a;
-                            x = counter as Addition;
-                            a = x.SetLeftChildParen(this.GetLeftChildParen());
+                            counterAsAddition = counter as Addition;
+                            a = counterAsAddition.SetLeftChildParen(this.GetLeftChildParen());
                             if (!a.Error)
                                 counter = a;
                         }
 
-                        var x2 = counter as Multiplication;
-                        if (x2 != null)
+                        var counterAsMultiplication = counter as Multiplication;
+                        if (counterAsMultiplication != null)
                         {
-                            var a = x2.SetRightChildParen(this.GetRightChildParen() || p);
+                            var a = counterAsMultiplication.SetRightChildParen(this.GetRightChildParen() || p);
                             if (!a.Error)
                                 counter = a;
-                            x2 = counter as Multiplication;
-                            a = x2.SetLeftChildParen(this.GetLeftChildParen());
+                            counterAsMultiplication = counter as Multiplication;
+                            a = counterAsMultiplication.SetLeftChildParen(this.GetLeftChildParen());
                             if (!a.Error)
                                 counter = a;
                         }
