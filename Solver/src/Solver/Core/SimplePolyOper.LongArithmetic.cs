@@ -15,89 +15,88 @@ namespace Solver.Core
                 this.cPolyTxt = holder.toPolyStr();
             }
             string varNoConstants = this.cPolyTxt.getExpr(0).getVarNoConstants(0);
-            double num = this.cPolyTxt.getExpr(0).numerator.getPower(varNoConstants).toDecimal();
-            double num2 = this.cPolyTxt.getExpr(1).numerator.getPower(varNoConstants).toDecimal();
-            SimplePolyOper oper3 = new SimplePolyOper(this.cPolyTxt.str, this.probInfo);
-            PolyStr str2 = new PolyStr(oper3.descendingOrder().lastOrOriginal(this.cPolyTxt.str));
+            double firstPower = this.cPolyTxt.getExpr(0).numerator.getPower(varNoConstants).toDecimal();
+            double secondPower = this.cPolyTxt.getExpr(1).numerator.getPower(varNoConstants).toDecimal();
+            PolyStr binomial = new PolyStr(new SimplePolyOper(this.cPolyTxt.str, this.probInfo).descendingOrder().lastOrOriginal(this.cPolyTxt.str));
             // "+0" means the input had no constant term. Later steps compare against this exact
             // string to choose the wording, so a constant that simplifies to "+0" is treated the
             // same as having none.
-            string str3 = "+0";
+            string constantTerm = "+0";
             bool paren = false;
             // After descending order the constant of a trinomial is the third term. It is set
-            // aside in str3 so that only the two variable terms go through completing the square.
-            if (str2.numberOfTerms == 3)
+            // aside in constantTerm so that only the two variable terms go through completing the square.
+            if (binomial.numberOfTerms == 3)
             {
-                str3 = str2.getExpr(2).str;
-                str2 = new PolyStr(str2.getExpr(0).str + str2.getExpr(1).str);
+                constantTerm = binomial.getExpr(2).str;
+                binomial = new PolyStr(binomial.getExpr(0).str + binomial.getExpr(1).str);
             }
             // A negative leading term is negated term by term so that the square is completed on a
             // positive leading coefficient. The paren flag records this so that the -1 can be put
             // back around the result and into c.
-            if (str2.getExpr(0).isNegative)
+            if (binomial.getExpr(0).isNegative)
             {
-                string str4 = "";
-                foreach (ExprStr str5 in str2.getExprAll())
+                string negatedTerms = "";
+                foreach (ExprStr term in binomial.getExprAll())
                 {
-                    str4 = str4 + new PolyOper("-(" + str5.str + ")", this.probInfo).simplify(false).last;
+                    negatedTerms = negatedTerms + new PolyOper("-(" + term.str + ")", this.probInfo).simplify(false).last;
                 }
-                str2 = new PolyStr(str4);
+                binomial = new PolyStr(negatedTerms);
                 paren = true;
             }
             // Completing the square needs exactly two non-compound terms, both in the same
             // variable, with powers 2 and 1 in either order. The powers are taken from the
-            // simplified cPolyTxt, not from the sign-flipped str2, so the sign does not affect
+            // simplified cPolyTxt, not from the sign-flipped binomial, so the sign does not affect
             // this test.
-            if ((((str2.numberOfTerms == 2) && !str2.IsCompound) && str2.HasVarInEveryExpr(varNoConstants)) && (((num == 2.0) && (num2 == 1.0)) || ((num == 1.0) && (num2 == 2.0))))
+            if ((((binomial.numberOfTerms == 2) && !binomial.IsCompound) && binomial.HasVarInEveryExpr(varNoConstants)) && (((firstPower == 2.0) && (secondPower == 1.0)) || ((firstPower == 1.0) && (secondPower == 2.0))))
             {
-                holder.add("0=" + str2.str + "+c", (str3 != "+0") ? ("Set the binomial equal to #0#, then set aside the constant value #" + str3 + "# and replace it with #c#. Find a value for #c# that completes the square.") : "Set the binomial equal to #0#. Find a value for #c# by completing the square.");
-                StepHolder holder2 = new Solver.Equations.QuadraticEquationOper("0=" + str2.str, this.probInfo, this.cPolyTxt.getVar(0)).SolveByCompleteTheSquare();
+                holder.add("0=" + binomial.str + "+c", (constantTerm != "+0") ? ("Set the binomial equal to #0#, then set aside the constant value #" + constantTerm + "# and replace it with #c#. Find a value for #c# that completes the square.") : "Set the binomial equal to #0#. Find a value for #c# by completing the square.");
+                StepHolder squareSteps = new Solver.Equations.QuadraticEquationOper("0=" + binomial.str, this.probInfo, this.cPolyTxt.getVar(0)).SolveByCompleteTheSquare();
                 // Only the solver's steps up to and including the one flagged as completing the
                 // square are copied. Its later steps, which go on to solve for the variable, would
                 // not belong in this explanation.
-                for (int i = 0; i < holder2.stepCount; i++)
+                for (int i = 0; i < squareSteps.stepCount; i++)
                 {
-                    holder.TryAdd(holder2.get_probStep(i));
-                    if (holder2.get_compelteSquareStep(i))
+                    holder.TryAdd(squareSteps.get_probStep(i));
+                    if (squareSteps.get_compelteSquareStep(i))
                     {
                         break;
                     }
                 }
-                str2 = new PolyStr(new SimplePolyOper(str2.str, this.probInfo).descendingOrder().lastOrOriginal(str2.str));
-                string str6 = str2.get_a(varNoConstants);
+                binomial = new PolyStr(new SimplePolyOper(binomial.str, this.probInfo).descendingOrder().lastOrOriginal(binomial.str));
+                string leadingCoefficient = binomial.get_a(varNoConstants);
                 // The value from the last completed-square step is multiplied by the leading
                 // coefficient a, because the quadratic solver works on the binomial as a whole
                 // while c must fit the original coefficients. When the terms were negated earlier,
                 // the extra -1 brings c back to the sign of the original expression.
-                string str7 = paren ? new PolyOper("-1*" + str6 + "*" + holder.rightSide(), this.probInfo).simplify(false).last : new PolyOper(str6 + "*" + holder.rightSide(), this.probInfo).simplify(false).last;
+                string cValue = paren ? new PolyOper("-1*" + leadingCoefficient + "*" + holder.rightSide(), this.probInfo).simplify(false).last : new PolyOper(leadingCoefficient + "*" + holder.rightSide(), this.probInfo).simplify(false).last;
                 string outputString = "";
-                string input = str2.str + new ExprStr(str7).addplus();
-                ExprStr str9 = new ExprStr(str6);
+                string input = binomial.str + new ExprStr(cValue).addplus();
+                ExprStr outerCoefficient = new ExprStr(leadingCoefficient);
                 if (paren)
                 {
-                    input = "-(" + str2.str + new ExprStr(new PolyOper(str6 + "*" + holder.rightSide(), this.probInfo).simplify(false).last).addplus() + ")";
-                    str9 = new ExprStr(new PolyOper("-1*" + str6, this.probInfo).simplify(false).last);
+                    input = "-(" + binomial.str + new ExprStr(new PolyOper(leadingCoefficient + "*" + holder.rightSide(), this.probInfo).simplify(false).last).addplus() + ")";
+                    outerCoefficient = new ExprStr(new PolyOper("-1*" + leadingCoefficient, this.probInfo).simplify(false).last);
                 }
                 else
                 {
-                    str9 = new ExprStr(str6);
+                    outerCoefficient = new ExprStr(leadingCoefficient);
                 }
                 // A coefficient of 1 is dropped and -1 is reduced to a leading minus, so the
                 // factored form reads 3(x+2)^2, (x+2)^2 or -(x+2)^2, never 1(x+2)^2.
-                string str11 = str9.isOne() ? "" : (str9.isNegOne() ? "-" : str9.str);
-                outputString = new PolyOper(str11 + holder.leftside(), this.probInfo).factor(false).lastOrOriginal(str11 + holder.leftside());
+                string coefficientPrefix = outerCoefficient.isOne() ? "" : (outerCoefficient.isNegOne() ? "-" : outerCoefficient.str);
+                outputString = new PolyOper(coefficientPrefix + holder.leftside(), this.probInfo).factor(false).lastOrOriginal(coefficientPrefix + holder.leftside());
                 // The factored version ends as "square plus combined constant". Otherwise the
                 // method stops at the trinomial with c added in, and the set-aside constant is not
                 // put back.
                 if (getFactoredVersion)
                 {
-                    holder.add(outputString + "-(" + str7 + ")=0", "Move the new constant to the left side of the equation.");
-                    holder.add(outputString + "-(" + str7 + ")+(" + str3 + ")=0", "Add the original constant to the new constant.");
-                    string output = outputString + new PolyOper(str3 + "-(" + str7 + ")", this.probInfo).simplify(false).last;
+                    holder.add(outputString + "-(" + cValue + ")=0", "Move the new constant to the left side of the equation.");
+                    holder.add(outputString + "-(" + cValue + ")+(" + constantTerm + ")=0", "Add the original constant to the new constant.");
+                    string output = outputString + new PolyOper(constantTerm + "-(" + cValue + ")", this.probInfo).simplify(false).last;
                     holder.add(output, "Complete the square in the expression #" + this.cPolyTxt.str + "#.");
                     return holder;
                 }
-                holder.add("c=" + str7, "The value of #c# that creates a perfect square trinomial is #" + str7 + "#.");
+                holder.add("c=" + cValue, "The value of #c# that creates a perfect square trinomial is #" + cValue + "#.");
                 holder.add(input, "Add in the value of #c# to create the perfect square trinomial.");
                 return holder;
             }
@@ -110,7 +109,7 @@ namespace Solver.Core
         public StepHolder longSub(bool condense)
         {
             StepHolder holder = new StepHolder();
-            StepHolder holder2 = new StepHolder();
+            StepHolder gridSteps = new StepHolder();
 
             global::Solver2.Factors.RationalNumber left = null;
             global::Solver2.Factors.RationalNumber right = null;
@@ -158,12 +157,12 @@ namespace Solver.Core
             Solver2.Explanations.Explanation exp = new Solver2.Explanations.Explanation("Set up the subtraction problem in long subtraction format.");
             var sub = new Solver2.LongSubtraction(left, right);
 
-            // When condensing, the grid steps collect in holder2 and are nested under a single
-            // summary step by CreateMoreSteps. Otherwise they go straight into holder, and holder2
+            // When condensing, the grid steps collect in gridSteps and are nested under a single
+            // summary step by CreateMoreSteps. Otherwise they go straight into holder, and gridSteps
             // stays empty when it is merged.
             if (condense)
             {
-                holder2.Add(new ProbStep { exp, sub.GetGrid() });
+                gridSteps.Add(new ProbStep { exp, sub.GetGrid() });
             }
             else
             {
@@ -175,7 +174,7 @@ namespace Solver.Core
                 var grid = sub.PerformStep(out exp);
                 if (condense)
                 {
-                    holder2.Add(new ProbStep { exp, grid });
+                    gridSteps.Add(new ProbStep { exp, grid });
                 }
                 else
                 {
@@ -183,9 +182,9 @@ namespace Solver.Core
                 }
             }
 
-            holder2.CreateMoreSteps(new Solver2.Explanations.Explanation("Subtract using long subtraction."));
+            gridSteps.CreateMoreSteps(new Solver2.Explanations.Explanation("Subtract using long subtraction."));
 
-            holder.merge(holder2);
+            holder.merge(gridSteps);
 
             // The answer is added after the merge, so it is always a top-level step whether or not
             // the work was condensed.
@@ -198,7 +197,7 @@ namespace Solver.Core
         public StepHolder longAddition(bool condense)
         {
             StepHolder holder = new StepHolder();
-            StepHolder holder2 = new StepHolder();
+            StepHolder gridSteps = new StepHolder();
 
             global::Solver2.Factors.RationalNumber left = null;
             global::Solver2.Factors.RationalNumber right = null;
@@ -248,7 +247,7 @@ namespace Solver.Core
 
             if (condense)
             {
-                holder2.Add(new ProbStep { exp, add.GetGrid() });
+                gridSteps.Add(new ProbStep { exp, add.GetGrid() });
             }
             else
             {
@@ -261,7 +260,7 @@ namespace Solver.Core
                 var grid = add.SumColumn(out exp);
                 if (condense)
                 {
-                    holder2.Add(new ProbStep { exp, grid });
+                    gridSteps.Add(new ProbStep { exp, grid });
                 }
                 else
                 {
@@ -269,9 +268,9 @@ namespace Solver.Core
                 }
             }
 
-            holder2.CreateMoreSteps(new Solver2.Explanations.Explanation("Add using long addition."));
+            gridSteps.CreateMoreSteps(new Solver2.Explanations.Explanation("Add using long addition."));
 
-            holder.merge(holder2);
+            holder.merge(gridSteps);
 
             // Write the answer
             var result = add.GetAnswer(out exp);
@@ -283,7 +282,7 @@ namespace Solver.Core
         public StepHolder LongMult(bool condense)
         {
             StepHolder holder = new StepHolder();
-            StepHolder holder2 = new StepHolder();
+            StepHolder gridSteps = new StepHolder();
 
             global::Solver2.Factors.RationalNumber left = null;
             global::Solver2.Factors.RationalNumber right = null;
@@ -306,11 +305,11 @@ namespace Solver.Core
             // handling runs.
             if (left.IsZero() || right.IsZero())
             {
-                var holder3 = new StepHolder();
-                holder3.Add(new ProbStep {
+                var zeroProduct = new StepHolder();
+                zeroProduct.Add(new ProbStep {
                     new Solver2.Explanations.Explanation("Multiplying any number by {0} is {0}.", global::Solver2.Factors.RationalNumber.Zero),
                     new Solver2.Explanations.Explanation("{0}", new global::Solver2.Factors.RationalNumber(0)) });
-                return holder3;
+                return zeroProduct;
             }
 
             // Only the magnitudes reach LongMultiplication. When exactly one factor is negative,
@@ -326,7 +325,7 @@ namespace Solver.Core
                         new global::Solver2.Operators.BinaryOperators.Multiplication(left, right))) };
                 if (condense)
                 {
-                    holder2.Add(factor);
+                    gridSteps.Add(factor);
                 }
                 else
                 {
@@ -343,7 +342,7 @@ namespace Solver.Core
                         new global::Solver2.Operators.BinaryOperators.Multiplication(left, right))) };
                 if (condense)
                 {
-                    holder2.Add(factor);
+                    gridSteps.Add(factor);
                 }
                 else
                 {
@@ -359,7 +358,7 @@ namespace Solver.Core
                     new Solver2.Explanations.Explanation("{0}", new global::Solver2.Operators.BinaryOperators.Multiplication(left, right)) };
                 if (condense)
                 {
-                    holder2.Add(factor);
+                    gridSteps.Add(factor);
                 }
                 else
                 {
@@ -375,7 +374,7 @@ namespace Solver.Core
                 var grid = long_mult.PerformStep(out exp);
                 if (condense)
                 {
-                    holder2.Add(new ProbStep { exp, grid });
+                    gridSteps.Add(new ProbStep { exp, grid });
                 }
                 else
                 {
@@ -383,9 +382,9 @@ namespace Solver.Core
                 }
             }
 
-            holder2.CreateMoreSteps(new Solver2.Explanations.Explanation("Multiply using long multiplication."));
+            gridSteps.CreateMoreSteps(new Solver2.Explanations.Explanation("Multiply using long multiplication."));
 
-            holder.merge(holder2);
+            holder.merge(gridSteps);
 
             var result = long_mult.GetAnswer(out exp);
 
@@ -407,13 +406,13 @@ namespace Solver.Core
         }
 
         /// <summary>
-        /// This builds the marked-up text for a column addition or subtraction. carry, l1 and l2
+        /// This builds the marked-up text for a column addition or subtraction. carry, topDigits and bottomDigits
         /// hold one entry per column, with index 0 as the rightmost column, which is why every row
         /// is built by prepending. decimalInt is the column index whose digit gets a decimal point
         /// on its left. resChar is the result digit currently being written, also counted from the
         /// right.
         /// </summary>
-        public string drawAddSub(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row)
+        public string drawAddSub(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row)
         {
             var d = "";
 
@@ -428,11 +427,11 @@ namespace Solver.Core
                     if (str == "")
                     {
                         // An empty cell in the last carry position moves dCount to the final
-                        // column of l1. The counter is reset to 0 after the loop, so this affects
+                        // column of topDigits. The counter is reset to 0 after the loop, so this affects
                         // only the highlight comparisons that follow within the loop.
                         if (dCount == (carry.Count - 1))
                         {
-                            dCount = l1.Count - 1;
+                            dCount = topDigits.Count - 1;
                         }
                         d = "<Q> <q>" + d;
                     }
@@ -490,7 +489,7 @@ namespace Solver.Core
                     {
                         if (dCount == (carry.Count - 1))
                         {
-                            dCount = l1.Count - 1;
+                            dCount = topDigits.Count - 1;
                         }
                         d = " " + d;
                     }
@@ -515,49 +514,49 @@ namespace Solver.Core
                 d = d + "<N> ";
             }
 
-            string str3 = "";
-            foreach (string str4 in l1)
+            string rowText = "";
+            foreach (string topDigit in topDigits)
             {
-                // l1 is indexed by the same counter as carry, so carry must have at least as many
-                // entries as l1. When xout is set, a top digit with a non-empty carry or borrow
+                // topDigits is indexed by the same counter as carry, so carry must have at least as many
+                // entries as topDigits. When xout is set, a top digit with a non-empty carry or borrow
                 // above it is crossed out with <X>.
                 if (Convert.ToString(carry[dCount]) != "")
                 {
                     if (xout)
                     {
-                        str3 = "<X>" + Convert.ToString(l1[dCount]) + "<x>" + str3;
+                        rowText = "<X>" + Convert.ToString(topDigits[dCount]) + "<x>" + rowText;
                     }
                     else
                     {
-                        str3 = Convert.ToString(l1[dCount]) + str3;
+                        rowText = Convert.ToString(topDigits[dCount]) + rowText;
                     }
                 }
                 else
                 {
-                    str3 = Convert.ToString(l1[dCount]) + str3;
+                    rowText = Convert.ToString(topDigits[dCount]) + rowText;
                 }
                 if (dCount == decimalInt)
                 {
-                    str3 = "." + str3;
+                    rowText = "." + rowText;
                 }
                 dCount++;
             }
             if (isSub)
             {
-                str3 = " " + str3;
+                rowText = " " + rowText;
             }
-            // num2 counts the digits that are actually filled in the bottom number. It sets how
+            // bottomDigitCount counts the digits that are actually filled in the bottom number. It sets how
             // many spaces follow the operator sign so that the shorter number is right-aligned
-            // under l1.
-            int num2 = 0;
-            foreach (string digit in l2)
+            // under topDigits.
+            int bottomDigitCount = 0;
+            foreach (string digit in bottomDigits)
             {
                 if (digit != "")
                 {
-                    num2++;
+                    bottomDigitCount++;
                 }
             }
-            d = d + str3 + "<n>";
+            d = d + rowText + "<n>";
             if (resultArray == null)
             {
                 resultArray = new ArrayList();
@@ -575,27 +574,27 @@ namespace Solver.Core
             }
             if (count == 0)
             {
-                for (dCount = 1; dCount <= (l1.Count - num2); dCount++)
+                for (dCount = 1; dCount <= (topDigits.Count - bottomDigitCount); dCount++)
                 {
                     d = d + " ";
                 }
             }
-            string txt2 = res;
-            int length = txt2.Length;
+            string resultText = res;
+            int length = resultText.Length;
             res = "";
             // The result digit at position resChar from the right is highlighted. The decimal
             // point is inserted with the same right-to-left index as in the operand rows.
-            for (int i = txt2.Length - 1; i >= 0; i--)
+            for (int i = resultText.Length - 1; i >= 0; i--)
             {
-                if ((txt2.Length - 1 - i) == resChar)
+                if ((resultText.Length - 1 - i) == resChar)
                 {
-                    res = "<C><I>-16572022<i>" + txt2[i] + "<c>" + res;
+                    res = "<C><I>-16572022<i>" + resultText[i] + "<c>" + res;
                 }
                 else
                 {
-                    res = txt2[i] + res;
+                    res = resultText[i] + res;
                 }
-                if ((txt2.Length - 1 - i) == decimalInt)
+                if ((resultText.Length - 1 - i) == decimalInt)
                 {
                     res = "." + res;
                 }
@@ -607,51 +606,51 @@ namespace Solver.Core
                 length++;
                 res = " " + res;
             }
-            txt2 = res;
-            if (txt2 == "")
+            resultText = res;
+            if (resultText == "")
             {
-                txt2 = " ";
+                resultText = " ";
             }
-            str3 = "";
-            int num5 = 0;
-            foreach (string digit in l2)
+            rowText = "";
+            int bottomColumn = 0;
+            foreach (string digit in bottomDigits)
             {
-                str3 = digit + str3;
-                if (num5 == decimalInt)
+                rowText = digit + rowText;
+                if (bottomColumn == decimalInt)
                 {
                     if (!noDecimalPoint)
                     {
-                        str3 = "." + str3;
+                        rowText = "." + rowText;
                     }
                 }
-                num5++;
+                bottomColumn++;
             }
             if (count == 0)
             {
-                for (int i = 0; i <= (l1.Count - length); i++)
+                for (int i = 0; i <= (topDigits.Count - length); i++)
                 {
-                    txt2 = " " + txt2;
+                    resultText = " " + resultText;
                 }
             }
             else
             {
-                for (int i = 1; i <= ((l1.Count - length) - row); i++)
+                for (int i = 1; i <= ((topDigits.Count - length) - row); i++)
                 {
-                    txt2 = " " + txt2;
+                    resultText = " " + resultText;
                 }
             }
             if (count == 0)
             {
-                d = d + str3 + "<u><n><N>" + txt2 + "<n>";
+                d = d + rowText + "<u><n><N>" + resultText + "<n>";
             }
             else
             {
-                string str6 = "";
+                string rowPadding = "";
                 for (int i = 1; i <= row; i++)
                 {
-                    str6 = str6 + " ";
+                    rowPadding = rowPadding + " ";
                 }
-                d = d + "<u><n><N>" + txt2 + str6 + "<n>";
+                d = d + "<u><n><N>" + resultText + rowPadding + "<n>";
                 d = d.Replace("<N><U><u><n>", "");
             }
             // A "V" anywhere in the assembled text is a placeholder that is shown as a blank.
@@ -676,21 +675,21 @@ namespace Solver.Core
         /// The shorter overloads default to addition, no separate partial results, a decimal point
         /// allowed, and row 0.
         /// </summary>
-        public string drawAddSub(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt)
+        public string drawAddSub(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt)
         {
-            return this.drawAddSub(l1, l2, carry, res, xout, resChar, decimalInt, false, null, false, 0);
+            return this.drawAddSub(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, false, null, false, 0);
         }
-        public string drawAddSub(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub)
+        public string drawAddSub(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub)
         {
-            return this.drawAddSub(l1, l2, carry, res, xout, resChar, decimalInt, isSub, null, false, 0);
+            return this.drawAddSub(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, null, false, 0);
         }
-        public string drawAddSub(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray)
+        public string drawAddSub(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray)
         {
-            return this.drawAddSub(l1, l2, carry, res, xout, resChar, decimalInt, isSub, resultArray, false, 0);
+            return this.drawAddSub(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, resultArray, false, 0);
         }
-        public string drawAddSub(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint)
+        public string drawAddSub(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint)
         {
-            return this.drawAddSub(l1, l2, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, 0);
+            return this.drawAddSub(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, 0);
         }
 
         /// <summary>
@@ -698,161 +697,161 @@ namespace Solver.Core
         /// product in resultArray, and the final answer. Unlike drawAddSub, the rows are read left
         /// to right in list order. A null resultArray is treated as an empty list.
         /// </summary>
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row, string answer)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row, string answer)
         {
-            string str = "";
-            string str2 = "";
-            string txt = null;
+            string drawing = "";
+            string rowText = "";
+            string cell = null;
             for (int i = 0; i <= (carry.Count - 1); i++)
             {
-                txt = Convert.ToString(carry[i]);
-                if (txt == "")
+                cell = Convert.ToString(carry[i]);
+                if (cell == "")
                 {
-                    str2 = str2 + " ";
-                    // A column of l1 that holds "." gets an extra space in the carry row, so the
+                    rowText = rowText + " ";
+                    // A column of topDigits that holds "." gets an extra space in the carry row, so the
                     // carries stay over their digits past the decimal point.
-                    if (((i < l1.Count) && (Convert.ToString(l1[i]) == ".")) && (Convert.ToString(l1[i]) != ""))
+                    if (((i < topDigits.Count) && (Convert.ToString(topDigits[i]) == ".")) && (Convert.ToString(topDigits[i]) != ""))
                     {
-                        str2 = str2 + " ";
+                        rowText = rowText + " ";
                     }
                 }
                 else
                 {
-                    str2 = str2 + txt;
-                    if (((i < l1.Count) && (Convert.ToString(l1[i]) == ".")) && (Convert.ToString(l1[i]) != ""))
+                    rowText = rowText + cell;
+                    if (((i < topDigits.Count) && (Convert.ToString(topDigits[i]) == ".")) && (Convert.ToString(topDigits[i]) != ""))
                     {
-                        str2 = str2 + " ";
+                        rowText = rowText + " ";
                     }
                 }
             }
-            str2 = str2.Replace("<b><B>", "");
-            str = str + "<Q>" + str2 + "<N> ";
-            str2 = "";
-            for (int j = 0; j <= (l1.Count - 1); j++)
+            rowText = rowText.Replace("<b><B>", "");
+            drawing = drawing + "<Q>" + rowText + "<N> ";
+            rowText = "";
+            for (int j = 0; j <= (topDigits.Count - 1); j++)
             {
-                txt = Convert.ToString(l1[j]);
-                if (txt == "")
+                cell = Convert.ToString(topDigits[j]);
+                if (cell == "")
                 {
-                    str2 = str2 + " ";
+                    rowText = rowText + " ";
                 }
                 else
                 {
-                    str2 = str2 + txt;
+                    rowText = rowText + cell;
                 }
             }
-            str = str + str2 + "<n><N><U>x";
-            str2 = "";
-            for (int k = 0; k <= (l2.Count - 1); k++)
+            drawing = drawing + rowText + "<n><N><U>x";
+            rowText = "";
+            for (int k = 0; k <= (bottomDigits.Count - 1); k++)
             {
-                txt = Convert.ToString(l2[k]);
-                if (txt == "")
+                cell = Convert.ToString(bottomDigits[k]);
+                if (cell == "")
                 {
-                    str2 = str2 + " ";
+                    rowText = rowText + " ";
                 }
                 else
                 {
-                    str2 = str2 + txt;
+                    rowText = rowText + cell;
                 }
             }
-            str = str + str2 + "<u><n>";
+            drawing = drawing + rowText + "<u><n>";
             if (resultArray == null)
             {
                 resultArray = new ArrayList();
             }
-            int num5 = 0;
-            foreach (string txt2 in resultArray)
+            int partialIndex = 0;
+            foreach (string partialProduct in resultArray)
             {
-                string str3 = "";
+                string productRow = "";
                 // When an answer is given, the last partial product is underlined to separate it
                 // from the sum below it.
-                if ((answer != "") && (num5 == (resultArray.Count - 1)))
+                if ((answer != "") && (partialIndex == (resultArray.Count - 1)))
                 {
-                    str3 = str3 + "<N><U>";
+                    productRow = productRow + "<N><U>";
                 }
                 else
                 {
-                    str3 = str3 + "<N>";
+                    productRow = productRow + "<N>";
                 }
                 // When the problem contains a decimal, every partial-product row starts with a
                 // hidden "." mark instead of a space so that the columns line up with decimal
                 // rows.
                 if (cPolyTxt.hasDecimal())
                 {
-                    str3 = str3 + "<B>.<b>";
+                    productRow = productRow + "<B>.<b>";
                 }
                 else
                 {
-                    str3 = str3 + " ";
+                    productRow = productRow + " ";
                 }
-                string str4 = "";
-                // Partial product number num5 is right-aligned to l1 and then shifted num5 places
+                string padding = "";
+                // Partial product number partialIndex is right-aligned to topDigits and then shifted partialIndex places
                 // to the left, with trailing spaces standing in for the zeros of the place value.
-                for (int m = 1; m <= ((l1.Count - txt2.Length) - num5); m++)
+                for (int m = 1; m <= ((topDigits.Count - partialProduct.Length) - partialIndex); m++)
                 {
-                    str4 = str4 + " ";
+                    padding = padding + " ";
                 }
-                str3 = str3 + str4;
-                if (txt2 != "")
+                productRow = productRow + padding;
+                if (partialProduct != "")
                 {
-                    str3 = str3 + txt2;
+                    productRow = productRow + partialProduct;
                 }
-                str4 = "";
-                for (int n = 1; n <= num5; n++)
+                padding = "";
+                for (int n = 1; n <= partialIndex; n++)
                 {
-                    str4 = str4 + " ";
+                    padding = padding + " ";
                 }
-                if (str4 != "")
+                if (padding != "")
                 {
-                    if (txt2 == "")
+                    if (partialProduct == "")
                     {
-                        str3 = str3 + str4;
+                        productRow = productRow + padding;
                     }
                     else
                     {
-                        str3 = str3 + str4;
+                        productRow = productRow + padding;
                     }
                 }
-                if ((answer != "") && (num5 == (resultArray.Count - 1)))
+                if ((answer != "") && (partialIndex == (resultArray.Count - 1)))
                 {
-                    str = str + str3 + "<u><n>";
+                    drawing = drawing + productRow + "<u><n>";
                 }
                 else
                 {
-                    str = str + str3 + "<n>";
+                    drawing = drawing + productRow + "<n>";
                 }
-                num5++;
+                partialIndex++;
             }
-            string str6 = "";
-            for (int i = 1; i <= (l1.Count - answer.Length); i++)
+            string answerPadding = "";
+            for (int i = 1; i <= (topDigits.Count - answer.Length); i++)
             {
-                str6 = str6 + " ";
+                answerPadding = answerPadding + " ";
             }
-            str6 = str6 + " ";
-            str2 = "";
+            answerPadding = answerPadding + " ";
+            rowText = "";
             // Adjacent <b><B> pairs are removed so that neighbouring bold runs join into one.
-            str = str.Replace("<b><B>", "");
-            return (str + "<N>" + str6 + answer + "<n>" + str2 + "<q>");
+            drawing = drawing.Replace("<b><B>", "");
+            return (drawing + "<N>" + answerPadding + answer + "<n>" + rowText + "<q>");
         }
 
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt)
         {
-            return this.drawMult(l1, l2, carry, res, xout, resChar, decimalInt, false, null, false, 0, "");
+            return this.drawMult(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, false, null, false, 0, "");
         }
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub)
         {
-            return this.drawMult(l1, l2, carry, res, xout, resChar, decimalInt, isSub, null, false, 0, "");
+            return this.drawMult(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, null, false, 0, "");
         }
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray)
         {
-            return this.drawMult(l1, l2, carry, res, xout, resChar, decimalInt, isSub, resultArray, false, 0, "");
+            return this.drawMult(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, resultArray, false, 0, "");
         }
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint)
         {
-            return this.drawMult(l1, l2, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, 0, "");
+            return this.drawMult(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, 0, "");
         }
-        public string drawMult(ArrayList l1, ArrayList l2, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row)
+        public string drawMult(ArrayList topDigits, ArrayList bottomDigits, ArrayList carry, string res, bool xout, int resChar, int decimalInt, bool isSub, ArrayList resultArray, bool noDecimalPoint, int row)
         {
-            return this.drawMult(l1, l2, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, row, "");
+            return this.drawMult(topDigits, bottomDigits, carry, res, xout, resChar, decimalInt, isSub, resultArray, noDecimalPoint, row, "");
         }
         /// <summary>
         /// The var argument is not used. The limit form is simply the general simplification.
@@ -876,45 +875,45 @@ namespace Solver.Core
         {
             StepHolder holder = new StepHolder();
             string outPoly = "";
-            string str2;
+            string rounded;
             string original = this.cPolyTxt.str;
             if (!(this.cPolyTxt.hasFraction || this.cPolyTxt.hasVariable()))
             {
-                int num = 0;
-                foreach (ExprStr str3 in this.cPolyTxt.getExprAll())
+                int widestPlace = 0;
+                foreach (ExprStr term in this.cPolyTxt.getExprAll())
                 {
                     double test;
-                    string oper = str3.oper;
+                    string oper = term.oper;
                     if (((oper == "*") || (oper == "/")))
                     {
-                        test = System.Convert.ToDouble(str3.removeFrontOper());
+                        test = System.Convert.ToDouble(term.removeFrontOper());
                     }
                     else
                     {
-                        test = System.Convert.ToDouble(str3.str);
+                        test = System.Convert.ToDouble(term.str);
                     }
                     if ((test >= 1) || (test <= -1))
                     {
                         // x is the place value of the term's leading digit. For example, 347 has
                         // three digits, so x=100, and 47 gives x=10.
-                        double x = Math.Pow(10.0, System.Convert.ToDouble(System.Convert.ToString(Math.Abs(Math.Round(test))).Length - 1));
-                        // num keeps the widest place value seen so far as a string length: 1 for
+                        double x = Math.Pow(10.0, System.Convert.ToString(Math.Abs(Math.Round(test))).Length - 1);
+                        // widestPlace keeps the widest place value seen so far as a string length: 1 for
                         // units, 2 for tens. Later small terms use it to decide whether to drop
                         // their decimals.
-                        if (System.Convert.ToString(x).Length > num)
+                        if (System.Convert.ToString(x).Length > widestPlace)
                         {
-                            num = System.Convert.ToString(x).Length;
+                            widestPlace = System.Convert.ToString(x).Length;
                         }
                         // Terms past 100 round to the nearest half of their leading place, so 347
                         // becomes round(6.94)*100/2 = 350. Smaller terms round to the leading
                         // place, so 47 becomes 50. Midpoints round away from zero.
                         if ((test > 100.0) || (test < -100.0))
                         {
-                            str2 = System.Convert.ToString(Convert.ToDouble((Math.Round((2.0 * test) / x, System.MidpointRounding.AwayFromZero) * x) / 2.0));
+                            rounded = System.Convert.ToString((Math.Round((2.0 * test) / x, System.MidpointRounding.AwayFromZero) * x) / 2.0);
                         }
                         else
                         {
-                            str2 = System.Convert.ToString(Convert.ToDouble(Math.Round(test / x, System.MidpointRounding.AwayFromZero) * x));
+                            rounded = System.Convert.ToString(Math.Round(test / x, System.MidpointRounding.AwayFromZero) * x);
                         }
                     }
                     else
@@ -923,9 +922,9 @@ namespace Solver.Core
                         // of leading zeros after the point. So 0.034 rounds at 2 places to 0.03,
                         // which keeps its first significant digit.
                         int decimals = 1;
-                        for (int i = 0; i < str3.countDecimalPlaces; i++)
+                        for (int i = 0; i < term.countDecimalPlaces; i++)
                         {
-                            if (str3.getDecimalPortion.ToCharArray()[i] != '0')
+                            if (term.getDecimalPortion.ToCharArray()[i] != '0')
                             {
                                 break;
                             }
@@ -935,26 +934,26 @@ namespace Solver.Core
                         // term rounds to a whole number. For example, 23+0.4 becomes 20+0. This is
                         // skipped for * and /, where rounding a factor to 0 would change the
                         // result.
-                        if ((num > 1) && ((oper == "+") || (oper == "-")))
+                        if ((widestPlace > 1) && ((oper == "+") || (oper == "-")))
                         {
-                            str2 = System.Convert.ToString(Convert.ToDouble(Math.Round(test, 0, System.MidpointRounding.AwayFromZero)));
+                            rounded = System.Convert.ToString(Math.Round(test, 0, System.MidpointRounding.AwayFromZero));
                         }
                         else
                         {
-                            str2 = System.Convert.ToString(Convert.ToDouble(Math.Round(test, decimals, System.MidpointRounding.AwayFromZero)));
+                            rounded = System.Convert.ToString(Math.Round(test, decimals, System.MidpointRounding.AwayFromZero));
                         }
                     }
                     // A subtracted term that rounds to a negative value is written with its own
                     // sign, so the expression does not get a double "--".
-                    if (oper == "-" && Convert.ToDouble(str2) < 0.0)
+                    if (oper == "-" && Convert.ToDouble(rounded) < 0.0)
                     {
-                        outPoly += Convert.ToString(Convert.ToDouble(str2));
+                        outPoly += Convert.ToString(Convert.ToDouble(rounded));
                     }
                     else
                     {
-                        outPoly += oper + str2;
+                        outPoly += oper + rounded;
                     }
-                    holder.add(outPoly + this.cPolyTxt.getRemainingExpr(str3), "Round #" + str3.str + "# to #" + str2 + "#.");
+                    holder.add(outPoly + this.cPolyTxt.getRemainingExpr(term), "Round #" + term.str + "# to #" + rounded + "#.");
                 }
             }
             if (holder.last != "")
@@ -975,23 +974,23 @@ namespace Solver.Core
         {
             StepHolder holder = new StepHolder();
             StepHolder p = null;
-            string str = "";
-            foreach (ExprStr str2 in this.cPolyTxt.getExprAll())
+            string evaluated = "";
+            foreach (ExprStr term in this.cPolyTxt.getExprAll())
             {
-                ExprOper oper = new ExprOper(str2.str, this.probInfo);
+                ExprOper oper = new ExprOper(term.str, this.probInfo);
                 p = oper.evaluateLimit(lim, var);
-                holder.startPoly = str;
-                holder.endPoly = this.cPolyTxt.getRemainingExpr(str2);
+                holder.startPoly = evaluated;
+                holder.endPoly = this.cPolyTxt.getRemainingExpr(term);
                 // A term whose evaluation produces no steps is carried over unchanged so that the
                 // running prefix stays complete.
                 if (p.last != "")
                 {
                     holder.merge(p, null, null, false);
-                    str = str + p.last;
+                    evaluated = evaluated + p.last;
                 }
                 else
                 {
-                    str = str + str2.str;
+                    evaluated = evaluated + term.str;
                 }
             }
             // cPolyTxt is replaced only when some term produced steps, so an expression with
