@@ -518,16 +518,16 @@ namespace Solver.Core
         private StepHolder ArrangeImag()
         {
             StepHolder holder = new StepHolder();
-            string str = "";
+            string realFirst = "";
             string exp = "";
             if (cPolyTxt.hasImag() && cPolyTxt.numberOfTerms == 2 && cPolyTxt.getExpr(0).hasImag() && !cPolyTxt.getExpr(1).hasImag())
             {
                 // Moves the real part first, e.g. 2i+3 becomes 3+2i; the replace tidies doubled
                 // signs from the join.
-                str = cPolyTxt.getExpr(1).str + "+" + cPolyTxt.getExpr(0).str;
-                str = str.Replace("+-", "-").Replace("++", "+");
+                realFirst = cPolyTxt.getExpr(1).str + "+" + cPolyTxt.getExpr(0).str;
+                realFirst = realFirst.Replace("+-", "-").Replace("++", "+");
                 exp = "Arrange the expression into the #a+bi# form of a complex number.";
-                holder.add(str, exp, "", "", false, false, false, false, "", 1);
+                holder.add(realFirst, exp, "", "", false, false, false, false, "", 1);
             }
             return holder;
         }
@@ -781,16 +781,16 @@ namespace Solver.Core
         public StepHolder combineEqualBasesOnce(ExprStr expr1, ExprStr expr2)//(a^m)(a^n)=a^(m+n)
         {
 
-            string temp = "";
-            string str1 = "";
-            string nvar = "";
+            string baseAndExponents = "";
+            string equalBasesForm = "";
+            string exponentSum = "";
             string varsPart = "";
             StepHolder holder = new StepHolder();
 
             // findGCR is expected to return "base,exp1,exp2"; empty or "1,1,1" means the two
             // numbers share no common base worth rewriting, and nothing is done.
-            temp = new EquationOperCore("", probInfo).findGCR(expr1.numerator.valu.numOnly(), expr2.numerator.valu.numOnly());
-            if (temp != "" && temp != "1,1,1")
+            baseAndExponents = new EquationOperCore("", probInfo).findGCR(expr1.numerator.valu.numOnly(), expr2.numerator.valu.numOnly());
+            if (baseAndExponents != "" && baseAndExponents != "1,1,1")
             {
                 PowStr powOfExp1 = null;
                 PowStr powOfExp2 = null;
@@ -803,9 +803,9 @@ namespace Solver.Core
                     return holder;
                 }
 
-                string base0 = temp.Split(',')[0];
-                ExprStr expOfExp1 = new ExprStr(temp.Split(',')[1]);
-                ExprStr expOfExp2 = new ExprStr(temp.Split(',')[2]);
+                string base0 = baseAndExponents.Split(',')[0];
+                ExprStr expOfExp1 = new ExprStr(baseAndExponents.Split(',')[1]);
+                ExprStr expOfExp2 = new ExprStr(baseAndExponents.Split(',')[2]);
 
                 #region step1
 
@@ -813,19 +813,19 @@ namespace Solver.Core
                 // own power (or 1) is added directly to the exponent sum.
                 if (expOfExp1.isOne())
                 {
-                    str1 = expr1.str;
+                    equalBasesForm = expr1.str;
                     if (powOfExp1.isNotOne)
                     {
-                        nvar = nvar + powOfExp1.insideParen.addplus();
+                        exponentSum = exponentSum + powOfExp1.insideParen.addplus();
                     }
                     else
                     {
-                        nvar = nvar + "+1";
+                        exponentSum = exponentSum + "+1";
                     }
                     varsPart = expr1.numerator.vars;
                     if (expr1.IsFraction)
                     {
-                        str1 = str1 + "/" + expr1.denominator.vars;
+                        equalBasesForm = equalBasesForm + "/" + expr1.denominator.vars;
                         varsPart = varsPart + "/" + expr1.denominator.vars;
                     }
                 }
@@ -834,12 +834,12 @@ namespace Solver.Core
                     // Otherwise the number is rewritten as base^k, and the existing power
                     // multiplies k, e.g. 4^x with base 2 becomes 2^2(x), contributing 2(x) to the
                     // exponent sum.
-                    str1 = base0 + "^" + expOfExp1.str + "(" + powOfExp1.insideParen.str + ")" + "^" + expr1.numerator.vars;
-                    nvar = expOfExp1.str + "(" + powOfExp1.insideParen.str + ")";
+                    equalBasesForm = base0 + "^" + expOfExp1.str + "(" + powOfExp1.insideParen.str + ")" + "^" + expr1.numerator.vars;
+                    exponentSum = expOfExp1.str + "(" + powOfExp1.insideParen.str + ")";
                     varsPart = expr1.numerator.vars;
                     if (expr1.IsFraction)
                     {
-                        str1 = str1 + "/" + expr1.denominator.vars;
+                        equalBasesForm = equalBasesForm + "/" + expr1.denominator.vars;
                         varsPart = varsPart + "/" + expr1.denominator.vars;
                     }
                 }
@@ -850,41 +850,41 @@ namespace Solver.Core
                 {
                     if (powOfExp2.isNotOne)
                     {
-                        nvar = nvar + powOfExp2.insideParen.addplus();
+                        exponentSum = exponentSum + powOfExp2.insideParen.addplus();
                     }
                     else
                     {
-                        nvar = nvar + "+1";
+                        exponentSum = exponentSum + "+1";
                     }
-                    str1 = str1 + expr2.str;
+                    equalBasesForm = equalBasesForm + expr2.str;
                 }
                 else
                 {
                     if (powOfExp2.isNotOne)
                     {
-                        nvar = nvar + expOfExp2.addplus();
-                        str1 = str1 + "*" + new ExprStr(base0).removeFrontOper() + "^" + expOfExp2.str;
+                        exponentSum = exponentSum + expOfExp2.addplus();
+                        equalBasesForm = equalBasesForm + "*" + new ExprStr(base0).removeFrontOper() + "^" + expOfExp2.str;
                         if (powOfExp2.insideParen.str != "")
                         {
                             if (expOfExp2.str == "")
                             {
-                                nvar = nvar + "+" + powOfExp2.insideParen.str;
+                                exponentSum = exponentSum + "+" + powOfExp2.insideParen.str;
                             }
                             else
                             {
-                                nvar = nvar + "(" + powOfExp2.insideParen.str + ")";
+                                exponentSum = exponentSum + "(" + powOfExp2.insideParen.str + ")";
                             }
-                            str1 = str1 + "(" + powOfExp2.insideParen.str + ")" + "^";
+                            equalBasesForm = equalBasesForm + "(" + powOfExp2.insideParen.str + ")" + "^";
                         }
                         else
                         {
-                            str1 = str1 + "^";
+                            equalBasesForm = equalBasesForm + "^";
                         }
                     }
                     else
                     {
-                        nvar = nvar + expOfExp2.addplus();
-                        str1 = str1 + base0 + "^" + expOfExp2.str + "^";
+                        exponentSum = exponentSum + expOfExp2.addplus();
+                        equalBasesForm = equalBasesForm + base0 + "^" + expOfExp2.str + "^";
                     }
                 }
                 #endregion
@@ -909,13 +909,13 @@ namespace Solver.Core
 
                 // A fraction with a bare numerator leaves "-/" or "+/"; inserting 1 keeps the text
                 // parseable, and empty "()" groups from absent powers are dropped.
-                str1 = str1.Replace("-/", "-1/").Replace("+/","+1/");
-                nvar = nvar.Replace("-/", "-1/").Replace("+/", "+1/");
-                str1 = str1.Replace("()", "");
-                nvar = nvar.Replace("()", "");
+                equalBasesForm = equalBasesForm.Replace("-/", "-1/").Replace("+/","+1/");
+                exponentSum = exponentSum.Replace("-/", "-1/").Replace("+/", "+1/");
+                equalBasesForm = equalBasesForm.Replace("()", "");
+                exponentSum = exponentSum.Replace("()", "");
                 #endregion
                 holder.add(
-                   str1,
+                   equalBasesForm,
                    "Create equivalent expressions in the equation that all have equal bases.", "", "", false,
                    false, false, false, "", 1);
                 // Wraps the exponent sum as base^(sum)^vars, so the next steps appear inside the
@@ -923,11 +923,11 @@ namespace Solver.Core
                 holder.startPoly = base0 + "^(";
                 holder.endPoly = ")^" + varsPart + str2Combined;
                 holder.add(
-                    nvar,
+                    exponentSum,
                     "Combine the exponents of each term with a base of #" + base0 + "#.", "", "", false,
                     false, false, false, "", 1);
                 // Simplifies the summed exponent, e.g. x+2x+1 to 3x+1.
-                holder.merge(new PolyOper(nvar, probInfo).simplify(false));
+                holder.merge(new PolyOper(exponentSum, probInfo).simplify(false));
             }
 
             return holder;
@@ -988,40 +988,40 @@ namespace Solver.Core
         public StepHolder simpleRationalOnce(PolyStr poly)
         {
             StepHolder holder = new StepHolder();
-            string temp1 = "";
-            string temp2 = "";
-            string temp3 = "";
+            string lcd = "";
+            string scaledTerms = "";
+            string lcdOverDenominator = "";
             MonomialStr lcmPart = null;
             string exp = "";
             // LCD of all denominators, e.g. 6 for 1/2+1/3.
-            temp1 = getLCD(poly).last;
+            lcd = getLCD(poly).last;
 
             foreach (ExprStr expr in poly.getExprAll())
             {
-                temp3 = temp1;
+                lcdOverDenominator = lcd;
                 if (expr.IsFraction)
                 {
-                    temp3 = temp3 + "/" + expr.denominator.str;
+                    lcdOverDenominator = lcdOverDenominator + "/" + expr.denominator.str;
                     // LCD divided by this term's denominator gives the factor of one, e.g. 6/2
                     // gives 3, so 1/2 becomes 1/2*3/3.
-                    lcmPart = new MonomialStr(new SimpleExprOper("+" + temp3, probInfo, false, false, false, false).simplify().last);
+                    lcmPart = new MonomialStr(new SimpleExprOper("+" + lcdOverDenominator, probInfo, false, false, false, false).simplify().last);
                 }
                 else
                 {
-                    lcmPart = new MonomialStr(temp3);
+                    lcmPart = new MonomialStr(lcdOverDenominator);
                 }
-                temp2 = temp2 + expr.str;
+                scaledTerms = scaledTerms + expr.str;
                 if (lcmPart.str != "" && !new ExprStr(lcmPart.str).isOne())
                 {
-                    temp2 = temp2 + "*" + lcmPart.absNoSign() + "/" + lcmPart.absNoSign();
+                    scaledTerms = scaledTerms + "*" + lcmPart.absNoSign() + "/" + lcmPart.absNoSign();
                 }
             }
 
-            exp = "To add fractions, the denominators must be equal.  The denominators can be made equal by finding the least common denominator (LCD).  In this case, the LCD is #" + temp1 + "#.  Next, multiply each fraction by a factor of #1# that will create the LCD in each of the fractions.";
-            holder.add(temp2, exp, "", "", false, false, false, false, "", 1);
+            exp = "To add fractions, the denominators must be equal.  The denominators can be made equal by finding the least common denominator (LCD).  In this case, the LCD is #" + lcd + "#.  Next, multiply each fraction by a factor of #1# that will create the LCD in each of the fractions.";
+            holder.add(scaledTerms, exp, "", "", false, false, false, false, "", 1);
 
             string donePoly = "";
-            PolyStr multPoly = new PolyStr(temp2);
+            PolyStr multPoly = new PolyStr(scaledTerms);
             StepHolder tempHolder = null;
             string terms = "";
             // Each "*" factor is multiplied with the term just before it; terms holds that pending
@@ -1048,7 +1048,7 @@ namespace Solver.Core
                     terms = expr.str;
                 }
             }
-            holder.CreateMoreSteps("Complete the multiplication to produce a denominator of #" + temp1 + "# in each expression.");
+            holder.CreateMoreSteps("Complete the multiplication to produce a denominator of #" + lcd + "# in each expression.");
 
             // After every fraction carries the LCD, combineExpr merges the numerators over it.
             cPolyTxt = holder.toPolyStr();
@@ -1057,7 +1057,7 @@ namespace Solver.Core
             holder.merge(new SimplePolyOper(cPolyTxt.str, probInfo, _forceToSingle, false, false,
                 false, false, false, false, false, false, false, false, false).combineExpr());
 
-            holder.saveExpl = temp1;
+            holder.saveExpl = lcd;
 
             return holder;
         }
@@ -1066,13 +1066,13 @@ namespace Solver.Core
         {
             ExprStr[] ary = null;
             StepHolder holder = new StepHolder();
-            string str1 = "";
+            string sameDenominatorTerms = "";
             String pre = "";
-            String str2 = "";
-            String str3 = "";
+            String commonDenominator = "";
+            String afterTerms = "";
             bool hasCombined = false;
             bool doit = false;
-            string str4 = "";
+            string beforeTerms = "";
             // One flag per term id, plus one spare slot, marking terms already placed into a group
             // or into the leading/trailing text.
             bool[] popped = new bool[cPolyTxt.getExprAll().Length + 1];
@@ -1094,11 +1094,11 @@ namespace Solver.Core
                             {
                                 // Seed the combined numerator group with the matched pair; both
                                 // ids are marked popped so neither is taken again in this pass.
-                                str1 = expr1.str + expr2.str;
+                                sameDenominatorTerms = expr1.str + expr2.str;
                                 popped[expr1.id] = true;
                                 popped[expr2.id] = true;
                                 hasCombined = true;
-                                str2 = expr1.denominator.str;
+                                commonDenominator = expr1.denominator.str;
                                 foreach (ExprStr expr3 in cPolyTxt.getExprAll())
                                 {
                                     if (!popped[expr3.id])
@@ -1106,17 +1106,17 @@ namespace Solver.Core
                                         // Remaining terms join the group when they share the
                                         // denominator and either the same variable part, forced
                                         // single-expression mode, or a variable denominator; all
-                                        // others go to str3 after the fraction. Either way every
+                                        // others go to afterTerms after the fraction. Either way every
                                         // term is popped once.
                                         if ((expr1.denominator.str == expr3.denominator.str) &&
                                             (expr1.numerator.vars == expr3.numerator.vars || _forceToSingle || expr1.denominator.hasVariable()))
                                         {
-                                            str1 = str1 + expr3.str;
+                                            sameDenominatorTerms = sameDenominatorTerms + expr3.str;
                                             popped[expr3.id] = true;
                                         }
                                         else
                                         {
-                                            str3 = str3 + expr3.str;
+                                            afterTerms = afterTerms + expr3.str;
                                             popped[expr3.id] = true;
                                         }
                                     }
@@ -1149,7 +1149,7 @@ namespace Solver.Core
                 }
                 if (!hasCombined && !popped[expr1.id])
                 {
-                    str4 = str4 + expr1.str;
+                    beforeTerms = beforeTerms + expr1.str;
                     popped[expr1.id] = true;
                 }
                 if (doit)
@@ -1157,36 +1157,36 @@ namespace Solver.Core
                     break;
                 }
             }
-            if (str1 != "")
+            if (sameDenominatorTerms != "")
             {
-                string str5 = "";
+                string numerators = "";
                 StepHolder tempHolder = new StepHolder();
-                PolyStr exprCombined = new PolyStr(str1);
+                PolyStr exprCombined = new PolyStr(sameDenominatorTerms);
                 foreach (ExprStr expr in exprCombined.getExprAll())
                 {
                     // Only numerators are gathered, with their own signs, so that e.g. 3/x and
                     // -5/x become "+3-5" to be simplified over the shared denominator.
-                    str5 = str5 + expr.oper + expr.numerator.absNoSign();
+                    numerators = numerators + expr.oper + expr.numerator.absNoSign();
                 }
-                tempHolder = new PolyOper(str5, probInfo).simplify(false);
+                tempHolder = new PolyOper(numerators, probInfo).simplify(false);
                 // With _forceToSingle the numerators are combined into one fraction even when
                 // their sum did not simplify further.
                 if (tempHolder.last != "" || _forceToSingle)
                 {
                     string exp;
                     string endStr = "";
-                    foreach (ExprStr expr5 in cPolyTxt.getExprAll())
+                    foreach (ExprStr term in cPolyTxt.getExprAll())
                     {
-                        if (!popped[expr5.id])
+                        if (!popped[term.id])
                         {
-                            endStr = endStr + expr5.str;
+                            endStr = endStr + term.str;
                         }
                     }
-                    str3 = str3 + endStr;
+                    afterTerms = afterTerms + endStr;
                     // The numerator is written inside "+(" and ")/denominator", so the combined
                     // steps show as (numerator)/denominator between the untouched terms.
-                    holder.startPoly = pre + str4 + "+(";
-                    holder.endPoly = ")/" + str2 + str3;
+                    holder.startPoly = pre + beforeTerms + "+(";
+                    holder.endPoly = ")/" + commonDenominator + afterTerms;
                     {
                         exp = null;
                         if (cPolyTxt.hasVariable())
@@ -1197,7 +1197,7 @@ namespace Solver.Core
                         {
                             exp = "Combine the numerators of all fractions that have common denominators.";
                         }
-                        holder.add(str5, exp, "", "", false, false, false, false, "", 1);
+                        holder.add(numerators, exp, "", "", false, false, false, false, "", 1);
                         holder.merge(tempHolder);
                         if (tempHolder.stepCount > 1)
                         {
