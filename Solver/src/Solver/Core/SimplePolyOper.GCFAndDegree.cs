@@ -61,8 +61,8 @@ namespace Solver.Core
                 ArrayList ar2 = twoFactors(cPolyTxt.getExpr(3).valueStr());
 
                 //A and D
-                string temp1 = "";
-                string temp2 = "";
+                string valA = "";
+                string valD = "";
                 //B and E
                 string valB = "";
                 string valE = "";
@@ -82,8 +82,8 @@ namespace Solver.Core
                 // match is used, even if other pairs also fit.
                 foreach (string s in ar)
                 {
-                    temp1 = s.Split(new char[] { ',' })[0];
-                    temp2 = s.Split(new char[] { ',' })[1];
+                    valA = s.Split(new char[] { ',' })[0];
+                    valD = s.Split(new char[] { ',' })[1];
                     foreach (string d in ar2)
                     {
                         valB = d.Split(new char[] { ',' })[0];
@@ -91,7 +91,7 @@ namespace Solver.Core
                         
                         // The doubles are compared exactly, so this only matches when the
                         // coefficients are whole numbers or have exact decimal forms.
-                        if (Double.Parse(exprAE) == (Double.Parse(temp1) * Double.Parse(valE) + Double.Parse(valB) * Double.Parse(temp2)))
+                        if (Double.Parse(exprAE) == (Double.Parse(valA) * Double.Parse(valE) + Double.Parse(valB) * Double.Parse(valD)))
                         {
                             found = true;//found values
                             break;
@@ -116,8 +116,8 @@ namespace Solver.Core
                 ps.Add(new Explanation("Find values of {0}, {1}, {2}, {3} such that {4}, {5} and {6}.",
                     "A", "D", "B", "E", "A*D=" + cPolyTxt.getExpr(0).valueStr(), "B*E=" + cPolyTxt.getExpr(3).valueStr(), "AE+BD=" + cPolyTxt.getExpr(1).valueStr()));
 
-                ps.Add(new Explanation("{0}", "A=" + temp1));
-                ps.Add(new Explanation("{0}", "D=" + temp2));
+                ps.Add(new Explanation("{0}", "A=" + valA));
+                ps.Add(new Explanation("{0}", "D=" + valD));
                 ps.Add(new Explanation("{0}", "B=" + valB));
                 ps.Add(new Explanation("{0}", "E=" + valE));
                 sh.Add(ps);
@@ -130,14 +130,14 @@ namespace Solver.Core
 
                 ps = new ProbStep();
                 ps.Add(new Explanation("Replace the values of the known coefficients in the system of equations."));
-                ps.Add(new Explanation("{0}", temp1 + "*F+C*" + temp2 + "=" + cPolyTxt.getExpr(2).valueStr()));
+                ps.Add(new Explanation("{0}", valA + "*F+C*" + valD + "=" + cPolyTxt.getExpr(2).valueStr()));
                 ps.Add(new Explanation("{0}", valB + "*F+C*" + valE + "=" + cPolyTxt.getExpr(4).valueStr()));
                 sh.Add(ps);
 
                 str = "AF+CD=" + cPolyTxt.getExpr(2).valueStr() + ",BF+CE=" + cPolyTxt.getExpr(4).valueStr();
                 // Substitutes the known values into the letter equations. For example, A=2, D=1
                 // turns "AF+CD=5" into "2**F+C**1=5". This leaves a linear system in only F and C.
-                str = str.Replace("A", temp1 + "*").Replace("D", "*" + temp2).Replace("B", valB + "*").Replace("E", "*" + valE);
+                str = str.Replace("A", valA + "*").Replace("D", "*" + valD).Replace("B", valB + "*").Replace("E", "*" + valE);
                 StepHolder systemSteps = new EquationSystemOper(str, probInfo).SolveSubstitution(false);
                 // When the system has infinitely many solutions or none, F and C cannot be fixed,
                 // so the factoring is abandoned with an empty result.
@@ -161,10 +161,10 @@ namespace Solver.Core
                 }
 
                 str = "(A" + firstVar + "+B" + secondVar + "+C)(D" + firstVar + "+E" + secondVar + "+F)";
-                str = str.Replace("A", temp1);
+                str = str.Replace("A", valA);
                 str = str.Replace("B", valB);
                 str = str.Replace("C", valC);
-                str = str.Replace("D", temp2);
+                str = str.Replace("D", valD);
                 str = str.Replace("E", valE);
                 str = str.Replace("F", valF);
                 // Tidies the substituted formula: "+-" and "-+" become "-", and coefficients of 1
@@ -252,9 +252,9 @@ namespace Solver.Core
                         }
                         if (!ignore)
                         {
-                            string temp1 = "";
-                            string temp2 = "";
-                            string temp3 = "";
+                            string firstVarTerms = "";
+                            string secondVarTerms = "";
+                            string constantTerm = "";
                             int firstVarCount = 0;
                             int secondVarCount = 0;
                             // Splits the terms into three groups: terms with the first variable,
@@ -264,17 +264,17 @@ namespace Solver.Core
                             {
                                 if (eT.hasVariable(firstVar))
                                 {
-                                    temp1 = temp1 + eT.str;
+                                    firstVarTerms = firstVarTerms + eT.str;
                                     firstVarCount = firstVarCount + 1;
                                 }
                                 else if (eT.hasVariable(secondVar))
                                 {
-                                    temp2 = temp2 + eT.str;
+                                    secondVarTerms = secondVarTerms + eT.str;
                                     secondVarCount = secondVarCount + 1;
                                 }
                                 else
                                 {
-                                    temp3 = eT.str;
+                                    constantTerm = eT.str;
                                 }
                             }
 
@@ -283,14 +283,14 @@ namespace Solver.Core
                             // the two grouped parts agree on whether they have variables in
                             // exponents.
                             if (secondVarCount != 2 && secondVarCount != 0
-                                && !(new PolyStr(temp1).hasVarInExp() ^ new PolyStr(temp3).hasVarInExp()))
+                                && !(new PolyStr(firstVarTerms).hasVarInExp() ^ new PolyStr(constantTerm).hasVarInExp()))
                             {
-                                steps.merge(tryIntoFact(temp1 + temp3, temp2));
+                                steps.merge(tryIntoFact(firstVarTerms + constantTerm, secondVarTerms));
                             }
                             if (firstVarCount != 2 && firstVarCount != 0
-                                && !(new PolyStr(temp2).hasVarInExp() ^ new PolyStr(temp3).hasVarInExp()))
+                                && !(new PolyStr(secondVarTerms).hasVarInExp() ^ new PolyStr(constantTerm).hasVarInExp()))
                             {
-                                steps.merge(tryIntoFact(temp2 + temp3, temp1));
+                                steps.merge(tryIntoFact(secondVarTerms + constantTerm, firstVarTerms));
                             }
                             if (steps.stepCount > 0)
                                 steps.factorMethod = "intodifferenceofsquares";
