@@ -589,37 +589,37 @@ namespace Solver.Core
         private StepHolder buildingLCDSimpleSteps(PolyStr numberList)
         {
             StepHolder exprSteps = new StepHolder();
-            double temp1 = 0;
-            Collection<ExprStr> temp2 = new Collection<ExprStr>();
-            double temp3 = 0;
+            double product = 0;
+            Collection<ExprStr> numbers = new Collection<ExprStr>();
+            double largest = 0;
             Boolean multf = false;
-            temp2 = numberList.getExprAlla();
-            temp1 = 1;
+            numbers = numberList.getExprAlla();
+            product = 1;
             String termGetter = "";
 
-            foreach (ExprStr s in temp2)
+            foreach (ExprStr s in numbers)
             {
                 termGetter = termGetter + s.numerator.valu.str + "*";
-                if (s.numerator.valu.ToDouble() > temp3)
+                if (s.numerator.valu.ToDouble() > largest)
                 {
-                    temp3 = s.numerator.valu.ToDouble();
+                    largest = s.numerator.valu.ToDouble();
                 }
-                temp1 *= s.numerator.valu.ToDouble();
+                product *= s.numerator.valu.ToDouble();
             }
             termGetter = termGetter.TrimEnd('*');
 
             ProbStep tempStep = new ProbStep();
-            tempStep.Add(new Explanation("Find the values of the numerical part of each term. Select the largest one, which in this case is {0}. Multiply them together to get the current total. In this case, the current total is {1}.", temp3, temp1));
-            tempStep.Add(new Explanation("{0}", new Equality(new WordLiteral("Current Total"), (Node)temp1)));
+            tempStep.Add(new Explanation("Find the values of the numerical part of each term. Select the largest one, which in this case is {0}. Multiply them together to get the current total. In this case, the current total is {1}.", largest, product));
+            tempStep.Add(new Explanation("{0}", new Equality(new WordLiteral("Current Total"), (Node)product)));
             exprSteps.Add(tempStep);
 
             // The loop steps through multiples of the largest value up to the product of all
             // values, so it ends within that many tries; for 4 and 6 it tests 6 then 12 and stops
             // at 12, since 6/4 is not whole.
-            for (double i = Convert.ToInt64(temp3); i <= Convert.ToInt64(temp1); i += Convert.ToInt64(temp3))
+            for (double i = Convert.ToInt64(largest); i <= Convert.ToInt64(product); i += Convert.ToInt64(largest))
             {
                 multf = true;
-                foreach (ExprStr es in temp2)
+                foreach (ExprStr es in numbers)
                 {
 
                     // A multiple is accepted only when every quotient is whole, checked by
@@ -639,7 +639,7 @@ namespace Solver.Core
                 {
                     tempStep = new ProbStep();
                     tempStep.Add(new Explanation("Check each value in the numerical part of each term against the current total. Since the current total is not evenly divisible, add the largest value to it and test again. If the current total becomes greater than the product of each numerical term, there is no LCD."));
-                    tempStep.Add(new Explanation("{0}", new Equality(new WordLiteral("Current Total"), new Equality(new Addition((Node)i, (Node)temp3, true, false, false), (Node)(i + temp3)))));
+                    tempStep.Add(new Explanation("{0}", new Equality(new WordLiteral("Current Total"), new Equality(new Addition((Node)i, (Node)largest, true, false, false), (Node)(i + largest)))));
                     exprSteps.Add(tempStep);
                 }
             }
@@ -650,26 +650,26 @@ namespace Solver.Core
          * **************************************************************************************************/
         private String getLCDSimple(PolyStr numberList)
         {
-            double temp1 = 0;
-            Collection<ExprStr> temp2 = new Collection<ExprStr>();
-            double temp3 = 0;
+            double product = 0;
+            Collection<ExprStr> numbers = new Collection<ExprStr>();
+            double largest = 0;
             Boolean multf = false;
-            temp2 = numberList.getExprAlla();
-            temp1 = 1;
-            foreach (ExprStr s in temp2)
+            numbers = numberList.getExprAlla();
+            product = 1;
+            foreach (ExprStr s in numbers)
             {
-                if (s.numerator.valu.ToDouble() > temp3)
+                if (s.numerator.valu.ToDouble() > largest)
                 {
-                    temp3 = s.numerator.valu.ToDouble();
+                    largest = s.numerator.valu.ToDouble();
                 }
-                temp1 *= s.numerator.valu.ToDouble();
+                product *= s.numerator.valu.ToDouble();
             }
             // Same search as the steps version: multiples of the largest value up to the product;
             // for 6 and 8 it tries 8, 16 and 24, and returns 24.
-            for (long i = Convert.ToInt64(temp3); i <= Convert.ToInt64(temp1); i += Convert.ToInt64(temp3))
+            for (long i = Convert.ToInt64(largest); i <= Convert.ToInt64(product); i += Convert.ToInt64(largest))
             {
                 multf = true;
-                foreach (ExprStr es in temp2)
+                foreach (ExprStr es in numbers)
                 {
 
                     if (Convert.ToInt64(i / es.numerator.valu.ToDouble()) != (i / es.numerator.valu.ToDouble()))
