@@ -101,7 +101,7 @@ namespace Solver.Core
                 // The first term must hold a variable to serve as the ax^2 term; if it is a bare
                 // constant there is nothing to factor here.
                 if (cPolyTxt.getExpr(0).hasVariable()) {
-                    a = cPolyTxt.getExpr(0).numerator.valu.ToDouble() / (double)cPolyTxt.getExpr(0).denominator.valu.ToDouble();
+                    a = cPolyTxt.getExpr(0).numerator.valu.ToDouble() / cPolyTxt.getExpr(0).denominator.valu.ToDouble();
                 }
                 else {
                     return factorSteps;
@@ -109,12 +109,12 @@ namespace Solver.Core
                 //set the middle number
                 if (cPolyTxt.getExpr(1).hasVariable()) {
                     //b is the middle coefficient
-                    b = cPolyTxt.getExpr(1).numerator.valu.ToDouble() / (double)cPolyTxt.getExpr(1).denominator.valu.ToDouble();
+                    b = cPolyTxt.getExpr(1).numerator.valu.ToDouble() / cPolyTxt.getExpr(1).denominator.valu.ToDouble();
                     //c is the constant
                     if (cPolyTxt.numberOfTerms == 3) {
                         // With only two terms, a variable second term means there is no constant,
                         // so c is 0.
-                        c = cPolyTxt.getExpr(2).numerator.valu.ToDouble() / (double)cPolyTxt.getExpr(2).denominator.valu.ToDouble();
+                        c = cPolyTxt.getExpr(2).numerator.valu.ToDouble() / cPolyTxt.getExpr(2).denominator.valu.ToDouble();
                     }
                     else {
                         c = 0;
@@ -124,7 +124,7 @@ namespace Solver.Core
                 else {
                     // If the second term has no variable it is the constant, and the missing
                     // middle term gives b = 0, as in x^2-9.
-                    c = cPolyTxt.getExpr(1).numerator.valu.ToDouble() / (double)cPolyTxt.getExpr(1).denominator.valu.ToDouble();
+                    c = cPolyTxt.getExpr(1).numerator.valu.ToDouble() / cPolyTxt.getExpr(1).denominator.valu.ToDouble();
                     b = 0;
                 }
                 //determine whether it is solvable
