@@ -60,28 +60,28 @@ namespace Solver
                     partialFractionsSteps.merge(polyDiv());
                     if (partialFractionsSteps.last != "")
                     {
-                        PolyStr tp = new PolyStr(partialFractionsSteps.last);
+                        PolyStr quotient = new PolyStr(partialFractionsSteps.last);
                         // The term with the last id is taken as the remainder fraction, and all
                         // earlier terms are joined as the polynomial part of the quotient.
-                        if (tp.numberOfTerms > 1)
+                        if (quotient.numberOfTerms > 1)
                         {
-                            string tp2 = "";
-                            string tp3 = "";
-                            foreach (ExprStr tp4 in tp.getExprAll())
+                            string remainder = "";
+                            string polynomialPart = "";
+                            foreach (ExprStr quotientTerm in quotient.getExprAll())
                             {
-                                if ((tp4.id == tp.numberOfTerms - 1))
+                                if ((quotientTerm.id == quotient.numberOfTerms - 1))
                                 {
-                                    tp2 = tp4.str;
+                                    remainder = quotientTerm.str;
                                 }
                                 else
                                 {
-                                    tp3 = tp3 + tp4.str;
+                                    polynomialPart = polynomialPart + quotientTerm.str;
                                 }
                             }
                             // The remainder is expanded by a recursive call on a new operator, so
                             // its steps and unknown letters begin again from the start.
-                            partialFractionsSteps.merge(new CompoundExprOper(tp2, probInfo).partialFractions());
-                            partialFractionsSteps.add(tp3 + partialFractionsSteps.last, "Combine the result of the division with the partial fraction expansion to find the final result.");
+                            partialFractionsSteps.merge(new CompoundExprOper(remainder, probInfo).partialFractions());
+                            partialFractionsSteps.add(polynomialPart + partialFractionsSteps.last, "Combine the result of the division with the partial fraction expansion to find the final result.");
                             return partialFractionsSteps;
                         }
                     }
@@ -102,9 +102,9 @@ namespace Solver
                 numVarsCreated = 0;
                 if ((!cExprTxt.denominator.frontTerm.isOne))
                 {
-                    MonomialStr te = new MonomialStr(new Core.PolyOper(cExprTxt.denominator.frontTerm.str, probInfo).simplify(false).lastOrOriginal(cExprTxt.denominator.frontTerm.str));
-                    string te2 = te.getVar(0);
-                    for (int te3 = int.Parse(te.getPower(te2, 1).str); te3 >= 1; te3--)
+                    MonomialStr denomFront = new MonomialStr(new Core.PolyOper(cExprTxt.denominator.frontTerm.str, probInfo).simplify(false).lastOrOriginal(cExprTxt.denominator.frontTerm.str));
+                    string frontVar = denomFront.getVar(0);
+                    for (int frontPower = int.Parse(denomFront.getPower(frontVar, 1).str); frontPower >= 1; frontPower--)
                     {
                         // Unknown coefficients are named by letter offsets from "A", so the first
                         // is A, the next B and so on; numVarsCreated is both the count so far and
@@ -115,28 +115,28 @@ namespace Solver
                         numVarsCreated++;
                         // For a front term of power p, one fraction per power is added, highest
                         // first; for a front term x^+2^ this writes +A/x^+2^+B/x^+1^.
-                        newExpression = newExpression + "/" + te2 + "^+" + te3 + "^";
+                        newExpression = newExpression + "/" + frontVar + "^+" + frontPower + "^";
                     }
                 }
-                foreach (FactorStr tf in cExprTxt.denominator.getFactors())
+                foreach (FactorStr denomFactor in cExprTxt.denominator.getFactors())
                 {
                     // A factor raised to power n contributes n fractions, one for each power from
                     // n down to 1, each with its own set of unknowns.
-                    for (int tf2 = int.Parse(tf.power.str); tf2 >= 1; tf2--)
+                    for (int factorPower = int.Parse(denomFactor.power.str); factorPower >= 1; factorPower--)
                     {
                         isSimpSoMultiXneeded = false;
                         newExpression = newExpression + "+(";
                         // A factor of order k needs k unknowns in its numerator; higgestDenPower
                         // keeps the largest k - 1 seen so far, which the explanation text uses as
                         // the order.
-                        int tf3 = int.Parse(tf.insideParen.get_order(varToUse));
-                        if ((tf3 - 1 > higgestDenPower))
+                        int factorOrder = int.Parse(denomFactor.insideParen.get_order(varToUse));
+                        if ((factorOrder - 1 > higgestDenPower))
                         {
-                            higgestDenPower = tf3 - 1;
+                            higgestDenPower = factorOrder - 1;
                         }
                         // Numerator terms are written from the highest power of the variable down,
                         // so a quadratic factor gets +Ax+B and a cubic gets +Ax^+2^+Bx+C.
-                        for (int tf5 = tf3; tf5 >= 1; tf5--)
+                        for (int termPower = factorOrder; termPower >= 1; termPower--)
                         {
                             letsToUse = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("A")) + numVarsCreated));
                             // The letter E is skipped and the next letter used instead, so a
@@ -148,12 +148,12 @@ namespace Solver
                             }
                             // The last unknown of each factor stands alone as the constant term,
                             // and the second-last is multiplied by the variable with no exponent.
-                            if ((tf5 - 1 == 0))
+                            if ((termPower - 1 == 0))
                             {
                                 newExpression = newExpression + "+" + letsToUse;
                                 newExolder = newExolder + "+" + letsToUse;
                             }
-                            else if ((tf5 - 1 == 1))
+                            else if ((termPower - 1 == 1))
                             {
                                 isSimpSoMultiXneeded = true;
                                 newExpression = newExpression + "+" + letsToUse + varToUse;
@@ -162,18 +162,18 @@ namespace Solver
                             else
                             {
                                 isSimpSoMultiXneeded = true;
-                                newExpression = newExpression + "+" + letsToUse + varToUse + "^+" + Convert.ToString(tf5 - 1) + "^";
-                                newExolder = newExolder + "+" + letsToUse + varToUse + "^+" + Convert.ToString(tf5 - 1) + "^";
+                                newExpression = newExpression + "+" + letsToUse + varToUse + "^+" + Convert.ToString(termPower - 1) + "^";
+                                newExolder = newExolder + "+" + letsToUse + varToUse + "^+" + Convert.ToString(termPower - 1) + "^";
                             }
                             numVarsCreated++;
                         }
-                        if ((tf2 != 1))
+                        if ((factorPower != 1))
                         {
-                            newExpression = newExpression + ")/" + tf.factorOnly + "^+" + tf2 + "^";
+                            newExpression = newExpression + ")/" + denomFactor.factorOnly + "^+" + factorPower + "^";
                         }
                         else
                         {
-                            newExpression = newExpression + ")/" + tf.factorOnly;
+                            newExpression = newExpression + ")/" + denomFactor.factorOnly;
                         }
                         if (isSimpSoMultiXneeded)
                         {
@@ -205,101 +205,101 @@ namespace Solver
                 string otherB = cExprTxt.denominator.str;
                 // Each partial fraction is multiplied by the whole original denominator, so after
                 // cancelling, the right side becomes a polynomial in the variable.
-                foreach (CompoundExprStr te3 in newprobP.getExprAll())
+                foreach (CompoundExprStr fraction in newprobP.getExprAll())
                 {
                     if ((cExprTxt.denominator.frontTerm.isOne))
                     {
-                        newProb = newProb + "" + te3.numerator.str + otherB + "/" + te3.denominator.str;
+                        newProb = newProb + "" + fraction.numerator.str + otherB + "/" + fraction.denominator.str;
                     }
                     else
                     {
-                        newProb = newProb + "" + te3.numerator.str + "(" + otherB + ")/" + te3.denominator.str;
+                        newProb = newProb + "" + fraction.numerator.str + "(" + otherB + ")/" + fraction.denominator.str;
                     }
                 }
                 partialFractionsSteps.add(newProb, "Multiply each fraction in the equation by the denominator of the original expression.  In this case, the denominator is #" + cExprTxt.denominator.str + "#.");
                 EquationStr newProbeq = new EquationStr(newProb);
-                string te4 = "";
-                StepHolder te5 = null;
-                string te7 = "";
-                foreach (CompoundExprStr te6 in newProbeq.LeftSide.getExprAll())
+                string crossoutLine = "";
+                StepHolder termSteps = null;
+                string reducedLine = "";
+                foreach (CompoundExprStr term in newProbeq.LeftSide.getExprAll())
                 {
                     // Each term is simplified separately; saveCrossoutStep holds the form showing
                     // the crossed-out factors, and last holds the reduced form.
-                    te5 = new CompoundExprOper(te6.str, probInfo).simplify();
+                    termSteps = new CompoundExprOper(term.str, probInfo).simplify();
                     // If a term has no crossout step, it is copied unchanged into both the
                     // crossout line and the reduced line, so the two equations keep the same term
                     // order.
-                    if ((te5.saveCrossoutStep != ""))
+                    if ((termSteps.saveCrossoutStep != ""))
                     {
-                        te4 = te4 + te5.saveCrossoutStep;
-                        te7 = te7 + te5.last;
+                        crossoutLine = crossoutLine + termSteps.saveCrossoutStep;
+                        reducedLine = reducedLine + termSteps.last;
                     }
                     else
                     {
-                        te4 = te4 + te6.str;
-                        te7 = te7 + te6.str;
+                        crossoutLine = crossoutLine + term.str;
+                        reducedLine = reducedLine + term.str;
                     }
                 }
-                te4 = te4 + "=";
-                te7 = te7 + "=";
-                foreach (CompoundExprStr te6 in newProbeq.RightSide.getExprAll())
+                crossoutLine = crossoutLine + "=";
+                reducedLine = reducedLine + "=";
+                foreach (CompoundExprStr term in newProbeq.RightSide.getExprAll())
                 {
-                    te5 = new CompoundExprOper(te6.str, probInfo).simplify();
-                    if ((te5.saveCrossoutStep != ""))
+                    termSteps = new CompoundExprOper(term.str, probInfo).simplify();
+                    if ((termSteps.saveCrossoutStep != ""))
                     {
-                        te4 = te4 + te5.saveCrossoutStep;
-                        te7 = te7 + te5.last;
+                        crossoutLine = crossoutLine + termSteps.saveCrossoutStep;
+                        reducedLine = reducedLine + termSteps.last;
                     }
                     else
                     {
-                        te4 = te4 + te6.str;
-                        te7 = te7 + te6.str;
+                        crossoutLine = crossoutLine + term.str;
+                        reducedLine = reducedLine + term.str;
                     }
                 }
-                partialFractionsSteps.add(te4, "Cancel all common factors from each expression.");
-                partialFractionsSteps.add(te7, "Reduce each expression by removing all common factors.");
-                newProbeq = new EquationStr(te7);
-                StepHolder te8 = new PolyOper(newProbeq.LeftSide.str, probInfo) { ForceArrange = true }.simplify(false);
-                StepHolder te10 = new PolyOper(newProbeq.RightSide.str, probInfo) { ForceArrange = true }.simplify(false);
+                partialFractionsSteps.add(crossoutLine, "Cancel all common factors from each expression.");
+                partialFractionsSteps.add(reducedLine, "Reduce each expression by removing all common factors.");
+                newProbeq = new EquationStr(reducedLine);
+                StepHolder leftSteps = new PolyOper(newProbeq.LeftSide.str, probInfo) { ForceArrange = true }.simplify(false);
+                StepHolder rightSteps = new PolyOper(newProbeq.RightSide.str, probInfo) { ForceArrange = true }.simplify(false);
                 // After simplifying, the variable may be placed ahead of an unknown, as in xA;
                 // each is rewritten as Ax so coefficient extraction finds the unknown first.
-                for (int te12 = 0; te12 < numVarsCreated; te12++)
+                for (int letterIndex = 0; letterIndex < numVarsCreated; letterIndex++)
                 {
-                    letsToUse = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("A")) + te12));
-                    te8.replaceVarWithValue(varToUse + letsToUse, letsToUse + varToUse);
+                    letsToUse = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("A")) + letterIndex));
+                    leftSteps.replaceVarWithValue(varToUse + letsToUse, letsToUse + varToUse);
                     // Only powers from 2 to 10 are rewritten; a term with a higher power keeps the
                     // variable ahead of the unknown.
-                    for (int te15 = 2; te15 <= 10; te15++)
+                    for (int power = 2; power <= 10; power++)
                     {
-                        te8.replaceVarWithValue(varToUse + "^+" + Convert.ToString(te15) + "^" + letsToUse, letsToUse + varToUse + "^+" + Convert.ToString(te15) + "^");
+                        leftSteps.replaceVarWithValue(varToUse + "^+" + Convert.ToString(power) + "^" + letsToUse, letsToUse + varToUse + "^+" + Convert.ToString(power) + "^");
                     }
                 }
-                for (int te12 = 0; te12 < numVarsCreated; te12++)
+                for (int letterIndex = 0; letterIndex < numVarsCreated; letterIndex++)
                 {
-                    letsToUse = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("A")) + te12));
-                    te10.replaceVarWithValue(varToUse + letsToUse, letsToUse + varToUse);
-                    for (int te15 = 2; te15 <= 10; te15++)
+                    letsToUse = Convert.ToString(Convert.ToChar(Convert.ToInt32(Convert.ToChar("A")) + letterIndex));
+                    rightSteps.replaceVarWithValue(varToUse + letsToUse, letsToUse + varToUse);
+                    for (int power = 2; power <= 10; power++)
                     {
-                        te10.replaceVarWithValue(varToUse + "^+" + Convert.ToString(te15) + "^" + letsToUse, letsToUse + varToUse + "^+" + Convert.ToString(te15) + "^");
+                        rightSteps.replaceVarWithValue(varToUse + "^+" + Convert.ToString(power) + "^" + letsToUse, letsToUse + varToUse + "^+" + Convert.ToString(power) + "^");
                     }
                 }
-                string temp2 = "";
-                if ((te8.last != ""))
+                string simplifiedLeft = "";
+                if ((leftSteps.last != ""))
                 {
-                    temp2 = te8.last;
+                    simplifiedLeft = leftSteps.last;
                 }
                 else
                 {
-                    temp2 = newProbeq.LeftSide.str;
+                    simplifiedLeft = newProbeq.LeftSide.str;
                 }
                 // The right side is attached as an end text while the left side is merged, and
                 // then the simplified left side is attached as a start text while the right side
                 // is merged, so each recorded step shows the full equation.
                 partialFractionsSteps.endPoly = "=" + newProbeq.RightSide.str;
-                partialFractionsSteps.merge(te8);
-                partialFractionsSteps.startPoly = temp2 + "=";
+                partialFractionsSteps.merge(leftSteps);
+                partialFractionsSteps.startPoly = simplifiedLeft + "=";
                 partialFractionsSteps.endPoly = "";
-                partialFractionsSteps.merge(te10);
+                partialFractionsSteps.merge(rightSteps);
                 partialFractionsSteps.CreateMoreSteps(new Explanation("Multiply out each of the expressions on the right side of the equation."));
                 if ((partialFractionsSteps.last != ""))
                 {
@@ -310,83 +310,83 @@ namespace Solver
                 partialFractionsSteps.startPoly = "";
                 // One equation is built for each power of the variable from numVarsCreated - 1
                 // down to 0, since there are as many unknowns as powers in the expanded numerator.
-                for (int te12 = numVarsCreated - 1; te12 >= 0; te12--)
+                for (int power = numVarsCreated - 1; power >= 0; power--)
                 {
-                    string temp = "";
-                    foreach (CompoundExprStr te16 in newProbeq.LeftSide.getExprAll())
+                    string equation = "";
+                    foreach (CompoundExprStr leftTerm in newProbeq.LeftSide.getExprAll())
                     {
-                        ExprStr temp4 = new ExprStr(te16.str);
+                        ExprStr leftExpr = new ExprStr(leftTerm.str);
                         // Terms are matched by comparing the variable's power with the loop index;
                         // a term that has no match on the left gets +0.
-                        if (float.Parse(temp4.numerator.getPower(varToUse, 1).str) == te12)
+                        if (float.Parse(leftExpr.numerator.getPower(varToUse, 1).str) == power)
                         {
-                            // Only the last matching left term is kept, because temp is
+                            // Only the last matching left term is kept, because equation is
                             // overwritten rather than added to; right-side matches are added
                             // together.
-                            temp = te16.getExprExceptVar(varToUse).addplus();
+                            equation = leftTerm.getExprExceptVar(varToUse).addplus();
                         }
                     }
-                    if ((temp == ""))
+                    if ((equation == ""))
                     {
-                        temp = "+0";
+                        equation = "+0";
                     }
-                    temp = temp + "=";
-                    foreach (CompoundExprStr te17 in newProbeq.RightSide.getExprAll())
+                    equation = equation + "=";
+                    foreach (CompoundExprStr rightTerm in newProbeq.RightSide.getExprAll())
                     {
-                        ExprStr temp5 = new ExprStr(te17.str);
-                        if (float.Parse(temp5.numerator.getPower(varToUse, 1).str) == te12)
+                        ExprStr rightExpr = new ExprStr(rightTerm.str);
+                        if (float.Parse(rightExpr.numerator.getPower(varToUse, 1).str) == power)
                         {
-                            temp = temp + te17.getExprExceptVar(varToUse).addplus();
+                            equation = equation + rightTerm.getExprExceptVar(varToUse).addplus();
                         }
                     }
-                    string temp3 = null;
-                    if ((te12 == 0))
+                    string powerText = null;
+                    if ((power == 0))
                     {
                         to = new Explanation("Create an equation for the partial fraction variables by equating the coefficients of the terms not containing {0}. For the equation to be equal, the equivalent coefficients on each side of the equation must be equal.", varToUse);
                     }
                     else
                     {
-                        if ((te12 == 1))
+                        if ((power == 1))
                         {
-                            temp3 = varToUse;
+                            powerText = varToUse;
                         }
                         else
                         {
-                            temp3 = varToUse + "^" + Convert.ToString(te12) + "^";
+                            powerText = varToUse + "^" + Convert.ToString(power) + "^";
                         }
-                        to = new Explanation("Create an equation for the partial fraction variables by equating the coefficients of {0} from each side of the equation. For the equation to be equal, the equivalent coefficients on each side of the equation must be equal.", temp3);
+                        to = new Explanation("Create an equation for the partial fraction variables by equating the coefficients of {0} from each side of the equation. For the equation to be equal, the equivalent coefficients on each side of the equation must be equal.", powerText);
                     }
                     // An equation whose right side is empty is dropped, which happens when no
                     // right-side term has that power.
-                    if ((!temp.EndsWith("=")))
+                    if ((!equation.EndsWith("=")))
                     {
-                        partialFractionsSteps.Add(new ProbStep {to, new Explanation("{0}", temp)});
-                        system += (system == "" ? temp : "," + temp);
-                        pss.Add(new Explanation("{0}", temp));
+                        partialFractionsSteps.Add(new ProbStep {to, new Explanation("{0}", equation)});
+                        system += (system == "" ? equation : "," + equation);
+                        pss.Add(new Explanation("{0}", equation));
                     }
                 }
                 partialFractionsSteps.Add(pss);
-                EquationSystemOper sys1 = new EquationSystemOper(system, probInfo);
+                EquationSystemOper systemOper = new EquationSystemOper(system, probInfo);
                 // With no equations there is nothing to solve, so an empty StepHolder is returned
                 // and every step recorded so far is dropped.
                 if ((system == ""))
                 {
                     return new StepHolder();
                 }
-                StepHolder res1 = sys1.SolveSubstitution(false);
-                res1.CreateMoreSteps("Solve the system of equations.");
-                partialFractionsSteps.merge(res1);
-                EquationSystemStr es2 = new EquationSystemStr(res1.last);
+                StepHolder systemSteps = systemOper.SolveSubstitution(false);
+                systemSteps.CreateMoreSteps("Solve the system of equations.");
+                partialFractionsSteps.merge(systemSteps);
+                EquationSystemStr solvedSystem = new EquationSystemStr(systemSteps.last);
                 CompoundPolyStr newExp = new CompoundPolyStr(newExpressionOrig);
-                foreach (EquationStr es in es2.getAllEq())
+                foreach (EquationStr es in solvedSystem.getAllEq())
                 {
                     // Each solved equation's left side, without its leading sign, is the unknown's
                     // name, and its value replaces that letter in the saved expression.
                     newExp = new CompoundPolyStr(newExp.Substitute(es.LeftSide.removeFrontOper(), es.RightSide.str, false));
                 }
-                StepHolder ff2 = new CompoundPolyOper(newExp.str, probInfo).simplifyExpressions(false, false);
+                StepHolder substitutedSteps = new CompoundPolyOper(newExp.str, probInfo).simplifyExpressions(false, false);
                 newExolder = "";
-                foreach (CompoundExprStr cf in new CompoundPolyStr(ff2.lastOrOriginal(newExp.str)).getExprAll())
+                foreach (CompoundExprStr cf in new CompoundPolyStr(substitutedSteps.lastOrOriginal(newExp.str)).getExprAll())
                 {
                     // Fractions whose solved numerator is zero are left out of the final
                     // expression.
@@ -395,10 +395,10 @@ namespace Solver
                         newExolder = newExolder + cf.str;
                     }
                 }
-                ff2.add(newExolder, "Remove the zero from the expression.");
+                substitutedSteps.add(newExolder, "Remove the zero from the expression.");
                 partialFractionsSteps.add(newExpressionOrig, "The original partial fraction expression contains the variables from the system of equations.");
-                ff2.CreateMoreSteps("Replace each of the partial fraction coefficients with the actual values.");
-                partialFractionsSteps.merge(ff2);
+                substitutedSteps.CreateMoreSteps("Replace each of the partial fraction coefficients with the actual values.");
+                partialFractionsSteps.merge(substitutedSteps);
             }
             return partialFractionsSteps;
         }
