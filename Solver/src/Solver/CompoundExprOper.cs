@@ -773,21 +773,21 @@ namespace Solver
                                 }
                                 StepHolder tempSH1 = new PolyOper(numerRadical.insideRadicalStr, probInfo).simplify(false);
                                 StepHolder tempSH2 = new PolyOper(denomRadical.insideRadicalStr, probInfo).simplify(false);
-                                string str1;
-                                string str2;
+                                string numerRadicand;
+                                string denomRadicand;
                                 if (tempSH1.last == "")
-                                    str1 = numerRadical.insideRadicalStr;
+                                    numerRadicand = numerRadical.insideRadicalStr;
                                 else
-                                    str1 = tempSH1.last;
+                                    numerRadicand = tempSH1.last;
                                 if (tempSH2.last == "")
-                                    str2 = denomRadical.insideRadicalStr;
+                                    denomRadicand = denomRadical.insideRadicalStr;
                                 else
-                                    str2 = tempSH2.last;
+                                    denomRadicand = tempSH2.last;
                                 // A multi-term radicand is grouped before dividing so the quotient
                                 // divides the whole of it.
-                                if (new PolyStr(str1).numberOfTerms > 1)
-                                    str1 = "(" + str1 + ")";
-                                StepHolder tempHolder = new PolyOper((str1 + "/" + str2).Replace("/+", "/"), probInfo).simplify(false);
+                                if (new PolyStr(numerRadicand).numberOfTerms > 1)
+                                    numerRadicand = "(" + numerRadicand + ")";
+                                StepHolder tempHolder = new PolyOper((numerRadicand + "/" + denomRadicand).Replace("/+", "/"), probInfo).simplify(false);
                                 if (tempHolder.last != "" && (tempHolder.toCompoundExprStr().IsFraction == false))
                                 {
                                     if (cExprTxt.numerator.frontTerm.isOne == false)
