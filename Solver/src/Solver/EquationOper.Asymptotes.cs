@@ -228,9 +228,9 @@ namespace Solver
             if (horizontalAsymResult.Contains("No Horizontal Asymptotes"))
             {
                 StepHolder stephold = new StepHolder();
-                string num1 = "";
-                string num2 = "";
-                string den2 = "";
+                string polynomialPart = "";
+                string numerator = "";
+                string denominator = "";
                 
 
                 if (CEqTxt.RightSide.numberOfTerms > 1)
@@ -242,22 +242,22 @@ namespace Solver
                  // denominator are then read from the original right side, with any "y=" removed.
                  if (stephold.last == "")
                 {
-                    num2 = (new PolyOper((new PolyStr(CEqTxt.RightSide.str).getNumerator.Replace("y=", "")), ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(CEqTxt.RightSide.str).getNumerator);
-                    den2 = (new PolyOper((new PolyStr(CEqTxt.RightSide.str).getDenominator.Replace("y=", "")), ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(CEqTxt.RightSide.str).getDenominator);
+                    numerator = (new PolyOper((new PolyStr(CEqTxt.RightSide.str).getNumerator.Replace("y=", "")), ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(CEqTxt.RightSide.str).getNumerator);
+                    denominator = (new PolyOper((new PolyStr(CEqTxt.RightSide.str).getDenominator.Replace("y=", "")), ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(CEqTxt.RightSide.str).getDenominator);
                 }
                 else
                 {
-                    num2 = (new PolyOper(new PolyStr(stephold.last).getNumerator, ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(stephold.last).getNumerator);
-                    den2 = (new PolyOper(new PolyStr(stephold.last).getDenominator, ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(stephold.last).getDenominator);
+                    numerator = (new PolyOper(new PolyStr(stephold.last).getNumerator, ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(stephold.last).getNumerator);
+                    denominator = (new PolyOper(new PolyStr(stephold.last).getDenominator, ProbInfo).simplify(false)).lastOrOriginal(new PolyStr(stephold.last).getDenominator);
                 }
                 
-                if (den2 != "")
+                if (denominator != "")
                 {
-                    answer = "(" + num2 + ")/(" + den2 + ")";
+                    answer = "(" + numerator + ")/(" + denominator + ")";
                 }
                 else
                 {
-                    answer = num2;
+                    answer = numerator;
                 }
                 if (CEqTxt.RightSide.numberOfTerms > 1 && CEqTxt.RightSide.hasVarInDenom())
                 {
@@ -267,8 +267,8 @@ namespace Solver
                 }
 
                 // Division is run only when a denominator was found. A bare numerator leaves
-                // answer equal to num2.
-                if (answer != num2)
+                // answer equal to numerator.
+                if (answer != numerator)
                 {
                     mathparser.merge(new PolyOper(answer, ProbInfo).simplify(false), "Simplify the expression.");
                     mathparser.merge(new CompoundExprOper(mathparser.lastOrOriginal(answer), ProbInfo).polyDiv());
@@ -283,9 +283,9 @@ namespace Solver
 
                     for (int i = 0; i <= ps.numberOfTerms - 2; i++)
                     {
-                        num1 += ps.getExpr(i).str;
+                        polynomialPart += ps.getExpr(i).str;
                     }
-                    answer = num1;
+                    answer = polynomialPart;
                 }
                 else
                     answer = new PolyStr(mathparser.last).getExpr(0).str;
@@ -387,20 +387,20 @@ namespace Solver
                 // Range() gives an interval, and anything after the "<N>" marker is cut off. Its
                 // exact bounds are the two horizontal asymptotes of arctan or arccot.
                 IntervalStr inter = new IntervalStr(mathparser.last.Replace("<N>", "?").Split('?')[0]);
-                string num1 = inter.leftBoundExact;
-                string num2 = inter.rightBoundExact;
+                string leftBound = inter.leftBoundExact;
+                string rightBound = inter.rightBoundExact;
 
                 mathparser.Add(new ProbStep
                 {
                     new Explanation("There are two horizontal asymptotes."),
-                    new Explanation("Horizontal Asymptotes: {0},{1}", "y=" + num1, "y=" + num2),
+                    new Explanation("Horizontal Asymptotes: {0},{1}", "y=" + leftBound, "y=" + rightBound),
                     new Explanation("No Vertical Asymptotes"),
                     new Explanation("No Oblique Asymptotes")
                 });
 
                 // Pi symbols in the bounds become numeric pi in parentheses, because the graph
                 // needs numbers and not symbols.
-                mathparser.graphInput = mathparser.getGraphInput(CEqTxt.str) + "_Asymptote:y=" + num1.Replace("`", "(" + Math.PI + ")") + "_Asymptote:y=" + num2.Replace("`", "(" + Math.PI + ")");
+                mathparser.graphInput = mathparser.getGraphInput(CEqTxt.str) + "_Asymptote:y=" + leftBound.Replace("`", "(" + Math.PI + ")") + "_Asymptote:y=" + rightBound.Replace("`", "(" + Math.PI + ")");
 
                 mathparser.hasHorizontalAsymptoteTrig = true;
             }
@@ -412,17 +412,17 @@ namespace Solver
                 mathparser.merge(Range());
                 // The range text is taken to have a '$'-separated part at index 1, cut at the
                 // "<z><n>" marker. That value is the single horizontal asymptote.
-                string num = mathparser.last.Split('$')[1].Replace("<z><n>", "?").Split('?')[0];
+                string asymptote = mathparser.last.Split('$')[1].Replace("<z><n>", "?").Split('?')[0];
 
                 mathparser.Add(new ProbStep
                 {
                     new Explanation("There is only one horizontal asymptote."),
-                    new Explanation("Horizontal Asymptote: {0}", "y=" + num),
+                    new Explanation("Horizontal Asymptote: {0}", "y=" + asymptote),
                     new Explanation("No Vertical Asymptotes"),
                     new Explanation("No Oblique Asymptotes")
                 });
 
-                mathparser.graphInput = mathparser.getGraphInput(CEqTxt.str) + "_Asymptote:y=" + num.Replace("`", "(" + Math.PI + ")");
+                mathparser.graphInput = mathparser.getGraphInput(CEqTxt.str) + "_Asymptote:y=" + asymptote.Replace("`", "(" + Math.PI + ")");
 
                 mathparser.hasHorizontalAsymptoteTrig = true;
             }
@@ -567,21 +567,21 @@ namespace Solver
                     vert.TrimStart('+').TrimStart('-') != "1" && tt.inside.numberOfTerms == 1)
                 {
                     ExprStr xcoe = new ExprStr(vert);
-                    string num4 = "";
+                    string newXCoe = "";
                     if (xcoe.IsFraction)
                     {
-                        num4 = "(" + xcoe.denominator.str + "/" + xcoe.numerator.str + ")";
+                        newXCoe = "(" + xcoe.denominator.str + "/" + xcoe.numerator.str + ")";
                     }
                     else
                     {
-                        num4 = ("(1/" + vert + ")");
+                        newXCoe = ("(1/" + vert + ")");
                     }
-                    num4 = ("(" + new PolyOper(num4, ProbInfo).simplify(false).lastOrOriginal(num4) + ")");
+                    newXCoe = ("(" + new PolyOper(newXCoe, ProbInfo).simplify(false).lastOrOriginal(newXCoe) + ")");
 
                     // The minus sign is stripped so that the step is |1/b|. A negative coefficient
                     // still gives the same spacing between asymptotes.
-                    num4 = num4.Replace("-", "");
-                    asymLine = "x=" + new PolyOper(num4 + "`n", ProbInfo).simplify(false).lastOrOriginal(num4 + "`n");
+                    newXCoe = newXCoe.Replace("-", "");
+                    asymLine = "x=" + new PolyOper(newXCoe + "`n", ProbInfo).simplify(false).lastOrOriginal(newXCoe + "`n");
                     // Folding a doubled sign pair once turns joined text such as "x=+-..." into a
                     // single sign. A second pass is not run, so this relies on no run longer than
                     // two signs.
@@ -604,7 +604,7 @@ namespace Solver
                     // x=(1/2)(0.5+i)*pi, so i=0 gives pi/4.
                     for (int i = -20; i < 21; i++)
                     {
-                        graphAsym = graphAsym + "Asymptote:x=" + (new PolyOper(num4 + "((" + per + "+" + i + ")*3.1415926535)", ProbInfo).simplify(false)).lastOrOriginal(num4 + "((" + per + "+" + i + ")*3.1415926535)") + "_";
+                        graphAsym = graphAsym + "Asymptote:x=" + (new PolyOper(newXCoe + "((" + per + "+" + i + ")*3.1415926535)", ProbInfo).simplify(false)).lastOrOriginal(newXCoe + "((" + per + "+" + i + ")*3.1415926535)") + "_";
                     }
                     graphAsym = graphAsym.TrimEnd('_');
                 }
@@ -622,11 +622,11 @@ namespace Solver
                 }
                 else if (key != "" && tt.inside.numberOfTerms > 1)
                 {
-                    StepHolder s1 = new StepHolder();
+                    StepHolder insideSteps = new StepHolder();
                     
                     
-                    s1.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=-`/2" : "=0"), ProbInfo, key).Solve());
-                    string poly = s1.rightSide();
+                    insideSteps.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=-`/2" : "=0"), ProbInfo, key).Solve());
+                    string poly = insideSteps.rightSide();
 
                     ExprStr xcoe = new ExprStr(vert);
                     string newXCoe = "";
