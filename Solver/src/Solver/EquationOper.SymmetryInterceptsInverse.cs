@@ -187,15 +187,15 @@ namespace Solver
                 //Symmetric x axis
                 var ES1 = (CEqTxt.str.Replace("y", "(-y)"));
                 h.add(ES1,"Check if the graph is symmetric about the x-axis by plugging in #-y# for #y#.");                
-                var h1 = new StepHolder();
-                var h6 = new StepHolder();
-                h1.merge(Simplify());
-                h1.CreateMoreSteps("Simplify.");
-                h.merge(h1);
-                h6.merge(new EquationOperCore(ES1, ProbInfo, "y", ES1).Simplify());
-                h6.CreateMoreSteps("Simplify.");
-                h.merge(h6);
-                // Only h.last is compared, so this check depends on the h6 merge having been the
+                var xAxisOriginalSteps = new StepHolder();
+                var xAxisTestSteps = new StepHolder();
+                xAxisOriginalSteps.merge(Simplify());
+                xAxisOriginalSteps.CreateMoreSteps("Simplify.");
+                h.merge(xAxisOriginalSteps);
+                xAxisTestSteps.merge(new EquationOperCore(ES1, ProbInfo, "y", ES1).Simplify());
+                xAxisTestSteps.CreateMoreSteps("Simplify.");
+                h.merge(xAxisTestSteps);
+                // Only h.last is compared, so this check depends on the xAxisTestSteps merge having been the
                 // last step added.
                 if (h.last == CEqTxt.str)
                 {
@@ -211,15 +211,15 @@ namespace Solver
                 var ES2 = CEqTxt.str.Replace("x", "(-x)");
                 h.add(ES2,"Check if the graph is symmetric about the y-axis by plugging in #-x# for #x#.");
                 
-                var h2 = new StepHolder();
-                var h7 = new StepHolder();
-                h2.merge(Simplify());
-                h2.CreateMoreSteps("Simplify.");
-                h.merge(h2);
+                var yAxisOriginalSteps = new StepHolder();
+                var yAxisTestSteps = new StepHolder();
+                yAxisOriginalSteps.merge(Simplify());
+                yAxisOriginalSteps.CreateMoreSteps("Simplify.");
+                h.merge(yAxisOriginalSteps);
                  
-                h7.merge(new EquationOperCore(ES2, ProbInfo, "x", ES2).Simplify());
-                h7.CreateMoreSteps("Simplify.");
-                h.merge(h7);
+                yAxisTestSteps.merge(new EquationOperCore(ES2, ProbInfo, "x", ES2).Simplify());
+                yAxisTestSteps.CreateMoreSteps("Simplify.");
+                h.merge(yAxisTestSteps);
                 if (h.last == CEqTxt.str)
                 {
                     h.add("Symmetric with respect to the y-axis", "Since the equation is identical to the original equation, it is symmetric to the y-axis.");
@@ -233,30 +233,30 @@ namespace Solver
                //SYmmetric origin
                 var ES3 = CEqTxt.str.Replace("x", "(-x)").Replace("y","(-y)");
                 h.add(ES3,"Check if the graph is symmetric about the origin by plugging in #-x# for #x# and #-y# for #y#.");
-                var h3 = new StepHolder();
-                h3.merge(Simplify());
-                h3.CreateMoreSteps("Simplify.");
-                h.merge(h3);
-                // This merge goes into h7, which was already merged into h for the y-axis test.
-                // The origin steps therefore follow the y-axis steps in h7.
-                h7.merge(new EquationOperCore(ES3, ProbInfo,ES3).Simplify());
-                h7.CreateMoreSteps("Simplify.");
+                var originOriginalSteps = new StepHolder();
+                originOriginalSteps.merge(Simplify());
+                originOriginalSteps.CreateMoreSteps("Simplify.");
+                h.merge(originOriginalSteps);
+                // This merge goes into yAxisTestSteps, which was already merged into h for the y-axis test.
+                // The origin steps therefore follow the y-axis steps in yAxisTestSteps.
+                yAxisTestSteps.merge(new EquationOperCore(ES3, ProbInfo,ES3).Simplify());
+                yAxisTestSteps.CreateMoreSteps("Simplify.");
                 // A one-term linear equation gets an explicit step that factors out the minus sign
                 // on both sides, turning -y=-(...) back into the original form before the
                 // comparison.
                 if (CEqTxt.IsLinear && CEqTxt.RightSide.numberOfTerms==1)
                 {
                     var tm = "-" + CEqTxt.LeftSide + "=-" + CEqTxt.RightSide;
-                    h7.add(tm, "Factor the minus sign.");
-                    h7.merge(Simplify());
+                    yAxisTestSteps.add(tm, "Factor the minus sign.");
+                    yAxisTestSteps.merge(Simplify());
                 }
                 // Both sides of the last result are negated to undo the sign flip from
                 // substituting -x and -y. For example, -y=-x^3 becomes -(-y)=-(-x^3). This assumes
                 // h.last has exactly one '='.
-                var lt = "-("+h7.leftside() + ")=-("+h7.last.Split(new char[] { '=' })[1] + ")";
-                h7.merge(new EquationOperCore(lt, ProbInfo, lt).Simplify());
-                h7.CreateMoreSteps("Solve for #"+h7.leftside()+"#.");
-                h.merge(h7, "Simplify.");
+                var lt = "-("+yAxisTestSteps.leftside() + ")=-("+yAxisTestSteps.last.Split(new char[] { '=' })[1] + ")";
+                yAxisTestSteps.merge(new EquationOperCore(lt, ProbInfo, lt).Simplify());
+                yAxisTestSteps.CreateMoreSteps("Solve for #"+yAxisTestSteps.leftside()+"#.");
+                h.merge(yAxisTestSteps, "Simplify.");
                 // "(+" is normalised to "(" because simplification can leave a leading plus inside
                 // parentheses, which would make an identical equation fail the text match.
                 if (h.last.Replace("(+","(") == CEqTxt.str)
@@ -318,10 +318,10 @@ namespace Solver
             var h = new StepHolder();
             var ES2 = "";
             Explanation expl = new Explanation(""); 
-            StepHolder h1 = new StepHolder();
-            StepHolder h2 = new StepHolder();            
-            var et1 = new EquationStr(CEqTxt.str);
-            var h5 = new StepHolder();
+            StepHolder xInterceptSteps = new StepHolder();
+            StepHolder yInterceptSteps = new StepHolder();            
+            var originalEq = new EquationStr(CEqTxt.str);
+            var solvedForY = new StepHolder();
             var et = new EquationStr(CEqTxt.str);
            
             if (CEqTxt.VarListNoConstantsA().Count == 2 && CEqTxt.hasVariable("x") && CEqTxt.hasVariable("y"))
@@ -335,11 +335,11 @@ namespace Solver
                     expl,
                     new Explanation("{0}", ES1)
                     });
-                h1.CreateMoreSteps("Solve the equation.");
-                // h1 is replaced here, so the CreateMoreSteps call just above it has no effect on
+                xInterceptSteps.CreateMoreSteps("Solve the equation.");
+                // xInterceptSteps is replaced here, so the CreateMoreSteps call just above it has no effect on
                 // the steps that are merged.
-                h1 = new EquationOperCore(ES1, ProbInfo, "x").Solve();;
-                h.merge(h1);
+                xInterceptSteps = new EquationOperCore(ES1, ProbInfo, "x").Solve();;
+                h.merge(xInterceptSteps);
 
                 ES2 = et.Substitute("x", "0");
                 expl = new Explanation("To find the y-intercept, substitute in {0} for {1} and solve for {2}.",
@@ -348,14 +348,14 @@ namespace Solver
                     expl,
                     new Explanation("{0}", ES2)
                     });
-                h2 = new EquationOperCore(ES2, ProbInfo, "y").Solve();
-                h2.CreateMoreSteps("Solve the equation.");
-                h.merge(h2);
+                yInterceptSteps = new EquationOperCore(ES2, ProbInfo, "y").Solve();
+                yInterceptSteps.CreateMoreSteps("Solve the equation.");
+                h.merge(yInterceptSteps);
 
-                expl = new Explanation("These are the {0} and {1} intercepts of the equation {2}.", "x", "y", et1.str);
+                expl = new Explanation("These are the {0} and {1} intercepts of the equation {2}.", "x", "y", originalEq.str);
                 //return the x intercepts                
                 var lastEquation = new EquationStr(
-                    h1.last
+                    xInterceptSteps.last
                     );
                 var xintec = "";
                 // The solutions come back as one comma-separated right side. Any part containing
@@ -373,7 +373,7 @@ namespace Solver
 
                 //return the y intercepts
                 var lastEquation1 = new EquationStr(
-                   h2.last
+                   yInterceptSteps.last
                     );
                 var yintec = "";
                 var yInts = lastEquation1.RightSide.replaceFrontPlus().Split(new Char[] { ',' });
@@ -407,7 +407,7 @@ namespace Solver
                 else if (yintec == "")
                 {
                     h.Add(new ProbStep {
-                        new Explanation("These are the {0} and {1} intercepts of the equation {2}.",new Variable("x"),new Variable("y"),SolverParser.MakeNode(et1.str)),
+                        new Explanation("These are the {0} and {1} intercepts of the equation {2}.",new Variable("x"),new Variable("y"),SolverParser.MakeNode(originalEq.str)),
                         new Explanation("{0}, No y-intercept", xintec)
                         });
                 }
@@ -436,40 +436,40 @@ namespace Solver
                 CEqTxt=new EquationStr(ES2);
                 // The equation is solved for y only to get a plottable form. If that solve gives
                 // no result, the original equation is graphed instead.
-                h5 = new EquationOperCore(et1.str, ProbInfo, "y").Solve();
+                solvedForY = new EquationOperCore(originalEq.str, ProbInfo, "y").Solve();
                 //can plot the points x intercepts , y intercepts
                 //which are the zeros of the function, and y-intercept
                 string[] xr = null;
                 string[] yr =null;
                 // Any result containing "no" is taken to mean no solutions and is skipped. This
                 // also covers "no real num".
-                if (h1.last.IndexOf("no real num") < 0 && h1.last.IndexOf("no") < 0)
+                if (xInterceptSteps.last.IndexOf("no real num") < 0 && xInterceptSteps.last.IndexOf("no") < 0)
                 {
-                    if (h1.last.IndexOf("Imag")>=0)
+                    if (xInterceptSteps.last.IndexOf("Imag")>=0)
                     {
                         // When imaginary solutions are listed, only the text before the first
                         // break marker is parsed. Splitting on the characters '<', 'N' and '>'
                         // separates the real-solution line from the rest.
-                        xr = new EquationStr(h1.last.Split("<N>".ToCharArray())[0]).RightSide.str.Split(new Char[] { ',' });
+                        xr = new EquationStr(xInterceptSteps.last.Split("<N>".ToCharArray())[0]).RightSide.str.Split(new Char[] { ',' });
                     }
                     else
                     {
-                        xr = new EquationStr(h1.last).RightSide.str.Split(new Char[] { ',' });
+                        xr = new EquationStr(xInterceptSteps.last).RightSide.str.Split(new Char[] { ',' });
                     }
                     
                 }
-                if (h2.last.IndexOf("no real num") < 0 && h2.last.IndexOf("no") < 0)
+                if (yInterceptSteps.last.IndexOf("no real num") < 0 && yInterceptSteps.last.IndexOf("no") < 0)
                 {
-                    yr = new EquationStr(h2.last).RightSide.str.Split(new Char[] { ',' });
+                    yr = new EquationStr(yInterceptSteps.last).RightSide.str.Split(new Char[] { ',' });
                 }
                 
-                if (h5.last!="")
+                if (solvedForY.last!="")
                 {
-                    h.graphInput = h.getGraphInput(h5.last);
+                    h.graphInput = h.getGraphInput(solvedForY.last);
                 }
                 else
                 {
-                    h.graphInput = h.getGraphInput(et1.str);
+                    h.graphInput = h.getGraphInput(originalEq.str);
                 }
                 if (xr != null)
                 {
@@ -582,15 +582,15 @@ namespace Solver
             }
 
             ConicStr ct = new ConicStr(CEqTxt.str, (string)null);
-            StepHolder h0=new StepHolder();
-            h0.merge(
+            StepHolder conicSteps=new StepHolder();
+            conicSteps.merge(
             new ConicOper(CEqTxt.str,ProbInfo).SetupConic(false,true,false,false));
             
             // Any non-parabola conic that SetupConic recognises ends the method with the conic's
             // own asymptote steps.
-            if (!ct.IsParabola && h0.last!="Not a Conic Section")
+            if (!ct.IsParabola && conicSteps.last!="Not a Conic Section")
             {               
-                h.merge(h0);
+                h.merge(conicSteps);
                 return h;                
             }
             else
