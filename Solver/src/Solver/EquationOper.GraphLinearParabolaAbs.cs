@@ -198,79 +198,79 @@ namespace Solver
             // newStr2. Each x is evaluated in both.
             if (tempResult.Contains(","))
             {
-                double t1;
-                double h2;
+                double xStart;
+                double xEnd;
                 // When the focus x is left of the vertex x, the curve opens left, so x values are
                 // taken to the left. With vertex x 1, this gives i = -1, 0. Otherwise it gives i =
                 // 2, 3, since 1 is skipped. The upper bound is exclusive.
                 if (new ExprStr(Compute2Res.Replace("Focus: (", "?").Split(new char[] { '?' })[1].
                     Split(new char[] { ',' })[0]).toDecimal() < tempinc)
                 {
-                    t1 = tempinc - 2.0;
-                    h2 = tempinc;
+                    xStart = tempinc - 2.0;
+                    xEnd = tempinc;
                 }
                 else
                 {
-                    t1 = tempinc;
-                    h2 = tempinc + 3.0;
+                    xStart = tempinc;
+                    xEnd = tempinc + 3.0;
                 }
 
-                for (double i = t1; i < h2; i += 1.0)// all the points
+                for (double i = xStart; i < xEnd; i += 1.0)// all the points
                 {
                     // The vertex x is skipped because the vertex is already placed first in the
                     // point list.
                     if (!Numeric.Equals(i, tempinc))
                     {
 
-                        StepHolder temp = new FunctionOper(newStr1, ProbInfo).Evaluate(i.ToString(), false);
+                        StepHolder firstBranchPoint = new FunctionOper(newStr1, ProbInfo).Evaluate(i.ToString(), false);
 
-                        if (!temp.noSolution)
+                        if (!firstBranchPoint.noSolution)
                         {
                             // Points are rounded to 2 decimals for the table and graph, while the
                             // step text keeps the exact value.
                             res = res + "(" + i + "," + Math.Round(
-                            new ExprStr(temp.rightSide()).toDecimal(), 2) + "),";
-                            ExprStr ansstr = new ExprStr(temp.rightSide());
-                            String tempstr3 = new EquationStr(temp.last).LeftSide.str + "=";
+                            new ExprStr(firstBranchPoint.rightSide()).toDecimal(), 2) + "),";
+                            ExprStr ansstr = new ExprStr(firstBranchPoint.rightSide());
+                            String tempstr3 = new EquationStr(firstBranchPoint.last).LeftSide.str + "=";
 
                             // A non-decimal result gets an extra step that converts it to decimal,
                             // so it matches the rounded table value.
                             if (!ansstr.hasDecimal())
                             {
-                                temp.add(tempstr3 + ansstr.toDecimalStr(), "Convert #" + ansstr + "# to decimal.");
+                                firstBranchPoint.add(tempstr3 + ansstr.toDecimalStr(), "Convert #" + ansstr + "# to decimal.");
                             }
                             steps.startPoly = "y=";
-                            steps.merge(temp, "Substitute the #x# value #" + i + "# into #" + newStr1 + "# to get #y=" +
-                                temp.rightSide() + "#. In this case, the point is #(" + i + ", " + temp.rightSide() + ")#.");
+                            steps.merge(firstBranchPoint, "Substitute the #x# value #" + i + "# into #" + newStr1 + "# to get #y=" +
+                                firstBranchPoint.rightSide() + "#. In this case, the point is #(" + i + ", " + firstBranchPoint.rightSide() + ")#.");
                         }
 
-                        StepHolder temp2 = new FunctionOper(newStr2, ProbInfo).Evaluate(i.ToString(), false);
+                        StepHolder secondBranchPoint = new FunctionOper(newStr2, ProbInfo).Evaluate(i.ToString(), false);
 
-                        if (!temp2.noSolution)
+                        if (!secondBranchPoint.noSolution)
                         {
                             // Only second-branch points are checked against list. Points from the
                             // first branch are never added to list, so a point shared by both
                             // branches can still appear twice.
-                            if (!list.Contains("(" + i + "," + Math.Round(new ExprStr(temp2.rightSide()).toDecimal(), 2) + ")"))
+                            if (!list.Contains("(" + i + "," + Math.Round(new ExprStr(secondBranchPoint.rightSide()).toDecimal(), 2) + ")"))
                             {
                                 res = res + "(" + i + "," + Math.Round(
-                                new ExprStr(temp2.rightSide()).toDecimal(), 2) + "),";
+                                new ExprStr(secondBranchPoint.rightSide()).toDecimal(), 2) + "),";
                                 list.Add("(" + i + "," + Math.Round(
-                                new ExprStr(temp2.rightSide()).toDecimal(), 2) + ")");
+                                new ExprStr(secondBranchPoint.rightSide()).toDecimal(), 2) + ")");
                             }
-                            ExprStr ansstr = new ExprStr(temp2.rightSide());
-                            String tempstr3 = new EquationStr(temp2.last).LeftSide.str + "=";
+                            ExprStr ansstr = new ExprStr(secondBranchPoint.rightSide());
+                            String tempstr3 = new EquationStr(secondBranchPoint.last).LeftSide.str + "=";
 
                             if (ansstr.hasDecimal() == false)
                             {
-                                temp2.add(tempstr3 + ansstr.toDecimalStr(), "Convert #" + ansstr + "# to decimal.");
+                                secondBranchPoint.add(tempstr3 + ansstr.toDecimalStr(), "Convert #" + ansstr + "# to decimal.");
                             }
 
 
-                            temp2.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr2 + "# to get #y=" +
-                                temp2.rightSide() + "#. In this case, the point is #(" + i + ", " + temp2.rightSide() + ")#.");
+                            secondBranchPoint.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr2 + "# to get #y=" +
+                                secondBranchPoint.rightSide() + "#. In this case, the point is #(" + i + ", " + secondBranchPoint.rightSide() + ")#.");
                             steps.startPoly = "y=";
-                            steps.merge(temp2);
+                            steps.merge(secondBranchPoint);
                         }
                     }
                 }
@@ -475,9 +475,9 @@ namespace Solver
                 // A negated absolute-value term on the right means the branches lie to the left of
                 // the vertex, so x runs from vertex-2 to vertex-1. Otherwise it runs from vertex+1
                 // to vertex+2.
-                foreach (CompoundExprStr h2 in CEqTxt.RightSide.getExprAll())
+                foreach (CompoundExprStr term in CEqTxt.RightSide.getExprAll())
                 {
-                    if (h2.hasABS && h2.isNegative)
+                    if (term.hasABS && term.isNegative)
                     {
                         bothSides = true;
                     }
@@ -509,30 +509,30 @@ namespace Solver
                     // separately.
                     if (!Numeric.Equals(i, tempinc))
                     {
-                        StepHolder temp = new StepHolder();
-                        temp.merge(new FunctionOper(newStr1, ProbInfo).Evaluate(i.ToString(), false));
-                        if (!temp.noSolution)
+                        StepHolder firstBranchPoint = new StepHolder();
+                        firstBranchPoint.merge(new FunctionOper(newStr1, ProbInfo).Evaluate(i.ToString(), false));
+                        if (!firstBranchPoint.noSolution)
                         {
                             res = res + "(" + i + "," + Math.Round(
-                            new ExprStr(temp.rightSide()).toDecimal(), 2) + "),";
-                            temp.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr1 + "# to get #y=" +
-                                temp.rightSide() + "#. In this case, the point is #(" + i + ", " + temp.rightSide() + ")#.");
+                            new ExprStr(firstBranchPoint.rightSide()).toDecimal(), 2) + "),";
+                            firstBranchPoint.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr1 + "# to get #y=" +
+                                firstBranchPoint.rightSide() + "#. In this case, the point is #(" + i + ", " + firstBranchPoint.rightSide() + ")#.");
 
                             tempAnswer.startPoly = "y=";
-                            tempAnswer.merge(temp);
+                            tempAnswer.merge(firstBranchPoint);
                         }
 
-                        StepHolder temp2 = new StepHolder();
-                        temp2.merge(new FunctionOper(newStr2, ProbInfo).Evaluate(i.ToString(), false));
-                        if (!temp2.noSolution)
+                        StepHolder secondBranchPoint = new StepHolder();
+                        secondBranchPoint.merge(new FunctionOper(newStr2, ProbInfo).Evaluate(i.ToString(), false));
+                        if (!secondBranchPoint.noSolution)
                         {
                             res = res + "(" + i + "," + Math.Round(
-                            new ExprStr(temp2.rightSide()).toDecimal(), 2) + "),";
-                            temp2.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr2 + "# to get #y=" +
-                                temp2.rightSide() + "#. In this case, the point is #(" + i + ", " + temp2.rightSide() + ")#.");
+                            new ExprStr(secondBranchPoint.rightSide()).toDecimal(), 2) + "),";
+                            secondBranchPoint.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr2 + "# to get #y=" +
+                                secondBranchPoint.rightSide() + "#. In this case, the point is #(" + i + ", " + secondBranchPoint.rightSide() + ")#.");
 
                             tempAnswer.startPoly = "y=";
-                            tempAnswer.merge(temp2);
+                            tempAnswer.merge(secondBranchPoint);
                         }
                     }
                 }
@@ -546,17 +546,17 @@ namespace Solver
                     // else supplies that point.
                     if (i != tempinc || x == "")
                     {
-                        StepHolder temp = new StepHolder();
-                        temp.merge(new FunctionOper(newStr, ProbInfo).Evaluate(i.ToString(), false));
-                        if (!temp.noSolution)
+                        StepHolder pointSteps = new StepHolder();
+                        pointSteps.merge(new FunctionOper(newStr, ProbInfo).Evaluate(i.ToString(), false));
+                        if (!pointSteps.noSolution)
                         {
                             res = res + "(" + i + "," + Math.Round(
-                            new ExprStr(temp.rightSide()).toDecimal(), 2) + "),";
-                            temp.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr + "# to get #y=" +
-                                temp.rightSide() + "#. In this case, the point is #(" + i + ", " + temp.rightSide() + ")#.");
+                            new ExprStr(pointSteps.rightSide()).toDecimal(), 2) + "),";
+                            pointSteps.CreateMoreSteps("Substitute the #x# value #" + i + "# into #" + newStr + "# to get #y=" +
+                                pointSteps.rightSide() + "#. In this case, the point is #(" + i + ", " + pointSteps.rightSide() + ")#.");
 
                             tempAnswer.startPoly = "y=";
-                            tempAnswer.merge(temp);
+                            tempAnswer.merge(pointSteps);
                         }
 
 
