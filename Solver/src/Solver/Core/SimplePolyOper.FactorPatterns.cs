@@ -151,24 +151,24 @@ namespace Solver.Core
                 string ending2 = null;
                 string yText = "";
                 string zText = "";
-                ExprStr exp1 = null;
-                ExprStr exp2 = null;
-                foreach (string s1 in cPolyTxt.getExpr(0).varList()) {
+                ExprStr yHalfPower = null;
+                ExprStr zHalfPower = null;
+                foreach (string variable in cPolyTxt.getExpr(0).varList()) {
                     // The power of each variable in the leading term is halved to get the variable
                     // part of each factor. For x^4 the result is x^2, and the middle term must
                     // carry that same power of x or the method gives up.
-                    if (cPolyTxt.hasVarNotInExp(s1)) {
-                        if (polyCompare.IndexOf(s1) >= 0) {
-                            yText += s1;
-                            exp1 = new ExprStr(new PolyOper("(" + cPolyTxt.getExpr(0).numerator.getPower(s1, 1).str + ")/2", probInfo).simplify(false).last);
+                    if (cPolyTxt.hasVarNotInExp(variable)) {
+                        if (polyCompare.IndexOf(variable) >= 0) {
+                            yText += variable;
+                            yHalfPower = new ExprStr(new PolyOper("(" + cPolyTxt.getExpr(0).numerator.getPower(variable, 1).str + ")/2", probInfo).simplify(false).last);
 
-                            if (cPolyTxt.getExpr(1).numerator.getPower(s1, 1).insideParen.replaceFrontPlus() != exp1.replaceFrontPlus()) {
+                            if (cPolyTxt.getExpr(1).numerator.getPower(variable, 1).insideParen.replaceFrontPlus() != yHalfPower.replaceFrontPlus()) {
                                 return factorSteps;
                             }
 
                             // An exponent of 1 is left off, so yText is just the variable name.
-                            if (!exp1.isOne()) {
-                                yText += "^" + exp1.str + "^";
+                            if (!yHalfPower.isOne()) {
+                                yText += "^" + yHalfPower.str + "^";
                             }
                         }
                         else {
@@ -177,35 +177,35 @@ namespace Solver.Core
                     }
                 }
 
-                foreach (string s1 in cPolyTxt.getExpr(1).varList()) {
-                    if (cPolyTxt.hasVarNotInExp(s1)) {
+                foreach (string variable in cPolyTxt.getExpr(1).varList()) {
+                    if (cPolyTxt.hasVarNotInExp(variable)) {
                         // A middle-term variable that appears in neither the first term nor the
                         // last cannot come from multiplying two binomials.
-                        if (!cPolyTxt.getExpr(0).hasVariable(s1) && !cPolyTxt.getExpr(2).hasVariable()) {
+                        if (!cPolyTxt.getExpr(0).hasVariable(variable) && !cPolyTxt.getExpr(2).hasVariable()) {
                             return factorSteps;
                         }
                     }
                 }
 
-                foreach (string s1 in cPolyTxt.getExpr(2).varList()) {
-                    if (cPolyTxt.hasVarNotInExp(s1)) {
-                        if (!cPolyTxt.getExpr(0).hasVariable(s1)) {
-                            zText += s1;
+                foreach (string variable in cPolyTxt.getExpr(2).varList()) {
+                    if (cPolyTxt.hasVarNotInExp(variable)) {
+                        if (!cPolyTxt.getExpr(0).hasVariable(variable)) {
+                            zText += variable;
                             // A variable in the constant term gets half its power as the trailing
                             // part of each factor. An odd power gives a fractional half and is
                             // rejected.
-                            exp2 = new ExprStr(new PolyOper(cPolyTxt.getExpr(2).numerator.getPower(zText, 1).str + "/2", probInfo).simplify(false).last);
-                            if (exp2.IsFraction) {
+                            zHalfPower = new ExprStr(new PolyOper(cPolyTxt.getExpr(2).numerator.getPower(zText, 1).str + "/2", probInfo).simplify(false).last);
+                            if (zHalfPower.IsFraction) {
                                 return factorSteps;
                             }
                             // The middle term must carry the same halved power of this variable,
                             // or the product would not reproduce it.
-                            if (cPolyTxt.getExpr(1).numerator.getPower(s1, 1).replaceFrontPlus() != exp2.replaceFrontPlus()) {
+                            if (cPolyTxt.getExpr(1).numerator.getPower(variable, 1).replaceFrontPlus() != zHalfPower.replaceFrontPlus()) {
                                 return factorSteps;
                             }
 
-                            if (!exp2.isOne()) {
-                                zText += "^" + exp2.str + "^";
+                            if (!zHalfPower.isOne()) {
+                                zText += "^" + zHalfPower.str + "^";
                             }
                         }
                         else {
