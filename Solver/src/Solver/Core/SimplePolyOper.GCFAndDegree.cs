@@ -479,8 +479,8 @@ namespace Solver.Core
         {
             StepHolder sh = new StepHolder();
             double pDoub_exp;
-            StepHolder sh2 = new StepHolder();
-            double val1 = 0.0;
+            StepHolder termDegreeSteps = new StepHolder();
+            double degree = 0.0;
             // The polynomial is simplified first so that like terms are combined before exponents
             // are read. Otherwise a term could be counted twice.
             sh.merge(simplify(), "Simplify.");
@@ -494,37 +494,37 @@ namespace Solver.Core
                     // 3x^2y^3 has degree 2+3=5. A constant term has no variables and gets 0.
                     foreach (string v_o in eStr_op.numerator.VarListNoConstantsA())
                         pDoub_exp = pDoub_exp + eStr_op.numerator.getPower(v_o, 1).insideParen.getExpr(0).numerator.valu.ToDouble();
-                    // val1 starts at 0, so the degree of a constant-only polynomial is reported as
+                    // degree starts at 0, so the degree of a constant-only polynomial is reported as
                     // 0.
-                    if (pDoub_exp > val1)
-                        val1 = pDoub_exp;
+                    if (pDoub_exp > degree)
+                        degree = pDoub_exp;
                     string s = System.Convert.ToString(pDoub_exp);
-                    sh2.@add(s, "The degree is the sum of the exponents of each " +
+                    termDegreeSteps.@add(s, "The degree is the sum of the exponents of each " +
                         "variable in the expression.  In this case, the degree of " +
                         "#" + eStr_op + "# is #" + s + "#.");
                 }
-                sh2.@add(cPolyTxt.getExpr(0).str, "Identify the term with the largest exponent on the variable.");
-                sh2.CreateMoreSteps("Identify the term with the largest exponent on the variable.");
-                sh.merge(sh2);
+                termDegreeSteps.@add(cPolyTxt.getExpr(0).str, "Identify the term with the largest exponent on the variable.");
+                termDegreeSteps.CreateMoreSteps("Identify the term with the largest exponent on the variable.");
+                sh.merge(termDegreeSteps);
                 if (maxNumberOfRoots)
                 {
                     ProbStep ps = new ProbStep();
                     ps.Add(new Explanation("The degree of the polynomial is the largest exponent on the variable."));
                     // The Degree=value form is used when the degree is wanted as a count of roots
                     // rather than as a bare number.
-                    ps.Add(new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(new Solver.Solver2.LiteralNodes.WordLiteral("Degree"), val1)));
+                    ps.Add(new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(new Solver.Solver2.LiteralNodes.WordLiteral("Degree"), degree)));
                     sh.Add(ps);
                 } else
                 {
                     ProbStep ps = new ProbStep();
                     ps.Add(new Explanation("The degree of the polynomial is the largest exponent on the variable."));
-                    ps.Add(new Explanation("{0}", val1));
+                    ps.Add(new Explanation("{0}", degree));
                     sh.Add(ps);
                 }
             }
             else if (cPolyTxt.isPolynomial && cPolyTxt.variableCount > 1)
             {
-                val1 = 0.0;
+                degree = 0.0;
                 sh.@add("", "Identify the exponents on the variables in each" +
                     " term, and add them together to find the degree of each term.");
                 foreach (ExprStr eStr_op in cPolyTxt.getExprAll())
@@ -532,21 +532,21 @@ namespace Solver.Core
                     pDoub_exp = 0.0;
                     foreach (string v_o in eStr_op.numerator.VarListNoConstantsA())
                         pDoub_exp = pDoub_exp + eStr_op.numerator.getPower(v_o, 1).insideParen.getExpr(0).numerator.valu.ToDouble();
-                    if (pDoub_exp > val1)
-                        val1 = pDoub_exp;
+                    if (pDoub_exp > degree)
+                        degree = pDoub_exp;
                     sh.AddToLastStep(new Explanation("{0}",eStr_op.str +"->"+ pDoub_exp));
                 }
                 if (maxNumberOfRoots)
                 {
                     ProbStep ps = new ProbStep();
                     ps.Add(new Explanation("The largest exponent is the degree of the polynomial."));
-                    ps.Add(new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(new Solver.Solver2.LiteralNodes.WordLiteral("Degree"), val1)));
+                    ps.Add(new Explanation("{0}", new Solver.Solver2.Operators.BinaryOperators.Equality(new Solver.Solver2.LiteralNodes.WordLiteral("Degree"), degree)));
                     sh.Add(ps);
                 } else
                 {
                     ProbStep ps = new ProbStep();
                     ps.Add(new Explanation("The largest exponent is the degree of the polynomial."));
-                    ps.Add(new Explanation("{0}", val1));
+                    ps.Add(new Explanation("{0}", degree));
                     sh.Add(ps);
                 }
 
@@ -562,7 +562,7 @@ namespace Solver.Core
         {
             StepHolder sh = new StepHolder();
             sh.merge(simplifyPolyOper(false));
-            double val1 = 0.0;
+            double degree = 0.0;
             if (cPolyTxt.isPolynomial)
             {
                 foreach (ExprStr eStr_op in cPolyTxt.getExprAll())
@@ -574,10 +574,10 @@ namespace Solver.Core
                         // the same term do not add to the degree.
                         if (v_o == var) termDeg = termDeg + eStr_op.numerator.getPower(v_o, 1).insideParen.getExpr(0).numerator.valu.ToDouble();
                     }
-                    if (termDeg > val1)
-                        val1 = termDeg;
+                    if (termDeg > degree)
+                        degree = termDeg;
                 }
-                string s = System.Convert.ToString(val1);
+                string s = System.Convert.ToString(degree);
                 sh.@add(s, "The degree is the sum of the exponents of the specified variable in the expression.  In this case, the degree of #" + var + "# is #" + s + "#.");
             }
             else
