@@ -247,14 +247,14 @@ namespace Solver.Core
                                 {
                                     break;
                                 }
-                                EquationStr ans1 = new EquationStr(closerLook.last);
-                                string ans1_1 = "";
-                                string ans2 = "";
+                                EquationStr quotientSolution = new EquationStr(closerLook.last);
+                                string firstRoot = "";
+                                string secondRoot = "";
                                 // With more than one comma on the right side (three or more
                                 // values), all new values are added and the loop stops.
-                                if (ans1.RightSide.charCount(",") > 1)
+                                if (quotientSolution.RightSide.charCount(",") > 1)
                                 {
-                                    foreach (string s in ans1.RightSide.str.Split(','))
+                                    foreach (string s in quotientSolution.RightSide.str.Split(','))
                                     {
                                         if (!roots.Contains(s))
                                         {
@@ -265,33 +265,33 @@ namespace Solver.Core
                                 }
                                 // With one or two solutions, each is added only if not already
                                 // present, so repeated roots are listed once.
-                                if (ans1.RightSide.str.Contains(","))
+                                if (quotientSolution.RightSide.str.Contains(","))
                                 {
-                                    ans1_1 = ans1.RightSide.str.Split(',')[0];
-                                    ans2 = ans1.RightSide.str.Split(',')[1];
+                                    firstRoot = quotientSolution.RightSide.str.Split(',')[0];
+                                    secondRoot = quotientSolution.RightSide.str.Split(',')[1];
                                 }
                                 else
                                 {
-                                    ans1_1 = ans1.RightSide.str;
+                                    firstRoot = quotientSolution.RightSide.str;
                                 }
-                                if (!roots.Contains(ans1_1))
+                                if (!roots.Contains(firstRoot))
                                 {
-                                    roots.Add(ans1_1);
+                                    roots.Add(firstRoot);
                                 }
-                                if (ans2 != "")
+                                if (secondRoot != "")
                                 {
-                                    if (roots.Contains(ans2))
+                                    if (roots.Contains(secondRoot))
                                     {
                                         break;
                                     }
-                                    roots.Add(ans2);
+                                    roots.Add(secondRoot);
                                     break;
                                 }
-                                if (roots.Contains(ans1_1))
+                                if (roots.Contains(firstRoot))
                                 {
                                     break;
                                 }
-                                roots.Add(ans1_1);
+                                roots.Add(firstRoot);
                                 break;
 
                             }
