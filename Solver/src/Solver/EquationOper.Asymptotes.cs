@@ -506,12 +506,12 @@ namespace Solver
                 "#" + CEqTxt.str + "#." +
                 " Set the inside of the cotangent function, bx+c, for #y=acot(bx+c)+d# equal to #0# to find where the vertical asymptote occurs for #" + CEqTxt.str + "#.", "", "");
             }
-            StepHolder sh1 = new StepHolder();
+            StepHolder leftBoundSteps = new StepHolder();
             // Tangent's basic period is (-pi/2, pi/2), and cotangent's is (0, pi). Solving inside
             // = left bound gives the first asymptote, and solving the right bound follows next.
-            sh1.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=-`/2" : "=0"), ProbInfo, key).Solve());
-            sh1.CreateMoreSteps("Solve for #" + key + "#.");
-            mathparser.merge(sh1);
+            leftBoundSteps.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=-`/2" : "=0"), ProbInfo, key).Solve());
+            leftBoundSteps.CreateMoreSteps("Solve for #" + key + "#.");
+            mathparser.merge(leftBoundSteps);
 
             linePer1 = mathparser.last;
             if (hasTan)
@@ -525,10 +525,10 @@ namespace Solver
                     tt.inside.str + "# equal to #`#.", "", "");
             }
 
-            StepHolder sh2 = new StepHolder();
-            sh2.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=`/2" : "=`"), ProbInfo, key).Solve());
-            sh2.CreateMoreSteps("Solve for #" + key + "#.");
-            mathparser.merge(sh2);
+            StepHolder rightBoundSteps = new StepHolder();
+            rightBoundSteps.merge(new EquationOperCore(tt.inside.str + (hasTan ? "=`/2" : "=`"), ProbInfo, key).Solve());
+            rightBoundSteps.CreateMoreSteps("Solve for #" + key + "#.");
+            mathparser.merge(rightBoundSteps);
 
             linePer2 = mathparser.last;
 
@@ -536,7 +536,7 @@ namespace Solver
             // takes the value, so each must hold exactly one '=' for index 1 to be the bound.
             mathparser.add("(" + linePer1.Split('=')[1] + "," + linePer2.Split('=')[1] + ")", "The basic period for #" + CEqTxt.str + "# will occur at #(" + linePer1.Split('=')[1] + "," + linePer2.Split('=')[1] + ")#, where #" + linePer1.Split('=')[1] + "# and #" + linePer2.Split('=')[1] + "# are vertical asymptotes.", "", "");
 
-            StepHolder sh3 = new StepHolder();
+            StepHolder periodSteps = new StepHolder();
             string basicPer = "";
             // When the inside has several terms, the coefficient is taken again from the term that
             // has a variable and no constant. This overwrites the value found by the earlier loop
@@ -556,9 +556,9 @@ namespace Solver
             // The period of tan(bx+c) and cot(bx+c) is pi/|b|. Here ` is the pi symbol. Example:
             // vert "3" gives "`/|3|".
             basicPer = ("`/|" + vert + "|");
-            sh3.merge(new PolyOper(basicPer, ProbInfo).simplify(false));
-            sh3.CreateMoreSteps("Find the period #`/|b|# to find where the vertical asymptotes exist.");
-            mathparser.merge(sh3);
+            periodSteps.merge(new PolyOper(basicPer, ProbInfo).simplify(false));
+            periodSteps.CreateMoreSteps("Find the period #`/|b|# to find where the vertical asymptotes exist.");
+            mathparser.merge(periodSteps);
             if (tt.inside.variableNoConstantsCount == 1)
             {
                 string per = hasTan ? (".5") : ("0");
