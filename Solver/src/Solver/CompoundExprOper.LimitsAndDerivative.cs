@@ -624,8 +624,7 @@ namespace Solver
         /// <returns>An empty set of steps.</returns>
         private StepHolder checkForPercent()
         {
-            StepHolder sol = new StepHolder();            
-            return sol;
+            return new StepHolder();
         }
 
         /// <summary>
