@@ -96,22 +96,22 @@ namespace Solver.BasicMath
         public StepHolder ConvertToFraction(bool noEndLine)
         {
             var stepHolder = new StepHolder();
-            var str = "";
-            var str2 = "";
+            var percentFraction = "";
+            var wholePart = "";
             var expr = "";
-            var str4 = "";
-            var str5 = "";
-            var flag = false;
-            var flag2 = _expr.IsMixedNumber();
+            var denominator = "";
+            var zeros = "";
+            var wholePartIsZero = false;
+            var isMixedNumber = _expr.IsMixedNumber();
             if (_hasPercent)
             {
                 stepHolder.merge(BasicSimplify());
                 // Mixed numbers and fractions get parentheses so "/100" divides the whole value,
                 // e.g. (2 1/2)/100 rather than 2 1/2/100.
-                str = flag2 || _expr.IsFraction ? ("(" + _expr.str.Replace("%", "") + ")/100") : (_expr.str.Replace("%", "") + "/100");
+                percentFraction = isMixedNumber || _expr.IsFraction ? ("(" + _expr.str.Replace("%", "") + ")/100") : (_expr.str.Replace("%", "") + "/100");
                 var probStep = new ProbStep();
                 probStep.Add(new Explanation("Convert the percentage to a fraction by placing the expression over {0}.  Percentage means 'out of {0}'.", 100));
-                probStep.Add(new Explanation("{0}", str));
+                probStep.Add(new Explanation("{0}", percentFraction));
                 stepHolder.Add(probStep);
                 _expr = new CompoundExprStr(stepHolder.last);
                 // A decimal numerator such as 12.5/100 is shifted to 125/1000 before the final
@@ -119,35 +119,35 @@ namespace Solver.BasicMath
                 if (_expr.numerator.hasDecimal())
                 {
                     stepHolder.merge(RemoveDecimalFromFraction());
-                    str = stepHolder.last;
+                    percentFraction = stepHolder.last;
                 }
             }
             else if (_expr.str.Contains("<+U>+over"))
             {
                 // Index 0 is the non-repeating prefix (e.g. "0.") and index 1 is the repeating
                 // digits still carrying the closing marker.
-                var strArray = Regex.Split(_expr.replaceFrontPlus(), "\\<\\+U\\>\\+over,");
-                var input = strArray[1].Replace("<+u>", "");
+                var repeatParts = Regex.Split(_expr.replaceFrontPlus(), "\\<\\+U\\>\\+over,");
+                var input = repeatParts[1].Replace("<+u>", "");
                 // The denominator has one 9 per repeating digit, counted before leading zeros are
                 // trimmed: 0.(03) gives 3/99.
                 for (var i = 1; i <= input.Length; i++)
-                    str4 = str4 + "9";
+                    denominator = denominator + "9";
                 input = input.TrimStart("0".ToCharArray());
-                if ((strArray[0] == ".") | (strArray[0] == "0."))
+                if ((repeatParts[0] == ".") | (repeatParts[0] == "0."))
                 {
-                    stepHolder.add(input + "/" + str4,
+                    stepHolder.add(input + "/" + denominator,
                         "To convert a repeating decimal to a fraction, place the repeating portion over an equivalent number of significant digits of repeating #9#s.");
                     stepHolder.merge(new PolyOper(stepHolder.last, _probInfo).simplify(false));
                 }
-                else if (strArray[0].TrimEnd("0".ToCharArray()).TrimStart(new char[0]) == ".")
+                else if (repeatParts[0].TrimEnd("0".ToCharArray()).TrimStart(new char[0]) == ".")
                 {
-                    var strArray2 = strArray[0].Split(".".ToCharArray());
-                    if (strArray2[1].Length > 0)
+                    var prefixParts = repeatParts[0].Split(".".ToCharArray());
+                    if (prefixParts[1].Length > 0)
                     {
-                        for (var i = 1; i <= strArray2[1].Length; i++)
-                            str4 = str4 + "0";
+                        for (var i = 1; i <= prefixParts[1].Length; i++)
+                            denominator = denominator + "0";
                     }
-                    stepHolder.add(input + "/" + str4,
+                    stepHolder.add(input + "/" + denominator,
                         "To convert a repeating decimal to a fraction, place the repeating portion over an equivalent number of significant digits of repeating #9#s.");
                     stepHolder.merge(new PolyOper(stepHolder.last, _probInfo).simplify(false));
                 }
@@ -156,63 +156,63 @@ namespace Solver.BasicMath
                     // General case such as 1.2(3): the whole-and-fixed part 1.2 is converted on
                     // its own, then the shifted repeating part .0(3) is converted and the two are
                     // added.
-                    var strArray3 = strArray[0].Split(".".ToCharArray());
-                    var str6 = strArray[0].TrimEnd(".".ToCharArray());
-                    var str7 = ".";
-                    if (strArray3[1].Length > 0)
+                    var prefixParts = repeatParts[0].Split(".".ToCharArray());
+                    var nonRepeating = repeatParts[0].TrimEnd(".".ToCharArray());
+                    var repeating = ".";
+                    if (prefixParts[1].Length > 0)
                     {
-                        for (var i = 1; i <= strArray3[1].Length; i++)
-                            str7 = str7 + "0";
+                        for (var i = 1; i <= prefixParts[1].Length; i++)
+                            repeating = repeating + "0";
                     }
-                    str7 = str7 + "<+U>+over," + input + "<+u>";
+                    repeating = repeating + "<+U>+over," + input + "<+u>";
                     // A zero non-repeating part (e.g. "0.") skips the split step and converts only
                     // the repeating part.
-                    if (System.Math.Abs(double.Parse(str6)) > 1E-07)
+                    if (System.Math.Abs(double.Parse(nonRepeating)) > 1E-07)
                     {
                         var probStep = new ProbStep();
                         probStep.Add(new Explanation("Split the decimal into a repeating and non-repeating portion."));
-                        probStep.Add(new Explanation("{0}", str6 + "+" + str7));
+                        probStep.Add(new Explanation("{0}", nonRepeating + "+" + repeating));
                         stepHolder.Add(probStep);
                         // endPoly and startPoly wrap the nested steps so each line shows the whole
                         // sum; they are cleared afterwards so later steps are unwrapped.
-                        stepHolder.endPoly = "+" + str7;
-                        var stepHolder2 = new StepHolder();
-                        stepHolder2.merge(new PercentOper(str6, _probInfo).ConvertToFraction());
-                        stepHolder.merge(stepHolder2);
+                        stepHolder.endPoly = "+" + repeating;
+                        var nonRepeatingSteps = new StepHolder();
+                        nonRepeatingSteps.merge(new PercentOper(nonRepeating, _probInfo).ConvertToFraction());
+                        stepHolder.merge(nonRepeatingSteps);
                         stepHolder.endPoly = "";
-                        stepHolder.startPoly = stepHolder2.last + "+";
+                        stepHolder.startPoly = nonRepeatingSteps.last + "+";
                     }
-                    stepHolder.merge(new PercentOper(str7, _probInfo).ConvertToFraction());
+                    stepHolder.merge(new PercentOper(repeating, _probInfo).ConvertToFraction());
                     stepHolder.startPoly = "";
                     stepHolder.merge(new PolyOper(stepHolder.last, _probInfo).simplify(false));
                 }
             }
             else if (_expr.numerator.hasDecimal())
             {
-                str2 = new ExprStr(_expr.str).getWholeNumberPortion;
+                wholePart = new ExprStr(_expr.str).getWholeNumberPortion;
                 // A whole part of zero (or none, as in ".75") is converted by placing it over a
                 // power of ten; otherwise the value is handled as a mixed number.
-                if (new ExprStr(new ExprStr(str2).removeFrontOper()).isZero() || (new ExprStr(str2).removeFrontOper() == ""))
-                    flag = true;
-                if (flag)
+                if (new ExprStr(new ExprStr(wholePart).removeFrontOper()).isZero() || (new ExprStr(wholePart).removeFrontOper() == ""))
+                    wholePartIsZero = true;
+                if (wholePartIsZero)
                 {
-                    var str8 = (_expr.str.StartsWith("-") ? "-" : "+") + "0." +
+                    var signedDecimal = (_expr.str.StartsWith("-") ? "-" : "+") + "0." +
                                new ExprStr(_expr.str).getDecimalPortion;
                     var length = _expr.str.Split(".".ToCharArray())[1].Length;
                     for (var i = 1; i <= length; i++)
-                        str5 = str5 + "0";
-                    var str9 = "10^" + length + "^";
+                        zeros = zeros + "0";
+                    var powerOfTen = "10^" + length + "^";
                     // Leading zeros of the digits are trimmed for the numerator but the zero count
                     // uses the full length: -0.05 gives -5/100.
-                    expr = (str8.StartsWith("-") ? "-" : "+") + new ExprStr(str8).replaceFrontPlus().Split(".".ToCharArray())[1].TrimStart("0".ToCharArray()) +
-                           "/1" + str5;
-                    str5 = "1" + str5;
+                    expr = (signedDecimal.StartsWith("-") ? "-" : "+") + new ExprStr(signedDecimal).replaceFrontPlus().Split(".".ToCharArray())[1].TrimStart("0".ToCharArray()) +
+                           "/1" + zeros;
+                    zeros = "1" + zeros;
                     if (length == 1)
                     {
                         var probStep = new ProbStep();
                         probStep.Add(new Explanation(
                             "Convert the decimal number to a fraction by placing the decimal number over a power of ten.  Since there is {0} number to the right of the decimal point, place the decimal number over {1} ({2}).",
-                            SolverParser.MakeNode(System.Convert.ToString(length)), SolverParser.MakeNode(str9), SolverParser.MakeNode(str5)));
+                            SolverParser.MakeNode(System.Convert.ToString(length)), SolverParser.MakeNode(powerOfTen), SolverParser.MakeNode(zeros)));
                         probStep.Add(new Explanation("{0}", SolverParser.MakeNode(expr)));
                         stepHolder.Add(probStep);
                     }
@@ -221,7 +221,7 @@ namespace Solver.BasicMath
                         var probStep = new ProbStep();
                         probStep.Add(new Explanation(
                             "Convert the decimal number to a fraction by placing the decimal number over a power of ten.  Since there are {0} number to the right of the decimal point, place the decimal number over {1} ({2}).",
-                            SolverParser.MakeNode(System.Convert.ToString(length)), SolverParser.MakeNode(str9), SolverParser.MakeNode(str5)));
+                            SolverParser.MakeNode(System.Convert.ToString(length)), SolverParser.MakeNode(powerOfTen), SolverParser.MakeNode(zeros)));
                         probStep.Add(new Explanation("{0}", SolverParser.MakeNode(expr)));
                         stepHolder.Add(probStep);
                     }
@@ -243,32 +243,32 @@ namespace Solver.BasicMath
         public StepHolder RemoveDecimalFromFraction()
         {
             var stepHolder = new StepHolder();
-            var str = "";
-            var str2 = "";
+            var fraction = "";
+            var zeros = "";
             var length = _expr.numerator.str.Split(".".ToCharArray())[1].Length;
 
             for (var i = 1; i <= length; i++)
-                str2 = str2 + "0";
+                zeros = zeros + "0";
             // An empty denominator counts as 1, so 0.25 becomes 25/100.
             var input = _expr.denominator.str == "" ? "1" : _expr.denominator.str;
-            str = _expr.numerator.replaceFrontPlus().Split(".".ToCharArray())[0] +
-                  _expr.numerator.replaceFrontPlus().Split(".".ToCharArray())[1] + "/" + input + str2;
-            str = str.TrimStart("+".ToCharArray());
+            fraction = _expr.numerator.replaceFrontPlus().Split(".".ToCharArray())[0] +
+                  _expr.numerator.replaceFrontPlus().Split(".".ToCharArray())[1] + "/" + input + zeros;
+            fraction = fraction.TrimStart("+".ToCharArray());
             // Leading zeros left by joining "0" and the digits are trimmed: 0.25 gives "025", then
             // "25".
-            str = str.TrimStart("0".ToCharArray());
-            var str4 = "";
+            fraction = fraction.TrimStart("0".ToCharArray());
+            var explanation = "";
             if (length == 1)
             {
-                str4 = "Convert the decimal number to a fraction by shifting the decimal point in both the numerator and denominator. Since there is " +
+                explanation = "Convert the decimal number to a fraction by shifting the decimal point in both the numerator and denominator. Since there is " +
                        length + " number to the right of the decimal point, move the decimal point " + length + " place to the right.";
             }
             else
             {
-                str4 = "Convert the decimal number to a fraction by shifting the decimal point in both the numerator and denominator. Since there are " +
+                explanation = "Convert the decimal number to a fraction by shifting the decimal point in both the numerator and denominator. Since there are " +
                        length + " numbers to the right of the decimal point, move the decimal point " + length + " places to the right.";
             }
-            stepHolder.add(str, str4);
+            stepHolder.add(fraction, explanation);
             return stepHolder;
         }
 
@@ -280,17 +280,17 @@ namespace Solver.BasicMath
         public StepHolder ConvertToDecimal()
         {
             var stepHolder = new StepHolder();
-            var str = "";
+            var explanation = "";
             // Non-fractions and percentages are first turned into a fraction, which the decimal
             // step then divides out.
             if (!_expr.IsFraction || _hasPercent)
                 stepHolder.merge(ConvertToFraction(true));
             if (_expr.IsFraction)
-                str = "Convert the fraction to a decimal by dividing the numerator by the denominator to approximate the decimal result.";
+                explanation = "Convert the fraction to a decimal by dividing the numerator by the denominator to approximate the decimal result.";
             // When the input had a percent, this explanation replaces the fraction one.
             if (_hasPercent)
-                str = "Convert the percentage to a decimal by moving the decimal point two places to the left by dividing by #100#.";
-            stepHolder.add(_expr.toDecimalStr(), str);
+                explanation = "Convert the percentage to a decimal by moving the decimal point two places to the left by dividing by #100#.";
+            stepHolder.add(_expr.toDecimalStr(), explanation);
             stepHolder.merge(new PolyOper(_expr.toDecimalStr(), _probInfo, false, false, false, false, true, false, false, false, true, false, false, false, false).simplify(false));
             return stepHolder;
         }
