@@ -2179,34 +2179,34 @@ namespace Solver.Equations
                 // roots -2 and 3 give x<-2, -2<x<3 and x>3.
                 while(index <= arraylist.Count) 
                 {
-                    string str2;
-                    string str1;
+                    string upperEnd;
+                    string lowerEnd;
                     if(index == 0)
                     {
-                        str1 = "-Infinity";
-                        str2 = Convert.ToString(arraylist[index]);
+                        lowerEnd = "-Infinity";
+                        upperEnd = Convert.ToString(arraylist[index]);
                     }
                     else if(index == arraylist.Count)
                     {
-                        str2 = "Infinity";
-                        str1 = Convert.ToString(arraylist[index - 1]);
+                        upperEnd = "Infinity";
+                        lowerEnd = Convert.ToString(arraylist[index - 1]);
                     }
                     else
                     {
-                        str1 = Convert.ToString(arraylist[index - 1]);
-                        str2 = Convert.ToString(arraylist[index]);
+                        lowerEnd = Convert.ToString(arraylist[index - 1]);
+                        upperEnd = Convert.ToString(arraylist[index]);
                     }
 
-                    string inter = Convert.ToString(hashtable[str1]) + equal + Var + equal + Convert.ToString(hashtable[str2]);
+                    string inter = Convert.ToString(hashtable[lowerEnd]) + equal + Var + equal + Convert.ToString(hashtable[upperEnd]);
                     // An infinite end is stripped from the text, so "-Infinity<x<-2" becomes
                     // "x<-2" and "3<x<Infinity" becomes "x>3".
                     inter = inter.Replace("-Infinity<=", "").Replace("-Infinity<", "");
                     inter = inter.Replace("<=Infinity", "").Replace("<Infinity", "");
                     stp.Add (new Explanation("{0}", inter));
                     totalSolution += totalSolution == "" ? inter : "," + inter;
-                    // The sign is tested just left of the interval's upper end (str2). For the
+                    // The sign is tested just left of the interval's upper end (upperEnd). For the
                     // last interval, that end is Infinity.
-                    bool isNegative = IsNegativeNew(orig, str2, inter);
+                    bool isNegative = IsNegativeNew(orig, upperEnd, inter);
                     index = index + 1;
                     // An empty stepExp2 means the interval is not part of the solution. A
                     // non-empty value carries the interval text plus a trailing " or ".
@@ -2215,32 +2215,32 @@ namespace Solver.Equations
                     {
                         if(equalIn == "<")
                         {
-                            if(str1.Contains("Infin"))
+                            if(lowerEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + "<" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
-                            else if(str2.Contains("Infin"))
+                            else if(upperEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + ">" + Convert.ToString(hashtable[str1]) + " or ";
+                                stepExp2 = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[str1]) + "<" + Var + "<" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                         else if(equalIn == "<=")
                         {
-                            if(str1 == "-Infinity")
+                            if(lowerEnd == "-Infinity")
                             {
-                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
-                            else if(str2 == "Infinity")
+                            else if(upperEnd == "Infinity")
                             {
-                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[str1]) + " or ";
+                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[str1]) + "<=" + Var + "<=" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                     }
@@ -2248,32 +2248,32 @@ namespace Solver.Equations
                     {
                         if(equalIn == ">")
                         {
-                            if(str1.Contains("Infin"))
+                            if(lowerEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + "<" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
-                            else if(str2.Contains("Infin"))
+                            else if(upperEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + ">" + Convert.ToString(hashtable[str1]) + " or ";
+                                stepExp2 = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[str1]) + "<" + Var + "<" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                         else if(equalIn == ">=")
                         {
-                            if(str1 == "-Infinity")
+                            if(lowerEnd == "-Infinity")
                             {
-                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
-                            else if(str2 == "Infinity")
+                            else if(upperEnd == "Infinity")
                             {
-                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[str1]) + " or ";
+                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[str1]) + "<=" + Var + "<=" + Convert.ToString(hashtable[str2]) + " or ";
+                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                     }
@@ -3878,9 +3878,9 @@ namespace Solver.Equations
 
                     if(validsols.Count != 0)
                     {
-                        foreach (string str1 in validsols) 
+                        foreach (string validSolution in validsols) 
                         {
-                            if(str1 == validSol)
+                            if(validSolution == validSol)
                             {
                                 isSame = true;
                             }
