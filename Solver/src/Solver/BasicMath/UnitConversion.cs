@@ -113,40 +113,40 @@ namespace Solver.BasicMath
         /// </summary>
         public string ConvertToVars(string probIn)
         {
-            var flag = false;
-            string str = "";
+            var inUnit = false;
+            string unitName = "";
             var currStr = "";
             for (var i = 0; i <= probIn.Length - 1; i++)
             {
-                var str3 = System.Convert.ToString(probIn[i]);
-                if (str3 == "#")
+                var character = System.Convert.ToString(probIn[i]);
+                if (character == "#")
                 {
-                    if (flag)
+                    if (inUnit)
                     {
-                        flag = false;
-                        if (!Vars.ContainsValue(str))
+                        inUnit = false;
+                        if (!Vars.ContainsValue(unitName))
                         {
-                            var str4 = System.Convert.ToString(System.Convert.ToChar(System.Convert.ToInt32(System.Convert.ToChar("O")) + Vars.Count));
-                            currStr = currStr + str4;
-                            Vars.Add(str4, str);
+                            var placeholder = System.Convert.ToString(System.Convert.ToChar(System.Convert.ToInt32(System.Convert.ToChar("O")) + Vars.Count));
+                            currStr = currStr + placeholder;
+                            Vars.Add(placeholder, unitName);
                         }
                         else
                         {
-                            currStr = Vars.Keys.Cast<string>().Where(k => System.Convert.ToString(Vars[k]) == str).Aggregate(
+                            currStr = Vars.Keys.Cast<string>().Where(k => System.Convert.ToString(Vars[k]) == unitName).Aggregate(
                                 currStr, (current, k) => current + k);
                         }
-                        str = "";
+                        unitName = "";
                     }
                     else
-                        flag = true;
+                        inUnit = true;
                 }
-                else if (flag)
+                else if (inUnit)
                 {
-                    str = str + str3;
+                    unitName = unitName + character;
                 }
                 else
                 {
-                    currStr = currStr + str3;
+                    currStr = currStr + character;
                 }
             }
             // Catches any #unit# text left after the scan and swaps it for its letter.
@@ -158,34 +158,34 @@ namespace Solver.BasicMath
             var prob = ConvertToVars(Prob);
             foreach (string key in Vars.Keys)
             {
-                string str2 = System.Convert.ToString(Vars[key]);
+                string unit = System.Convert.ToString(Vars[key]);
                 // A conversion is applied only when both a unit and its base unit appear in the
                 // problem.
-                if (Baseconv.ContainsKey(str2) && Vars.ContainsValue(Baseconv[str2]))
+                if (Baseconv.ContainsKey(unit) && Vars.ContainsValue(Baseconv[unit]))
                 {
-                    if (Conv.ContainsKey(str2 + ";" + System.Convert.ToString(Baseconv[str2])))
+                    if (Conv.ContainsKey(unit + ";" + System.Convert.ToString(Baseconv[unit])))
                     {
                         // Multiplies by a unit ratio, e.g. mL becomes mL*1#L#/1000#mL#.
-                        prob = prob.Replace(key, key + "*" + System.Convert.ToString(Conv[str2 + ";" + System.Convert.ToString(Baseconv[str2])]));
+                        prob = prob.Replace(key, key + "*" + System.Convert.ToString(Conv[unit + ";" + System.Convert.ToString(Baseconv[unit])]));
                     }
-                    else if (EqConv.ContainsKey(str2 + ";" + System.Convert.ToString(Baseconv[str2])))
+                    else if (EqConv.ContainsKey(unit + ";" + System.Convert.ToString(Baseconv[unit])))
                     {
-                        var str3 = System.Convert.ToString(EqConv[str2 + ";" + System.Convert.ToString(Baseconv[str2])]);
+                        var formula = System.Convert.ToString(EqConv[unit + ";" + System.Convert.ToString(Baseconv[unit])]);
                         // For Fahrenheit the number before the unit letter is taken as the reading
                         // and put into 5/9*(F-32).
                         var regex = new Regex("([0-9\\.]+)" + key);
                         var match = regex.Match(prob);
                         if (!match.Success)
                             continue;
-                        var str4 = match.Groups[1].Value;
-                        str3 = str3.Replace(str2, str4);
-                        var str5 = "";
+                        var reading = match.Groups[1].Value;
+                        formula = formula.Replace(unit, reading);
+                        var baseKey = "";
                         foreach (string key1 in Vars.Keys)
                         {
-                            if (System.Convert.ToString(Vars[key1]) == System.Convert.ToString(Baseconv[str2]))
-                                str5 = key1;
+                            if (System.Convert.ToString(Vars[key1]) == System.Convert.ToString(Baseconv[unit]))
+                                baseKey = key1;
                         }
-                        prob = regex.Replace(prob, "(" + str3 + ")*" + str5, 1);
+                        prob = regex.Replace(prob, "(" + formula + ")*" + baseKey, 1);
                     }
                 }
             }
