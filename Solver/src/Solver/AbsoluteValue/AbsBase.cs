@@ -24,35 +24,35 @@ namespace Solver.AbsoluteValue
         {
             get
             {
-                var boolean = new MathBoolean();
-                var str = "";
-                var num = 0;
-                string str2 = this.str;
-                for (var i = 0; i < str2.Length; i++)
+                var inBars = new MathBoolean();
+                var inside = "";
+                var depth = 0;
+                string source = this.str;
+                for (var i = 0; i < source.Length; i++)
                 {
-                    char ch = str2[i];
+                    char ch = source[i];
                     if ((ch == '(') || (ch == '['))
                     {
-                        num++;
+                        depth++;
                     }
                     else if ((ch == ')') || (ch == ']'))
                     {
-                        num--;
+                        depth--;
                     }
-                    if ((ch == char.Parse("|")) && (num == 0))
+                    if ((ch == char.Parse("|")) && (depth == 0))
                     {
-                        boolean.reverseBoolean();
-                        if (!boolean.val)
+                        inBars.reverseBoolean();
+                        if (!inBars.val)
                         {
                             break;
                         }
                     }
-                    if (boolean.val && !((ch == char.Parse("|")) && (num == 0)))
+                    if (inBars.val && !((ch == char.Parse("|")) && (depth == 0)))
                     {
-                        str = str + System.Convert.ToString(ch);
+                        inside = inside + System.Convert.ToString(ch);
                     }
                 }
-                return new CompoundPolyStr(str);
+                return new CompoundPolyStr(inside);
             }
         }
 
@@ -63,27 +63,27 @@ namespace Solver.AbsoluteValue
         {
             get
             {
-                var str = "";
-                var num = 0;
-                string str2 = this.str;
-                for (var i = 0; i < str2.Length; i++)
+                var before = "";
+                var depth = 0;
+                string source = this.str;
+                for (var i = 0; i < source.Length; i++)
                 {
-                    char ch = str2[i];
+                    char ch = source[i];
                     if ((ch == '(') || (ch == '['))
                     {
-                        num++;
+                        depth++;
                     }
                     else if ((ch == ')') || (ch == ']'))
                     {
-                        num--;
+                        depth--;
                     }
-                    if ((ch == char.Parse("|")) && (num == 0))
+                    if ((ch == char.Parse("|")) && (depth == 0))
                     {
                         break;
                     }
-                    str = str + System.Convert.ToString(ch);
+                    before = before + System.Convert.ToString(ch);
                 }
-                return str;
+                return before;
             }
         }
 
@@ -94,45 +94,45 @@ namespace Solver.AbsoluteValue
         {
             get
             {
-                var boolean = false;
-                var str = "";
-                var flag2 = false;
-                var num = 0;
-                var num2 = 0;
-                string str2 = this.str;
-                for (var i = 0; i < str2.Length; i++)
+                var seenFirstBar = false;
+                var after = "";
+                var pastSecondBar = false;
+                var barCount = 0;
+                var depth = 0;
+                string source = this.str;
+                for (var i = 0; i < source.Length; i++)
                 {
-                    char ch = str2[i];
+                    char ch = source[i];
                     if ((ch == '(') || (ch == '['))
                     {
-                        num2++;
+                        depth++;
                     }
                     else if ((ch == ')') || (ch == ']'))
                     {
-                        num2--;
+                        depth--;
                     }
-                    if ((ch == char.Parse("|")) && (num2 == 0))
+                    if ((ch == char.Parse("|")) && (depth == 0))
                     {
-                        if (boolean)
+                        if (seenFirstBar)
                         {
-                            flag2 = true;
+                            pastSecondBar = true;
                         }
                         else
                         {
-                            boolean = true;
+                            seenFirstBar = true;
                         }
-                        num++;
+                        barCount++;
                     }
-                    if (flag2)
+                    if (pastSecondBar)
                     {
-                        // Skips the closing bar itself; num counts top-level bars seen so far.
-                        if ((ch != char.Parse("|")) || (num2 != 0) || (num != 2))
+                        // Skips the closing bar itself; barCount counts top-level bars seen so far.
+                        if ((ch != char.Parse("|")) || (depth != 0) || (barCount != 2))
                         {
-                            str = str + System.Convert.ToString(ch);
+                            after = after + System.Convert.ToString(ch);
                         }
                     }
                 }
-                return str;
+                return after;
             }
         }
 
