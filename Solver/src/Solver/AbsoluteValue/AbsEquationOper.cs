@@ -23,10 +23,10 @@ namespace Solver.AbsoluteValue
         public StepHolder FindAbsStandardForm()
         {
             var stepHolder = new StepHolder();
-            var str = "";
-            var str2 = "";
-            var str3 = "";
-            var str4 = "";
+            var insideBars = "";
+            var aValue = "";
+            var hValue = "";
+            var kValue = "";
             var stepHolder2 = new StepHolder();
             stepHolder2.merge(new EquationOper(cEqTxt.str, _probInfo, "y").Solve(), "Solve for #y#.");
             stepHolder.merge(stepHolder2);
@@ -35,12 +35,12 @@ namespace Solver.AbsoluteValue
             stepHolder3.merge(new AbsSimplePolyOper(cEqTxt.str, _probInfo).FindAbsVertex(), "Find the vertex of #" + cEqTxt.str + "# in order to find #h# and #k#.");
             stepHolder.merge(stepHolder3);
             // h and k are taken from the vertex point that ends the vertex steps.
-            str3 = new PointStr(stepHolder.last).X.str;
-            str4 = new PointStr(stepHolder.last).Y.str;
+            hValue = new PointStr(stepHolder.last).X.str;
+            kValue = new PointStr(stepHolder.last).Y.str;
             var eq = new EquationStr(cEqTxt.str);
             // The leading factor outside the bars, with '*' and trailing signs removed; it
             // multiplies a when it is not 1.
-            var str5 = new CompoundFactorStr(eq.RightSide.str).frontTerm.str.Replace("*", "").TrimEnd(new char[]
+            var outerFactor = new CompoundFactorStr(eq.RightSide.str).frontTerm.str.Replace("*", "").TrimEnd(new char[]
                                                                                                                     {
                                                                                                                         '+'
                                                                                                                     }).TrimEnd(new char[]
@@ -51,29 +51,29 @@ namespace Solver.AbsoluteValue
             foreach (var exprStr in polyStr.getExprAll())
             {
                 if (exprStr.hasABS)
-                    str = new AbsExprOper(exprStr.str, _probInfo).CAbsTxt.InsideAbs.str;
+                    insideBars = new AbsExprOper(exprStr.str, _probInfo).CAbsTxt.InsideAbs.str;
             }
-            var polyStr2 = new PolyStr(str);
+            var polyStr2 = new PolyStr(insideBars);
             foreach (var exprStr2 in polyStr2.getExprAlla())
             {
                 // a is the coefficient of the last variable term inside the bars, e.g. 2 in
                 // |2x-4|.
                 if (exprStr2.hasVariableNoConst)
-                    str2 = exprStr2.coefficient;
+                    aValue = exprStr2.coefficient;
             }
             var probStep = new ProbStep();
             probStep.Add(new Explanation("Find {0} , {1} , and {2} , where {0} is the x coefficient in {3} , {1} is the x-coordinate of the vertex, and {2} is the y-coordinate of the vertex.", "a", "h", "k", cEqTxt.str));
-            probStep.Add(new Explanation("{0}", "a=" + str2));
-            probStep.Add(new Explanation("{0}", "h=" + str3));
-            probStep.Add(new Explanation("{0}", "k=" + str4));
+            probStep.Add(new Explanation("{0}", "a=" + aValue));
+            probStep.Add(new Explanation("{0}", "h=" + hValue));
+            probStep.Add(new Explanation("{0}", "k=" + kValue));
             stepHolder.Add(probStep);
-            if (((str5 != "") && !new ExprStr(str5).isOne()))
+            if (((outerFactor != "") && !new ExprStr(outerFactor).isOne()))
             {
-                stepHolder.add("y=(" + str5 + ")(" + str2 + ")|x-(" + str3 + ")|+(" + str4 + ")", "Substitute the #a# , #h# , and  #k# values into the standard form equation, #y=a|x-h|+k#.");
+                stepHolder.add("y=(" + outerFactor + ")(" + aValue + ")|x-(" + hValue + ")|+(" + kValue + ")", "Substitute the #a# , #h# , and  #k# values into the standard form equation, #y=a|x-h|+k#.");
             }
             else
             {
-                stepHolder.add("y=(" + str2 + ")|x-(" + str3 + ")|+(" + str4 + ")", "Substitute the #a# , #h# , and  #k# values into the standard form equation, #y=a|x-h|+k#.");
+                stepHolder.add("y=(" + aValue + ")|x-(" + hValue + ")|+(" + kValue + ")", "Substitute the #a# , #h# , and  #k# values into the standard form equation, #y=a|x-h|+k#.");
             }
             var stepHolder4 = new StepHolder();
             // Keeps "y=" in front while only the right side is simplified.
