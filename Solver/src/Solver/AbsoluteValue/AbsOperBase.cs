@@ -19,17 +19,17 @@ namespace Solver.AbsoluteValue
                 stepHolder.startPoly = beforeabs;
                 stepHolder.endPoly = afterabs;
 
-                var str = "+" + exprStr.absNoSign();
-                var str2 = "The absolute value of #" + exprStr.str + "# is #" + str + "#, so the absolute value symbols can be removed.";
+                var absValue = "+" + exprStr.absNoSign();
+                var explanation = "The absolute value of #" + exprStr.str + "# is #" + absValue + "#, so the absolute value symbols can be removed.";
                 // Parentheses are kept unless the value stands alone, so a sign or factor nearby
                 // still applies to it.
                 if ((beforeabs == "" || beforeabs == "+") && (afterabs == ""))
                 {
-                    stepHolder.add(str, str2);
+                    stepHolder.add(absValue, explanation);
                 }
                 else
                 {
-                    stepHolder.add("(" + str + ")", str2);
+                    stepHolder.add("(" + absValue + ")", explanation);
                 }
             }
             return stepHolder;
