@@ -630,39 +630,39 @@ namespace Solver.Points
         {
             var retStr = new StepHolder();
             
-            var str1 = _cLineSegTxt.P1Str.Str;
-            var str2 = _cLineSegTxt.P2Str.Str;
+            var endPoint1 = _cLineSegTxt.P1Str.Str;
+            var endPoint2 = _cLineSegTxt.P2Str.Str;
 
-            if(str1.Contains("="))
+            if(endPoint1.Contains("="))
             {
-                str1 = str1.Split('=')[1];
+                endPoint1 = endPoint1.Split('=')[1];
             }
-            if(str2.Contains("="))
+            if(endPoint2.Contains("="))
             {
-                str2 = str2.Split('=')[1];
+                endPoint2 = endPoint2.Split('=')[1];
             }
 
             // Leading "+" signs are stripped so these strings can be reused as plain points in
             // messages and in the new segment.
-            str1 = str1.TrimStart('+');
-            str2 = str2.TrimStart('+');
+            endPoint1 = endPoint1.TrimStart('+');
+            endPoint2 = endPoint2.TrimStart('+');
 
             // The segment is replaced so FindMidpoint works on the cleaned endpoints. This
             // instance keeps the new segment afterwards.
-            this._cLineSegTxt = new LineSegmentStr(str1 + "," + str2);
+            this._cLineSegTxt = new LineSegmentStr(endPoint1 + "," + endPoint2);
 
             var r = new StepHolder();
             r.merge(this.FindMidpoint());
-            r.CreateMoreSteps("The diameter of a circle is any straight line segment that passes through the center of the circle and whose endpoints are on the circumference of the circle. The given end points of the diameter are #" + str1 + "# and #" + str2 + "#. The center point of the circle is the center of the diameter, which is the midpoint between #" + str1 + "# and #" + str2 + "#. In this case the mid point is #" + r.last + "#.");
+            r.CreateMoreSteps("The diameter of a circle is any straight line segment that passes through the center of the circle and whose endpoints are on the circumference of the circle. The given end points of the diameter are #" + endPoint1 + "# and #" + endPoint2 + "#. The center point of the circle is the center of the diameter, which is the midpoint between #" + endPoint1 + "# and #" + endPoint2 + "#. In this case the mid point is #" + r.last + "#.");
             retStr.merge(r);
             
             // The midpoint is listed first, so the center string passed next matches it and the
             // midpoint is used as the center.
             var LSegHelper = new LineSegmentOper(
-                r.last + "," + str1,
+                r.last + "," + endPoint1,
                 _probInfo);
             retStr.merge(LSegHelper.GivenTwoPointsFindCircleEq(r.last));
-            retStr.graphInput += "_" + str1 + "-" + str2;
+            retStr.graphInput += "_" + endPoint1 + "-" + endPoint2;
             return retStr;
         }
 
