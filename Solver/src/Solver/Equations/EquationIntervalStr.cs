@@ -62,9 +62,9 @@ namespace Solver.Equations
         public bool IsValidInterval(string interval)
         {
             Interval = new IntervalStr(interval);
-            var num = new ExprStr(Interval.leftBound).toDecimal();
-            var num2 = new ExprStr(Interval.rightBound).toDecimal();
-            return num2 > num;
+            var leftValue = new ExprStr(Interval.leftBound).toDecimal();
+            var rightValue = new ExprStr(Interval.rightBound).toDecimal();
+            return rightValue > leftValue;
         }
 
         public bool IsValidPoint()
@@ -79,15 +79,15 @@ namespace Solver.Equations
         public bool IsValidPoint(string eq, string point)
         {
             var pUser = new PointStr(point);
-            var num = pUser.X.toDecimal();
-            var num2 = pUser.Y.toDecimal();
+            var pointX = pUser.X.toDecimal();
+            var pointY = pUser.Y.toDecimal();
             var pInfo = new ProblemInfo();
             var last = new EquationOper(eq, pInfo, "y").Solve().lastOrOriginal(eq);
-            var num3 =
-                new ExprStr(new FunctionAndEquationOper("f(" + num + ")=" + new EquationStr(last).RightSide.str, pInfo)
+            var solvedY =
+                new ExprStr(new FunctionAndEquationOper("f(" + pointX + ")=" + new EquationStr(last).RightSide.str, pInfo)
                                 .Evaluate().last).
                     toDecimal();
-            return Numeric.Equals(num2, num3);
+            return Numeric.Equals(pointY, solvedY);
         }
     }
 }
