@@ -885,14 +885,14 @@ namespace Solver.Equations
             CompoundExprStr ex1 = _cConicTxt.LeftSide.getExpr(0), ex2 = _cConicTxt.LeftSide.getExpr(1);
             ex1 = new CompoundExprStr(new CompoundExprOper(ex1.str, ProbInfo).removeExtraParen().lastOrOriginal(ex1.str));
             ex2 = new CompoundExprStr(new CompoundExprOper(ex2.str, ProbInfo).removeExtraParen().lastOrOriginal(ex2.str));
-            string num1 = ex1.denominator.str == "" ? "1" : ex1.denominator.str;
-            string num2 = ex2.denominator.str == "" ? "1" : ex2.denominator.str;
+            string denominator1 = ex1.denominator.str == "" ? "1" : ex1.denominator.str;
+            string denominator2 = ex2.denominator.str == "" ? "1" : ex2.denominator.str;
             MultiInequalityOper x;
             string ellDir;
             // This asks whether the x denominator is at least the y denominator. The answer is
-            // found by testing whether num1<=x<=num2 has a solution. If it has none, the larger
+            // found by testing whether denominator1<=x<=denominator2 has a solution. If it has none, the larger
             // value sits under y and the major axis is vertical.
-            x = new MultiInequalityOper((ex1.hasVariable("y")) ? num1 + "<=x<=" + num2 : num2 + "<=x<=" + num1, "x", ProbInfo);
+            x = new MultiInequalityOper((ex1.hasVariable("y")) ? denominator1 + "<=x<=" + denominator2 : denominator2 + "<=x<=" + denominator1, "x", ProbInfo);
             if (x.solve().noSolution)
             {
                 xForAValue = false;
