@@ -40,12 +40,12 @@ namespace Solver.BasicMath
 				s.add("Can't be expanded", "This expression cannot be expanded because it has a constant or a decimal value.");
 				return s;
 			}
-			var num = Convert.ToString(Math.Abs(double.Parse(_cExprTxt.str)));
-			if (num.Contains("E"))	num = _cExprTxt.replaceFrontPlus();
-			for (var c = 0; c <= num.Length - 1; c++)
+			var digits = Convert.ToString(Math.Abs(double.Parse(_cExprTxt.str)));
+			if (digits.Contains("E"))	digits = _cExprTxt.replaceFrontPlus();
+			for (var c = 0; c <= digits.Length - 1; c++)
 			{
-				var slen = num.Length - c;
-				var schar = Convert.ToString(num[c]);
+				var slen = digits.Length - c;
+				var schar = Convert.ToString(digits[c]);
 				if (slen == 24)	addstr += (schar + " hundred sextillion");
 				else if (slen == 23)	addstr += (schar + " ten sextillion");
 				else if (slen == 22)	addstr += (schar + " sextillion");
@@ -127,14 +127,14 @@ namespace Solver.BasicMath
 					whichWord = "thousandth";
 					break;
 			}
-			var num = (whichDbl > 1) ? 
+			var rounded = (whichDbl > 1) ? 
 				Math.Round(new ExprStr(strWholeNum + "." + strDecNum).toDecimal() / whichDbl, decPlacesToRoundTo, MidpointRounding.AwayFromZero) * whichDbl : 
 				Math.Round(new ExprStr(strWholeNum + "." + strDecNum).toDecimal(), decPlacesToRoundTo, MidpointRounding.AwayFromZero);
 			decimal computation;
-			decimal.TryParse(num >= 0 ? "+" + num.ToString("N" + decPlacesToRoundTo).Replace(",", "") : num.ToString("N" + decPlacesToRoundTo).Replace(",", ""), out computation);
+			decimal.TryParse(rounded >= 0 ? "+" + rounded.ToString("N" + decPlacesToRoundTo).Replace(",", "") : rounded.ToString("N" + decPlacesToRoundTo).Replace(",", ""), out computation);
 			var finalRationalNumber = new RationalNumber(computation);
 			Explanation resultingExplanation;
-			if (Numeric.Equals(_cExprTxt.toDecimal(),num))
+			if (Numeric.Equals(_cExprTxt.toDecimal(),rounded))
 				resultingExplanation = Explanation.MakeWordExplanation("{0} is already rounded to the nearest " + whichWord + ".", _cExprTxt.str);
 			else if (decPlacesToRoundTo > 0)
 				resultingExplanation = Explanation.MakeWordExplanation("Find the number in the " + whichWord + " place {0} and look one place to the right for the rounding digit {1}. Round up if this number is greater than or equal to {2} and round down if it is less than {2}.",
@@ -196,27 +196,27 @@ namespace Solver.BasicMath
 			var ex = new ExprStr(_cExprTxt.str);
 			if (!ex.IsFraction && !ex.hasDecimal() && !ex.hasExp && !ex.hasTrig && !ex.hasLog)
 			{
-				var num1 = "";
-				var num = Convert.ToInt32(_cExprTxt.str);
-				if (num == 0)
+				var factors = "";
+				var number = Convert.ToInt32(_cExprTxt.str);
+				if (number == 0)
 				{
 					s.add("0 is the only factor", "The only factor for #0# is #0# itself.");
 				}
 				else
 				{
-					s.add("Check numbers between -" + num.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + "  and " + num.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }), 
-						"The factors for #" + num + "# are all numbers between #-" + num.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + "# and #" + num.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + 
-						"#, which divides #" + num + "# evenly.");
-					for (var i = -Math.Abs(num); i <= Math.Abs(num); i++)
+					s.add("Check numbers between -" + number.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + "  and " + number.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }), 
+						"The factors for #" + number + "# are all numbers between #-" + number.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + "# and #" + number.ToString(CultureInfo.InvariantCulture).TrimStart(new[] { '-' }) + 
+						"#, which divides #" + number + "# evenly.");
+					for (var i = -Math.Abs(number); i <= Math.Abs(number); i++)
 					{
-						if (i != 0 && num % i == 0)
+						if (i != 0 && number % i == 0)
 						{
-							num1 += i + ",";
-							s.add(i.ToString(CultureInfo.InvariantCulture), "Since #" + num + "# divided by #" + i + "# is a whole number, #" + i + "# is a factor for #" + num + "#.");
+							factors += i + ",";
+							s.add(i.ToString(CultureInfo.InvariantCulture), "Since #" + number + "# divided by #" + i + "# is a whole number, #" + i + "# is a factor for #" + number + "#.");
 						}
 					}
-					num1 = num1.TrimEnd(new[] { ',' });
-					s.add(num1, "List the factors for #" + num + "#.");
+					factors = factors.TrimEnd(new[] { ',' });
+					s.add(factors, "List the factors for #" + number + "#.");
 				}
 			}
 			else if (ex.IsFraction)
@@ -334,69 +334,69 @@ namespace Solver.BasicMath
 			var s = new StepHolder();
 			var probInfo = new ProblemInfo();
 			var cop = new ConversionOper(_cExprTxt.str, probInfo);
-			double num = Convert.ToDouble(new ExprStr(_cExprTxt.str.Replace("^+o^", "").Replace("°", "")).toDecimalStr());
-			if (!_cExprTxt.str.Contains("o") && !_cExprTxt.str.Contains("°") && num < 6.28 && num > -6.28 || _cExprTxt.str.Contains("`"))
+			double angle = Convert.ToDouble(new ExprStr(_cExprTxt.str.Replace("^+o^", "").Replace("°", "")).toDecimalStr());
+			if (!_cExprTxt.str.Contains("o") && !_cExprTxt.str.Contains("°") && angle < 6.28 && angle > -6.28 || _cExprTxt.str.Contains("`"))
 			{
 				s.merge(cop.RadiansToDegrees());
 				s.CreateMoreSteps("Convert the radian measure to degrees.");
-				num = Convert.ToDouble(new ExprStr(s.last.Replace("^+o^", "").Replace("degrees", "").Replace("°", "")).toDecimalStr());
+				angle = Convert.ToDouble(new ExprStr(s.last.Replace("^+o^", "").Replace("degrees", "").Replace("°", "")).toDecimalStr());
 			}
-			if (num < 0d)
+			if (angle < 0d)
 			{
-				while (num < 0)
+				while (angle < 0)
 				{
-					num = num + 360;
+					angle = angle + 360;
 				}
-				s.add(num.ToString(CultureInfo.InvariantCulture), "For angles smaller than #0°#, add #360°# to the angle over and over until the angle is larger than #0°# to move counter" +
-					 " clockwise instead of moving clockwise. In this case the angle after the subtraction is #" + num + "#.");
+				s.add(angle.ToString(CultureInfo.InvariantCulture), "For angles smaller than #0°#, add #360°# to the angle over and over until the angle is larger than #0°# to move counter" +
+					 " clockwise instead of moving clockwise. In this case the angle after the subtraction is #" + angle + "#.");
 			}
 
-			if (num > 0 & num < 90)
+			if (angle > 0 & angle < 90)
 			{
 				s.add("Quadrant 1", "The angle is in the first quadrant.");
 			}
-			else if (num > 90 & num < 180)
+			else if (angle > 90 & angle < 180)
 			{
 				s.add("Quadrant 2", "The angle is in the second quadrant.");
 			}
-			else if (num > 180 & num < 270)
+			else if (angle > 180 & angle < 270)
 			{
 				s.add("Quadrant 3", "The angle is in the third quadrant.");
 			}
-			else if (num > 270 & num < 360)
+			else if (angle > 270 & angle < 360)
 			{
 				s.add("Quadrant 4", "The angle is in the fourth quadrant.");
 				// Equals one of the special angles.
 			}
-			else if (Math.Abs(num) < 0.0001 || Math.Abs(num - 360) < 0.0001 || Math.Abs(num - -360) < 0.0001)
+			else if (Math.Abs(angle) < 0.0001 || Math.Abs(angle - 360) < 0.0001 || Math.Abs(angle - -360) < 0.0001)
 			{
 				s.add("Between Quadrant 4 and 1", "The angle is between the forth and first quadrant.");
 			}
-			else if (Math.Abs(num - 90) < 0.0001 || Math.Abs(num - -90) < 0.0001)
+			else if (Math.Abs(angle - 90) < 0.0001 || Math.Abs(angle - -90) < 0.0001)
 			{
 				s.add("Between Quadrant 1 and 2", "The angle is between the first and second quadrant.");
 			}
-			else if (Math.Abs(num - 180) < 0.0001 || Math.Abs(num - -180) < 0.0001)
+			else if (Math.Abs(angle - 180) < 0.0001 || Math.Abs(angle - -180) < 0.0001)
 			{
 				s.add("Between Quadrant 2 and 3", "The angle is between the second and third quadrant.");
 			}
-			else if (Math.Abs(num - 270) < 0.0001 || Math.Abs(num - -270) < 0.0001)
+			else if (Math.Abs(angle - 270) < 0.0001 || Math.Abs(angle - -270) < 0.0001)
 			{
 				s.add("Between Quadrant 3 and 4", "The angle is between the third and forth quadrant.");
 			}
-			else if (num > 360)
+			else if (angle > 360)
 			{
 				do
 				{
-					_cExprTxt = new ExprStr(new PolyOper(num + "-360", probInfo).simplify(false).last + "°");
-					num = Convert.ToDouble(_cExprTxt.str.Replace("^+o^", "").Replace("°", ""));
-				} while (num > 360);
-					s.add(num.ToString(CultureInfo.InvariantCulture), "For angles greater than #360°#, subtract #360°# from the angle over and over until the angle is less than #360°#" +
-					                 " to see the angle without worrying about the period of #2`#. In this case the angle after the addition is #" + num + "#.");
+					_cExprTxt = new ExprStr(new PolyOper(angle + "-360", probInfo).simplify(false).last + "°");
+					angle = Convert.ToDouble(_cExprTxt.str.Replace("^+o^", "").Replace("°", ""));
+				} while (angle > 360);
+					s.add(angle.ToString(CultureInfo.InvariantCulture), "For angles greater than #360°#, subtract #360°# from the angle over and over until the angle is less than #360°#" +
+					                 " to see the angle without worrying about the period of #2`#. In this case the angle after the addition is #" + angle + "#.");
 					s.merge(FindQuadrantOfAnAngle());
 			}
-			double yAxis = Math.Round(5 * (Math.Sin(num * Math.PI / 180)), 2);
-			double xAxis = Math.Round(5 * (Math.Cos(num * Math.PI / 180)), 2);
+			double yAxis = Math.Round(5 * (Math.Sin(angle * Math.PI / 180)), 2);
+			double xAxis = Math.Round(5 * (Math.Cos(angle * Math.PI / 180)), 2);
 			s.graphInput = "(0,0)-(5,0)_(0,0)-(" + xAxis + "," + yAxis + ")";
 			s.showQuadrants = true;
 			return s;
