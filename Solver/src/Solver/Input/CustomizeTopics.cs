@@ -512,12 +512,12 @@ namespace Solver.Input
             int eqLen = probIn.Split(',').Length;
             // Produces prompts for the next two positions after the given comma-separated items.
             // With 3 items the numbers are 4 and 5.
-            for (int num = eqLen + 1; num <= eqLen + 2; num++)
+            for (int position = eqLen + 1; position <= eqLen + 2; position++)
             {
                 Subject s = new Subject(sid);
                 if (!String.IsNullOrEmpty(textOverride)) s.userScreen = textOverride;
                 // The placeholder must be surrounded by spaces to match.
-                s.userScreen = s.userScreen.Replace(" @NUM ", " " + Convert.ToString(num) + " ");
+                s.userScreen = s.userScreen.Replace(" @NUM ", " " + Convert.ToString(position) + " ");
                 outIdent.Add(s);
             }
         }
@@ -531,10 +531,10 @@ namespace Solver.Input
             {
                 // The ordinal set is fixed at 2nd, 3rd and 4th. Topic284_375PreTranslate builds
                 // the same list and must be kept in step.
-                foreach (string str in (new string[] { "2nd", "3rd", "4th" }))
+                foreach (string ordinal in (new string[] { "2nd", "3rd", "4th" }))
                 {
                     s = new Subject(sid);
-                    s.userScreen = s.userScreen.Replace("@NTH", str);
+                    s.userScreen = s.userScreen.Replace("@NTH", ordinal);
                     outIdent.Add(s);
                 }
             }
@@ -553,11 +553,11 @@ namespace Solver.Input
             {
                 // Ordinals are built for positions count+1 and count+2, like Topic279.
                 // Topic278PreTranslate repeats this logic.
-                for (int num = eqLen + 1; num <= eqLen + 2; num++)
+                for (int position = eqLen + 1; position <= eqLen + 2; position++)
                 {
                     s = new Subject(sid);
-                    string str = Solver.Core.AlgStr.addNumberSuffix(num);
-                    s.userScreen = s.userScreen.Replace("@NTH", str);
+                    string ordinal = Solver.Core.AlgStr.addNumberSuffix(position);
+                    s.userScreen = s.userScreen.Replace("@NTH", ordinal);
                     outIdent.Add(s);
                 }
             }
@@ -571,10 +571,10 @@ namespace Solver.Input
         public static Collection<Subject> Topic284_375PreTranslate(int sid)
         {
             Collection<Subject> outIdent = new Collection<Subject>();
-            foreach (string str in (new string[] { "2nd", "3rd", "4th" }))
+            foreach (string ordinal in (new string[] { "2nd", "3rd", "4th" }))
             {
                 Subject s = new Subject(sid);
-                s.userScreen = s.userScreen.Replace("@NTH", str);
+                s.userScreen = s.userScreen.Replace("@NTH", ordinal);
                 outIdent.Add(s);
             }
             return outIdent;
@@ -584,11 +584,11 @@ namespace Solver.Input
         {
             Collection<Subject> outIdent = new Collection<Subject>();
             int eqLen = probIn.Split(',').Length;
-            for (int num = eqLen + 1; num <= eqLen + 2; num++)
+            for (int position = eqLen + 1; position <= eqLen + 2; position++)
             {
                 Subject s = new Subject(sid);
-                string str = Solver.Core.AlgStr.addNumberSuffix(num);
-                s.userScreen = s.userScreen.Replace("@NTH", str);
+                string ordinal = Solver.Core.AlgStr.addNumberSuffix(position);
+                s.userScreen = s.userScreen.Replace("@NTH", ordinal);
                 outIdent.Add(s);
             }
             return outIdent;
@@ -618,23 +618,23 @@ namespace Solver.Input
 
             EquationStr eq = new EquationStr(probIn);
             TrigTermStr T = null;
-            double num = 0;
+            double sideValue = 0;
             // A quadrant prompt is only built when one side holds the trig term and the other side
             // has no variable. Otherwise T stays null and nothing is added.
             if (eq.LeftSide.hasTrig && !eq.RightSide.hasVariable())
             {
                 T = new TrigTermStr(eq.LeftSide.cleanForCustomTopics());
-                num = eq.RightSide.toDecimal();
+                sideValue = eq.RightSide.toDecimal();
             }
             else if (eq.RightSide.hasTrig && !eq.LeftSide.hasVariable())
             {
                 T = new TrigTermStr(eq.RightSide.cleanForCustomTopics());
-                num = eq.LeftSide.toDecimal();
+                sideValue = eq.LeftSide.toDecimal();
             }
 
             if (T != null)
             {
-                if (num > 0)
+                if (sideValue > 0)
                 {
                     if (T.isSin() || T.isCsc())
                     {
@@ -670,7 +670,7 @@ namespace Solver.Input
                         outIdent.Add(subject_3);
                     }
                 }
-                else if (num < 0)
+                else if (sideValue < 0)
                 {
                     if (T.isSin() || T.isCsc())
                     {
@@ -708,7 +708,7 @@ namespace Solver.Input
                         outIdent.Add(subject_3);
                     }
                 }
-                else if (num == 0)
+                else if (sideValue == 0)
                 {
                     // A zero value offers all four quadrants.
                     string[] quadArray = "I,II,III,IV".Split(',');
