@@ -207,7 +207,7 @@ namespace Solver.Equations
                 {
                     return false;
                 }
-                string text = s.Replace("[", "").Replace("(", "").Replace("]", "").Replace(")", "").Replace("<Z>", "").Replace("<z>", "").Replace("U", "?").Replace("X", "?");
+                string bounds = s.Replace("[", "").Replace("(", "").Replace("]", "").Replace(")", "").Replace("<Z>", "").Replace("<z>", "").Replace("U", "?").Replace("X", "?");
                 s = s.Replace("<Z>", "").Replace("<z>", "").Replace("U", "").Replace("X", "");
                 PolyStr polyStr = new PolyStr(s);
                 if (this.str.Contains(","))
@@ -224,17 +224,17 @@ namespace Solver.Equations
 						}).Length - 1 == 1)
                         {
                             bool result = true;
-                            string[] array2 = text.Split(new char[]
+                            string[] pieces = bounds.Split(new char[]
 							{
 								'?'
 							});
-                            for (int i = 0; i < array2.Length; i++)
+                            for (int i = 0; i < pieces.Length; i++)
                             {
-                                string text2 = array2[i];
-                                if (text2.Contains(",") && new ExprStr(text2.Split(new char[]
+                                string piece = pieces[i];
+                                if (piece.Contains(",") && new ExprStr(piece.Split(new char[]
 								{
 									','
-								})[0]).toDecimal() >= new ExprStr(text2.Split(new char[]
+								})[0]).toDecimal() >= new ExprStr(piece.Split(new char[]
 								{
 									','
 								})[1]).toDecimal())
