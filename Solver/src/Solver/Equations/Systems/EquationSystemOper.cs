@@ -3351,13 +3351,13 @@ namespace Solver.Equations.Systems
             // Simplification is run only when the substituted value is a constant.
             if (!solvedEq.RightSide.hasVariableNoConst)
                 holder.merge(SimplifyEach(), "Simplify.");
-            string str = "";
+            string remaining = "";
             bool foundAl = false;
             foreach (EquationStr x in tmpSystem.getAllEq())
             {
                 if (!x.AlwaysTrue())
                 {
-                    str = str + x.str + "_";
+                    remaining = remaining + x.str + "_";
                 }
                 else
                 {
@@ -3367,9 +3367,9 @@ namespace Solver.Equations.Systems
 
             if (foundAl)
             {
-                str = str.TrimEnd("_".ToCharArray());
-                EquationSystemStr asdfjs = new EquationSystemStr(str);
-                holder.add(asdfjs.str, "Remove any equations from the system that are always true.");
+                remaining = remaining.TrimEnd("_".ToCharArray());
+                EquationSystemStr reducedSystem = new EquationSystemStr(remaining);
+                holder.add(reducedSystem.str, "Remove any equations from the system that are always true.");
             }
             tmp.merge(holder);
             return tmp;
