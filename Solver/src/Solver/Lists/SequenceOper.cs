@@ -305,8 +305,8 @@ namespace Solver.Lists
                 }
                 dif.Add(new ExprStr(new PolyOper(str, ProbInfo).getSimplified()));
 
-                String str2 = ListTxt.ItemsExprStr[i].str + "/(" + ListTxt.ItemsExprStr[i - 1].str + ")";
-                rat.Add(new ExprStr(new PolyOper(str2, ProbInfo).getSimplified()));
+                String ratio = ListTxt.ItemsExprStr[i].str + "/(" + ListTxt.ItemsExprStr[i - 1].str + ")";
+                rat.Add(new ExprStr(new PolyOper(ratio, ProbInfo).getSimplified()));
             }
 
             // Consecutive differences and ratios are compared by their decimal text rather than as
@@ -391,8 +391,8 @@ namespace Solver.Lists
                 }
                 dif.Add(new ExprStr(new PolyOper(str, ProbInfo).simplify(false).last));
 
-                String str2 = ListTxt.ItemsExprStr[i].str + "/(" + ListTxt.ItemsExprStr[i - 1].str + ")";
-                rat.Add(new ExprStr(new PolyOper(str2, ProbInfo).simplify(false).last));
+                String ratio = ListTxt.ItemsExprStr[i].str + "/(" + ListTxt.ItemsExprStr[i - 1].str + ")";
+                rat.Add(new ExprStr(new PolyOper(ratio, ProbInfo).simplify(false).last));
             }
 
             if (type == "arithmetic")
