@@ -249,8 +249,8 @@ namespace Solver.Lists
                 headers = headers.TrimEnd(',');
                 times = times.TrimEnd(',');
 
-                string str = "<Z>table,Item," + headers + ":Frequency," + times + "<z>";
-                sh.add(str, "Since the number of items in the data (#" + ListTxt.CountDataNoDuplicates() + "#) is too small to be arranged in a set of classes, it is easier to list the items with their related frequencies.", "", "");
+                string frequencyTable = "<Z>table,Item," + headers + ":Frequency," + times + "<z>";
+                sh.add(frequencyTable, "Since the number of items in the data (#" + ListTxt.CountDataNoDuplicates() + "#) is too small to be arranged in a set of classes, it is easier to list the items with their related frequencies.", "", "");
             }
 
             return sh;
@@ -281,7 +281,7 @@ namespace Solver.Lists
 
             StepHolder values_sh = new StepHolder();
             int place = 1;
-            string str = "";
+            string tallyTable = "";
             string tally = "";
             foreach (double value in values)
             {
@@ -310,14 +310,14 @@ namespace Solver.Lists
                                 tally = tally + t.ToSolverFormat() + ",";
                         }
 
-                        str = "<Z>table,Class," + classesSaparatedByComma + ":Tally," + tally + "<z>";
-                        values_sh.add(str, "Add a tally next to class #" + keyForTallies + "#.", "", "");
+                        tallyTable = "<Z>table,Class," + classesSaparatedByComma + ":Tally," + tally + "<z>";
+                        values_sh.add(tallyTable, "Add a tally next to class #" + keyForTallies + "#.", "", "");
                         place++;
                     }
                 }
             }
 
-            values_sh.add(str, "When all the data is processed, the frequency tally table will be set.", "", "");
+            values_sh.add(tallyTable, "When all the data is processed, the frequency tally table will be set.", "", "");
 
             sh.merge(values_sh, "Draw a tally next to each class for each value that is contained with in the class range.");
 
@@ -327,8 +327,8 @@ namespace Solver.Lists
             
             freqStr = freqStr.TrimEnd(',');
             
-            string str2 = "<Z>table,Class," + classesSaparatedByComma + ":Frequency," + freqStr + "<z>";
-            sh.add(str2, "Count the frequency tallies for each class to find the frequencies. The sum of frequencies (tallies) should equal to the number of data. In this case, #" + freqStr.Replace(",", "+") + "=" + values.Count + "#, which is the number of given data.", "", "");
+            string frequencyTable = "<Z>table,Class," + classesSaparatedByComma + ":Frequency," + freqStr + "<z>";
+            sh.add(frequencyTable, "Count the frequency tallies for each class to find the frequencies. The sum of frequencies (tallies) should equal to the number of data. In this case, #" + freqStr.Replace(",", "+") + "=" + values.Count + "#, which is the number of given data.", "", "");
             return sh;
         }
 
