@@ -24,8 +24,8 @@ namespace Solver.Lists
             {
                 // Nesting depth counts (, [ and { together, so a comma inside any bracket stays
                 // part of its item, as in a point "(1,2)".
-                if (c == (char) '(' || c == (char) '[' || c == '{') countPer++;
-                if (c == (char) ')' || c == (char) ']' || c == '}') countPer--;
+                if (c == '(' || c == '[' || c == '{') countPer++;
+                if (c == ')' || c == ']' || c == '}') countPer--;
                 if (c == '~') tilde = !tilde; //separators between tildes are not split
                 if (c == ',' || c == ';')
                 {
@@ -43,7 +43,7 @@ namespace Solver.Lists
             }
 
             //Separate the items & create collections of strings, expressions, and doubles
-            foreach (string item in processed.Split((char) '?'))
+            foreach (string item in processed.Split('?'))
             {
                 ExprStr es = new ExprStr(item);
                 if (es.hasVariable() || es.hasABS) allNumerical = false;
@@ -57,7 +57,7 @@ namespace Solver.Lists
             // see no data.
             if (allNumerical & saveDoubles)
             {
-                foreach (string item in processed.Split((char) '?'))
+                foreach (string item in processed.Split('?'))
                 {
                     // Items that still hold a nested comma, such as points, are left out of
                     // ItemsDouble.
