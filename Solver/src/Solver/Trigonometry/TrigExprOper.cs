@@ -98,29 +98,29 @@ namespace Solver.Trigonometry
         public StepHolder CheckIndeterminate(string str)
         {
             StepHolder retSH = new StepHolder();
-            TrigExprStr str1 = new TrigExprStr(str);
+            TrigExprStr quotient = new TrigExprStr(str);
 
             // The checks run in order: infinity over infinity, then zero over zero, then a text
             // marker for division, then any other undefined value.
-            if (str1.numerator.hasInfinity & str1.denominator.hasInfinity)
+            if (quotient.numerator.hasInfinity & quotient.denominator.hasInfinity)
             {
-                retSH.add(str1.str + " is an indeterminate form.", "This is an indeterminate form; infinity divided by infinity can approach any value and therefore cannot be defined.");
+                retSH.add(quotient.str + " is an indeterminate form.", "This is an indeterminate form; infinity divided by infinity can approach any value and therefore cannot be defined.");
                 retSH.indeterminateForm = true;
             }
-            else if (str1.numerator.isZero() & str1.denominator.isZero())
+            else if (quotient.numerator.isZero() & quotient.denominator.isZero())
             {
                 retSH.indeterminateForm = true;
-                retSH.add(str1.str + " is an indeterminate form.", "This is an indeterminate form; zero divided by zero can approach any value and therefore cannot be defined.");
+                retSH.add(quotient.str + " is an indeterminate form.", "This is an indeterminate form; zero divided by zero can approach any value and therefore cannot be defined.");
             }
-            else if (str1.str.Contains("Divis"))
+            else if (quotient.str.Contains("Divis"))
             {
                 retSH.indeterminateForm = true;
-                retSH.add(str1.str + " is an indeterminate form.", "Since the expression is undefined, this is an indeterminate form.");
+                retSH.add(quotient.str + " is an indeterminate form.", "Since the expression is undefined, this is an indeterminate form.");
             }
-            else if (str1.isUndefined())
+            else if (quotient.isUndefined())
             {
                 retSH.indeterminateForm = true;
-                retSH.add(str1.str + " is an indeterminate form.", "Since the expression is undefined, this is an indeterminate form.");
+                retSH.add(quotient.str + " is an indeterminate form.", "Since the expression is undefined, this is an indeterminate form.");
             }
 
             return retSH;
