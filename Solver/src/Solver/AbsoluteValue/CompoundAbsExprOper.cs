@@ -16,8 +16,7 @@ namespace Solver.AbsoluteValue
 
         public StepHolder Factor()
         {
-            StepHolder holder = new StepHolder();
-            return holder;
+            return new StepHolder();
         }
 
         StepHolder IOperations.Factor()
@@ -27,8 +26,7 @@ namespace Solver.AbsoluteValue
 
         private StepHolder simplifyForLimit()
         {
-            StepHolder holder = new StepHolder();
-            return holder;
+            return new StepHolder();
         }
 
         StepHolder IOperations.SimplifyForLimit(string var)
