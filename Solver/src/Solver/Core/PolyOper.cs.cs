@@ -179,8 +179,7 @@ namespace Solver.Core {
 
         public double RND() {
             Random random = new Random();
-            double ran = random.NextDouble();
-            return ran;
+            return random.NextDouble();
         }
 
         public bool checkIt(string startStr, string endStr) {
@@ -587,8 +586,7 @@ namespace Solver.Core {
         }
 
         public StepHolder combineToSingle() {
-            StepHolder tempHolder = new StepHolder();
-            return tempHolder;
+            return new StepHolder();
         }
 
         public StepHolder findLCM() {
