@@ -57,8 +57,7 @@ namespace Solver.Trigonometry
 
         public StepHolder checkConvergent(string var, string start, string lim)
         {
-            StepHolder retSH = new StepHolder();
-            return retSH;
+            return new StepHolder();
         }
 
         StepHolder IOperations.CheckConvergent(string var, string start, string lim)
@@ -501,8 +500,7 @@ namespace Solver.Trigonometry
 
         public StepHolder simplifyForLimit(string var)
         {
-            StepHolder retSH = new StepHolder();
-            return retSH;
+            return new StepHolder();
         }
 
         StepHolder IOperations.SimplifyForLimit(string var)
@@ -2311,8 +2309,7 @@ namespace Solver.Trigonometry
 
         public StepHolder factor()
         {
-            StepHolder retSH = new StepHolder();
-            return retSH;
+            return new StepHolder();
         }
 
         StepHolder IOperations.Factor()
