@@ -2818,8 +2818,7 @@ namespace Solver.Equations
         {
             // The value is substituted in parentheses so a negative number keeps its sign under
             // powers.
-            double accVal = Double.Parse(new PolyStr(instr.Replace(var, "(" + v + ")")).toDecimalStr());
-            return accVal;
+            return Double.Parse(new PolyStr(instr.Replace(var, "(" + v + ")")).toDecimalStr());
         }
 
         protected string EvaluateEq (string instr, string var, float v, string solveForVar)
