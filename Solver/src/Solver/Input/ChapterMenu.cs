@@ -267,7 +267,7 @@ namespace Solver.Input
                 // Then It was not empty, and it is not a word prob.
                 if (CCategory.Count > 0)
                 {
-                    PolyStr str = new PolyStr(UserProb);
+                    PolyStr userPoly = new PolyStr(UserProb);
 
                     Collection<Subject> topics = GetAllTopics();
                     // The ordering runs before filtering, so the filters below keep the TopicOrder
@@ -280,9 +280,9 @@ namespace Solver.Input
                     // Linearity is only tested for equations that contain both x and y outside
                     // statistics-only and chemistry-only products. Everywhere else, isLinearEqn
                     // stays false, which lets the "quadratic" and "nonlinear" topics pass.
-                    if (!ProductInfo.IsStatisticsOnly() && !ProductInfo.IsChemistryOnly() && str.hasVariable("x") && str.hasVariable("y") && str.isEquation)
+                    if (!ProductInfo.IsStatisticsOnly() && !ProductInfo.IsChemistryOnly() && userPoly.hasVariable("x") && userPoly.hasVariable("y") && userPoly.isEquation)
                     {
-                        isLinearEqn = new EquationStr(str.str).IsLinear;
+                        isLinearEqn = new EquationStr(userPoly.str).IsLinear;
                     }
 
                     for (int i = 0; i < topics.Count; i++)
@@ -294,7 +294,7 @@ namespace Solver.Input
                         if (requirement == "xyonly")
                         {
                             // ' Only add the XY Only topics if the eqn is XY only.
-                            if (str.varList().Count == 2 && str.hasVariable("x") && str.hasVariable("y") || str.varList().Count == 1 && (str.hasVariable("x") || str.hasVariable("y")))
+                            if (userPoly.varList().Count == 2 && userPoly.hasVariable("x") && userPoly.hasVariable("y") || userPoly.varList().Count == 1 && (userPoly.hasVariable("x") || userPoly.hasVariable("y")))
                             {
                                 retsubj.Add(subj);
                             }
@@ -302,7 +302,7 @@ namespace Solver.Input
                         else if (requirement == "quadratic_1or2vars")
                         {
                             // ' Only add the special case of XYOnly quadratics defined in 1 or 2 vars
-                            if ((str.variableCount == 2 && str.hasVariable("x") && str.hasVariable("y") || str.variableCount == 1 && str.hasVariable("x")) && new EquationStr(str.str).IsQuadratic("x"))
+                            if ((userPoly.variableCount == 2 && userPoly.hasVariable("x") && userPoly.hasVariable("y") || userPoly.variableCount == 1 && userPoly.hasVariable("x")) && new EquationStr(userPoly.str).IsQuadratic("x"))
                             {
                                 retsubj.Add(subj);
                             }
@@ -310,7 +310,7 @@ namespace Solver.Input
                         else if (requirement == "quadraticxy")
                         {
                             // ' Only add the special case of XYOnly quadratics defined in 2 vars
-                            if (str.variableCount == 2 && str.hasVariable("x") && str.hasVariable("y") && new EquationStr(str.str).IsQuadratic("x"))
+                            if (userPoly.variableCount == 2 && userPoly.hasVariable("x") && userPoly.hasVariable("y") && new EquationStr(userPoly.str).IsQuadratic("x"))
                             {
                                 retsubj.Add(subj);
                             }
@@ -318,14 +318,14 @@ namespace Solver.Input
                         else if (requirement == "quadratic")
                         {
                             // ' Only add quadratics in a single variable that are not linear
-                            if (str.varList().Count == 1 && !isLinearEqn)
+                            if (userPoly.varList().Count == 1 && !isLinearEqn)
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "func_one_variable_only")
                         {
-                            var fs = new FunctionStr(str.str);
+                            var fs = new FunctionStr(userPoly.str);
                             if (fs.RightSide.varList().Count <= 1)
                             {
                                 retsubj.Add(subj);
@@ -333,21 +333,21 @@ namespace Solver.Input
                         }
                         else if (requirement == "multi_var_if_equation")
                         {
-                            var st = new EquationStr(str.str);
+                            var st = new EquationStr(userPoly.str);
                             // Expressions that are not equations always pass. Equations pass only
                             // with more than one non-constant variable.
-                            if (!str.isEquation || st.variableNoConstantsCount > 1)
+                            if (!userPoly.isEquation || st.variableNoConstantsCount > 1)
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "multiple_expr_add_sub") // This means no parenthesis!
                         {
-                            if (str.numberOfTerms > 2)
+                            if (userPoly.numberOfTerms > 2)
                             {
                                 retsubj.Add(subj);
                             }
-                            else if (str.numberOfTerms == 2 && str.getExpr(1).oper != "*")
+                            else if (userPoly.numberOfTerms == 2 && userPoly.getExpr(1).oper != "*")
                             {
                                 retsubj.Add(subj);
                                 // Multiplication is left out, as that actually changes the nature of the expression.
@@ -355,7 +355,7 @@ namespace Solver.Input
                         }
                         else if (requirement == "multiple_expr_denom")
                         {
-                            if (str.numberOfTerms > 1 && str.hasFraction)
+                            if (userPoly.numberOfTerms > 1 && userPoly.hasFraction)
                             {
                                 retsubj.Add(subj);
                             }
@@ -364,14 +364,14 @@ namespace Solver.Input
                         {
                             // The check only applies to constant, single-level fractions: 7/3
                             // passes, 3/7 does not.
-                            if (!str.hasVariable() && !str.getExpr(0).isMultiLevel && str.getExpr(0).numerator.toDecimal() > str.getExpr(0).denominator.toDecimal())
+                            if (!userPoly.hasVariable() && !userPoly.getExpr(0).isMultiLevel && userPoly.getExpr(0).numerator.toDecimal() > userPoly.getExpr(0).denominator.toDecimal())
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "no_fraction")
                         {
-                            if (!str.hasFraction)
+                            if (!userPoly.hasFraction)
                             {
                                 retsubj.Add(subj);
                             }
@@ -381,7 +381,7 @@ namespace Solver.Input
                             //' Fractions are obvious, but what about division in the form 1/2 x? This is the preferred format for heat transfer.
                             //' The Quotient Rule could have come into play there and can't hurt to add it.
 
-                            if (str.hasFraction || str.hasDivision())
+                            if (userPoly.hasFraction || userPoly.hasDivision())
                             {
                                 retsubj.Add(subj);
                             }
@@ -390,7 +390,7 @@ namespace Solver.Input
                         {
                             // ' Product Rule is just ANY multiplier term, except those that are constant, like:
                             // ' 5 * (x+1)cos(x) vs. 4*x is not Product Rule.
-                            var e = str.isEquation ? new PolyStr(new EquationStr(str.str).RightSide.str) : str; //' Just the right side in eq! -5=5y   1/2 y adds product rule
+                            var e = userPoly.isEquation ? new PolyStr(new EquationStr(userPoly.str).RightSide.str) : userPoly; //' Just the right side in eq! -5=5y   1/2 y adds product rule
                             bool hasProduct = false;
                             foreach (ExprStr a in e.getExprAlla())
                             {
@@ -410,14 +410,14 @@ namespace Solver.Input
                         }
                         else if (requirement == "chain_rule")
                         {
-                            if (str.IsCompound)
+                            if (userPoly.IsCompound)
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "novarin_denom_root")
                         {
-                            if (!str.hasVarInDenom() && !str.hasVarInRadical() && !str.hasVarInExp())
+                            if (!userPoly.hasVarInDenom() && !userPoly.hasVarInRadical() && !userPoly.hasVarInExp())
                             {
                                 retsubj.Add(subj);
                             }
@@ -432,7 +432,7 @@ namespace Solver.Input
                         else if (requirement == "fraction_complex")
                         {
                             // ' (x+1)/(x-1): a fraction or division that is also compound.
-                            if ((str.hasFraction || str.hasDivision()) && str.IsCompound)
+                            if ((userPoly.hasFraction || userPoly.hasDivision()) && userPoly.IsCompound)
                             {
                                 retsubj.Add(subj);
                             }
@@ -442,21 +442,21 @@ namespace Solver.Input
                             // ' This is for compound fractions like 1/4pi^3r^4cot(A/2) from heat transfer 
                             // ' All fractions are compound by definition, but this function checks for not the ordinary a/b with a,b having radicals.
                             // ' Applies to: HeatTransferCylindricalSymmetry
-                            if (str.hasFraction && str.IsCompound && str.hasRadical)
+                            if (userPoly.hasFraction && userPoly.IsCompound && userPoly.hasRadical)
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "multiple_or_compound_expr")
                         {
-                            if (str.numberOfTerms > 1 || str.IsCompound)
+                            if (userPoly.numberOfTerms > 1 || userPoly.IsCompound)
                             {
                                 retsubj.Add(subj);
                             }
                         }
                         else if (requirement == "multiple_expr")
                         {
-                            if (str.numberOfTerms > 1)
+                            if (userPoly.numberOfTerms > 1)
                             {
                                 retsubj.Add(subj);
                             }
@@ -1225,8 +1225,8 @@ namespace Solver.Input
         {
             if (Variables.GChapterData.Count == 0)
             {
-                Stream str = Assembly.GetExecutingAssembly().GetManifestResourceStream("Solver.Data.ChapterData.txt");
-                var sr = new StreamReader(str);
+                Stream chapterDataStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Solver.Data.ChapterData.txt");
+                var sr = new StreamReader(chapterDataStream);
 
                 var key = "";
                 var topicCollection = new Dictionary<string, Collection<Subject>>();
@@ -1310,7 +1310,7 @@ namespace Solver.Input
                     Variables.GChapterLookup.Add(key, prodIDMap);
                 }
                 sr.Close();
-                str.Close();
+                chapterDataStream.Close();
             }
 
             if (Variables.Ascii == null)
