@@ -323,7 +323,7 @@ namespace Solver.BasicMath
         public StepHolder Supplement()
         {
             var sh = new StepHolder();
-            string str;
+            string supplementExpr;
             string ins;
             bool show = false;
             if (InDegrees())
@@ -335,27 +335,27 @@ namespace Solver.BasicMath
                     return sh;
                 }
 
-                str = "180°";
+                supplementExpr = "180°";
                 ins = "The supplement of #" + CValueTxt.str + "# is the angle that when added together form a straight angle (#180°#).";
                 show = true;
             }
             else
             {
-                str = "`";
+                supplementExpr = "`";
                 ins = "The supplement of #" + CValueTxt.str + "# is the angle that when added together form a straight angle (#`# radians).";
             }
 
             if (CExprTxt.isNegative)
-                str += "-(" + CValueTxt.str + ")";
+                supplementExpr += "-(" + CValueTxt.str + ")";
             else
-                str += "-" + CValueTxt.replaceFrontPlus();
+                supplementExpr += "-" + CValueTxt.replaceFrontPlus();
 
-            sh.add(str, ins);
+            sh.add(supplementExpr, ins);
 
 
             if (show)
                 sh.endPoly = @"°";
-            sh.merge(new PolyOper(str.Replace("^+o^", "").Replace("°", ""), this._probInfo).simplify());
+            sh.merge(new PolyOper(supplementExpr.Replace("^+o^", "").Replace("°", ""), this._probInfo).simplify());
 
             return sh;
         }
@@ -367,7 +367,7 @@ namespace Solver.BasicMath
         public StepHolder Complement()
         {
             var sh = new StepHolder();
-            string str;
+            string complementExpr;
             string ins;
             var inputAngle = new ExprStr(CValueTxt.str.Replace("^+o^", "").Replace("°", ""));
             bool show = false;
@@ -379,26 +379,26 @@ namespace Solver.BasicMath
                     return sh;
                 }
 
-                str = "90°";
+                complementExpr = "90°";
                 ins = "The complement of #" + CValueTxt.str + "# is the angle that when added together form a right angle (#90°#).";
                 show = true;
             }
             else
             {
-                str = "`/2";
+                complementExpr = "`/2";
                 ins = "The complement of #" + CValueTxt.str + "# is the angle that when added together form a right angle (#`/2# radians).";
             }
 
             if (CExprTxt.isNegative)
-                str += "-(" + inputAngle.str + ")";
+                complementExpr += "-(" + inputAngle.str + ")";
             else
-                str += "-" + inputAngle.replaceFrontPlus();
+                complementExpr += "-" + inputAngle.replaceFrontPlus();
 
-            sh.add(str, ins);
+            sh.add(complementExpr, ins);
             
             if (show)
                 sh.endPoly = @"°";
-            sh.merge(new PolyOper(str.Replace("^+o^", "").Replace("°", ""), this._probInfo).simplify());
+            sh.merge(new PolyOper(complementExpr.Replace("^+o^", "").Replace("°", ""), this._probInfo).simplify());
 
             return sh;
         }
