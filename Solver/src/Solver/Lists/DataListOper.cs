@@ -647,13 +647,13 @@ namespace Solver.Lists
                 sh.merge(Arrange());
             }
 
-            ArrayList array = ArrangeArray();
-            if (array.Count % 2 == 0)
+            ArrayList sorted = ArrangeArray();
+            if (sorted.Count % 2 == 0)
             {
                 // For an even count, integer division gives the upper middle index. With 6 items,
-                // i = 3, and the median averages array[2] and array[3].
-                int i = Convert.ToInt32(Math.Floor(Convert.ToDouble((array.Count) / 2)));
-                s = "(" + Convert.ToString(array[i - 1]) + "+(" + Convert.ToString(array[i]) + "))/2";
+                // i = 3, and the median averages sorted[2] and sorted[3].
+                int i = Convert.ToInt32(Math.Floor(Convert.ToDouble((sorted.Count) / 2)));
+                s = "(" + Convert.ToString(sorted[i - 1]) + "+(" + Convert.ToString(sorted[i]) + "))/2";
                 sh.add(s, "The median is the middle term in the arranged data set. In the case of an even number of terms, the median is the average of the two middle terms.", "", "");
 
                 sh.merge(new PolyOper(s, ProbInfo).simplify(false));
@@ -663,8 +663,8 @@ namespace Solver.Lists
             else
             {
                 // For 7 items, i = 3, which is the fourth item.
-                int i = Convert.ToInt32(Math.Floor(Convert.ToDouble((array.Count) / 2)));
-                s = Convert.ToString(array[i]);
+                int i = Convert.ToInt32(Math.Floor(Convert.ToDouble((sorted.Count) / 2)));
+                s = Convert.ToString(sorted[i]);
                 sh.add(s, "The median is the middle term in the arranged data set.", "", "");
             }
 
@@ -804,12 +804,12 @@ namespace Solver.Lists
         /// <returns>ArrayList.</returns>
         public ArrayList ArrangeArray()
         {
-            ArrayList array = new ArrayList();
+            ArrayList sorted = new ArrayList();
 
             // Original strings are keyed by position so they can be output in sorted order while
             // the sort compares decimals. OrderBy is stable, so ties keep their input order.
-            Dictionary<int, double> temp = new Dictionary<int, double>();
-            Dictionary<int, string> temp2 = new Dictionary<int, string>();
+            Dictionary<int, double> sortKeys = new Dictionary<int, double>();
+            Dictionary<int, string> texts = new Dictionary<int, string>();
             int i = 0;
             foreach (ExprStr s in ListTxt.ItemsExprStr)
             {
@@ -823,17 +823,17 @@ namespace Solver.Lists
                 else
                     d = s.toDecimal();
 
-                temp.Add(i, d);
-                temp2.Add(i, s.str);
+                sortKeys.Add(i, d);
+                texts.Add(i, s.str);
                 i++;
             }
 
-            foreach (KeyValuePair<int, double> kvp in temp.OrderBy(kvp => kvp.Value))
+            foreach (KeyValuePair<int, double> kvp in sortKeys.OrderBy(kvp => kvp.Value))
             {
-                array.Add(temp2[kvp.Key]);
+                sorted.Add(texts[kvp.Key]);
             }
 
-            return array;
+            return sorted;
         }
 
         /// <summary>
@@ -846,9 +846,9 @@ namespace Solver.Lists
 
             string s = "";
 
-            foreach (object obj in ArrangeArray())
+            foreach (object item in ArrangeArray())
             {
-                s = s + (s == "" ? obj : "," + obj);
+                s = s + (s == "" ? item : "," + item);
             }
 
             sh.add(s, "Arrange the terms in ascending order.", "", "");
