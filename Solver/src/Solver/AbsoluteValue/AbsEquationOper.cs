@@ -27,13 +27,13 @@ namespace Solver.AbsoluteValue
             var aValue = "";
             var hValue = "";
             var kValue = "";
-            var stepHolder2 = new StepHolder();
-            stepHolder2.merge(new EquationOper(cEqTxt.str, _probInfo, "y").Solve(), "Solve for #y#.");
-            stepHolder.merge(stepHolder2);
+            var solveForYSteps = new StepHolder();
+            solveForYSteps.merge(new EquationOper(cEqTxt.str, _probInfo, "y").Solve(), "Solve for #y#.");
+            stepHolder.merge(solveForYSteps);
             stepHolder.add("y=a|x-h|+k", "The standard form for an absolute value equation is #y=a|x-h|+k#.");
-            var stepHolder3 = new StepHolder();
-            stepHolder3.merge(new AbsSimplePolyOper(cEqTxt.str, _probInfo).FindAbsVertex(), "Find the vertex of #" + cEqTxt.str + "# in order to find #h# and #k#.");
-            stepHolder.merge(stepHolder3);
+            var vertexSteps = new StepHolder();
+            vertexSteps.merge(new AbsSimplePolyOper(cEqTxt.str, _probInfo).FindAbsVertex(), "Find the vertex of #" + cEqTxt.str + "# in order to find #h# and #k#.");
+            stepHolder.merge(vertexSteps);
             // h and k are taken from the vertex point that ends the vertex steps.
             hValue = new PointStr(stepHolder.last).X.str;
             kValue = new PointStr(stepHolder.last).Y.str;
@@ -53,13 +53,13 @@ namespace Solver.AbsoluteValue
                 if (exprStr.hasABS)
                     insideBars = new AbsExprOper(exprStr.str, _probInfo).CAbsTxt.InsideAbs.str;
             }
-            var polyStr2 = new PolyStr(insideBars);
-            foreach (var exprStr2 in polyStr2.getExprAlla())
+            var insidePoly = new PolyStr(insideBars);
+            foreach (var insideTerm in insidePoly.getExprAlla())
             {
                 // a is the coefficient of the last variable term inside the bars, e.g. 2 in
                 // |2x-4|.
-                if (exprStr2.hasVariableNoConst)
-                    aValue = exprStr2.coefficient;
+                if (insideTerm.hasVariableNoConst)
+                    aValue = insideTerm.coefficient;
             }
             var probStep = new ProbStep();
             probStep.Add(new Explanation("Find {0} , {1} , and {2} , where {0} is the x coefficient in {3} , {1} is the x-coordinate of the vertex, and {2} is the y-coordinate of the vertex.", "a", "h", "k", cEqTxt.str));
@@ -75,11 +75,11 @@ namespace Solver.AbsoluteValue
             {
                 stepHolder.add("y=(" + aValue + ")|x-(" + hValue + ")|+(" + kValue + ")", "Substitute the #a# , #h# , and  #k# values into the standard form equation, #y=a|x-h|+k#.");
             }
-            var stepHolder4 = new StepHolder();
+            var simplifySteps = new StepHolder();
             // Keeps "y=" in front while only the right side is simplified.
             stepHolder.startPoly = "y=";
-            stepHolder4.merge(new PolyOper(new EquationStr(stepHolder.last).RightSide.str, _probInfo).simplify(false), "Simplify.");
-            stepHolder.merge(stepHolder4);
+            simplifySteps.merge(new PolyOper(new EquationStr(stepHolder.last).RightSide.str, _probInfo).simplify(false), "Simplify.");
+            stepHolder.merge(simplifySteps);
             stepHolder.graphInput = stepHolder.last;
             return stepHolder;
         }
