@@ -76,13 +76,13 @@ namespace Solver.BasicMath
         public StepHolder Simplify()
         {
             var stepHolder = new StepHolder();
-            var stepHolder2 = new PolyOper(ConvertUnits(), ProbInfo).simplify(false);
+            var conversionSteps = new PolyOper(ConvertUnits(), ProbInfo).simplify(false);
             // A second simplify pass runs on the first pass's result before unit letters are
             // restored.
-            stepHolder2.merge(new PolyOper(stepHolder2.last, ProbInfo).simplify(false));
+            conversionSteps.merge(new PolyOper(conversionSteps.last, ProbInfo).simplify(false));
             foreach (string var in Vars.Keys)
-                stepHolder2.replaceVarWithValue(var, System.Convert.ToString(Vars[var]).Replace("#", ""));
-            stepHolder.merge(stepHolder2);
+                conversionSteps.replaceVarWithValue(var, System.Convert.ToString(Vars[var]).Replace("#", ""));
+            stepHolder.merge(conversionSteps);
             return stepHolder;
         }
 
