@@ -35,12 +35,12 @@ namespace Solver.BasicMath
             // endPoly shows the untouched right side while the left converts; startPoly then shows
             // the converted left while the right converts.
             stepHolder.endPoly = "=" + eq.RightSide.str;
-            var stepHolder2 = new RatioOper(eq.LeftSide.str, _probInfo).ToFraction();
-            stepHolder.merge(stepHolder2);
+            var sideSteps = new RatioOper(eq.LeftSide.str, _probInfo).ToFraction();
+            stepHolder.merge(sideSteps);
             stepHolder.endPoly = "";
-            stepHolder.startPoly = stepHolder2.last + "=";
-            stepHolder2 = new RatioOper(eq.RightSide.str, _probInfo).ToFraction();
-            stepHolder.merge(stepHolder2);
+            stepHolder.startPoly = sideSteps.last + "=";
+            sideSteps = new RatioOper(eq.RightSide.str, _probInfo).ToFraction();
+            stepHolder.merge(sideSteps);
             stepHolder.startPoly = "";
             stepHolder.endPoly = "";
             // The two fractions are solved as an equation; alwaysTrue after the solve decides
