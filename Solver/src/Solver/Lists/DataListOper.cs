@@ -119,14 +119,14 @@ namespace Solver.Lists
 
                 string lowerLimit = "";
                 string lowerClasses = min + ",";
-                string temp = "";
-                double temp2 = min;
+                string lowerSum = "";
+                double classLower = min;
                 string upperLimit = "";
                 // Limits are inclusive, so the first class runs from min to min + width - 1. For
                 // min 2 and width 5 that is 2-6.
                 string upperClasses = Convert.ToString(min + (rndClassWidth - 1)) + ",";
-                string temp1 = "";
-                double temp5 = min + rndClassWidth - 1;
+                string upperSum = "";
+                double classUpper = min + rndClassWidth - 1;
                 string rowHeader = "";
 
                 for (int i = 0; i < numOfClasses; i++)
@@ -135,23 +135,23 @@ namespace Solver.Lists
                     // limits up by the width.
                     if (i != 0)
                     {
-                        temp = temp2 + "+" + rndClassWidth;
-                        temp1 = temp5 + "+" + rndClassWidth;
-                        temp2 = temp2 + rndClassWidth;
-                        temp5 = temp5 + rndClassWidth;
+                        lowerSum = classLower + "+" + rndClassWidth;
+                        upperSum = classUpper + "+" + rndClassWidth;
+                        classLower = classLower + rndClassWidth;
+                        classUpper = classUpper + rndClassWidth;
                     }
                     if (i != 0 && i != numOfClasses)
                     {
-                        lowerClasses = lowerClasses + temp + ",";
-                        upperClasses = upperClasses + temp1 + ",";
+                        lowerClasses = lowerClasses + lowerSum + ",";
+                        upperClasses = upperClasses + upperSum + ",";
                     }
 
-                    lowerLimit = lowerLimit + temp2 + ",";
-                    upperLimit = upperLimit + temp5 + ",";
+                    lowerLimit = lowerLimit + classLower + ",";
+                    upperLimit = upperLimit + classUpper + ",";
 
                     // Each header entry has the form "low-high". findFrequenciesDictionary splits
                     // it on '-', so this format must stay in step with that parser.
-                    rowHeader = rowHeader + temp2 + "-" + temp5 + ",";
+                    rowHeader = rowHeader + classLower + "-" + classUpper + ",";
                 }
 
                 #region Trimming
@@ -683,7 +683,7 @@ namespace Solver.Lists
 
             Hashtable occurences = new Hashtable();
             int max = 0;
-            string str = "";
+            string modes = "";
             foreach (ExprStr s in ListTxt.ItemsExprStr)
             {
                 // Keys pass through replaceFrontPlus, so "+3" and "3" count as the same value.
@@ -706,20 +706,20 @@ namespace Solver.Lists
             {
                 if (Convert.ToInt32(occurences[s]) == max)
                 {
-                    str += s + ",";
+                    modes += s + ",";
                 }
             }
-            str = str.TrimEnd(',');
+            modes = modes.TrimEnd(',');
 
             // "No mode" is reported only when every item occurs once. Two values that each occur
             // twice are both listed as modes.
-            if (str.Split(',').Length == ListTxt.ItemsExprStr.Count && max == 1)
+            if (modes.Split(',').Length == ListTxt.ItemsExprStr.Count && max == 1)
             {
                 sh.add("No mode", "The mode is the element that occurs most in the data set.  In this case, all elements occur only once, so there is no mode.", "", "");
             }
             else
             {
-                sh.add(str, "The mode is the element that occurs most in the data set.  In this case, #" + str + "# occurs #" + max + "# times.", "", "");
+                sh.add(modes, "The mode is the element that occurs most in the data set.  In this case, #" + modes + "# occurs #" + max + "# times.", "", "");
             }
             return sh;
         }
@@ -732,7 +732,7 @@ namespace Solver.Lists
         {
             StepHolder sh = new StepHolder();
             StepHolder temp_sh = new StepHolder();
-            string str = null;
+            string formula = null;
 
             sh.startPoly = "<U>over,x<u>=";
             temp_sh.merge(Mean());
@@ -760,8 +760,8 @@ namespace Solver.Lists
             values_sh.add(valuesStr.TrimEnd(','), "The simplified values are #" + valuesStr.TrimEnd(',') + "#.", "", "");
             sh.merge(values_sh, "Simplify each value in the list.");
 
-            str = "<Z>sigma<z>=<A>sum,i=1,n,~(([x「i」-x「avg」]^+2^)/(n-1))~<a>";
-            sh.add(str, "Setup the formula for standard deviation.  The standard deviation of a set of values is a measure of the spread of its values.", "", "");
+            formula = "<Z>sigma<z>=<A>sum,i=1,n,~(([x「i」-x「avg」]^+2^)/(n-1))~<a>";
+            sh.add(formula, "Setup the formula for standard deviation.  The standard deviation of a set of values is a measure of the spread of its values.", "", "");
 
             string stra = "";
             foreach (double u in ListTxt.ItemsDouble)
@@ -771,10 +771,10 @@ namespace Solver.Lists
 
             sh.startPoly = "<Z>sigma<z>=";
             // The square root of the sample variance uses the same n - 1 divisor as Variance.
-            str = "+~;2;((" + stra + ")/(" + ListTxt.Str.Split(',').Length + "-1))~";
-            sh.add(str, "Setup the formula for standard deviation for this set of numbers.", "", "");
+            formula = "+~;2;((" + stra + ")/(" + ListTxt.Str.Split(',').Length + "-1))~";
+            sh.add(formula, "Setup the formula for standard deviation for this set of numbers.", "", "");
 
-            temp_sh = new PolyOper(str, ProbInfo).simplify(false);
+            temp_sh = new PolyOper(formula, ProbInfo).simplify(false);
             temp_sh.CreateMoreSteps("Simplify the result.");
             sh.merge(temp_sh);
             sh.startPoly = "";
