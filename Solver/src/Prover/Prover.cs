@@ -346,19 +346,19 @@ namespace Prover
                         foreach (var p in set)
                         {
                             Area inner = p.getArea();
-                            List<Area> temp = new List<Area>();
-                            temp.Add(poly.getArea());
+                            List<Area> areas = new List<Area>();
+                            areas.Add(poly.getArea());
                             // Builds "whole minus the other parts". For parts P, Q and R, the form
                             // for P is "{0}-{1}-{2}" over [whole, Q, R].
-                            string str = "{0}";
+                            string format = "{0}";
                             int unint = 0;
                             foreach (var pin in set.Where(x => x.CompareTo(p) != 0))
                             {
                                 unint++;
-                                str += "-{" + unint + "}";
-                                temp.Add(pin.getArea());
+                                format += "-{" + unint + "}";
+                                areas.Add(pin.getArea());
                             }
-                            addStatment(new StmAreaMeasureWithShapes(new Reason(reason, new Explanation("Solve for {0}", inner), new Explanation("Solve for {0}", inner)), inner, (MeasureWithShapes)Measure.make(str, temp)));
+                            addStatment(new StmAreaMeasureWithShapes(new Reason(reason, new Explanation("Solve for {0}", inner), new Explanation("Solve for {0}", inner)), inner, (MeasureWithShapes)Measure.make(format, areas)));
 
                         }
                     }
@@ -796,10 +796,10 @@ namespace Prover
                 {
                     // Each branch gets its own copies of the point and edge lists, so sibling
                     // branches never see each other's edges.
-                    var temp = new List<Point>(polyPoints);
-                    temp.Add(i);
-                    var temp2 = new List<LineSegment>(polySegs);
-                    findPolys(temp, temp2);
+                    var branchPoints = new List<Point>(polyPoints);
+                    branchPoints.Add(i);
+                    var branchSegs = new List<LineSegment>(polySegs);
+                    findPolys(branchPoints, branchSegs);
                 }
             }
             return;
@@ -1257,16 +1257,16 @@ namespace Prover
                 }
             }
             line++;
-            var temp = "";
+            var usedLines = "";
             if (reasons.Any())
             {
                 // Comma-joined lines of the premises, e.g. "3,5"; empty for a given.
-                temp = "" + reasons[0];
+                usedLines = "" + reasons[0];
                 for (int i = 1; i < reasons.Count; ++i)
-                    temp += "," + reasons[i];
+                    usedLines += "," + reasons[i];
             }
             s.step = line;
-            s.ProblemNumbersUsed = temp;
+            s.ProblemNumbersUsed = usedLines;
             pps.Add(s);
             return line;
         }
