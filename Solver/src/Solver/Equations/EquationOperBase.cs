@@ -2168,7 +2168,7 @@ namespace Solver.Equations
             // ends and < and > give open ends.
             string equal = equalIn.Contains("=") ? "<=" : "<";
             int index = 0;
-            string sol2 = "";
+            string solutionText = "";
             // The two infinities are added only to the lookup table, after sorting, so they never
             // appear among the sorted boundary points.
             hashtable.Add ("-Infinity", "-Infinity");
@@ -2208,39 +2208,39 @@ namespace Solver.Equations
                     // last interval, that end is Infinity.
                     bool isNegative = IsNegativeNew(orig, upperEnd, inter);
                     index = index + 1;
-                    // An empty stepExp2 means the interval is not part of the solution. A
+                    // An empty intervalPart means the interval is not part of the solution. A
                     // non-empty value carries the interval text plus a trailing " or ".
-                    string stepExp2 = "";
+                    string intervalPart = "";
                     if(isNegative)
                     {
                         if(equalIn == "<")
                         {
                             if(lowerEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                             else if(upperEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
+                                intervalPart = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                         else if(equalIn == "<=")
                         {
                             if(lowerEnd == "-Infinity")
                             {
-                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                             else if(upperEnd == "Infinity")
                             {
-                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
+                                intervalPart = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                     }
@@ -2250,30 +2250,30 @@ namespace Solver.Equations
                         {
                             if(lowerEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                             else if(upperEnd.Contains("Infin"))
                             {
-                                stepExp2 = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
+                                intervalPart = Var + ">" + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Convert.ToString(hashtable[lowerEnd]) + "<" + Var + "<" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                         else if(equalIn == ">=")
                         {
                             if(lowerEnd == "-Infinity")
                             {
-                                stepExp2 = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                             else if(upperEnd == "Infinity")
                             {
-                                stepExp2 = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
+                                intervalPart = Var + ">= " + Convert.ToString(hashtable[lowerEnd]) + " or ";
                             }
                             else
                             {
-                                stepExp2 = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
+                                intervalPart = Convert.ToString(hashtable[lowerEnd]) + "<=" + Var + "<=" + Convert.ToString(hashtable[upperEnd]) + " or ";
                             }
                         }
                     }
@@ -2283,31 +2283,31 @@ namespace Solver.Equations
                     // whether the interval was included.
                     if (equalIn.Contains("<"))
                     {
-                        stepExp = stepExp2 == "" ? "positive" : "negative";
+                        stepExp = intervalPart == "" ? "positive" : "negative";
                     }
                     else
                     {
-                        stepExp = stepExp2 == "" ? "negative" : "positive";
+                        stepExp = intervalPart == "" ? "negative" : "positive";
                     }
 
                     stp2.Add(
                         Explanation.MakeWordExplanation("{0} makes the expression " + stepExp + ".", 
                             inter));
-                    sol2 = sol2 + stepExp2;
+                    solutionText = solutionText + intervalPart;
                 }
             }
 
             Explanation solutionExplanation;
-            if(sol2 != "")
+            if(solutionText != "")
             {
                 // This drops the trailing " or " (four characters) left by the last included
                 // interval.
-                sol2 = sol2.Remove(sol2.Length - 4, 4);
-                MultiIneqStr tmpStr = new MultiIneqStr(sol2);
+                solutionText = solutionText.Remove(solutionText.Length - 4, 4);
+                MultiIneqStr tmpStr = new MultiIneqStr(solutionText);
 
                 // A single one-sided interval, with no " or " and no second relation, is reported
                 // directly without the sign chart.
-                if (sol2.Contains(" or ") || tmpStr.Equal2 != "")
+                if (solutionText.Contains(" or ") || tmpStr.Equal2 != "")
                 {
                     sh.Add(stp);
                     stp2.Insert(0, new Explanation(
@@ -2348,14 +2348,14 @@ namespace Solver.Equations
 
             // Spaces are removed and then put back only around "or" and "and", so the joined text
             // has one consistent spacing.
-            sol2 = sol2.Replace(" ", "").Replace("or", " or ").Replace("and", " and ");
-            sh.Add (new ProbStep(solutionExplanation, new Explanation("{0}", sol2)));
+            solutionText = solutionText.Replace(" ", "").Replace("or", " or ").Replace("and", " and ");
+            sh.Add (new ProbStep(solutionExplanation, new Explanation("{0}", solutionText)));
             // With ≤ or ≥, the closed endpoints must be rechecked, because a root of a denominator
             // makes the expression undefined and must become an open end.
             if(CEqTxt.str.Contains("<=") || CEqTxt.str.Contains(">="))
             {
-                sh.merge(ValidatSolutionIneq(solutions, sol2, orig));
-                sol2 = sh.last;
+                sh.merge(ValidatSolutionIneq(solutions, solutionText, orig));
+                solutionText = sh.last;
             }
 
             if(sh.last.Contains("or") || sh.last.Contains(","))
@@ -2363,15 +2363,15 @@ namespace Solver.Equations
                 SolutionSet tsol = new SolutionSet();
                 // " or " is turned into "?" before splitting, because the interval text itself
                 // contains "<" and "=" characters that the split must not touch.
-                foreach (string num in sol2.Replace(" ", "").Replace("or", "?").Split('?')) 
+                foreach (string num in solutionText.Replace(" ", "").Replace("or", "?").Split('?')) 
                 {
                     tsol.getUnion(new SolutionSet(num));
                 }
 
-                sol2 = tsol.getInequalityNoNotEqual;
-                sh.add (sol2, "Combine the intervals.");
+                solutionText = tsol.getInequalityNoNotEqual;
+                sh.add (solutionText, "Combine the intervals.");
                 // The graph input separates intervals with "_" instead of "," or "or".
-                sh.graphInput = sol2.Replace(" ", "").Replace(",", "_").Replace("or", "_");
+                sh.graphInput = solutionText.Replace(" ", "").Replace(",", "_").Replace("or", "_");
             }
             else
             {
