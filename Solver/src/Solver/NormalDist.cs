@@ -217,7 +217,7 @@ namespace Solver
         /// </summary>
         public float prob(float x)
         {
-            return Convert.ToSingle(Math.Exp(-Math.Pow((double)(x - mean), 2) / (2 * Math.Pow((double)sigma, 2))) / Math.Sqrt(Math.Pow((double)sigma, 2) * 2 * 3.1415926535897931));
+            return Convert.ToSingle(Math.Exp(-Math.Pow((double)(x - mean), 2) / (2 * Math.Pow((double)sigma, 2))) / Math.Sqrt(Math.Pow((double)sigma, 2) * 2 * Math.PI));
         }
 
         /// <summary>
@@ -468,11 +468,11 @@ namespace Solver
         {
             // The float casts keep half-integer arguments: for df = 2 the first Gamma must get
             // 1.5, and integer division would give 1.
-            double num = Gamma((float)(df + 1) / 2);
-            double num1 = Math.Sqrt((double)df * 3.1415926535897931);
-            double num2 = Gamma((float)df / 2);
-            double num3 = 1 + Math.Pow((double)t, 2) / (double)df;
-            return num / (num1 * num2) * Math.Pow(num3, (double)(-(double)(df + 1) / 2));
+            double gammaHalfDfPlusOne = Gamma((float)(df + 1) / 2);
+            double sqrtDfPi = Math.Sqrt(df * Math.PI);
+            double gammaHalfDf = Gamma((float)df / 2);
+            double kernelBase = 1 + Math.Pow(t, 2) / df;
+            return gammaHalfDfPlusOne / (sqrtDfPi * gammaHalfDf) * Math.Pow(kernelBase, -(double)(df + 1) / 2);
         }
 
         //
@@ -488,122 +488,122 @@ namespace Solver
             // The upper tail is folded onto the lower tail by symmetry. Example: 0.5 gives 0 and
             // 0.975 gives about 1.96.
             double result = 0.0;
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
-            double num5 = 0.0;
-            double num6 = 0.0;
-            long num7 = 0L;
-            double num8 = 0.0;
-            double num9 = 0.0;
-            double num10 = 0.0;
-            double num11 = 0.0;
-            double num12 = 0.0;
-            double num13 = 0.0;
-            num = 0.1353352832366127;
-            num2 = 2.5066282746310007;
+            double expMinus2 = 0.0;
+            double sqrt2Pi = 0.0;
+            double y = 0.0;
+            double tInverse = 0.0;
+            double squareOrCorrection = 0.0;
+            double leadingTerm = 0.0;
+            long negate = 0L;
+            double centralNum = 0.0;
+            double centralDen = 0.0;
+            double nearTailNum = 0.0;
+            double nearTailDen = 0.0;
+            double farTailNum = 0.0;
+            double farTailDen = 0.0;
+            expMinus2 = 0.1353352832366127;
+            sqrt2Pi = 2.5066282746310007;
             // Arguments at or below 0 return -1e300 and arguments at or above 1 return 1e300,
             // rather than infinity. Callers that round or print the value will show that
             // magnitude.
             if (y0 <= 0.0)
             {
-                return -1.0E+300;
+                return -MaxRealNumber;
             }
 
             if (y0 >= 1.0)
             {
-                return 1.0E+300;
+                return MaxRealNumber;
             }
 
-            // num7 set means the result is negated at the end. It is cleared when the argument is
+            // negate set means the result is negated at the end. It is cleared when the argument is
             // folded from the upper tail, which always sends the folded value to the tail branch.
-            num7 = Convert.ToInt64(1.0);
-            num3 = y0;
-            if (num3 > 1.0 - num)
+            negate = Convert.ToInt64(1.0);
+            y = y0;
+            if (y > 1.0 - expMinus2)
             {
-                num3 = 1.0 - num3;
-                num7 = Convert.ToInt64(0.0);
+                y = 1.0 - y;
+                negate = Convert.ToInt64(0.0);
             }
 
             // Central region: a ratio of polynomials in (y - 0.5)², evaluated by Horner's rule and
-            // scaled by num2. The sign comes from (y - 0.5) itself, so this branch returns before
+            // scaled by sqrt2Pi. The sign comes from (y - 0.5) itself, so this branch returns before
             // the tail sign step.
-            if (num3 > num)
+            if (y > expMinus2)
             {
-                num3 -= 0.5;
-                num5 = num3 * num3;
-                num8 = -59.96335010141079;
-                num8 = 98.00107541859997 + num5 * num8;
-                num8 = -56.67628574690703 + num5 * num8;
-                num8 = 13.931260938727968 + num5 * num8;
-                num8 = -1.2391658386738125 + num5 * num8;
-                num9 = 1.0;
-                num9 = 1.9544885833814176 + num5 * num9;
-                num9 = 4.676279128988815 + num5 * num9;
-                num9 = 86.36024213908905 + num5 * num9;
-                num9 = -225.46268785411937 + num5 * num9;
-                num9 = 200.26021238006066 + num5 * num9;
-                num9 = -82.03722561683334 + num5 * num9;
-                num9 = 15.90562251262117 + num5 * num9;
-                num9 = -1.1833162112133 + num5 * num9;
-                result = num3 + num3 * num5 * num8 / num9;
-                result *= num2;
+                y -= 0.5;
+                squareOrCorrection = y * y;
+                centralNum = -59.96335010141079;
+                centralNum = 98.00107541859997 + squareOrCorrection * centralNum;
+                centralNum = -56.67628574690703 + squareOrCorrection * centralNum;
+                centralNum = 13.931260938727968 + squareOrCorrection * centralNum;
+                centralNum = -1.2391658386738125 + squareOrCorrection * centralNum;
+                centralDen = 1.0;
+                centralDen = 1.9544885833814176 + squareOrCorrection * centralDen;
+                centralDen = 4.676279128988815 + squareOrCorrection * centralDen;
+                centralDen = 86.36024213908905 + squareOrCorrection * centralDen;
+                centralDen = -225.46268785411937 + squareOrCorrection * centralDen;
+                centralDen = 200.26021238006066 + squareOrCorrection * centralDen;
+                centralDen = -82.03722561683334 + squareOrCorrection * centralDen;
+                centralDen = 15.90562251262117 + squareOrCorrection * centralDen;
+                centralDen = -1.1833162112133 + squareOrCorrection * centralDen;
+                result = y + y * squareOrCorrection * centralNum / centralDen;
+                result *= sqrt2Pi;
                 return result;
             }
 
             // Tail region: with t = √(-2 ln y), the quantile is t - ln(t)/t minus a rational
             // correction in 1/t. One coefficient set covers t < 8 and another the farther tail.
-            result = Math.Sqrt(-(2.0 * Math.Log(num3)));
-            num6 = result - Math.Log(result) / result;
-            num4 = 1.0 / result;
+            result = Math.Sqrt(-(2.0 * Math.Log(y)));
+            leadingTerm = result - Math.Log(result) / result;
+            tInverse = 1.0 / result;
             if (result < 8.0)
             {
-                num10 = 4.0554489230596245;
-                num10 = 31.525109459989388 + num4 * num10;
-                num10 = 57.16281922464213 + num4 * num10;
-                num10 = 44.08050738932008 + num4 * num10;
-                num10 = 14.684956192885803 + num4 * num10;
-                num10 = 2.1866330685079025 + num4 * num10;
-                num10 = -0.1402560791713545 + num4 * num10;
-                num10 = -0.03504246268278482 + num4 * num10;
-                num10 = -0.0008574567851546854 + num4 * num10;
-                num11 = 1.0;
-                num11 = 15.779988325646675 + num4 * num11;
-                num11 = 45.39076351288792 + num4 * num11;
-                num11 = 41.3172038254672 + num4 * num11;
-                num11 = 15.04253856929075 + num4 * num11;
-                num11 = 2.504649462083094 + num4 * num11;
-                num11 = -0.1421829228547878 + num4 * num11;
-                num11 = -0.038080640769157834 + num4 * num11;
-                num11 = -0.0009332594808954575 + num4 * num11;
-                num5 = num4 * num10 / num11;
+                nearTailNum = 4.0554489230596245;
+                nearTailNum = 31.525109459989388 + tInverse * nearTailNum;
+                nearTailNum = 57.16281922464213 + tInverse * nearTailNum;
+                nearTailNum = 44.08050738932008 + tInverse * nearTailNum;
+                nearTailNum = 14.684956192885803 + tInverse * nearTailNum;
+                nearTailNum = 2.1866330685079025 + tInverse * nearTailNum;
+                nearTailNum = -0.1402560791713545 + tInverse * nearTailNum;
+                nearTailNum = -0.03504246268278482 + tInverse * nearTailNum;
+                nearTailNum = -0.0008574567851546854 + tInverse * nearTailNum;
+                nearTailDen = 1.0;
+                nearTailDen = 15.779988325646675 + tInverse * nearTailDen;
+                nearTailDen = 45.39076351288792 + tInverse * nearTailDen;
+                nearTailDen = 41.3172038254672 + tInverse * nearTailDen;
+                nearTailDen = 15.04253856929075 + tInverse * nearTailDen;
+                nearTailDen = 2.504649462083094 + tInverse * nearTailDen;
+                nearTailDen = -0.1421829228547878 + tInverse * nearTailDen;
+                nearTailDen = -0.038080640769157834 + tInverse * nearTailDen;
+                nearTailDen = -0.0009332594808954575 + tInverse * nearTailDen;
+                squareOrCorrection = tInverse * nearTailNum / nearTailDen;
             }
             else
             {
-                num12 = 3.2377489177694603;
-                num12 = 6.915228890689842 + num4 * num12;
-                num12 = 3.9388102529247444 + num4 * num12;
-                num12 = 1.3330346081580755 + num4 * num12;
-                num12 = 0.2014853895491791 + num4 * num12;
-                num12 = 0.012371663481782003 + num4 * num12;
-                num12 = 0.00030158155350823543 + num4 * num12;
-                num12 = 2.658069746867375E-06 + num4 * num12;
-                num12 = 6.239745391849833E-09 + num4 * num12;
-                num13 = 1.0;
-                num13 = 6.02427039364742 + num4 * num13;
-                num13 = 3.6798356385616087 + num4 * num13;
-                num13 = 1.3770209948908132 + num4 * num13;
-                num13 = 0.21623699359449666 + num4 * num13;
-                num13 = 0.01342040060885432 + num4 * num13;
-                num13 = 0.00032801446468212774 + num4 * num13;
-                num13 = 2.8924786474538064E-06 + num4 * num13;
-                num13 = 6.790194080099813E-09 + num4 * num13;
-                num5 = num4 * num12 / num13;
+                farTailNum = 3.2377489177694603;
+                farTailNum = 6.915228890689842 + tInverse * farTailNum;
+                farTailNum = 3.9388102529247444 + tInverse * farTailNum;
+                farTailNum = 1.3330346081580755 + tInverse * farTailNum;
+                farTailNum = 0.2014853895491791 + tInverse * farTailNum;
+                farTailNum = 0.012371663481782003 + tInverse * farTailNum;
+                farTailNum = 0.00030158155350823543 + tInverse * farTailNum;
+                farTailNum = 2.658069746867375E-06 + tInverse * farTailNum;
+                farTailNum = 6.239745391849833E-09 + tInverse * farTailNum;
+                farTailDen = 1.0;
+                farTailDen = 6.02427039364742 + tInverse * farTailDen;
+                farTailDen = 3.6798356385616087 + tInverse * farTailDen;
+                farTailDen = 1.3770209948908132 + tInverse * farTailDen;
+                farTailDen = 0.21623699359449666 + tInverse * farTailDen;
+                farTailDen = 0.01342040060885432 + tInverse * farTailDen;
+                farTailDen = 0.00032801446468212774 + tInverse * farTailDen;
+                farTailDen = 2.8924786474538064E-06 + tInverse * farTailDen;
+                farTailDen = 6.790194080099813E-09 + tInverse * farTailDen;
+                squareOrCorrection = tInverse * farTailNum / farTailDen;
             }
 
-            result = num6 - num5;
-            if (num7 != 0.0)
+            result = leadingTerm - squareOrCorrection;
+            if (negate != 0.0)
             {
                 result = -result;
             }
@@ -852,7 +852,7 @@ namespace Solver
                             // In the mirrored problem, an upper end below MachineEpsilon (as a
                             // double) ends the search at 0. The flip after the loop then maps it
                             // to just under 1.
-                            if (flipped == 1 & x1 < 5.000000018137469E-16)
+                            if (flipped == 1 & x1 < MachineEpsilon)
                             {
                                 result = 0.0;
                                 break;
@@ -1050,7 +1050,7 @@ namespace Solver
             // below MachineEpsilon maps to the value just under 1 instead of exactly 1.
             if (flipped != 0)
             {
-                if (result <= 5.000000018137469E-16)
+                if (result <= MachineEpsilon)
                 {
                     result = 0.9999999999999994;
                 }
@@ -1070,70 +1070,70 @@ namespace Solver
 
         /// <summary>
         /// Gamma function for real x. For |x| ≤ 33 the argument is moved into [2, 3) with Γ(x+1) =
-        /// xΓ(x), collecting the factors in num4, and a ratio of polynomials is applied. Larger
+        /// xΓ(x), collecting the factors in product, and a ratio of polynomials is applied. Larger
         /// magnitudes use GammaStirF. Example: Gamma(5) multiplies 4·3·2 while stepping x down to 2
         /// and returns 24.
         /// </summary>
         public double Gamma(double x)
         {
-            double num = 0;
-            double num1 = 0;
-            double num2 = 0;
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            num5 = 1;
-            num2 = Math.Abs(x);
-            if (num2 <= 33)
+            double floorAbsX = 0;
+            double numerator = 0;
+            double absX = 0;
+            double denominatorOrMagnitude = 0;
+            double product = 0;
+            double sign = 0;
+            sign = 1;
+            absX = Math.Abs(x);
+            if (absX <= 33)
             {
-                num4 = 1;
+                product = 1;
                 while (x >= 3)
                 {
                     x--;
-                    num4 *= x;
+                    product *= x;
                 }
                 for (; x < 0; x++)
                 {
                     // An argument within 1e-9 of zero during the shift uses a first-order form
-                    // num4/((1 + cx)x) instead of continuing. At exactly 0 this is a division by
+                    // product/((1 + cx)x) instead of continuing. At exactly 0 this is a division by
                     // zero and gives an infinity.
                     if (x > -1.00E-09)
                     {
-                        return num4 / ((1 + 0.5772156649015329 * x) * x);
+                        return product / ((1 + 0.5772156649015329 * x) * x);
                     }
-                    num4 = num4 / x;
+                    product = product / x;
                 }
                 for (; x < 2; x++)
                 {
                     if (x < 1E-09)
                     {
-                        return num4 / ((1 + 0.5772156649015329 * x) * x);
+                        return product / ((1 + 0.5772156649015329 * x) * x);
                     }
-                    num4 = num4 / x;
+                    product = product / x;
                 }
                 // Positive integers land exactly on 2 and return the product, so small integer
                 // arguments give (n-1)! exactly.
                 if (x == 2)
                 {
-                    return num4;
+                    return product;
                 }
                 x -= 2;
-                num1 = 0.00016011952247675185;
-                num1 = 0.0011913514700658638 + x * num1;
-                num1 = 0.010421379756176158 + x * num1;
-                num1 = 0.04763678004571372 + x * num1;
-                num1 = 0.20744822764843598 + x * num1;
-                num1 = 0.4942148268014971 + x * num1;
-                num1 = 1 + x * num1;
-                num3 = -2.3158187332412014E-05;
-                num3 = 0.0005396055804933034 + x * num3;
-                num3 = -0.004456419138517973 + x * num3;
-                num3 = 0.011813978522206043 + x * num3;
-                num3 = 0.035823639860549865 + x * num3;
-                num3 = -0.23459179571824335 + x * num3;
-                num3 = 0.0714304917030273 + x * num3;
-                num3 = 1 + x * num3;
-                return num4 * num1 / num3;
+                numerator = 0.00016011952247675185;
+                numerator = 0.0011913514700658638 + x * numerator;
+                numerator = 0.010421379756176158 + x * numerator;
+                numerator = 0.04763678004571372 + x * numerator;
+                numerator = 0.20744822764843598 + x * numerator;
+                numerator = 0.4942148268014971 + x * numerator;
+                numerator = 1 + x * numerator;
+                denominatorOrMagnitude = -2.3158187332412014E-05;
+                denominatorOrMagnitude = 0.0005396055804933034 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = -0.004456419138517973 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = 0.011813978522206043 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = 0.035823639860549865 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = -0.23459179571824335 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = 0.0714304917030273 + x * denominatorOrMagnitude;
+                denominatorOrMagnitude = 1 + x * denominatorOrMagnitude;
+                return product * numerator / denominatorOrMagnitude;
             }
             else
             {
@@ -1142,26 +1142,26 @@ namespace Solver
                     // Reflection for x < -33 uses Γ(-z) = -π/(z sin(πz) Γ(z)). The sign comes from
                     // the parity of floor(z), and the sine is taken of the distance to the nearest
                     // integer.
-                    num = Math.Floor(num2);
-                    if (Convert.ToInt64(Math.Round(num)) % 2 == 0)
+                    floorAbsX = Math.Floor(absX);
+                    if (Convert.ToInt64(Math.Round(floorAbsX)) % 2 == 0)
                     {
-                        num5 = -1;
+                        sign = -1;
                     }
-                    num3 = num2 - num;
-                    if (num3 > 0.5)
+                    denominatorOrMagnitude = absX - floorAbsX;
+                    if (denominatorOrMagnitude > 0.5)
                     {
-                        num += 1;
-                        num3 = num2 - num;
+                        floorAbsX += 1;
+                        denominatorOrMagnitude = absX - floorAbsX;
                     }
-                    num3 = num2 * Math.Sin(3.1415926535897931 * num3);
-                    num3 = Math.Abs(num3);
-                    num3 = 3.1415926535897931 / (num3 * GammaStirF(num2));
+                    denominatorOrMagnitude = absX * Math.Sin(Math.PI * denominatorOrMagnitude);
+                    denominatorOrMagnitude = Math.Abs(denominatorOrMagnitude);
+                    denominatorOrMagnitude = Math.PI / (denominatorOrMagnitude * GammaStirF(absX));
                 }
                 else
                 {
-                    num3 = GammaStirF(x);
+                    denominatorOrMagnitude = GammaStirF(x);
                 }
-                return num5 * num3;
+                return sign * denominatorOrMagnitude;
             }
         }
 
@@ -1173,10 +1173,10 @@ namespace Solver
         public double InvStudentTDistribution(long k, double p)
         {
             double x = 0;
-            double num = 0;
-            double num1 = 0;
-            long num2 = 0;
-            num = k;
+            double degrees = 0;
+            double betaQuantile = 0;
+            long sign = 0;
+            degrees = k;
             // In the middle range the inverse comes from the inverse incomplete beta with
             // parameters (½, k/2) at |1 - 2p|. p of exactly 0.5 returns 0.
             if (p > 0.25 & p < 0.75)
@@ -1186,8 +1186,8 @@ namespace Solver
                     return 0;
                 }
                 x = 1 - 2 * p;
-                x = InvIncompleteBeta(0.5, 0.5 * num, Math.Abs(x));
-                x = Math.Sqrt(num * x / (1 - x));
+                x = InvIncompleteBeta(0.5, 0.5 * degrees, Math.Abs(x));
+                x = Math.Sqrt(degrees * x / (1 - x));
                 if (p < 0.5)
                 {
                     x = -x;
@@ -1196,24 +1196,24 @@ namespace Solver
             }
             else
             {
-                // In the tails, p is folded to the lower tail and num2 carries the sign: -1 for
+                // In the tails, p is folded to the lower tail and sign holds it: -1 for
                 // the lower tail, +1 for the upper. The inverse incomplete beta with parameters
                 // (k/2, ½) is taken at 2p.
-                num2 = Convert.ToInt64(-1);
+                sign = Convert.ToInt64(-1);
                 if (p >= 0.5)
                 {
                     p = 1 - p;
-                    num2 = Convert.ToInt64(1);
+                    sign = Convert.ToInt64(1);
                 }
-                num1 = InvIncompleteBeta(0.5 * num, 0.5, 2 * p);
-                // If num1 is so small that k/num1 would pass MaxRealNumber, ±MaxRealNumber is
+                betaQuantile = InvIncompleteBeta(0.5 * degrees, 0.5, 2 * p);
+                // If betaQuantile is so small that k/betaQuantile would pass MaxRealNumber, ±MaxRealNumber is
                 // returned instead.
-                if (MaxRealNumber * num1 < num)
+                if (MaxRealNumber * betaQuantile < degrees)
                 {
-                    return num2 * MaxRealNumber;
+                    return sign * MaxRealNumber;
                 }
-                x = Math.Sqrt(num / num1 - num);
-                return num2 * x;
+                x = Math.Sqrt(degrees / betaQuantile - degrees);
+                return sign * x;
             }
         }
 
@@ -1224,27 +1224,27 @@ namespace Solver
         /// </summary>
         public double LnGamma(double x, ref double SgnGam)
         {
-            double num = 0;
+            double numerator = 0;
             double num1 = 0;
-            double num2 = 0;
+            double correction = 0;
             double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            double num6 = 0;
-            double num7 = 0;
-            double num8 = 0;
-            double num9 = 0;
-            double num10 = 0;
+            double negX = 0;
+            double shifted = 0;
+            double lnGammaNegX = 0;
+            double product = 0;
+            double lnPi = 0;
+            double lnSqrt2Pi = 0;
+            double ignoredSign = 0;
             SgnGam = 1;
-            num8 = 1.1447298858494002;
-            num9 = 0.9189385332046728;
+            lnPi = 1.1447298858494002;
+            lnSqrt2Pi = 0.9189385332046728;
             if (x < -34)
             {
-                num4 = -x;
+                negX = -x;
                 // The recursive call writes its sign to a local, so SgnGam is set only by the
                 // parity rule below.
-                num6 = LnGamma(num4, ref num10);
-                num3 = Math.Floor(num4);
+                lnGammaNegX = LnGamma(negX, ref ignoredSign);
+                num3 = Math.Floor(negX);
                 if (Convert.ToInt64(Math.Round(num3)) % 2 == 0)
                 {
                     SgnGam = -1;
@@ -1253,55 +1253,55 @@ namespace Solver
                 {
                     SgnGam = 1;
                 }
-                num7 = num4 - num3;
-                if (num7 > 0.5)
+                product = negX - num3;
+                if (product > 0.5)
                 {
                     num3 += 1;
-                    num7 = num3 - num4;
+                    product = num3 - negX;
                 }
-                num7 = num4 * Math.Sin(3.1415926535897931 * num7);
-                return num8 - Math.Log(num7) - num6;
+                product = negX * Math.Sin(Math.PI * product);
+                return lnPi - Math.Log(product) - lnGammaNegX;
             }
             if (x < 13)
             {
-                num7 = 1;
+                product = 1;
                 num3 = 0;
-                num5 = x;
+                shifted = x;
                 // The argument is moved into [2, 3), with the product of the skipped factors in
-                // num7. A negative product means Γ(x) is negative.
-                while (num5 >= 3)
+                // product. A negative product means Γ(x) is negative.
+                while (shifted >= 3)
                 {
                     num3 -= 1;
-                    num5 = x + num3;
-                    num7 *= num5;
+                    shifted = x + num3;
+                    product *= shifted;
                 }
-                while (num5 < 2)
+                while (shifted < 2)
                 {
-                    num7 = num7 / num5;
+                    product = product / shifted;
                     num3 += 1;
-                    num5 = x + num3;
+                    shifted = x + num3;
                 }
-                if (num7 < 0)
+                if (product < 0)
                 {
                     SgnGam = -1;
-                    num7 = -num7;
+                    product = -product;
                 }
                 else
                 {
                     SgnGam = 1;
                 }
-                if (num5 == 2)
+                if (shifted == 2)
                 {
-                    return Math.Log(num7);
+                    return Math.Log(product);
                 }
                 num3 -= 2;
                 x = x + num3;
-                num = -1378.2515256912086;
-                num = -38801.631513463784 + x * num;
-                num = -331612.9927388712 + x * num;
-                num = -1162370.974927623 + x * num;
-                num = -1721737.0082083966 + x * num;
-                num = -853555.6642457654 + x * num;
+                numerator = -1378.2515256912086;
+                numerator = -38801.631513463784 + x * numerator;
+                numerator = -331612.9927388712 + x * numerator;
+                numerator = -1162370.974927623 + x * numerator;
+                numerator = -1721737.0082083966 + x * numerator;
+                numerator = -853555.6642457654 + x * numerator;
                 num1 = 1;
                 num1 = -351.81570143652345 + x * num1;
                 num1 = -17064.210665188115 + x * num1;
@@ -1309,12 +1309,12 @@ namespace Solver
                 num1 = -1139334.4436798252 + x * num1;
                 num1 = -2532523.0717758294 + x * num1;
                 num1 = -2018891.4143353277 + x * num1;
-                num3 = x * num / num1;
-                return Math.Log(num7) + num3;
+                num3 = x * numerator / num1;
+                return Math.Log(product) + num3;
             }
             else
             {
-                num1 = (x - 0.5) * Math.Log(x) - x + num9;
+                num1 = (x - 0.5) * Math.Log(x) - x + lnSqrt2Pi;
                 // Above 1e8 the correction terms are far below double precision next to num1 and
                 // are skipped. From 1000 on, a three-term series is used.
                 if (x > 100000000)
@@ -1328,12 +1328,12 @@ namespace Solver
                 }
                 else
                 {
-                    num2 = 0.0008116141674705084;
-                    num2 = -0.0005950619042843014 + num3 * num2;
-                    num2 = 0.0007936503404577169 + num3 * num2;
-                    num2 = -0.002777777777300997 + num3 * num2;
-                    num2 = 0.0833333333333332 + num3 * num2;
-                    num1 += num2 / x;
+                    correction = 0.0008116141674705084;
+                    correction = -0.0005950619042843014 + num3 * correction;
+                    correction = 0.0007936503404577169 + num3 * correction;
+                    correction = -0.002777777777300997 + num3 * correction;
+                    correction = 0.0833333333333332 + num3 * correction;
+                    num1 += correction / x;
                 }
                 return num1;
             }
@@ -1347,21 +1347,21 @@ namespace Solver
         {
             double pow = 0;
             double num = 0;
-            double num1 = 0;
+            double series = 0;
             num = 1 / X;
-            num1 = 0.0007873113957930937;
-            num1 = -0.00022954996161337813 + num * num1;
-            num1 = -0.0026813261780578124 + num * num1;
-            num1 = 0.0034722222160545866 + num * num1;
-            num1 = 0.08333333333334822 + num * num1;
-            num = 1 + num * num1;
+            series = 0.0007873113957930937;
+            series = -0.00022954996161337813 + num * series;
+            series = -0.0026813261780578124 + num * series;
+            series = 0.0034722222160545866 + num * series;
+            series = 0.08333333333334822 + num * series;
+            num = 1 + num * series;
             pow = Math.Exp(X);
             // Above the cut-off, the power is split into two halves X^(X/2 - 1/4) with e^X divided
             // out between them. This keeps the intermediate value smaller than X^(X-0.5).
             if (X > 143.01608)
             {
-                double num2 = Power(X, 0.5 * X - 0.25);
-                pow = num2 * (num2 / pow);
+                double halfPower = Power(X, 0.5 * X - 0.25);
+                pow = halfPower * (halfPower / pow);
             }
             else
             {
@@ -1377,106 +1377,106 @@ namespace Solver
         /// </summary>
         private double IncompleteBetaFE(double a, double b, double x, double big, double biginv)
         {
-            double num = 0;
-            double num1 = 0;
-            double num2 = 0;
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            double num6 = 0;
-            double num7 = 0;
-            double num8 = 0;
-            double num9 = 0;
-            double num10 = 0;
-            double num11 = 0;
-            double num12 = 0;
-            double num13 = 0;
-            double num14 = 0;
-            double num15 = 0;
-            double num16 = 0;
-            double num17 = 0;
-            double num19 = 0;
-            long num20 = 0;
-            num7 = a;
-            num8 = a + b;
-            num9 = a;
-            num10 = a + 1;
-            num11 = 1;
-            num12 = b - 1;
-            num13 = num10;
-            num14 = a + 2;
-            num3 = 0;
-            num6 = 1;
-            num2 = 1;
-            num5 = 1;
-            num17 = 1;
-            num15 = 1;
-            num20 = Convert.ToInt64(0);
-            num19 = 1.5000000054412406E-15;
+            double term = 0;
+            double numer = 0;
+            double numerPrev = 0;
+            double numerPrev2 = 0;
+            double denom = 0;
+            double denomPrev = 0;
+            double denomPrev2 = 0;
+            double oddNum1 = 0;
+            double oddNum2 = 0;
+            double oddDen1 = 0;
+            double oddDen2 = 0;
+            double evenNum1 = 0;
+            double evenNum2 = 0;
+            double evenDen1 = 0;
+            double evenDen2 = 0;
+            double convergent = 0;
+            double relChange = 0;
+            double answer = 0;
+            double threshold = 0;
+            long passes = 0;
+            oddNum1 = a;
+            oddNum2 = a + b;
+            oddDen1 = a;
+            oddDen2 = a + 1;
+            evenNum1 = 1;
+            evenNum2 = b - 1;
+            evenDen1 = oddDen2;
+            evenDen2 = a + 2;
+            numerPrev2 = 0;
+            denomPrev2 = 1;
+            numerPrev = 1;
+            denomPrev = 1;
+            answer = 1;
+            convergent = 1;
+            passes = Convert.ToInt64(0);
+            threshold = 1.5000000054412406E-15;
             do
             {
-                num = -(x * num7 * num8 / (num9 * num10));
-                num1 = num2 + num3 * num;
-                num4 = num5 + num6 * num;
-                num3 = num2;
-                num2 = num1;
-                num6 = num5;
-                num5 = num4;
-                num = x * num11 * num12 / (num13 * num14);
-                num1 = num2 + num3 * num;
-                num4 = num5 + num6 * num;
-                num3 = num2;
-                num2 = num1;
-                num6 = num5;
-                num5 = num4;
-                if (num4 != 0)
+                term = -(x * oddNum1 * oddNum2 / (oddDen1 * oddDen2));
+                numer = numerPrev + numerPrev2 * term;
+                denom = denomPrev + denomPrev2 * term;
+                numerPrev2 = numerPrev;
+                numerPrev = numer;
+                denomPrev2 = denomPrev;
+                denomPrev = denom;
+                term = x * evenNum1 * evenNum2 / (evenDen1 * evenDen2);
+                numer = numerPrev + numerPrev2 * term;
+                denom = denomPrev + denomPrev2 * term;
+                numerPrev2 = numerPrev;
+                numerPrev = numer;
+                denomPrev2 = denomPrev;
+                denomPrev = denom;
+                if (denom != 0)
                 {
-                    num15 = num1 / num4;
+                    convergent = numer / denom;
                 }
                 // A zero convergent gives no relative change, so the pass counts as not converged.
-                if (num15 != 0)
+                if (convergent != 0)
                 {
-                    num16 = Math.Abs((num17 - num15) / num15);
-                    num17 = num15;
+                    relChange = Math.Abs((answer - convergent) / convergent);
+                    answer = convergent;
                 }
                 else
                 {
-                    num16 = 1;
+                    relChange = 1;
                 }
                 // Stops when successive convergents differ by less than 3 × MachineEpsilon (as a
                 // double), or after 300 passes. Either way the last convergent is returned.
-                if (num16 < num19)
+                if (relChange < threshold)
                 {
                     break;
                 }
-                num7 += 1;
-                num8 += 1;
-                num9 += 2;
-                num10 += 2;
-                num11 += 1;
-                num12 -= 1;
-                num13 += 2;
-                num14 += 2;
+                oddNum1 += 1;
+                oddNum2 += 1;
+                oddDen1 += 2;
+                oddDen2 += 2;
+                evenNum1 += 1;
+                evenNum2 -= 1;
+                evenDen1 += 2;
+                evenDen2 += 2;
                 // Numerators and denominators grow or shrink together. Scaling all four by big or
                 // biginv keeps them in range without changing the convergent.
-                if (Math.Abs(num4) + Math.Abs(num1) > big)
+                if (Math.Abs(denom) + Math.Abs(numer) > big)
                 {
-                    num3 *= biginv;
-                    num2 *= biginv;
-                    num6 *= biginv;
-                    num5 *= biginv;
+                    numerPrev2 *= biginv;
+                    numerPrev *= biginv;
+                    denomPrev2 *= biginv;
+                    denomPrev *= biginv;
                 }
-                if (Math.Abs(num4) < biginv || Math.Abs(num1) < biginv)
+                if (Math.Abs(denom) < biginv || Math.Abs(numer) < biginv)
                 {
-                    num3 *= big;
-                    num2 *= big;
-                    num6 *= big;
-                    num5 *= big;
+                    numerPrev2 *= big;
+                    numerPrev *= big;
+                    denomPrev2 *= big;
+                    denomPrev *= big;
                 }
-                num20 += 1;
+                passes += 1;
             }
-            while (num20 != 300);
-            return num17;
+            while (passes != 300);
+            return answer;
         }
 
         /// <summary>
@@ -1486,103 +1486,103 @@ namespace Solver
         /// </summary>
         private double IncompleteBetaFE2(double a, double b, double x, double big, double biginv)
         {
-            double num = 0;
-            double num1 = 0;
-            double num2 = 0;
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            double num6 = 0;
-            double num7 = 0;
-            double num8 = 0;
-            double num9 = 0;
-            double num10 = 0;
-            double num11 = 0;
-            double num12 = 0;
-            double num13 = 0;
-            double num14 = 0;
-            double num15 = 0;
-            double num16 = 0;
-            double num17 = 0;
-            double num20 = 0;
-            double num21 = 0;
-            long num22 = 0;
-            num7 = a;
-            num8 = b - 1;
-            num9 = a;
-            num10 = a + 1;
-            num11 = 1;
-            num12 = a + b;
-            num13 = a + 1;
-            num14 = a + 2;
-            num3 = 0;
-            num6 = 1;
-            num2 = 1;
-            num5 = 1;
-            num20 = x / (1 - x);
-            num17 = 1;
-            num15 = 1;
-            num22 = Convert.ToInt64(0);
-            num21 = 1.5000000054412406E-15;
+            double term = 0;
+            double numer = 0;
+            double numerPrev = 0;
+            double numerPrev2 = 0;
+            double denom = 0;
+            double denomPrev = 0;
+            double denomPrev2 = 0;
+            double oddNum1 = 0;
+            double oddNum2 = 0;
+            double oddDen1 = 0;
+            double oddDen2 = 0;
+            double evenNum1 = 0;
+            double evenNum2 = 0;
+            double evenDen1 = 0;
+            double evenDen2 = 0;
+            double convergent = 0;
+            double relChange = 0;
+            double answer = 0;
+            double z = 0;
+            double threshold = 0;
+            long passes = 0;
+            oddNum1 = a;
+            oddNum2 = b - 1;
+            oddDen1 = a;
+            oddDen2 = a + 1;
+            evenNum1 = 1;
+            evenNum2 = a + b;
+            evenDen1 = a + 1;
+            evenDen2 = a + 2;
+            numerPrev2 = 0;
+            denomPrev2 = 1;
+            numerPrev = 1;
+            denomPrev = 1;
+            z = x / (1 - x);
+            answer = 1;
+            convergent = 1;
+            passes = Convert.ToInt64(0);
+            threshold = 1.5000000054412406E-15;
             do
             {
-                num = -(num20 * num7 * num8 / (num9 * num10));
-                num1 = num2 + num3 * num;
-                num4 = num5 + num6 * num;
-                num3 = num2;
-                num2 = num1;
-                num6 = num5;
-                num5 = num4;
-                num = num20 * num11 * num12 / (num13 * num14);
-                num1 = num2 + num3 * num;
-                num4 = num5 + num6 * num;
-                num3 = num2;
-                num2 = num1;
-                num6 = num5;
-                num5 = num4;
-                if (num4 != 0)
+                term = -(z * oddNum1 * oddNum2 / (oddDen1 * oddDen2));
+                numer = numerPrev + numerPrev2 * term;
+                denom = denomPrev + denomPrev2 * term;
+                numerPrev2 = numerPrev;
+                numerPrev = numer;
+                denomPrev2 = denomPrev;
+                denomPrev = denom;
+                term = z * evenNum1 * evenNum2 / (evenDen1 * evenDen2);
+                numer = numerPrev + numerPrev2 * term;
+                denom = denomPrev + denomPrev2 * term;
+                numerPrev2 = numerPrev;
+                numerPrev = numer;
+                denomPrev2 = denomPrev;
+                denomPrev = denom;
+                if (denom != 0)
                 {
-                    num15 = num1 / num4;
+                    convergent = numer / denom;
                 }
-                if (num15 != 0)
+                if (convergent != 0)
                 {
-                    num16 = Math.Abs((num17 - num15) / num15);
-                    num17 = num15;
+                    relChange = Math.Abs((answer - convergent) / convergent);
+                    answer = convergent;
                 }
                 else
                 {
-                    num16 = 1;
+                    relChange = 1;
                 }
-                if (num16 < num21)
+                if (relChange < threshold)
                 {
                     break;
                 }
-                num7 += 1;
-                num8 -= 1;
-                num9 += 2;
-                num10 += 2;
-                num11 += 1;
-                num12 += 1;
-                num13 += 2;
-                num14 += 2;
-                if (Math.Abs(num4) + Math.Abs(num1) > big)
+                oddNum1 += 1;
+                oddNum2 -= 1;
+                oddDen1 += 2;
+                oddDen2 += 2;
+                evenNum1 += 1;
+                evenNum2 += 1;
+                evenDen1 += 2;
+                evenDen2 += 2;
+                if (Math.Abs(denom) + Math.Abs(numer) > big)
                 {
-                    num3 *= biginv;
-                    num2 *= biginv;
-                    num6 *= biginv;
-                    num5 *= biginv;
+                    numerPrev2 *= biginv;
+                    numerPrev *= biginv;
+                    denomPrev2 *= biginv;
+                    denomPrev *= biginv;
                 }
-                if (Math.Abs(num4) < biginv || Math.Abs(num1) < biginv)
+                if (Math.Abs(denom) < biginv || Math.Abs(numer) < biginv)
                 {
-                    num3 *= big;
-                    num2 *= big;
-                    num6 *= big;
-                    num5 *= big;
+                    numerPrev2 *= big;
+                    numerPrev *= big;
+                    denomPrev2 *= big;
+                    denomPrev *= big;
                 }
-                num22 += 1;
+                passes += 1;
             }
-            while (num22 != 300);
-            return num17;
+            while (passes != 300);
+            return answer;
         }
 
         /// <summary>
@@ -1592,57 +1592,57 @@ namespace Solver
         /// </summary>
         private double IncompleteBetaPS(double a, double b, double x, double MAXGAM)
         {
-            double num = 0;
-            double num2 = 0;
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            double num6 = 0;
-            double num7 = 0;
-            double num9 = 0;
-            double num10 = 0;
-            num9 = 1 / a;
-            num3 = (1 - b) * x;
-            num4 = num3 / (a + 1);
-            num5 = num4;
-            num2 = num3;
-            num6 = 2;
-            num = 0;
-            num7 = 5.000000018137469E-16 * num9;
-            // When b is a positive integer, the factor (num6 - b) reaches zero and the series ends
+            double sum = 0;
+            double productOrFactor = 0;
+            double ratioOrLogPower = 0;
+            double term = 0;
+            double firstTerm = 0;
+            double index = 0;
+            double tolerance = 0;
+            double invA = 0;
+            double ignoredSign = 0;
+            invA = 1 / a;
+            ratioOrLogPower = (1 - b) * x;
+            term = ratioOrLogPower / (a + 1);
+            firstTerm = term;
+            productOrFactor = ratioOrLogPower;
+            index = 2;
+            sum = 0;
+            tolerance = MachineEpsilon * invA;
+            // When b is a positive integer, the factor (index - b) reaches zero and the series ends
             // exactly there.
-            while (Math.Abs(num4) > num7)
+            while (Math.Abs(term) > tolerance)
             {
-                num3 = (num6 - b) * x / num6;
-                num2 *= num3;
-                num4 = num2 / (a + num6);
-                num += num4;
-                num6 += 1;
+                ratioOrLogPower = (index - b) * x / index;
+                productOrFactor *= ratioOrLogPower;
+                term = productOrFactor / (a + index);
+                sum += term;
+                index += 1;
             }
-            num += num5;
-            num += num9;
-            num3 = a * Math.Log(x);
+            sum += firstTerm;
+            sum += invA;
+            ratioOrLogPower = a * Math.Log(x);
             // The direct product is used when a+b is below MAXGAM and a·ln x is within the log of
             // 1e300. Otherwise the product is formed in logs, and results below the log of 1e-300
             // become 0.
-            if (a + b < MAXGAM & Math.Abs(num3) < Math.Log(1.0E+300))
+            if (a + b < MAXGAM & Math.Abs(ratioOrLogPower) < Math.Log(MaxRealNumber))
             {
-                num2 = Gamma(a + b) / (Gamma(a) * Gamma(b));
-                num = num * num2 * Power(x, a);
+                productOrFactor = Gamma(a + b) / (Gamma(a) * Gamma(b));
+                sum = sum * productOrFactor * Power(x, a);
             }
             else
             {
-                num2 = LnGamma(a + b, ref num10) - LnGamma(a, ref num10) - LnGamma(b, ref num10) + num3 + Math.Log(num);
-                if (num2 < Math.Log(1.0E-300))
+                productOrFactor = LnGamma(a + b, ref ignoredSign) - LnGamma(a, ref ignoredSign) - LnGamma(b, ref ignoredSign) + ratioOrLogPower + Math.Log(sum);
+                if (productOrFactor < Math.Log(MinRealNumber))
                 {
-                    num = 0;
+                    sum = 0;
                 }
                 else
                 {
-                    num = Math.Exp(num2);
+                    sum = Math.Exp(productOrFactor);
                 }
             }
-            return num;
+            return sum;
         }
 
         //
@@ -1659,75 +1659,75 @@ namespace Solver
         {
             // Regularized: the integral is multiplied by Γ(a+b)/(Γ(a)Γ(b)), so the result runs
             // from 0 to 1.
-            double num = 0;
+            double result = 0;
             double num1 = 0;
-            double num2 = 0;
-            double num3 = 0;
+            double complementX = 0;
+            double complementOrFraction = 0;
             double num4 = 0;
-            long num5 = 0;
-            double num7 = 0;
-            double num8 = 0;
-            double num9 = 0;
-            double num10 = 0;
-            double num11 = 0;
-            // num7 and num8 go to the continued fractions as big and biginv. num9 goes to
+            long swapped = 0;
+            double big = 0;
+            double biginv = 0;
+            double maxGam = 0;
+            double minLog = 0;
+            double maxLog = 0;
+            // big and biginv go to the continued fractions. maxGam goes to
             // IncompleteBetaPS as MAXGAM and also caps a+b for the direct Gamma products below.
-            num7 = 4503599627370496;
-            num8 = 2.2204460492503131E-16;
-            num9 = 171.6243769563027;
-            num10 = Math.Log(1.0E-300);
-            num11 = Math.Log(1.0E+300);
+            big = 4503599627370496;
+            biginv = 2.2204460492503131E-16;
+            maxGam = 171.6243769563027;
+            minLog = Math.Log(MinRealNumber);
+            maxLog = Math.Log(MaxRealNumber);
             if (x == 0)
             {
-                num = 0;
-                return num;
+                result = 0;
+                return result;
             }
             else if (x == 1)
             {
-                num = 1;
-                return num;
+                result = 1;
+                return result;
             }
 
-            num5 = Convert.ToInt64(0);
+            swapped = Convert.ToInt64(0);
             // The power series is used when b·x ≤ 1 and x is not near 1.
             if (b * x <= 1 & x <= 0.95)
             {
-                num = IncompleteBetaPS(a, b, x, num9);
-                return num;
+                result = IncompleteBetaPS(a, b, x, maxGam);
+                return result;
             }
 
-            num3 = 1 - x;
+            complementOrFraction = 1 - x;
             // For x beyond the mean a/(a+b), the symmetry I_x(a, b) = 1 - I_(1-x)(b, a) is used: a
-            // and b swap, x becomes 1 - x, and num5 marks that the result must be complemented. In
-            // both branches num2 ends up as 1 - x of the problem actually solved.
+            // and b swap, x becomes 1 - x, and swapped marks that the result must be complemented. In
+            // both branches complementX ends up as 1 - x of the problem actually solved.
             if (x > a / (a + b))
             {
-                num5 = Convert.ToInt64(1);
+                swapped = Convert.ToInt64(1);
                 num1 = a;
                 a = b;
                 b = num1;
-                num2 = x;
-                x = num3;
+                complementX = x;
+                x = complementOrFraction;
             }
             else
             {
-                num2 = num3;
+                complementX = complementOrFraction;
             }
 
-            if (num5 == 1 & b * x <= 1 & x <= 0.95)
+            if (swapped == 1 & b * x <= 1 & x <= 0.95)
             {
-                num1 = IncompleteBetaPS(a, b, x, num9);
+                num1 = IncompleteBetaPS(a, b, x, maxGam);
                 // A tiny series value would complement to exactly 1, so the value just below 1 is
                 // returned instead. The two later complement steps do the same.
-                if (num1 <= 5.000000018137469E-16)
+                if (num1 <= MachineEpsilon)
                 {
-                    num = 0.99999999999999944;
+                    result = 0.99999999999999944;
                 }
                 else
                 {
-                    num = 1 - num1;
+                    result = 1 - num1;
                 }
-                return num;
+                return result;
             }
 
             // The sign of x(a+b-2) - (a-1) picks the continued fraction: IncompleteBetaFE in x, or
@@ -1735,49 +1735,49 @@ namespace Solver
             num4 = x * (a + b - 2) - (a - 1);
             if (num4 < 0)
             {
-                num3 = IncompleteBetaFE(a, b, x, num7, num8);
+                complementOrFraction = IncompleteBetaFE(a, b, x, big, biginv);
             }
             else
             {
-                num3 = IncompleteBetaFE2(a, b, x, num7, num8) / num2;
+                complementOrFraction = IncompleteBetaFE2(a, b, x, big, biginv) / complementX;
             }
 
             num4 = a * Math.Log(x);
-            num1 = b * Math.Log(num2);
+            num1 = b * Math.Log(complementX);
             // The prefactor x^a (1-x)^b Γ(a+b)/(a Γ(a) Γ(b)) is multiplied out directly when a+b
-            // is below the num9 limit and both logs are within the log of 1e300. Otherwise the
+            // is below the maxGam limit and both logs are within the log of 1e300. Otherwise the
             // same product is formed in logs.
-            if (a + b < num9 & Math.Abs(num4) < num11 & Math.Abs(num1) < num11)
+            if (a + b < maxGam & Math.Abs(num4) < maxLog & Math.Abs(num1) < maxLog)
             {
-                num1 = Power(num2, b);
+                num1 = Power(complementX, b);
                 num1 *= Power(x, a);
                 num1 /= a;
-                num1 *= num3;
+                num1 *= complementOrFraction;
                 num1 *= Gamma(a + b) / (Gamma(a) * Gamma(b));
-                if (num5 == 1)
+                if (swapped == 1)
                 {
-                    if (num1 <= 5.000000018137469E-16)
+                    if (num1 <= MachineEpsilon)
                     {
-                        num = 0.99999999999999944;
+                        result = 0.99999999999999944;
                     }
                     else
                     {
-                        num = 1 - num1;
+                        result = 1 - num1;
                     }
                 }
                 else
                 {
-                    num = num1;
+                    result = num1;
                 }
-                return num;
+                return result;
             }
 
-            double num12 = 0;
-            num4 = num4 + num1 + LnGamma(a + b, ref num12) - LnGamma(a, ref num12) - LnGamma(b, ref num12);
-            num4 += Math.Log(num3 / a);
+            double ignoredSign = 0;
+            num4 = num4 + num1 + LnGamma(a + b, ref ignoredSign) - LnGamma(a, ref ignoredSign) - LnGamma(b, ref ignoredSign);
+            num4 += Math.Log(complementOrFraction / a);
             // A log below that of 1e-300 gives 0. When the arguments were swapped, that 0 becomes
             // just under 1 after the complement.
-            if (num4 < num10)
+            if (num4 < minLog)
             {
                 num1 = 0;
             }
@@ -1786,9 +1786,9 @@ namespace Solver
                 num1 = Math.Exp(num4);
             }
 
-            if (num5 == 1)
+            if (swapped == 1)
             {
-                if (num1 <= 5.000000018137469E-16)
+                if (num1 <= MachineEpsilon)
                 {
                     num1 = 0.99999999999999944;
                 }
@@ -1797,8 +1797,8 @@ namespace Solver
                     num1 = 1 - num1;
                 }
             }
-            num = num1;
-            return num;
+            result = num1;
+            return result;
         }
 
         /// <summary>
@@ -1808,14 +1808,14 @@ namespace Solver
         /// </summary>
         public double StudentTDistribution(long k, double t)
         {
-            double num = 0;
-            double num1 = 0;
-            double num2 = 0;
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
-            double num6 = 0;
-            long num7 = 0;
+            double absT = 0;
+            double degrees = 0;
+            double tRatio = 0;
+            double seriesSum = 0;
+            double seriesTerm = 0;
+            double centralProb = 0;
+            double tOverSqrtK = 0;
+            long index = 0;
             if (t == 0)
             {
                 return 0.5;
@@ -1824,65 +1824,65 @@ namespace Solver
             // The far left tail comes from the incomplete beta: P(T ≤ t) = ½ I_(k/(k+t²))(k/2, ½).
             if (t < -2)
             {
-                num1 = k;
-                num2 = num1 / (num1 + t * t);
-                return 0.5 * IncompleteBeta(0.5 * num1, 0.5, num2);
+                degrees = k;
+                tRatio = degrees / (degrees + t * t);
+                return 0.5 * IncompleteBeta(0.5 * degrees, 0.5, tRatio);
             }
 
             if (t < 0)
             {
-                num = -t;
+                absT = -t;
             }
             else
             {
-                num = t;
+                absT = t;
             }
 
-            num1 = k;
-            num2 = 1 + num * num / num1;
+            degrees = k;
+            tRatio = 1 + absT * absT / degrees;
             // Otherwise a finite series is summed. Odd k starts from atan(|t|/√k), even k from the
             // series alone. Terms stop at index k-2 or when they fall below MachineEpsilon
-            // relative to the sum. num5 is P(|T| ≤ |t|), which is given the sign of t and mapped
-            // to 0.5 + 0.5·num5.
+            // relative to the sum. centralProb is P(|T| ≤ |t|), which is given the sign of t and mapped
+            // to 0.5 + 0.5·centralProb.
             if (k % 2 != 0)
             {
-                num6 = num / Math.Sqrt(num1);
-                num5 = Math.Atan(num6);
+                tOverSqrtK = absT / Math.Sqrt(degrees);
+                centralProb = Math.Atan(tOverSqrtK);
                 if (k > 1)
                 {
-                    num3 = 1;
-                    num4 = 1;
-                    num7 = Convert.ToInt64(3);
-                    while (num7 <= k - 2 & num4 / num3 > 5.000000018137469E-16)
+                    seriesSum = 1;
+                    seriesTerm = 1;
+                    index = Convert.ToInt64(3);
+                    while (index <= k - 2 & seriesTerm / seriesSum > MachineEpsilon)
                     {
-                        // num7 is a long, but num2 is a double, so this division is done in
+                        // index is a long, but tRatio is a double, so this division is done in
                         // floating point.
-                        num4 *= (num7 - 1) / (num2 * num7);
-                        num3 += num4;
-                        num7 = Convert.ToInt64(num7 + 2);
+                        seriesTerm *= (index - 1) / (tRatio * index);
+                        seriesSum += seriesTerm;
+                        index = Convert.ToInt64(index + 2);
                     }
-                    num5 += num3 * num6 / num2;
+                    centralProb += seriesSum * tOverSqrtK / tRatio;
                 }
-                num5 = num5 * 2 / 3.1415926535897931;
+                centralProb = centralProb * 2 / Math.PI;
             }
             else
             {
-                num3 = 1;
-                num4 = 1;
-                num7 = Convert.ToInt64(2);
-                while (num7 <= k - 2 & num4 / num3 > 5.000000018137469E-16)
+                seriesSum = 1;
+                seriesTerm = 1;
+                index = Convert.ToInt64(2);
+                while (index <= k - 2 & seriesTerm / seriesSum > MachineEpsilon)
                 {
-                    num4 *= (num7 - 1) / (num2 * num7);
-                    num3 += num4;
-                    num7 = Convert.ToInt64(num7 + 2);
+                    seriesTerm *= (index - 1) / (tRatio * index);
+                    seriesSum += seriesTerm;
+                    index = Convert.ToInt64(index + 2);
                 }
-                num5 = num3 * num / Math.Sqrt(num2 * num1);
+                centralProb = seriesSum * absT / Math.Sqrt(tRatio * degrees);
             }
             if (t < 0)
             {
-                num5 = -num5;
+                centralProb = -centralProb;
             }
-            return 0.5 + 0.5 * num5;
+            return 0.5 + 0.5 * centralProb;
         }
 
         /// <summary>
