@@ -203,11 +203,10 @@ namespace Solver
                 // Two bounds give P(z1 < Z < z2) as the area to z2 minus the area to z1. z1 is
                 // read before the second merge and z2 after it, since both come from last.
                 string str3 = Convert.ToString(area(float.Parse(str2), -10f) - area(float.Parse(last), -10f));
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Find the probability value for the range by subtracting the first z-score from the second z-score.", new object[0]));
                 probStep.Add(new Explanation("{0}", new object[] { str3 }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             return stepHolder;
         }
@@ -217,7 +216,7 @@ namespace Solver
         /// </summary>
         public float prob(float x)
         {
-            return Convert.ToSingle(Math.Exp(-Math.Pow((double)(x - mean), 2) / (2 * Math.Pow((double)sigma, 2))) / Math.Sqrt(Math.Pow((double)sigma, 2) * 2 * Math.PI));
+            return Convert.ToSingle(Math.Exp(-Math.Pow(x - mean, 2) / (2 * Math.Pow(sigma, 2))) / Math.Sqrt(Math.Pow(sigma, 2) * 2 * Math.PI));
         }
 
         /// <summary>
@@ -225,7 +224,7 @@ namespace Solver
         /// </summary>
         public float probz(float z)
         {
-            return Convert.ToSingle(Math.Exp(-Math.Pow((double)z, 2) / 2) / Math.Sqrt(Math.PI * 2));
+            return Convert.ToSingle(Math.Exp(-Math.Pow(z, 2) / 2) / Math.Sqrt(Math.PI * 2));
         }
 
         /// <summary>
@@ -236,11 +235,10 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(zScoreMean(""));
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The p-value is the probability of obtaining a test statistic at least as extreme as the one that was actually observed, assuming that the null hypothesis is true.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { meanEq.Equal.Contains("<") ? area(float.Parse(stepHolder.last), -10f) : (meanEq.Equal.Contains(">") ? 1f - area(float.Parse(stepHolder.last), -10f) : 2f * area(-Math.Abs(float.Parse(stepHolder.last)), -10f)) }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             return stepHolder;
         }
 
@@ -259,31 +257,28 @@ namespace Solver
             {
                 num = findTvalue(float.Parse(a), int.Parse(n) - 1);
                 str = num.ToString();
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is less than {0}, use the one tailed test.", new object[] { meanEq.RightSide.str }));
                 probStep.Add(new Explanation("{0}", new object[] { str }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else if (!meanEq.Equal.Contains(">"))
             {
                 num = findTvalue(float.Parse(a) / 2f, int.Parse(n) - 1);
                 string str1 = num.ToString();
-                StepHolder stepHolder2 = stepHolder;
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is equal to {0}, use the two tailed test.", new object[] { meanEq.RightSide.str }));
                 probStep1.Add(new Explanation("{0}", new object[] { str1 }));
-                stepHolder2.Add(probStep1);
+                stepHolder.Add(probStep1);
             }
             else
             {
                 num = Math.Abs(findTvalue(float.Parse(a), int.Parse(n) - 1));
                 string str2 = num.ToString();
-                StepHolder stepHolder3 = stepHolder;
                 ProbStep probStep2 = new ProbStep();
                 probStep2.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is greater than {0}, use the one tailed test.", new object[] { meanEq.RightSide.str }));
                 probStep2.Add(new Explanation("{0}", new object[] { str2 }));
-                stepHolder3.Add(probStep2);
+                stepHolder.Add(probStep2);
             }
             return stepHolder;
         }
@@ -307,31 +302,29 @@ namespace Solver
                     // Both lookups return the lower-tail value, negative for a below 0.5.
                     // Examples: a = 0.025 gives z = -1.96, and n = 25 with a = 0.05 gives t ≈
                     // -1.711.
-                    num1 = InvStudentTDistribution((long)(int.Parse(n) - 1), (double)float.Parse(a));
+                    num1 = InvStudentTDistribution(int.Parse(n) - 1, float.Parse(a));
                     // A claim without "<" is tested against the right-tail critical value, so the
                     // sign is dropped.
                     if (meanEq.Equal.IndexOf("<") < 0)
                     {
                         num1 = Math.Abs(num1);
                     }
-                    StepHolder stepHolder1 = stepHolder;
                     ProbStep probStep = new ProbStep();
                     probStep.Add(new Explanation("The critical value represents the t-score that provides a significance level of {0}. Since {1}, use the t-distribution with {2} degrees of freedom.", new object[] { string.Concat("α=", a), "n<30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
                     probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num1) }));
-                    stepHolder1.Add(probStep);
+                    stepHolder.Add(probStep);
                 }
                 else
                 {
-                    num1 = probToZscore((float)(double)float.Parse(a));
+                    num1 = probToZscore(float.Parse(a));
                     if (meanEq.Equal.IndexOf("<") < 0)
                     {
                         num1 = Math.Abs(num1);
                     }
-                    StepHolder stepHolder2 = stepHolder;
                     ProbStep probStep1 = new ProbStep();
                     probStep1.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}. Since {1}, use the normal distribution.", new object[] { string.Concat("α=", a), "n>=30" }));
                     probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", num1) }));
-                    stepHolder2.Add(probStep1);
+                    stepHolder.Add(probStep1);
                 }
                 // For ">" the claim is supported when the statistic is at least the critical
                 // value. For "<" it is supported when the statistic is at most the critical value.
@@ -339,36 +332,32 @@ namespace Solver
                 {
                     if (num >= num1)
                     {
-                        StepHolder stepHolder3 = stepHolder;
                         ProbStep probStep2 = new ProbStep();
                         probStep2.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
                         probStep2.Add(new Explanation("{0}", new object[] { string.Concat(num, ">", num1) }));
-                        stepHolder3.Add(probStep2);
+                        stepHolder.Add(probStep2);
                     }
                     else
                     {
-                        StepHolder stepHolder4 = stepHolder;
                         ProbStep probStep3 = new ProbStep();
                         probStep3.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
                         probStep3.Add(new Explanation("{0}", new object[] { string.Concat(num, "<", num1) }));
-                        stepHolder4.Add(probStep3);
+                        stepHolder.Add(probStep3);
                     }
                 }
                 else if (num <= num1)
                 {
-                    StepHolder stepHolder5 = stepHolder;
                     ProbStep probStep4 = new ProbStep();
                     probStep4.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
                     probStep4.Add(new Explanation("{0}", new object[] { string.Concat(num, "<", num1) }));
-                    stepHolder5.Add(probStep4);
+                    stepHolder.Add(probStep4);
                 }
                 else
                 {
-                    StepHolder stepHolder6 = stepHolder;
                     ProbStep probStep5 = new ProbStep();
                     probStep5.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
                     probStep5.Add(new Explanation("{0}", new object[] { string.Concat(num, ">", num1) }));
-                    stepHolder6.Add(probStep5);
+                    stepHolder.Add(probStep5);
                 }
             }
             else
@@ -392,30 +381,28 @@ namespace Solver
             double num = 0;
             if (int.Parse(n) >= 30)
             {
-                num = probToZscore((float)(double)float.Parse(a) / 2f);
+                num = probToZscore(float.Parse(a) / 2f);
                 if (single > 0)
                 {
                     num = Math.Abs(num);
                 }
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}, since {1} use the normal distribution.", new object[] { string.Concat("α=", a), "n>30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
                 probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else
             {
                 str = "t";
-                num = InvStudentTDistribution((long)(int.Parse(n) - 1), double.Parse(a) / 2);
+                num = InvStudentTDistribution(int.Parse(n) - 1, double.Parse(a) / 2);
                 if (single > 0)
                 {
                     num = Math.Abs(num);
                 }
-                StepHolder stepHolder2 = stepHolder;
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}, since {1} use the t-distribution with {2} degrees of freedom.", new object[] { string.Concat("α=", a), "n<30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
                 probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
-                stepHolder2.Add(probStep1);
+                stepHolder.Add(probStep1);
             }
             Explanation explanation = new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis."), new object[0]);
             Explanation explanation1 = new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis."), new object[0]);
@@ -426,36 +413,32 @@ namespace Solver
             {
                 if (single >= num)
                 {
-                    StepHolder stepHolder3 = stepHolder;
                     ProbStep probStep2 = new ProbStep();
                     probStep2.Add(explanation);
                     probStep2.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
-                    stepHolder3.Add(probStep2);
+                    stepHolder.Add(probStep2);
                 }
                 else
                 {
-                    StepHolder stepHolder4 = stepHolder;
                     ProbStep probStep3 = new ProbStep();
                     probStep3.Add(explanation1);
                     probStep3.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
-                    stepHolder4.Add(probStep3);
+                    stepHolder.Add(probStep3);
                 }
             }
             else if (single >= num)
             {
-                StepHolder stepHolder5 = stepHolder;
                 ProbStep probStep4 = new ProbStep();
                 probStep4.Add(explanation1);
                 probStep4.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
-                stepHolder5.Add(probStep4);
+                stepHolder.Add(probStep4);
             }
             else
             {
-                StepHolder stepHolder6 = stepHolder;
                 ProbStep probStep5 = new ProbStep();
                 probStep5.Add(explanation);
                 probStep5.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
-                stepHolder6.Add(probStep5);
+                stepHolder.Add(probStep5);
             }
             return stepHolder;
         }
@@ -1891,7 +1874,7 @@ namespace Solver
         /// </summary>
         public double findTvalue(float prob, int df)
         {
-            return InvStudentTDistribution((long)df, (double)prob);
+            return InvStudentTDistribution(df, prob);
         }
 
         /// <summary>
@@ -1920,11 +1903,10 @@ namespace Solver
             double num = findTvalue(float.Parse(a), Convert.ToInt32(df));
             string str = num.ToString();
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Find the t-value for the given confidence level and degrees of freedom. This is normally done using a table of t-values.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { str }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             return stepHolder;
         }
 
@@ -1946,52 +1928,47 @@ namespace Solver
             float single = float.Parse(stepHolder.last);
             // The critical value comes from the z table at the full a. It keeps the lower-tail
             // sign for a "<" claim and is made positive otherwise.
-            double num = probToZscore((float)(double)float.Parse(a));
+            double num = probToZscore(float.Parse(a));
             if (meanEq.Equal.IndexOf("<") < 0)
             {
                 num = Math.Abs(num);
             }
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}.", new object[] { a }));
             probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             // Same decision rule as claimMean: ">" needs the statistic at or above the critical
             // value, "<" at or below it.
             if (meanEq.Equal.IndexOf("<") < 0)
             {
                 if (single >= num)
                 {
-                    StepHolder stepHolder2 = stepHolder;
                     ProbStep probStep1 = new ProbStep();
                     probStep1.Add(new Explanation("Since the z-score of the test statistic is greater than the critical value, there is sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
                     probStep1.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
-                    stepHolder2.Add(probStep1);
+                    stepHolder.Add(probStep1);
                 }
                 else
                 {
-                    StepHolder stepHolder3 = stepHolder;
                     ProbStep probStep2 = new ProbStep();
                     probStep2.Add(new Explanation("Since the z-score of the test statistic is less than the critical value, there is not sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
                     probStep2.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
-                    stepHolder3.Add(probStep2);
+                    stepHolder.Add(probStep2);
                 }
             }
             else if (single <= num)
             {
-                StepHolder stepHolder4 = stepHolder;
                 ProbStep probStep3 = new ProbStep();
                 probStep3.Add(new Explanation("Since the z-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
                 probStep3.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
-                stepHolder4.Add(probStep3);
+                stepHolder.Add(probStep3);
             }
             else
             {
-                StepHolder stepHolder5 = stepHolder;
                 ProbStep probStep4 = new ProbStep();
                 probStep4.Add(new Explanation("Since the z-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
                 probStep4.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
-                stepHolder5.Add(probStep4);
+                stepHolder.Add(probStep4);
             }
             return stepHolder;
         }
@@ -2032,11 +2009,10 @@ namespace Solver
         public StepHolder zProp()
         {
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Find the mean of the binomial distribution using the formula.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { new Equality(new Variable("z", null, null, null), new Fraction(new Addition(new Variable("p", new WordLiteral("sample", null, null, null), null, null), new Variable("p", null, null, null), true, false, false, null, null).Negate(), new Radical((Node)2, new Fraction(new Multiplication((Node)new Variable("p", null, null, null), (Node)new Variable("q", null, null, null), true, true, false, false, (Node)null, (Explanation)null), new Variable("n", null, null, null), false, false, null, null), (bool?)null, null, null), false, false, null, null), null, null) }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             StepHolder stepHolder2 = new StepHolder();
             stepHolder2.add("x/n", "The population proportion is the number of true results (#x#) divided by the total samples (#n#).", "", "", false, false, false, false, "", 1, null);
             stepHolder2.add(string.Concat(x, "/(", n, ")"), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
@@ -2059,7 +2035,7 @@ namespace Solver
             float single;
             StepHolder stepHolder = new StepHolder();
             string str = "<Z>GRID,11,6,";
-            num = Math.Round(InvNormalDistribution((double)prob), 2);
+            num = Math.Round(InvNormalDistribution(prob), 2);
             str = string.Concat(str, "z,");
             for (single = 0; single <= 0.09f; single += 0.01f)
             {
@@ -2080,7 +2056,7 @@ namespace Solver
                 {
                     // Each cell is area(row + column, 0) to four places with the leading zero
                     // trimmed, so 0.3413 shows as .3413.
-                    str = string.Concat(str, Convert.ToString(Math.Round((double)area(single + i, 0), 4)).TrimStart(new char[] { '0' }), ",");
+                    str = string.Concat(str, Convert.ToString(Math.Round(area(single + i, 0), 4)).TrimStart(new char[] { '0' }), ",");
                 }
             }
             str = string.Concat(str, "<z>");
@@ -2094,14 +2070,13 @@ namespace Solver
         /// </summary>
         public StepHolder findZscore(float prob)
         {
-            double num = Math.Round(InvNormalDistribution((double)prob), 2);
+            double num = Math.Round(InvNormalDistribution(prob), 2);
             string str = string.Concat("z=", num);
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("To find the z-score for the standard normal distribution that corresponds to the given probability, look up the values in a standard table and find the closest match.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { str }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             return stepHolder;
         }
 
@@ -2135,22 +2110,22 @@ namespace Solver
                 {
                     float single = float.Parse(value[i]);
                     float single1 = float.Parse(value[i + 1]);
-                    if (Math.Round((double)single, 4) == Math.Round(prob, 4))
+                    if (Math.Round(single, 4) == Math.Round(prob, 4))
                     {
-                        return Math.Round((double)float.Parse(key) + (double)(9 - i) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * num;
                     }
-                    if (Math.Round((double)single1, 4) == Math.Round(prob, 4))
+                    if (Math.Round(single1, 4) == Math.Round(prob, 4))
                     {
-                        return Math.Round((double)float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
                     }
                     if (prob > single & prob < single1)
                     {
                         // A tie in distance goes to index i, the larger z.
-                        if (Math.Abs(prob - (double)single) <= Math.Abs(prob - (double)single1))
+                        if (Math.Abs(prob - single) <= Math.Abs(prob - single1))
                         {
-                            return Math.Round((double)float.Parse(key) + (double)(9 - i) / 100, 2) * num;
+                            return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * num;
                         }
-                        return Math.Round((double)float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
                     }
                 }
             }
@@ -2170,18 +2145,16 @@ namespace Solver
             StepHolder stepHolder1 = new StepHolder();
             if (multiIneqStr.Equal2 != "")
             {
-                float single = area((float)Math.Abs(float.Parse(multiIneqStr.LeftSide.str)), 0f);
-                float single1 = area((float)Math.Abs(float.Parse(multiIneqStr.RightSide.str)), 0f);
-                StepHolder stepHolder2 = stepHolder;
+                float single = area(Math.Abs(float.Parse(multiIneqStr.LeftSide.str)), 0f);
+                float single1 = area(Math.Abs(float.Parse(multiIneqStr.RightSide.str)), 0f);
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { single }));
                 probStep.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.LeftSide.str), single }));
-                stepHolder2.Add(probStep);
-                StepHolder stepHolder3 = stepHolder;
+                stepHolder.Add(probStep);
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { single1 }));
                 probStep1.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.RightSide.str), single1 }));
-                stepHolder3.Add(probStep1);
+                stepHolder.Add(probStep1);
                 string str = null;
                 if (multiIneqStr.RightSide.isNegative)
                 {
@@ -2201,11 +2174,10 @@ namespace Solver
                     object[] objArray1 = new object[] { str, "-(", single, ")" };
                     str = string.Concat(objArray1);
                 }
-                StepHolder stepHolder4 = stepHolder;
                 ProbStep probStep2 = new ProbStep();
                 probStep2.Add(new Explanation("To find the area between the two z-scores, subtract the smaller z-score value from the larger one. For any negative z-score, change the sign of the result to negative.", new object[0]));
                 probStep2.Add(new Explanation("{0}", new object[] { str }));
-                stepHolder4.Add(probStep2);
+                stepHolder.Add(probStep2);
                 stepHolder1.merge((new Solver.Core.PolyOper(str, _probInfo)).simplify(false));
                 stepHolder1.CreateMoreSteps(new Explanation("Find the area between the two z-scores.", new object[0]));
                 stepHolder.merge(stepHolder1);
@@ -2220,19 +2192,17 @@ namespace Solver
                 float single2 = area(float.Parse(equationStr.RightSide.str), -10f);
                 if (equationStr.EqualType.IndexOf("<") >= 0)
                 {
-                    StepHolder stepHolder6 = stepHolder;
                     ProbStep probStep3 = new ProbStep();
                     probStep3.Add(new Explanation("The area under the normal curve for {0}, equals the probability of the z-score range ({1}) occurring.", new object[] { equationStr.str, stepHolder.last }));
                     probStep3.Add(new Explanation("{0}", new object[] { single2.ToString() }));
-                    stepHolder6.Add(probStep3);
+                    stepHolder.Add(probStep3);
                 }
                 else if (equationStr.EqualType.IndexOf(">") >= 0)
                 {
-                    StepHolder stepHolder7 = stepHolder;
                     ProbStep probStep4 = new ProbStep();
                     probStep4.Add(new Explanation("The area under the normal curve for {0}, equals the probability of the z-score range ({1}) occuring. In this problem, subtract the result from {2} to find the probability of a z-score greater than {0}.", new object[] { equationStr.str, stepHolder.last, 1 }));
                     probStep4.Add(new Explanation("{0}", new object[] { string.Concat("1-", single2) }));
-                    stepHolder7.Add(probStep4);
+                    stepHolder.Add(probStep4);
                     stepHolder1.merge((new Solver.Core.PolyOper(string.Concat("1-", single2), _probInfo)).simplify(false));
                     stepHolder.merge(stepHolder1, "Find the area under the normal curve.");
                 }
@@ -2246,7 +2216,7 @@ namespace Solver
         /// </summary>
         public double zScoreToProb(float zscore)
         {
-            return InvNormalDistribution((double)zscore);
+            return InvNormalDistribution(zscore);
         }
 
         /// <summary>
@@ -2350,17 +2320,15 @@ namespace Solver
             // empty string. Example: x = 130, μ = 100, σ = 15 gives z = 2.
             if (xin != "" && Convert.ToString(mean) != "" && Convert.ToString(sigma) != "" && !sigma.Equals(0f))
             {
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("The z-score for a value {0} of a random variable is the number of standard deviations that {0} falls from the mean {1}.", new object[] { new Variable("x", null, null, null), new Variable("µ", null, null, null) }));
                 probStep.Add(new Explanation("{0}", new object[] { new Equality(new WordLiteral("z-score", null, null, null), new WordLiteral("number of standard deviations from the mean", null, null, null), null, null) }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
                 StepHolder stepHolder2 = new StepHolder();
-                StepHolder stepHolder3 = stepHolder;
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("The z-score converts a non-standard distribution to a standard distribution in order to find the probability of an event.", new object[0]));
                 probStep1.Add(new Explanation("{0}", new object[] { "(x-µ)/σ" }));
-                stepHolder3.Add(probStep1);
+                stepHolder.Add(probStep1);
                 object[] objArray = new object[] { "(", xin, "-(", mean, "))/", sigma };
                 stepHolder2.add(string.Concat(objArray), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
                 stepHolder2.merge((new PolyOper(string.Concat(new object[] { "(", xin, "-(", mean, "))/", sigma }), _probInfo)).simplify(false), "Simplify the expression.");
@@ -2389,11 +2357,10 @@ namespace Solver
             {
                 sigmaIn = Convert.ToString(sigma);
             }
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("If a distribution is essentially normal, but there are not enough samples to approximate the normal distribution, use the t-distribution.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { "t=(x̄-µ)/((σ)/~n~)" }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             StepHolder stepHolder2 = new StepHolder();
             object[] objArray = new object[] { "(", xb, "-(", meanIn, "))/(", sigmaIn, "/(", Math.Sqrt(float.Parse(n)), "))" };
             stepHolder2.add(string.Concat(objArray), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
@@ -2439,12 +2406,11 @@ namespace Solver
             }
             else
             {
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation(string.Concat("P(", mean, ")=100%"), new object[0]));
                 probStep.Add(new Explanation("P(x)=0 when x${0}", new object[] { mean }));
                 probStep.Add(new Explanation("The standard deviation is zero when the numbers in the data set are all equal. In this case, #P({0}", new object[] { string.Concat(mean, ")=100%# and #P(x)=0# when #x${1}#"), string.Concat(mean, ".") }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             return stepHolder;
         }
@@ -2458,7 +2424,7 @@ namespace Solver
                 {
                     break;
                 }
-                single += Convert.ToSingle((double)prob(i) * 0.001);
+                single += Convert.ToSingle(prob(i) * 0.001);
             }
             return single;
         }
@@ -2477,7 +2443,7 @@ namespace Solver
                 {
                     break;
                 }
-                single += Convert.ToSingle((double)probz(i) * 0.001);
+                single += Convert.ToSingle(probz(i) * 0.001);
             }
             return single;
         }
@@ -2503,19 +2469,17 @@ namespace Solver
                 num = Convert.ToDecimal(sxb);
             }
             StepHolder stepHolder1 = new StepHolder();
-            StepHolder stepHolder2 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The z-score converts a non-standard distribution to a standard distribution in order to find the probability of an event. For the z-score of the distribution of means, the standard deviation is divided by the square root of the sample size.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { new Fraction(new Addition(new Variable("x̄", null, null, null), new Variable("µ", new Variable("x̄", null, null, null), null, null).Negate(), true, false, false, null, null), new Fraction(variable, new Radical((Node)2, new Variable("n", null, null, null), (bool?)null, null, null), false, false, null, null), false, false, null, null) }));
-            stepHolder2.Add(probStep);
-            StepHolder stepHolder3 = stepHolder;
+            stepHolder.Add(probStep);
             probStep = new ProbStep();
             probStep.Add(new Explanation("Fill in the known values.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { new Fraction(new Addition(SolverParser.MakeNode(xbIn), SolverParser.MakeNode(uxb).Negate(), true, false, false, null, null), new Fraction((Node)num, new Radical((Node)2, SolverParser.MakeNode(n), (bool?)null, null, null), false, false, null, null), false, false, null, null) }));
-            stepHolder3.Add(probStep);
+            stepHolder.Add(probStep);
             // The square root is taken numerically here, so the simplified expression divides by a
             // decimal.
-            string str = Convert.ToString(Math.Sqrt((double)float.Parse(n)));
+            string str = Convert.ToString(Math.Sqrt(float.Parse(n)));
             stepHolder1.merge((new PolyOper(string.Concat(new object[] { "(", xbIn, "-(", uxb, "))/(", num, "/", str, ")" }), _probInfo)).simplify(false), "Simplify the expression.");
             stepHolder1.CreateMoreSteps(new Explanation("Find the z-score.", new object[0]));
             stepHolder.merge(stepHolder1);
@@ -2617,16 +2581,15 @@ namespace Solver
             sigma = (float)Math.Sqrt((new ExprStr(last)).toDecimal() * (new ExprStr(str)).toDecimal() / (new ExprStr(n)).toDecimal());
             stepHolder1.add(Convert.ToString(sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             stepHolder.merge(stepHolder1, "Find the standard error.");
-            string str2 = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(a) / 2f)) : Convert.ToString(findTvalue((float)(double)float.Parse(a) / 2, int.Parse(n) - 1)));
+            string str2 = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(a) / 2f)) : Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1)));
             // The lookups return lower-tail, negative values, so only the magnitude is kept.
             str2 = Convert.ToString(Math.Abs(float.Parse(str2)));
             stepHolder.add(str2, "Use the table to find #z「α」#.", "", "", false, false, false, false, "", 1, null);
             StepHolder stepHolder2 = new StepHolder();
-            StepHolder stepHolder3 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Find the margin of error by finding the product of the z-score and the standard error.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { "E=z「α/2」*σ" }));
-            stepHolder3.Add(probStep);
+            stepHolder.Add(probStep);
             str1 = string.Concat(new object[] { str2, "*", sigma });
             stepHolder2.add(str1, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
             stepHolder2.add(Convert.ToString(float.Parse(str2) * sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
@@ -2651,12 +2614,11 @@ namespace Solver
             }
             else
             {
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("The formula provides the maximum error within a {0} confidence level. Since there are less than {1} samples, use the t-distribution.", new object[] { "1-a", 30 }));
                 probStep.Add(new Explanation("{0}", new object[] { "(t「(α/2」)σ)/~n~" }));
-                stepHolder1.Add(probStep);
-                str = Convert.ToString(findTvalue((float)(double)float.Parse(a) / 2, int.Parse(n) - 1));
+                stepHolder.Add(probStep);
+                str = Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1));
             }
             // Both lookups are negative for a/2 below 0.5, so the absolute value is used.
             object[] objArray = new object[] { Math.Abs(float.Parse(str)), "*", sigma, "/~", (new ExprStr(n)).replaceFrontPlus(), "~" };
@@ -2701,16 +2663,14 @@ namespace Solver
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(alpha());
             string str = Convert.ToString(probToZscore(float.Parse(a) / 2f));
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Use the formula involving both maxmium error {0} and sample size {1}.", new object[] { new Variable("E", null, null, null), new Variable("n", null, null, null) }));
             probStep.Add(new Explanation("{0}", new object[] { new Equality(new Variable("E", null, null, null), new Fraction(new Multiplication((Node)new Variable("z", new Fraction(new Variable("α", null, null, null), (Node)2, false, false, null, null), null, null), (Node)new Variable("σ", null, null, null), true, true, false, false, (Node)null, (Explanation)null), new Radical((Node)2, new Variable("n", null, null, null), (bool?)null, null, null), false, false, null, null), null, null) }));
-            stepHolder1.Add(probStep);
-            StepHolder stepHolder2 = stepHolder;
+            stepHolder.Add(probStep);
             probStep = new ProbStep();
             probStep.Add(new Explanation("Set up the formula to solve for {0} by rearranging the formula for the maximum error {1}.", new object[] { new Variable("n", null, null, null), new Variable("E", null, null, null) }));
             probStep.Add(new Explanation("{0}", new object[] { new Exponentiation(new Fraction(new Multiplication((Node)new Variable("z", new Fraction(new Variable("α", null, null, null), (Node)2, false, false, null, null), null, null), (Node)new Variable("σ", null, null, null), true, true, false, false, (Node)null, (Explanation)null), new Variable("E", null, null, null), false, false, null, null), (Node)2, false, false, null, null) }));
-            stepHolder2.Add(probStep);
+            stepHolder.Add(probStep);
             object[] str1 = new object[] { "[(", null, null, null, null, null, null };
             str1[1] = Math.Abs(float.Parse(str));
             str1[2] = "*";
@@ -2723,7 +2683,7 @@ namespace Solver
             stepHolder.merge((new PolyOper(str3, _probInfo)).simplify(false), "Simplify the expression.");
             // Ceiling rather than rounding, because any fractional part means one more sample is
             // needed to keep the error at or below E.
-            stepHolder.add(Convert.ToString(Math.Ceiling((double)float.Parse(stepHolder.last))), "Round the result up to find the minimum sample size #n# that is required to reach the desired confidence level.", "", "", false, false, false, false, "", 1, null);
+            stepHolder.add(Convert.ToString(Math.Ceiling(float.Parse(stepHolder.last))), "Round the result up to find the minimum sample size #n# that is required to reach the desired confidence level.", "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2738,40 +2698,36 @@ namespace Solver
             {
                 meanIn = Convert.ToString(mean);
             }
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Positive z-score occur when the value of {0} falls above the mean {1}. Negative z-score occur when the value of {2} falls below the mean {3}. When the value of {4} falls at the mean {5}, the z-score is {6}", new object[] { "x", "<Z>mu<z>", "x", "<Z>mu<z>", "x", "<Z>mu<z>", "0" }));
             probStep.Add(new Explanation("Positive when {0}", new object[] { "x><Z>mu<z>" }));
             probStep.Add(new Explanation("Negative when {0}", new object[] { "x<<Z>mu<z>" }));
             probStep.Add(new Explanation("Zero when {0}", new object[] { "x=<Z>mu<z>" }));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             // x ≤ mean and x ≥ mean together mean the two are equal, which gives z = 0.
             if (x <= mean)
             {
                 if (x >= mean)
                 {
-                    StepHolder stepHolder2 = stepHolder;
                     probStep = new ProbStep();
                     probStep.Add(new Explanation("The value {0} at the mean {1}, which makes the z-score {2}.", new object[] { string.Concat("x=", xin), string.Concat("µ=", meanIn), 0 }));
                     probStep.Add(new Explanation("{0}", new object[] { "z=0" }));
-                    stepHolder2.Add(probStep);
+                    stepHolder.Add(probStep);
                 }
                 else
                 {
-                    StepHolder stepHolder3 = stepHolder;
                     probStep = new ProbStep();
                     probStep.Add(new Explanation("The value {0} falls below the mean {1}, which makes the z-score negative.", new object[] { string.Concat("x=", xin), string.Concat("µ=", meanIn) }));
                     probStep.Add(new Explanation("Negative", new object[0]));
-                    stepHolder3.Add(probStep);
+                    stepHolder.Add(probStep);
                 }
             }
             else
             {
-                StepHolder stepHolder4 = stepHolder;
                 probStep = new ProbStep();
                 probStep.Add(new Explanation("The value {0} falls above the mean {1}, which makes the z-score positive.", new object[] { string.Concat("x=", xin), string.Concat("µ=", meanIn) }));
                 probStep.Add(new Explanation("Positive", new object[0]));
-                stepHolder4.Add(probStep);
+                stepHolder.Add(probStep);
             }
             return stepHolder;
         }
@@ -2787,33 +2743,30 @@ namespace Solver
             stepHolder.merge(zScore(""));
             // The z value is the right side of the last step, with any leading plus removed.
             string str = (new EquationStr(stepHolder.last)).RightSide.replaceFrontPlus();
-            float single = area((float)float.Parse(str), -10f);
+            float single = area(float.Parse(str), -10f);
             string str1 = Convert.ToString(x);
             string str2 = Convert.ToString(single * 100) + "%";
             if (percentOnly && !probOnly)
             {
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {2} is {4}.", new object[] { str, Convert.ToString(single), str1, new Variable("x", null, null, null), str2 }));
                 probStep.Add(new Explanation("{0}", new object[] { str2 }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else if (probOnly && !percentOnly)
             {
-                StepHolder stepHolder2 = stepHolder;
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}.", new object[] { str, Convert.ToString(single), str1 }));
                 probStep1.Add(new Explanation("{0}", new object[] { Convert.ToString(single) }));
-                stepHolder2.Add(probStep1);
+                stepHolder.Add(probStep1);
             }
             else if (probOnly && percentOnly)
             {
-                StepHolder stepHolder3 = stepHolder;
                 ProbStep probStep2 = new ProbStep();
                 probStep2.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {4} is  {5}.", new object[] { str, Convert.ToString(single), str1, "x", str1, str2 }));
                 probStep2.Add(new Explanation("{0}", new object[] { Convert.ToString(single) }));
                 probStep2.Add(new Explanation("{0}", new object[] { str2 }));
-                stepHolder3.Add(probStep2);
+                stepHolder.Add(probStep2);
             }
             return stepHolder;
         }
@@ -2836,12 +2789,11 @@ namespace Solver
             }
             else if (probOnly && percentOnly)
             {
-                StepHolder stepHolder1 = stepHolder;
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Subtract {0} from {1} to get {2} which is the right tail probability above {3}. In this case, the percentage of {4} values above {5} is {6}.", new object[] { last, "1", "1-" + last + "=" + Convert.ToString(num), obj, "x", obj, percent }));
                 probStep.Add(new Explanation("{0}", new object[] { Convert.ToString(num) }));
                 probStep.Add(new Explanation("{0}", new object[] { percent }));
-                stepHolder1.Add(probStep);
+                stepHolder.Add(probStep);
             }
             return stepHolder;
         }
@@ -2874,7 +2826,6 @@ namespace Solver
         public StepHolder setAltHyp()
         {
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The null hypothesis must always include the concept of equality, which means that it must include the logical operators equal, less or equal , or greater or equal. On the other hand, the alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis, which means it should always include not equal, greater than, or less than.", new object[0]));
             probStep.Add(new Explanation("Null hypothesis:", new object[0]));
@@ -2883,7 +2834,7 @@ namespace Solver
             probStep.Add(new Explanation("If the null expresses equal operator, the alternative expresses not equal operator.", new object[0]));
             probStep.Add(new Explanation("If the null expresses less or equal , the alternative expresses greater than.", new object[0]));
             probStep.Add(new Explanation("If the null expresses greater or equal, the alternative expresses less than.", new object[0]));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             string empty = "";
             EquationStr equationStr = new EquationStr(_str);
             object[] eqType = new object[] { "H「0」", equationStr.EqualType, equationStr.RightSide.str };
@@ -2927,7 +2878,6 @@ namespace Solver
         public StepHolder setNullHyp()
         {
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The null hypothesis must always include the concept of equality, which means that it must include the logical operators equal, less than or equal, or greater than or equal. On the other hand, the alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis, which means it should always include the operator not equal, greater than, or less than.", new object[0]));
             probStep.Add(new Explanation("Null hypothesis:", new object[0]));
@@ -2936,7 +2886,7 @@ namespace Solver
             probStep.Add(new Explanation("If the null expresses equal, the alternative expresses not equal.", new object[0]));
             probStep.Add(new Explanation("If the null expresses less than or equal, the alternative expresses greater than.", new object[0]));
             probStep.Add(new Explanation("If the null expresses greater than or equal, the alternative expresses less than.", new object[0]));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             string empty = "";
             EquationStr equationStr = new EquationStr(_str);
             string empty1 = "";
@@ -2993,13 +2943,12 @@ namespace Solver
         public StepHolder testTailGivenAltHyp(string altHyp)
         {
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = stepHolder;
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Depending on the alternative hypothesis operator, greater than operator will be a right tailed test, less than operator is a left tailed test, and not equal operator is a two tailed test.", new object[0]));
             probStep.Add(new Explanation("Alternative hypothesis has the greater than operator, right tailed test.", new object[0]));
             probStep.Add(new Explanation("Alternative hypothesis has the less than operator, left tailed test.", new object[0]));
             probStep.Add(new Explanation("Alternative hypothesis has the not equal operator, two tailed (left and right) test.", new object[0]));
-            stepHolder1.Add(probStep);
+            stepHolder.Add(probStep);
             EquationStr equationStr = new EquationStr(altHyp);
             string empty = "";
             if (!altHyp.Contains("a"))
@@ -3014,36 +2963,32 @@ namespace Solver
             }
             if (equationStr.EqualType == ">")
             {
-                StepHolder stepHolder2 = stepHolder;
                 probStep = new ProbStep();
                 probStep.Add(Explanation.MakeWordExplanation("The alternative hypothesis operator is greater than which gives a right tailed test.", new object[0]));
                 probStep.Add(new Explanation("Right tailed test", new object[0]));
-                stepHolder2.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else if (equationStr.EqualType == "<")
             {
-                StepHolder stepHolder3 = stepHolder;
                 probStep = new ProbStep();
                 probStep.Add(Explanation.MakeWordExplanation("The alternative hypothesis operator is less than which is a left tailed test.", new object[0]));
                 probStep.Add(new Explanation("Left tailed test", new object[0]));
-                stepHolder3.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else if (equationStr.EqualType != "$")
             {
                 Node qNode = SolverParser.MakeNode(empty);
-                StepHolder stepHolder4 = stepHolder;
                 probStep = new ProbStep();
                 probStep.Add(Explanation.MakeWordExplanation("The alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis {0}, which means it should always include not equal sign, greater than, or less than. In this case, {1} contains a concept of equality, which makes it impossible to express the opposite of a null hypothesis, which also must contain a concept of equality.", new object[] { new Variable("H", (Node)0, null, null), qNode }));
                 probStep.Add(new Explanation("{0} can not be an alternative hypothesis", new object[] { qNode }));
-                stepHolder4.Add(probStep);
+                stepHolder.Add(probStep);
             }
             else
             {
-                StepHolder stepHolder5 = stepHolder;
                 probStep = new ProbStep();
                 probStep.Add(Explanation.MakeWordExplanation("The alternative hypothesis operator is not equal which gives a two tailed test.", new object[0]));
                 probStep.Add(new Explanation("Two tailed test", new object[0]));
-                stepHolder5.Add(probStep);
+                stepHolder.Add(probStep);
             }
             return stepHolder;
         }
