@@ -153,17 +153,16 @@ namespace Solver
         public StepHolder eventProbBinomial()
         {
             StepHolder stepHolder = new StepHolder();
-            string str = "「" + n + "」C「" + x + "」";
+            string combinationText = "「" + n + "」C「" + x + "」";
             stepHolder.add("p(x)=「" + n + "」C「" + x + "」*p^x^*q^(n-x)^", "Use the formula for the probability of a binomial distribution to solve the problem.", "", "", false, false, false, false, "", 1, null);
-            StepHolder stepHolder1 = (new Probability(str, _probInfo)).combination(new CompoundExprStr(str));
+            StepHolder stepHolder1 = (new Probability(combinationText, _probInfo)).combination(new CompoundExprStr(combinationText));
             stepHolder1.CreateMoreSteps(string.Concat("Find the value of #「", n, "」C「", x, "」#."));
             stepHolder.merge(stepHolder1);
             // stepHolder1.last holds the value of nCx from the combination steps, so it is read
             // after they are built.
-            string[] lastStep = new string[] { stepHolder1.last, "*(", p, ")^", x.ToString(), "^*(1-", p, ")^(", n, "-", x.ToString(), ")^" };
-            string str1 = string.Concat(lastStep);
-            stepHolder.add(str1, "Fill the known values into the equation.", "", "", false, false, false, false, "", 1, null);
-            StepHolder stepHolder2 = (new Solver.Core.PolyOper(str1, _probInfo)).simplify(false);
+            string filledFormula = string.Concat(new string[] { stepHolder1.last, "*(", p, ")^", x.ToString(), "^*(1-", p, ")^(", n, "-", x.ToString(), ")^" });
+            stepHolder.add(filledFormula, "Fill the known values into the equation.", "", "", false, false, false, false, "", 1, null);
+            StepHolder stepHolder2 = (new Solver.Core.PolyOper(filledFormula, _probInfo)).simplify(false);
             stepHolder2.CreateMoreSteps("Simplify the result.");
             stepHolder.merge(stepHolder2);
             return stepHolder;
@@ -175,37 +174,36 @@ namespace Solver
         /// </summary>
         public StepHolder clt()
         {
-            string str;
+            string probability;
             StepHolder stepHolder = new StepHolder();
             if (range.Equal2 == "")
             {
                 stepHolder.merge(zScoreMean(range.Center.str));
-                string rightSide = stepHolder.rightSide();
-                string str1 = rightSide;
+                string z = stepHolder.rightSide();
                 // Without ">" the one-bound case is the left tail P(Z < z); with ">" it is 1 minus
                 // that.
                 if (range.Equal1.IndexOf(">") < 0)
                 {
-                    str = Convert.ToString(area(float.Parse(str1), -10f));
+                    probability = Convert.ToString(area(float.Parse(z), -10f));
                 }
                 else
                 {
-                    str = Convert.ToString(1f - area(float.Parse(str1), -10f));
+                    probability = Convert.ToString(1f - area(float.Parse(z), -10f));
                 }
-                stepHolder.add(str, "Find the probability value for the range.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(probability, "Find the probability value for the range.", "", "", false, false, false, false, "", 1, null);
             }
             else
             {
                 stepHolder.merge(zScoreMean(range.LeftSide.str));
-                string last = stepHolder.last;
+                string lowerZ = stepHolder.last;
                 stepHolder.merge(zScoreMean(range.RightSide.str));
-                string str2 = stepHolder.last;
+                string upperZ = stepHolder.last;
                 // Two bounds give P(z1 < Z < z2) as the area to z2 minus the area to z1. z1 is
-                // read before the second merge and z2 after it, since both come from last.
-                string str3 = Convert.ToString(area(float.Parse(str2), -10f) - area(float.Parse(last), -10f));
+                // read before the second merge and z2 after it, since both come from lowerZ.
+                string rangeProbability = Convert.ToString(area(float.Parse(upperZ), -10f) - area(float.Parse(lowerZ), -10f));
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Find the probability value for the range by subtracting the first z-score from the second z-score.", new object[0]));
-                probStep.Add(new Explanation("{0}", new object[] { str3 }));
+                probStep.Add(new Explanation("{0}", new object[] { rangeProbability }));
                 stepHolder.Add(probStep);
             }
             return stepHolder;
@@ -250,34 +248,34 @@ namespace Solver
         /// </summary>
         public StepHolder criticalT()
         {
-            double num;
-            string str;
+            double tValue;
+            string tText;
             StepHolder stepHolder = new StepHolder();
             if (meanEq.Equal.Contains("<"))
             {
-                num = findTvalue(float.Parse(a), int.Parse(n) - 1);
-                str = num.ToString();
+                tValue = findTvalue(float.Parse(a), int.Parse(n) - 1);
+                tText = tValue.ToString();
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is less than {0}, use the one tailed test.", new object[] { meanEq.RightSide.str }));
-                probStep.Add(new Explanation("{0}", new object[] { str }));
+                probStep.Add(new Explanation("{0}", new object[] { tText }));
                 stepHolder.Add(probStep);
             }
             else if (!meanEq.Equal.Contains(">"))
             {
-                num = findTvalue(float.Parse(a) / 2f, int.Parse(n) - 1);
-                string str1 = num.ToString();
+                tValue = findTvalue(float.Parse(a) / 2f, int.Parse(n) - 1);
+                string twoTailText = tValue.ToString();
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is equal to {0}, use the two tailed test.", new object[] { meanEq.RightSide.str }));
-                probStep1.Add(new Explanation("{0}", new object[] { str1 }));
+                probStep1.Add(new Explanation("{0}", new object[] { twoTailText }));
                 stepHolder.Add(probStep1);
             }
             else
             {
-                num = Math.Abs(findTvalue(float.Parse(a), int.Parse(n) - 1));
-                string str2 = num.ToString();
+                tValue = Math.Abs(findTvalue(float.Parse(a), int.Parse(n) - 1));
+                string rightTailText = tValue.ToString();
                 ProbStep probStep2 = new ProbStep();
                 probStep2.Add(new Explanation("Find the t-value using a t-distribution table. To prove the mean is greater than {0}, use the one tailed test.", new object[] { meanEq.RightSide.str }));
-                probStep2.Add(new Explanation("{0}", new object[] { str2 }));
+                probStep2.Add(new Explanation("{0}", new object[] { rightTailText }));
                 stepHolder.Add(probStep2);
             }
             return stepHolder;
@@ -293,70 +291,70 @@ namespace Solver
             if (meanEq.Equal.IndexOf(">") >= 0 | meanEq.Equal.IndexOf("<") >= 0)
             {
                 stepHolder.merge(zScoreMean(""));
-                double num = double.Parse(stepHolder.rightSide());
-                string str = "z";
-                double num1 = 0;
+                double statistic = double.Parse(stepHolder.rightSide());
+                string scoreLetter = "z";
+                double critical = 0;
                 if (int.Parse(n) < 30)
                 {
-                    str = "t";
+                    scoreLetter = "t";
                     // Both lookups return the lower-tail value, negative for a below 0.5.
                     // Examples: a = 0.025 gives z = -1.96, and n = 25 with a = 0.05 gives t ≈
                     // -1.711.
-                    num1 = InvStudentTDistribution(int.Parse(n) - 1, float.Parse(a));
+                    critical = InvStudentTDistribution(int.Parse(n) - 1, float.Parse(a));
                     // A claim without "<" is tested against the right-tail critical value, so the
                     // sign is dropped.
                     if (meanEq.Equal.IndexOf("<") < 0)
                     {
-                        num1 = Math.Abs(num1);
+                        critical = Math.Abs(critical);
                     }
                     ProbStep probStep = new ProbStep();
                     probStep.Add(new Explanation("The critical value represents the t-score that provides a significance level of {0}. Since {1}, use the t-distribution with {2} degrees of freedom.", new object[] { string.Concat("α=", a), "n<30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
-                    probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num1) }));
+                    probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", critical) }));
                     stepHolder.Add(probStep);
                 }
                 else
                 {
-                    num1 = probToZscore(float.Parse(a));
+                    critical = probToZscore(float.Parse(a));
                     if (meanEq.Equal.IndexOf("<") < 0)
                     {
-                        num1 = Math.Abs(num1);
+                        critical = Math.Abs(critical);
                     }
                     ProbStep probStep1 = new ProbStep();
                     probStep1.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}. Since {1}, use the normal distribution.", new object[] { string.Concat("α=", a), "n>=30" }));
-                    probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", num1) }));
+                    probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", critical) }));
                     stepHolder.Add(probStep1);
                 }
                 // For ">" the claim is supported when the statistic is at least the critical
                 // value. For "<" it is supported when the statistic is at most the critical value.
                 if (meanEq.Equal.IndexOf("<") < 0)
                 {
-                    if (num >= num1)
+                    if (statistic >= critical)
                     {
                         ProbStep probStep2 = new ProbStep();
-                        probStep2.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
-                        probStep2.Add(new Explanation("{0}", new object[] { string.Concat(num, ">", num1) }));
+                        probStep2.Add(new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is greater than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
+                        probStep2.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                         stepHolder.Add(probStep2);
                     }
                     else
                     {
                         ProbStep probStep3 = new ProbStep();
-                        probStep3.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
-                        probStep3.Add(new Explanation("{0}", new object[] { string.Concat(num, "<", num1) }));
+                        probStep3.Add(new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is less than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
+                        probStep3.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                         stepHolder.Add(probStep3);
                     }
                 }
-                else if (num <= num1)
+                else if (statistic <= critical)
                 {
                     ProbStep probStep4 = new ProbStep();
-                    probStep4.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
-                    probStep4.Add(new Explanation("{0}", new object[] { string.Concat(num, "<", num1) }));
+                    probStep4.Add(new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
+                    probStep4.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                     stepHolder.Add(probStep4);
                 }
                 else
                 {
                     ProbStep probStep5 = new ProbStep();
-                    probStep5.Add(new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
-                    probStep5.Add(new Explanation("{0}", new object[] { string.Concat(num, ">", num1) }));
+                    probStep5.Add(new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis {0}."), new object[] { meanEq.str }));
+                    probStep5.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                     stepHolder.Add(probStep5);
                 }
             }
@@ -375,69 +373,69 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(zScoreMean(""));
-            float single = float.Parse(stepHolder.rightSide());
+            float statistic = float.Parse(stepHolder.rightSide());
             stepHolder.add(string.Concat("α「Two Tail」=α/2=", float.Parse(a) / 2), "Since the claim is for an exact value of the mean, use the two tailed test.", "", "", false, false, false, false, "", 1, null);
-            string str = "z";
-            double num = 0;
+            string scoreLetter = "z";
+            double critical = 0;
             if (int.Parse(n) >= 30)
             {
-                num = probToZscore(float.Parse(a) / 2f);
-                if (single > 0)
+                critical = probToZscore(float.Parse(a) / 2f);
+                if (statistic > 0)
                 {
-                    num = Math.Abs(num);
+                    critical = Math.Abs(critical);
                 }
                 ProbStep probStep = new ProbStep();
                 probStep.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}, since {1} use the normal distribution.", new object[] { string.Concat("α=", a), "n>30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
-                probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
+                probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", critical) }));
                 stepHolder.Add(probStep);
             }
             else
             {
-                str = "t";
-                num = InvStudentTDistribution(int.Parse(n) - 1, double.Parse(a) / 2);
-                if (single > 0)
+                scoreLetter = "t";
+                critical = InvStudentTDistribution(int.Parse(n) - 1, double.Parse(a) / 2);
+                if (statistic > 0)
                 {
-                    num = Math.Abs(num);
+                    critical = Math.Abs(critical);
                 }
                 ProbStep probStep1 = new ProbStep();
                 probStep1.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}, since {1} use the t-distribution with {2} degrees of freedom.", new object[] { string.Concat("α=", a), "n<30", string.Concat("n-1=", Convert.ToString(int.Parse(n) - 1)) }));
-                probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
+                probStep1.Add(new Explanation("{0}", new object[] { string.Concat("z=", critical) }));
                 stepHolder.Add(probStep1);
             }
-            Explanation explanation = new Explanation(string.Concat("Since the ", str, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis."), new object[0]);
-            Explanation explanation1 = new Explanation(string.Concat("Since the ", str, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis."), new object[0]);
+            Explanation notSupported = new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis."), new object[0]);
+            Explanation supported = new Explanation(string.Concat("Since the ", scoreLetter, "-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis."), new object[0]);
             // A statistic at or below 0 is compared with the negative critical value, and a
-            // positive one with its absolute value. explanation1 (sufficient evidence) is chosen
+            // positive one with its absolute value. supported (sufficient evidence) is chosen
             // when the statistic lies beyond the critical value on its own side.
-            if (single <= 0)
+            if (statistic <= 0)
             {
-                if (single >= num)
+                if (statistic >= critical)
                 {
                     ProbStep probStep2 = new ProbStep();
-                    probStep2.Add(explanation);
-                    probStep2.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
+                    probStep2.Add(notSupported);
+                    probStep2.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                     stepHolder.Add(probStep2);
                 }
                 else
                 {
                     ProbStep probStep3 = new ProbStep();
-                    probStep3.Add(explanation1);
-                    probStep3.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
+                    probStep3.Add(supported);
+                    probStep3.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                     stepHolder.Add(probStep3);
                 }
             }
-            else if (single >= num)
+            else if (statistic >= critical)
             {
                 ProbStep probStep4 = new ProbStep();
-                probStep4.Add(explanation1);
-                probStep4.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
+                probStep4.Add(supported);
+                probStep4.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                 stepHolder.Add(probStep4);
             }
             else
             {
                 ProbStep probStep5 = new ProbStep();
-                probStep5.Add(explanation);
-                probStep5.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
+                probStep5.Add(notSupported);
+                probStep5.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                 stepHolder.Add(probStep5);
             }
             return stepHolder;
@@ -1884,14 +1882,12 @@ namespace Solver
         /// </summary>
         public int gamma(int n)
         {
-            int num;
-            int num1 = n - 1;
-            for (int i = num1 - 1; i >= 2; i--)
+            int product = n - 1;
+            for (int i = product - 1; i >= 2; i--)
             {
-                num1 *= i;
+                product *= i;
             }
-            num = num1;
-            return num;
+            return product;
         }
 
         /// <summary>
@@ -1900,12 +1896,12 @@ namespace Solver
         /// </summary>
         public StepHolder tValueConf()
         {
-            double num = findTvalue(float.Parse(a), Convert.ToInt32(df));
-            string str = num.ToString();
+            double tValue = findTvalue(float.Parse(a), Convert.ToInt32(df));
+            string tText = tValue.ToString();
             StepHolder stepHolder = new StepHolder();
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Find the t-value for the given confidence level and degrees of freedom. This is normally done using a table of t-values.", new object[0]));
-            probStep.Add(new Explanation("{0}", new object[] { str }));
+            probStep.Add(new Explanation("{0}", new object[] { tText }));
             stepHolder.Add(probStep);
             return stepHolder;
         }
@@ -1925,49 +1921,49 @@ namespace Solver
             {
                 stepHolder.merge(tScore(uxb, sxb));
             }
-            float single = float.Parse(stepHolder.last);
+            float statistic = float.Parse(stepHolder.last);
             // The critical value comes from the z table at the full a. It keeps the lower-tail
             // sign for a "<" claim and is made positive otherwise.
-            double num = probToZscore(float.Parse(a));
+            double critical = probToZscore(float.Parse(a));
             if (meanEq.Equal.IndexOf("<") < 0)
             {
-                num = Math.Abs(num);
+                critical = Math.Abs(critical);
             }
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("The critical value represents the z-score that provides a significance level of {0}.", new object[] { a }));
-            probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", num) }));
+            probStep.Add(new Explanation("{0}", new object[] { string.Concat("z=", critical) }));
             stepHolder.Add(probStep);
             // Same decision rule as claimMean: ">" needs the statistic at or above the critical
             // value, "<" at or below it.
             if (meanEq.Equal.IndexOf("<") < 0)
             {
-                if (single >= num)
+                if (statistic >= critical)
                 {
                     ProbStep probStep1 = new ProbStep();
                     probStep1.Add(new Explanation("Since the z-score of the test statistic is greater than the critical value, there is sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
-                    probStep1.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
+                    probStep1.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                     stepHolder.Add(probStep1);
                 }
                 else
                 {
                     ProbStep probStep2 = new ProbStep();
                     probStep2.Add(new Explanation("Since the z-score of the test statistic is less than the critical value, there is not sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
-                    probStep2.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
+                    probStep2.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                     stepHolder.Add(probStep2);
                 }
             }
-            else if (single <= num)
+            else if (statistic <= critical)
             {
                 ProbStep probStep3 = new ProbStep();
                 probStep3.Add(new Explanation("Since the z-score of the test statistic is less than the critical value, there is sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
-                probStep3.Add(new Explanation("{0}", new object[] { string.Concat(single, "<", num) }));
+                probStep3.Add(new Explanation("{0}", new object[] { string.Concat(statistic, "<", critical) }));
                 stepHolder.Add(probStep3);
             }
             else
             {
                 ProbStep probStep4 = new ProbStep();
                 probStep4.Add(new Explanation("Since the z-score of the test statistic is greater than the critical value, there is not sufficient evidence to support the hypothesis {0}.", new object[] { meanEq.str }));
-                probStep4.Add(new Explanation("{0}", new object[] { string.Concat(single, ">", num) }));
+                probStep4.Add(new Explanation("{0}", new object[] { string.Concat(statistic, ">", critical) }));
                 stepHolder.Add(probStep4);
             }
             return stepHolder;
@@ -1984,16 +1980,16 @@ namespace Solver
             StepHolder stepHolder = new StepHolder();
             StepHolder stepHolder1 = new StepHolder();
             stepHolder1.add("µ=np", "The mean of the binomial distribution can be found using the formula.", "", "", false, false, false, false, "", 1, null);
-            string str = "(" + n + ")(" + p + ")";
-            stepHolder1.add(str, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            stepHolder1.merge((new PolyOper(str, _probInfo)).simplify(false), "Simplify the expression.");
+            string meanFormula = "(" + n + ")(" + p + ")";
+            stepHolder1.add(meanFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            stepHolder1.merge((new PolyOper(meanFormula, _probInfo)).simplify(false), "Simplify the expression.");
             mean = float.Parse(stepHolder1.last);
             stepHolder.merge(stepHolder1, "Find the mean of the binomial distribution.");
             StepHolder stepHolder2 = new StepHolder();
             stepHolder2.add("σ=~(npq)~", "The standard deviation of the binomial distribution can be found using the formula.", "", "", false, false, false, false, "", 1, null);
-            string str1 = "~((" + n + ")(" + p + ")(" + q + "))~";
-            stepHolder2.add(str1, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            stepHolder2.merge((new PolyOper(str1, _probInfo)).simplify(false), "Simplify the expression.");
+            string sigmaFormula = "~((" + n + ")(" + p + ")(" + q + "))~";
+            stepHolder2.add(sigmaFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            stepHolder2.merge((new PolyOper(sigmaFormula, _probInfo)).simplify(false), "Simplify the expression.");
             sigma = float.Parse(stepHolder2.last);
             stepHolder.merge(stepHolder2, "Find the standard deviation of the binomial distribution.");
             StepHolder stepHolder3 = zScore("");
@@ -2031,36 +2027,36 @@ namespace Solver
         /// </summary>
         public StepHolder createTable(float prob = -1f, float zscore = -1f)
         {
-            double num;
-            float single;
+            double centerZ;
+            float heading;
             StepHolder stepHolder = new StepHolder();
-            string str = "<Z>GRID,11,6,";
-            num = Math.Round(InvNormalDistribution(prob), 2);
-            str = string.Concat(str, "z,");
-            for (single = 0; single <= 0.09f; single += 0.01f)
+            string grid = "<Z>GRID,11,6,";
+            centerZ = Math.Round(InvNormalDistribution(prob), 2);
+            grid = string.Concat(grid, "z,");
+            for (heading = 0; heading <= 0.09f; heading += 0.01f)
             {
-                str = string.Concat(str, single, ",");
+                grid = string.Concat(grid, heading, ",");
             }
-            float single1 = 0;
-            float single2 = 0;
-            single1 = Convert.ToSingle(Math.Round(num - 0.2, 1));
-            single2 = Convert.ToSingle(Math.Round(num + 0.2, 1));
-            if (single1 < 0)
+            float firstRow = 0;
+            float lastRow = 0;
+            firstRow = Convert.ToSingle(Math.Round(centerZ - 0.2, 1));
+            lastRow = Convert.ToSingle(Math.Round(centerZ + 0.2, 1));
+            if (firstRow < 0)
             {
-                single1 = 0;
+                firstRow = 0;
             }
-            for (single = single1; single <= single2; single += 0.1f)
+            for (heading = firstRow; heading <= lastRow; heading += 0.1f)
             {
-                str = string.Concat(str, single, ",");
+                grid = string.Concat(grid, heading, ",");
                 for (float i = 0; i <= 0.09f; i += 0.01f)
                 {
                     // Each cell is area(row + column, 0) to four places with the leading zero
                     // trimmed, so 0.3413 shows as .3413.
-                    str = string.Concat(str, Convert.ToString(Math.Round(area(single + i, 0), 4)).TrimStart(new char[] { '0' }), ",");
+                    grid = string.Concat(grid, Convert.ToString(Math.Round(area(heading + i, 0), 4)).TrimStart(new char[] { '0' }), ",");
                 }
             }
-            str = string.Concat(str, "<z>");
-            stepHolder.add(str, "Show the table.", "", "", false, false, false, false, "", 1, null);
+            grid = string.Concat(grid, "<z>");
+            stepHolder.add(grid, "Show the table.", "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2070,12 +2066,12 @@ namespace Solver
         /// </summary>
         public StepHolder findZscore(float prob)
         {
-            double num = Math.Round(InvNormalDistribution(prob), 2);
-            string str = string.Concat("z=", num);
+            double z = Math.Round(InvNormalDistribution(prob), 2);
+            string zText = string.Concat("z=", z);
             StepHolder stepHolder = new StepHolder();
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("To find the z-score for the standard normal distribution that corresponds to the given probability, look up the values in a standard table and find the closest match.", new object[0]));
-            probStep.Add(new Explanation("{0}", new object[] { str }));
+            probStep.Add(new Explanation("{0}", new object[] { zText }));
             stepHolder.Add(probStep);
             return stepHolder;
         }
@@ -2089,10 +2085,10 @@ namespace Solver
         public double probToZscore(double prob)
         {
             Hashtable hashtables = zScoreList();
-            int num = 1;
+            int sign = 1;
             if (prob < 0.5)
             {
-                num = -1;
+                sign = -1;
             }
             else
             {
@@ -2108,24 +2104,24 @@ namespace Solver
                 // from index 8 down, so brackets are only sought inside a row.
                 for (int i = 8; i >= 0; i--)
                 {
-                    float single = float.Parse(value[i]);
-                    float single1 = float.Parse(value[i + 1]);
-                    if (Math.Round(single, 4) == Math.Round(prob, 4))
+                    float entry = float.Parse(value[i]);
+                    float nextEntry = float.Parse(value[i + 1]);
+                    if (Math.Round(entry, 4) == Math.Round(prob, 4))
                     {
-                        return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * sign;
                     }
-                    if (Math.Round(single1, 4) == Math.Round(prob, 4))
+                    if (Math.Round(nextEntry, 4) == Math.Round(prob, 4))
                     {
-                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * sign;
                     }
-                    if (prob > single & prob < single1)
+                    if (prob > entry & prob < nextEntry)
                     {
                         // A tie in distance goes to index i, the larger z.
-                        if (Math.Abs(prob - single) <= Math.Abs(prob - single1))
+                        if (Math.Abs(prob - entry) <= Math.Abs(prob - nextEntry))
                         {
-                            return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * num;
+                            return Math.Round(float.Parse(key) + (double)(9 - i) / 100, 2) * sign;
                         }
-                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * num;
+                        return Math.Round(float.Parse(key) + (double)(9 - (i + 1)) / 100, 2) * sign;
                     }
                 }
             }
@@ -2135,7 +2131,7 @@ namespace Solver
         /// <summary>
         /// Probability for a z interval. For a double inequality, the area from 0 to each |bound|
         /// is taken and given that bound's sign, then the two are subtracted; for -1&lt;z&lt;2 that
-        /// is 0.4772 - (-0.3413) = 0.8185. A single inequality is solved for its variable and read
+        /// is 0.4772 - (-0.3413) = 0.8185. A leftArea inequality is solved for its variable and read
         /// as a left or right tail.
         /// </summary>
         public StepHolder probZscore(string interval)
@@ -2145,40 +2141,38 @@ namespace Solver
             StepHolder stepHolder1 = new StepHolder();
             if (multiIneqStr.Equal2 != "")
             {
-                float single = area(Math.Abs(float.Parse(multiIneqStr.LeftSide.str)), 0f);
-                float single1 = area(Math.Abs(float.Parse(multiIneqStr.RightSide.str)), 0f);
+                float leftArea = area(Math.Abs(float.Parse(multiIneqStr.LeftSide.str)), 0f);
+                float rightArea = area(Math.Abs(float.Parse(multiIneqStr.RightSide.str)), 0f);
                 ProbStep probStep = new ProbStep();
-                probStep.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { single }));
-                probStep.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.LeftSide.str), single }));
+                probStep.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { leftArea }));
+                probStep.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.LeftSide.str), leftArea }));
                 stepHolder.Add(probStep);
                 ProbStep probStep1 = new ProbStep();
-                probStep1.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { single1 }));
-                probStep1.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.RightSide.str), single1 }));
+                probStep1.Add(new Explanation("Find the value in a look up table of the probability of a z-score of less than {0}.", new object[] { rightArea }));
+                probStep1.Add(new Explanation("{0} has an area under the curve {1}", new object[] { string.Concat("z=", multiIneqStr.RightSide.str), rightArea }));
                 stepHolder.Add(probStep1);
-                string str = null;
+                string difference = null;
                 if (multiIneqStr.RightSide.isNegative)
                 {
-                    str = string.Concat("-", single1);
+                    difference = string.Concat("-", rightArea);
                 }
                 else
                 {
-                    str = Convert.ToString(single1);
+                    difference = Convert.ToString(rightArea);
                 }
                 if (multiIneqStr.LeftSide.isNegative)
                 {
-                    object[] objArray = new object[] { str, "-(-", single, ")" };
-                    str = string.Concat(objArray);
+                    difference = string.Concat(new object[] { difference, "-(-", leftArea, ")" });
                 }
                 else
                 {
-                    object[] objArray1 = new object[] { str, "-(", single, ")" };
-                    str = string.Concat(objArray1);
+                    difference = string.Concat(new object[] { difference, "-(", leftArea, ")" });
                 }
                 ProbStep probStep2 = new ProbStep();
                 probStep2.Add(new Explanation("To find the area between the two z-scores, subtract the smaller z-score value from the larger one. For any negative z-score, change the sign of the result to negative.", new object[0]));
-                probStep2.Add(new Explanation("{0}", new object[] { str }));
+                probStep2.Add(new Explanation("{0}", new object[] { difference }));
                 stepHolder.Add(probStep2);
-                stepHolder1.merge((new Solver.Core.PolyOper(str, _probInfo)).simplify(false));
+                stepHolder1.merge((new Solver.Core.PolyOper(difference, _probInfo)).simplify(false));
                 stepHolder1.CreateMoreSteps(new Explanation("Find the area between the two z-scores.", new object[0]));
                 stepHolder.merge(stepHolder1);
             }
@@ -2189,21 +2183,21 @@ namespace Solver
                 stepHolder5.merge((new EquationOperCore(equationStr.str, _probInfo, equationStr.getVar(0))).Solve());
                 stepHolder.merge(stepHolder5);
                 // Area from -10 is the cumulative P(Z < z); the ">" branch reports 1 minus it.
-                float single2 = area(float.Parse(equationStr.RightSide.str), -10f);
+                float cumulativeArea = area(float.Parse(equationStr.RightSide.str), -10f);
                 if (equationStr.EqualType.IndexOf("<") >= 0)
                 {
                     ProbStep probStep3 = new ProbStep();
                     probStep3.Add(new Explanation("The area under the normal curve for {0}, equals the probability of the z-score range ({1}) occurring.", new object[] { equationStr.str, stepHolder.last }));
-                    probStep3.Add(new Explanation("{0}", new object[] { single2.ToString() }));
+                    probStep3.Add(new Explanation("{0}", new object[] { cumulativeArea.ToString() }));
                     stepHolder.Add(probStep3);
                 }
                 else if (equationStr.EqualType.IndexOf(">") >= 0)
                 {
                     ProbStep probStep4 = new ProbStep();
                     probStep4.Add(new Explanation("The area under the normal curve for {0}, equals the probability of the z-score range ({1}) occuring. In this problem, subtract the result from {2} to find the probability of a z-score greater than {0}.", new object[] { equationStr.str, stepHolder.last, 1 }));
-                    probStep4.Add(new Explanation("{0}", new object[] { string.Concat("1-", single2) }));
+                    probStep4.Add(new Explanation("{0}", new object[] { string.Concat("1-", cumulativeArea) }));
                     stepHolder.Add(probStep4);
-                    stepHolder1.merge((new Solver.Core.PolyOper(string.Concat("1-", single2), _probInfo)).simplify(false));
+                    stepHolder1.merge((new Solver.Core.PolyOper(string.Concat("1-", cumulativeArea), _probInfo)).simplify(false));
                     stepHolder.merge(stepHolder1, "Find the area under the normal curve.");
                 }
             }
@@ -2277,7 +2271,7 @@ namespace Solver
 
         /// <summary>
         /// Probability for a range on x. Each bound goes through zScore, and the resulting z values
-        /// go to probZscore as an inequality string. Each z is read from last right after its
+        /// go to probZscore as an inequality string. Each z is read from z right after its
         /// merge.
         /// </summary>
         public StepHolder zscoreNonstd()
@@ -2286,16 +2280,16 @@ namespace Solver
             if (range.Equal2 == "")
             {
                 stepHolder.merge(zScore(range.Center.str));
-                string last = stepHolder.last;
-                stepHolder.merge(probZscore(string.Concat("z", range.Equal1, last)));
+                string z = stepHolder.last;
+                stepHolder.merge(probZscore(string.Concat("z", range.Equal1, z)));
             }
             else
             {
                 stepHolder.merge(zScore(range.LeftSide.str));
-                string str = stepHolder.last;
+                string lowerZ = stepHolder.last;
                 stepHolder.merge(zScore(range.RightSide.str));
-                string str1 = stepHolder.last;
-                stepHolder.merge(probZscore(string.Concat(new string[] { str, range.Equal1, "z", range.Equal2, str1 })));
+                string upperZ = stepHolder.last;
+                stepHolder.merge(probZscore(string.Concat(new string[] { lowerZ, range.Equal1, "z", range.Equal2, upperZ })));
             }
             return stepHolder;
         }
@@ -2329,8 +2323,7 @@ namespace Solver
                 probStep1.Add(new Explanation("The z-score converts a non-standard distribution to a standard distribution in order to find the probability of an event.", new object[0]));
                 probStep1.Add(new Explanation("{0}", new object[] { "(x-µ)/σ" }));
                 stepHolder.Add(probStep1);
-                object[] objArray = new object[] { "(", xin, "-(", mean, "))/", sigma };
-                stepHolder2.add(string.Concat(objArray), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+                stepHolder2.add(string.Concat(new object[] { "(", xin, "-(", mean, "))/", sigma }), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
                 stepHolder2.merge((new PolyOper(string.Concat(new object[] { "(", xin, "-(", mean, "))/", sigma }), _probInfo)).simplify(false), "Simplify the expression.");
                 stepHolder2.CreateMoreSteps(new Explanation("Find the z-score.", new object[0]));
                 stepHolder.merge(stepHolder2);
@@ -2362,8 +2355,7 @@ namespace Solver
             probStep.Add(new Explanation("{0}", new object[] { "t=(x̄-µ)/((σ)/~n~)" }));
             stepHolder.Add(probStep);
             StepHolder stepHolder2 = new StepHolder();
-            object[] objArray = new object[] { "(", xb, "-(", meanIn, "))/(", sigmaIn, "/(", Math.Sqrt(float.Parse(n)), "))" };
-            stepHolder2.add(string.Concat(objArray), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            stepHolder2.add(string.Concat(new object[] { "(", xb, "-(", meanIn, "))/(", sigmaIn, "/(", Math.Sqrt(float.Parse(n)), "))" }), "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
             stepHolder2.merge((new PolyOper(stepHolder2.last, _probInfo)).simplify(false), "Simplify the expression.");
             stepHolder2.CreateMoreSteps(new Explanation("Find the t-score.", new object[0]));
             stepHolder.merge(stepHolder2);
@@ -2386,22 +2378,22 @@ namespace Solver
                 {
                     stepHolder.add("P(" + range.RightSide.str + ")-P(" + range.LeftSide.str + ")", "The probability that the value falls inside the range is the probability of the larger value occurring minus the probability of the smaller value occuring.", "", "", false, false, false, false, "", 1, null);
                     stepHolder.merge(zScore(range.LeftSide.str));
-                    string str = stepHolder.rightSide();
+                    string lowerZ = stepHolder.rightSide();
                     stepHolder.merge(zScore(range.RightSide.str));
-                    string str1 = stepHolder.rightSide();
-                    stepHolder.merge(probZscore(str + "<z<" + str1));
+                    string upperZ = stepHolder.rightSide();
+                    stepHolder.merge(probZscore(lowerZ + "<z<" + upperZ));
                 }
                 else if (!range.Equal1.Contains(">"))
                 {
                     stepHolder.merge(zScore(range.Center.str));
-                    string last = stepHolder.last;
-                    stepHolder.merge(probZscore("z<" + last));
+                    string z = stepHolder.last;
+                    stepHolder.merge(probZscore("z<" + z));
                 }
                 else
                 {
                     stepHolder.merge(zScore(range.Center.str));
-                    string str2 = stepHolder.last;
-                    stepHolder.merge(probZscore("z>" + str2));
+                    string z = stepHolder.last;
+                    stepHolder.merge(probZscore("z>" + z));
                 }
             }
             else
@@ -2461,12 +2453,11 @@ namespace Solver
                 xbIn = xb;
             }
             Variable variable = new Variable("σ", null, null, null);
-            float single = sigma;
-            decimal num = Convert.ToDecimal(single);
+            decimal sigmaShown = Convert.ToDecimal(sigma);
             if (!string.IsNullOrWhiteSpace(sxb))
             {
                 variable = new Variable("σ", new Variable("x̄", null, null, null), null, null);
-                num = Convert.ToDecimal(sxb);
+                sigmaShown = Convert.ToDecimal(sxb);
             }
             StepHolder stepHolder1 = new StepHolder();
             ProbStep probStep = new ProbStep();
@@ -2475,12 +2466,12 @@ namespace Solver
             stepHolder.Add(probStep);
             probStep = new ProbStep();
             probStep.Add(new Explanation("Fill in the known values.", new object[0]));
-            probStep.Add(new Explanation("{0}", new object[] { new Fraction(new Addition(SolverParser.MakeNode(xbIn), SolverParser.MakeNode(uxb).Negate(), true, false, false, null, null), new Fraction((Node)num, new Radical((Node)2, SolverParser.MakeNode(n), (bool?)null, null, null), false, false, null, null), false, false, null, null) }));
+            probStep.Add(new Explanation("{0}", new object[] { new Fraction(new Addition(SolverParser.MakeNode(xbIn), SolverParser.MakeNode(uxb).Negate(), true, false, false, null, null), new Fraction((Node)sigmaShown, new Radical((Node)2, SolverParser.MakeNode(n), (bool?)null, null, null), false, false, null, null), false, false, null, null) }));
             stepHolder.Add(probStep);
             // The square root is taken numerically here, so the simplified expression divides by a
             // decimal.
-            string str = Convert.ToString(Math.Sqrt(float.Parse(n)));
-            stepHolder1.merge((new PolyOper(string.Concat(new object[] { "(", xbIn, "-(", uxb, "))/(", num, "/", str, ")" }), _probInfo)).simplify(false), "Simplify the expression.");
+            string sqrtN = Convert.ToString(Math.Sqrt(float.Parse(n)));
+            stepHolder1.merge((new PolyOper(string.Concat(new object[] { "(", xbIn, "-(", uxb, "))/(", sigmaShown, "/", sqrtN, ")" }), _probInfo)).simplify(false), "Simplify the expression.");
             stepHolder1.CreateMoreSteps(new Explanation("Find the z-score.", new object[0]));
             stepHolder.merge(stepHolder1);
             return stepHolder;
@@ -2494,9 +2485,9 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.add("σ「µ」=σ/~(n)~", "To find the standard error of the mean, divide the standard deviation by the square root of the number of samples.", "", "", false, false, false, false, "", 1, null);
-            string str = string.Concat(new object[] { sigma, "/(~", n.Replace("+", ""), "~)" });
-            stepHolder.add(str, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            stepHolder.add((new PolyOper(str, _probInfo)).simplify(false).toDecimal().ToString(), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
+            string filledFormula = string.Concat(new object[] { sigma, "/(~", n.Replace("+", ""), "~)" });
+            stepHolder.add(filledFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            stepHolder.add((new PolyOper(filledFormula, _probInfo)).simplify(false).toDecimal().ToString(), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2513,8 +2504,8 @@ namespace Solver
                 if (!allEq.isEquation && allEq.hasPercent)
                 {
                     a = Convert.ToString(1f - (float)(new ExprStr(allEq.str.Replace("%", ""))).toDecimal() / 100f);
-                    string str = string.Concat("1-(", allEq.str.Replace("%", ""), "/100)");
-                    stepHolder.add(string.Concat("α=", a), string.Concat(new string[] { "#α=", str, "#, which means that #α=", a, "#." }), "", "", false, false, false, false, "", 1, null);
+                    string complementFormula = string.Concat("1-(", allEq.str.Replace("%", ""), "/100)");
+                    stepHolder.add(string.Concat("α=", a), string.Concat(new string[] { "#α=", complementFormula, "#, which means that #α=", a, "#." }), "", "", false, false, false, false, "", 1, null);
                 }
                 else if (allEq.isEquation || !allEq.hasDecimal())
                 {
@@ -2523,8 +2514,8 @@ namespace Solver
                 else
                 {
                     a = Convert.ToString(1f - (float)(new ExprStr(allEq.str)).toDecimal());
-                    string str1 = string.Concat("1-", allEq.str);
-                    stepHolder.add(string.Concat("α=", a), string.Concat(new string[] { "#α=", str1, "#, which means that #α=", a, "#." }), "", "", false, false, false, false, "", 1, null);
+                    string complementFormula = string.Concat("1-", allEq.str);
+                    stepHolder.add(string.Concat("α=", a), string.Concat(new string[] { "#α=", complementFormula, "#, which means that #α=", a, "#." }), "", "", false, false, false, false, "", 1, null);
                 }
             }
             return stepHolder;
@@ -2554,8 +2545,8 @@ namespace Solver
         private StepHolder q_hat()
         {
             StepHolder stepHolder = new StepHolder();
-            string str = Convert.ToString(1 - (new ExprStr(p_hat().last)).toDecimal());
-            stepHolder.add(str, string.Concat("#q^# is the opposite of #p^#. #q^=1-p^=", str, "#."), "", "", false, false, false, false, "", 1, null);
+            string qHat = Convert.ToString(1 - (new ExprStr(p_hat().last)).toDecimal());
+            stepHolder.add(qHat, string.Concat("#q^# is the opposite of #p^#. #q^=1-p^=", qHat, "#."), "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2570,29 +2561,28 @@ namespace Solver
             stepHolder.merge(alpha());
             a = stepHolder.rightSide();
             stepHolder.merge(p_hat());
-            string last = stepHolder.last;
+            string pHat = stepHolder.last;
             stepHolder.merge(q_hat());
-            string str = stepHolder.last;
+            string qHat = stepHolder.last;
             StepHolder stepHolder1 = new StepHolder();
             stepHolder1.add("σ=~(p^*q^/n)~", "Find the standard error using the formula.", "", "", false, false, false, false, "", 1, null);
-            string[] strArrays = new string[] { "~((", last, "*", str, ")/", n, ")~" };
-            string str1 = string.Concat(strArrays);
-            stepHolder1.add(str1, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            sigma = (float)Math.Sqrt((new ExprStr(last)).toDecimal() * (new ExprStr(str)).toDecimal() / (new ExprStr(n)).toDecimal());
+            string filledFormula = string.Concat(new string[] { "~((", pHat, "*", qHat, ")/", n, ")~" });
+            stepHolder1.add(filledFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            sigma = (float)Math.Sqrt((new ExprStr(pHat)).toDecimal() * (new ExprStr(qHat)).toDecimal() / (new ExprStr(n)).toDecimal());
             stepHolder1.add(Convert.ToString(sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             stepHolder.merge(stepHolder1, "Find the standard error.");
-            string str2 = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(a) / 2f)) : Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1)));
+            string zText = (int.Parse(n) > 30 ? Convert.ToString(probToZscore(float.Parse(a) / 2f)) : Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1)));
             // The lookups return lower-tail, negative values, so only the magnitude is kept.
-            str2 = Convert.ToString(Math.Abs(float.Parse(str2)));
-            stepHolder.add(str2, "Use the table to find #z「α」#.", "", "", false, false, false, false, "", 1, null);
+            zText = Convert.ToString(Math.Abs(float.Parse(zText)));
+            stepHolder.add(zText, "Use the table to find #z「α」#.", "", "", false, false, false, false, "", 1, null);
             StepHolder stepHolder2 = new StepHolder();
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Find the margin of error by finding the product of the z-score and the standard error.", new object[0]));
             probStep.Add(new Explanation("{0}", new object[] { "E=z「α/2」*σ" }));
             stepHolder.Add(probStep);
-            str1 = string.Concat(new object[] { str2, "*", sigma });
-            stepHolder2.add(str1, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            stepHolder2.add(Convert.ToString(float.Parse(str2) * sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
+            filledFormula = string.Concat(new object[] { zText, "*", sigma });
+            stepHolder2.add(filledFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            stepHolder2.add(Convert.ToString(float.Parse(zText) * sigma), "Simplify the expression.", "", "", false, false, false, false, "", 1, null);
             stepHolder.merge(stepHolder2, "Find the margin of error.");
             return stepHolder;
         }
@@ -2606,11 +2596,11 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(alpha());
-            string str;
+            string criticalText;
             if (int.Parse(n) > 30)
             {
                 stepHolder.add("(z「α/2」σ)/~n~", "The formula provides the maximum error within a #1-α# confidence level.", "", "", false, false, false, false, "", 1, null);
-                str = Convert.ToString(probToZscore(float.Parse(a) / 2f));
+                criticalText = Convert.ToString(probToZscore(float.Parse(a) / 2f));
             }
             else
             {
@@ -2618,14 +2608,13 @@ namespace Solver
                 probStep.Add(new Explanation("The formula provides the maximum error within a {0} confidence level. Since there are less than {1} samples, use the t-distribution.", new object[] { "1-a", 30 }));
                 probStep.Add(new Explanation("{0}", new object[] { "(t「(α/2」)σ)/~n~" }));
                 stepHolder.Add(probStep);
-                str = Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1));
+                criticalText = Convert.ToString(findTvalue(float.Parse(a) / 2, int.Parse(n) - 1));
             }
             // Both lookups are negative for a/2 below 0.5, so the absolute value is used.
-            object[] objArray = new object[] { Math.Abs(float.Parse(str)), "*", sigma, "/~", (new ExprStr(n)).replaceFrontPlus(), "~" };
-            string str1 = string.Concat(objArray);
-            stepHolder.add(str1, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
-            string str2 = (new PolyStr(str1)).toDecimalStr();
-            stepHolder.add(str2, "Simplify the result.", "", "", false, false, false, false, "", 1, null);
+            string filledFormula = string.Concat(new object[] { Math.Abs(float.Parse(criticalText)), "*", sigma, "/~", (new ExprStr(n)).replaceFrontPlus(), "~" });
+            stepHolder.add(filledFormula, "Fill in the known values.", "", "", false, false, false, false, "", 1, null);
+            string errorText = (new PolyStr(filledFormula)).toDecimalStr();
+            stepHolder.add(errorText, "Simplify the result.", "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2638,18 +2627,18 @@ namespace Solver
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(alpha());
             stepHolder.merge(maximumError());
-            string last = stepHolder.last;
+            string maxError = stepHolder.last;
             stepHolder.add("x̄-E<µ<x̄+E", "The confidence level is the range of values for the real mean based on the estimated mean and a degree of confidence.", "", "", false, false, false, false, "", 1, null);
             // With no x̄ equation xb stays null and the x field becomes the centre.
             if (xb != null)
             {
-                stepHolder.add(string.Concat(new string[] { xb, "-", last, "<µ<", xb, "+", last }), "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
-                stepHolder.add(string.Concat(new object[] { Convert.ToString(float.Parse(xb) - float.Parse(last)), "<µ<", Convert.ToString(float.Parse(xb) + float.Parse(last)) }), "Simplify the result. The actual mean with a #1-α# confidence level is within this interval.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new string[] { xb, "-", maxError, "<µ<", xb, "+", maxError }), "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new object[] { Convert.ToString(float.Parse(xb) - float.Parse(maxError)), "<µ<", Convert.ToString(float.Parse(xb) + float.Parse(maxError)) }), "Simplify the result. The actual mean with a #1-α# confidence level is within this interval.", "", "", false, false, false, false, "", 1, null);
             }
             else
             {
-                stepHolder.add(string.Concat(new string[] { Convert.ToString(x), "-", last, "<µ<", Convert.ToString(x), "+", last }), "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
-                stepHolder.add(string.Concat(new object[] { Convert.ToString(x - float.Parse(last)), "<µ<", Convert.ToString(x + float.Parse(last)) }), "Simplify the result. The actual mean with a #1-α# confidence level is within this interval.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new string[] { Convert.ToString(x), "-", maxError, "<µ<", Convert.ToString(x), "+", maxError }), "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new object[] { Convert.ToString(x - float.Parse(maxError)), "<µ<", Convert.ToString(x + float.Parse(maxError)) }), "Simplify the result. The actual mean with a #1-α# confidence level is within this interval.", "", "", false, false, false, false, "", 1, null);
             }
             return stepHolder;
         }
@@ -2662,7 +2651,7 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(alpha());
-            string str = Convert.ToString(probToZscore(float.Parse(a) / 2f));
+            string zText = Convert.ToString(probToZscore(float.Parse(a) / 2f));
             ProbStep probStep = new ProbStep();
             probStep.Add(new Explanation("Use the formula involving both maxmium error {0} and sample size {1}.", new object[] { new Variable("E", null, null, null), new Variable("n", null, null, null) }));
             probStep.Add(new Explanation("{0}", new object[] { new Equality(new Variable("E", null, null, null), new Fraction(new Multiplication((Node)new Variable("z", new Fraction(new Variable("α", null, null, null), (Node)2, false, false, null, null), null, null), (Node)new Variable("σ", null, null, null), true, true, false, false, (Node)null, (Explanation)null), new Radical((Node)2, new Variable("n", null, null, null), (bool?)null, null, null), false, false, null, null), null, null) }));
@@ -2671,16 +2660,16 @@ namespace Solver
             probStep.Add(new Explanation("Set up the formula to solve for {0} by rearranging the formula for the maximum error {1}.", new object[] { new Variable("n", null, null, null), new Variable("E", null, null, null) }));
             probStep.Add(new Explanation("{0}", new object[] { new Exponentiation(new Fraction(new Multiplication((Node)new Variable("z", new Fraction(new Variable("α", null, null, null), (Node)2, false, false, null, null), null, null), (Node)new Variable("σ", null, null, null), true, true, false, false, (Node)null, (Explanation)null), new Variable("E", null, null, null), false, false, null, null), (Node)2, false, false, null, null) }));
             stepHolder.Add(probStep);
-            object[] str1 = new object[] { "[(", null, null, null, null, null, null };
-            str1[1] = Math.Abs(float.Parse(str));
-            str1[2] = "*";
-            str1[3] = sigma;
-            str1[4] = ")/";
-            str1[5] = E;
-            str1[6] = "]^2^";
-            string str3 = string.Concat(str1);
-            stepHolder.add(str3, "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
-            stepHolder.merge((new PolyOper(str3, _probInfo)).simplify(false), "Simplify the expression.");
+            object[] formulaParts = new object[] { "[(", null, null, null, null, null, null };
+            formulaParts[1] = Math.Abs(float.Parse(zText));
+            formulaParts[2] = "*";
+            formulaParts[3] = sigma;
+            formulaParts[4] = ")/";
+            formulaParts[5] = E;
+            formulaParts[6] = "]^2^";
+            string filledFormula = string.Concat(formulaParts);
+            stepHolder.add(filledFormula, "Insert the known values into the interval.", "", "", false, false, false, false, "", 1, null);
+            stepHolder.merge((new PolyOper(filledFormula, _probInfo)).simplify(false), "Simplify the expression.");
             // Ceiling rather than rounding, because any fractional part means one more sample is
             // needed to keep the error at or below E.
             stepHolder.add(Convert.ToString(Math.Ceiling(float.Parse(stepHolder.last))), "Round the result up to find the minimum sample size #n# that is required to reach the desired confidence level.", "", "", false, false, false, false, "", 1, null);
@@ -2742,30 +2731,30 @@ namespace Solver
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(zScore(""));
             // The z value is the right side of the last step, with any leading plus removed.
-            string str = (new EquationStr(stepHolder.last)).RightSide.replaceFrontPlus();
-            float single = area(float.Parse(str), -10f);
-            string str1 = Convert.ToString(x);
-            string str2 = Convert.ToString(single * 100) + "%";
+            string z = (new EquationStr(stepHolder.last)).RightSide.replaceFrontPlus();
+            float probBelow = area(float.Parse(z), -10f);
+            string xText = Convert.ToString(x);
+            string percentText = Convert.ToString(probBelow * 100) + "%";
             if (percentOnly && !probOnly)
             {
                 ProbStep probStep = new ProbStep();
-                probStep.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {2} is {4}.", new object[] { str, Convert.ToString(single), str1, new Variable("x", null, null, null), str2 }));
-                probStep.Add(new Explanation("{0}", new object[] { str2 }));
+                probStep.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {2} is {4}.", new object[] { z, Convert.ToString(probBelow), xText, new Variable("x", null, null, null), percentText }));
+                probStep.Add(new Explanation("{0}", new object[] { percentText }));
                 stepHolder.Add(probStep);
             }
             else if (probOnly && !percentOnly)
             {
                 ProbStep probStep1 = new ProbStep();
-                probStep1.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}.", new object[] { str, Convert.ToString(single), str1 }));
-                probStep1.Add(new Explanation("{0}", new object[] { Convert.ToString(single) }));
+                probStep1.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}.", new object[] { z, Convert.ToString(probBelow), xText }));
+                probStep1.Add(new Explanation("{0}", new object[] { Convert.ToString(probBelow) }));
                 stepHolder.Add(probStep1);
             }
             else if (probOnly && percentOnly)
             {
                 ProbStep probStep2 = new ProbStep();
-                probStep2.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {4} is  {5}.", new object[] { str, Convert.ToString(single), str1, "x", str1, str2 }));
-                probStep2.Add(new Explanation("{0}", new object[] { Convert.ToString(single) }));
-                probStep2.Add(new Explanation("{0}", new object[] { str2 }));
+                probStep2.Add(new Explanation("The cumulative probability for the z-score {0} is {1}, which is the probability below {2}. In this case, the percentage of {3} values below {4} is  {5}.", new object[] { z, Convert.ToString(probBelow), xText, "x", xText, percentText }));
+                probStep2.Add(new Explanation("{0}", new object[] { Convert.ToString(probBelow) }));
+                probStep2.Add(new Explanation("{0}", new object[] { percentText }));
                 stepHolder.Add(probStep2);
             }
             return stepHolder;
@@ -2775,23 +2764,23 @@ namespace Solver
         {
             StepHolder stepHolder = new StepHolder();
             stepHolder.merge(zScorePercentageOfXvaluesBelowGivenX(false, true));
-            string obj = Convert.ToString(x);
-            string last = stepHolder.last;
-            double num = 1 - Convert.ToDouble(last);
-            string percent = Convert.ToString(num * 100) + "%";
+            string xText = Convert.ToString(x);
+            string probBelow = stepHolder.last;
+            double probAbove = 1 - Convert.ToDouble(probBelow);
+            string percent = Convert.ToString(probAbove * 100) + "%";
             if (percentOnly && !probOnly)
             {
-                stepHolder.add(percent, "Subtract #" + last + "# from #1# to get #1-" + last + "=" + Convert.ToString(num) + "# which is the right tail probability above #" + obj + "#. In this case, the percentage of #x# values above #" + obj + "# is #" + percent + "#.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(percent, "Subtract #" + probBelow + "# from #1# to get #1-" + probBelow + "=" + Convert.ToString(probAbove) + "# which is the right tail probability above #" + xText + "#. In this case, the percentage of #x# values above #" + xText + "# is #" + percent + "#.", "", "", false, false, false, false, "", 1, null);
             }
             else if (probOnly && !percentOnly)
             {
-                stepHolder.add(Convert.ToString(num), "Subtract #" + last + "# from #1# to get #1-" + last + "=" + Convert.ToString(num) + "# which is the right tail probability above #" + obj + "#.", "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(Convert.ToString(probAbove), "Subtract #" + probBelow + "# from #1# to get #1-" + probBelow + "=" + Convert.ToString(probAbove) + "# which is the right tail probability above #" + xText + "#.", "", "", false, false, false, false, "", 1, null);
             }
             else if (probOnly && percentOnly)
             {
                 ProbStep probStep = new ProbStep();
-                probStep.Add(new Explanation("Subtract {0} from {1} to get {2} which is the right tail probability above {3}. In this case, the percentage of {4} values above {5} is {6}.", new object[] { last, "1", "1-" + last + "=" + Convert.ToString(num), obj, "x", obj, percent }));
-                probStep.Add(new Explanation("{0}", new object[] { Convert.ToString(num) }));
+                probStep.Add(new Explanation("Subtract {0} from {1} to get {2} which is the right tail probability above {3}. In this case, the percentage of {4} values above {5} is {6}.", new object[] { probBelow, "1", "1-" + probBelow + "=" + Convert.ToString(probAbove), xText, "x", xText, percent }));
+                probStep.Add(new Explanation("{0}", new object[] { Convert.ToString(probAbove) }));
                 probStep.Add(new Explanation("{0}", new object[] { percent }));
                 stepHolder.Add(probStep);
             }
@@ -2807,14 +2796,14 @@ namespace Solver
         public StepHolder stdDevRange(string level)
         {
             StepHolder stepHolder = new StepHolder();
-            StepHolder stepHolder1 = (new Solver.Core.PolyOper(level + "*" + sigma, _probInfo)).simplify(false);
-            stepHolder.add(level + "*" + sigma + "=" + stepHolder1.last, "The #" + level + "# standard deviation is #" + level + "*σ=" + level + "*" + sigma + "=" + stepHolder1.last + "#.", "", "", false, false, false, false, "", 1, null);
+            StepHolder product = (new Solver.Core.PolyOper(level + "*" + sigma, _probInfo)).simplify(false);
+            stepHolder.add(level + "*" + sigma + "=" + product.last, "The #" + level + "# standard deviation is #" + level + "*σ=" + level + "*" + sigma + "=" + product.last + "#.", "", "", false, false, false, false, "", 1, null);
             // A leading plus on the product is trimmed so the subtraction does not read "-+".
-            StepHolder stepHolder2 = (new Solver.Core.PolyOper(Convert.ToString(mean) + "-" + stepHolder1.last.TrimStart(new char[] { '+' }), _probInfo)).simplify(false);
-            stepHolder.add("Left bound is : " + stepHolder2.last, "The left bound of the #" + level + "# standard deviation range is #" + Convert.ToString(mean) + "-" + stepHolder1.last.TrimStart(new char[] { '+' }) + "=" + stepHolder2.last + "#.", "", "", false, false, false, false, "", 1, null);
-            StepHolder stepHolder3 = (new Solver.Core.PolyOper(stepHolder1.last + "+" + Convert.ToString(mean), _probInfo)).simplify(false);
-            stepHolder.add("Right bound is : " + stepHolder3.last, "The right bound of the #" + level + "# standard deviation range is #" + Convert.ToString(mean) + "+" + stepHolder1.last.TrimStart(new char[] { '+' }) + "=" + stepHolder3.last + "#.", "", "", false, false, false, false, "", 1, null);
-            stepHolder.add("[" + stepHolder2.last + "," + stepHolder3.last + "]", "The #" + level + "# standard deviation range is #[" + stepHolder2.last + "," + stepHolder3.last + "]#.", "", "", false, false, false, false, "", 1, null);
+            StepHolder leftBound = (new Solver.Core.PolyOper(Convert.ToString(mean) + "-" + product.last.TrimStart(new char[] { '+' }), _probInfo)).simplify(false);
+            stepHolder.add("Left bound is : " + leftBound.last, "The left bound of the #" + level + "# standard deviation range is #" + Convert.ToString(mean) + "-" + product.last.TrimStart(new char[] { '+' }) + "=" + leftBound.last + "#.", "", "", false, false, false, false, "", 1, null);
+            StepHolder rightBound = (new Solver.Core.PolyOper(product.last + "+" + Convert.ToString(mean), _probInfo)).simplify(false);
+            stepHolder.add("Right bound is : " + rightBound.last, "The right bound of the #" + level + "# standard deviation range is #" + Convert.ToString(mean) + "+" + product.last.TrimStart(new char[] { '+' }) + "=" + rightBound.last + "#.", "", "", false, false, false, false, "", 1, null);
+            stepHolder.add("[" + leftBound.last + "," + rightBound.last + "]", "The #" + level + "# standard deviation range is #[" + leftBound.last + "," + rightBound.last + "]#.", "", "", false, false, false, false, "", 1, null);
             return stepHolder;
         }
 
@@ -2835,36 +2824,32 @@ namespace Solver
             probStep.Add(new Explanation("If the null expresses less or equal , the alternative expresses greater than.", new object[0]));
             probStep.Add(new Explanation("If the null expresses greater or equal, the alternative expresses less than.", new object[0]));
             stepHolder.Add(probStep);
-            string empty = "";
+            string altHyp = "";
             EquationStr equationStr = new EquationStr(_str);
-            object[] eqType = new object[] { "H「0」", equationStr.EqualType, equationStr.RightSide.str };
-            string str = string.Concat(eqType);
+            string nullHyp = string.Concat(new object[] { "H「0」", equationStr.EqualType, equationStr.RightSide.str });
             // Order matters. The first two tests take "=" alone and "=" with "<", so the rejection
             // test only has to let through "=" with ">" and no "<".
             if (_str.Contains("=") && !_str.Contains("<") && !_str.Contains(">"))
             {
-                object[] objArray = new object[] { "H「a」$", new EquationStr(_str).RightSide.str };
-                empty = string.Concat(objArray);
+                altHyp = string.Concat(new object[] { "H「a」$", new EquationStr(_str).RightSide.str });
             }
             else if (_str.Contains("=") && _str.Contains("<") && !_str.Contains(">"))
             {
-                object[] objArray1 = new object[] { "H「a」>", new EquationStr(_str).RightSide.str };
-                empty = string.Concat(objArray1);
+                altHyp = string.Concat(new object[] { "H「a」>", new EquationStr(_str).RightSide.str });
             }
             else if (!_str.Contains("=") || _str.Contains("<") || !_str.Contains(">"))
             {
-                object[] objArray2 = new object[] { str, " can not be the null hypothesis" };
-                stepHolder.add(string.Concat(objArray2), string.Concat(new string[] { "The null hypothesis must always include the concept of equality, which means that it must include the logical operators equal, less than or equal, or greater than or equal. In this case, #", str, "# doesn't contain the concept of equality and #", str, "# can not represent the null hypothesis." }), "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new object[] { nullHyp, " can not be the null hypothesis" }), string.Concat(new string[] { "The null hypothesis must always include the concept of equality, which means that it must include the logical operators equal, less than or equal, or greater than or equal. In this case, #", nullHyp, "# doesn't contain the concept of equality and #", nullHyp, "# can not represent the null hypothesis." }), "", "", false, false, false, false, "", 1, null);
             }
             else
             {
-                object[] str1 = new object[] { "H「a」<", null };
-                str1[1] = new EquationStr(_str).RightSide.str;
-                empty = string.Concat(str1);
+                object[] altParts = new object[] { "H「a」<", null };
+                altParts[1] = new EquationStr(_str).RightSide.str;
+                altHyp = string.Concat(altParts);
             }
-            if (empty != "")
+            if (altHyp != "")
             {
-                stepHolder.add(empty, string.Concat(new string[] { "The alternative hypothesis #H「a」# or #H「1」# must always express the logical opposite of the operator used for the null hypothesis #H「0」#. In this case, the logical opposite of #", str, "# is #", empty, "#." }), "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(altHyp, string.Concat(new string[] { "The alternative hypothesis #H「a」# or #H「1」# must always express the logical opposite of the operator used for the null hypothesis #H「0」#. In this case, the logical opposite of #", nullHyp, "# is #", altHyp, "#." }), "", "", false, false, false, false, "", 1, null);
             }
             return stepHolder;
         }
@@ -2887,46 +2872,41 @@ namespace Solver
             probStep.Add(new Explanation("If the null expresses less than or equal, the alternative expresses greater than.", new object[0]));
             probStep.Add(new Explanation("If the null expresses greater than or equal, the alternative expresses less than.", new object[0]));
             stepHolder.Add(probStep);
-            string empty = "";
+            string nullHyp = "";
             EquationStr equationStr = new EquationStr(_str);
-            string empty1 = "";
-            string str = "";
+            string altHyp = "";
+            string altLabel = "";
             if (_str.Contains("a"))
             {
-                object[] equalType = new object[] { "H「a」", equationStr.EqualType, equationStr.RightSide.str };
-                empty1 = string.Concat(equalType);
-                str = "H「a」";
+                altHyp = string.Concat(new object[] { "H「a」", equationStr.EqualType, equationStr.RightSide.str });
+                altLabel = "H「a」";
             }
             else
             {
-                object[] objArray = new object[] { "H「1」", equationStr.EqualType, equationStr.RightSide.str };
-                empty1 = string.Concat(objArray);
-                str = "H「1」";
+                altHyp = string.Concat(new object[] { "H「1」", equationStr.EqualType, equationStr.RightSide.str });
+                altLabel = "H「1」";
             }
             if (_str.Contains("$") && !_str.Contains("<") && !_str.Contains(">"))
             {
-                object[] rightSide = new object[] { "H「0」=", equationStr.RightSide.str };
-                empty = string.Concat(rightSide);
+                nullHyp = string.Concat(new object[] { "H「0」=", equationStr.RightSide.str });
             }
             else if (!_str.Contains("=") && _str.Contains("<") && !_str.Contains(">"))
             {
-                object[] objArray1 = new object[] { "H「0」>=", new EquationStr(_str).RightSide.str };
-                empty = string.Concat(objArray1);
+                nullHyp = string.Concat(new object[] { "H「0」>=", new EquationStr(_str).RightSide.str });
             }
             else if (_str.Contains("=") || _str.Contains("<") || !_str.Contains(">"))
             {
-                object[] objArray2 = new object[] { empty1, " can not be an alternative hypothesis" };
-                stepHolder.add(string.Concat(objArray2), string.Concat(new string[] { "The alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis #H「0」#, which means it should always include $, >, or <. In this case, #", empty1, "# contains a concept of equality, which makes it impossible to express the opposite of a null hypothesis, which also must contain a concept of equality. #", empty1, "# can not represent the alternative hypothesis." }), "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(string.Concat(new object[] { altHyp, " can not be an alternative hypothesis" }), string.Concat(new string[] { "The alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis #H「0」#, which means it should always include $, >, or <. In this case, #", altHyp, "# contains a concept of equality, which makes it impossible to express the opposite of a null hypothesis, which also must contain a concept of equality. #", altHyp, "# can not represent the alternative hypothesis." }), "", "", false, false, false, false, "", 1, null);
             }
             else
             {
-                object[] str1 = new object[] { "H「0」<=", null };
-                str1[1] = new EquationStr(_str).RightSide.str;
-                empty = string.Concat(str1);
+                object[] nullParts = new object[] { "H「0」<=", null };
+                nullParts[1] = new EquationStr(_str).RightSide.str;
+                nullHyp = string.Concat(nullParts);
             }
-            if (empty != "")
+            if (nullHyp != "")
             {
-                stepHolder.add(empty, string.Concat(new string[] { "The null hypothesis #H「0」# must always include the concept of equality, which means that it must include the logical operators equal, less than or equal, or greater than or equal. The null hypothesis is the logical opposite of the alternative hypothesis too. In this case, the null hypothesis of the given alternative hypothesis #", str, "# is #", empty, "#." }), "", "", false, false, false, false, "", 1, null);
+                stepHolder.add(nullHyp, string.Concat(new string[] { "The null hypothesis #H「0」# must always include the concept of equality, which means that it must include the logical operators equal, less than or equal, or greater than or equal. The null hypothesis is the logical opposite of the alternative hypothesis too. In this case, the null hypothesis of the given alternative hypothesis #", altLabel, "# is #", nullHyp, "#." }), "", "", false, false, false, false, "", 1, null);
             }
             return stepHolder;
         }
@@ -2950,16 +2930,14 @@ namespace Solver
             probStep.Add(new Explanation("Alternative hypothesis has the not equal operator, two tailed (left and right) test.", new object[0]));
             stepHolder.Add(probStep);
             EquationStr equationStr = new EquationStr(altHyp);
-            string empty = "";
+            string labelledAltHyp = "";
             if (!altHyp.Contains("a"))
             {
-                object[] equalType = new object[] { "H「1」", equationStr.EqualType, equationStr.RightSide.str };
-                empty = string.Concat(equalType);
+                labelledAltHyp = string.Concat(new object[] { "H「1」", equationStr.EqualType, equationStr.RightSide.str });
             }
             else
             {
-                object[] objArray = new object[] { "H「a」", equationStr.EqualType, equationStr.RightSide.str };
-                empty = string.Concat(objArray);
+                labelledAltHyp = string.Concat(new object[] { "H「a」", equationStr.EqualType, equationStr.RightSide.str });
             }
             if (equationStr.EqualType == ">")
             {
@@ -2977,7 +2955,7 @@ namespace Solver
             }
             else if (equationStr.EqualType != "$")
             {
-                Node qNode = SolverParser.MakeNode(empty);
+                Node qNode = SolverParser.MakeNode(labelledAltHyp);
                 probStep = new ProbStep();
                 probStep.Add(Explanation.MakeWordExplanation("The alternative hypothesis must always express the logical opposite of the operator used for the null hypothesis {0}, which means it should always include not equal sign, greater than, or less than. In this case, {1} contains a concept of equality, which makes it impossible to express the opposite of a null hypothesis, which also must contain a concept of equality.", new object[] { new Variable("H", (Node)0, null, null), qNode }));
                 probStep.Add(new Explanation("{0} can not be an alternative hypothesis", new object[] { qNode }));
