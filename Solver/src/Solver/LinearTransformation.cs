@@ -23,20 +23,20 @@ namespace Solver
 
         public LinearTransformation(string ins)
         {
-            EquationSystemStr str = new EquationSystemStr(ins);
+            EquationSystemStr equations = new EquationSystemStr(ins);
             // With more than one equation the second becomes proj and the first alone is parsed as
             // the transformation.
-            if (str.getAllEq().Count > 1)
+            if (equations.getAllEq().Count > 1)
             {
-                this.proj = new MatrixStr(str.get_equation(1).str);
-                ins = str.get_equation(0).str;
+                this.proj = new MatrixStr(equations.get_equation(1).str);
+                ins = equations.get_equation(0).str;
             }
             string expr = ins.Split(new char[] { '=' })[0];
-            ExprStr str2 = new ExprStr("");
+            ExprStr varChecker = new ExprStr("");
             // The transformation name is the first variable character left of the equals sign.
             foreach (char ch in expr)
             {
-                if (str2.isVariable(ch))
+                if (varChecker.isVariable(ch))
                 {
                     this.var = Convert.ToString(ch);
                     break;
@@ -54,48 +54,48 @@ namespace Solver
         public StepHolder determineColumnSpace()
         {
             StepHolder holder = new StepHolder();
-            MatrixStr str = new MatrixStr(this._transForm.str);
-            MatrixStr str2 = new MatrixStr(this.proj.str);
-            string str3 = "";
-            string str4 = "";
-            MatrixStr str5 = null;
-            MatrixStr str6 = null;
-            if (str.columnCount() < str2.columnCount())
+            MatrixStr transformMatrix = new MatrixStr(this._transForm.str);
+            MatrixStr projMatrix = new MatrixStr(this.proj.str);
+            string vectorEquation = "";
+            string systemText = "";
+            MatrixStr wider = null;
+            MatrixStr narrower = null;
+            if (transformMatrix.columnCount() < projMatrix.columnCount())
             {
-                str5 = str2;
-                str6 = str;
+                wider = projMatrix;
+                narrower = transformMatrix;
             }
             else
             {
-                str5 = str;
-                str6 = str2;
+                wider = transformMatrix;
+                narrower = projMatrix;
             }
-            if ((str6.columnCount() == 1) && (str5.rowCount() == str6.rowCount()))
+            if ((narrower.columnCount() == 1) && (wider.rowCount() == narrower.rowCount()))
             {
-                for (int i = 0; i < str5.columnCount(); i++)
+                for (int i = 0; i < wider.columnCount(); i++)
                 {
-                    str3 = str3 + "+" + Variables.AlphaVars[i].ToString() + "*" + str5.getColumnAsVector(i);
+                    vectorEquation = vectorEquation + "+" + Variables.AlphaVars[i].ToString() + "*" + wider.getColumnAsVector(i);
                 }
-                holder.add(str3 + "=" + str6.getColumnAsVector(0));
-                // Rows are counted from _transForm, which matches str5 only when _transForm is the
+                holder.add(vectorEquation + "=" + narrower.getColumnAsVector(0));
+                // Rows are counted from _transForm, which matches wider only when _transForm is the
                 // wider matrix.
-                for (int j = 0; j < str.rowCount(); j++)
+                for (int j = 0; j < transformMatrix.rowCount(); j++)
                 {
-                    for (int m = 0; m < str5.columnCount(); m++)
+                    for (int m = 0; m < wider.columnCount(); m++)
                     {
-                        str4 = str4 + "+" + Variables.AlphaVars[m].ToString() + "*" + str5.get_element(j, m).str;
+                        systemText = systemText + "+" + Variables.AlphaVars[m].ToString() + "*" + wider.get_element(j, m).str;
                     }
-                    str4 = str4 + "=" + str6.get_element(j, 0).str + ",";
+                    systemText = systemText + "=" + narrower.get_element(j, 0).str + ",";
                 }
-                str4 = str4.TrimEnd(new char[] { ',' });
-                LinearEquationSystemOper oper = new LinearEquationSystemOper(str4, this.probInfo);
+                systemText = systemText.TrimEnd(new char[] { ',' });
+                LinearEquationSystemOper oper = new LinearEquationSystemOper(systemText, this.probInfo);
                 holder.add(oper.SimplifyEach().last);
-                StepHolder holder3 = oper.SolveGauss();
-                holder.merge(holder3);
+                StepHolder gaussSteps = oper.SolveGauss();
+                holder.merge(gaussSteps);
                 // Counts equations in the step before the last of the Gauss solution; one equation
                 // per coefficient is read as a unique solution, and only then is the vector
                 // reported as in the space.
-                if (str5.columnCount() == new EquationSystemStr(holder3.get_stepTextUnformat(holder3.stepCount - 2)).equationcount)
+                if (wider.columnCount() == new EquationSystemStr(gaussSteps.get_stepTextUnformat(gaussSteps.stepCount - 2)).equationcount)
                 {
                     holder.add("In the Column Space", "The vector is in the column space because there is a transformation of the vector that exists.  This was determined by solving the system and showing there is a valid result.");
                 }
@@ -104,13 +104,13 @@ namespace Solver
                     holder.add("Not in the Column Space", "There is not a transformation of the vector that exists because there was no unique solution to the system of equations.  Since there is no linear transformation, the vector is not in the column space.");
                 }
                 // The Greek coefficients are renamed to C1, C2, ... after all steps are built.
-                for (int k = 0; k < str5.columnCount(); k++)
+                for (int k = 0; k < wider.columnCount(); k++)
                 {
                     holder.replaceVarWithValue(Variables.AlphaVars[k].ToString(), "C「" + (k + 1) + "」");
                 }
                 return holder;
             }
-            if (str6.columnCount() != 1)
+            if (narrower.columnCount() != 1)
             {
                 holder.add("Missing a Vector", "No single column vector was entered.");
                 return holder;
@@ -128,13 +128,13 @@ namespace Solver
             StepHolder holder = new StepHolder();
             string xVec = "<Z>BOLD,x<z>";
             string yVec = "<Z>BOLD,y<z>";
-            string str3 = null;
-            string str4 = null;
-            string str5 = null;
-            str3 = "<Z>R<z><E>" + this._transFormFrom.rowCount() + "<e>";
-            str4 = "<Z>R<z><E>" + this._transForm.rowCount() + "<e>";
-            str5 = this.var + ": " + str3 + "->" + str4;
-            holder.add(str5, "The transformation defines a map from #" + str3 + "# to #" + str4 + "#. To prove the transformation is linear, the transformation must preserve scalar multiplication, addition, and the zero vector.");
+            string domain = null;
+            string codomain = null;
+            string mapping = null;
+            domain = "<Z>R<z><E>" + this._transFormFrom.rowCount() + "<e>";
+            codomain = "<Z>R<z><E>" + this._transForm.rowCount() + "<e>";
+            mapping = this.var + ": " + domain + "->" + codomain;
+            holder.add(mapping, "The transformation defines a map from #" + domain + "# to #" + codomain + "#. To prove the transformation is linear, the transformation must preserve scalar multiplication, addition, and the zero vector.");
             holder.merge(this.addCheck(xVec, yVec));
             if (!holder.problemComplete)
             {
@@ -165,16 +165,16 @@ namespace Solver
             step2.Add(Explanation.MakeWordExplanation("The kernel of a transformation is vector that makes the transformation equal to the zero vector (the pre-image of the transformation).", new object[0]));
             step2.Add(new Explanation("{0}", new object[] { this._transForm.get_str(false, false, -1, -1, false) + "=<Z>BOLD,0<z>" }));
             holder.Add(step2);
-            string str = "";
+            string system = "";
             // Each element of the first column is set equal to zero, one equation per row.
             for (int i = 0; i <= (this._transForm.rowCount() - 1); i++)
             {
                 string item = this._transForm.get_element(i, 0).str + "=+0";
                 firstStep.Add(new Explanation("{0}", new object[] { item }));
-                str = str + ((str == "") ? item : ("," + item));
+                system = system + ((system == "") ? item : ("," + item));
             }
             holder.Add(firstStep);
-            holder.merge(new LinearEquationSystemOper(str, this.probInfo).SolveGaussReturnVector(false));
+            holder.merge(new LinearEquationSystemOper(system, this.probInfo).SolveGaussReturnVector(false));
             holder.add("K(" + this.var + ")=" + holder.last, "The kernel of #" + this.var + "# is the subspace #" + holder.last + "#.");
             return holder;
         }
@@ -187,18 +187,18 @@ namespace Solver
         public StepHolder preImage()
         {
             StepHolder holder = new StepHolder();
-            string str = "";
+            string system = "";
             // Pairs each element of _transForm with the same position in proj, so proj must have
             // at least the same shape.
             for (int i = 0; i <= (this._transForm.rowCount() - 1); i++)
             {
                 for (int j = 0; j <= (this._transForm.columnCount() - 1); j++)
                 {
-                    string str2 = this._transForm.get_element(i, j).str + "=" + this.proj.get_element(i, j).str;
-                    str = str + ((str == "") ? str2 : ("," + str2));
+                    string equation = this._transForm.get_element(i, j).str + "=" + this.proj.get_element(i, j).str;
+                    system = system + ((system == "") ? equation : ("," + equation));
                 }
             }
-            holder.merge(new LinearEquationSystemOper(str, this.probInfo).SolveGaussReturnVector(true));
+            holder.merge(new LinearEquationSystemOper(system, this.probInfo).SolveGaussReturnVector(true));
             if (holder.noSolution)
             {
                 holder.add("No Pre-Image", "Since there is no solution to the system, there is no pre-image.");
@@ -213,19 +213,19 @@ namespace Solver
             // is zero.
             holder.startPoly = this.var + "(<Z>BOLD,0<z>)=";
             holder.add("<Z>BOLD,0<z>", "For the transformation to be linear, the zero vector must be preserved.");
-            MatrixStr str = new MatrixStr(this._transFormFrom.rowCount(), this._transFormFrom.columnCount(), false);
-            StepHolder holder2 = this.transform(new MatrixStr(str.get_str(false, false, -1, -1, false)));
-            holder.merge(holder2);
-            MatrixStr str2 = new MatrixStr(holder2.last);
-            bool flag = true;
-            for (int i = 0; i <= (str2.rowCount() - 1); i++)
+            MatrixStr zeroInput = new MatrixStr(this._transFormFrom.rowCount(), this._transFormFrom.columnCount(), false);
+            StepHolder transformed = this.transform(new MatrixStr(zeroInput.get_str(false, false, -1, -1, false)));
+            holder.merge(transformed);
+            MatrixStr result = new MatrixStr(transformed.last);
+            bool allZero = true;
+            for (int i = 0; i <= (result.rowCount() - 1); i++)
             {
-                if (!str2.get_element(i, 0).isZero())
+                if (!result.get_element(i, 0).isZero())
                 {
-                    flag = false;
+                    allZero = false;
                 }
             }
-            if (flag)
+            if (allZero)
             {
                 holder.add("<Z>BOLD,0<z>", "The zero vector is preserved by the transformation.");
                 return holder;
@@ -243,51 +243,50 @@ namespace Solver
         /// </summary>
         private StepHolder addCheck(string xVec, string yVec)
         {
-            string str = "";
+            string display = "";
             StepHolder holder = new StepHolder();
-            string str2 = null;
+            string prefix = null;
             SubscriptReplacer replacer = new SubscriptReplacer(this._transFormFrom.rowCount(), "x", this._transForm.rowCount() * 2);
             // The y subscripts start after those used by x so the two vectors never share a
             // placeholder name.
             SubscriptReplacer replacer2 = new SubscriptReplacer(this._transFormFrom.rowCount(), "y", (this._transForm.rowCount() * 2) + replacer.c);
-            MatrixStr str3 = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
-            MatrixStr str4 = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
-            MatrixStr str5 = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
-            str2 = this.var + "(" + xVec + "PLUS" + yVec + ")=";
+            MatrixStr xMatrix = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
+            MatrixStr yMatrix = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
+            MatrixStr sumMatrix = new MatrixStr(this._transFormFrom.rowCount(), 1, false);
+            prefix = this.var + "(" + xVec + "PLUS" + yVec + ")=";
             for (int i = 0; i <= (this._transFormFrom.rowCount() - 1); i++)
             {
-                string str6 = replacer.getVar(i);
-                string str7 = replacer2.getVar(i);
-                str3.set_element(i, 0, new ExprStr(str6));
-                str4.set_element(i, 0, new ExprStr(str7));
-                str5.set_element(i, 0, new ExprStr(str6 + "+" + str7));
+                string xComponent = replacer.getVar(i);
+                string yComponent = replacer2.getVar(i);
+                xMatrix.set_element(i, 0, new ExprStr(xComponent));
+                yMatrix.set_element(i, 0, new ExprStr(yComponent));
+                sumMatrix.set_element(i, 0, new ExprStr(xComponent + "+" + yComponent));
             }
-            str = this.var + "(" + str3.get_str(false, false, -1, -1, false) + "PLUS" + str4.get_str(false, false, -1, -1, false) + ")";
+            display = this.var + "(" + xMatrix.get_str(false, false, -1, -1, false) + "PLUS" + yMatrix.get_str(false, false, -1, -1, false) + ")";
             holder.add(this.var + "(" + xVec + "PLUS" + yVec + ")=" + this.var + "(" + xVec + ")+" + this.var + "(" + yVec + ")", "First prove the transform preserves this property.");
-            holder.startPoly = str2;
+            holder.startPoly = prefix;
             ProbStep step = new ProbStep();
             step.Add(Explanation.MakeWordExplanation("Setup two matrices to test the addition property is preserved for {0}.", new object[] { SolverParser.MakeNode(this.var) }));
-            step.Add(new Explanation("{0}", new object[] { str }));
+            step.Add(new Explanation("{0}", new object[] { display }));
             holder.Add(step);
-            str = this.var + "(" + str5.get_str(false, false, -1, -1, false) + ")";
-            StepHolder holder2 = holder;
+            display = this.var + "(" + sumMatrix.get_str(false, false, -1, -1, false) + ")";
             step = new ProbStep();
             step.Add(Explanation.MakeWordExplanation("Add the two matrices.", new object[0]));
-            step.Add(new Explanation("{0}", new object[] { str }));
-            holder2.Add(step);
-            StepHolder holder3 = this.transform(str5);
-            holder.merge(holder3);
-            holder.startPoly = str2.TrimEnd(new char[] { '=' });
-            holder.merge(this.breakUp(new MatrixStr(holder3.last), str3, str4, xVec, yVec));
+            step.Add(new Explanation("{0}", new object[] { display }));
+            holder.Add(step);
+            StepHolder transformed = this.transform(sumMatrix);
+            holder.merge(transformed);
+            holder.startPoly = prefix.TrimEnd(new char[] { '=' });
+            holder.merge(this.breakUp(new MatrixStr(transformed.last), xMatrix, yMatrix, xVec, yVec));
             // Placeholder names are mapped back to subscripted display text only after all steps
             // are built.
-            foreach (string str8 in replacer.var.Keys)
+            foreach (string placeholder in replacer.var.Keys)
             {
-                holder.replaceVarWithValue(str8, Convert.ToString(replacer.var[str8]));
+                holder.replaceVarWithValue(placeholder, Convert.ToString(replacer.var[placeholder]));
             }
-            foreach (string str9 in replacer2.var.Keys)
+            foreach (string placeholder in replacer2.var.Keys)
             {
-                holder.replaceVarWithValue(str9, Convert.ToString(replacer2.var[str9]));
+                holder.replaceVarWithValue(placeholder, Convert.ToString(replacer2.var[placeholder]));
             }
             return holder;
         }
@@ -298,38 +297,38 @@ namespace Solver
         private StepHolder scalarCheck(string x)
         {
             StepHolder holder = new StepHolder();
-            string str = null;
-            string str2 = "p";
-            holder.startPoly = this.var + "(" + str2 + x + ")=";
-            str = "T(" + str2 + this._transFormFrom.get_str(false, false, -1, -1, false) + ")";
-            holder.add(str, "For a transformation to be linear, it must maintain scalar multiplication.");
-            str = "+" + str2 + this._transFormFrom.str;
-            StepHolder holder2 = new StepHolder();
-            holder2.startPoly = this.var + "(";
-            holder2.endPoly = ")";
-            holder2.add(new MatrixPolyOper(str, this.probInfo).simplify().last, "Multiply #" + str2 + "# by each element in the matrix.");
-            holder2.startPoly = "";
-            holder2.endPoly = "";
-            holder2.merge(this.transform(new MatrixStr(holder2.last)));
-            holder2.merge(new MatrixOper(holder2.last, this.probInfo).factorEachElement("p"));
-            holder2.CreateMoreSteps("Factor the #" + str2 + "# from each element.");
-            MatrixStr str4 = new MatrixStr(holder2.last);
-            bool flag = true;
-            for (int i = 0; i <= (str4.rowCount() - 1); i++)
+            string expr = null;
+            string scalar = "p";
+            holder.startPoly = this.var + "(" + scalar + x + ")=";
+            expr = "T(" + scalar + this._transFormFrom.get_str(false, false, -1, -1, false) + ")";
+            holder.add(expr, "For a transformation to be linear, it must maintain scalar multiplication.");
+            expr = "+" + scalar + this._transFormFrom.str;
+            StepHolder scaled = new StepHolder();
+            scaled.startPoly = this.var + "(";
+            scaled.endPoly = ")";
+            scaled.add(new MatrixPolyOper(expr, this.probInfo).simplify().last, "Multiply #" + scalar + "# by each element in the matrix.");
+            scaled.startPoly = "";
+            scaled.endPoly = "";
+            scaled.merge(this.transform(new MatrixStr(scaled.last)));
+            scaled.merge(new MatrixOper(scaled.last, this.probInfo).factorEachElement("p"));
+            scaled.CreateMoreSteps("Factor the #" + scalar + "# from each element.");
+            MatrixStr result = new MatrixStr(scaled.last);
+            bool preserved = true;
+            for (int i = 0; i <= (result.rowCount() - 1); i++)
             {
                 // The scaled result must equal the scalar times the untransformed row.
-                if (!SolverParser.MakeNode(str4.get_element(i, 0).str).Simplify().ValueEquals(SolverParser.MakeNode(str2 + "(" + this._transForm.get_element(i, 0).str + ")").Simplify()))
+                if (!SolverParser.MakeNode(result.get_element(i, 0).str).Simplify().ValueEquals(SolverParser.MakeNode(scalar + "(" + this._transForm.get_element(i, 0).str + ")").Simplify()))
                 {
-                    flag = false;
+                    preserved = false;
                 }
             }
-            holder.merge(holder2);
-            if (flag)
+            holder.merge(scaled);
+            if (preserved)
             {
-                holder.add(this.var + "(" + str2 + this._transFormFrom.get_str(false, false, -1, -1, false) + ")=" + str2 + this.var + "(" + x + ")", "The second property of linear transformations is preserved in this transformation.");
+                holder.add(this.var + "(" + scalar + this._transFormFrom.get_str(false, false, -1, -1, false) + ")=" + scalar + this.var + "(" + x + ")", "The second property of linear transformations is preserved in this transformation.");
                 return holder;
             }
-            holder.add(this.var + "(" + str2 + this._transFormFrom.get_str(false, false, -1, -1, false) + ")$" + str2 + this.var + "(" + x + ")", "Since scalar multiplication is not preserved, this is not a linear transformation.");
+            holder.add(this.var + "(" + scalar + this._transFormFrom.get_str(false, false, -1, -1, false) + ")$" + scalar + this.var + "(" + x + ")", "Since scalar multiplication is not preserved, this is not a linear transformation.");
             holder.problemComplete = true;
             return holder;
         }
@@ -342,63 +341,63 @@ namespace Solver
         private StepHolder breakUp(MatrixStr vec, MatrixStr b1, MatrixStr b2, string v1, string v2)
         {
             StepHolder holder = new StepHolder();
-            MatrixStr str = new MatrixStr(vec.rowCount(), 1, false);
-            MatrixStr str2 = new MatrixStr(vec.rowCount(), 1, false);
+            MatrixStr firstPart = new MatrixStr(vec.rowCount(), 1, false);
+            MatrixStr secondPart = new MatrixStr(vec.rowCount(), 1, false);
             for (int i = 0; i <= (vec.rowCount() - 1); i++)
             {
-                foreach (ExprStr str3 in new PolyStr(vec.get_element(i, 0).str).getExprAll())
+                foreach (ExprStr term in new PolyStr(vec.get_element(i, 0).str).getExprAll())
                 {
-                    foreach (string str4 in str3.varList())
+                    foreach (string variable in term.varList())
                     {
                         for (int j = 0; j <= (b1.rowCount() - 1); j++)
                         {
-                            if (b1.get_element(j, 0).hasVariable(str4))
+                            if (b1.get_element(j, 0).hasVariable(variable))
                             {
-                                str.set_element(i, 0, new ExprStr(str.get_element(i, 0).str + str3.addplus()));
+                                firstPart.set_element(i, 0, new ExprStr(firstPart.get_element(i, 0).str + term.addplus()));
                             }
                         }
                         for (int k = 0; k <= (b2.rowCount() - 1); k++)
                         {
-                            if (b2.get_element(k, 0).hasVariable(str4))
+                            if (b2.get_element(k, 0).hasVariable(variable))
                             {
-                                str2.set_element(i, 0, new ExprStr(str2.get_element(i, 0).str + str3.addplus()));
+                                secondPart.set_element(i, 0, new ExprStr(secondPart.get_element(i, 0).str + term.addplus()));
                             }
                         }
                     }
                 }
             }
-            holder.add("=" + str.get_str(false, false, -1, -1, false) + "PLUS" + str2.get_str(false, false, -1, -1, false), "Break the result into two matrices by grouping the variables.");
-            bool flag = true;
-            for (int n = 0; n <= (str.rowCount() - 1); n++)
+            holder.add("=" + firstPart.get_str(false, false, -1, -1, false) + "PLUS" + secondPart.get_str(false, false, -1, -1, false), "Break the result into two matrices by grouping the variables.");
+            bool holds = true;
+            for (int n = 0; n <= (firstPart.rowCount() - 1); n++)
             {
-                PolyStr str5 = new PolyStr(str.get_element(n, 0).str);
-                PolyStr str6 = new PolyStr(this._transForm.get_element(n, 0).str);
+                PolyStr partPoly = new PolyStr(firstPart.get_element(n, 0).str);
+                PolyStr rowPoly = new PolyStr(this._transForm.get_element(n, 0).str);
                 // A differing term count fails the property outright.
-                if (str5.numberOfTerms == str6.numberOfTerms)
+                if (partPoly.numberOfTerms == rowPoly.numberOfTerms)
                 {
-                    for (int termIndex = 0; termIndex <= (str5.numberOfTerms - 1); termIndex++)
+                    for (int termIndex = 0; termIndex <= (partPoly.numberOfTerms - 1); termIndex++)
                     {
-                        ExprStr str7 = new ExprStr(str5.getExpr(termIndex).str);
-                        ExprStr str8 = new ExprStr(str6.getExpr(termIndex).str);
-                        if (!new ExprStr(str7.getExprExceptVar(str7.getVar(0))).get_isEquivalentTo(new ExprStr(str8.getExprExceptVar(str8.getVar(0)))))
+                        ExprStr partTerm = new ExprStr(partPoly.getExpr(termIndex).str);
+                        ExprStr rowTerm = new ExprStr(rowPoly.getExpr(termIndex).str);
+                        if (!new ExprStr(partTerm.getExprExceptVar(partTerm.getVar(0))).get_isEquivalentTo(new ExprStr(rowTerm.getExprExceptVar(rowTerm.getVar(0)))))
                         {
-                            flag = false;
+                            holds = false;
                         }
                     }
                 }
                 else
                 {
-                    flag = false;
+                    holds = false;
                 }
             }
-            string str9 = null;
-            str9 = this.var + "(" + v1 + ")+" + this.var + "(" + v2 + ")";
-            if (flag)
+            string sumOfImages = null;
+            sumOfImages = this.var + "(" + v1 + ")+" + this.var + "(" + v2 + ")";
+            if (holds)
             {
-                holder.add("=" + str9, "The addition property of the transformation holds true.");
+                holder.add("=" + sumOfImages, "The addition property of the transformation holds true.");
                 return holder;
             }
-            holder.add("$" + str9, "Since the transformation addition property does not hold, this is not a linear transformation.");
+            holder.add("$" + sumOfImages, "Since the transformation addition property does not hold, this is not a linear transformation.");
             holder.problemComplete = true;
             return holder;
         }
@@ -410,26 +409,26 @@ namespace Solver
         public StepHolder transform(MatrixStr vec)
         {
             StepHolder holder = new StepHolder();
-            MatrixStr str = new MatrixStr(this._transForm.rowCount(), 1, false);
+            MatrixStr result = new MatrixStr(this._transForm.rowCount(), 1, false);
             for (int i = 0; i <= (this._transForm.rowCount() - 1); i++)
             {
-                ExprStr str2 = new ExprStr(this._transForm.get_element(i, 0).str);
-                foreach (string str3 in str2.varList())
+                ExprStr element = new ExprStr(this._transForm.get_element(i, 0).str);
+                foreach (string variable in element.varList())
                 {
                     for (int j = 0; j <= (this._transFormFrom.rowCount() - 1); j++)
                     {
-                        if (this._transFormFrom.get_element(j, 0).hasVariable(str3))
+                        if (this._transFormFrom.get_element(j, 0).hasVariable(variable))
                         {
                             // addplus gives the substituted value an explicit sign so negative
                             // entries substitute as a whole.
-                            str2 = new ExprStr(str2.Substitute(str3, vec.get_element(j, 0).addplus(), false));
+                            element = new ExprStr(element.Substitute(variable, vec.get_element(j, 0).addplus(), false));
                         }
                     }
                 }
-                str.set_element(i, 0, new ExprStr(str2.str));
+                result.set_element(i, 0, new ExprStr(element.str));
             }
-            holder.add(str.get_str(false, false, -1, -1, false), "Apply the transformation to the vector.");
-            holder.merge(new MatrixOper(str.get_str(false, false, -1, -1, false), this.probInfo).simplifyEachElement());
+            holder.add(result.get_str(false, false, -1, -1, false), "Apply the transformation to the vector.");
+            holder.merge(new MatrixOper(result.get_str(false, false, -1, -1, false), this.probInfo).simplifyEachElement());
             return holder;
         }
     }
