@@ -68,12 +68,12 @@ public class RBMf
 			for (int j = 0; j <= fc - 1; j++)
 			{
 				// Starting weights are uniform in the range -0.1 to 0.1 with a random sign.
-				float num = Convert.ToSingle(RND() * 0.1);
+				float weight = Convert.ToSingle(RND() * 0.1);
 				if (RND() > 0.5)
 				{
-					num *= -1f;
+					weight *= -1f;
 				}
-				weights[i, j] = num;
+				weights[i, j] = weight;
 				hv1[i, j] = Convert.ToSingle(0.0);
 				hv2[i, j] = Convert.ToSingle(0.0);
 				if (i == 0)
@@ -87,9 +87,8 @@ public class RBMf
 
 	public float[] recreateInput(float[] inp)
 	{
-		float[] array = predict(inp, realOut: true);
-		float[] result = generate(array);
-		return result;
+		float[] hidden = predict(inp, realOut: true);
+		return generate(hidden);
 	}
 
 	/// <summary>
@@ -138,14 +137,12 @@ public class RBMf
 			{
 				for (int j = 0; j <= fc - 1; j++)
 				{
-					float num = float.Parse(streamReader.ReadLine());
-					weights[i, j] = num;
+					weights[i, j] = float.Parse(streamReader.ReadLine());
 				}
 			}
 			for (int k = 0; k <= fc - 1; k++)
 			{
-				float num2 = float.Parse(streamReader.ReadLine());
-				biasesh[k] = num2;
+				biasesh[k] = float.Parse(streamReader.ReadLine());
 			}
 			streamReader.Close();
 		}
@@ -164,26 +161,26 @@ public class RBMf
 	/// </summary>
 	public void train(float[] v1, bool realVal)
 	{
-		float[] array = null;
-		float[] array2 = null;
-		float[] array3 = null;
-		array = predict(v1, realOut: false);
-		array2 = generate(array);
-		array3 = predict(array2, realOut: true);
+		float[] hiddenSample = null;
+		float[] reconstruction = null;
+		float[] hiddenProb = null;
+		hiddenSample = predict(v1, realOut: false);
+		reconstruction = generate(hiddenSample);
+		hiddenProb = predict(reconstruction, realOut: true);
 		for (int i = 0; i <= ic - 1; i++)
 		{
-			vv[i] = v1[i] - array2[i];
-			if (v1[i] != array2[i])
+			vv[i] = v1[i] - reconstruction[i];
+			if (v1[i] != reconstruction[i])
 			{
-				RMSE += Math.Pow(v1[i] - array2[i], 2.0);
+				RMSE += Math.Pow(v1[i] - reconstruction[i], 2.0);
 			}
 			for (int j = 0; j <= fc - 1; j++)
 			{
-				hv1[i, j] += array[j] * v1[i];
-				hv2[i, j] += array3[j] * array2[i];
+				hv1[i, j] += hiddenSample[j] * v1[i];
+				hv2[i, j] += hiddenProb[j] * reconstruction[i];
 				if (i == 0)
 				{
-					hh[j] = Convert.ToDouble(hh[j]) + (array[j] - array3[j]);
+					hh[j] = Convert.ToDouble(hh[j]) + (hiddenSample[j] - hiddenProb[j]);
 				}
 			}
 		}
@@ -202,13 +199,13 @@ public class RBMf
 	{
 		for (int i = 0; i <= fc - 1; i++)
 		{
-			float num = 0f;
-			biasesh[i] += alpha * Convert.ToSingle(hh[i]) / (float)trainingCount;
+			float gradient = 0f;
+			biasesh[i] += alpha * Convert.ToSingle(hh[i]) / trainingCount;
 			hh[i] = 0.0;
 			for (int j = 0; j <= ic - 1; j++)
 			{
-				num = hv1[j, i] / (float)trainingCount - hv2[j, i] / (float)trainingCount;
-				weights[j, i] += alpha * num;
+				gradient = hv1[j, i] / trainingCount - hv2[j, i] / trainingCount;
+				weights[j, i] += alpha * gradient;
 			}
 		}
 		Array.Clear(hv1, 0, hv1.Length);
@@ -227,8 +224,8 @@ public class RBMf
 
 	public int sigmoidRND(float dec)
 	{
-		float num = sigmoid(dec);
-		if (Convert.ToSingle(RND()) <= num)
+		float probability = sigmoid(dec);
+		if (Convert.ToSingle(RND()) <= probability)
 		{
 			return 1;
 		}
@@ -237,27 +234,27 @@ public class RBMf
 
 	public int invSigmoid(float dec)
 	{
-		float num = 0f;
+		float logOdds = 0f;
 		if (dec > 1f)
 		{
-			num = 1f;
+			logOdds = 1f;
 		}
 		else if (dec < 0f)
 		{
-			num = 0f;
+			logOdds = 0f;
 		}
 		else
 		{
 			// The result is rounded to an int, and inputs outside 0 to 1 are clamped to 1 or 0
 			// instead of a log-odds value.
-			num = Convert.ToSingle(Math.Log(dec / (1f - dec)));
+			logOdds = Convert.ToSingle(Math.Log(dec / (1f - dec)));
 		}
-		return Convert.ToInt32(num);
+		return Convert.ToInt32(logOdds);
 	}
 
 	public float invPoisson(int k, int i)
 	{
-		float num = 0f;
+		float probability = 0f;
 		if (k < 0)
 		{
 			return 0f;
@@ -268,13 +265,13 @@ public class RBMf
 		{
 			return 1f;
 		}
-		float num2 = Convert.ToSingle(lambda[i]);
+		float rate = Convert.ToSingle(lambda[i]);
 		for (int j = 1; j <= k; j++)
 		{
-			num += Convert.ToSingle(Math.Pow(num2, j) / (double)factorial(j));
+			probability += Convert.ToSingle(Math.Pow(rate, j) / factorial(j));
 		}
-		num = Convert.ToSingle((double)num * Math.Exp(-1f * num2));
-		if ((double)RND() >= num)
+		probability = Convert.ToSingle(probability * Math.Exp(-1f * rate));
+		if (RND() >= probability)
 		{
 			return 0f;
 		}
@@ -287,69 +284,69 @@ public class RBMf
 	/// </summary>
 	public long factorial(int k)
 	{
-		long num = 0L;
-		num = k;
+		long product = 0L;
+		product = k;
 		if (k == 0)
 		{
 			return 1L;
 		}
-		for (int num2 = k - 1; num2 >= 2; num2--)
+		for (int factor = k - 1; factor >= 2; factor--)
 		{
-			num = num2 * num;
+			product = factor * product;
 		}
-		return num;
+		return product;
 	}
 
 	public float[] generate(float[] hidden)
 	{
 		// The visible values are sigmoid outputs, with no visible bias.
-		float[] array = new float[ic - 1 + 1];
+		float[] visible = new float[ic - 1 + 1];
 		for (int i = 0; i <= ic - 1; i++)
 		{
-			float num = 0f;
+			float activation = 0f;
 			for (int j = 0; j <= fc - 1; j++)
 			{
-				num += weights[i, j] * hidden[j];
+				activation += weights[i, j] * hidden[j];
 			}
-			array[i] = sigmoid(num);
+			visible[i] = sigmoid(activation);
 		}
-		return array;
+		return visible;
 	}
 
 	public float[] predict(float[] input, bool realOut, int addChars, bool realValOut)
 	{
 		// The output has fc values followed by addChars zeros. The realValOut option takes
 		// precedence over realOut.
-		float[] array = new float[fc - 1 + addChars + 1];
-		float num = 0f;
+		float[] output = new float[fc - 1 + addChars + 1];
+		float activation = 0f;
 		for (int i = 0; i <= fc - 1; i++)
 		{
-			num = biasesh[i];
+			activation = biasesh[i];
 			for (int j = 0; j <= ic - 1; j++)
 			{
-				num += weights[j, i] * input[j];
+				activation += weights[j, i] * input[j];
 			}
 			if (realValOut)
 			{
-				array[i] = Convert.ToSingle(Math.Round(num, 5));
+				output[i] = Convert.ToSingle(Math.Round(activation, 5));
 			}
 			else if (realOut)
 			{
-				array[i] = Convert.ToSingle(Math.Round(sigmoid(num), 5));
+				output[i] = Convert.ToSingle(Math.Round(sigmoid(activation), 5));
 			}
 			else
 			{
-				array[i] = Convert.ToSingle(sigmoidRND(num));
+				output[i] = Convert.ToSingle(sigmoidRND(activation));
 			}
 		}
 		if (addChars != 0)
 		{
 			for (int k = fc; k <= fc + addChars - 1; k++)
 			{
-				array[k] = Convert.ToSingle(0.0);
+				output[k] = Convert.ToSingle(0.0);
 			}
 		}
-		return array;
+		return output;
 	}
 
 	public float[] predict(float[] input)
