@@ -62,16 +62,16 @@ public class MultiLayerRBM
 	/// </summary>
 	public int charCount(string inp, string ch)
 	{
-		int num = 0;
-		string[] array = inp.Split(" ".ToCharArray());
-		foreach (string text in array)
+		int count = 0;
+		string[] tokens = inp.Split(" ".ToCharArray());
+		foreach (string token in tokens)
 		{
-			if (text == ch)
+			if (token == ch)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public float[] predict(float[] d)
@@ -89,12 +89,12 @@ public class MultiLayerRBM
 	/// </summary>
 	public void train(ArrayList data, int which)
 	{
-		double num = 0.0;
-		int num2 = 0;
-		double num3 = 50000.0;
+		double averageError = 0.0;
+		int trainingCount = 0;
+		double bestError = 50000.0;
 		for (int i = 0; i <= 10000; i++)
 		{
-			num2 = 0;
+			trainingCount = 0;
 			r1.RMSE = 0.0;
 			r2.RMSE = 0.0;
 			r3.RMSE = 0.0;
@@ -103,33 +103,33 @@ public class MultiLayerRBM
 			r3.a = Convert.ToSingle(0.05);
 			if (which == 1)
 			{
-				// num2 is 0 here, so the update divides by zero. float and double division gives
+				// trainingCount is 0 here, so the update divides by zero. float and double division gives
 				// Infinity or NaN rather than throwing.
-				r1.updateWeights(num2);
-				num = r1.RMSE / (double)num2;
-				num2 = 0;
+				r1.updateWeights(trainingCount);
+				averageError = r1.RMSE / trainingCount;
+				trainingCount = 0;
 				r1.saveWeights("C:\\Users\\jsmith\\Desktop\\Galmevex\\Testing\\Weights\\" + rname + "_weights_1.txt");
 			}
 			if (which == 2)
 			{
-				r2.updateWeights(num2);
-				num = r2.RMSE / (double)num2;
-				num2 = 0;
+				r2.updateWeights(trainingCount);
+				averageError = r2.RMSE / trainingCount;
+				trainingCount = 0;
 				r2.saveWeights("C:\\Users\\jsmith\\Desktop\\Galmevex\\Testing\\Weights\\" + rname + "_weights_2.txt");
 			}
 			if (which == 3)
 			{
-				r3.updateWeights(num2);
-				num = r3.RMSE / (double)num2;
-				num2 = 0;
+				r3.updateWeights(trainingCount);
+				averageError = r3.RMSE / trainingCount;
+				trainingCount = 0;
 				r3.saveWeights("C:\\Users\\jsmith\\Desktop\\Galmevex\\Testing\\Weights\\" + rname + "_weights_3.txt");
 			}
-			if (num < num3)
+			if (averageError < bestError)
 			{
-				num3 = num;
+				bestError = averageError;
 			}
 			// Training stops early once the best average error seen so far drops below 0.1.
-			if (num3 < 0.1)
+			if (bestError < 0.1)
 			{
 				break;
 			}
