@@ -11,52 +11,43 @@ namespace Solver
 		/// </summary>
 		public string getKeyForVal(float v)
 		{
-			string result;
-			foreach (string text in this.Keys)
+			foreach (string key in this.Keys)
 			{
-				if (Convert.ToSingle(this[text]) == v)
+				if (Convert.ToSingle(this[key]) == v)
 				{
-					result = text;
-					return result;
+					return key;
 				}
 			}
-			result = "";
-			return result;
+			return "";
 		}
 
 		public string getKeyForVal(string v)
 		{
-			string result;
-			foreach (string text in this.Keys)
+			foreach (string key in this.Keys)
 			{
-				if (Convert.ToString(this[text]) == v)
+				if (Convert.ToString(this[key]) == v)
 				{
-					result = text;
-					return result;
+					return key;
 				}
 			}
-			result = "";
-			return result;
+			return "";
 		}
 
 		public string getRandomKey()
 		{
-			// Next takes an exclusive upper bound, so num falls within 0..Count-1. An empty table
+			// Next takes an exclusive upper bound, so target falls within 0..Count-1. An empty table
 			// returns "".
-			int num = new Random().Next(0, this.Keys.Count);
-			int num2 = 0;
-			string result;
-			foreach (string text in this.Keys)
+			int target = new Random().Next(0, this.Keys.Count);
+			int index = 0;
+			foreach (string key in this.Keys)
 			{
-				if (num == num2)
+				if (target == index)
 				{
-					result = text;
-					return result;
+					return key;
 				}
-				num2++;
+				index++;
 			}
-			result = "";
-			return result;
+			return "";
 		}
 
 		/// <summary>
@@ -65,35 +56,35 @@ namespace Solver
 		/// </summary>
 		public ArrayList sortValues(bool highToLow)
 		{
-			ArrayList arrayList = new ArrayList();
-			ArrayList arrayList2 = new ArrayList();
-			float num = float.NaN;
+			ArrayList values = new ArrayList();
+			ArrayList sortedKeys = new ArrayList();
+			float lastValue = float.NaN;
 			foreach (string key in this.Keys)
 			{
-				float num2 = Convert.ToSingle(this[key]);
-				arrayList.Add(num2);
+				float keyValue = Convert.ToSingle(this[key]);
+				values.Add(keyValue);
 			}
-			arrayList.Sort();
+			values.Sort();
 			if (highToLow)
 			{
-				arrayList.Reverse();
+				values.Reverse();
 			}
-			foreach (object obj in arrayList)
+			foreach (object item in values)
 			{
-				float num3 = Convert.ToSingle(obj);
-				if (num3 != num)
+				float current = Convert.ToSingle(item);
+				if (current != lastValue)
 				{
 					foreach (string value in this.Keys)
 					{
-						if (Math.Round((double)Convert.ToSingle(this[value]), 5) == Math.Round((double)num3, 5))
+						if (Math.Round(Convert.ToSingle(this[value]), 5) == Math.Round(current, 5))
 						{
-							arrayList2.Add(value);
-							num = num3;
+							sortedKeys.Add(value);
+							lastValue = current;
 						}
 					}
 				}
 			}
-			return arrayList2;
+			return sortedKeys;
 		}
 
 		public ArrayList sortValues()
