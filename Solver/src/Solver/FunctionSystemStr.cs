@@ -13,7 +13,7 @@ namespace Solver
 		/// </summary>
 		public FunctionSystemStr(string ins) : base(ins.Replace("++", "+"))
 		{
-			string text = "";
+			string definitions = "";
 			if (ins.IndexOf("<W>") > 0)
 			{
 				this._valid = true;
@@ -35,13 +35,13 @@ namespace Solver
 						{
 							this.origFuncs.Add(functionStr.FuncName, equationStr.str);
 						}
-						if (text == "")
+						if (definitions == "")
 						{
-							text = equationStr.str;
+							definitions = equationStr.str;
 						}
 						else
 						{
-							text = text + "," + equationStr.str;
+							definitions = definitions + "," + equationStr.str;
 						}
 					}
 				}
@@ -53,10 +53,10 @@ namespace Solver
 						// and a parenthesised value after it is the evaluation point.
 						if (equationStr2.str.Contains("fogmode"))
 						{
-							string text2 = equationStr2.str.Replace("<o>", "?");
-							string[] array = text2.Split("?".ToCharArray());
-							string value = array[1];
-							this.oper = new PolyStr("+" + array[0].Replace("(", "").Replace(")", "").Replace("<O>", "").TrimStart(new char[]
+							string eqText = equationStr2.str.Replace("<o>", "?");
+							string[] parts = eqText.Split("?".ToCharArray());
+							string value = parts[1];
+							this.oper = new PolyStr("+" + parts[0].Replace("(", "").Replace(")", "").Replace("<O>", "").TrimStart(new char[]
 							{
 								'+'
 							}));
@@ -73,65 +73,65 @@ namespace Solver
 							string operText = "";
 							string parenText = "";
 							string powerText = "";
-							bool flag = false;
+							bool handled = false;
 							if (this.origFuncs.ContainsValue(equationStr2.str))
 							{
-								flag = true;
+								handled = true;
 							}
 							else if (equationStr2.RightSide.numberOfTerms == 1 & equationStr2.charCount("(") + equationStr2.charCount("[") > 1)
 							{
 								CompoundFactorStr compoundFactorStr = new CompoundFactorStr(equationStr2.RightSide.str);
 								if (compoundFactorStr.FactorCount == 1)
 								{
-									string str2 = compoundFactorStr.frontTerm.str;
+									string outerName = compoundFactorStr.frontTerm.str;
 									CompoundFactorStr compoundFactorStr2 = new CompoundFactorStr(compoundFactorStr.getFactor(0).insideParen.str);
-									string str3 = compoundFactorStr2.frontTerm.str;
-									string text3 = compoundFactorStr2.getFactor(0).insideParen.str;
-									string text4 = str2 + "o" + str3;
+									string innerName = compoundFactorStr2.frontTerm.str;
+									string innerArg = compoundFactorStr2.getFactor(0).insideParen.str;
+									string chain = outerName + "o" + innerName;
 									// Inner variables are peeled off one at a time, each one
 									// extending the chain.
-									while (new ExprStr(text3).hasVariable() && text3.Contains("("))
+									while (new ExprStr(innerArg).hasVariable() && innerArg.Contains("("))
 									{
-										text4 = text4 + "o" + new ExprStr(text3).getVar(0);
-										text3 = text3.Replace(new ExprStr(text3).getVar(0), "");
+										chain = chain + "o" + new ExprStr(innerArg).getVar(0);
+										innerArg = innerArg.Replace(new ExprStr(innerArg).getVar(0), "");
 									}
-									this.oper = new PolyStr("+fogmode," + text4);
-									new FactorStr(text4);
-									if (text3 != "" & !new ExprStr(text3).hasVariable())
+									this.oper = new PolyStr("+fogmode," + chain);
+									new FactorStr(chain);
+									if (innerArg != "" & !new ExprStr(innerArg).hasVariable())
 									{
-										this.operationVals.Add("fogmode", text3);
+										this.operationVals.Add("fogmode", innerArg);
 									}
-									flag = true;
+									handled = true;
 								}
 							}
-							if (!flag)
+							if (!handled)
 							{
-								string text2 = equationStr2.str;
+								string eqText = equationStr2.str;
 								// Scan character by character. A function name, or a closing
 								// parenthesis in a one-term expression, starts an operand. Primes
 								// count derivative orders, ^-1^ marks an inverse, and the
 								// bracketed text after it is stored as that operand's value.
-								for (int num = 0; num <= text2.Length - 1; num++)
+								for (int pos = 0; pos <= eqText.Length - 1; pos++)
 								{
-									char c = text2[num];
-									string text5 = c.ToString();
-									if ((this.funcNames.Contains(c.ToString()) || (c == ')' && equationStr2.RightSide.numberOfTerms == 1)) && num < text2.Length - 1)
+									char c = eqText[pos];
+									string charText = c.ToString();
+									if ((this.funcNames.Contains(c.ToString()) || (c == ')' && equationStr2.RightSide.numberOfTerms == 1)) && pos < eqText.Length - 1)
 									{
-										string text6 = text5;
-										operText += text5;
-										num++;
-										c = text2[num];
+										string funcName = charText;
+										operText += charText;
+										pos++;
+										c = eqText[pos];
 										if (c == '\'')
 										{
 											// Each prime raises derivativeNumber, so f'' gives 2.
 											do
 											{
-												num++;
-												c = (num < text2.Length) ? text2[num] : '\0';
+												pos++;
+												c = (pos < eqText.Length) ? eqText[pos] : '\0';
 												this.derivativeNumber++;
 											}
 											while (c == '\'');
-											this.derivativeFunc = text6;
+											this.derivativeFunc = funcName;
 										}
 										else if (c == '^')
 										{
@@ -139,17 +139,17 @@ namespace Solver
 											// gathered, so an inverse yields "-1^".
 											do
 											{
-												num++;
-												c = text2[num];
+												pos++;
+												c = eqText[pos];
 												powerText += c.ToString();
 											}
 											while (c != '^');
-											num++;
-											c = text2[num];
+											pos++;
+											c = eqText[pos];
 											if (powerText == "-1^")
 											{
-												this.inverses.Add(text6);
-												this.operationVals.Add(text6, parenText);
+												this.inverses.Add(funcName);
+												this.operationVals.Add(funcName, parenText);
 											}
 										}
 										parenText = "";
@@ -158,43 +158,43 @@ namespace Solver
 											// Depth counter for brackets. The loop runs to the end
 											// of the string, so parenText holds only the text at
 											// depth 1 or more.
-											int num2 = 1;
+											int depth = 1;
 											do
 											{
-												num++;
-												c = text2[num];
+												pos++;
+												c = eqText[pos];
 												if (c == ')' || c == ']')
 												{
-													num2--;
+													depth--;
 												}
 												else if (c == '(' || c == '[')
 												{
-													num2++;
+													depth++;
 												}
-												if (num2 >= 1)
+												if (depth >= 1)
 												{
 													parenText += c.ToString();
 												}
 											}
-											while (num != text2.Length - 1);
+											while (pos != eqText.Length - 1);
 											if (powerText == "-1^")
 											{
-												this.operationVals.Add(text6 + "^-1^", parenText);
+												this.operationVals.Add(funcName + "^-1^", parenText);
 											}
-											else if (text6 == ")")
+											else if (funcName == ")")
 											{
 												this.operationVals.Add("oper", parenText);
 											}
 											else
 											{
-												this.operationVals.Add(text6, parenText);
+												this.operationVals.Add(funcName, parenText);
 											}
 										}
 										else
 										{
 											// Step back so the character after the name is handled
 											// again as ordinary text.
-											num--;
+											pos--;
 										}
 									}
 									else
@@ -208,7 +208,7 @@ namespace Solver
 					}
 					// The parsed function set is rebuilt from the equations on every pass of this
 					// loop.
-					this.funcs = new EquationSystemStr(text);
+					this.funcs = new EquationSystemStr(definitions);
 				}
 				// Input counts as invalid only when no operation was found.
 				if (this.oper == null)
