@@ -553,7 +553,7 @@ namespace Solver
         public StepHolder compareMultiIneq()
         {
             StepHolder StepHolder = new StepHolder();
-            double num1 = 0;
+            double rightNumber = 0;
             bool hasVar = cMultiTxt.hasVariable();
 
             // Runs only for inequalities with no variables, where each comparison can be checked
@@ -565,61 +565,61 @@ namespace Solver
                 bool first = false, second = false;
                 // The left number is whatever comes before the center once all sign characters are
                 // stripped.
-                double temp1 = Double.Parse(cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Replace("<", "").Replace(">", "").Replace("<", "").Replace(">", "").Replace("=", ""));
+                double leftNumber = Double.Parse(cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Replace("<", "").Replace(">", "").Replace("<", "").Replace(">", "").Replace("=", ""));
                 // An empty right side falls back to the center's value. With a strict sign the
                 // comparison then fails, and with "=" it passes.
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Replace("<", "").Replace(">", "").Replace("<", "").Replace(">", "").Replace("=", "") == "")
                 {
-                    num1 = cMultiTxt.Center.toDecimal();
+                    rightNumber = cMultiTxt.Center.toDecimal();
                 }
                 else
                 {
-                    num1 = Double.Parse(cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Replace("<", "").Replace(">", "").Replace("<", "").Replace(">", "").Replace("=", ""));
+                    rightNumber = Double.Parse(cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Replace("<", "").Replace(">", "").Replace("<", "").Replace(">", "").Replace("=", ""));
                 }
 
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("<") && cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("="))
                 {
-                    if (temp1 < cMultiTxt.Center.toDecimal() || temp1 == cMultiTxt.Center.toDecimal())
+                    if (leftNumber < cMultiTxt.Center.toDecimal() || leftNumber == cMultiTxt.Center.toDecimal())
                         first = true;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("<") && !cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("="))
                 {
-                    if (temp1 < cMultiTxt.Center.toDecimal())
+                    if (leftNumber < cMultiTxt.Center.toDecimal())
                         first = true;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains(">") && cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("="))
                 {
-                    if (temp1 > cMultiTxt.Center.toDecimal() || temp1 == cMultiTxt.Center.toDecimal())
+                    if (leftNumber > cMultiTxt.Center.toDecimal() || leftNumber == cMultiTxt.Center.toDecimal())
                         first = true;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains(">") && !cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[0].Contains("="))
                 {
-                    if (temp1 > cMultiTxt.Center.toDecimal())
+                    if (leftNumber > cMultiTxt.Center.toDecimal())
                         first = true;
                 }
 
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("<") && cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("="))
                 {
-                    if (cMultiTxt.Center.toDecimal() < num1 || num1 == cMultiTxt.Center.toDecimal())
+                    if (cMultiTxt.Center.toDecimal() < rightNumber || rightNumber == cMultiTxt.Center.toDecimal())
                         second = true;
                     else
                         second = false;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("<") && !cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("="))
                 {
-                    if (cMultiTxt.Center.toDecimal() < num1)
+                    if (cMultiTxt.Center.toDecimal() < rightNumber)
                         second = true;
                     else
                         second = false;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains(">") && cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("="))
                 {
-                    if (cMultiTxt.Center.toDecimal() > num1 || num1 == cMultiTxt.Center.toDecimal())
+                    if (cMultiTxt.Center.toDecimal() > rightNumber || rightNumber == cMultiTxt.Center.toDecimal())
                         second = true;
                 }
                 if (cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains(">") && !cMultiTxt.str.Replace(cMultiTxt.Center.str, "?").Split('?')[1].Contains("="))
                 {
-                    if (cMultiTxt.Center.toDecimal() > num1)
+                    if (cMultiTxt.Center.toDecimal() > rightNumber)
                         second = true;
                 }
 
