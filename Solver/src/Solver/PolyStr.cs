@@ -833,15 +833,15 @@ namespace Solver
             {
                 // Variables are replaced by 1.2 and both sides evaluated at 1.1 to pick the
                 // numerically larger exponent.
-                foreach (var var1 in this.VarListNoConstantsA())
+                foreach (var variable in this.VarListNoConstantsA())
                 {
-                    ts = new PowStr(ts).Substitute(var1, "1.2",false);
-                    ts1 = new PowStr(ts1).Substitute(var1, "1.2",false);
+                    ts = new PowStr(ts).Substitute(variable, "1.2",false);
+                    ts1 = new PowStr(ts1).Substitute(variable, "1.2",false);
                 }
                 
-                double num1 = (new GraphEvaluate("y=" + ts, -10.0f, 10.0f, false).evaluate(1.1));
-                double num2 = (new GraphEvaluate("y=" + ts1, -10.0f, 10.0f, false).evaluate(1.1));
-                if (num1 > num2)
+                double tsValue = (new GraphEvaluate("y=" + ts, -10.0f, 10.0f, false).evaluate(1.1));
+                double ts1Value = (new GraphEvaluate("y=" + ts1, -10.0f, 10.0f, false).evaluate(1.1));
+                if (tsValue > ts1Value)
                     return ts;
                 else return ts1;
             }
