@@ -488,11 +488,11 @@ namespace Solver
                         }
                     }
 
-                    string str2 = root.getVar(0);
+                    string rootVar = root.getVar(0);
                     // When the front factor equals the radicand with its variable removed, the
                     // per-variable form is shown directly. Otherwise the whole radicand is first
                     // raised to 1/index and then simplified.
-                    if (root.beforeRadical == root.insideRadical().str.Replace(str2, ""))
+                    if (root.beforeRadical == root.insideRadical().str.Replace(rootVar, ""))
                     {
                         stepH.add(pAns, "If #n# is a positive integer that is greater than #x# and #a# is a real number or a factor, then #~;n;(a^x^)~=a^(x/n)^#.", string.Empty, string.Empty);
                     }
@@ -518,7 +518,7 @@ namespace Solver
                         stepH.add(pAns, "Simplify the exponent for each variable under the radical.", string.Empty, string.Empty);
                     }
 
-                    if (root.beforeRadical != "" && root.beforeRadical != "+" && root.beforeRadical == root.str.Split('(')[1].Replace(root.str.Split(')')[1], "").Replace(")", string.Empty).Replace("~", string.Empty).Replace(str2, "?").Split('?')[0])
+                    if (root.beforeRadical != "" && root.beforeRadical != "+" && root.beforeRadical == root.str.Split('(')[1].Replace(root.str.Split(')')[1], "").Replace(")", string.Empty).Replace("~", string.Empty).Replace(rootVar, "?").Split('?')[0])
                     {
                         stepH.merge(new Solver.Core.PolyOper(pAns, this.probInfo).simplify(false), "Simplify the expression.");
                     }
