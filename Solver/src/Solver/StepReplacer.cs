@@ -212,11 +212,11 @@ namespace Solver
             // none is free.
             if (_useLowerCase & _useLetters == false)
             {
-                for (int num = 8; num <= 13; num++)
+                for (int charCode = 8; charCode <= 13; charCode++)
                 {
-                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(num))) & Convert.ToChar(num) != Convert.ToChar("l") & Convert.ToChar(num) != Convert.ToChar("n") & Convert.ToChar(num) != Convert.ToChar("X") & Convert.ToChar(num) != Convert.ToChar("U") && !usedVars.Contains(Convert.ToString(Convert.ToChar(num))) & _curStr.IndexOf(Convert.ToChar(num)) < 0)
+                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(charCode))) & Convert.ToChar(charCode) != Convert.ToChar("l") & Convert.ToChar(charCode) != Convert.ToChar("n") & Convert.ToChar(charCode) != Convert.ToChar("X") & Convert.ToChar(charCode) != Convert.ToChar("U") && !usedVars.Contains(Convert.ToString(Convert.ToChar(charCode))) & _curStr.IndexOf(Convert.ToChar(charCode)) < 0)
                     {
-                        return Convert.ToString(Convert.ToChar(num));
+                        return Convert.ToString(Convert.ToChar(charCode));
                     }
                 }
 
@@ -232,45 +232,45 @@ namespace Solver
             {
                 // Tries W, X, Y, Z first, skipping X and U, then counts down from R to A. Both
                 // branches of the if use the same search.
-                for (int num = Convert.ToInt32(Convert.ToChar("W")); num <= Convert.ToInt32(Convert.ToChar("Z")); num++)
+                for (int charCode = Convert.ToInt32(Convert.ToChar("W")); charCode <= Convert.ToInt32(Convert.ToChar("Z")); charCode++)
                 {
-                    if (!(f.hasVariable(Convert.ToString(Convert.ToChar(num))) | Convert.ToChar(num) == Convert.ToChar("X") | Convert.ToChar(num) == Convert.ToChar("U")))
+                    if (!(f.hasVariable(Convert.ToString(Convert.ToChar(charCode))) | Convert.ToChar(charCode) == Convert.ToChar("X") | Convert.ToChar(charCode) == Convert.ToChar("U")))
                     {
-                        if (!usedVars.Contains(Convert.ToString(Convert.ToChar(num))) & !usedVars.Contains("(+" + Convert.ToChar(num) + "+ABCDF)") & _curStr.IndexOf(Convert.ToChar(num)) < 0)
+                        if (!usedVars.Contains(Convert.ToString(Convert.ToChar(charCode))) & !usedVars.Contains("(+" + Convert.ToChar(charCode) + "+ABCDF)") & _curStr.IndexOf(Convert.ToChar(charCode)) < 0)
                         {
-                            return Convert.ToString(Convert.ToChar(num));
+                            return Convert.ToString(Convert.ToChar(charCode));
                         }
                     }
                 }
 
-                for (int num2 = Convert.ToInt32(Convert.ToChar("R")); num2 >= Convert.ToInt32(Convert.ToChar("A")); num2--)
+                for (int charCode = Convert.ToInt32(Convert.ToChar("R")); charCode >= Convert.ToInt32(Convert.ToChar("A")); charCode--)
                 {
-                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(num2))) && !usedVars.Contains(Convert.ToString(Convert.ToChar(num2))) & _curStr.IndexOf(Convert.ToChar(num2)) < 0)
+                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(charCode))) && !usedVars.Contains(Convert.ToString(Convert.ToChar(charCode))) & _curStr.IndexOf(Convert.ToChar(charCode)) < 0)
 
                     {
-                        return Convert.ToString(Convert.ToChar(num2));
+                        return Convert.ToString(Convert.ToChar(charCode));
                     }
                 }
             }
             else
             {
-                for (int num = Convert.ToInt32(Convert.ToChar("W")); num <= Convert.ToInt32(Convert.ToChar("Z")); num++)
+                for (int charCode = Convert.ToInt32(Convert.ToChar("W")); charCode <= Convert.ToInt32(Convert.ToChar("Z")); charCode++)
                 {
-                    if (!(f.hasVariable(Convert.ToString(Convert.ToChar(num))) | Convert.ToChar(num) == Convert.ToChar("X") | Convert.ToChar(num) == Convert.ToChar("U")))
+                    if (!(f.hasVariable(Convert.ToString(Convert.ToChar(charCode))) | Convert.ToChar(charCode) == Convert.ToChar("X") | Convert.ToChar(charCode) == Convert.ToChar("U")))
                     {
-                        if (!usedVars.Contains(Convert.ToString(Convert.ToChar(num))) & !usedVars.Contains("(+" + Convert.ToChar(num) + "+ABCDF)") & _curStr.IndexOf(Convert.ToChar(num)) < 0)
+                        if (!usedVars.Contains(Convert.ToString(Convert.ToChar(charCode))) & !usedVars.Contains("(+" + Convert.ToChar(charCode) + "+ABCDF)") & _curStr.IndexOf(Convert.ToChar(charCode)) < 0)
                         {
-                            return Convert.ToString(Convert.ToChar(num));
+                            return Convert.ToString(Convert.ToChar(charCode));
                         }
                     }
                 }
 
-                for (int num2 = Convert.ToInt32(Convert.ToChar("R")); num2 >= Convert.ToInt32(Convert.ToChar("A")); num2--)
+                for (int charCode = Convert.ToInt32(Convert.ToChar("R")); charCode >= Convert.ToInt32(Convert.ToChar("A")); charCode--)
                 {
-                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(num2))) && !usedVars.Contains(Convert.ToString(Convert.ToChar(num2))) & _curStr.IndexOf(Convert.ToChar(num2)) < 0)
+                    if (!f.hasVariable(Convert.ToString(Convert.ToChar(charCode))) && !usedVars.Contains(Convert.ToString(Convert.ToChar(charCode))) & _curStr.IndexOf(Convert.ToChar(charCode)) < 0)
 
                     {
-                        return Convert.ToString(Convert.ToChar(num2));
+                        return Convert.ToString(Convert.ToChar(charCode));
                     }
                 }
             }
