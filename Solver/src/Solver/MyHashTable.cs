@@ -11,26 +11,32 @@ namespace Solver
 		/// </summary>
 		public string getKeyForVal(float v)
 		{
-			foreach (string key in this.Keys)
+			string result;
+			foreach (string text in this.Keys)
 			{
-				if (Convert.ToSingle(this[key]) == v)
+				if (Convert.ToSingle(this[text]) == v)
 				{
-					return key;
+					result = text;
+					return result;
 				}
 			}
-			return "";
+			result = "";
+			return result;
 		}
 
 		public string getKeyForVal(string v)
 		{
-			foreach (string key in this.Keys)
+			string result;
+			foreach (string text in this.Keys)
 			{
-				if (Convert.ToString(this[key]) == v)
+				if (Convert.ToString(this[text]) == v)
 				{
-					return key;
+					result = text;
+					return result;
 				}
 			}
-			return "";
+			result = "";
+			return result;
 		}
 
 		public string getRandomKey()
@@ -39,15 +45,18 @@ namespace Solver
 			// returns "".
 			int target = new Random().Next(0, this.Keys.Count);
 			int index = 0;
+			string result;
 			foreach (string key in this.Keys)
 			{
 				if (target == index)
 				{
-					return key;
+					result = key;
+					return result;
 				}
 				index++;
 			}
-			return "";
+			result = "";
+			return result;
 		}
 
 		/// <summary>
