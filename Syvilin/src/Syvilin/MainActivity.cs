@@ -187,6 +187,11 @@ namespace Syvilin
             SyvilinUser user = new SyvilinUser();
             user.MWemail = d["email"];
             user.MWpassword = SecurityHelper.createHash(d["password"]);
+            if (user.MWpassword == null)
+            {
+                callPage("showMessage", "The account could not be created. Please try again later.");
+                return;
+            }
             user.MWfirstName = d["firstName"];
             user.MWlastName = d["lastName"];
             user.MWsignupDate = DateTime.Now;
@@ -510,7 +515,13 @@ namespace Syvilin
                 callPage("showMessage", "Please enter the same new password twice.");
                 return;
             }
-            Globals.user.MWpassword = SecurityHelper.createHash(d["newPassword"]);
+            string hash = SecurityHelper.createHash(d["newPassword"]);
+            if (hash == null)
+            {
+                callPage("showMessage", "The password could not be saved. Please try again later.");
+                return;
+            }
+            Globals.user.MWpassword = hash;
             saveSettings("Your password was saved.");
         }
 

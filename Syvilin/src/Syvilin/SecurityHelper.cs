@@ -12,9 +12,8 @@ namespace Syvilin
 		/// </summary>
 		public static string createHash( String _value )
 		{
-			// If offline, on service error or on timeout, the input is returned unchanged instead
-			// of a hash.
-			String value = _value;
+			// If offline, on service error or on timeout, there is no hash and null is returned.
+			String value = null;
             if (DataSvcHelper.IsConnected())
             {
                 DataSvcClient svc = DataSvcHelper.CreateClient();
@@ -42,8 +41,7 @@ namespace Syvilin
 
 		public static bool isMatchingHash( String _value, String _hash )
 		{
-			// Needs the service too; when offline the value is compared with the hash as it
-			// stands.
+			// Needs the service too; when offline no value matches.
 			return createHash(_value) == _hash;
 		}
 	}
