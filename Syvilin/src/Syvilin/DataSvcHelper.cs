@@ -71,7 +71,7 @@ namespace Syvilin {
         /// </summary>
         public static bool WaitForCompletion( DataSvcClient svc, ref bool completed ) {
             var slept = 0;
-            while ( !completed ) {
+            while ( !Volatile.Read( ref completed ) ) {
                 // Blocks the calling thread, so calling this on the UI thread freezes the app for
                 // up to the full wait.
                 Thread.Sleep( 10 * 10 );

@@ -28,7 +28,7 @@ namespace Syvilin
                     {
                         Globals.logException("createHash", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.createHashCompleted += completedHandler;
                 svc.createHashAsync(_value);
