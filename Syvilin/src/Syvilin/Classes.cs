@@ -48,7 +48,7 @@ namespace Syvilin
 						// and ID keeps its earlier value.
 						Globals.logException ("saveFolder", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.saveFolderCompleted += handler;
 				svc.saveFolderAsync (populate ());
@@ -119,7 +119,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getFolder", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getFolderCompleted += handler;
 				svc.getFolderAsync (plngID);
@@ -149,7 +149,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getAllFoldersByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getAllFoldersByUserIDCompleted += handler;
 				svc.getAllFoldersByUserIDAsync (plngMWuserID, penuType);
@@ -176,7 +176,7 @@ namespace Syvilin
 					} else {
 						Globals.logException("getAllFoldersByStudentID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getAllFoldersByStudentIDCompleted += handler;
 				svc.getAllFoldersByStudentIDAsync(plngStudentID, penuType);
@@ -204,7 +204,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getFoldersByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getFoldersByUserIDCompleted += handler;
 				svc.getFoldersByUserIDAsync (plngMWuserID, penuType);
@@ -232,7 +232,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getFoldersByFolderID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getFoldersByFolderIDCompleted += handler;
 				svc.getFoldersByFolderIDAsync (plngFolderID, penuType);
@@ -260,7 +260,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getClassesByStudentID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getClassesByStudentIDCompleted += handler;
 				svc.getClassesByStudentIDAsync (plngStudentID);
@@ -399,7 +399,7 @@ namespace Syvilin
 		            {
 		                Globals.logException ("saveProblem", e.Error);
 		            }
-		            completed = true;
+		            System.Threading.Volatile.Write(ref completed, true);
 		        };
 		        svc.saveProblemCompleted += handler;
 
@@ -445,7 +445,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblem", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getProblemCompleted += handler;
 				svc.getProblemAsync (plngID);
@@ -475,7 +475,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileProblemsByUserIDCompleted += handler;
 				svc.getMobileProblemsByUserIDAsync (plngMWuserID, plngStartRow, plngEndRow);
@@ -505,7 +505,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsByFolderID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileProblemsByFolderIDCompleted += handler;
 				svc.getMobileProblemsByFolderIDAsync (plngFolderID, plngStartRow, plngEndRow);
@@ -532,7 +532,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsCountByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileProblemsCountByUserIDCompleted += handler;
 				svc.getMobileProblemsCountByUserIDAsync (plngMWuserID);
@@ -559,7 +559,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getProblemsCountByFolderID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileProblemsCountByFolderIDCompleted += handler;
 				svc.getMobileProblemsCountByFolderIDAsync (plngFolderID);
@@ -755,7 +755,7 @@ namespace Syvilin
 					{
 						Globals.logException("saveSolution", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.saveSolutionCompleted += handler;
 				svc.saveSolutionAsync(populate());
@@ -780,7 +780,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getSolution", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getSolutionCompleted += handler;
 				svc.getSolutionAsync (plngID);
@@ -809,7 +809,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getSolutionsByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileSolutionsByUserIDCompleted += handler;
 				svc.getMobileSolutionsByUserIDAsync (plngMWuserID, plngStartRow, plngEndRow);
@@ -834,7 +834,7 @@ namespace Syvilin
 					} else {
 						Globals.logException ("getSolutionsCountByUserID", e.Error);
 					}
-					completed = true;
+					System.Threading.Volatile.Write(ref completed, true);
 				};
 				svc.getMobileSolutionsCountByUserIDCompleted += handler;
 				svc.getMobileSolutionsCountByUserIDAsync (plngMWuserID);

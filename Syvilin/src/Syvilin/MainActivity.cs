@@ -241,7 +241,7 @@ namespace Syvilin
                 {
                     Globals.logException("forgotPassword", e.Error);
                 }
-                completed = true;
+                Volatile.Write(ref completed, true);
             };
             svc.forgotPasswordCompleted += handler;
             svc.forgotPasswordAsync(email);

@@ -77,7 +77,7 @@ namespace Syvilin
                     {
                         Globals.logException("saveUser", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.saveUserCompleted += handler;
 
@@ -285,7 +285,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByID", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.getUserByIDCompleted += handler;
 
@@ -328,7 +328,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByEmail", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.getUserByEmailCompleted += handler;
 
@@ -371,7 +371,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByEmailPassword", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.getUserByEmailPasswordCompleted += handler;
 
@@ -413,7 +413,7 @@ namespace Syvilin
                     {
                         Globals.logException("getUserByFBID", e.Error);
                     }
-                    completed = true;
+                    System.Threading.Volatile.Write(ref completed, true);
                 };
                 svc.getUserByFBIDCompleted += handler;
 
