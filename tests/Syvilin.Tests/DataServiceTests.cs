@@ -93,4 +93,16 @@ namespace Syvilin.Tests
             Assert.Equal("Week 1", SyvilinFolder.getAllFoldersByStudentID(student.MWuserID, FolderTypes.Problem).Single().Name);
         }
     }
+
+    /// <summary>No server on the app's port: the service call fails.</summary>
+    public class NoServiceTests
+    {
+        [Fact]
+        public void NoHashAndNoMatchWithoutTheService()
+        {
+            string storedHash = "5E884898DA28047151D0E56F8DC6292773603D0D6AABBDD62A11EF721D1542D8";
+            Assert.Null(SecurityHelper.createHash("secret1"));
+            Assert.False(SecurityHelper.isMatchingHash(storedHash, storedHash));
+        }
+    }
 }
