@@ -136,26 +136,26 @@ namespace Solver
 								parts.Add(rightAngleId);
 							}
 							sums.Add(parts);
-							ArrayList leftExpansion = (ArrayList)parts.Clone();
 							if (leftAngleId != 0)
 							{
 								foreach (object subSum in this.setupAngleSumToCreate(leftAngleId))
 								{
+									// Each sub-result gets its own copy of parts, so entries do not
+									// merge one another's ids.
+									ArrayList leftExpansion = (ArrayList)parts.Clone();
 									foreach (object id in ((ArrayList)subSum))
 									{
 										int subAngleId = (int)id;
-										// The same accumulating list is appended once per
-										// sub-result, so the entries share one list instance.
 										leftExpansion.Add(subAngleId);
 									}
 									sums.Add(leftExpansion);
 								}
 							}
-							ArrayList rightExpansion = (ArrayList)parts.Clone();
 							if (rightAngleId != 0)
 							{
 								foreach (object subSum in this.setupAngleSumToCreate(rightAngleId))
 								{
+									ArrayList rightExpansion = (ArrayList)parts.Clone();
 									foreach (object id in ((ArrayList)subSum))
 									{
 										int subAngleId = (int)id;
