@@ -695,7 +695,7 @@ namespace Solver
           string a=null;
           if (this.hasImag())
           {
-              if (this.numberOfTerms == 2)
+              if (this.numberOfTerms == 2 && this.numberOfTermsContainingVar("i") == 1)
               {
                   foreach (ExprStr xs in getExprAll())
                   {
@@ -720,8 +720,11 @@ namespace Solver
               }
               else
               {
+                  // More terms, or several imaginary ones: each imaginary term changes sign.
+                  a = "";
                   foreach (ExprStr xs in getExprAll())
-                  { this.hasVariable("i"); }
+                  { a += xs.hasVariable("i") ? xs.changeSignStr() : xs.str; }
+                  return new PolyStr(a);
               }
               string sign1 = null;
               if (xy1.isOne())
