@@ -80,8 +80,9 @@ namespace Solver.Calculus
                     .Split(',');
 
             // The field count selects the layout: 1 is the integrand alone, 2 adds the
-            // differential, 3 adds the limits without a differential, and 4 holds the limits,
-            // integrand and differential.
+            // differential, 3 adds the limits without a differential, and 4 or more hold the
+            // limits, integrand and differential, where any fields beyond 4 are commas inside the
+            // integrand.
             if (inVars.Length == 1)
             {
                 this.Integrand = new CompoundPolyStr(inVars[0]);
@@ -105,10 +106,10 @@ namespace Solver.Calculus
                 this.RangeLow = new ExprStr(inVars[0]);
                 this.RangeHigh = new ExprStr(inVars[1]);
             }
-            else if (inVars.Length == 4)
+            else if (inVars.Length >= 4)
             {
-                this.Integrand = new CompoundPolyStr(inVars[2]);
-                this.Var = inVars[3].Replace("d", string.Empty);
+                this.Integrand = new CompoundPolyStr(string.Join(",", inVars, 2, inVars.Length - 3));
+                this.Var = inVars[inVars.Length - 1].Replace("d", string.Empty);
                 this.RangeLow = new ExprStr(inVars[0]);
                 this.RangeHigh = new ExprStr(inVars[1]);
             }
