@@ -1324,12 +1324,13 @@ namespace Solver.Core
             {
                 outS = str;
             }
-            // float.Parse throws when outS is empty or not numeric, for example when evaluation
-            // failed. With trig, a value above 10 is taken to be in degrees and converted to
-            // radians. For example, 90 becomes about 1.5708.
-            if (trig && float.Parse(outS) > 10)
+            // With trig, a value above 10 is taken to be in degrees and converted to radians. For
+            // example, 90 becomes about 1.5708. A result that is not a number, such as one holding
+            // a variable, is returned as it is.
+            float degrees;
+            if (trig && float.TryParse(outS, out degrees) && degrees > 10)
             {
-                outS = Convert.ToString(float.Parse(outS) * Math.PI / 180);
+                outS = Convert.ToString(degrees * Math.PI / 180);
             }
             return outS;
         }
