@@ -103,8 +103,13 @@ public class MultiLayerRBM
 			r3.a = Convert.ToSingle(0.05);
 			if (which == 1)
 			{
-				// trainingCount is 0 here, so the update divides by zero. float and double division gives
-				// Infinity or NaN rather than throwing.
+				// Each sample in data (a float[]) trains the chosen layer on what the layers below
+				// make of it, and trainingCount counts the samples the update averages over.
+				foreach (float[] d in data)
+				{
+					r1.train(d);
+					trainingCount++;
+				}
 				r1.updateWeights(trainingCount);
 				averageError = r1.RMSE / trainingCount;
 				trainingCount = 0;
@@ -112,6 +117,11 @@ public class MultiLayerRBM
 			}
 			if (which == 2)
 			{
+				foreach (float[] d in data)
+				{
+					r2.train(r1.predict(d, realOut: true));
+					trainingCount++;
+				}
 				r2.updateWeights(trainingCount);
 				averageError = r2.RMSE / trainingCount;
 				trainingCount = 0;
@@ -119,6 +129,11 @@ public class MultiLayerRBM
 			}
 			if (which == 3)
 			{
+				foreach (float[] d in data)
+				{
+					r3.train(r2.predict(r1.predict(d, realOut: true), realOut: true));
+					trainingCount++;
+				}
 				r3.updateWeights(trainingCount);
 				averageError = r3.RMSE / trainingCount;
 				trainingCount = 0;
