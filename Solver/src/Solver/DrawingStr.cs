@@ -179,9 +179,6 @@ namespace Solver
 		{
 			SegmentStr segment = this.get_segment(segId);
 			ArrayList sums = new ArrayList();
-			// parts is created once for all points, so the ids from each split accumulate in
-			// it.
-			ArrayList parts = new ArrayList();
 			string pointName = null;
 			foreach (string pointKey in this.drawDat.points.Keys)
 			{
@@ -191,6 +188,7 @@ namespace Solver
 				})[0];
 				if (segment.checkIfPointOnSegment(pointName))
 				{
+					ArrayList parts = new ArrayList();
 					int segmentId = this.gD.getSegmentId(segment.endPoint2 + pointName);
 					int segmentId2 = this.gD.getSegmentId(segment.endPoint1 + pointName);
 					if (segmentId != 0)
@@ -202,11 +200,11 @@ namespace Solver
 						parts.Add(segmentId2);
 					}
 					sums.Add(parts);
-					ArrayList firstExpansion = (ArrayList)parts.Clone();
 					if (segmentId != 0)
 					{
 						foreach (object subSum in this.setupSegmentSumToCreate(segmentId))
 						{
+							ArrayList firstExpansion = (ArrayList)parts.Clone();
 							foreach (object id in ((ArrayList)subSum))
 							{
 								int subSegmentId = (int)id;
@@ -215,11 +213,11 @@ namespace Solver
 							sums.Add(firstExpansion);
 						}
 					}
-					ArrayList secondExpansion = (ArrayList)parts.Clone();
 					if (segmentId2 != 0)
 					{
 						foreach (object subSum in this.setupSegmentSumToCreate(segmentId2))
 						{
+							ArrayList secondExpansion = (ArrayList)parts.Clone();
 							foreach (object id in ((ArrayList)subSum))
 							{
 								int subSegmentId = (int)id;
