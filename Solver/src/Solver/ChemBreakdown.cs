@@ -61,10 +61,9 @@ namespace Solver
 		{
 			get
 			{
-				// Each numbered accessor returns a value only when the list holds exactly that
-				// many items, otherwise an empty string, so moles1 is empty once a second amount
-				// is read.
-				if (moles.Count==1)
+				// Each numbered accessor returns that item once the list holds at least that many,
+				// otherwise an empty string.
+				if (moles.Count>=1)
 				{
 					return Convert.ToString(moles[0]);
 				}
@@ -76,7 +75,7 @@ namespace Solver
 		{
 			get
 			{
-				if (moles.Count==2)
+				if (moles.Count>=2)
 				{
 					return Convert.ToString(moles[1]);
 				}
@@ -88,7 +87,7 @@ namespace Solver
 		{
 			get
 			{
-				if (sym.Count==1)
+				if (sym.Count>=1)
 				{
 					return Convert.ToString(sym[0]);
 				}
@@ -100,7 +99,7 @@ namespace Solver
 		{
 			get
 			{
-				if (sym.Count==2)
+				if (sym.Count>=2)
 				{
 					return Convert.ToString(sym[1]);
 				}
@@ -112,7 +111,7 @@ namespace Solver
 		{
 			get
 			{
-				if (molecules.Count==1)
+				if (molecules.Count>=1)
 				{
 					return Convert.ToString(molecules[0]);
 				}
@@ -124,7 +123,7 @@ namespace Solver
 		{
 			get
 			{
-				if (molecules.Count==2)
+				if (molecules.Count>=2)
 				{
 					return Convert.ToString(molecules[1]);
 				}
@@ -136,7 +135,7 @@ namespace Solver
 		{
 			get
 			{
-				if (mass.Count==1)
+				if (mass.Count>=1)
 				{
 					return Convert.ToString(mass[0]);
 				}
@@ -148,7 +147,7 @@ namespace Solver
 		{
 			get
 			{
-				if (mass.Count==2)
+				if (mass.Count>=2)
 				{
 					return Convert.ToString(mass[1]);
 				}
