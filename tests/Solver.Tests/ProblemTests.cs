@@ -529,6 +529,21 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AComplexRootOfSeveralTermsBringsItsConjugateIntoTheEquation()
+        {
+            // 2+3i+1 and its conjugate 2-3i+1 give x^2-6x+18, times x-4 for the real root.
+            Problem problem;
+            string roots = "<mn>2</mn><mo>+</mo><mn>3</mn><mi>i</mi><mo>+</mo><mn>1</mn><mo>,</mo><mn>4</mn>";
+            string equation = Solve(roots, 634, "Find the Equation Given the Roots", out problem).last;
+            Assert.True(problem.success, problem._errorMessage);
+            Assert.StartsWith("y=+x^+3^-10x^+2^+42x", equation);
+            Assert.Contains("-72", equation);
+            // 2i+3i is 5i, so with -5i the equation is x^2+25.
+            string imaginary = "<mn>2</mn><mi>i</mi><mo>+</mo><mn>3</mn><mi>i</mi>";
+            Assert.EndsWith("+25", Solve(imaginary, 634, "Find the Equation Given the Roots", out problem).last);
+        }
+
+        [Fact]
         public void ADivisionInScientificNotationDividesTheNumbersAndSubtractsTheExponents()
         {
             Problem problem;
