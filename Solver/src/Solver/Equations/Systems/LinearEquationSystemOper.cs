@@ -292,9 +292,11 @@ namespace Solver.Equations.Systems
 
                 for (int i = k + 1; i < rowSZ; i++)
                 {
+                    // The factor is taken before row i changes; the j == k pass zeroes ematIJ[i, k].
+                    double factor = ematIJ[i, k] / ematIJ[k, k];
                     for (int j = k; j < colSZ; j++)
                     {
-                        ematIJ[i, j] = ematIJ[i, j] - ematIJ[k, j] * (ematIJ[i, k] / ematIJ[k, k]);
+                        ematIJ[i, j] = ematIJ[i, j] - ematIJ[k, j] * factor;
                     }
                     // Writes an exact zero below the pivot so rounding residue is not printed.
                     ematIJ[i, k] = 0;
