@@ -62,15 +62,17 @@ namespace Solver
             cMatrixEqStr = new MatrixEquationStr(LastStep, probInfo);
 
             // After simplifying, terms on the left that are all-zero matrices are dropped. The
-            // equation is rebuilt from the remaining terms one by one, so only the last non-zero
-            // term stays as the left side.
+            // equation is rebuilt from the remaining terms one by one, so every non-zero term
+            // stays on the left side.
             Collection<MatrixExprStr> group = new MatrixPolyStr(cMatrixEqStr.LeftSide.str).getExprAll();
+            string nonNullLeft = "";
             foreach (MatrixExprStr matExpr in group)
             {
                 if (!matExpr.isNullMatrix())
                 {
+                    nonNullLeft += matExpr.str;
                     cMatrixEqStr =
-                        new MatrixEquationStr(matExpr.str + "=" + cMatrixEqStr.RightSide.str, probInfo);
+                        new MatrixEquationStr(nonNullLeft + "=" + cMatrixEqStr.RightSide.str, probInfo);
                 }
             }
             stepHolder.add(cMatrixEqStr.str, "Adding the null matrix to any matrix is a matrix itself.");
