@@ -189,11 +189,12 @@ namespace Solver
                         i = i > 0 ? i - 1 : 0; // go back one for outer loop too since item removed
 
                     }
-                    else if (Equals(inter1, inter2) && i != j)
+                    else if (Equals(inter1, inter2) && intervals.IndexOf(inter1) != j)
                     // if it's the same one, but not the same address, then remove
                     {
                         // The duplicate check relies on Equals. Interval does not override it, so
-                        // this finds the same instance listed twice rather than equal bounds.
+                        // this finds the same instance listed twice rather than equal bounds. The
+                        // slot kept is inter1's first one, which after a merge is the end of the list.
                         intervals.RemoveAt(j);
 
                         j = j > 0 ? j - 1 : 0; //  go back one for the arraylist since item removed
