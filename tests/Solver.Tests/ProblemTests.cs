@@ -562,6 +562,25 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AMatrixEquationKeepsItsUnknownBesideTheConstantMatrices()
+        {
+            Problem problem;
+            string Matrix(string a, string b, string c, string d) => "<mrow><mo>[</mo><mtable><mtr><mtd>" + a + "</mtd><mtd>" + b + "</mtd></mtr><mtr><mtd>" + c + "</mtd><mtd>" + d + "</mtd></mtr></mtable><mo>]</mo></mrow>";
+            string unknown = Matrix("<mi>a</mi>", "<mi>b</mi>", "<mi>c</mi>", "<mi>d</mi>"), zero = Matrix("<mn>0</mn>", "<mn>0</mn>", "<mn>0</mn>", "<mn>0</mn>");
+            string constant = Matrix("<mn>1</mn>", "<mn>2</mn>", "<mn>3</mn>", "<mn>4</mn>"), right = "<mo>=</mo>" + Matrix("<mn>5</mn>", "<mn>6</mn>", "<mn>7</mn>", "<mn>8</mn>");
+            Assert.Equal("a=4,b=4,c=4,d=4", Solve(unknown + "<mo>+</mo>" + zero + "<mo>+</mo>" + constant + right, 711, "Solve", out problem).last.Replace("+", ""));
+            Assert.StartsWith("+X+MATRIX", Solve("<mi>X</mi><mo>+</mo>" + constant + right, 245, "Find the Variables", out problem).last);
+        }
+
+        [Fact]
+        public void AUnionWithANotEqualIsAllButThatValue()
+        {
+            Problem problem;
+            string union = "<mi>x</mi><mo>&lt;</mo><mn>3</mn><mo>∪</mo><mi>x</mi><mo>&#x2260;</mo><mn>5</mn>";
+            Assert.StartsWith("x$+5<N>interval notation: (-INFINITY,+5)<Z>U<z>(+5,INFINITY)", Solve(union, 179, "Find the Union (or)", out problem).last);
+        }
+
+        [Fact]
         public void ASetOfVectorsIsWrittenAsTheMatrixOfItsColumnsAndSolvedForEachOfItsRows()
         {
             Problem problem;
