@@ -214,29 +214,33 @@ namespace Solver
             // The lookup key comes from the raw input format passed in, not from the parsed
             // equation.
             string testTemplate = createTemplate(input_format);
-            string lftStr = cTrigEqTxt.LeftSide.str;
-            string rtStr = cTrigEqTxt.RightSide.str;
             decimal lftSol;
             decimal rtSol;
             double randNum;
-            foreach (string vars in cTrigEqTxt.varList())
+            bool sidesMatch = true;
+            // The two sides are compared at three sample points, after rounding to six decimal
+            // places, so a non-identity such as sin(x)=x is not taken for one near a single point.
+            for (int sample = 0; sample < 3; sample++)
             {
-                // Each variable gets its own value from a new Random. The value is an integer in
-                // [0, 9999] divided by 10000, so it lies in [0, 0.9999]. For example, 4321 gives
-                // 0.4321. Random instances created in quick succession can share a seed, so
-                // separate variables may get the same value.
-                randNum = Convert.ToDouble(new Random().Next(10000)) / 10000d;
-                // The value is wrapped in parentheses so that implied products and signs around
-                // the variable still parse.
-                lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
-                rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                string lftStr = cTrigEqTxt.LeftSide.str;
+                string rtStr = cTrigEqTxt.RightSide.str;
+                foreach (string vars in cTrigEqTxt.varList())
+                {
+                    // Each variable gets its own value from a new Random. The value is an integer in
+                    // [0, 9999] divided by 10000, so it lies in [0, 0.9999]. For example, 4321 gives
+                    // 0.4321. Random instances created in quick succession can share a seed, so
+                    // separate variables may get the same value.
+                    randNum = Convert.ToDouble(new Random().Next(10000)) / 10000d;
+                    // The value is wrapped in parentheses so that implied products and signs around
+                    // the variable still parse.
+                    lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                    rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                }
+                lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
+                rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
+                sidesMatch &= Math.Round(lftSol, 6) == Math.Round(rtSol, 6);
             }
-            lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
-            rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
-            // The two sides are compared after rounding to one decimal place, and only at a single
-            // sample point. For example, 0.83 and 0.79 both round to 0.8 and count as equal.
-            // Rounding to one decimal can also split values that straddle a rounding boundary.
-            if (Math.Round(lftSol, 1) == Math.Round(rtSol, 1))
+            if (sidesMatch)
             {
                 // Without step-by-step output, only the verdict line is given here. The strategy
                 // below still runs and may add more.
@@ -475,23 +479,28 @@ namespace Solver
             StepReplacer sr = new StepReplacer();
             bool testSomething = false;
 
-            string lftStr = cTrigEqTxt.LeftSide.str;
-            string rtStr = cTrigEqTxt.RightSide.str;
             decimal lftSol;
             decimal rtSol;
             decimal randNum;
             StepHolder perRet;
-            foreach (string vars in cTrigEqTxt.varList())
+            bool sidesMatch = true;
+            for (int sample = 0; sample < 3; sample++)
             {
-                // Unlike verify, the samples here are large integers from Random.Next(). The
-                // rounded comparison is therefore made at one arbitrary integer argument.
-                randNum = new Random().Next();
-                lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
-                rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                string lftStr = cTrigEqTxt.LeftSide.str;
+                string rtStr = cTrigEqTxt.RightSide.str;
+                foreach (string vars in cTrigEqTxt.varList())
+                {
+                    // Unlike verify, the samples here are large integers from Random.Next(). The
+                    // rounded comparison is therefore made at three arbitrary integer arguments.
+                    randNum = new Random().Next();
+                    lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                    rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
+                }
+                lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
+                rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
+                sidesMatch &= Math.Round(lftSol, 6) == Math.Round(rtSol, 6);
             }
-            lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
-            rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
-            if (Math.Round(lftSol, 1) == Math.Round(rtSol, 1))
+            if (sidesMatch)
             {
                 if (!probInfo.stepByStep)
                 {
