@@ -214,8 +214,8 @@ namespace Solver
             // The lookup key comes from the raw input format passed in, not from the parsed
             // equation.
             string testTemplate = createTemplate(input_format);
-            decimal lftSol;
-            decimal rtSol;
+            double lftSol;
+            double rtSol;
             double randNum;
             bool sidesMatch = true;
             // The two sides are compared at three sample points, after rounding to six decimal
@@ -236,8 +236,8 @@ namespace Solver
                     lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
                     rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
                 }
-                lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
-                rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
+                lftSol = new PolyStr(lftStr).toDecimal();
+                rtSol = new PolyStr(rtStr).toDecimal();
                 sidesMatch &= Math.Round(lftSol, 6) == Math.Round(rtSol, 6);
             }
             if (sidesMatch)
@@ -479,8 +479,8 @@ namespace Solver
             StepReplacer sr = new StepReplacer();
             bool testSomething = false;
 
-            decimal lftSol;
-            decimal rtSol;
+            double lftSol;
+            double rtSol;
             decimal randNum;
             StepHolder perRet;
             bool sidesMatch = true;
@@ -496,8 +496,8 @@ namespace Solver
                     lftStr = Regex.Replace(lftStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
                     rtStr = Regex.Replace(rtStr, "sin|cos|tan|cot|csc|sec|" + Regex.Escape(vars), m => m.Value == vars ? "(" + randNum + ")" : m.Value);
                 }
-                lftSol = Convert.ToDecimal(new PolyStr(lftStr).toDecimalStr());
-                rtSol = Convert.ToDecimal(new PolyStr(rtStr).toDecimalStr());
+                lftSol = new PolyStr(lftStr).toDecimal();
+                rtSol = new PolyStr(rtStr).toDecimal();
                 sidesMatch &= Math.Round(lftSol, 6) == Math.Round(rtSol, 6);
             }
             if (sidesMatch)
