@@ -75,17 +75,17 @@ namespace Solver
                     inLim = new StepHolder();
                     if (cTrigTxt.isTan())
                     {
-                        // For tan, approaching from the left ("^-") goes to -infinity, and every
+                        // For tan, approaching from the left ("^-") goes to +infinity, and every
                         // other limit string, including a two-sided one, is treated as from the
-                        // right.
+                        // right, which goes to -infinity.
                         if (lim.IndexOf("^-") >= 0)
                         {
-                            result = "-INFINITY";
+                            result = "INFINITY";
                             explain = "The limit of #" + cTrigTxt.str + "# as #" + var + "# approaches #" + lim + "# from the negative side is #" + result + "#.";
                         }
                         else
                         {
-                            result = "INFINITY";
+                            result = "-INFINITY";
                             explain = "The limit of #" + cTrigTxt.str + "# as #" + var + "# approaches #" + lim + "# from the positive side is #" + result + "#.";
                         }
                         inLim.add(result, explain, "", "", false, false, false, false, "", 1);
@@ -94,15 +94,16 @@ namespace Solver
                     else if (cTrigTxt.isCot())
                     {
                         // Cot is the mirror case: approaching from the right ("^+") goes to
-                        // -infinity and everything else is treated as from the left.
+                        // +infinity and everything else is treated as from the left, which goes
+                        // to -infinity.
                         if (lim.IndexOf("^+") >= 0)
                         {
-                            result = "-INFINITY";
+                            result = "INFINITY";
                             explain = "The limit of #" + cTrigTxt.str + "# as #" + var + "# approaches #" + lim + "# from the positive side is #" + result + "#.";
                         }
                         else
                         {
-                            result = "INFINITY";
+                            result = "-INFINITY";
                             explain = "The limit of #" + cTrigTxt.str + "# as #" + var + "# approaches #" + lim + "# from the negative side is #" + result + "#.";
                         }
                         inLim.add(result, explain, "", "", false, false, false, false, "", 1);
