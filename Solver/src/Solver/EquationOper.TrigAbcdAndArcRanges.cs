@@ -321,7 +321,13 @@ namespace Solver
                 varAfter = "x";
             }
             // If the solve yields nothing, the original equation is parsed instead.
-            EquationStr eTemp = new EquationStr(new EquationOper(varAfter, ProbInfo, varInTrig).Solve().lastOrOriginal(eqTrig.str));
+            EquationStr eTemp = new EquationStr(new EquationOper(eqTrig.str, ProbInfo, varAfter).Solve().lastOrOriginal(eqTrig.str));
+            // The solve writes a moved constant first, as in y=1+2arcsin(x); it is put after the
+            // trig term so the form reads as a·trig(bx+c)+d.
+            if (eTemp.RightSide.numberOfTerms == 2 && !eTemp.RightSide.getExpr(0).hasTrig)
+            {
+                eTemp = new EquationStr(eTemp.LeftSide.str + "=" + eTemp.RightSide.getExpr(1).str + eTemp.RightSide.getExpr(0).str);
+            }
 
 
             TrigTermStr trigTerm = new TrigTermStr(eTemp.RightSide.getExpr(0).str);
