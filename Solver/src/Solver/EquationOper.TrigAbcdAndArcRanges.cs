@@ -341,6 +341,11 @@ namespace Solver
             else
             {
                 a = eTemp.RightSide.getExpr(0).numerator.frontTerm.valu.str;
+                // A trig term over a number, as in y=arcsin(x)/2, has a over that number.
+                if (eTemp.RightSide.getExpr(0).IsFraction)
+                {
+                    a += "/(" + eTemp.RightSide.getExpr(0).denominator.str + ")";
+                }
             }
             int count = trigTerm.inside.numberOfTerms;
             if (trigTerm.inside.variableNoConstantsCount == 1)
