@@ -176,6 +176,17 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void TheRangeOfAnArcSineIsReadFromItsEquationSolvedForY()
+        {
+            Problem problem;
+            // y-1=2arcsin(x) is y=2arcsin(x)+1, and arcsin(x)/2 is half of arcsin(x).
+            string shifted = "<mi>y</mi><mo>-</mo><mn>1</mn><mo>=</mo><mn>2</mn><mi>arcsin</mi><mfenced><mi>x</mi></mfenced>";
+            Assert.StartsWith("[-`+1,+`+1]", Solve(shifted, 55, "Find the Range", out problem).last);
+            string halved = "<mi>y</mi><mo>=</mo><mfrac><mrow><mi>arcsin</mi><mfenced><mi>x</mi></mfenced></mrow><mn>2</mn></mfrac>";
+            Assert.StartsWith("[-`/4,+`/4]", Solve(halved, 55, "Find the Range", out problem).last);
+        }
+
+        [Fact]
         public void TheFifthDerivativeIsLabelledByItsOrder()
         {
             Problem problem;

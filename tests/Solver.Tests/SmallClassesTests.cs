@@ -76,5 +76,31 @@ namespace Solver.Tests
             Assert.Equal("<F>x+1/x-1<f>=5", fprint.FTagRemoveOutsideParenBrack("<F>(x+1)/(x-1)<f>=5"));
             Assert.Equal("2<R>x+1<r>", fprint.RTagRemoveOutsideParenBrack("2<R>(x+1)<r>"));
         }
+
+        [Fact]
+        public void TrigVerifierTellsAnIdentityFromANearMiss()
+        {
+            SolverSetup.Initialize();
+            // Each solving thread has its own cache of finished work, as Problem.Solve sets it.
+            Completed.GCompleted = new CompletedProblems();
+            // The sides are compared at several points, to more than one decimal; a side that is
+            // 0 up to rounding (as 1E-16) is still read as a number.
+            foreach (string identity in new[] { "+@sin^+2^(+x)&+@cos^+2^(+x)&=+1", "+@tan(+x)&=+@sin(+x)&/@cos(+x)&", "+@tan(+x)&-@sin(+x)&/@cos(+x)&=0" })
+                Assert.EndsWith("# is an identity", new TrigVerifier(identity, new ProblemInfo(), false).verify(identity)[0].OutputExplanation);
+            foreach (string nearMiss in new[] { "+@sin^+2^(+x)&+@cos^+2^(+x)&=+1.001", "+@sin(+x)&=+x" })
+                Assert.EndsWith("# is not an identity", new TrigVerifier(nearMiss, new ProblemInfo(), false).verify(nearMiss)[0].OutputExplanation);
+        }
+
+        [Fact]
+        public void TanAndCotGoToTheirOneSidedInfinitiesAtAnAsymptote()
+        {
+            SolverSetup.Initialize();
+            // tan rises to +infinity left of `/2 and comes up from -infinity right of it; cot
+            // comes down from +infinity right of 0 and falls to -infinity left of it.
+            Assert.Equal("INFINITY", new TrigTermOper("+@tan(+`/2)&", new ProblemInfo()).evaluateLimit("`/2^-^", "x").last);
+            Assert.Equal("-INFINITY", new TrigTermOper("+@tan(+`/2)&", new ProblemInfo()).evaluateLimit("`/2^+^", "x").last);
+            Assert.Equal("INFINITY", new TrigTermOper("+@cot(+0)&", new ProblemInfo()).evaluateLimit("0^+^", "x").last);
+            Assert.Equal("-INFINITY", new TrigTermOper("+@cot(+0)&", new ProblemInfo()).evaluateLimit("0^-^", "x").last);
+        }
     }
 }
