@@ -796,15 +796,14 @@ namespace Solver
             CompoundPolyStr combParts = null;
             CompoundPolyStr combPartsDen = null;
             // A radical numerator is rationalized first. If the result is still indeterminate,
-            // those steps are thrown away and the method calls itself again. This recursion keeps
-            // going as long as the numerator still has a radical and the form stays indeterminate.
+            // those steps are thrown away and the method returns without steps, as it does when
+            // no divisor can be chosen below.
             if (cExprTxt.numerator.hasRadical)
             {
                 sol.merge(rationalizeNumerator(lim, var, false));
                 if (sol.indeterminateForm)
                 {
                     sol = new StepHolder();
-                    sol.merge(divideByHighestOrder(lim, var));
                 }
             }
             else
