@@ -127,9 +127,10 @@ namespace Solver
                                 {
                                     var rhs = equationStr.RightSide.str;
                                     // The excluded x is nudged by 0.000001 so the polynomial is
-                                    // read just beside the hole, then rounded; for example a hole
-                                    // at x=2 on y=x+1 gives round(3.000001)=3.
-                                    double val = System.Math.Round(new PolyStr(CEqTxt.RightSide.str).evaluate((new ExprStr(rhs).toDecimal()+.000001)));
+                                    // read just beside the hole, then rounded to four decimals;
+                                    // for example a hole at x=2 on y=x+1 gives 3.000001, read as 3,
+                                    // and a hole at x=1/2 on y=x gives 0.5.
+                                    double val = System.Math.Round(new PolyStr(CEqTxt.RightSide.str).evaluate((new ExprStr(rhs).toDecimal()+.000001)), 4);
                                     startPoints.Add(new PointStr("("+rhs+","+Convert.ToString(val)+")"));
 
                                     functionHolds += val + ",";
