@@ -611,7 +611,7 @@ namespace Solver
                         RadicalTermStr Rts = new RadicalTermStr(fact.str);
                         // A radical kept in place has its inside processed. It is rewritten in
                         // "~;index;(...)~" form only when the inside changed; a radical with no
-                        // special inside produces no output.
+                        // special inside is kept as it is.
                         if (Rts.insideRadical.hasSpecial == true)
                         {
                             holdOut = replaceOutExpr(new CompoundExprStr(Rts.insideRadicalParen));
@@ -624,6 +624,11 @@ namespace Solver
                             {
                                 output += fact.str;
                             }
+                        }
+
+                        else
+                        {
+                            output += fact.str;
                         }
                     }
 
