@@ -58,7 +58,7 @@ namespace Solver.Core
             }
             bool badRoot = false;
             // In factor-only mode every candidate is first tested against the full polynomial.
-            // Only if the count of exact zeros equals the order is the answer written as linear
+            // Only if the count of zeros found equals the order is the answer written as linear
             // factors directly.
             if (factorsOnly)
             {//eliminate any roots that are irrational
@@ -66,7 +66,7 @@ namespace Solver.Core
                 ArrayList temproots = new ArrayList();
                 foreach (string str in zeros)//check for all rooots
                 {
-                    if (!retval.noSolution && evaluator1.evaluate(float.Parse(new ExprStr(str).toDecimalStr())) == 0)
+                    if (!retval.noSolution && General.Numeric.Equals(evaluator1.evaluate(double.Parse(new ExprStr(str).toDecimalStr())), 0))
                     {
                         temproots.Add(str);
                     }
@@ -99,17 +99,17 @@ namespace Solver.Core
             }
             ArrayList possibleRoots = new ArrayList();
             // The candidates are tested again, each as its decimal value (a simplify of a bare
-            // number or fraction has no step to give it). The test is
-            // an exact float comparison with 0, so a root whose value does not come out as exactly
-            // 0 in float is not kept.
+            // number or fraction has no step to give it). The value is a double and is compared
+            // with 0 within Numeric's tolerance, since a root such as 1/3 has no exact binary form
+            // and leaves a tiny residue.
             var evaluator = new GraphEvaluate("y=" + cPolyTxt.str.Replace(cPolyTxt.getVar(0), "x"), "x");
             foreach (string str in zeros)
             {
-                float val = 0f;
+                double val = 0;
                 if (!retval.noSolution)
                 {
-                    val = float.Parse(new ExprStr(str).toDecimalStr());
-                    if (evaluator.evaluate(val) == 0)
+                    val = double.Parse(new ExprStr(str).toDecimalStr());
+                    if (General.Numeric.Equals(evaluator.evaluate(val), 0))
                     {
                         possibleRoots.Add(str);
                     }
@@ -146,13 +146,13 @@ namespace Solver.Core
                     double val = 0;
                     if (possibleRoot.IndexOf("/") >= 0)
                     {
-                        val = float.Parse(new ExprStr(possibleRoot).toDecimalStr());
+                        val = double.Parse(new ExprStr(possibleRoot).toDecimalStr());
                     }
                     else
                     {
                         val = float.Parse(possibleRoot);
                     }
-                    if (evaluator2.evaluate(Convert.ToDouble(val)) == 0)
+                    if (General.Numeric.Equals(evaluator2.evaluate(Convert.ToDouble(val)), 0))
                     {
                         // An evaluator with nothing to graph can also report 0, so it is not
                         // counted as a root.
@@ -328,8 +328,8 @@ namespace Solver.Core
                     // divided out again. If j were 0 here this would index -1; the branches above
                     // always increment j first.
                     possibleRoot = Convert.ToString(possibleRoots[(j - 1)]);
-                    val = float.Parse(new ExprStr(possibleRoot).toDecimalStr());
-                    if (tmpCpolytxt.evaluate(val) == 0)
+                    val = double.Parse(new ExprStr(possibleRoot).toDecimalStr());
+                    if (General.Numeric.Equals(tmpCpolytxt.evaluate(val), 0))
                     {
                         possibleRoots.Add(possibleRoot);
                     }
