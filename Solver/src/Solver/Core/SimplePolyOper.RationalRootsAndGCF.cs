@@ -66,7 +66,7 @@ namespace Solver.Core
                 ArrayList temproots = new ArrayList();
                 foreach (string str in zeros)//check for all rooots
                 {
-                    if (!retval.noSolution && General.Numeric.Equals(evaluator1.evaluate(double.Parse(new ExprStr(str).toDecimalStr())), 0))
+                    if (!retval.noSolution && General.Numeric.Equals(evaluator1.evaluate(double.Parse(new ExprStr(str).toDecimalStr())), 0) && new ExprStr(new PolyOper(cPolyTxt.Substitute(vari, str, false), probInfo).simplify(false).last).isZero())
                     {
                         temproots.Add(str);
                     }
@@ -162,8 +162,11 @@ namespace Solver.Core
                         }
                         else
                         {
-                            check = true;
+                            // The value within Numeric's tolerance is only a first test: the exact
+                            // fraction from simplify decides, since a non-root such as 1/10 of
+                            // 10x^10-10x+1 leaves only 1/1000000000.
                             closerLook = new PolyOper(tmp, probInfo).simplify(false);
+                            check = new ExprStr(closerLook.last).isZero();
                         }
                     }
                     if (check)
@@ -323,13 +326,13 @@ namespace Solver.Core
                     {
                         j++;
                     }
-                    // After each pass the last tried candidate is re-tested on the current
+                    // After each pass that divided a root out, that root is re-tested on the
                     // quotient. If it still gives 0 it is queued again so a multiple root is
                     // divided out again. If j were 0 here this would index -1; the branches above
                     // always increment j first.
                     possibleRoot = Convert.ToString(possibleRoots[(j - 1)]);
                     val = double.Parse(new ExprStr(possibleRoot).toDecimalStr());
-                    if (General.Numeric.Equals(tmpCpolytxt.evaluate(val), 0))
+                    if (check && General.Numeric.Equals(tmpCpolytxt.evaluate(val), 0))
                     {
                         possibleRoots.Add(possibleRoot);
                     }
