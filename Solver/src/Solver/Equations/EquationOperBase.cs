@@ -3476,7 +3476,7 @@ namespace Solver.Equations
                         lastCEqTxt = "";
                     }
 
-                    stp.merge(new EquationOper(lastCEqTxt, ProbInfo, Var).Solve());
+                    stp.merge(new EquationOper(lastCEqTxt, ProbInfo, Var).SolveByFactoring());
                     if(stp.last == "")
                     {
                         stp.merge(FindRootsNumerically());
