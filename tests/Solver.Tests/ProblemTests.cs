@@ -257,6 +257,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AQuotientOfSineProductsKeepsItsSquareRoot()
+        {
+            Problem problem;
+            string sine = "<mi>sin</mi><mfenced><mi>x</mi></mfenced>";
+            string quotient = "<mfrac><mrow><mi>x</mi>" + sine + "<msqrt><mi>x</mi></msqrt></mrow><mrow><mi>x</mi>" + sine + "</mrow></mfrac>";
+            Assert.Equal("~;2;(x)~", Solve(quotient, 2, "Simplify", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void AConstantAndTheOppositeMultipleOfCscSquaredAreVerifiedAsAMultipleOfCotSquared()
         {
             Problem problem;
@@ -452,6 +461,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void TheRangeOfARationalFunctionLeavesOutTheYValueOfItsHole()
+        {
+            Problem problem;
+            // y=x(2x-1)/(2x-1) is y=x with a hole at (1/2,1/2).
+            string rational = "<mi>y</mi><mo>=</mo><mfrac><mrow><mn>2</mn><msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mi>x</mi></mrow><mrow><mn>2</mn><mi>x</mi><mo>-</mo><mn>1</mn></mrow></mfrac>";
+            Assert.StartsWith("(-INFINITY,0.5)<Z>U<z>(0.5,INFINITY)", Solve(rational, 55, "Find the Range", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void FractionsOverASumAndAPowerOfTheSameTermsHaveNoLikeDenominator()
         {
             // x+2 and x^2 have the same two children; only their operators differ.
@@ -527,6 +545,9 @@ namespace Solver.Tests
             Assert.Equal("x=2,3", Solve(quadratic, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
             string line = "<mi>y</mi><mo>=</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>1</mn>";
             Assert.Equal("x=-1/2", Solve(line, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
+            // (3x-1)(x^2+1): the root 1/3 has no exact binary form.
+            string cubic = "<mn>3</mn><msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>3</mn><mi>x</mi><mo>-</mo><mn>1</mn>";
+            Assert.Equal("x=1/3", Solve(cubic, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
         }
 
         [Fact]
