@@ -548,6 +548,11 @@ namespace Solver.Tests
             // (3x-1)(x^2+1): the root 1/3 has no exact binary form.
             string cubic = "<mn>3</mn><msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>3</mn><mi>x</mi><mo>-</mo><mn>1</mn>";
             Assert.Equal("x=1/3", Solve(cubic, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
+            // 1/10 leaves 1/1000000000 in 10x^10-10x+1, so it is no root; (2x-1)(x^2+x+1) keeps 1/2.
+            string tenth = "<mn>10</mn><msup><mi>x</mi><mn>10</mn></msup><mo>-</mo><mn>10</mn><mi>x</mi><mo>+</mo><mn>1</mn>";
+            Assert.Equal("x=0.1,0.988216", Solve(tenth, 102, "Find the Roots/Zeros Using the Rational Roots Test", out problem).last);
+            string half = "<mn>2</mn><msup><mi>x</mi><mn>3</mn></msup><mo>+</mo><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mi>x</mi><mo>-</mo><mn>1</mn>";
+            Assert.StartsWith("x=1/2,", Solve(half + "<mo>=</mo><mn>0</mn>", 1, "Solve for x", out problem).last);
         }
 
         [Fact]
