@@ -260,8 +260,9 @@ namespace Solver
 
         /// <summary>
         /// Each pass records x「n+1」 from x「n」 and the loop stops once two successive approximations
-        /// agree when both are rounded to Variables.GRoundVar places. There is no iteration cap, so
-        /// the loop runs until that agreement happens.
+        /// agree when both are rounded to Variables.GRoundVar places. Approximations that still
+        /// differ after 100 passes (no real root near the start, or a cycle) throw, as there is
+        /// no root to give.
         /// </summary>
         public StepHolder NewtonsMethod(string initial)
         {
@@ -311,6 +312,10 @@ namespace Solver
             newApprox = approx;
             do
             {
+                if (n > 100)
+                {
+                    throw new Exception("Newton's method does not converge from " + initial + ".");
+                }
                 // approx holds x「n」 and newApprox holds x「n+1」, and the loop condition compares
                 // the pair. With 4 places, 1.41421 and 1.414213 both round to 1.4142, so the loop
                 // ends there.
