@@ -363,10 +363,14 @@ namespace Solver
             string solutions = "";
             int count = 0;
             int subToTest = 0;
-            // The loop only ends after three defined results, so an equation that is undefined for
-            // every non-negative integer never finishes.
+            // The loop ends after three defined results; an equation with fewer than three for
+            // 0 to 100 throws, as it has no three points to give.
             while (count <= 2)
             { //subs values until we get three correct points.
+                if (subToTest > 100)
+                {
+                    throw new Exception("Fewer than three defined points for " + variable + " from 0 to 100.");
+                }
                 string temp = CEqTxt.Substitute(variable, subToTest.ToString(CultureInfo.InvariantCulture), true);
                 StepHolder tempsH = new StepHolder();
                 tempsH.merge(new EquationOperCore(temp, ProbInfo, "y", "").Solve());
