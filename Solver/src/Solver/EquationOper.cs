@@ -375,7 +375,8 @@ namespace Solver
                 StepHolder tempsH = new StepHolder();
                 tempsH.merge(new EquationOperCore(temp, ProbInfo, "y", "").Solve());
 
-                if (!tempsH.undefined)
+                // The solve path writes "y=Undefined" without always setting the undefined flag.
+                if (!tempsH.undefined && !tempsH.last.EndsWith("=Undefined"))
                 {
                     sH.add(temp, "Choose #" + subToTest + "# to substitute in for #x# and find the result.", "", "", false, false, false, false);
                     sH.merge(tempsH);
