@@ -134,8 +134,9 @@ namespace Solver.Equations
             // cases.
             if (coeffX2 < 0) IsNegX = true;
             // Special Cases
-            if (Math.Abs(F) < threshold) finalType = -1; // Degenerate conic
-            else if (Math.Abs(coeffX2) < threshold && Math.Abs(coeffY2) < threshold) finalType = 4; // It's actually a straight line
+            // A line has no squared terms, which also makes F zero, so it is tested first.
+            if (Math.Abs(coeffX2) < threshold && Math.Abs(coeffY2) < threshold && (Math.Abs(coeffX) >= threshold || Math.Abs(coeffY) >= threshold)) finalType = 4; // It's actually a straight line
+            else if (Math.Abs(F) < threshold) finalType = -1; // Degenerate conic
             else
             {
                 // This is negative when the squared coefficients have the same sign, which gives
