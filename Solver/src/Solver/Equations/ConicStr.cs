@@ -98,7 +98,8 @@ namespace Solver.Equations
             CompoundPolyStr eq;
             if (isFunction())
             {
-                eq = RightSide;
+                // f(x) stands for y, which is brought over with the right side.
+                eq = new CompoundPolyStr("y-(" + RightSide.str + ")");
             }
             else
             {
