@@ -273,14 +273,16 @@ namespace Solver.Equations.Systems
 
             for (int k = 0; k < rowSZ; k++)
             {
-                // max only tests whether column k has a nonzero entry at or below row k. Rows are
-                // not exchanged, so the division below uses ematIJ[k, k] as it stands.
+                // The row at or below row k with the largest entry in column k is exchanged with
+                // row k, so the division below is not by a zero ematIJ[k, k].
                 double max = 0;
+                int maxRow = k;
                 for (int i = k; i < rowSZ; i++)
                 {
                     if (Math.Abs(ematIJ[i, k]) > max)
                     {
                         max = Math.Abs(ematIJ[i, k]);
+                        maxRow = i;
                     }
                 }
                 // A column that is zero within 0.000001 ends the method early. The returned steps
@@ -288,6 +290,12 @@ namespace Solver.Equations.Systems
                 if (Math.Abs(max) < 0.000001)
                 {
                     return sh;
+                }
+                for (int j = 0; j < colSZ; j++)
+                {
+                    double swap = ematIJ[k, j];
+                    ematIJ[k, j] = ematIJ[maxRow, j];
+                    ematIJ[maxRow, j] = swap;
                 }
 
                 for (int i = k + 1; i < rowSZ; i++)
