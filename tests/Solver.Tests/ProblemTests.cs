@@ -165,6 +165,9 @@ namespace Solver.Tests
             string function = "<mi>f</mi><mo>(</mo><mi>x</mi><mo>)</mo><mo>=</mo><msup><mi>x</mi><mn>2</mn></msup><mo>+</mo><mn>1</mn>";
             Assert.Equal("(0,1)", Solve(function, 156, "Find the Vertex", out problem).last.Replace("+", ""));
             Assert.EndsWith("Two Complex Roots<n>", Solve(function, 1094, "Determine the Nature of the Roots Using the Discriminant", out problem).last);
+            // A line is classed as one (4), and a function as the parabola y=its right side (0).
+            Assert.Equal(4, new Solver.Equations.ConicStr("2x+3y=6").ClassifyConic(1e-5));
+            Assert.Equal(0, new Solver.Equations.ConicStr("f(x)=x^2^+1").ClassifyConic(1e-5));
         }
 
         [Fact]
@@ -224,6 +227,8 @@ namespace Solver.Tests
             StepHolder system = Solve("<mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>x</mi><mo>-</mo><mi>y</mi><mo>=</mo><mn>1</mn>", 168, "Solve by Addition/Elimination", out problem);
             Assert.True(problem.success, problem._errorMessage);
             Assert.Matches(@"x=3.*y=2|\(3,2\)", system.last.Replace("+", ""));
+            // The first equation lacks x, so elimination takes the second equation's row first.
+            Assert.Equal("MATRIX1,1,3:0,1,2ENDMATRIX", new Solver.Equations.Systems.LinearEquationSystemOper("y=2,x+y=3", new ProblemInfo()).SolveFast().last);
         }
 
         [Fact]
@@ -499,10 +504,26 @@ namespace Solver.Tests
         }
 
         [Fact]
-        public void AValueWhereTheFunctionIsUndefinedIsNoCriticalPoint()
+        public void AValueWhereTheFunctionIsUndefinedIsNoCriticalPointOrOrderedPair()
         {
             Problem problem;
             Assert.Equal("No critical points found", Solve(Rational, 607, "Find the Critical Points", out problem).last);
+            string pairs = "Find Three Ordered Pair Solutions";
+            Assert.Equal("(0,-1),(2,1),(3,1/2)", Solve("<mi>y</mi><mo>=</mo><mfrac><mn>1</mn><mrow><mi>x</mi><mo>-</mo><mn>1</mn></mrow></mfrac>", 1071, pairs, out problem).last.Replace("+", ""));
+            // ln(-x-1) is undefined for every x from 0 on.
+            Assert.Empty(Solve("<mi>y</mi><mo>=</mo><mi>ln</mi><mo>(</mo><mo>-</mo><mi>x</mi><mo>-</mo><mn>1</mn><mo>)</mo>", 1071, pairs, out problem));
+            Assert.Equal("The problem could not be solved for this topic.", problem._errorMessage);
+        }
+
+        [Fact]
+        public void NewtonsMethodEndsInTheRootOrFailsWhenTheApproximationsCycle()
+        {
+            Problem problem;
+            string start = "<mo>,</mo><msub><mi>x</mi><mn>1</mn></msub><mo>=</mo>";
+            Assert.Equal("1.4142135623730945", Solve("<msup><mi>x</mi><mn>2</mn></msup><mo>-</mo><mn>2</mn><mo>=</mo><mn>0</mn>" + start + "<mn>1</mn>", 230, "Find the Root Using Newton's Method", out problem).last);
+            // From 0 the approximations of x^3-2x+2=0 go 0, 1, 0, 1, ...
+            Assert.Empty(Solve("<msup><mi>x</mi><mn>3</mn></msup><mo>-</mo><mn>2</mn><mi>x</mi><mo>+</mo><mn>2</mn><mo>=</mo><mn>0</mn>" + start + "<mn>0</mn>", 230, "Find the Root Using Newton's Method", out problem));
+            Assert.Equal("The problem could not be solved for this topic.", problem._errorMessage);
         }
 
         [Fact]
