@@ -265,8 +265,8 @@ namespace Solver
             return steps;
         }
         /// <summary>
-        /// Decides from the inequality sign and the integer bounds whether the interval of success
-        /// counts lies inside 0..n. Any other sign, including a plain equality, returns false. Both
+        /// Decides from the sign and the integer bounds whether the interval of success counts, or
+        /// the single count of an equality, lies inside 0..n. Any other sign returns false. Both
         /// right sides must parse as Int16, or Convert throws.
         /// </summary>
         public bool isPossibleToFindProbabilityOfX(EquationStr x_eq,EquationStr n_eq)
@@ -275,6 +275,7 @@ namespace Solver
             bool greaterOrEqualFits = false;
             bool lessFits = false;
             bool lessOrEqualFits = false;
+            bool equalFits = false;
             // Accepts x > k only for -1 <= k < n, so the summed range k+1..n starts at 0 or above
             // and holds at least one term; with n=5 and x>4 that is just P(x=5).
             if (x_eq.EqualType == ">" && Convert.ToInt16(x_eq.RightSide.str) < Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= -1)
@@ -291,8 +292,11 @@ namespace Solver
             // term; with n=4 and x<=2 the sum is P(0)+P(1)+P(2).
             if (x_eq.EqualType == "<=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
                 lessOrEqualFits = true;
+            // Accepts x = k only for 0 <= k <= n; that single value is found on its own.
+            if (x_eq.EqualType == "=" && Convert.ToInt16(x_eq.RightSide.str) <= Convert.ToInt16(n_eq.RightSide.str) && Convert.ToInt16(x_eq.RightSide.str) >= 0)
+                equalFits = true;
 
-            if (greaterFits || greaterOrEqualFits || lessFits || lessOrEqualFits)
+            if (greaterFits || greaterOrEqualFits || lessFits || lessOrEqualFits || equalFits)
                 return true;
             return false;
         }
