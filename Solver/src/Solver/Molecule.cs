@@ -118,7 +118,7 @@ namespace Solver
 		
 		/// <summary>
 		/// Breaks the formula into symbol-plus-count tokens at each uppercase letter, e.g.
-		/// "Ca(OH)2" gives Ca, O, H2; the count after a group is attached to the last token.
+		/// "Ca(OH)2" gives Ca, O2, H2; the count after a group multiplies each token inside it.
 		/// </summary>
 		public ArrayList getEachElemMolecule()
 		{
@@ -126,7 +126,10 @@ namespace Solver
 			
 			char c;
 			string sECo = "";
-			string elemStr = _str.TrimStart("+".ToCharArray());
+			// Subscript marks are dropped, so a group count written ")「2」" reads as ")2".
+			string elemStr = _str.TrimStart("+".ToCharArray()).Replace("「", "").Replace("」", "");
+			// The index of the first token inside the open group.
+			int groupStart = 0;
 			int i;
 			for (i = 0; i <= elemStr.Length - 1; i++)
 			{
@@ -134,7 +137,27 @@ namespace Solver
 				c = elemStr[i];
 				if ((c == char.Parse("(")) | (c == char.Parse(")")))
 				{
-					//ignore
+					// A bracket ends the pending token, so the digits after ")" are not joined to
+					// its count; they multiply every token since "(", e.g. Mg3(PO4)2 gives P2, O8.
+					if (sECo != "" && sECo[0] >= char.Parse("A"))
+					{
+						arrayElemMolecule.Add(new ElemMolecule(sECo));
+					}
+					sECo = "";
+					string groupNo = "";
+					while (c == char.Parse(")") && i + 1 < elemStr.Length && char.IsNumber(elemStr[i + 1]))
+					{
+						i++;
+						groupNo = groupNo + Convert.ToString(elemStr[i]);
+					}
+					for (int j = groupStart; groupNo != "" && j < arrayElemMolecule.Count; j++)
+					{
+						((ElemMolecule) arrayElemMolecule[j]).number *= int.Parse(groupNo);
+					}
+					if (c == char.Parse("("))
+					{
+						groupStart = arrayElemMolecule.Count;
+					}
 				}
 				else if (char.IsUpper(c))
 				{
