@@ -1,10 +1,11 @@
 using System;
+using System.Linq;
 
 
 namespace Solver
 {
 	/// <summary>
-	/// Names an ion by the sign of its charge and by how many distinct elements it contains.
+	/// Names an ion by the sign of its charge and by how many atoms it contains.
 	/// </summary>
 	internal class IonOper
 	{
@@ -34,17 +35,17 @@ namespace Solver
 				ionType = "cation";
 				explanation = "An ion with a positive charge is called a cation,";
 			}
-			// Counts distinct symbols, so an ion made of one element repeated, such as O2, still
-			// counts as monatomic.
-			if (cIonStr.getEachElemSym().Count > 1)
+			// Counts the atoms of every element, so an ion made of one element repeated, such as
+			// O2, is polyatomic too.
+			if (cIonStr.getEachElemSym().Sum(sym => cIonStr.totalNumberOfElement(sym)) > 1)
 			{
 				ionType = "polyatomic " + ionType;
-				explanation = explanation + " and this ion has multiple elements so it is a " + ionType + ".";
+				explanation = explanation + " and this ion has multiple atoms so it is a " + ionType + ".";
 			}
 			else
 			{
 				ionType = "monatomic " + ionType;
-				explanation = explanation + " and this ion has a single element so it is a " + ionType + ".";
+				explanation = explanation + " and this ion has a single atom so it is a " + ionType + ".";
 			}
 			
 			sh.add(ionType, explanation);
