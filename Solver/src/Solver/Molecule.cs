@@ -25,7 +25,7 @@ namespace Solver
 		
 		/// <summary>
 		/// A charge suffix is written as "-^", "+^", "-)^" or "+)^"; everything from the caret
-		/// onward is dropped from _str.
+		/// onward is dropped from _str, also after a subscript or a group, as in "O「2」^2-^".
 		/// </summary>
 		public Molecule(string moleculeStr)
 		{
@@ -34,12 +34,12 @@ namespace Solver
 			if (moleculeStr.IndexOf("-)^") >= 0 | moleculeStr.IndexOf("-^") >= 0)
 			{
 				_ionType = "-";
-				_str = Regex.Replace(moleculeStr, "([A-Za-z0-9]+)\\^.*", "$1");
+				_str = Regex.Replace(moleculeStr, "([A-Za-z0-9」)]+)\\^.*", "$1");
 			}
 			else if (moleculeStr.IndexOf("+)^") >= 0 | moleculeStr.IndexOf("+^") >= 0)
 			{
 				_ionType = "+";
-				_str = Regex.Replace(moleculeStr, "([A-Za-z0-9]+)\\^.*", "$1");
+				_str = Regex.Replace(moleculeStr, "([A-Za-z0-9」)]+)\\^.*", "$1");
 			}
 			else
 			{
