@@ -189,9 +189,9 @@ namespace Solver
                 // attached, e.g. "a, _1" becomes "a_1".
                 probin = Regex.Replace(probin, ", *_", "_");
             }
-            // Pads every "and", including inside other words such as "band" to "b and ", so it
-            // splits as its own token.
-            probin = probin.Replace("and", " and ").Replace("  ", " ");
+            // Pads every "and" that no letter touches, such as the one in "3and5", so it splits as
+            // its own token; words such as "hand" or "candy" stay whole.
+            probin = Regex.Replace(probin, "(?<![A-Za-z])and(?![A-Za-z])", " and ").Replace("  ", " ");
             probin = probin.Replace("y intercept ", "y-intercept ");
             probin = probin.Replace("yintercept ", "y-intercept ");
             probin = probin.Replace("yint ", "y-intercept ");
