@@ -324,9 +324,9 @@ namespace Solver2 {
 
         /// <summary>
         /// Builds options from text by substring search, not by splitting on commas. A name inside
-        /// a longer one also matches: "NoCheckMultiplyOut" contains "MultiplyOut", so it sets
-        /// MultiplyOut as well, and "DontMultiply" sets NoMultiply only if "NoMultiply" appears on
-        /// its own. A null csv throws.
+        /// a longer one would also match, so "MultiplyOut" is looked for with "NoCheckMultiplyOut"
+        /// taken out, and "DontMultiply" sets NoMultiply only if "NoMultiply" appears on its own. A
+        /// null csv throws.
         /// </summary>
         public SimplifyOptions(string csv) {
             // Flags here only ever go from their default to true. Fields whose default is true
@@ -420,7 +420,7 @@ namespace Solver2 {
                 MultiplyIt = true;
             }
 
-            if (csv.Contains("MultiplyOut")) {
+            if (csv.Replace("NoCheckMultiplyOut", "").Contains("MultiplyOut")) {
                 MultiplyOut = true;
             }
 
