@@ -107,6 +107,12 @@ namespace Solver.Tests
             // One H per molecule: the moles are already a number, and the step's "1 H+" draws.
             acid = "<div><math><mn>0.1</mn><mi>M</mi></math> <math><mi>H</mi><mi>C</mi><mi>l</mi></math> solution</div>";
             Assert.Contains("<mn>0.99999999</mn>", new Problem(acid, "Chemistry", 554, "Find the pH", new CultureInfo("en")).Solve().ToHTML(new CultureInfo("en"), true));
+            // The count after a group counts each element inside: Ca(OH)2 gives 2 OH- per molecule.
+            string strongBase = "<div><math><mn>0.01</mn><mi>M</mi></math> <math><mi>Ca</mi><msub><mfenced><mrow><mi>O</mi><mi>H</mi></mrow></mfenced><mn>2</mn></msub></math> solution</div>";
+            Assert.Equal("pH=14-pOH=12.30103", new Problem(strongBase, "Chemistry", 555, "Find the pH", new CultureInfo("en")).Solve().last);
+            // An ion of two atoms of one element, with its charge after the subscript, is polyatomic.
+            string peroxide = "<math><msup><msub><mi>O</mi><mn>2</mn></msub><mrow><mn>2</mn><mo>-</mo></mrow></msup></math>";
+            Assert.Equal("polyatomic anion", new Problem(peroxide, "Chemistry", 542, "Find the Type of Ion", new CultureInfo("en")).Solve().last);
         }
 
         [Fact]
@@ -891,6 +897,8 @@ namespace Solver.Tests
             Assert.Equal("P(+x<+3)=+0.5", Solve(table + "<mn>3</mn><mo>&gt;</mo><mi>x</mi>", 717, "Find the Probability", out problem).last);
             // A bound at the smallest value still holds that value.
             Assert.Equal("P(+x<=+1)=+0.2", Solve(table + "<mi>x</mi><mo>≤</mo><mn>1</mn>", 717, "Find the Probability", out problem).last);
+            // An exact number of successes of a binomial distribution: 5C2(0.5)^5 = 0.3125.
+            Assert.Equal("+0.31250", Solve("<mi>x</mi><mo>=</mo><mn>2</mn><mo>,</mo><mi>n</mi><mo>=</mo><mn>5</mn><mo>,</mo><mi>p</mi><mo>=</mo><mn>0.5</mn>", 715, "Find the Probability", out problem).last);
         }
 
         [Fact]

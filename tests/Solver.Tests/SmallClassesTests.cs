@@ -39,6 +39,8 @@ namespace Solver.Tests
             Mass molarMass = new Mass(steps.rightSide());
             Assert.Equal("g", molarMass.unit);
             Assert.Equal(18.015, molarMass.value, 3);
+            // The count after a group multiplies the counts inside it, not joins them: O4 times 2.
+            Assert.Equal(8, new Molecule("Mg3(PO4)2").getNumberForElement("O"));
         }
 
         [Fact]
@@ -65,6 +67,8 @@ namespace Solver.Tests
             Assert.Equal(new[] { true, true, true, false }, tokens.Select(t => t.IsWord));
             Assert.True(tokens[3].IsProblem);
             Assert.True(tokens[0].InDictionary);
+            // A word with "and" inside stays whole; an "and" between numbers is split off.
+            Assert.Equal(new[] { "the", "candy", "is", "3", "and", "5" }, new ProblemBreakdown("the candy is 3and5", new ProductName()).breakdownWords().Select(w => w.text));
         }
 
         [Fact]

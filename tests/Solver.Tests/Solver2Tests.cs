@@ -119,6 +119,14 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void OptionsWrittenAsTextReadBackTheSameFlags()
+        {
+            var read = new SimplifyOptions(new SimplifyOptions { NoCheckMultiplyOut = true }.ToString());
+            Assert.True(read.NoCheckMultiplyOut);
+            Assert.False(read.MultiplyOut);
+        }
+
+        [Fact]
         public void SumsFactorProductsDistributeAndStandInLettersParse()
         {
             Assert.Equal("+2(+x+2)(+x-2)", Node.SolverFactor("+2x^2^-8", new SimplifyOptions(), false).last);
