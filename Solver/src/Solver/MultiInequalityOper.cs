@@ -479,13 +479,14 @@ namespace Solver
                 }
                 else if ((cMultiTxt.Equal1 == "<" || cMultiTxt.Equal1 == "<=") && (cMultiTxt.Equal2 == ">" || cMultiTxt.Equal2 == ">="))
                 {
-                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.Equal2 + cMultiTxt.LeftSide.str);
+                    // With equal bounds the strict sign is the one that binds.
+                    Step = (cMultiTxt.Center.removeFrontOper() + (right == left && cMultiTxt.Equal1 == "<" ? ">" : cMultiTxt.Equal2) + cMultiTxt.RightSide.str);
                     StepHolder.add(Step, "Since #" + Step + "# covers the entire solution set, drop the rest of the interval from the solution.");
                     StepHolder.problemComplete = true;
                 }
                 else if ((cMultiTxt.Equal1 == ">" || cMultiTxt.Equal1 == ">=") && (cMultiTxt.Equal2 == "<" || cMultiTxt.Equal2 == "<="))
                 {
-                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.Equal2 + cMultiTxt.RightSide.str);
+                    Step = (cMultiTxt.Center.removeFrontOper() + (right == left && cMultiTxt.Equal2 == "<" ? "<" : cMultiTxt.FlipEqual1()) + cMultiTxt.LeftSide.str);
                     StepHolder.add(Step, "Since #" + Step + "# covers the entire solution set, drop the rest of the interval from the solution.");
                     StepHolder.problemComplete = true;
                 }
