@@ -500,13 +500,13 @@ namespace Solver
                 }
                 else if ((cMultiTxt.Equal1 == ">" || cMultiTxt.Equal1 == ">=") && (cMultiTxt.Equal2 == "<" || cMultiTxt.Equal2 == "<="))
                 {
-                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.Equal2 + cMultiTxt.LeftSide.str);
+                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.Equal2 + cMultiTxt.RightSide.str);
                     StepHolder.add(Step, "Since #" + Step + "# covers the entire solution set, drop the rest of the interval from the solution.");
                     StepHolder.problemComplete = true;
                 }
                 else if ((cMultiTxt.Equal1 == "<" || cMultiTxt.Equal1 == "<=") && (cMultiTxt.Equal2 == ">" || cMultiTxt.Equal2 == ">="))
                 {
-                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.Equal2 + cMultiTxt.RightSide.str);
+                    Step = (cMultiTxt.Center.removeFrontOper() + cMultiTxt.FlipEqual1() + cMultiTxt.LeftSide.str);
                     StepHolder.add(Step, "Since #" + Step + "# covers the entire solution set, drop the rest of the interval from the solution.");
                     StepHolder.problemComplete = true;
                 }
