@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Solver.Equations;
 using Solver.General;
 using Solver.Input;
@@ -204,14 +205,13 @@ namespace Solver
 
             }
 
-            foreach (AbstractSet absI in abstractSets)
+            // Walks copies, as the loops remove from the lists they read.
+            foreach (AbstractSet absI in abstractSets.ToList())
             {
-                foreach (Interval intervalI in absI.intersectedSets)
+                foreach (Interval intervalI in absI.intersectedSets.OfType<Interval>().ToList())
                 {
                     if (intervalI._noSolution)
                     {
-                        // Modifying the collection while foreach iterates over it throws
-                        // InvalidOperationException on a later MoveNext.
                         abstractSets.Remove(absI);
                     }
 
