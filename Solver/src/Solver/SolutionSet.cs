@@ -1975,13 +1975,13 @@ namespace Solver
 
                 first = first + "of the form " + mainSetStr;
 
-                // intersectedSets holds both Interval and AbstractSet items. A typed foreach over
-                // this mixed list throws InvalidCastException at the first item of the other type.
-                foreach (AbstractSet a in intersectedSets)
+                // intersectedSets holds both Interval and AbstractSet items, so each loop takes
+                // only its own type.
+                foreach (AbstractSet a in intersectedSets.OfType<AbstractSet>())
                 {
                     first = first + " and " + a.getInequality();
                 }
-                foreach (Interval i in intersectedSets)
+                foreach (Interval i in intersectedSets.OfType<Interval>())
                 {
                     first = first + " and " + i.getInequality();
                 }
@@ -1998,12 +1998,12 @@ namespace Solver
                     before = "<Z>R<z> except " + before;
                 }
 
-                foreach (Interval element in intersectedSets)
+                foreach (Interval element in intersectedSets.OfType<Interval>())
                 {
                     before = before + "<Z>X<z>" + element.getSetNotation();
                 }
 
-                foreach (AbstractSet element in intersectedSets)
+                foreach (AbstractSet element in intersectedSets.OfType<AbstractSet>())
                 {
                     before = before + "<Z>X<z>" + element.getSetNotation();
                 }
@@ -2013,7 +2013,7 @@ namespace Solver
 
             public bool valInSet(string v)
             {
-                foreach (AbstractSet element in intersectedSets)
+                foreach (AbstractSet element in intersectedSets.OfType<AbstractSet>())
                 {
                     if (!element.valInSet(v))
                     {
@@ -2021,7 +2021,7 @@ namespace Solver
                     }
                 }
 
-                foreach (Interval element in intersectedSets)
+                foreach (Interval element in intersectedSets.OfType<Interval>())
                 {
                     if (!element.valInInterval(v))
                     {
@@ -2053,12 +2053,12 @@ namespace Solver
             public SolutionSet opposite()
             {
                 SolutionSet ret = new SolutionSet();
-                foreach (Interval element in intersectedSets)
+                foreach (Interval element in intersectedSets.OfType<Interval>())
                 {
                     ret = ret.getUnion(element.opposite());
                 }
 
-                foreach (AbstractSet element in intersectedSets)
+                foreach (AbstractSet element in intersectedSets.OfType<AbstractSet>())
                 {
                     ret = ret.getUnion(element.opposite());
                 }
