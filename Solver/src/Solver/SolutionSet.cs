@@ -1944,10 +1944,9 @@ namespace Solver
 
             public SolutionSet.AbstractSet getIntersection(Interval newInt)
             {
-                AbstractSet set = new AbstractSet(mainSetStr, false);
-                // The list is shared by reference with the source set rather than copied, so
-                // adding here also changes the source. The complement flag is not carried over.
-                set.intersectedSets = intersectedSets;
+                AbstractSet set = new AbstractSet(mainSetStr, mainSetIsComplement);
+                // The list is copied, so adding here leaves the source set as it was.
+                set.intersectedSets = new ArrayList(intersectedSets);
                 set.intersectedSets.Add(newInt);
                 if (newInt._noSolution)
                 {
@@ -1959,8 +1958,8 @@ namespace Solver
 
             public SolutionSet.AbstractSet getIntersection(AbstractSet newAbs)
             {
-                var newSet = new AbstractSet(mainSetStr, false);
-                newSet.intersectedSets = intersectedSets;
+                var newSet = new AbstractSet(mainSetStr, mainSetIsComplement);
+                newSet.intersectedSets = new ArrayList(intersectedSets);
                 newSet.intersectedSets.Add(newAbs);
                 return newSet;
             }
