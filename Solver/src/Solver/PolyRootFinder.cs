@@ -60,9 +60,9 @@ namespace Solver
         /// Scans guesses from -1000 upward; each root moves the next guess 0.1 past it, and each
         /// "val:" result adds a growing 0.01 offset.
         /// </summary>
-        public float findAllRoots()
+        public ArrayList findAllRoots()
         {
-            string allRoots = "";
+            ArrayList allRoots = new ArrayList();
             string result = null;
             double lastRoot = 00.0;
 
@@ -79,9 +79,7 @@ namespace Solver
                         {
                             lastRoot = float.Parse(result.Split(":".ToCharArray())[1]);
                             xGuess = lastRoot + .1;
-                            // Roots are concatenated with no separator, so parsing the result only
-                            // works when exactly one root was found.
-                            allRoots = allRoots + Convert.ToString(lastRoot);
+                            allRoots.Add(lastRoot);
                             test = 1;
                         }
 
@@ -101,7 +99,7 @@ namespace Solver
                 }
                 while (xGuess < 1000.0f);
              
-            return float.Parse(allRoots);
+            return allRoots;
         }
 
         public string derivative()
