@@ -645,6 +645,18 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AThreePartInequalityWithSignsOfBothDirectionsKeepsTheBoundThatBinds()
+        {
+            Problem problem;
+            string lt = "<mo>&lt;</mo>", gt = "<mo>&gt;</mo>", x = "<mi>x</mi>";
+            Assert.Equal("x>3", Solve("<mn>1</mn>" + lt + "<mn>2</mn>" + x + gt + "<mn>6</mn>", 5, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x<=3", Solve("<mn>3</mn><mo>&#x2265;</mo>" + x + lt + "<mn>5</mn>", 5, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x<1", Solve("<mn>3</mn>" + gt + x + lt + "<mn>1</mn>", 5, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x>3", Solve("<mn>6</mn>" + lt + "<mn>2</mn>" + x + gt + "<mn>2</mn>", 5, "Solve for x", out problem).last.Replace("+", ""));
+            Assert.Equal("x<1", Solve("<mn>1</mn>" + gt + x + "<mo>&#x2264;</mo><mn>1</mn>", 5, "Solve for x", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void ASetOfVectorsIsWrittenAsTheMatrixOfItsColumnsAndSolvedForEachOfItsRows()
         {
             Problem problem;

@@ -30,6 +30,26 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void APatternedSetIntersectedWithIntervalsIsWrittenOut()
+        {
+            SolverSetup.Initialize();
+            const string even = "x=2k where k is an integer";
+            Assert.Equal("x is of the form 2k where k is an integer and x>0", new SolutionSet(even).getIntersection(new SolutionSet("x>0")).getInequality);
+            Assert.Equal("No Solution", new SolutionSet(even).getIntersection(new SolutionSet("x>5").getIntersection(new SolutionSet("x<3"))).getInequality);
+            Assert.Equal("x is of the form 2k where k is an integer and x<-1 or x is of the form 2k where k is an integer and x>1",
+                new SolutionSet(even).getIntersection(new SolutionSet("x<-1 or x>1")).getInequality);
+            Assert.Equal("x is not of the form 2k where k is an integer and x>0", new SolutionSet(even).opposite.getIntersection(new SolutionSet("x>0")).getInequality);
+        }
+
+        [Fact]
+        public void PolyRootFinderListsTheRootsItFinds()
+        {
+            SolverSetup.Initialize();
+            Assert.Empty(new PolyRootFinder("x^2^+1=0").findAllRoots());
+            Assert.Equal(new object[] { 2.0 }, new PolyRootFinder("x-2=0").findAllRoots().ToArray());
+        }
+
+        [Fact]
         public void MolarMassOfTheGivenMolecule()
         {
             MoleculeWeightStr given = new MoleculeWeightStr("10g H2O");
