@@ -549,8 +549,10 @@ namespace Solver
                                 {
                                     // The "^-1^" marker inside the stored key keeps an inverse
                                     // function distinct from the plain function, so the two never
-                                    // share a letter.
+                                    // share a letter. The key carries the -1, so the letter gets
+                                    // no power.
                                     addPiece = "@" + Ttt.type + "^-1^" + Ttt.insideWithParen() + "&";
+                                    powAdd = "1";
                                 }
                                 else
                                 {
@@ -577,18 +579,17 @@ namespace Solver
                                 trigKeepOut = getVarForVal(addPiece);
                                 if (trigKeepOut == "")
                                 {
-                                    output = output + letter2 + "^" + powAdd + "^";
-                                    // Drops power markers of 1 or -1, so only other exponents
-                                    // appear. Example: "A^2^" stays, while "A^-1^" becomes "A".
-                                    output = output.Replace("^+1^", "").Replace("^1^", "").Replace("^-1^", "");
+                                    // Drops a power marker of 1 from the added letter only, so
+                                    // other exponents appear. Example: "A^2^" and "A^-1^" stay,
+                                    // while "A^1^" becomes "A".
+                                    output = output + (letter2 + "^" + powAdd + "^").Replace("^+1^", "").Replace("^1^", "");
                                     usedVars.Add(letter2);
                                     varVals[letter2] = addPiece;
                                 }
 
                                 else
                                 {
-                                    output = output + trigKeepOut + "^" + powAdd + "^";
-                                    output = output.Replace("^+1^", "").Replace("^1^", "").Replace("^-1^", "");
+                                    output = output + (trigKeepOut + "^" + powAdd + "^").Replace("^+1^", "").Replace("^1^", "");
                                 }
                             }
                         }
