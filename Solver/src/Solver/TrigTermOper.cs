@@ -591,7 +591,8 @@ namespace Solver
                     }
                     else if (cTrigTxt.isCot())
                     {
-                        dblTpl = cotDoubleAngle(replacedInside);
+                        // cot(θ/2)=(1+cos(θ))/sin(θ), with θ the doubled argument.
+                        dblTpl.add("(1+@cos(" + replacedInside + ")&)/@sin(" + replacedInside + ")&", "Simplify the expression using the half angle formula.");
                     }
                 }
                 // A coefficient or power on the original term, such as 3sin(2x)^2, is kept by
@@ -631,8 +632,6 @@ namespace Solver
         {
             string ans = null;
             StepHolder cotS = new StepHolder();
-            // This identity is also used for the half-angle branch, with the argument already
-            // doubled.
             ans = "(@cot(" + inside + ")&-@tan(" + inside + ")&)/2";
             cotS.add(ans, "Simplify the expression using the double-angle formula.", "", "", false, false, false, false,
                 "", 1);
