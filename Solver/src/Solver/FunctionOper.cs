@@ -154,7 +154,7 @@ namespace Solver
             if (!limitDef)
             {
                 string txt;
-                txt = "m「sec」=(f(" + variable + "+h)-f(" + variable + "))/h";
+                txt = "m「sec」=" + functionEvalString;
                 answer.add(txt, "Consider the difference quotient formula. Use this formula to solve for the slope of the secant line #m「sec」#.", "");
             }
             StepHolder fcnEval = new StepHolder();
@@ -179,8 +179,9 @@ namespace Solver
             difQuotient = "(" + functionEval2 + "-(" + functionEval1 + "))/" + difference;
             if (limitDef)
             {
-                // In the limit form the whole quotient is wrapped as a limit as h tends to 0.
-                answer.startPoly = function + "'(" + variable + ")=+LIMITh:0,";
+                // In the limit form the whole quotient is wrapped as a limit as the increment (h,
+                // or y when the variable is h) tends to 0.
+                answer.startPoly = function + "'(" + variable + ")=+LIMIT" + difference + ":0,";
                 answer.endPoly = "ENDLIMIT";
                 answer.add(difQuotient, "Plug in the components.", "");
             }
@@ -215,8 +216,6 @@ namespace Solver
                 answer.endPoly = "";
             }
             answer.merge(simpDiffQuot, "Simplify.");
-            // The increment name (h, y, or the point difference) is shown as h in the final steps.
-            answer.replaceVarWithValue(difference, "h");
             return answer;
         }
 
