@@ -268,6 +268,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void ACotangentOfAHalfAngleSimplifiesByTheHalfAngleIdentity()
+        {
+            Problem problem;
+            // cot(x/2)=(1+cos(x))/sin(x), not the double-angle form of cot(x).
+            string cot = "<mi>cot</mi><mfenced><mfrac><mi>x</mi><mn>2</mn></mfrac></mfenced>";
+            Assert.Equal("(1@cos(x)&)/@sin(x)&", Solve(cot, 2, "Simplify", out problem).last.Replace("+", ""));
+        }
+
+        [Fact]
         public void AQuotientOfSineProductsKeepsItsSquareRoot()
         {
             Problem problem;
@@ -424,6 +433,11 @@ namespace Solver.Tests
             StepHolder rewritten = Solve("<mn>3</mn><mo>+</mo><mn>4</mn><mi>i</mi>", 1049, "Rewrite Using Negative Exponents", out problem);
             Assert.DoesNotContain(rewritten, step => step.ToString().EndsWith("/"));
             Assert.NotEmpty(rewritten.ToHTML(CultureInfo.InvariantCulture, true));
+
+            // With the variable h the increment is y, kept apart from h: (f(h+y)-f(h))/y of h^2 is 2h+y.
+            string squareOfH = "<mi>f</mi><mo>(</mo><mi>h</mi><mo>)</mo><mo>=</mo><msup><mi>h</mi><mn>2</mn></msup>";
+            Assert.Equal("2hy", Solve(squareOfH, 152, "Find the Difference Quotient", out problem).last.Replace("+", ""));
+            Assert.Equal("2h", Solve(squareOfH, 665, "Use the Limit Definition to Find the Derivative", out problem).last.Replace("+", ""));
         }
 
         [Fact]

@@ -116,6 +116,16 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void StepReplacerKeepsThePowerOfEachFactor()
+        {
+            SolverSetup.Initialize();
+            // Replacing sin(x) leaves the x^-1 before it as it is, and log(x)^-1 keeps its power on
+            // the letter that stands for log(x).
+            Assert.StartsWith("+x^-1^", new StepReplacer(false, true).replaceOutExpr(new PolyStr("+x^-1^@sin(+x)&")));
+            Assert.EndsWith("^-1^", new StepReplacer(false, true).replaceOutExpr(new PolyStr("+@log(+x)&^-1^")));
+        }
+
+        [Fact]
         public void TanAndCotGoToTheirOneSidedInfinitiesAtAnAsymptote()
         {
             SolverSetup.Initialize();
