@@ -98,7 +98,6 @@ namespace Solver
             // expression is required.
             VectorExprStr prevEx=new VectorExprStr("");
             string fRepl = "";
-            previousStuff = "(";
             foreach (VectorExprStr ex in cVectorTxt.getExprAll())
             {
                 if (ex.isPolar() & prevEx.isPolar())
@@ -123,7 +122,7 @@ namespace Solver
                         newPoly = newPoly + ",";
                     }
                     fRepl = newPoly.TrimEnd(',');
-                    sh.startPoly = previousStuff;
+                    sh.startPoly = previousStuff == "" ? "(" : previousStuff + "+(";
                     sh.endPoly = ")" + cVectorTxt.getRemainingExpr(ex);
                     sh.add(fRepl, "Combine each component of the vectors.");
                     cVectorTxt = new VectorPolyStr(sh.last);
