@@ -23,7 +23,7 @@ namespace Ocr.Parser
 
         public override string ToString()
         {
-            return "(" + _optionalParser + ")?";
+            return "(" + _optionalParser.NameOrToString() + ")?";
         }
     }
 }
