@@ -630,7 +630,7 @@ namespace Syvilin
 							// SQLite hands integer columns back as Int64, so the value is unboxed
 							// as Int64 before narrowing. Convert.ToInt32 throws OverflowException
 							// for a stored value outside the Int32 range.
-							objProblem.ID = Convert.ToInt32 ((Int64)dr [i]);
+							objProblem.LocalID = Convert.ToInt32 ((Int64)dr [i]);
 						}
 						break;
 					case "ID":
