@@ -17,6 +17,15 @@ namespace Ocr.Tests
             Assert.IsAssignableFrom<ErrorParserResult<string>>(bad);
         }
 
+        [Fact]
+        public void AnOptionalReferenceToItsOwnRuleIsPrintedByName()
+        {
+            var nested = "(" + new ReferenceParser<string>("nested").Opt() + ")";
+            nested.Name = "nested";
+            ReferenceParser<string>.Register(nested);
+            Assert.Equal("'(' + (nested)? + ')'", nested.ToString());
+        }
+
         [Theory]
         [InlineData("startExpression startFrac 3 delimFrac 4 endFrac endExpression", "{3}/{4}", "{3}/{4}")]
         [InlineData("startExpression x startExp 2 endExp + 1 = 0 endExpression", "x^{2}+1=0", "x^{2}+1=0")]

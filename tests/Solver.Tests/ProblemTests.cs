@@ -943,6 +943,8 @@ namespace Solver.Tests
             Problem problem;
             string sum = "<mfenced><mrow><mn>2</mn><mfenced><mrow><mi>x</mi><mo>+</mo><mn>1</mn></mrow></mfenced><mo>,</mo><mn>3</mn></mrow></mfenced><mo>+</mo><mfenced><mrow><mn>1</mn><mo>,</mo><mn>2</mn></mrow></mfenced>";
             Assert.Equal("(+2x+3,+5)", Solve(sum, 422, "Simplify", out problem).last);
+            // A pair after the first vector is bracketed on its own, after the terms before it.
+            Assert.Equal("(+1,+2,+3)+(+1+3,+2+4)", new VectorPoly("(+1,+2,+3)+(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
         }
 
     }
