@@ -110,14 +110,15 @@ namespace Solver
                     for (int i = 0; i <= ex.size - 1; i++)
                     {
                         // A negative front term subtracts the bracketed component, so a multi-term
-                        // component is negated as a whole.
+                        // component is negated as a whole; the same holds for the earlier vector.
+                        string prevComponent = prevEx.frontTerm.isNegative ? "-[" + prevEx.get_component(i).str + "]" : prevEx.get_component(i).str;
                         if (ex.frontTerm.isNegative)
                         {
-                            newPoly = newPoly + prevEx.get_component(i).str + "-["+ex.get_component(i).str+"]";
+                            newPoly = newPoly + prevComponent + "-["+ex.get_component(i).str+"]";
                         }
                         else
                         {
-                            newPoly = newPoly + prevEx.get_component(i).str + ex.get_component(i).addplus();
+                            newPoly = newPoly + prevComponent + ex.get_component(i).addplus();
                         }
                         newPoly = newPoly + ",";
                     }
