@@ -945,6 +945,8 @@ namespace Solver.Tests
             Assert.Equal("(+2x+3,+5)", Solve(sum, 422, "Simplify", out problem).last);
             // A pair after the first vector is bracketed on its own, after the terms before it.
             Assert.Equal("(+1,+2,+3)+(+1+3,+2+4)", new VectorPoly("(+1,+2,+3)+(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
+            // The earlier vector of a pair keeps its minus sign.
+            Assert.Equal("(-[+1]+3,-[+2]+4)", new VectorPoly("-(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
         }
 
     }
