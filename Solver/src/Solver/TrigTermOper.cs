@@ -341,7 +341,7 @@ namespace Solver
                 }
                 else if (cTrigTxt.isArcSec())
                 {
-                    derived = "+1/" + var + "~;2;(" + var + "^+2^+1)~";
+                    derived = "+1/" + var + "~;2;(" + var + "^+2^-1)~";
                 }
                 else if (cTrigTxt.isCot())
                 {
