@@ -333,7 +333,7 @@ namespace Solver
                 }
                 else if (cTrigTxt.isArcCsc())
                 {
-                    derived = "-1/" + var + "~;2;(" + var + "^+2^+1)~";
+                    derived = "-1/" + var + "~;2;(" + var + "^+2^-1)~";
                 }
                 else if (cTrigTxt.isSec())
                 {
