@@ -379,7 +379,7 @@ namespace Solver
                     if (cTrigTxt.power.str == "-1")
                         derived = "-1/" + var + "~;2;(" + var + "^+2^+1)~";
                     else
-                        derived = "+@csh" + cTrigTxt.insideWithParen() + "&@cth" + cTrigTxt.insideWithParen() +
+                        derived = "-@csh" + cTrigTxt.insideWithParen() + "&@cth" + cTrigTxt.insideWithParen() +
                                   "&";
                 }
                 else if (cTrigTxt.isSech())
