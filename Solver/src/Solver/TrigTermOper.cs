@@ -387,7 +387,7 @@ namespace Solver
                     if (cTrigTxt.power.str == "-1")
                         derived = "+1/" + var + "~;2;(" + var + "^+2^+1)~";
                     else
-                        derived = "+@seh" + cTrigTxt.insideWithParen() + "&@tah" + cTrigTxt.insideWithParen() + "&";
+                        derived = "-@seh" + cTrigTxt.insideWithParen() + "&@tah" + cTrigTxt.insideWithParen() + "&";
                 }
                 else if (cTrigTxt.isCoth())
                 {
