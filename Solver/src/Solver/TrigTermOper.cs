@@ -356,7 +356,7 @@ namespace Solver
                     // For hyperbolic functions a power of -1 marks the inverse function, so the
                     // inverse derivative is used in place of the ordinary one.
                     if (cTrigTxt.power.str == "-1")
-                        derived = "+1/~;2;(1-" + var + "^+2^)~";
+                        derived = "+1/~;2;(" + var + "^+2^+1)~";
                     else
                         derived = "+@coh" + cTrigTxt.insideWithParen() + "&";
                 }
