@@ -363,14 +363,14 @@ namespace Solver
                 else if (cTrigTxt.isCosh())
                 {
                     if (cTrigTxt.power.str == "-1")
-                        derived = "-1/~;2;(1-" + var + "^+2^)~";
+                        derived = "+1/~;2;(" + var + "^+2^-1)~";
                     else
                         derived = "+@sih" + cTrigTxt.insideWithParen() + "&";
                 }
                 else if (cTrigTxt.isTanh())
                 {
                     if (cTrigTxt.power.str == "-1")
-                        derived = "+1/(" + var + "^+2^+1)";
+                        derived = "+1/(1-" + var + "^+2^)";
                     else
                         derived = "+@seh^+2^" + cTrigTxt.insideWithParen() + "&";
                 }
@@ -385,14 +385,14 @@ namespace Solver
                 else if (cTrigTxt.isSech())
                 {
                     if (cTrigTxt.power.str == "-1")
-                        derived = "+1/" + var + "~;2;(" + var + "^+2^+1)~";
+                        derived = "-1/" + var + "~;2;(1-" + var + "^+2^)~";
                     else
                         derived = "-@seh" + cTrigTxt.insideWithParen() + "&@tah" + cTrigTxt.insideWithParen() + "&";
                 }
                 else if (cTrigTxt.isCoth())
                 {
                     if (cTrigTxt.power.str == "-1")
-                        derived = "-1/(" + var + "^+2^+1)";
+                        derived = "+1/(1-" + var + "^+2^)";
                     else
                         derived = "-@csh^+2^" + cTrigTxt.insideWithParen() + "&";
                 }
