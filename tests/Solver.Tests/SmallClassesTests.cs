@@ -125,6 +125,24 @@ namespace Solver.Tests
             Assert.EndsWith("^-1^", new StepReplacer(false, true).replaceOutExpr(new PolyStr("+@log(+x)&^-1^")));
         }
 
+        [Theory]
+        // A power of -1 on a hyperbolic function marks its inverse.
+        [InlineData("+@ase(+x)&", "+1/x~;2;(x^+2^-1)~")]
+        [InlineData("+@acs(+x)&", "-1/x~;2;(x^+2^-1)~")]
+        [InlineData("+@csh(+x)&", "-@csh(+x)&@cth(+x)&")]
+        [InlineData("+@seh(+x)&", "-@seh(+x)&@tah(+x)&")]
+        [InlineData("+@sih^-1^(+x)&", "+1/~;2;(x^+2^+1)~")]
+        [InlineData("+@coh^-1^(+x)&", "+1/~;2;(x^+2^-1)~")]
+        [InlineData("+@tah^-1^(+x)&", "+1/(1-x^+2^)")]
+        [InlineData("+@seh^-1^(+x)&", "-1/x~;2;(1-x^+2^)~")]
+        [InlineData("+@cth^-1^(+x)&", "+1/(1-x^+2^)")]
+        public void ATrigTermHasTheDerivativeOfItsFunction(string trig, string derivative)
+        {
+            SolverSetup.Initialize();
+            var steps = new TrigTermOper(trig, new ProblemInfo()).derivative("x", new Solver.Calculus.ImplicitInfo(), new System.Collections.ArrayList(), "");
+            Assert.Equal("d/dx " + trig + "=" + derivative, steps.last);
+        }
+
         [Fact]
         public void TanAndCotGoToTheirOneSidedInfinitiesAtAnAsymptote()
         {
