@@ -2039,8 +2039,9 @@ namespace Solver
                     new EquationStr(incompleted).getVarNoConstants(0));
                 var rightStr = new EquationStr(oper.Solve().last).RightSide;
 
-                // A negative non-whole remainder is below the threshold and passes this check.
-                if (rightStr.evaluate(0d) % 1 > new Interval().threshold)
+                // Measured from the nearest whole number, so a negative parameter or one just
+                // below a whole number is judged alike.
+                if (Math.Abs(Math.IEEERemainder(rightStr.evaluate(0d), 1)) > new Interval().threshold)
                 {
                     return false;
                 }
