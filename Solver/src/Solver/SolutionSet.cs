@@ -1298,10 +1298,10 @@ namespace Solver
                 string prevInt = "";
                 if (tempIntv.Length >= 2)
                 {
-                    for (int i = 0; i < tempIntv.Length - 1; i = i + 2)
+                    for (int i = 0; i < tempIntv.Length; i = i + 2)
                     {
-                        // With a step of 2 and the bound Length-1, this condition always holds, so
-                        // the else branch is never taken.
+                        // An odd last part has no partner, so it goes to the else branch and is
+                        // merged with the previous result.
                         if (i + 1 <= tempIntv.Length - 1)
                         {
 
