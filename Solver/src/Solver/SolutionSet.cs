@@ -2029,9 +2029,9 @@ namespace Solver
                 }
 
 
-                // Solves "v = pattern" for the pattern's parameter. The value belongs to the set
+                // Solves "v = pattern" for the pattern's parameter. The value fits the pattern
                 // only if the parameter comes out whole within 1e-5. For example, v=6 with 2k
-                // gives k=3.
+                // gives k=3. A complement set takes the values that do not fit.
                 string incompleted = mainSetStr.Replace("where", "?").Split('?')[0];
                 incompleted = v + "=" + incompleted;
 
@@ -2043,11 +2043,11 @@ namespace Solver
                 // below a whole number is judged alike.
                 if (Math.Abs(Math.IEEERemainder(rightStr.evaluate(0d), 1)) > new Interval().threshold)
                 {
-                    return false;
+                    return mainSetIsComplement;
                 }
 
 
-                return true;
+                return !mainSetIsComplement;
             }
 
             public SolutionSet opposite()
