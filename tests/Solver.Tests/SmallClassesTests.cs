@@ -42,6 +42,26 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void APatternedSetTakesItsMembersOnly()
+        {
+            SolverSetup.Initialize();
+            const string even = "x=2k where k is an integer";
+            Assert.True(new SolutionSet(even).valInsideSet("-4"));
+            Assert.False(new SolutionSet(even).valInsideSet("-3"));
+            Assert.True(new SolutionSet("x=`k where k is an integer").valInsideSet("3.14159265"));
+            // The complement takes the values that do not fit the pattern.
+            Assert.True(new SolutionSet(even).opposite.valInsideSet("3"));
+            Assert.False(new SolutionSet(even).opposite.valInsideSet("4"));
+        }
+
+        [Fact]
+        public void AUnionOfThreeInequalitiesKeepsTheLastOne()
+        {
+            SolverSetup.Initialize();
+            Assert.StartsWith("x<3 or x>5<N>", new SolutionSet().SolveMultiInequalities("x<1<Z>U<z>x<3<Z>U<z>x>5").last);
+        }
+
+        [Fact]
         public void PolyRootFinderListsTheRootsItFinds()
         {
             SolverSetup.Initialize();
