@@ -26,9 +26,9 @@ namespace Solver
             StepHolder sh = new StepHolder();
            
             sh.merge(simplifyEachExpr());
-            // Dot products run before addition so a product like u*v becomes a scalar before
-            // adding any vectors.
-            sh.merge(dotProduct());
+            // Dot products run before addition, one at a time until none is left, so each
+            // product like u*v becomes a scalar before adding any vectors.
+            while (sh.merge(dotProduct())) { }
             sh.merge(combineVectors());
             sh.merge(simplifyEachExpr());
 
