@@ -211,7 +211,8 @@ namespace Solver
                     {
                         for (int i = 0; i <= ex.size - 1; i++)
                         {
-                            newPoly = newPoly + prevEx.get_component(i).addplus() + "*" + ex.get_component(i).replaceFrontPlus();
+                            // A minus sign in front of the first vector negates each of its components.
+                            newPoly = newPoly + (prevEx.frontTerm.isNegative ? "-(" + prevEx.get_component(i).str + ")" : prevEx.get_component(i).addplus()) + "*" + ex.get_component(i).replaceFrontPlus();
 
                         }
                         sh.startPoly = previousStuff;
