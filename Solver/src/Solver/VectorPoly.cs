@@ -111,10 +111,10 @@ namespace Solver
                     {
                         // A negative front term subtracts the bracketed component, so a multi-term
                         // component is negated as a whole; the same holds for the earlier vector.
-                        string prevComponent = prevEx.frontTerm.isNegative ? "-[" + prevEx.get_component(i).str + "]" : prevEx.get_component(i).str;
+                        string prevComponent = prevEx.frontTerm.isNegative ? "-(" + prevEx.get_component(i).str + ")" : prevEx.get_component(i).str;
                         if (ex.frontTerm.isNegative)
                         {
-                            newPoly = newPoly + prevComponent + "-["+ex.get_component(i).str+"]";
+                            newPoly = newPoly + prevComponent + "-("+ex.get_component(i).str+")";
                         }
                         else
                         {
