@@ -110,9 +110,11 @@ namespace Solver
                     for (int i = 0; i <= ex.size - 1; i++)
                     {
                         // A negative front term subtracts the bracketed component, so a multi-term
-                        // component is negated as a whole; the same holds for the earlier vector.
-                        string prevComponent = prevEx.frontTerm.isNegative ? "-(" + prevEx.get_component(i).str + ")" : prevEx.get_component(i).str;
-                        if (ex.frontTerm.isNegative)
+                        // component is negated as a whole; the same holds for the earlier vector. A
+                        // term without brackets, such as a scalar left by a dot product, keeps its
+                        // sign in its one component.
+                        string prevComponent = prevEx.frontTerm.isNegative & prevEx.hasParen ? "-(" + prevEx.get_component(i).str + ")" : prevEx.get_component(i).str;
+                        if (ex.frontTerm.isNegative & ex.hasParen)
                         {
                             newPoly = newPoly + prevComponent + "-("+ex.get_component(i).str+")";
                         }
