@@ -36,7 +36,8 @@ namespace Solver
         }
 
         /// <summary>
-        /// Only parenthesised terms are simplified; other terms are not added to previousSteps.
+        /// Only parenthesised terms are simplified; other terms are carried into previousSteps as
+        /// they are.
         /// </summary>
         public StepHolder simplifyEachExpr()
         {
@@ -59,6 +60,10 @@ namespace Solver
                     {
                         previousSteps += ex.str;
                     }
+                }
+                else
+                {
+                    previousSteps += ex.str;
                 }
             }
             if (sh.last != "")
