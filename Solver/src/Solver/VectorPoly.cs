@@ -172,9 +172,11 @@ namespace Solver
         {
             StepHolder sh = new StepHolder();
             string repl = null;
-            // Component 0 is read as the magnitude and component 1 as the angle.
+            // Component 0 is read as the magnitude and component 1 as the angle. The angle's
+            // degree mark, ^+o^ as typed or ^o^ as a sum comes back, is written as ° so that cos
+            // and sin can be evaluated.
             string ma = vect.get_component(0).str;
-            string an = vect.get_component(1).str;
+            string an = vect.get_component(1).str.Replace("^+o^", "°").Replace("^o^", "°");
             repl = "r=" + ma + ", θ=" + an;
             sh.add(repl, "A polar representation of a vector is in terms of magnitude(#r#) and angle (#θ#).");
             repl = "x=rcosθ, y=rsinθ";
