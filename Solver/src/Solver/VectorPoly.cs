@@ -151,7 +151,7 @@ namespace Solver
 
         /// <summary>
         /// Polar vectors are added by converting both to rectangular, adding and simplifying, then
-        /// converting the sum back to polar.
+        /// converting the sum back to polar. A vector with a minus sign in front is subtracted.
         /// </summary>
         public StepHolder polarAddition(VectorExprStr v1, VectorExprStr v2)
         {
@@ -161,7 +161,7 @@ namespace Solver
             sh.merge(convertToRect(v2));
             VectorExprStr rv2 = new VectorExprStr(sh.last);
             string fRepl = null;
-            fRepl = rv1.str+rv2.addplus();
+            fRepl = (v1.frontTerm.isNegative ? "-" : "") + rv1.str + (v2.frontTerm.isNegative ? "-" + rv2.str : rv2.addplus());
             sh.add(fRepl, "Add the two vectors that have now been converting to rectangular coordinates.");
             sh.merge(new VectorPoly(fRepl,probInfo).simplify());
             sh.merge(new PointOper(sh.last,probInfo).ConvertToPolar(true));
