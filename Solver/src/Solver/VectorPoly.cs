@@ -108,6 +108,10 @@ namespace Solver
                 if (ex.isPolar() & prevEx.isPolar())
                 {
                     sh.merge(polarAddition(ex, prevEx));
+                    // The sum is written back between the terms before and after the pair.
+                    sh.startPoly = previousStuff == "" ? "" : previousStuff + "+";
+                    sh.endPoly = cVectorTxt.getRemainingExpr(ex);
+                    sh.TryAdd(new ProbStep(sh.last, "Write the sum in place of the two vectors."));
                     return sh;
                 }
                 if (ex.size == prevEx.size & prevEx.str != "")
