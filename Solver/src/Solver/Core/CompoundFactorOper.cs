@@ -474,10 +474,11 @@ namespace Solver.Core
                                 // A constant base with a smaller numerator than denominator,
                                 // inside a fraction, such as 1/9, tends to 0 under a growing
                                 // exponent. Any other constant base is treated as growing without
-                                // bound unless its numerator is negative.
-                                if (numInFract < denomInFract & factor.insideParen.hasFraction)
+                                // bound unless its numerator is negative. At -INFINITY the
+                                // exponent falls, so the two swap.
+                                if ((numInFract < denomInFract & factor.insideParen.hasFraction) == (lim == "INFINITY"))
                                 {
-                                    problem += "(+0)";  // 2 - Approaching 0 as x aproaches INFINITY so the expr approaches 2^(0)
+                                    problem += "(+0)";  // 2 - Approaching 0 as x aproaches INFINITY (-INFINITY for a base above 1) so the expr approaches 2^(0)
                                     finalExprText = "(+0)";
                                 }
                                 else
@@ -498,7 +499,7 @@ namespace Solver.Core
                                     }
                                 }
                                 if (problem != "")
-                                    retStep.add(problem, "As #x# approaches #INFINITY#, #" + factor.insideParen.str + "# approaches #" + finalExprText + "#.");
+                                    retStep.add(problem, "As #x# approaches #" + lim + "#, #" + factor.insideParen.str + "# approaches #" + finalExprText + "#.");
                             }
                         }
                         else
