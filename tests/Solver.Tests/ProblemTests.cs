@@ -938,6 +938,25 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void VectorProductsDifferencesAndPolarSumsAreSimplified()
+        {
+            Problem problem;
+            string u = "<mfenced><mrow><mn>1</mn><mo>,</mo><mn>2</mn></mrow></mfenced>", v = "<mfenced><mrow><mn>3</mn><mo>,</mo><mn>4</mn></mrow></mfenced>";
+            string w = "<mfenced><mrow><mn>1</mn><mo>,</mo><mn>1</mn></mrow></mfenced>", z = "<mfenced><mrow><mn>2</mn><mo>,</mo><mn>2</mn></mrow></mfenced>";
+            // Each product is a dot product, and a minus sign before one subtracts it.
+            Assert.Equal("(+15)", Solve(u + "<mo>*</mo>" + v + "<mo>+</mo>" + w + "<mo>*</mo>" + z, 422, "Simplify", out problem).last);
+            Assert.Equal("(+7)", Solve(u + "<mo>*</mo>" + v + "<mo>-</mo>" + w + "<mo>*</mo>" + z, 422, "Simplify", out problem).last);
+            Assert.Equal("(-2,-2)", Solve(u + "<mo>-</mo>" + v, 422, "Simplify", out problem).last);
+            // A term without brackets stays in front of the simplified vector.
+            Assert.StartsWith("+5+", new VectorPoly("+5+(+1+1,+2)", new ProblemInfo()).simplifyEachExpr().last);
+            // Polar vectors in degrees: 2∠30° - 3∠60° = (√3-3/2, 1-3√3/2), and a third vector is kept.
+            string a = "<mfenced><mrow><mn>2</mn><mo>,</mo><msup><mn>30</mn><mi>o</mi></msup></mrow></mfenced>", b = "<mfenced><mrow><mn>3</mn><mo>,</mo><msup><mn>60</mn><mi>o</mi></msup></mrow></mfenced>";
+            Assert.StartsWith("(+~;2;(+13-6~;2;(+3)~)~,-81.738", Solve(a + "<mo>-</mo>" + b, 422, "Simplify", out problem).last);
+            string c = "<mfenced><mrow><mn>1</mn><mo>,</mo><msup><mn>0</mn><mi>o</mi></msup></mrow></mfenced><mo>+</mo><mfenced><mrow><mn>1</mn><mo>,</mo><msup><mn>90</mn><mi>o</mi></msup></mrow></mfenced><mo>+</mo><mfenced><mrow><mn>1</mn><mo>,</mo><msup><mn>180</mn><mi>o</mi></msup></mrow></mfenced>";
+            Assert.Equal("(+1,90^o^)", Solve(c, 422, "Simplify", out problem).last);
+        }
+
+        [Fact]
         public void AVectorComponentKeepsItsBrackets()
         {
             Problem problem;
@@ -946,7 +965,7 @@ namespace Solver.Tests
             // A pair after the first vector is bracketed on its own, after the terms before it.
             Assert.Equal("(+1,+2,+3)+(+1+3,+2+4)", new VectorPoly("(+1,+2,+3)+(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
             // The earlier vector of a pair keeps its minus sign.
-            Assert.Equal("(-[+1]+3,-[+2]+4)", new VectorPoly("-(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
+            Assert.Equal("(-(+1)+3,-(+2)+4)", new VectorPoly("-(+1,+2)+(+3,+4)", new ProblemInfo()).combineVectorsOnce().last);
         }
 
     }

@@ -164,6 +164,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AConstantBaseUnderTheVariableSwapsItsLimitAtMinusInfinity()
+        {
+            SolverSetup.Initialize();
+            Assert.Equal("(+0)", new Solver.Core.CompoundFactorOper("(+1/9)^+x^", new ProblemInfo()).evaluateLimit("INFINITY", "x").last);
+            Assert.Equal("+INFINITY", new Solver.Core.CompoundFactorOper("(+1/9)^+x^", new ProblemInfo()).evaluateLimit("-INFINITY", "x").last);
+            Assert.Equal("(+0)", new Solver.Core.CompoundFactorOper("(+9)^+x^", new ProblemInfo()).evaluateLimit("-INFINITY", "x").last);
+        }
+
+        [Fact]
         public void TanAndCotGoToTheirOneSidedInfinitiesAtAnAsymptote()
         {
             SolverSetup.Initialize();
