@@ -342,14 +342,22 @@ namespace Solver.Equations.Systems
                 down.Add(k, e.electroNegativity);
             }
 
+            // The ratios are multiplied by the smallest whole factor that brings each within 0.1
+            // of a whole number, so 1 to 1.5 becomes 2 to 3.
+            int factor = 1;
+            while (moles.Values.Cast<float>().Any(m => Math.Abs(m * factor - Math.Round(m * factor)) > 0.1))
+            {
+                factor++;
+            }
+
             string answer = "";
             // The formula lists elements in order of electronegativity.
             ArrayList sortedKeys = down.sortValues();
             foreach (string k in sortedKeys)
             {
-                // The ratios are rounded to whole numbers, and a count of 1 is written as the bare
-                // symbol.
-                int mole = Convert.ToInt32(moles[k]);
+                // The scaled ratios are rounded to whole numbers, and a count of 1 is written as
+                // the bare symbol.
+                int mole = Convert.ToInt32((float)moles[k] * factor);
                 if (mole == 1)
                 {
                     answer += k;
