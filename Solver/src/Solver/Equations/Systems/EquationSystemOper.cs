@@ -471,11 +471,12 @@ namespace Solver.Equations.Systems
             {
                 if (ex.hasVariable("x"))
                 {
-                    // Each coefficient of x is replaced by the placeholder A, so solving for y
-                    // keeps it as one block. The original is put back afterward.
+                    // Each coefficient of x is replaced by its own placeholder A, B, ..., so
+                    // solving for y keeps it as one block. The original is put back afterward.
                     string expr = ex.getExprExceptVar("x").replaceFrontPlus();
-                    principleAsymp = principleAsymp.Replace(expr, "A");
-                    originals.Add("A", expr);
+                    string placeholder = Convert.ToString((char)('A' + originals.Count));
+                    principleAsymp = principleAsymp.Replace(expr, placeholder);
+                    originals.Add(placeholder, expr);
                 }
             }
 
