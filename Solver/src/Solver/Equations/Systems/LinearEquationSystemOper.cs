@@ -493,8 +493,9 @@ namespace Solver.Equations.Systems
                     PolyStr p = new PolyStr(sys.get_values(entry));
                     foreach (ExprStr child in p.getExprAll())
                     {
-                        // Only terms with a variable are placed. That variable must be a free
-                        // variable, or the vec lookup throws KeyNotFoundException.
+                        // A term with a variable is placed in that variable's column, which must
+                        // be a free variable, or the vec lookup throws KeyNotFoundException. A
+                        // constant term is placed in the constant column.
                         String var = child.getVar(0);
                         if (!(var == ""))
                         {
@@ -512,6 +513,10 @@ namespace Solver.Equations.Systems
                                 altered = "-1";
                             }
                             (vec[var]).set_element(varCount, 0, new ExprStr(altered));
+                        }
+                        else
+                        {
+                            (vec[""]).set_element(varCount, 0, new ExprStr(child.str));
                         }
                     }
                     varCount++;
