@@ -110,8 +110,9 @@ namespace Solver.Equations.Systems
         /// <summary>
         /// Compares the x, y and z coefficients of both equations after everything is moved to one
         /// side. The result is true only when y1/y2 and z1/z2 both equal x1/x2 exactly as doubles;
-        /// 2x+4y+6z and x+2y+3z give 2 for every ratio. Constant terms are not compared, so
-        /// identical planes also return true. Any count other than two equations returns false.
+        /// 2x+4y+6z and x+2y+3z give 2 for every ratio. When neither equation has a z term, the z
+        /// ratio is not compared, so 2x+4y and x+2y are parallel. Constant terms are not compared,
+        /// so identical planes also return true. Any count other than two equations returns false.
         /// </summary>
         public bool AreEquationsParallel()
         {
@@ -184,7 +185,7 @@ namespace Solver.Equations.Systems
 			}
 
 			double multiplyBy = x1 / x2;
-			if (!(y1 / y2).Equals(multiplyBy) || !(z1 / z2).Equals(multiplyBy))
+			if (!(y1 / y2).Equals(multiplyBy) || (z1 != 0 || z2 != 0) && !(z1 / z2).Equals(multiplyBy))
 			{
 				return false;
 			}
