@@ -1028,9 +1028,12 @@ namespace Solver.Equations.Systems
             {
                 for (int i = 0; i <= CSystemTxt.getAllEq().Count - 1; i++)
                 {
-                    if (!SubstitutionTopicOnly && !SolveSimplest(false).last.Contains("Always True"))
+                    // SolveSimplest solves and marks one more equation on each call, so it is
+                    // called once and the result checked is the one listed.
+                    string listed = SubstitutionTopicOnly ? "" : SolveSimplest(false).last;
+                    if (!SubstitutionTopicOnly && !listed.Contains("Always True"))
                     {
-                        tmp.add(SolveSimplest(false).last.Split('?')[2], "List the Solution to the system of equations.");
+                        tmp.add(listed.Split('?')[2], "List the Solution to the system of equations.");
                     }
                 }
 
