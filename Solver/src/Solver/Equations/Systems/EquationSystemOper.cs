@@ -486,7 +486,7 @@ namespace Solver.Equations.Systems
                 tmp.replaceVarWithValue(s, Convert.ToString(originals[s]));
             }
 
-            EquationStr simp = new EquationStr(tmp.last);
+            EquationStr simp = new EquationStr(tmp.lastOrOriginal(principleAsymp));
             // The slope is the sum of the x coefficients after solving for y, in terms of the
             // remaining parameter.
             string new_m = simp.RightSide.getExprAll().Where(ex => ex.hasVariable("x")).Aggregate("", (current, ex) => current + ex.getExprExceptVar("x").addplus());
