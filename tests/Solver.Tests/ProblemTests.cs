@@ -116,6 +116,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void AnEmpiricalFormulaScalesAFractionalMoleRatioToWholeNumbers()
+        {
+            SolverSetup.Initialize();
+            // Iron oxide: 1 to 1.5 moles is Fe2O3, not FeO2.
+            var oxide = new Solver.Equations.Systems.EquationSystemOper("69.94% Fe,30.06% O", new ProblemInfo());
+            Assert.Equal("Fe「2」O「3」", oxide.EmpiricalFormula().last);
+        }
+
+        [Fact]
         public void AGroupCountOfTwoDigitsMultipliesTheWholeGroup()
         {
             SolverSetup.Initialize();
@@ -235,6 +244,22 @@ namespace Solver.Tests
             Assert.Matches(@"x=3.*y=2|\(3,2\)", system.last.Replace("+", ""));
             // The first equation lacks x, so elimination takes the second equation's row first.
             Assert.Equal("MATRIX1,1,3:0,1,2ENDMATRIX", new Solver.Equations.Systems.LinearEquationSystemOper("y=2,x+y=3", new ProblemInfo()).SolveFast().last);
+        }
+
+        [Fact]
+        public void ASystemOfTheConstantVectorAndParallelJobsKeepsEveryTerm()
+        {
+            Problem problem;
+            // Two terms in x each keep their own coefficient; y=kx+1 is already solved for y.
+            string twoTerms = "<mi>k</mi><mi>x</mi><mo>+</mo><mn>2</mn><mi>x</mi><mo>+</mo><mi>y</mi><mo>=</mo><mn>6</mn><mo>,</mo><mi>m</mi><mo>=</mo><mn>3</mn>";
+            Assert.Equal("k=-5", Solve(twoTerms, 223, "Find the Constant Using Slope", out problem).last.Replace("+", ""));
+            string solved = "<mi>y</mi><mo>=</mo><mi>k</mi><mi>x</mi><mo>+</mo><mn>1</mn><mo>,</mo><mi>m</mi><mo>=</mo><mn>3</mn>";
+            Assert.Equal("k=3", Solve(solved, 223, "Find the Constant Using Slope", out problem).last.Replace("+", ""));
+            // The constants of x=2-z, y=1+z form the particular solution of the vector form.
+            var free = new Solver.Equations.Systems.LinearEquationSystemOper("x=2-z,y=1+z", new ProblemInfo());
+            Assert.EndsWith("=+MATRIX2:1:0ENDMATRIX+zMATRIX-1:1:1ENDMATRIX", free.CreateVector(new MatrixStr("MATRIXx:y:zENDMATRIX")).last);
+            // Lines without z are parallel when their x and y coefficients are in proportion.
+            Assert.True(new Solver.Equations.Systems.LinearEquationSystemOper("2x+4y=1,x+2y=5", new ProblemInfo()).AreEquationsParallel());
         }
 
         [Fact]
