@@ -411,9 +411,8 @@ namespace Solver
 		}
 
 		/// <summary>
-		/// Returns the text before, inside and after the first run at the given bracket depth;
-		/// deeper characters stay in the middle part. The which argument is not read, so every call
-		/// returns that first run.
+		/// Returns the text before, inside and after the which-th run (from 1) at the given bracket
+		/// depth; deeper characters stay in the middle part.
 		/// </summary>
 		internal string[] getNextSection(string st, int parenDepth, int which)
 		{
@@ -422,6 +421,7 @@ namespace Solver
 			var counter = 0;
 			var found = false;
 			var foundAll = false;
+			var runsClosed = 0;
 			foreach (var c in here)
 			{
 				if (c == '(')
@@ -431,8 +431,12 @@ namespace Solver
 				else if (c == ')')
 				{
 					counter--;
+					if (counter == parenDepth - 1)
+					{
+						runsClosed++;
+					}
 				}
-				if ((counter == parenDepth && !foundAll && (!(c == '('))) || counter > parenDepth)
+				if (runsClosed == which - 1 && ((counter == parenDepth && !foundAll && (!(c == '('))) || counter > parenDepth))
 				{
 					ret[1] += c.ToString();
 					found = true;
