@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Reflection;
 using System.IO;
 
@@ -328,9 +329,9 @@ namespace Solver
 			{
 				if (Char.IsLetter(c))
 				{
-					if (saveData.ContainsKey(c.ToString()))
+					if (saveData.ContainsValue(c.ToString()))
 					{
-						ret += saveData[c.ToString()];
+						ret += saveData.First(p => p.Value == c.ToString()).Key;
 					}
 					else
 					{
