@@ -40,6 +40,19 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void PreAlgebraFractionTopicsNameTheirOperation()
+        {
+            SolverSetup.Initialize();
+            var menu = new ChapterMenu(new ProductName { isPreAlgebra = true }, false);
+            // The add, subtract and multiply fraction topics, named as the examples tree shows them.
+            System.Func<IEnumerable<string>> fractions = () => menu.GetSubjectsForChapterKVP("Numbers and Arithmetic").Where(t => t.Value >= 415 && t.Value <= 417).Select(t => t.Key);
+            Assert.Equal(new[] { "Add", "Subtract", "Multiply" }, fractions());
+
+            menu.ci = new CultureInfo("es");
+            Assert.Equal(new[] { "Sumar", "Restar", "Multiplicar" }, fractions());
+        }
+
+        [Fact]
         public void EveryTopicOfTheExamplesTreeHasAnExample()
         {
             SolverSetup.Initialize();

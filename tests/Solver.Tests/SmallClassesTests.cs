@@ -122,6 +122,15 @@ namespace Solver.Tests
         }
 
         [Fact]
+        public void MathScriptCompilerRewritesEachDeepestGroupInTurn()
+        {
+            // The step list squares a repeated letter: the group that matches is not the first one,
+            // and the letter need not be x.
+            Assert.Equal("+(+b+c)+(+x^2)", new MathScriptCompiler().simplify("(b+c)+(xx)").last);
+            Assert.Equal("+a^2+b", new MathScriptCompiler().simplify("aa+b").last);
+        }
+
+        [Fact]
         public void TrigVerifierTellsAnIdentityFromANearMiss()
         {
             SolverSetup.Initialize();
